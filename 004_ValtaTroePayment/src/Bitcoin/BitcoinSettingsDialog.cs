@@ -1,0 +1,100 @@
+using System;
+using Gtk;
+using Warehouse.Business;
+using Warehouse.Business.Entities;
+using Warehouse.Component;
+using Warehouse.Presentation;
+using Warehouse.Presentation.Dialogs;
+
+namespace ValtaTro.ePayment.Bitcoin;
+
+public class BitcoinSettingsDialog : DialogBase
+{
+    private readonly BitcoinXmlConfig config;
+    [Builder.Object] protected Dialog dlgBitcoinSettings;
+    [Builder.Object] protected CheckButton chkEnable;
+    [Builder.Object] protected Label lblPaymentTypeUsed;
+    [Builder.Object] protected Label lblClientId;
+    [Builder.Object] protected Label lblClientSecret;
+    [Builder.Object] protected Label lblPercent;
+    [Builder.Object] protected Button btnPaymentTypeUsed;
+    [Builder.Object] protected Entry txtClientId;
+    [Builder.Object] protected Entry txtClientSecret;
+    [Builder.Object] protected Button btnCurrency;
+    [Builder.Object] protected Button btnOK;
+    [Builder.Object] protected Button btnCancel;
+
+    public BitcoinSettingsDialog(BitcoinXmlConfig conf)
+    {
+        config = conf;
+        InitializeForm();
+    }
+
+
+    public override Dialog DialogControl => dlgBitcoinSettings;
+
+    void InitializeForm()
+    {
+        this.LoadLocalGlade("ValtaTro.ePayment.Bitcoin.BitcoinSettingsDialog.ui", "dlgBitcoinSettings");
+        btnOK.SetChildImage(FormHelper.LoadImage("Ok.png", 24, 24));
+        btnCancel.SetChildImage(FormHelper.LoadImage("Cancel.png", 24, 24));
+        InitializeFormStrings();
+        btnPaymentTypeUsed.Clicked += BtnPaymentTypeUsedOnClicked;
+        txtClientId.Text = config.ClientId;
+        txtClientSecret.Text = config.ClientSecret;
+        btnCurrency.Label = Currency.GetById(config.Currency).Name;
+        btnCurrency.Clicked += BtnCurrencyOnClicked;
+
+        chkEnable.Active = config.Enable;
+        if (config.PaymentTypeId > 0)
+        {
+            btnPaymentTypeUsed.Label = PaymentType.Cache.GetById(config.PaymentTypeId).Name;
+        }
+    }
+
+    void BtnCurrencyOnClicked(object sender, EventArgs e)
+    {
+        using var cex = new ChooseEditCurrency(true);
+        if (cex.Run() != ResponseType.Ok)
+            return;
+        config.Currency = cex.SelectedItems[0].Id;
+        btnCurrency.Label = cex.SelectedItems[0].Name;
+    }
+
+    void BtnPaymentTypeUsedOnClicked(object sender, EventArgs e)
+    {
+        var cex = new ChooseEditPaymentType(true, "");
+        if (cex.Run() == ResponseType.Ok && cex.SelectedItems.Length > 0)
+        {
+            var pt = cex.SelectedItems[0];
+            config.PaymentTypeId = pt.Id;
+            btnPaymentTypeUsed.Label = pt.Name;
+        }
+    }
+
+
+    protected override void InitializeFormStrings()
+    {
+        dlgBitcoinSettings.Title = Translator.GetString("Edit eWallet");
+        btnOK.SetChildLabelText(Translator.GetString("OK"));
+        btnCancel.SetChildLabelText(Translator.GetString("Cancel"));
+        chkEnable.Label = Translator.GetString("Enable");
+        lblPaymentTypeUsed.Text = Translator.GetString("Payment type used:");
+        lblClientId.Text = Translator.GetString("Name:");
+        lblClientSecret.Text = Translator.GetString("Receiver Address:");
+        lblPercent.Text = Translator.GetString("Currency:") ;
+    }
+
+    [UsedImplicitly]
+    void btnOK_Clicked(object sender, EventArgs e)
+    {
+        config.Enable = chkEnable.Active;
+        config.ClientId = txtClientId.Text;
+        config.ClientSecret = txtClientSecret.Text;
+        config.Currency = Currency.GetByName(btnCurrency.Label).Id;
+        dlgBitcoinSettings.Respond(ResponseType.Ok);
+    }
+
+    [UsedImplicitly]
+    protected void btnCancel_Clicked(object? o, EventArgs args) => dlgBitcoinSettings.Respond(ResponseType.Cancel);
+}

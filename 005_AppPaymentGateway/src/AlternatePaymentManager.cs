@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using Gtk;
+using Warehouse.Business;
+using Warehouse.Business.Entities;
+using Warehouse.Business.Operations;
+using Warehouse.Presentation;
+using Warehouse.Business.BusinessDomain;
+
+namespace App.PaymentGateway
+{
+    public class AlternatePaymentManager : EPaymentManager
+    {
+        private readonly LegacyTransfermovilConfig config = LegacyTransfermovilConfig.Load();
+		public string Name
+		{
+			get { return "Tropipay"; }
+		}
+
+		public bool Enable
+		{
+			set { config.Enable = value; }
+			get { return config.Enable; }
+		}
+
+		public override string GetName()
+        {
+            return Name;
+        }
+
+        public override long GetPaymentTypeUsed()
+        {
+            return config.PaymentTypeId;
+        }
+
+        public override bool IsEnable()
+        {
+            return config.Enable;
+        }
+
+        public override System.Threading.Tasks.Task<bool> GeneratePaymentLink(Dictionary<string, object> data)
+        {
+            Sale sale = (Sale)data["Sale"];
+
+            Warehouse.Business.Entities.Currency currency = Warehouse.Business.Entities.Currency.GetById(config.Currency);
+
+            DeviceManager.QrUrlNote = config.ClientId;
+            DeviceManager.QrUrl = $"https://www.tropipay.com/cart/add-popup?access_token={config.ClientId}&referenceId={config.ClientSecret}";
+
+            RestaurantOrder rSale = (RestaurantOrder)data["RestaurantOrder"];
+
+            foreach (RestaurantOrderDetail detail in rSale.Details)
+            {
+                detail.Lot = @"https://ds.tropipay.com/api/rs/YOUR_PAYMENT_LINK_ID_2";
+            }
+
+            rSale.Commit();
+
+            return System.Threading.Tasks.Task.FromResult(true);
+        }
+
+        public override System.Threading.Tasks.Task<bool> VerifyPayment(Dictionary<string, object> data)
+        {
+            return System.Threading.Tasks.Task.FromResult(true);
+        }
+
+        public override ResponseType ShowSettingsDialog()
+        {
+            using (var dlg = new LegacyTransfermovilSettingsDialog(config))
+            {
+                return dlg.Run();
+            }
+        }
+
+		public override void CommitChanges()
+		{
+			config.CommitChanges();
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using System.Text;
+using Warehouse.Business.Labels;
+
+namespace App.Labels;
+
+/// <summary>
+/// Renders a layout into printer bytes at the given width and height. The call also returns
+/// warnings instead of failing on problems it can still print through.
+/// </summary>
+public interface ILabelRenderer
+{
+	(byte[] Data, IList<LabelPrintWarning> Warnings) Render(LabelDefinition definition, int width, int height, int compressThreshold, Encoding? encoding);
+}
