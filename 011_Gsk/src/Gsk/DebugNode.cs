@@ -49,13 +49,13 @@ namespace Gsk {
 			}
 		}
 
-		static d_gsk_debug_node_get_child gsk_debug_node_get_child = FuncLoader.LoadFunction<d_gsk_debug_node_get_child>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_debug_node_get_child"));
+		static d_gsk_debug_node_get_child gsk_debug_node_get_child = FuncLoader.LoadFunction<d_gsk_debug_node_get_child>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_debug_node_get_child"));
 	
-		static d_gsk_debug_node_get_message gsk_debug_node_get_message = FuncLoader.LoadFunction<d_gsk_debug_node_get_message>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_debug_node_get_message"));
+		static d_gsk_debug_node_get_message gsk_debug_node_get_message = FuncLoader.LoadFunction<d_gsk_debug_node_get_message>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_debug_node_get_message"));
 	
-		static d_gsk_debug_node_get_type gsk_debug_node_get_type = FuncLoader.LoadFunction<d_gsk_debug_node_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_debug_node_get_type"));
+		static d_gsk_debug_node_get_type gsk_debug_node_get_type = FuncLoader.LoadFunction<d_gsk_debug_node_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_debug_node_get_type"));
 	
-		static d_gsk_debug_node_new gsk_debug_node_new = FuncLoader.LoadFunction<d_gsk_debug_node_new>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_debug_node_new"));
+		static d_gsk_debug_node_new gsk_debug_node_new = FuncLoader.LoadFunction<d_gsk_debug_node_new>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_debug_node_new"));
 	
 	
 		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]

@@ -53,15 +53,15 @@ namespace Gsk {
 			}
 		}
 
-		static d_gsk_fill_node_get_child gsk_fill_node_get_child = FuncLoader.LoadFunction<d_gsk_fill_node_get_child>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_fill_node_get_child"));
+		static d_gsk_fill_node_get_child gsk_fill_node_get_child = FuncLoader.LoadFunction<d_gsk_fill_node_get_child>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_fill_node_get_child"));
 	
-		static d_gsk_fill_node_get_fill_rule gsk_fill_node_get_fill_rule = FuncLoader.LoadFunction<d_gsk_fill_node_get_fill_rule>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_fill_node_get_fill_rule"));
+		static d_gsk_fill_node_get_fill_rule gsk_fill_node_get_fill_rule = FuncLoader.LoadFunction<d_gsk_fill_node_get_fill_rule>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_fill_node_get_fill_rule"));
 	
-		static d_gsk_fill_node_get_path gsk_fill_node_get_path = FuncLoader.LoadFunction<d_gsk_fill_node_get_path>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_fill_node_get_path"));
+		static d_gsk_fill_node_get_path gsk_fill_node_get_path = FuncLoader.LoadFunction<d_gsk_fill_node_get_path>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_fill_node_get_path"));
 	
-		static d_gsk_fill_node_get_type gsk_fill_node_get_type = FuncLoader.LoadFunction<d_gsk_fill_node_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_fill_node_get_type"));
+		static d_gsk_fill_node_get_type gsk_fill_node_get_type = FuncLoader.LoadFunction<d_gsk_fill_node_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_fill_node_get_type"));
 	
-		static d_gsk_fill_node_new gsk_fill_node_new = FuncLoader.LoadFunction<d_gsk_fill_node_new>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_fill_node_new"));
+		static d_gsk_fill_node_new gsk_fill_node_new = FuncLoader.LoadFunction<d_gsk_fill_node_new>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_fill_node_new"));
 	
 	
 		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]

@@ -19,7 +19,7 @@ namespace Gsk {
 #pragma warning restore 0618
 		}
 
-		static d_gsk_fill_rule_get_type gsk_fill_rule_get_type = FuncLoader.LoadFunction<d_gsk_fill_rule_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_fill_rule_get_type"));
+		static d_gsk_fill_rule_get_type gsk_fill_rule_get_type = FuncLoader.LoadFunction<d_gsk_fill_rule_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_fill_rule_get_type"));
 	
 	
 		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]

@@ -20,7 +20,7 @@ namespace Gsk {
 			}
 			Raw = gsk_gl_renderer_new();
 		}
-		static d_gsk_gl_renderer_new gsk_gl_renderer_new = FuncLoader.LoadFunction<d_gsk_gl_renderer_new>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_renderer_new"));
+		static d_gsk_gl_renderer_new gsk_gl_renderer_new = FuncLoader.LoadFunction<d_gsk_gl_renderer_new>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_renderer_new"));
 
 		static GLib.AbiStruct _class_abi = null;
 		/// <summary>
@@ -43,7 +43,7 @@ namespace Gsk {
 			}
 		}
 
-		static d_gsk_gl_renderer_get_type gsk_gl_renderer_get_type = FuncLoader.LoadFunction<d_gsk_gl_renderer_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_renderer_get_type"));
+		static d_gsk_gl_renderer_get_type gsk_gl_renderer_get_type = FuncLoader.LoadFunction<d_gsk_gl_renderer_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_renderer_get_type"));
 
 		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
 		delegate IntPtr d_gsk_gl_renderer_get_type();

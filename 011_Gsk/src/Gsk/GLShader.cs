@@ -40,9 +40,9 @@ namespace Gsk {
 			Raw = gsk_gl_shader_new_from_resource(native_resource_path);
 			GLib.Marshaller.Free (native_resource_path);
 		}
-		static d_gsk_gl_shader_new_from_bytes gsk_gl_shader_new_from_bytes = FuncLoader.LoadFunction<d_gsk_gl_shader_new_from_bytes>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_new_from_bytes"));
+		static d_gsk_gl_shader_new_from_bytes gsk_gl_shader_new_from_bytes = FuncLoader.LoadFunction<d_gsk_gl_shader_new_from_bytes>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_new_from_bytes"));
 
-		static d_gsk_gl_shader_new_from_resource gsk_gl_shader_new_from_resource = FuncLoader.LoadFunction<d_gsk_gl_shader_new_from_resource>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_new_from_resource"));
+		static d_gsk_gl_shader_new_from_resource gsk_gl_shader_new_from_resource = FuncLoader.LoadFunction<d_gsk_gl_shader_new_from_resource>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_new_from_resource"));
 		[GLib.Property ("resource")]
 		public string Resource {
 			get  {
@@ -50,7 +50,7 @@ namespace Gsk {
 			}
 		}
 
-		static d_gsk_gl_shader_get_resource gsk_gl_shader_get_resource = FuncLoader.LoadFunction<d_gsk_gl_shader_get_resource>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_get_resource"));
+		static d_gsk_gl_shader_get_resource gsk_gl_shader_get_resource = FuncLoader.LoadFunction<d_gsk_gl_shader_get_resource>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_get_resource"));
 		[GLib.Property ("source")]
 		public GLib.Bytes Source {
 			get  {
@@ -60,7 +60,7 @@ namespace Gsk {
 			}
 		}
 
-		static d_gsk_gl_shader_get_source gsk_gl_shader_get_source = FuncLoader.LoadFunction<d_gsk_gl_shader_get_source>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_get_source"));
+		static d_gsk_gl_shader_get_source gsk_gl_shader_get_source = FuncLoader.LoadFunction<d_gsk_gl_shader_get_source>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_get_source"));
 
 
 		static GLib.AbiStruct _class_abi = null;
@@ -86,7 +86,7 @@ namespace Gsk {
 			return ret;
 		}
 
-		static d_gsk_gl_shader_compile gsk_gl_shader_compile = FuncLoader.LoadFunction<d_gsk_gl_shader_compile>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_compile"));
+		static d_gsk_gl_shader_compile gsk_gl_shader_compile = FuncLoader.LoadFunction<d_gsk_gl_shader_compile>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_compile"));
 
 		/// <summary>
 		/// The name copy is freed after the lookup, so the returned index is the only thing kept.
@@ -99,7 +99,7 @@ namespace Gsk {
 			return ret;
 		}
 
-		static d_gsk_gl_shader_find_uniform_by_name gsk_gl_shader_find_uniform_by_name = FuncLoader.LoadFunction<d_gsk_gl_shader_find_uniform_by_name>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_find_uniform_by_name"));
+		static d_gsk_gl_shader_find_uniform_by_name gsk_gl_shader_find_uniform_by_name = FuncLoader.LoadFunction<d_gsk_gl_shader_find_uniform_by_name>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_find_uniform_by_name"));
 
 		/// <summary>
 		/// The pointer is passed through unchanged and must match what the native variadic-list
@@ -111,7 +111,7 @@ namespace Gsk {
 			return ret;
 		}
 
-		static d_gsk_gl_shader_format_args_va gsk_gl_shader_format_args_va = FuncLoader.LoadFunction<d_gsk_gl_shader_format_args_va>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_format_args_va"));
+		static d_gsk_gl_shader_format_args_va gsk_gl_shader_format_args_va = FuncLoader.LoadFunction<d_gsk_gl_shader_format_args_va>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_format_args_va"));
 
 		/// <summary>
 		/// The getters below read the argument at position idx out of a packed argument buffer; idx
@@ -123,7 +123,7 @@ namespace Gsk {
 			return ret;
 		}
 
-		static d_gsk_gl_shader_get_arg_bool gsk_gl_shader_get_arg_bool = FuncLoader.LoadFunction<d_gsk_gl_shader_get_arg_bool>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_get_arg_bool"));
+		static d_gsk_gl_shader_get_arg_bool gsk_gl_shader_get_arg_bool = FuncLoader.LoadFunction<d_gsk_gl_shader_get_arg_bool>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_get_arg_bool"));
 
 		public float GetArgFloat(GLib.Bytes args, int idx) {
 			float raw_ret = gsk_gl_shader_get_arg_float(Handle, args == null ? IntPtr.Zero : args.Handle, idx);
@@ -131,7 +131,7 @@ namespace Gsk {
 			return ret;
 		}
 
-		static d_gsk_gl_shader_get_arg_float gsk_gl_shader_get_arg_float = FuncLoader.LoadFunction<d_gsk_gl_shader_get_arg_float>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_get_arg_float"));
+		static d_gsk_gl_shader_get_arg_float gsk_gl_shader_get_arg_float = FuncLoader.LoadFunction<d_gsk_gl_shader_get_arg_float>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_get_arg_float"));
 
 		public int GetArgInt(GLib.Bytes args, int idx) {
 			int raw_ret = gsk_gl_shader_get_arg_int(Handle, args == null ? IntPtr.Zero : args.Handle, idx);
@@ -139,7 +139,7 @@ namespace Gsk {
 			return ret;
 		}
 
-		static d_gsk_gl_shader_get_arg_int gsk_gl_shader_get_arg_int = FuncLoader.LoadFunction<d_gsk_gl_shader_get_arg_int>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_get_arg_int"));
+		static d_gsk_gl_shader_get_arg_int gsk_gl_shader_get_arg_int = FuncLoader.LoadFunction<d_gsk_gl_shader_get_arg_int>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_get_arg_int"));
 
 		public uint GetArgUint(GLib.Bytes args, int idx) {
 			uint raw_ret = gsk_gl_shader_get_arg_uint(Handle, args == null ? IntPtr.Zero : args.Handle, idx);
@@ -147,7 +147,7 @@ namespace Gsk {
 			return ret;
 		}
 
-		static d_gsk_gl_shader_get_arg_uint gsk_gl_shader_get_arg_uint = FuncLoader.LoadFunction<d_gsk_gl_shader_get_arg_uint>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_get_arg_uint"));
+		static d_gsk_gl_shader_get_arg_uint gsk_gl_shader_get_arg_uint = FuncLoader.LoadFunction<d_gsk_gl_shader_get_arg_uint>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_get_arg_uint"));
 
 		/// <summary>
 		/// The vector getters write into the caller's existing vector rather than returning a new
@@ -157,19 +157,19 @@ namespace Gsk {
 			gsk_gl_shader_get_arg_vec2(Handle, args == null ? IntPtr.Zero : args.Handle, idx, out_value == null ? IntPtr.Zero : out_value.Handle);
 		}
 
-		static d_gsk_gl_shader_get_arg_vec2 gsk_gl_shader_get_arg_vec2 = FuncLoader.LoadFunction<d_gsk_gl_shader_get_arg_vec2>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_get_arg_vec2"));
+		static d_gsk_gl_shader_get_arg_vec2 gsk_gl_shader_get_arg_vec2 = FuncLoader.LoadFunction<d_gsk_gl_shader_get_arg_vec2>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_get_arg_vec2"));
 
 		public void GetArgVec3(GLib.Bytes args, int idx, Graphene.Vec3 out_value) {
 			gsk_gl_shader_get_arg_vec3(Handle, args == null ? IntPtr.Zero : args.Handle, idx, out_value == null ? IntPtr.Zero : out_value.Handle);
 		}
 
-		static d_gsk_gl_shader_get_arg_vec3 gsk_gl_shader_get_arg_vec3 = FuncLoader.LoadFunction<d_gsk_gl_shader_get_arg_vec3>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_get_arg_vec3"));
+		static d_gsk_gl_shader_get_arg_vec3 gsk_gl_shader_get_arg_vec3 = FuncLoader.LoadFunction<d_gsk_gl_shader_get_arg_vec3>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_get_arg_vec3"));
 
 		public void GetArgVec4(GLib.Bytes args, int idx, Graphene.Vec4 out_value) {
 			gsk_gl_shader_get_arg_vec4(Handle, args == null ? IntPtr.Zero : args.Handle, idx, out_value == null ? IntPtr.Zero : out_value.Handle);
 		}
 
-		static d_gsk_gl_shader_get_arg_vec4 gsk_gl_shader_get_arg_vec4 = FuncLoader.LoadFunction<d_gsk_gl_shader_get_arg_vec4>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_get_arg_vec4"));
+		static d_gsk_gl_shader_get_arg_vec4 gsk_gl_shader_get_arg_vec4 = FuncLoader.LoadFunction<d_gsk_gl_shader_get_arg_vec4>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_get_arg_vec4"));
 
 		/// <summary>
 		/// The native size value is widened to ulong, so it cannot lose range on 32- or 64-bit
@@ -183,7 +183,7 @@ namespace Gsk {
 			}
 		}
 
-		static d_gsk_gl_shader_get_args_size gsk_gl_shader_get_args_size = FuncLoader.LoadFunction<d_gsk_gl_shader_get_args_size>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_get_args_size"));
+		static d_gsk_gl_shader_get_args_size gsk_gl_shader_get_args_size = FuncLoader.LoadFunction<d_gsk_gl_shader_get_args_size>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_get_args_size"));
 
 		public int NTextures { 
 			get  {
@@ -193,7 +193,7 @@ namespace Gsk {
 			}
 		}
 
-		static d_gsk_gl_shader_get_n_textures gsk_gl_shader_get_n_textures = FuncLoader.LoadFunction<d_gsk_gl_shader_get_n_textures>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_get_n_textures"));
+		static d_gsk_gl_shader_get_n_textures gsk_gl_shader_get_n_textures = FuncLoader.LoadFunction<d_gsk_gl_shader_get_n_textures>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_get_n_textures"));
 
 		public int NUniforms { 
 			get  {
@@ -203,7 +203,7 @@ namespace Gsk {
 			}
 		}
 
-		static d_gsk_gl_shader_get_n_uniforms gsk_gl_shader_get_n_uniforms = FuncLoader.LoadFunction<d_gsk_gl_shader_get_n_uniforms>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_get_n_uniforms"));
+		static d_gsk_gl_shader_get_n_uniforms gsk_gl_shader_get_n_uniforms = FuncLoader.LoadFunction<d_gsk_gl_shader_get_n_uniforms>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_get_n_uniforms"));
 
 		/// <summary>
 		/// The native string is copied into a managed string and not freed here, so the shader
@@ -215,7 +215,7 @@ namespace Gsk {
 			return ret;
 		}
 
-		static d_gsk_gl_shader_get_uniform_name gsk_gl_shader_get_uniform_name = FuncLoader.LoadFunction<d_gsk_gl_shader_get_uniform_name>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_get_uniform_name"));
+		static d_gsk_gl_shader_get_uniform_name gsk_gl_shader_get_uniform_name = FuncLoader.LoadFunction<d_gsk_gl_shader_get_uniform_name>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_get_uniform_name"));
 
 		/// <summary>
 		/// Offset of this uniform within the packed argument buffer, as reported by native code.
@@ -226,7 +226,7 @@ namespace Gsk {
 			return ret;
 		}
 
-		static d_gsk_gl_shader_get_uniform_offset gsk_gl_shader_get_uniform_offset = FuncLoader.LoadFunction<d_gsk_gl_shader_get_uniform_offset>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_get_uniform_offset"));
+		static d_gsk_gl_shader_get_uniform_offset gsk_gl_shader_get_uniform_offset = FuncLoader.LoadFunction<d_gsk_gl_shader_get_uniform_offset>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_get_uniform_offset"));
 
 		public Gsk.GLUniformType GetUniformType(int idx) {
 			int raw_ret = gsk_gl_shader_get_uniform_type(Handle, idx);
@@ -235,7 +235,7 @@ namespace Gsk {
 			return ret;
 		}
 
-		static d_gsk_gl_shader_get_uniform_type gsk_gl_shader_get_uniform_type = FuncLoader.LoadFunction<d_gsk_gl_shader_get_uniform_type>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_get_uniform_type"));
+		static d_gsk_gl_shader_get_uniform_type gsk_gl_shader_get_uniform_type = FuncLoader.LoadFunction<d_gsk_gl_shader_get_uniform_type>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_get_uniform_type"));
 
 		public static new GLib.GType GType { 
 			get {
@@ -245,7 +245,7 @@ namespace Gsk {
 			}
 		}
 
-		static d_gsk_gl_shader_get_type gsk_gl_shader_get_type = FuncLoader.LoadFunction<d_gsk_gl_shader_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_gl_shader_get_type"));
+		static d_gsk_gl_shader_get_type gsk_gl_shader_get_type = FuncLoader.LoadFunction<d_gsk_gl_shader_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_gl_shader_get_type"));
 
 		static GLib.AbiStruct _abi_info = null;
 		/// <summary>

@@ -31,11 +31,11 @@ namespace Gsk {
 			}
 		}
 
-		static d_gsk_opacity_node_new gsk_opacity_node_new = FuncLoader.LoadFunction<d_gsk_opacity_node_new>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_opacity_node_new"));
+		static d_gsk_opacity_node_new gsk_opacity_node_new = FuncLoader.LoadFunction<d_gsk_opacity_node_new>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_opacity_node_new"));
 
-		static d_gsk_opacity_node_get_child gsk_opacity_node_get_child = FuncLoader.LoadFunction<d_gsk_opacity_node_get_child>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_opacity_node_get_child"));
+		static d_gsk_opacity_node_get_child gsk_opacity_node_get_child = FuncLoader.LoadFunction<d_gsk_opacity_node_get_child>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_opacity_node_get_child"));
 
-		static d_gsk_opacity_node_get_opacity gsk_opacity_node_get_opacity = FuncLoader.LoadFunction<d_gsk_opacity_node_get_opacity>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_opacity_node_get_opacity"));
+		static d_gsk_opacity_node_get_opacity gsk_opacity_node_get_opacity = FuncLoader.LoadFunction<d_gsk_opacity_node_get_opacity>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_opacity_node_get_opacity"));
 
 		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
 		delegate IntPtr d_gsk_opacity_node_new(IntPtr child, float opacity);
@@ -46,7 +46,7 @@ namespace Gsk {
 		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
 		delegate float d_gsk_opacity_node_get_opacity(IntPtr raw);
 
-		static d_gsk_opacity_node_get_type gsk_opacity_node_get_type = FuncLoader.LoadFunction<d_gsk_opacity_node_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_opacity_node_get_type"));
+		static d_gsk_opacity_node_get_type gsk_opacity_node_get_type = FuncLoader.LoadFunction<d_gsk_opacity_node_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_opacity_node_get_type"));
 
 		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
 		delegate IntPtr d_gsk_opacity_node_get_type();

@@ -66,19 +66,19 @@ namespace Gsk {
 			}
 		}
 
-		static d_gsk_outset_shadow_node_new gsk_outset_shadow_node_new = FuncLoader.LoadFunction<d_gsk_outset_shadow_node_new>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_outset_shadow_node_new"));
+		static d_gsk_outset_shadow_node_new gsk_outset_shadow_node_new = FuncLoader.LoadFunction<d_gsk_outset_shadow_node_new>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_outset_shadow_node_new"));
 
-		static d_gsk_outset_shadow_node_get_blur_radius gsk_outset_shadow_node_get_blur_radius = FuncLoader.LoadFunction<d_gsk_outset_shadow_node_get_blur_radius>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_outset_shadow_node_get_blur_radius"));
+		static d_gsk_outset_shadow_node_get_blur_radius gsk_outset_shadow_node_get_blur_radius = FuncLoader.LoadFunction<d_gsk_outset_shadow_node_get_blur_radius>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_outset_shadow_node_get_blur_radius"));
 
-		static d_gsk_outset_shadow_node_get_color gsk_outset_shadow_node_get_color = FuncLoader.LoadFunction<d_gsk_outset_shadow_node_get_color>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_outset_shadow_node_get_color"));
+		static d_gsk_outset_shadow_node_get_color gsk_outset_shadow_node_get_color = FuncLoader.LoadFunction<d_gsk_outset_shadow_node_get_color>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_outset_shadow_node_get_color"));
 
-		static d_gsk_outset_shadow_node_get_dx gsk_outset_shadow_node_get_dx = FuncLoader.LoadFunction<d_gsk_outset_shadow_node_get_dx>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_outset_shadow_node_get_dx"));
+		static d_gsk_outset_shadow_node_get_dx gsk_outset_shadow_node_get_dx = FuncLoader.LoadFunction<d_gsk_outset_shadow_node_get_dx>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_outset_shadow_node_get_dx"));
 
-		static d_gsk_outset_shadow_node_get_dy gsk_outset_shadow_node_get_dy = FuncLoader.LoadFunction<d_gsk_outset_shadow_node_get_dy>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_outset_shadow_node_get_dy"));
+		static d_gsk_outset_shadow_node_get_dy gsk_outset_shadow_node_get_dy = FuncLoader.LoadFunction<d_gsk_outset_shadow_node_get_dy>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_outset_shadow_node_get_dy"));
 
-		static d_gsk_outset_shadow_node_get_outline gsk_outset_shadow_node_get_outline = FuncLoader.LoadFunction<d_gsk_outset_shadow_node_get_outline>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_outset_shadow_node_get_outline"));
+		static d_gsk_outset_shadow_node_get_outline gsk_outset_shadow_node_get_outline = FuncLoader.LoadFunction<d_gsk_outset_shadow_node_get_outline>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_outset_shadow_node_get_outline"));
 
-		static d_gsk_outset_shadow_node_get_spread gsk_outset_shadow_node_get_spread = FuncLoader.LoadFunction<d_gsk_outset_shadow_node_get_spread>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_outset_shadow_node_get_spread"));
+		static d_gsk_outset_shadow_node_get_spread gsk_outset_shadow_node_get_spread = FuncLoader.LoadFunction<d_gsk_outset_shadow_node_get_spread>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_outset_shadow_node_get_spread"));
 
 		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
 		delegate IntPtr d_gsk_outset_shadow_node_new(IntPtr outline, IntPtr color, float dx, float dy, float spread, float blur_radius);
@@ -101,7 +101,7 @@ namespace Gsk {
 		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
 		delegate float d_gsk_outset_shadow_node_get_spread(IntPtr raw);
 
-		static d_gsk_outset_shadow_node_get_type gsk_outset_shadow_node_get_type = FuncLoader.LoadFunction<d_gsk_outset_shadow_node_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_outset_shadow_node_get_type"));
+		static d_gsk_outset_shadow_node_get_type gsk_outset_shadow_node_get_type = FuncLoader.LoadFunction<d_gsk_outset_shadow_node_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_outset_shadow_node_get_type"));
 
 		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
 		delegate IntPtr d_gsk_outset_shadow_node_get_type();

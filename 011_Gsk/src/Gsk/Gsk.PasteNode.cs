@@ -29,9 +29,9 @@ namespace Gsk {
 			}
 		}
 
-		static d_gsk_paste_node_new gsk_paste_node_new = FuncLoader.LoadFunction<d_gsk_paste_node_new>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_paste_node_new"));
+		static d_gsk_paste_node_new gsk_paste_node_new = FuncLoader.LoadFunction<d_gsk_paste_node_new>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_paste_node_new"));
 
-		static d_gsk_paste_node_get_depth gsk_paste_node_get_depth = FuncLoader.LoadFunction<d_gsk_paste_node_get_depth>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_paste_node_get_depth"));
+		static d_gsk_paste_node_get_depth gsk_paste_node_get_depth = FuncLoader.LoadFunction<d_gsk_paste_node_get_depth>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_paste_node_get_depth"));
 
 		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
 		delegate IntPtr d_gsk_paste_node_new(IntPtr bounds, UIntPtr depth);
@@ -39,7 +39,7 @@ namespace Gsk {
 		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
 		delegate UIntPtr d_gsk_paste_node_get_depth(IntPtr raw);
 
-		static d_gsk_paste_node_get_type gsk_paste_node_get_type = FuncLoader.LoadFunction<d_gsk_paste_node_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_paste_node_get_type"));
+		static d_gsk_paste_node_get_type gsk_paste_node_get_type = FuncLoader.LoadFunction<d_gsk_paste_node_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_paste_node_get_type"));
 
 		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
 		delegate IntPtr d_gsk_paste_node_get_type();

@@ -151,47 +151,47 @@ namespace Gsk {
 			return ret;
 		}
 
-		static d_gsk_path_equal gsk_path_equal = FuncLoader.LoadFunction<d_gsk_path_equal>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_equal"));
+		static d_gsk_path_equal gsk_path_equal = FuncLoader.LoadFunction<d_gsk_path_equal>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_equal"));
 
-		static d_gsk_path_foreach gsk_path_foreach = FuncLoader.LoadFunction<d_gsk_path_foreach>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_foreach"));
+		static d_gsk_path_foreach gsk_path_foreach = FuncLoader.LoadFunction<d_gsk_path_foreach>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_foreach"));
 
-		static d_gsk_path_foreach_intersection gsk_path_foreach_intersection = FuncLoader.LoadFunction<d_gsk_path_foreach_intersection>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_foreach_intersection"));
+		static d_gsk_path_foreach_intersection gsk_path_foreach_intersection = FuncLoader.LoadFunction<d_gsk_path_foreach_intersection>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_foreach_intersection"));
 
-		static d_gsk_path_get_bounds gsk_path_get_bounds = FuncLoader.LoadFunction<d_gsk_path_get_bounds>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_get_bounds"));
+		static d_gsk_path_get_bounds gsk_path_get_bounds = FuncLoader.LoadFunction<d_gsk_path_get_bounds>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_get_bounds"));
 
-		static d_gsk_path_get_closest_point gsk_path_get_closest_point = FuncLoader.LoadFunction<d_gsk_path_get_closest_point>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_get_closest_point"));
+		static d_gsk_path_get_closest_point gsk_path_get_closest_point = FuncLoader.LoadFunction<d_gsk_path_get_closest_point>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_get_closest_point"));
 
-		static d_gsk_path_get_end_point gsk_path_get_end_point = FuncLoader.LoadFunction<d_gsk_path_get_end_point>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_get_end_point"));
+		static d_gsk_path_get_end_point gsk_path_get_end_point = FuncLoader.LoadFunction<d_gsk_path_get_end_point>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_get_end_point"));
 
-		static d_gsk_path_get_next gsk_path_get_next = FuncLoader.LoadFunction<d_gsk_path_get_next>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_get_next"));
+		static d_gsk_path_get_next gsk_path_get_next = FuncLoader.LoadFunction<d_gsk_path_get_next>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_get_next"));
 
-		static d_gsk_path_get_previous gsk_path_get_previous = FuncLoader.LoadFunction<d_gsk_path_get_previous>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_get_previous"));
+		static d_gsk_path_get_previous gsk_path_get_previous = FuncLoader.LoadFunction<d_gsk_path_get_previous>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_get_previous"));
 
-		static d_gsk_path_get_start_point gsk_path_get_start_point = FuncLoader.LoadFunction<d_gsk_path_get_start_point>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_get_start_point"));
+		static d_gsk_path_get_start_point gsk_path_get_start_point = FuncLoader.LoadFunction<d_gsk_path_get_start_point>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_get_start_point"));
 
-		static d_gsk_path_get_stroke_bounds gsk_path_get_stroke_bounds = FuncLoader.LoadFunction<d_gsk_path_get_stroke_bounds>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_get_stroke_bounds"));
+		static d_gsk_path_get_stroke_bounds gsk_path_get_stroke_bounds = FuncLoader.LoadFunction<d_gsk_path_get_stroke_bounds>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_get_stroke_bounds"));
 
-		static d_gsk_path_get_tight_bounds gsk_path_get_tight_bounds = FuncLoader.LoadFunction<d_gsk_path_get_tight_bounds>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_get_tight_bounds"));
+		static d_gsk_path_get_tight_bounds gsk_path_get_tight_bounds = FuncLoader.LoadFunction<d_gsk_path_get_tight_bounds>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_get_tight_bounds"));
 
-		static d_gsk_path_in_fill gsk_path_in_fill = FuncLoader.LoadFunction<d_gsk_path_in_fill>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_in_fill"));
+		static d_gsk_path_in_fill gsk_path_in_fill = FuncLoader.LoadFunction<d_gsk_path_in_fill>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_in_fill"));
 
-		static d_gsk_path_is_closed gsk_path_is_closed = FuncLoader.LoadFunction<d_gsk_path_is_closed>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_is_closed"));
+		static d_gsk_path_is_closed gsk_path_is_closed = FuncLoader.LoadFunction<d_gsk_path_is_closed>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_is_closed"));
 
-		static d_gsk_path_is_empty gsk_path_is_empty = FuncLoader.LoadFunction<d_gsk_path_is_empty>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_is_empty"));
+		static d_gsk_path_is_empty gsk_path_is_empty = FuncLoader.LoadFunction<d_gsk_path_is_empty>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_is_empty"));
 
-		static d_gsk_path_print gsk_path_print = FuncLoader.LoadFunction<d_gsk_path_print>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_print"));
+		static d_gsk_path_print gsk_path_print = FuncLoader.LoadFunction<d_gsk_path_print>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_print"));
 
-		static d_gsk_path_to_cairo gsk_path_to_cairo = FuncLoader.LoadFunction<d_gsk_path_to_cairo>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_to_cairo"));
+		static d_gsk_path_to_cairo gsk_path_to_cairo = FuncLoader.LoadFunction<d_gsk_path_to_cairo>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_to_cairo"));
 
-		static d_gsk_path_to_string gsk_path_to_string = FuncLoader.LoadFunction<d_gsk_path_to_string>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_to_string"));
+		static d_gsk_path_to_string gsk_path_to_string = FuncLoader.LoadFunction<d_gsk_path_to_string>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_to_string"));
 
-		static d_gsk_path_parse gsk_path_parse = FuncLoader.LoadFunction<d_gsk_path_parse>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_parse"));
+		static d_gsk_path_parse gsk_path_parse = FuncLoader.LoadFunction<d_gsk_path_parse>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_parse"));
 
-		static d_gsk_path_get_type gsk_path_get_type = FuncLoader.LoadFunction<d_gsk_path_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_get_type"));
+		static d_gsk_path_get_type gsk_path_get_type = FuncLoader.LoadFunction<d_gsk_path_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_get_type"));
 
-		static d_gsk_path_ref gsk_path_ref = FuncLoader.LoadFunction<d_gsk_path_ref>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_ref"));
+		static d_gsk_path_ref gsk_path_ref = FuncLoader.LoadFunction<d_gsk_path_ref>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_ref"));
 
-		static d_gsk_path_unref gsk_path_unref = FuncLoader.LoadFunction<d_gsk_path_unref>(FuncLoader.GetProcAddress(GLibrary.Load(Gsk.Library.Gsk), "gsk_path_unref"));
+		static d_gsk_path_unref gsk_path_unref = FuncLoader.LoadFunction<d_gsk_path_unref>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_path_unref"));
 
 		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
 		delegate bool d_gsk_path_equal(IntPtr raw, IntPtr path2);
