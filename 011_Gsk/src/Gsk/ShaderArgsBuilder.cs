@@ -28,7 +28,9 @@ namespace Gsk {
 		/// </summary>
 		public GLib.Bytes FreeToArgs() 
 		{
-			return new GLib.Bytes(gsk_shader_args_builder_free_to_args(Handle));
+			GLib.Bytes ret = new GLib.Bytes(gsk_shader_args_builder_free_to_args(Handle));
+			Owned = false;
+			return ret;
 		}
 
 		public void SetBool(int idx, bool value) 

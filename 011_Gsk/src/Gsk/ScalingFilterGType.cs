@@ -1,0 +1,22 @@
+namespace Gsk {
+
+	using System;
+	using System.Runtime.InteropServices;
+
+	/// <summary>
+	/// The registered GType of the ScalingFilter enum.
+	/// </summary>
+	public class ScalingFilterGType {
+
+		public static GLib.GType GType {
+			get {
+				return new GLib.GType (gsk_scaling_filter_get_type ());
+			}
+		}
+
+		static d_gsk_scaling_filter_get_type gsk_scaling_filter_get_type = FuncLoader.LoadFunction<d_gsk_scaling_filter_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gsk), "gsk_scaling_filter_get_type"));
+
+		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
+		delegate IntPtr d_gsk_scaling_filter_get_type();
+	}
+}
