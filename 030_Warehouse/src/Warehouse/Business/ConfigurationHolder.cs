@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using ValtaTro.Addins;
+
+namespace Warehouse.Business
+{
+	/// <summary>
+	/// The program's settings: its own <see cref="ConfigurationMemberAttribute"/> properties and
+	/// those of every configuration add-in, kept as text by key ("Name" for its own,
+	/// "Type.FullName.Name" for an add-in's). Where they are kept is up to the subclass.
+	/// </summary>
+	public abstract class ConfigurationHolder : INotifyPropertyChanged
+	{
+		public const string AddinPath = "/Warehouse/Business/Config";
+		public const string DefaultErrorLogFileName = "errlog.xml";
+
+		private string errorLogFileName;
+		private string dbFile;
+		private long lastLoggedUID;
+
+		protected ConfigurationHolder ()
+		{
+			Addins = AddinManager.GetExtensionObjects<IConfigurationAddin> (AddinPath).ToDictionary (a => a.GetType ());
+		}
+
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		/// <summary>The configuration add-ins by type.</summary>
+		public Dictionary<Type, IConfigurationAddin> Addins { get; }
+
+		/// <summary>The error log file, in the data folder unless a full path.</summary>
+		[ConfigurationMember (DefaultErrorLogFileName)]
+		public string ErrorLogFileName { get => errorLogFileName; set => Set (ref errorLogFileName, value); }
+
+		/// <summary>The database file; empty for the product's file in the data folder.</summary>
+		[ConfigurationMember ("")]
+		public string DbFile { get => dbFile; set => Set (ref dbFile, value); }
+
+		/// <summary>The user who logged in last.</summary>
+		[ConfigurationMember ("0")]
+		public long LastLoggedUID { get => lastLoggedUID; set => Set (ref lastLoggedUID, value); }
+
+		/// <summary>The stored values by key.</summary>
+		protected abstract IDictionary<string, string> LoadValues ();
+
+		protected abstract void SaveValues (IDictionary<string, string> values);
+
+		/// <summary>Sets every member to its stored value, or to its default.</summary>
+		public void Load ()
+		{
+			IDictionary<string, string> values = LoadValues ();
+			foreach (var (target, property, key, defaultValue) in GetMembers ())
+				property.SetValue (target, Parse (values.TryGetValue (key, out string value) ? value : defaultValue, property.PropertyType));
+		}
+
+		public void Save ()
+		{
+			SaveValues (GetMembers ().ToDictionary (m => m.key, m => Format (m.property.GetValue (m.target))));
+		}
+
+		protected void OnPropertyChanged (string propertyName)
+		{
+			PropertyChanged?.Invoke (this, new PropertyChangedEventArgs (propertyName));
+		}
+
+		private void Set<T> (ref T field, T value, [CallerMemberName] string propertyName = null)
+		{
+			if (EqualityComparer<T>.Default.Equals (field, value))
+				return;
+			field = value;
+			OnPropertyChanged (propertyName);
+		}
+
+		private IEnumerable<(object target, PropertyInfo property, string key, string defaultValue)> GetMembers ()
+		{
+			foreach (object target in Addins.Values.Prepend<object> (this)) {
+				const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+				foreach (PropertyInfo property in target.GetType ().GetProperties (flags))
+					if (property.GetCustomAttribute<ConfigurationMemberAttribute> () is ConfigurationMemberAttribute member && property.CanWrite)
+						yield return (target, property, target == this ? property.Name : target.GetType ().FullName + "." + property.Name, member.DefaultValue);
+			}
+		}
+
+		private static object Parse (string text, Type type)
+		{
+			if (type == typeof (string))
+				return text;
+			if (type.IsEnum)
+				return Enum.Parse (type, text, true);
+			if (string.IsNullOrEmpty (text))
+				return Activator.CreateInstance (type);
+			return Convert.ChangeType (text, type, CultureInfo.InvariantCulture);
+		}
+
+		private static string Format (object value)
+		{
+			return Convert.ToString (value, CultureInfo.InvariantCulture) ?? string.Empty;
+		}
+	}
+}

@@ -1,0 +1,101 @@
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using Warehouse.Data;
+
+namespace Warehouse.Business.Entities
+{
+	/// <summary>
+	/// A row of one of the program's tables: loads, caches and saves the entity through the
+	/// provider. Deleted rows stay in the table, marked.
+	/// </summary>
+	public abstract class DbEntity<T> where T : DbEntity<T>, new ()
+	{
+		private static string table;
+		private static string nameColumn;
+
+		[DbColumn ("ID")]
+		public long Id { get; set; }
+
+		[DbColumn ("Deleted")]
+		public bool Deleted { get; set; }
+
+		protected abstract string TableName { get; }
+
+		/// <summary>The column holding the entity's name.</summary>
+		protected virtual string NameColumn => "Name";
+
+		protected static string Table => table ??= new T ().TableName;
+
+		public static EntityCache<T> Cache { get; } = new EntityCache<T> ();
+
+		public static T GetById (long id)
+		{
+			return Load ("ID = @id", new DbParam ("id", id)).FirstOrDefault ();
+		}
+
+		public static T GetByName (string name)
+		{
+			return Load ($"{nameColumn ??= new T ().NameColumn} = @name", new DbParam ("name", name)).FirstOrDefault ();
+		}
+
+		public static T GetByCode (string code)
+		{
+			return Load ("Code = @code", new DbParam ("code", code)).FirstOrDefault ();
+		}
+
+		/// <summary>Saves the entity, adding it when it has no id yet.</summary>
+		public virtual T CommitChanges ()
+		{
+			BusinessDomain.DataAccessProvider.AddUpdateObject (Table, this);
+			Cache.Set ((T) this);
+			return (T) this;
+		}
+
+		/// <summary>The entities (not deleted) whose row meets the condition, by id.</summary>
+		protected static List<T> Load (string where, params DbParam [] parameters)
+		{
+			return BusinessDomain.DataAccessProvider.ExecuteList<T> ($"SELECT * FROM {Table} WHERE Deleted = 0 AND ({where}) ORDER BY ID", parameters);
+		}
+	}
+
+	/// <summary>
+	/// The entities read so far, by id; a miss reads the entity from the database.
+	/// </summary>
+	public class EntityCache<T> where T : DbEntity<T>, new ()
+	{
+		private readonly ConcurrentDictionary<long, T> byId = new ConcurrentDictionary<long, T> ();
+
+		public T GetById (long id)
+		{
+			return byId.TryGetValue (id, out T entity) ? entity : Keep (DbEntity<T>.GetById (id));
+		}
+
+		public T GetByName (string name)
+		{
+			return Keep (DbEntity<T>.GetByName (name));
+		}
+
+		public T GetByCode (string code)
+		{
+			return Keep (DbEntity<T>.GetByCode (code));
+		}
+
+		private T Keep (T entity)
+		{
+			if (entity != null)
+				byId [entity.Id] = entity;
+			return entity;
+		}
+
+		internal void Set (T entity)
+		{
+			byId [entity.Id] = entity;
+		}
+
+		public void Clear ()
+		{
+			byId.Clear ();
+		}
+	}
+}

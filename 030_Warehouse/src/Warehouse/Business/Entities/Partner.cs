@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using System.Linq;
+using Warehouse.Data;
+
+namespace Warehouse.Business.Entities
+{
+	/// <summary>A customer or supplier.</summary>
+	public class Partner : DbEntity<Partner>
+	{
+		protected override string TableName => "partners";
+
+		protected override string NameColumn => "Company";
+
+		[DbColumn ("Code")]
+		public string Code { get; set; } = string.Empty;
+
+		[DbColumn ("Company")]
+		public string Name { get; set; } = string.Empty;
+
+		[DbColumn ("Address")]
+		public string Address { get; set; } = string.Empty;
+
+		[DbColumn ("Phone")]
+		public string Telephone { get; set; } = string.Empty;
+
+		[DbColumn ("eMail")]
+		public string Email { get; set; } = string.Empty;
+
+		[DbColumn ("TaxNo")]
+		public string TaxNumber { get; set; } = string.Empty;
+
+		[DbColumn ("CardNumber")]
+		public string CardNumber { get; set; } = string.Empty;
+
+		[DbColumn ("GroupID")]
+		public long GroupId { get; set; } = 1;
+
+		/// <summary>The partners, all or those of the group.</summary>
+		public static List<Partner> GetAll (long? groupId = null)
+		{
+			return groupId == null ? Load ("1 = 1") : Load ("GroupID = @group", new DbParam ("group", groupId));
+		}
+
+		public static Partner GetByCard (string cardNumber)
+		{
+			return string.IsNullOrEmpty (cardNumber) ? null : Load ("CardNumber = @card", new DbParam ("card", cardNumber)).FirstOrDefault ();
+		}
+	}
+}

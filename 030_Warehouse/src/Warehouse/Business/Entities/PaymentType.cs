@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using Warehouse.Data;
+
+namespace Warehouse.Business.Entities
+{
+	/// <summary>How a payment type moves money.</summary>
+	public enum BasePaymentType
+	{
+		Cash = 1,
+		BankTransfer = 2,
+		Card = 3,
+		Coupon = 4
+	}
+
+	/// <summary>A way to pay, e.g. cash or a card terminal.</summary>
+	public class PaymentType : DbEntity<PaymentType>
+	{
+		protected override string TableName => "paymenttypes";
+
+		[DbColumn ("Name")]
+		public string Name { get; set; } = string.Empty;
+
+		[DbColumn ("PaymentMethod")]
+		public BasePaymentType BaseType { get; set; } = BasePaymentType.Cash;
+
+		/// <summary>The cash drawer opens on a payment of this type.</summary>
+		[DbColumn ("OpenDrawer")]
+		public bool OpenDrawer { get; set; }
+
+		public static List<PaymentType> GetAll ()
+		{
+			return Load ("1 = 1");
+		}
+	}
+}

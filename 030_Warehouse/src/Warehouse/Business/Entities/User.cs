@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+using Warehouse.Data;
+
+namespace Warehouse.Business.Entities
+{
+	/// <summary>The access levels of users, lowest first.</summary>
+	public enum UserAccessLevel
+	{
+		Operator,
+		Regular,
+		Supervisor,
+		Administrator,
+		SystemAdmin
+	}
+
+	/// <summary>
+	/// A user of the program. The password is kept as a salted PBKDF2 hash.
+	/// </summary>
+	public class User : DbEntity<User>
+	{
+		private const int HashIterations = 10000;
+
+		protected override string TableName => "users";
+
+		[DbColumn ("Code")]
+		public string Code { get; set; } = string.Empty;
+
+		[DbColumn ("Name")]
+		public string Name { get; set; } = string.Empty;
+
+		[DbColumn ("Password")]
+		private string Password { get; set; } = string.Empty;
+
+		[DbColumn ("UserLevel")]
+		public UserAccessLevel UserLevel { get; set; }
+
+		[DbColumn ("CardNumber")]
+		public string CardNumber { get; set; } = string.Empty;
+
+		[DbColumn ("GroupID")]
+		public long GroupId { get; set; } = 1;
+
+		[DbColumn ("HideItemsPurchasePrice")]
+		public bool HideItemsPurchasePrice { get; set; }
+
+		[DbColumn ("HideItemsAvailability")]
+		public bool HideItemsAvailability { get; set; }
+
+		[DbColumn ("AllowZeroPrices")]
+		public bool AllowZeroPrices { get; set; } = true;
+
+		[DbColumn ("LockedPartnerID")]
+		public long LockedPartnerId { get; set; }
+
+		public static List<User> GetAll ()
+		{
+			return Load ("1 = 1");
+		}
+
+		public static User GetByCard (string cardNumber)
+		{
+			return string.IsNullOrEmpty (cardNumber) ? null : Load ("CardNumber = @card", new DbParam ("card", cardNumber)).FirstOrDefault ();
+		}
+
+		public void SetPassword (string password)
+		{
+			byte [] salt = RandomNumberGenerator.GetBytes (16);
+			Password = $"{HashIterations}:{Convert.ToBase64String (salt)}:{Convert.ToBase64String (Hash (password, salt, HashIterations))}";
+		}
+
+		/// <summary>True when the password is the user's.</summary>
+		public bool CheckPassword (string password)
+		{
+			string [] parts = Password.Split (':');
+			if (parts.Length != 3 || !int.TryParse (parts [0], out int iterations))
+				return false;
+			return CryptographicOperations.FixedTimeEquals (Hash (password, Convert.FromBase64String (parts [1]), iterations),
+				Convert.FromBase64String (parts [2]));
+		}
+
+		private static byte [] Hash (string password, byte [] salt, int iterations)
+		{
+			return Rfc2898DeriveBytes.Pbkdf2 (password ?? string.Empty, salt, iterations, HashAlgorithmName.SHA256, 32);
+		}
+	}
+}

@@ -1,0 +1,31 @@
+namespace Warehouse.Business
+{
+	/// <summary>
+	/// Gives the translation of a text, in an optional context.
+	/// </summary>
+	public interface ITranslationProvider
+	{
+		string GetString (string text, string context);
+	}
+
+	/// <summary>
+	/// Translates the program's texts through the provider set by <see cref="Init"/>; without one,
+	/// or for a text it does not know, the text itself is returned.
+	/// </summary>
+	public static class Translator
+	{
+		private static ITranslationProvider provider;
+
+		public static void Init (ITranslationProvider translationProvider)
+		{
+			provider = translationProvider;
+		}
+
+		public static string GetString (string text, string context = null)
+		{
+			if (string.IsNullOrEmpty (text) || provider == null)
+				return text;
+			return provider.GetString (text, context) ?? text;
+		}
+	}
+}

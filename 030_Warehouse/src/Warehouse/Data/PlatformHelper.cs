@@ -1,0 +1,20 @@
+using System;
+
+namespace Warehouse.Data
+{
+	public enum PlatformTypes
+	{
+		Windows,
+		Linux,
+		MacOS,
+		Android
+	}
+
+	public static class PlatformHelper
+	{
+		public static PlatformTypes Platform =>
+			OperatingSystem.IsWindows () ? PlatformTypes.Windows :
+			OperatingSystem.IsAndroid () ? PlatformTypes.Android :
+			OperatingSystem.IsMacOS () ? PlatformTypes.MacOS : PlatformTypes.Linux;
+	}
+}
