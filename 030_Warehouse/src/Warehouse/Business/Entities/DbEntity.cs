@@ -44,11 +44,14 @@ namespace Warehouse.Business.Entities
 			return Load ("Code = @code", new DbParam ("code", code)).FirstOrDefault ();
 		}
 
-		/// <summary>Saves the entity, adding it when it has no id yet.</summary>
+		/// <summary>
+		/// Saves the entity, adding it when it has no id yet. The cache drops it, as the transaction
+		/// it was saved in may still be rolled back.
+		/// </summary>
 		public virtual T CommitChanges ()
 		{
 			BusinessDomain.DataAccessProvider.AddUpdateObject (Table, this);
-			Cache.Set ((T) this);
+			Cache.Remove (Id);
 			return (T) this;
 		}
 
@@ -88,9 +91,9 @@ namespace Warehouse.Business.Entities
 			return entity;
 		}
 
-		internal void Set (T entity)
+		internal void Remove (long id)
 		{
-			byId [entity.Id] = entity;
+			byId.TryRemove (id, out _);
 		}
 
 		public void Clear ()

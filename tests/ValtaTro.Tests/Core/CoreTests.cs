@@ -1,0 +1,131 @@
+using System;
+using System.IO;
+using System.Linq;
+using ValtaTro.Addins;
+using Warehouse.Business;
+using Warehouse.Business.Entities;
+using Warehouse.Data;
+using Xunit;
+
+namespace ValtaTro.Tests.Core
+{
+	/// <summary>A configuration add-in that the registry finds in this assembly, as it finds a part's.</summary>
+	[Extension ("/Warehouse/Business/Config")]
+	public class CoreTestConfig : IConfigurationAddin
+	{
+		[ConfigurationMember ("5")]
+		public int Copies { get; set; }
+	}
+
+	/// <summary>
+	/// The core as the program starts it: a data folder of its own, the configuration, the
+	/// database. The tests share the core's static state, so they run one at a time.
+	/// </summary>
+	public class CoreTests : IDisposable
+	{
+		private readonly string folder = Path.Combine (Path.GetTempPath (), "valtatro-core-" + Guid.NewGuid ().ToString ("N"));
+
+		public CoreTests ()
+		{
+			StoragePaths.UserAppDataFolder = folder;
+			Start ();
+		}
+
+		private static void Start ()
+		{
+			BusinessDomain.AppConfiguration = new ExeConfigurationHolder ();
+			BusinessDomain.InitDatabase ();
+		}
+
+		public void Dispose ()
+		{
+			BusinessDomain.Deinitialize ();
+			BusinessDomain.AppConfiguration = null;
+			StoragePaths.UserAppDataFolder = null;
+			Directory.Delete (folder, true);
+		}
+
+		[Fact]
+		public void RegistryListsTheExtensionsOfAPathOnceEach ()
+		{
+			object [] configs = AddinManager.GetExtensionObjects ("/Warehouse/Business/Config");
+
+			Assert.Single (configs.OfType<CoreTestConfig> ());
+			Assert.Same (configs.OfType<CoreTestConfig> ().Single (), AddinManager.GetExtensionObjects ("/Warehouse/Business/Config").OfType<CoreTestConfig> ().Single ());
+			BusinessDomain.GenerateAddinScanData (folder);
+			Assert.Contains ("[ValtaTro.Tests]\n/Warehouse/Business/Config\tValtaTro.Tests.Core.CoreTestConfig\n",
+				File.ReadAllText (Path.Combine (folder, AddinManager.ScanDataFile)));
+		}
+
+		[Fact]
+		public void NewDatabaseHasTheAdministratorAndASecondStartKeepsTheData ()
+		{
+			Assert.True (File.Exists (Path.Combine (folder, DataHelper.ProductName + ".db")));
+			Assert.True (BusinessDomain.LoginUser (BusinessDomain.DefaultAdminName, string.Empty));
+			Assert.Equal (UserAccessLevel.Administrator, BusinessDomain.LoggedUser.UserLevel);
+			new Location { Code = "2", Name = "Bar" }.CommitChanges ();
+
+			BusinessDomain.Deinitialize ();
+			Start ();
+
+			Assert.Single (User.GetAll ());
+			Assert.Equal (new [] { "1", "2" }, Location.GetAll ().Select (l => l.Code));
+			Assert.Equal (1, BusinessDomain.AppConfiguration.LastLoggedUID);
+		}
+
+		[Fact]
+		public void EntitySavedThroughTheProviderReadsBack ()
+		{
+			Partner partner = new Partner { Code = "P7", Name = "Ana", CardNumber = "555" }.CommitChanges ();
+			partner.Name = "Ana Lima";
+			partner.CommitChanges ();
+
+			Partner read = Partner.GetByCard ("555");
+			Assert.Equal ((partner.Id, "P7", "Ana Lima"), (read.Id, read.Code, read.Name));
+			Assert.Equal (2, Partner.GetAll ().Count);
+		}
+
+		[Fact]
+		public void TransactionNotCompletedLeavesNoRowAndRestoresTheObject ()
+		{
+			Item item = new Item { Code = "I1", Name = "Tea" };
+			using (DbTransaction transaction = new DbTransaction (BusinessDomain.DataAccessProvider)) {
+				transaction.SnapshotObject (item);
+				item.CommitChanges ();
+				Assert.Equal (1, BusinessDomain.DataAccessProvider.ExecuteScalar<long> ("SELECT COUNT(*) FROM goods"));
+			}
+
+			Assert.Equal (0, BusinessDomain.DataAccessProvider.ExecuteScalar<long> ("SELECT COUNT(*) FROM goods"));
+			Assert.Equal (0, item.Id);
+			Assert.Null (Item.Cache.GetById (1));
+			Assert.Null (TransactionContext.Current);
+		}
+
+		[Fact]
+		public void ConfigurationMemberOfAnAddinSurvivesSaveAndReload ()
+		{
+			CoreTestConfig config = (CoreTestConfig) BusinessDomain.AppConfiguration.Addins [typeof (CoreTestConfig)];
+			Assert.Equal (5, config.Copies);
+			config.Copies = 42;
+			BusinessDomain.AppConfiguration.Save ();
+			config.Copies = 0;
+
+			BusinessDomain.AppConfiguration = new ExeConfigurationHolder ();
+
+			Assert.Equal (42, ((CoreTestConfig) BusinessDomain.AppConfiguration.Addins [typeof (CoreTestConfig)]).Copies);
+		}
+
+		[Fact]
+		public void WrongPasswordIsRefused ()
+		{
+			User admin = User.GetByName (BusinessDomain.DefaultAdminName);
+			admin.SetPassword ("s3cret");
+			admin.CommitChanges ();
+
+			Assert.False (BusinessDomain.LoginUser (BusinessDomain.DefaultAdminName, string.Empty));
+			Assert.False (BusinessDomain.LoginUser (BusinessDomain.DefaultAdminName, "S3cret"));
+			Assert.Null (BusinessDomain.LoggedUser);
+			Assert.True (BusinessDomain.LoginUser (BusinessDomain.DefaultAdminName, "s3cret"));
+		}
+	}
+}
