@@ -32,7 +32,15 @@ namespace ValtaTro.Addins
 		/// </summary>
 		public static object [] GetExtensionObjects (string path)
 		{
-			return GetNodes (path).Select (n => n.GetInstance ()).ToArray ();
+			List<object> objects = new List<object> ();
+			foreach (TypeExtensionNode node in GetNodes (path))
+				try {
+					objects.Add (node.GetInstance ());
+				} catch (Exception ex) {
+					// One add-in that fails to start leaves the others of the path working.
+					Warehouse.Business.ErrorHandling.LogException (ex);
+				}
+			return objects.ToArray ();
 		}
 
 		public static T [] GetExtensionObjects<T> (string path)
@@ -117,16 +125,25 @@ namespace ValtaTro.Addins
 				string name = GetCoreAssemblyName (file, core);
 				if (name == null)
 					continue;
-				Assembly loaded = AppDomain.CurrentDomain.GetAssemblies ().FirstOrDefault (a => a.GetName ().Name == name);
-				if (loaded == null) {
-					try {
-						loaded = AssemblyLoadContext.Default.LoadFromAssemblyPath (file);
-					} catch (Exception ex) {
-						Warehouse.Business.ErrorHandling.LogException (ex);
-						continue;
-					}
+				Assembly loaded;
+				try {
+					// By name first, so that an assembly the program lists is the one it loads anyway.
+					loaded = AppDomain.CurrentDomain.GetAssemblies ().FirstOrDefault (a => a.GetName ().Name == name) ??
+						LoadByName (name) ?? AssemblyLoadContext.Default.LoadFromAssemblyPath (file);
+				} catch (Exception ex) {
+					Warehouse.Business.ErrorHandling.LogException (ex);
+					continue;
 				}
 				yield return loaded;
+			}
+		}
+
+		private static Assembly LoadByName (string name)
+		{
+			try {
+				return AssemblyLoadContext.Default.LoadFromAssemblyName (new AssemblyName (name));
+			} catch (FileNotFoundException) {
+				return null;
 			}
 		}
 
