@@ -86,6 +86,18 @@ namespace ValtaTro.Tests.Core
 		}
 
 		[Fact]
+		public void DataQueryFiltersTheAliasedRowsIntoEntities ()
+		{
+			new Location { Code = "2", Name = "Bar" }.CommitChanges ();
+			DataProvider provider = BusinessDomain.DataAccessProvider;
+			string sql = "SELECT " + provider.GetAliasesString (DataField.LocationID, DataField.LocationCode, DataField.LocationName) + " FROM objects";
+
+			var rows = provider.ExecuteDataQuery<Location> (new DataQuery (new DataFilter (DataFilterLogic.Equal, DataField.LocationCode) { Values = new object [] { "2" } }), sql);
+
+			Assert.Equal ((2L, "Bar"), (rows.Single ().Id, rows.Single ().Name));
+		}
+
+		[Fact]
 		public void TransactionNotCompletedLeavesNoRowAndRestoresTheObject ()
 		{
 			Item item = new Item { Code = "I1", Name = "Tea" };
