@@ -2,6 +2,7 @@
 namespace GLib {
 
 	using System;
+	using System.Collections;
 	using System.Collections.Generic;
 	using System.Reflection;
 	using System.Runtime.InteropServices;
@@ -15,6 +16,8 @@ namespace GLib {
 
 		IntPtr handle;
 		ToggleRef tref;
+		Dictionary<string, Signal> signals;
+		Hashtable data;
 
 		internal static readonly Dictionary<IntPtr, ToggleRef> Objects = new Dictionary<IntPtr, ToggleRef> ();
 
@@ -129,16 +132,97 @@ namespace GLib {
 		}
 
 		/// <summary>
-		/// Creates the native object for a managed subclass, as an instance of the native type of its own.
+		/// Creates the native object for a managed subclass, as an instance of the native type of its own, with
+		/// the named properties (construct-only ones included) set to vals.
 		/// </summary>
-		protected void CreateNativeObject (string[] names, Value[] vals)
+		protected void CreateNativeObject (string[] names = null, object[] vals = null)
 		{
+			names = names ?? new string [0];
+			IntPtr gtype = GType.LookupGType (GetType ()).Val;
+			IntPtr klass = g_type_class_ref (gtype);
 			IntPtr[] native_names = new IntPtr [names.Length];
-			for (int i = 0; i < names.Length; i++)
+			Value[] values = new Value [names.Length];
+			for (int i = 0; i < names.Length; i++) {
 				native_names [i] = Marshaller.StringToPtrGStrdup (names [i]);
-			Raw = g_object_new_with_properties (GType.LookupGType (GetType ()).Val, (uint) names.Length, native_names, vals);
-			foreach (IntPtr name in native_names)
-				Marshaller.Free (name);
+				values [i] = new Value (PropertyType (klass, names [i]), vals [i]);
+			}
+			Raw = g_object_new_with_properties (gtype, (uint) names.Length, native_names, values);
+			for (int i = 0; i < names.Length; i++) {
+				Marshaller.Free (native_names [i]);
+				values [i].Unset ();
+			}
+			g_type_class_unref (klass);
+		}
+
+		// GParamSpec is its type instance, name and flags, then the value type.
+		static IntPtr PropertyType (IntPtr klass, string name)
+		{
+			IntPtr pspec = g_object_class_find_property (klass, name);
+			if (pspec == IntPtr.Zero)
+				throw new ArgumentException ("No property " + name);
+			return Marshal.ReadIntPtr (pspec, 3 * IntPtr.Size);
+		}
+
+		/// <summary>
+		/// The GObject property name, as Value.Val gives it, an enum type converted from its int.
+		/// </summary>
+		protected T GetProperty<T> (string name)
+		{
+			Value v = new Value (PropertyType (Marshal.ReadIntPtr (handle), name));
+			g_object_get_property (handle, name, ref v);
+			object val = v.Val;
+			v.Unset ();
+			if (typeof (T).IsEnum)
+				return (T) Enum.ToObject (typeof (T), val);
+			return val is T t ? t : default (T);
+		}
+
+		protected void SetProperty (string name, object val)
+		{
+			Value v = new Value (PropertyType (Marshal.ReadIntPtr (handle), name), val);
+			g_object_set_property (handle, name, ref v);
+			v.Unset ();
+		}
+
+		internal Dictionary<string, Signal> Signals {
+			get {
+				return signals ?? (signals = new Dictionary<string, Signal> ());
+			}
+		}
+
+		/// <summary>
+		/// Connects handler to the native signal name (detailed as in "notify::label"), as a C# event does.
+		/// </summary>
+		protected internal void AddSignalHandler (string name, Delegate handler)
+		{
+			Signal.Add (this, name, handler);
+		}
+
+		protected internal void RemoveSignalHandler (string name, Delegate handler)
+		{
+			Signal.Remove (this, name, handler);
+		}
+
+		/// <summary>
+		/// Calls handler whenever the GObject property changes.
+		/// </summary>
+		public void AddNotification (string property, NotifyHandler handler)
+		{
+			AddSignalHandler ("notify::" + property, handler);
+		}
+
+		public void RemoveNotification (string property, NotifyHandler handler)
+		{
+			RemoveSignalHandler ("notify::" + property, handler);
+		}
+
+		/// <summary>
+		/// Values the program keeps with this object, by key; a missing key reads as null.
+		/// </summary>
+		public Hashtable Data {
+			get {
+				return data ?? (data = new Hashtable ());
+			}
 		}
 
 		static AbiStruct _class_abi = null;
@@ -191,6 +275,21 @@ namespace GLib {
 
 		[DllImport ("libgobject-2.0.so.0")]
 		static extern IntPtr g_object_get_type ();
+
+		[DllImport ("libgobject-2.0.so.0")]
+		static extern IntPtr g_type_class_ref (IntPtr type);
+
+		[DllImport ("libgobject-2.0.so.0")]
+		static extern void g_type_class_unref (IntPtr klass);
+
+		[DllImport ("libgobject-2.0.so.0")]
+		static extern IntPtr g_object_class_find_property (IntPtr klass, [MarshalAs (UnmanagedType.LPUTF8Str)] string property_name);
+
+		[DllImport ("libgobject-2.0.so.0")]
+		static extern void g_object_get_property (IntPtr raw, [MarshalAs (UnmanagedType.LPUTF8Str)] string property_name, ref Value value);
+
+		[DllImport ("libgobject-2.0.so.0")]
+		static extern void g_object_set_property (IntPtr raw, [MarshalAs (UnmanagedType.LPUTF8Str)] string property_name, ref Value value);
 
 		[DllImport ("libgobject-2.0.so.0")]
 		static extern IntPtr g_object_new_with_properties (IntPtr object_type, uint n_properties, IntPtr[] names, Value[] values);
