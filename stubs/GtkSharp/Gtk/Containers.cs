@@ -1,0 +1,339 @@
+// Stand-in for the binding's Gtk container widgets (see GtkSharp.csproj): GtkFrame, GtkScrolledWindow, GtkViewport,
+// GtkGrid, GtkNotebook, GtkStack and GtkSeparator.
+namespace Gtk {
+
+	using System;
+	using System.Runtime.InteropServices;
+
+	public class Frame : Widget {
+
+		public Frame (IntPtr raw) : base (raw) {}
+
+		public Frame () : this ((string) null) {}
+
+		public Frame (string label)
+		{
+			if (GetType () == typeof (Frame))
+				Raw = gtk_frame_new (label);
+			else
+				CreateNativeObject (new[] { "label" }, new object[] { label });
+		}
+
+		public static new GLib.GType GType {
+			get {
+				return new GLib.GType (gtk_frame_get_type ());
+			}
+		}
+
+		public string Label {
+			get { return GetProperty<string> ("label"); }
+			set { SetProperty ("label", value); }
+		}
+
+		public Widget Child {
+			get { return GetProperty<Widget> ("child"); }
+			set { SetProperty ("child", value); }
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_frame_get_type ();
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_frame_new ([MarshalAs (UnmanagedType.LPUTF8Str)] string label);
+	}
+
+	/// <summary>
+	/// Scrolls its child; a child that cannot scroll itself is put in a Viewport, which Child then returns.
+	/// </summary>
+	public class ScrolledWindow : Widget {
+
+		public ScrolledWindow (IntPtr raw) : base (raw) {}
+
+		public ScrolledWindow ()
+		{
+			if (GetType () == typeof (ScrolledWindow))
+				Raw = gtk_scrolled_window_new ();
+			else
+				CreateNativeObject ();
+		}
+
+		public static new GLib.GType GType {
+			get {
+				return new GLib.GType (gtk_scrolled_window_get_type ());
+			}
+		}
+
+		public Widget Child {
+			get { return GetProperty<Widget> ("child"); }
+			set { SetProperty ("child", value); }
+		}
+
+		public PolicyType HscrollbarPolicy {
+			get { return GetProperty<PolicyType> ("hscrollbar-policy"); }
+			set { SetProperty ("hscrollbar-policy", value); }
+		}
+
+		public PolicyType VscrollbarPolicy {
+			get { return GetProperty<PolicyType> ("vscrollbar-policy"); }
+			set { SetProperty ("vscrollbar-policy", value); }
+		}
+
+		/// <summary>
+		/// GTK 3's frame style: None draws no frame, any other a frame.
+		/// </summary>
+		public ShadowType ShadowType {
+			get { return GetProperty<bool> ("has-frame") ? ShadowType.In : ShadowType.None; }
+			set { SetProperty ("has-frame", value != ShadowType.None); }
+		}
+
+		public bool OverlayScrolling {
+			get { return GetProperty<bool> ("overlay-scrolling"); }
+			set { SetProperty ("overlay-scrolling", value); }
+		}
+
+		public bool KineticScrolling {
+			get { return GetProperty<bool> ("kinetic-scrolling"); }
+			set { SetProperty ("kinetic-scrolling", value); }
+		}
+
+		public bool PropagateNaturalWidth {
+			get { return GetProperty<bool> ("propagate-natural-width"); }
+			set { SetProperty ("propagate-natural-width", value); }
+		}
+
+		public bool PropagateNaturalHeight {
+			get { return GetProperty<bool> ("propagate-natural-height"); }
+			set { SetProperty ("propagate-natural-height", value); }
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_scrolled_window_get_type ();
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_scrolled_window_new ();
+	}
+
+	public class Viewport : Widget {
+
+		public Viewport (IntPtr raw) : base (raw) {}
+
+		public static new GLib.GType GType {
+			get {
+				return new GLib.GType (gtk_viewport_get_type ());
+			}
+		}
+
+		public Widget Child {
+			get { return GetProperty<Widget> ("child"); }
+			set { SetProperty ("child", value); }
+		}
+
+		/// <summary>
+		/// GTK 3's frame style; a GTK 4 viewport draws no frame, so only None is kept.
+		/// </summary>
+		public ShadowType ShadowType {
+			get { return ShadowType.None; }
+			set {}
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_viewport_get_type ();
+	}
+
+	public class Grid : Widget {
+
+		public Grid (IntPtr raw) : base (raw) {}
+
+		public Grid ()
+		{
+			if (GetType () == typeof (Grid))
+				Raw = gtk_grid_new ();
+			else
+				CreateNativeObject ();
+		}
+
+		public static new GLib.GType GType {
+			get {
+				return new GLib.GType (gtk_grid_get_type ());
+			}
+		}
+
+		public int ColumnSpacing {
+			get { return GetProperty<int> ("column-spacing"); }
+			set { SetProperty ("column-spacing", value); }
+		}
+
+		public int RowSpacing {
+			get { return GetProperty<int> ("row-spacing"); }
+			set { SetProperty ("row-spacing", value); }
+		}
+
+		public bool ColumnHomogeneous {
+			get { return GetProperty<bool> ("column-homogeneous"); }
+			set { SetProperty ("column-homogeneous", value); }
+		}
+
+		public bool RowHomogeneous {
+			get { return GetProperty<bool> ("row-homogeneous"); }
+			set { SetProperty ("row-homogeneous", value); }
+		}
+
+		/// <summary>
+		/// Places child at column left, row top, spanning width columns and height rows.
+		/// </summary>
+		public void Attach (Widget child, int left, int top, int width, int height)
+		{
+			gtk_grid_attach (Handle, child.Handle, left, top, width, height);
+		}
+
+		public override void Remove (Widget widget)
+		{
+			gtk_grid_remove (Handle, widget.Handle);
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_grid_get_type ();
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_grid_new ();
+		[DllImport (Libs.Gtk)] static extern void gtk_grid_attach (IntPtr grid, IntPtr child, int column, int row, int width, int height);
+		[DllImport (Libs.Gtk)] static extern void gtk_grid_remove (IntPtr grid, IntPtr child);
+	}
+
+	public class Notebook : Widget {
+
+		public Notebook (IntPtr raw) : base (raw) {}
+
+		public Notebook ()
+		{
+			if (GetType () == typeof (Notebook))
+				Raw = gtk_notebook_new ();
+			else
+				CreateNativeObject ();
+		}
+
+		public static new GLib.GType GType {
+			get {
+				return new GLib.GType (gtk_notebook_get_type ());
+			}
+		}
+
+		/// <summary>
+		/// Adds a page at the end, its tab showing tab_label, and returns its index.
+		/// </summary>
+		public int AppendPage (Widget child, Widget tab_label)
+		{
+			return gtk_notebook_append_page (Handle, child.Handle, tab_label == null ? IntPtr.Zero : tab_label.Handle);
+		}
+
+		public int CurrentPage {
+			get { return gtk_notebook_get_current_page (Handle); }
+			set { gtk_notebook_set_current_page (Handle, value); }
+		}
+
+		public int NPages {
+			get { return gtk_notebook_get_n_pages (Handle); }
+		}
+
+		public bool ShowTabs {
+			get { return GetProperty<bool> ("show-tabs"); }
+			set { SetProperty ("show-tabs", value); }
+		}
+
+		public override void Remove (Widget widget)
+		{
+			gtk_notebook_remove_page (Handle, gtk_notebook_page_num (Handle, widget.Handle));
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_notebook_get_type ();
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_notebook_new ();
+		[DllImport (Libs.Gtk)] static extern int gtk_notebook_append_page (IntPtr notebook, IntPtr child, IntPtr tab_label);
+		[DllImport (Libs.Gtk)] static extern int gtk_notebook_get_current_page (IntPtr notebook);
+		[DllImport (Libs.Gtk)] static extern void gtk_notebook_set_current_page (IntPtr notebook, int page_num);
+		[DllImport (Libs.Gtk)] static extern int gtk_notebook_get_n_pages (IntPtr notebook);
+		[DllImport (Libs.Gtk)] static extern int gtk_notebook_page_num (IntPtr notebook, IntPtr child);
+		[DllImport (Libs.Gtk)] static extern void gtk_notebook_remove_page (IntPtr notebook, int page_num);
+	}
+
+	/// <summary>
+	/// Shows one of its children at a time, each under a name.
+	/// </summary>
+	public class Stack : Widget {
+
+		public Stack (IntPtr raw) : base (raw) {}
+
+		public Stack ()
+		{
+			if (GetType () == typeof (Stack))
+				Raw = gtk_stack_new ();
+			else
+				CreateNativeObject ();
+		}
+
+		public static new GLib.GType GType {
+			get {
+				return new GLib.GType (gtk_stack_get_type ());
+			}
+		}
+
+		public void AddNamed (Widget child, string name)
+		{
+			gtk_stack_add_named (Handle, child.Handle, name);
+		}
+
+		public override void Remove (Widget widget)
+		{
+			gtk_stack_remove (Handle, widget.Handle);
+		}
+
+		public Widget VisibleChild {
+			get { return GetProperty<Widget> ("visible-child"); }
+			set { SetProperty ("visible-child", value); }
+		}
+
+		public string VisibleChildName {
+			get { return GetProperty<string> ("visible-child-name"); }
+			set { SetProperty ("visible-child-name", value); }
+		}
+
+		public StackTransitionType TransitionType {
+			get { return GetProperty<StackTransitionType> ("transition-type"); }
+			set { SetProperty ("transition-type", value); }
+		}
+
+		/// <summary>
+		/// The transition's length in milliseconds.
+		/// </summary>
+		public uint TransitionDuration {
+			get { return GetProperty<uint> ("transition-duration"); }
+			set { SetProperty ("transition-duration", value); }
+		}
+
+		public bool Hhomogeneous {
+			get { return GetProperty<bool> ("hhomogeneous"); }
+			set { SetProperty ("hhomogeneous", value); }
+		}
+
+		public bool Vhomogeneous {
+			get { return GetProperty<bool> ("vhomogeneous"); }
+			set { SetProperty ("vhomogeneous", value); }
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_stack_get_type ();
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_stack_new ();
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_stack_add_named (IntPtr stack, IntPtr child, [MarshalAs (UnmanagedType.LPUTF8Str)] string name);
+		[DllImport (Libs.Gtk)] static extern void gtk_stack_remove (IntPtr stack, IntPtr child);
+	}
+
+	public class Separator : Widget {
+
+		public Separator (IntPtr raw) : base (raw) {}
+
+		public Separator (Orientation orientation)
+		{
+			if (GetType () == typeof (Separator))
+				Raw = gtk_separator_new (orientation);
+			else
+				CreateNativeObject (new[] { "orientation" }, new object[] { orientation });
+		}
+
+		public static new GLib.GType GType {
+			get {
+				return new GLib.GType (gtk_separator_get_type ());
+			}
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_separator_get_type ();
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_separator_new (Orientation orientation);
+	}
+}
