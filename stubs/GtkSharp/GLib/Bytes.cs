@@ -8,6 +8,15 @@ namespace GLib {
 
 		public Bytes (IntPtr raw) : base (raw) {}
 
+		/// <summary>
+		/// A GBytes holding a copy of data.
+		/// </summary>
+		public Bytes (byte[] data) : base (g_bytes_new (data, (UIntPtr) data.Length))
+		{
+			// Wrapping took a reference of its own, so the one g_bytes_new returned is dropped.
+			g_bytes_unref (Handle);
+		}
+
 		protected override void Ref (IntPtr raw)
 		{
 			if (!Owned) {
@@ -30,6 +39,9 @@ namespace GLib {
 			if (Owned)
 				g_bytes_unref (Handle);
 		}
+
+		[DllImport ("libglib-2.0.so.0")]
+		static extern IntPtr g_bytes_new (byte[] data, UIntPtr size);
 
 		[DllImport ("libglib-2.0.so.0")]
 		static extern IntPtr g_bytes_ref (IntPtr raw);

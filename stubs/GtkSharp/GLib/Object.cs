@@ -132,26 +132,33 @@ namespace GLib {
 		}
 
 		/// <summary>
-		/// Creates the native object for a managed subclass, as an instance of the native type of its own, with
-		/// the named properties (construct-only ones included) set to vals.
+		/// Creates the native object for a managed subclass, as an instance of the native type of its own.
+		/// </summary>
+		protected void CreateNativeObject (string[] names, Value[] vals)
+		{
+			IntPtr[] native_names = new IntPtr [names.Length];
+			for (int i = 0; i < names.Length; i++)
+				native_names [i] = Marshaller.StringToPtrGStrdup (names [i]);
+			Raw = g_object_new_with_properties (GType.LookupGType (GetType ()).Val, (uint) names.Length, native_names, vals);
+			foreach (IntPtr name in native_names)
+				Marshaller.Free (name);
+		}
+
+		/// <summary>
+		/// As above, with the named properties (construct-only ones included) set to vals, each converted to
+		/// the property's type.
 		/// </summary>
 		protected void CreateNativeObject (string[] names = null, object[] vals = null)
 		{
 			names = names ?? new string [0];
-			IntPtr gtype = GType.LookupGType (GetType ()).Val;
-			IntPtr klass = g_type_class_ref (gtype);
-			IntPtr[] native_names = new IntPtr [names.Length];
+			IntPtr klass = g_type_class_ref (GType.LookupGType (GetType ()).Val);
 			Value[] values = new Value [names.Length];
-			for (int i = 0; i < names.Length; i++) {
-				native_names [i] = Marshaller.StringToPtrGStrdup (names [i]);
+			for (int i = 0; i < names.Length; i++)
 				values [i] = new Value (PropertyType (klass, names [i]), vals [i]);
-			}
-			Raw = g_object_new_with_properties (gtype, (uint) names.Length, native_names, values);
-			for (int i = 0; i < names.Length; i++) {
-				Marshaller.Free (native_names [i]);
-				values [i].Unset ();
-			}
 			g_type_class_unref (klass);
+			CreateNativeObject (names, values);
+			for (int i = 0; i < values.Length; i++)
+				values [i].Unset ();
 		}
 
 		// GParamSpec is its type instance, name and flags, then the value type.
@@ -209,11 +216,6 @@ namespace GLib {
 		public void AddNotification (string property, NotifyHandler handler)
 		{
 			AddSignalHandler ("notify::" + property, handler);
-		}
-
-		public void RemoveNotification (string property, NotifyHandler handler)
-		{
-			RemoveSignalHandler ("notify::" + property, handler);
 		}
 
 		/// <summary>

@@ -7,7 +7,6 @@ namespace Gtk {
 	public delegate void KeyPressEventHandler (object o, KeyPressEventArgs args);
 	public delegate void KeyReleaseEventHandler (object o, KeyReleaseEventArgs args);
 	public delegate void ButtonPressEventHandler (object o, ButtonPressEventArgs args);
-	public delegate void ButtonReleaseEventHandler (object o, ButtonReleaseEventArgs args);
 	public delegate void FocusInEventHandler (object o, FocusInEventArgs args);
 	public delegate void FocusOutEventHandler (object o, FocusOutEventArgs args);
 	public delegate void CloseRequestHandler (object o, CloseRequestArgs args);
@@ -34,10 +33,6 @@ namespace Gtk {
 	/// GTK 3's button-press-event; RetVal true claims the press.
 	/// </summary>
 	public class ButtonPressEventArgs : GLib.SignalArgs {
-		public Gdk.EventButton Event => (Gdk.EventButton) Args [0];
-	}
-
-	public class ButtonReleaseEventArgs : GLib.SignalArgs {
 		public Gdk.EventButton Event => (Gdk.EventButton) Args [0];
 	}
 

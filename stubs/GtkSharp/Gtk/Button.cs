@@ -17,11 +17,6 @@ namespace Gtk {
 				CreateNativeObject ();
 		}
 
-		public Button (string label) : this ()
-		{
-			Label = label;
-		}
-
 		public static new GLib.GType GType {
 			get {
 				return new GLib.GType (gtk_button_get_type ());
@@ -72,8 +67,6 @@ namespace Gtk {
 		public ToggleButton (IntPtr raw) : base (raw) {}
 
 		public ToggleButton () : base () {}
-
-		public ToggleButton (string label) : base (label) {}
 
 		public static new GLib.GType GType {
 			get {

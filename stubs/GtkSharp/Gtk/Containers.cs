@@ -9,14 +9,12 @@ namespace Gtk {
 
 		public Frame (IntPtr raw) : base (raw) {}
 
-		public Frame () : this ((string) null) {}
-
-		public Frame (string label)
+		public Frame ()
 		{
 			if (GetType () == typeof (Frame))
-				Raw = gtk_frame_new (label);
+				Raw = gtk_frame_new (null);
 			else
-				CreateNativeObject (new[] { "label" }, new object[] { label });
+				CreateNativeObject ();
 		}
 
 		public static new GLib.GType GType {

@@ -102,16 +102,6 @@ namespace Gtk {
 			}
 		}
 
-		public string Text {
-			get { return GetProperty<string> ("text"); }
-			set { SetProperty ("text", value); }
-		}
-
-		public string SecondaryText {
-			get { return GetProperty<string> ("secondary-text"); }
-			set { SetProperty ("secondary-text", value); }
-		}
-
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_message_dialog_get_type ();
 	}
 }

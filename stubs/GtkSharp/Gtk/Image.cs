@@ -81,10 +81,6 @@ namespace Gtk {
 			set { gtk_picture_set_paintable (Handle, value == null ? IntPtr.Zero : value.Handle); }
 		}
 
-		public Gdk.Pixbuf Pixbuf {
-			set { gtk_picture_set_pixbuf (Handle, value == null ? IntPtr.Zero : value.Handle); }
-		}
-
 		public ContentFit ContentFit {
 			get { return GetProperty<ContentFit> ("content-fit"); }
 			set { SetProperty ("content-fit", value); }
@@ -102,6 +98,5 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_picture_new ();
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_picture_get_paintable (IntPtr self);
 		[DllImport (Libs.Gtk)] static extern void gtk_picture_set_paintable (IntPtr self, IntPtr paintable);
-		[DllImport (Libs.Gtk)] static extern void gtk_picture_set_pixbuf (IntPtr self, IntPtr pixbuf);
 	}
 }

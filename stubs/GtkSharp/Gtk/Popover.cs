@@ -142,11 +142,6 @@ namespace Gtk {
 			Clicked += CloseMenu;
 		}
 
-		public MenuItem (string label) : this ()
-		{
-			Label = label;
-		}
-
 		public event EventHandler Activated {
 			add { Clicked += value; }
 			remove { Clicked -= value; }

@@ -261,11 +261,6 @@ namespace Gtk {
 			gtk_widget_queue_draw (Handle);
 		}
 
-		public void QueueResize ()
-		{
-			gtk_widget_queue_resize (Handle);
-		}
-
 		public void SetSizeRequest (int width, int height)
 		{
 			gtk_widget_set_size_request (Handle, width, height);
@@ -324,11 +319,6 @@ namespace Gtk {
 			remove { RemoveSignalHandler ("unrealize", value); }
 		}
 
-		public event EventHandler Mapped {
-			add { AddSignalHandler ("map", value); }
-			remove { RemoveSignalHandler ("map", value); }
-		}
-
 		public event EventHandler Destroyed {
 			add { AddSignalHandler ("destroy", value); }
 			remove { RemoveSignalHandler ("destroy", value); }
@@ -342,7 +332,6 @@ namespace Gtk {
 		KeyPressEventHandler key_press;
 		KeyReleaseEventHandler key_release;
 		ButtonPressEventHandler button_press;
-		ButtonReleaseEventHandler button_release;
 		FocusInEventHandler focus_in;
 		FocusOutEventHandler focus_out;
 
@@ -366,11 +355,6 @@ namespace Gtk {
 		public event ButtonPressEventHandler ButtonPressEvent {
 			add { LegacyClicks (); button_press += value; }
 			remove { button_press -= value; }
-		}
-
-		public event ButtonReleaseEventHandler ButtonReleaseEvent {
-			add { LegacyClicks (); button_release += value; }
-			remove { button_release -= value; }
 		}
 
 		public event FocusInEventHandler FocusInEvent {
@@ -416,7 +400,6 @@ namespace Gtk {
 				return;
 			legacy_clicks = new GestureClick { Button = 0, PropagationPhase = PropagationPhase.Capture };
 			legacy_clicks.Pressed += OnLegacyPressed;
-			legacy_clicks.Released += OnLegacyReleased;
 			AddController (legacy_clicks);
 		}
 
@@ -430,13 +413,6 @@ namespace Gtk {
 			w.button_press (w, a);
 			if (a.RetVal is bool handled && handled)
 				gesture.Claim ();
-		}
-
-		static void OnLegacyReleased (object o, ReleasedArgs args)
-		{
-			GestureClick gesture = (GestureClick) o;
-			Widget w = gesture.Widget;
-			w?.button_release?.Invoke (w, new ButtonReleaseEventArgs { Args = new object[] { new Gdk.EventButton (gesture.CurrentButton, args.NPress, args.X, args.Y) } });
 		}
 
 		void LegacyFocus ()
@@ -558,7 +534,6 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern bool gtk_widget_grab_focus (IntPtr widget);
 		[DllImport (Libs.Gtk)] static extern bool gtk_widget_activate (IntPtr widget);
 		[DllImport (Libs.Gtk)] static extern void gtk_widget_queue_draw (IntPtr widget);
-		[DllImport (Libs.Gtk)] static extern void gtk_widget_queue_resize (IntPtr widget);
 		[DllImport (Libs.Gtk)] static extern void gtk_widget_set_size_request (IntPtr widget, int width, int height);
 		[DllImport (Libs.Gtk)] static extern void gtk_widget_add_css_class (IntPtr widget, [MarshalAs (UnmanagedType.LPUTF8Str)] string css_class);
 		[DllImport (Libs.Gtk)] static extern void gtk_widget_remove_css_class (IntPtr widget, [MarshalAs (UnmanagedType.LPUTF8Str)] string css_class);

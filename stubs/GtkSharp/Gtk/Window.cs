@@ -33,11 +33,6 @@ namespace Gtk {
 			g_object_ref (Handle);
 		}
 
-		public Window (string title) : this (WindowType.Toplevel)
-		{
-			Title = title;
-		}
-
 		/// <summary>
 		/// A window of a subclass's native type with the named properties set at construction.
 		/// </summary>
@@ -132,11 +127,6 @@ namespace Gtk {
 			gtk_window_destroy (Handle);
 		}
 
-		public void Maximize ()
-		{
-			gtk_window_maximize (Handle);
-		}
-
 		public void Fullscreen ()
 		{
 			gtk_window_fullscreen (Handle);
@@ -158,7 +148,6 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern void gtk_window_present (IntPtr window);
 		[DllImport (Libs.Gtk)] static extern void gtk_window_close (IntPtr window);
 		[DllImport (Libs.Gtk)] static extern void gtk_window_destroy (IntPtr window);
-		[DllImport (Libs.Gtk)] static extern void gtk_window_maximize (IntPtr window);
 		[DllImport (Libs.Gtk)] static extern void gtk_window_fullscreen (IntPtr window);
 	}
 }
