@@ -171,7 +171,7 @@ namespace GLib {
 		}
 
 		/// <summary>
-		/// The GObject property name, as Value.Val gives it, an enum type converted from its int.
+		/// The value of the GObject property name, as Value.Val reads it (an enum T from its int).
 		/// </summary>
 		protected T GetProperty<T> (string name)
 		{
