@@ -24,6 +24,7 @@ namespace Gdk {
 		KP_Right = 0xff98,
 		KP_Down = 0xff99,
 		KP_Delete = 0xff9f,
+		F1 = 0xffbe,
 		Delete = 0xffff,
 	}
 }

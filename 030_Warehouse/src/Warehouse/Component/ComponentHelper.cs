@@ -1,0 +1,63 @@
+using System.Linq;
+using System.Reflection;
+using Gtk;
+
+namespace Warehouse.Component
+{
+	public static class ComponentHelper
+	{
+		/// <summary>
+		/// Builds the GTK builder layout embedded in the owner's assembly under the resource name and
+		/// fills the owner's [Builder.Object] fields and signal handlers; the layout's root object
+		/// must be there. The two names may come in either order.
+		/// </summary>
+		public static void LoadLocalGlade (this object owner, string resource, string root)
+		{
+			Assembly assembly = owner.GetType ().Assembly;
+			if (assembly.GetManifestResourceInfo (resource) == null && assembly.GetManifestResourceInfo (root) != null)
+				(resource, root) = (root, resource);
+			Builder builder = new Builder (assembly, resource, null);
+			if (builder.GetObject (root) == null)
+				throw new System.ArgumentException ("No object " + root + " in " + resource);
+			builder.Autoconnect (owner);
+		}
+
+		/// <summary>
+		/// Shows the image in the button, before its label.
+		/// </summary>
+		public static void SetChildImage (this Button button, Image image)
+		{
+			Box box = GetChildBox (button);
+			foreach (Image old in box.Children.OfType<Image> ())
+				box.Remove (old);
+			box.Prepend (image);
+		}
+
+		/// <summary>
+		/// Shows the text as the button's label, after its image.
+		/// </summary>
+		public static void SetChildLabelText (this Button button, string text)
+		{
+			Box box = GetChildBox (button);
+			Label label = box.Children.OfType<Label> ().FirstOrDefault ();
+			if (label == null)
+				box.Append (label = new Label ());
+			label.SetText (text);
+		}
+
+		/// <summary>
+		/// The box that holds the button's image and label; a text the button had moves into it.
+		/// </summary>
+		private static Box GetChildBox (Button button)
+		{
+			if (button.Child is Box box)
+				return box;
+			string text = button.Label;
+			box = new Box (Orientation.Horizontal, 4) { Halign = Align.Center };
+			button.Child = box;
+			if (!string.IsNullOrEmpty (text))
+				box.Append (new Label (text));
+			return box;
+		}
+	}
+}

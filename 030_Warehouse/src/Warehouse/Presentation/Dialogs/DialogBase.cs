@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Gtk;
+
+namespace Warehouse.Presentation.Dialogs
+{
+	/// <summary>
+	/// A dialog of the program: the subclass builds <see cref="DialogControl"/> in
+	/// <see cref="InitializeForm"/> (which <see cref="Initialize"/> calls) and sets its texts in
+	/// <see cref="InitializeFormStrings"/>. Dialogs open over the one opened last
+	/// (<see cref="PushModalDialog"/>), F1 opens the dialog's help.
+	/// </summary>
+	public abstract class DialogBase : IDisposable
+	{
+		private static readonly List<Window> modalDialogs = new List<Window> ();
+		private static readonly Dictionary<Type, (int, int)> sizes = new Dictionary<Type, (int, int)> ();
+
+		public abstract Dialog DialogControl { get; }
+
+		/// <summary>Whether the dialog opens again at the size it was left at, while the program runs.</summary>
+		protected virtual bool SaveDialogSettings => true;
+
+		/// <summary>The help page of the dialog: its class name.</summary>
+		protected virtual string HelpName => GetType ().Name;
+
+		/// <summary>The window over which a new dialog opens: the last modal dialog shown, or the main window.</summary>
+		public static Window TopWindow => modalDialogs.LastOrDefault (w => w.Visible) ?? PresentationDomain.MainForm?.Window;
+
+		protected void Initialize ()
+		{
+			InitializeForm ();
+		}
+
+		/// <summary>Builds the dialog; an override calls this once its DialogControl exists.</summary>
+		protected virtual void InitializeForm ()
+		{
+			Dialog dialog = DialogControl;
+			if (dialog.TransientFor == null)
+				dialog.TransientFor = TopWindow;
+			dialog.KeyPressEvent += (o, args) => {
+				if (args.Event.Key == Gdk.Key.F1)
+					FormHelper.ShowWindowHelp (HelpName);
+			};
+			if (SaveDialogSettings && sizes.TryGetValue (GetType (), out (int width, int height) size))
+				dialog.SetDefaultSize (size.width, size.height);
+		}
+
+		protected virtual void InitializeFormStrings ()
+		{
+		}
+
+		/// <summary>Shows the dialog modal until it responds, then hides it.</summary>
+		public virtual ResponseType Run ()
+		{
+			Dialog dialog = DialogControl;
+			PushModalDialog (dialog);
+			try {
+				return dialog.Run ();
+			} finally {
+				PopModalDialog (dialog);
+				if (SaveDialogSettings)
+					sizes [GetType ()] = (dialog.Width, dialog.Height);
+				dialog.Hide ();
+			}
+		}
+
+		/// <summary>
+		/// Puts the dialog over the window on top and makes it the top one, until it is popped or hidden.
+		/// </summary>
+		public static void PushModalDialog (Window dialog, string helpName = null)
+		{
+			if (dialog.TransientFor == null && TopWindow != dialog)
+				dialog.TransientFor = TopWindow;
+			dialog.Modal = true;
+			modalDialogs.Remove (dialog);
+			modalDialogs.Add (dialog);
+		}
+
+		public static void PopModalDialog (Window dialog, string helpName = null)
+		{
+			modalDialogs.Remove (dialog);
+		}
+
+		public virtual void Dispose ()
+		{
+			DialogControl?.Destroy ();
+		}
+	}
+}

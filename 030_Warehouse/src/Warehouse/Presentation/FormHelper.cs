@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Gtk;
+
+namespace Warehouse.Presentation
+{
+	/// <summary>
+	/// The images and help of the program, through the resources provider given to <see cref="Init"/>.
+	/// </summary>
+	public static class FormHelper
+	{
+		private static ResourcesProviderBase resourcesProvider;
+
+		public static void Init (ResourcesProviderBase provider)
+		{
+			resourcesProvider = provider;
+		}
+
+		/// <summary>
+		/// The program's image of that name at width x height; an empty image when there is none.
+		/// </summary>
+		public static Image LoadImage (string name, int width, int height)
+		{
+			return LoadImage (resourcesProvider?.GetResourceStream (name), width, height);
+		}
+
+		/// <summary>
+		/// The image in the calling assembly's embedded resource of that full name.
+		/// </summary>
+		[MethodImpl (MethodImplOptions.NoInlining)]
+		public static Image LoadLocalImage (string fullName, int width, int height)
+		{
+			return LoadImage (Assembly.GetCallingAssembly ().GetManifestResourceStream (fullName), width, height);
+		}
+
+		private static Image LoadImage (Stream stream, int width, int height)
+		{
+			Image image = new Image ();
+			if (stream == null)
+				return image;
+			using (stream) {
+				MemoryStream bytes = new MemoryStream ();
+				stream.CopyTo (bytes);
+				image.Pixbuf = new Gdk.Pixbuf (bytes.ToArray (), width, height);
+			}
+			image.PixelSize = Math.Max (width, height);
+			return image;
+		}
+
+		public static void ShowWindowHelp (string windowName)
+		{
+			resourcesProvider?.ShowWindowHelp (windowName);
+		}
+	}
+}
