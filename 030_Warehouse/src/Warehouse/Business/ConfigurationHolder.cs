@@ -22,6 +22,8 @@ namespace Warehouse.Business
 		private string errorLogFileName;
 		private string dbFile;
 		private long lastLoggedUID;
+		private string startupPageClass;
+		private string feedbackServiceUrl;
 
 		protected ConfigurationHolder ()
 		{
@@ -44,6 +46,14 @@ namespace Warehouse.Business
 		/// <summary>The user who logged in last.</summary>
 		[ConfigurationMember ("0")]
 		public long LastLoggedUID { get => lastLoggedUID; set => Set (ref lastLoggedUID, value); }
+
+		/// <summary>The class of the page the work book opens at start; empty until a set-up purpose is chosen.</summary>
+		[ConfigurationMember ("")]
+		public string StartupPageClass { get => startupPageClass; set => Set (ref startupPageClass, value); }
+
+		/// <summary>The SOAP service the Feedback program sends error reports to.</summary>
+		[ConfigurationMember ("http://feedback.example:3001/Feedback.Service.asmx")]
+		public string FeedbackServiceUrl { get => feedbackServiceUrl; set => Set (ref feedbackServiceUrl, value); }
 
 		/// <summary>The stored values by key.</summary>
 		protected abstract IDictionary<string, string> LoadValues ();

@@ -31,14 +31,18 @@ namespace Warehouse.Data
 		/// <summary>The folder of the program's assemblies.</summary>
 		public static string AppFolder => AppContext.BaseDirectory;
 
+		/// <summary>The environment variable that names another data folder.</summary>
+		public const string DataFolderVariable = "VALTATRO_DATA_FOLDER";
+
 		/// <summary>
-		/// The data folder: the per-user application data folder of the product unless set.
+		/// The data folder: the one set, else the one the environment variable
+		/// <see cref="DataFolderVariable"/> names, else the product's per-user application data folder.
 		/// </summary>
 		public static string UserAppDataFolder
 		{
 			get
 			{
-				string folder = userAppDataFolder ?? Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.ApplicationData,
+				string folder = userAppDataFolder ?? Environment.GetEnvironmentVariable (DataFolderVariable) ?? Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.ApplicationData,
 					Environment.SpecialFolderOption.Create), DataHelper.ProductName);
 				Directory.CreateDirectory (folder);
 				return folder;

@@ -35,7 +35,7 @@ namespace Warehouse.Presentation
 			return LoadImage (Assembly.GetCallingAssembly ().GetManifestResourceStream (fullName), width, height);
 		}
 
-		private static Image LoadImage (Stream stream, int width, int height)
+		internal static Image LoadImage (Stream stream, int width, int height)
 		{
 			Image image = new Image ();
 			if (stream == null)

@@ -1,0 +1,11 @@
+using Warehouse.Component.WorkBook;
+
+namespace Warehouse.Presentation
+{
+	/// <summary>
+	/// A page of the program's work book (<see cref="FrmMain.AddNewPage"/>).
+	/// </summary>
+	public abstract class WbpBase : WorkBookPage
+	{
+	}
+}

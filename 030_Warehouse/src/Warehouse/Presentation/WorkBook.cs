@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using Gtk;
+
+// The work book's classes are in the namespace its callers name.
+namespace Warehouse.Component.WorkBook
+{
+	public class WorkBookPageCloseArgs : EventArgs
+	{
+		/// <summary>Set by the page to stay open.</summary>
+		public bool Canceled { get; set; }
+	}
+
+	/// <summary>
+	/// A page of the work book; the one widget added to it fills it.
+	/// </summary>
+	public abstract class WorkBookPage : Box
+	{
+		protected WorkBookPage () : base (Orientation.Vertical, 0)
+		{
+		}
+
+		/// <summary>The title on the page's tab.</summary>
+		public abstract string PageTitle { get; }
+
+		/// <summary>The tooltip of the page's tab.</summary>
+		protected virtual string PageDescription => string.Empty;
+
+		public override void Add (Widget widget)
+		{
+			PackStart (widget, true, true, 0);
+		}
+
+		/// <summary>Called before the page joins the work book.</summary>
+		public virtual void OnPageAdding ()
+		{
+		}
+
+		/// <summary>Called when the page becomes the current one.</summary>
+		public virtual void OnPageShown ()
+		{
+		}
+
+		/// <summary>The user or the program asks to close the page; it may refuse.</summary>
+		protected virtual void OnPageCloseRequested (object sender, WorkBookPageCloseArgs args)
+		{
+		}
+
+		/// <summary>Called as the page leaves the work book.</summary>
+		protected virtual void OnPageClose ()
+		{
+		}
+
+		internal string Description => PageDescription;
+
+		/// <summary>Closes the page unless, asked first, it refuses.</summary>
+		internal bool Close (bool ask)
+		{
+			WorkBookPageCloseArgs args = new WorkBookPageCloseArgs ();
+			if (ask)
+				OnPageCloseRequested (this, args);
+			if (args.Canceled)
+				return false;
+			OnPageClose ();
+			return true;
+		}
+	}
+
+	/// <summary>
+	/// The pages open in the main window, as the tabs of a notebook (<see cref="Child"/>), each
+	/// with a close button.
+	/// </summary>
+	public class WorkBook : Frame
+	{
+		private readonly Notebook notebook = new Notebook ();
+		private readonly List<WorkBookPage> pages = new List<WorkBookPage> ();
+
+		public WorkBook ()
+		{
+			Child = notebook;
+			// While a page is taken out the notebook still counts it and has no current page of the list.
+			notebook.AddNotification ("page", (o, args) => {
+				if (notebook.NPages == pages.Count)
+					CurrentPage?.OnPageShown ();
+			});
+		}
+
+		public int PagesCount => pages.Count;
+
+		public WorkBookPage CurrentPage
+		{
+			get => notebook.CurrentPage < 0 ? null : pages [notebook.CurrentPage];
+			set => notebook.CurrentPage = pages.IndexOf (value);
+		}
+
+		public WorkBookPage GetPageAt (int index)
+		{
+			return pages [index];
+		}
+
+		public void AddPage (WorkBookPage page, bool select)
+		{
+			page.OnPageAdding ();
+			Box tab = new Box (Orientation.Horizontal, 4) { TooltipText = page.Description };
+			tab.Append (new Label (page.PageTitle));
+			Button close = new Button { Label = "×", HasFrame = false };
+			close.Clicked += (o, e) => ClosePage (page, true);
+			tab.Append (close);
+			pages.Add (page);
+			page.ShowAll ();
+			notebook.AppendPage (page, tab);
+			if (select)
+				CurrentPage = page;
+		}
+
+		/// <summary>Closes the page unless, asked first, it refuses.</summary>
+		public bool ClosePage (WorkBookPage page, bool ask)
+		{
+			if (!page.Close (ask))
+				return false;
+			pages.Remove (page);
+			notebook.Remove (page);
+			return true;
+		}
+
+		/// <summary>Closes every page; false, with the rest left open, when one refuses.</summary>
+		public bool CloseAllPages (bool ask)
+		{
+			while (pages.Count > 0)
+				if (!ClosePage (pages [pages.Count - 1], ask))
+					return false;
+			return true;
+		}
+	}
+}
