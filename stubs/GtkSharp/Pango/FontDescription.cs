@@ -33,6 +33,27 @@ namespace Pango {
 			}
 		}
 
+		/// <summary>
+		/// The family list, such as "Sans", or null when the description names none.
+		/// </summary>
+		public string Family {
+			get {
+				return Marshal.PtrToStringUTF8 (pango_font_description_get_family (Handle));
+			}
+		}
+
+		public Weight Weight {
+			get {
+				return pango_font_description_get_weight (Handle);
+			}
+		}
+
+		public Style Style {
+			get {
+				return pango_font_description_get_style (Handle);
+			}
+		}
+
 		protected override void Free (IntPtr raw)
 		{
 			pango_font_description_free (raw);
@@ -53,6 +74,15 @@ namespace Pango {
 
 		[DllImport (Lib)]
 		static extern void pango_font_description_set_size (IntPtr desc, int size);
+
+		[DllImport (Lib)]
+		static extern IntPtr pango_font_description_get_family (IntPtr desc);
+
+		[DllImport (Lib)]
+		static extern Weight pango_font_description_get_weight (IntPtr desc);
+
+		[DllImport (Lib)]
+		static extern Style pango_font_description_get_style (IntPtr desc);
 
 		[DllImport (Lib)]
 		static extern void pango_font_description_free (IntPtr desc);

@@ -22,6 +22,7 @@ namespace Warehouse.Business
 		private string errorLogFileName;
 		private string dbFile;
 		private long lastLoggedUID;
+		private bool useClasicIntefaceTheme;
 
 		protected ConfigurationHolder ()
 		{
@@ -44,6 +45,10 @@ namespace Warehouse.Business
 		/// <summary>The user who logged in last.</summary>
 		[ConfigurationMember ("0")]
 		public long LastLoggedUID { get => lastLoggedUID; set => Set (ref lastLoggedUID, value); }
+
+		/// <summary>The touch screens use the light (classic) palette rather than the dark one.</summary>
+		[ConfigurationMember ("False")]
+		public bool UseClasicIntefaceTheme { get => useClasicIntefaceTheme; set => Set (ref useClasicIntefaceTheme, value); }
 
 		/// <summary>The stored values by key.</summary>
 		protected abstract IDictionary<string, string> LoadValues ();

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Warehouse.Data;
 
@@ -20,6 +21,15 @@ namespace Warehouse.Business.Entities
 		public static List<Currency> GetAll ()
 		{
 			return Load ("1 = 1");
+		}
+
+		/// <summary>
+		/// An amount typed as an expression (see <see cref="Number.ParseExpression"/>), rounded to
+		/// cents, which every price type is kept to.
+		/// </summary>
+		public static double ParseExpression (string text, PriceType priceType = PriceType.Sale)
+		{
+			return Math.Round (Number.ParseExpression (text), 2, MidpointRounding.AwayFromZero);
 		}
 	}
 }

@@ -1,0 +1,11 @@
+namespace Warehouse.Business.Entities
+{
+	/// <summary>Percentages as the user types them, with or without a trailing '%'.</summary>
+	public static class Percent
+	{
+		public static double ParseExpression (string text)
+		{
+			return Number.ParseExpression (text?.Trim ().TrimEnd ('%'));
+		}
+	}
+}

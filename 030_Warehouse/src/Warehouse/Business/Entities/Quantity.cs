@@ -1,0 +1,15 @@
+using System;
+
+namespace Warehouse.Business.Entities
+{
+	/// <summary>Quantities of goods, kept to thousandths (grams of a kilogram).</summary>
+	public static class Quantity
+	{
+		const int Precision = 3;
+
+		public static double Round (double value)
+		{
+			return Math.Round (value, Precision, MidpointRounding.AwayFromZero);
+		}
+	}
+}
