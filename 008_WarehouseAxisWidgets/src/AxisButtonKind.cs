@@ -23,6 +23,13 @@ namespace Warehouse.AxisWidgets
         /// <summary>Standard sheet row / close (Exit, × dismiss).</summary>
         SheetClose,
         /// <summary>Cover-lock "checking devices" affordance (magenta).</summary>
-        LocationBusy
+        LocationBusy,
+        Key,
+        BeveldGrayYellow,
+        BeveldGreenRedWhite,
+        CronosDarkBlueYellow,
+        Group = Tile,
+        Item = ItemCard,
+        Primary = SheetPrimary
     }
 }

@@ -14,6 +14,15 @@ namespace Warehouse.AxisWidgets
         /// <summary>Dialog result is "Ok" or "Yes"</summary>
         Accepted,
         /// <summary>Dialog result is "Cancel" or "No"</summary>
-        Canceled
+        Canceled,
+        DeleteConfirm,
+        None = NotDefined,
+        Undefined = NotDefined,
+        OK = Accepted,
+        Ok = Accepted,
+        Yes = Accepted,
+        Accept = Accepted,
+        Apply = Accepted,
+        Cancel = Canceled
     }
 }

@@ -12,6 +12,7 @@ namespace Warehouse.AxisWidgets
         /// <summary>Element placed at the center side in a group</summary>
         Center,
         /// <summary>Element placed at the right side in a group</summary>
-        Right
+        Right,
+        Group = Center
     }
 }

@@ -6,7 +6,7 @@ namespace Warehouse.AxisWidgets
     public enum AxisOrientation
     {
         /// <summary>left to right orientation</summary>
-        Horiontal = 0,
+        Horizontal = 0,
         /// <summary>top to bottom orientation</summary>
         Vertical
     }

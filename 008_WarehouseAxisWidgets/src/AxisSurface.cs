@@ -13,6 +13,14 @@ namespace Warehouse.AxisWidgets
         Card,
         Ticket,
         TicketBand,
-        Chrome
+        Chrome,
+        Panel = Card,
+        Container = Card,
+        OrderTree = Ticket,
+        Left = Ticket,
+        SubElement = TicketBand,
+        Alt = TicketBand,
+        Box_Top = TicketBand,
+        Orders = Chrome
     }
 }

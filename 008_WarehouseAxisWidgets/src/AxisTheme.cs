@@ -47,7 +47,7 @@ namespace Warehouse.AxisWidgets
 
 		public enum ButtonState
 		{
-			Default,
+			Normal,
 			Hover,
 			Pressed,
 			Toogled
@@ -65,5 +65,11 @@ namespace Warehouse.AxisWidgets
 		/// <summary>Any extra drawing over a button's fill. No-op on the base
 		/// theme.</summary>
 		public virtual void DrawCardOverlay (Cairo.Context cr, Cairo.Rectangle r, AxisBaseButton widget) { }
+
+		public virtual void DrawKeyShortcut (Cairo.Context cr, Cairo.Point reference, double horizontalAlign, double verticalAlign, Pango.Layout layout) { }
+
+		public virtual void DrawOptionsWindow (Cairo.Context cr, Cairo.Rectangle r, double lineWidth, AxisSyntheticWindow w) { }
+
+		public virtual void DrawButton (Cairo.Context cr, Cairo.Rectangle bodyAllocation, ButtonState state, double roundSize, double lineWidth, double arrowSize, double arrowPadding, bool drawSeparator, AxisBaseButton widget) { }
 	}
 }

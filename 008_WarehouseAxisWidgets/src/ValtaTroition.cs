@@ -18,6 +18,9 @@ namespace Warehouse.AxisWidgets
         /// <summary>Left side</summary>
         Left,
         /// <summary>Any</summary>
-        Any
+        Any,
+        TopLeft,
+        End = Right,
+        Undescribed = Any
     }
 }

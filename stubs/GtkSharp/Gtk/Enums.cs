@@ -19,6 +19,9 @@ namespace Gtk {
 	[Flags]
 	public enum PickFlags { Default = 0, Insensitive = 1, NonTargetable = 2 }
 
+	[Flags]
+	public enum StateFlags { Normal = 0, Active = 1, Prelight = 2, Selected = 4, Insensitive = 8, Checked = 2048 }
+
 	public enum EntryIconPosition { Primary, Secondary }
 
 	public enum ContentFit { Fill, Contain, Cover, ScaleDown }

@@ -1,5 +1,5 @@
-// Stand-in for the binding's Gtk event controllers (see GtkSharp.csproj): GtkEventController, the click gesture,
-// and the key and focus controllers.
+// Stand-in for the binding's Gtk event controllers (see GtkSharp.csproj): GtkEventController, the click and
+// long-press gestures, and the key and focus controllers.
 namespace Gtk {
 
 	using System;
@@ -107,6 +107,30 @@ namespace Gtk {
 
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_gesture_click_get_type ();
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_gesture_click_new ();
+	}
+
+	/// <summary>
+	/// A press held in place for a while; Pressed does not pass on where.
+	/// </summary>
+	public class GestureLongPress : GestureSingle {
+
+		public GestureLongPress (IntPtr raw) : base (raw) {}
+
+		public GestureLongPress () : base (gtk_gesture_long_press_new ()) {}
+
+		public static new GLib.GType GType {
+			get {
+				return new GLib.GType (gtk_gesture_long_press_get_type ());
+			}
+		}
+
+		public event EventHandler Pressed {
+			add { AddSignalHandler ("pressed", value); }
+			remove { RemoveSignalHandler ("pressed", value); }
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_gesture_long_press_get_type ();
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_gesture_long_press_new ();
 	}
 
 	public class EventControllerKey : EventController {

@@ -114,6 +114,13 @@ namespace Gtk {
 			get { return gtk_widget_has_focus (Handle); }
 		}
 
+		/// <summary>
+		/// The widget's current states (hovered, pressed, checked, ...), as its CSS sees them.
+		/// </summary>
+		public StateFlags StateFlags {
+			get { return gtk_widget_get_state_flags (Handle); }
+		}
+
 		public int Width {
 			get { return gtk_widget_get_width (Handle); }
 		}
@@ -319,6 +326,11 @@ namespace Gtk {
 			remove { RemoveSignalHandler ("unrealize", value); }
 		}
 
+		public event EventHandler StateFlagsChanged {
+			add { AddSignalHandler ("state-flags-changed", value); }
+			remove { RemoveSignalHandler ("state-flags-changed", value); }
+		}
+
 		public event EventHandler Destroyed {
 			add { AddSignalHandler ("destroy", value); }
 			remove { RemoveSignalHandler ("destroy", value); }
@@ -518,6 +530,7 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern bool gtk_widget_get_visible (IntPtr widget);
 		[DllImport (Libs.Gtk)] static extern void gtk_widget_set_visible (IntPtr widget, bool visible);
 		[DllImport (Libs.Gtk)] static extern bool gtk_widget_has_focus (IntPtr widget);
+		[DllImport (Libs.Gtk)] static extern StateFlags gtk_widget_get_state_flags (IntPtr widget);
 		[DllImport (Libs.Gtk)] static extern int gtk_widget_get_width (IntPtr widget);
 		[DllImport (Libs.Gtk)] static extern int gtk_widget_get_height (IntPtr widget);
 		[DllImport (Libs.Gtk)] static extern void gtk_widget_get_allocation (IntPtr widget, int[] allocation);
