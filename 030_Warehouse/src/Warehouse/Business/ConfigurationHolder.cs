@@ -24,6 +24,7 @@ namespace Warehouse.Business
 		private long lastLoggedUID;
 		private string startupPageClass;
 		private string feedbackServiceUrl;
+		private bool useClasicIntefaceTheme;
 
 		protected ConfigurationHolder ()
 		{
@@ -54,6 +55,10 @@ namespace Warehouse.Business
 		/// <summary>The SOAP service the Feedback program sends error reports to.</summary>
 		[ConfigurationMember ("http://feedback.example:3001/Feedback.Service.asmx")]
 		public string FeedbackServiceUrl { get => feedbackServiceUrl; set => Set (ref feedbackServiceUrl, value); }
+
+		/// <summary>The touch screens use the light (classic) palette rather than the dark one.</summary>
+		[ConfigurationMember ("False")]
+		public bool UseClasicIntefaceTheme { get => useClasicIntefaceTheme; set => Set (ref useClasicIntefaceTheme, value); }
 
 		/// <summary>The stored values by key.</summary>
 		protected abstract IDictionary<string, string> LoadValues ();
