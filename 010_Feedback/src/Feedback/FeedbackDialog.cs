@@ -169,7 +169,7 @@ namespace Feedback
                 newfeedback.ErrorLog = Convert.ToBase64String(Encoding.UTF8.GetBytes(txtErrorContent.Buffer.Text));
 
 				// This Url replaces the class's default address, so reports go to this endpoint.
-				Warehouse_Feedback_Service feed = new Warehouse_Feedback_Service { Url = "http://feedback.example:3001/Feedback.Service.asmx" };
+				Warehouse_Feedback_Service feed = new Warehouse_Feedback_Service { Url = BusinessDomain.AppConfiguration.FeedbackServiceUrl };
                 result = feed.InsertBugDetails(newfeedback);
             }
             catch (Exception ex)

@@ -3,6 +3,11 @@ namespace Warehouse.Component
 	/// <summary>The screen the program runs on: its first monitor.</summary>
 	public static class ScreenInfo
 	{
+		/// <summary>The first monitor's area in application pixels; empty before GTK starts.</summary>
+		public static Gdk.Rectangle Geometry {
+			get { return Gdk.Display.Default?.GetMonitor (0)?.Geometry ?? new Gdk.Rectangle (); }
+		}
+
 		/// <summary>The first monitor's height in application pixels; 0 before GTK starts.</summary>
 		public static int Height {
 			get { return Gdk.Display.Default?.GetMonitor (0)?.Geometry.Height ?? 0; }

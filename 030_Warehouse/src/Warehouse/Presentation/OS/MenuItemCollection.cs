@@ -33,19 +33,23 @@ namespace Warehouse.Presentation.OS
 			Insert (items.Count, item);
 		}
 
-		/// <summary>Puts the item after the named one; at the end of this menu when it is missing.</summary>
+		/// <summary>
+		/// Puts the item after the named one; at the end of this menu when it is missing. The named
+		/// item is looked for in the sub-menus whatever recursive says: the parts pass false for
+		/// anchors deep in sub-menus too.
+		/// </summary>
 		public void InsertAfter (string name, MenuItemBase item, bool recursive = true)
 		{
-			if (Find (name, recursive, out MenuItemCollection owner, out int index))
+			if (Find (name, true, out MenuItemCollection owner, out int index))
 				owner.Insert (index + 1, item);
 			else
 				Add (item);
 		}
 
-		/// <summary>Puts the item before the named one; at the end of this menu when it is missing.</summary>
+		/// <summary>Puts the item before the named one, as <see cref="InsertAfter"/> does.</summary>
 		public void InsertBefore (string name, MenuItemBase item, bool recursive = true)
 		{
-			if (Find (name, recursive, out MenuItemCollection owner, out int index))
+			if (Find (name, true, out MenuItemCollection owner, out int index))
 				owner.Insert (index, item);
 			else
 				Add (item);
