@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Gtk;
 
 namespace Warehouse.Component
@@ -7,13 +8,14 @@ namespace Warehouse.Component
 	public static class ComponentHelper
 	{
 		/// <summary>
-		/// Builds the GTK builder layout embedded in the owner's assembly under the resource name and
+		/// Builds the GTK builder layout embedded in the calling assembly under the resource name and
 		/// fills the owner's [Builder.Object] fields and signal handlers; the layout's root object
 		/// must be there. The two names may come in either order.
 		/// </summary>
+		[MethodImpl (MethodImplOptions.NoInlining)]
 		public static void LoadLocalGlade (this object owner, string resource, string root)
 		{
-			Assembly assembly = owner.GetType ().Assembly;
+			Assembly assembly = Assembly.GetCallingAssembly ();
 			if (assembly.GetManifestResourceInfo (resource) == null && assembly.GetManifestResourceInfo (root) != null)
 				(resource, root) = (root, resource);
 			Builder builder = new Builder (assembly, resource, null);

@@ -1,0 +1,89 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Gtk;
+using Warehouse.Business;
+using Warehouse.Data;
+using Warehouse.Presentation;
+using Warehouse.Presentation.Dialogs;
+using Xunit;
+
+namespace ValtaTro.Tests.Presentation
+{
+	/// <summary>The ValtaTro program as a new user starts it, on an empty data folder.</summary>
+	public class ProgramTests : IDisposable
+	{
+		private readonly string folder = Path.Combine (Path.GetTempPath (), "valtatro-program-" + Guid.NewGuid ().ToString ("N"));
+
+		public void Dispose ()
+		{
+			StoragePaths.UserAppDataFolder = null;
+			if (Directory.Exists (folder))
+				Directory.Delete (folder, true);
+		}
+
+		private static void EnterPassword (Dialog login, string password)
+		{
+			Entry entry = Gui.Get (() => Gui.Descendants (login).OfType<Entry> ().Single (e => !e.Visibility));
+			Button logIn = Gui.Get (() => Gui.Descendants (login).OfType<Button> ().Single (b => b.Label == "Log in"));
+			Gui.Run (() => entry.Text = password);
+			Gui.Start (logIn.Click);
+		}
+
+		[Fact]
+		public void StartsLogsTheAdministratorInAndShowsTheMainWindow ()
+		{
+			StoragePaths.UserAppDataFolder = folder;
+			bool ended = false;
+			Gui.Start (() => {
+				ValtaTro.Program.Main (new string [0]);
+				ended = true;
+			});
+
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
+			Dialog login = Gui.Get (() => (Dialog) DialogBase.TopWindow);
+			Assert.True (File.Exists (Path.Combine (folder, "ValtaTro.db")));
+
+			// A wrong password is refused with a message, and the login stays.
+			EnterPassword (login, "wrong");
+			Gui.WaitFor (() => DialogBase.TopWindow != login);
+			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Ok));
+			Gui.WaitFor (() => DialogBase.TopWindow == login);
+			Assert.Null (BusinessDomain.LoggedUser);
+
+			EnterPassword (login, string.Empty);
+			Gui.WaitFor (() => PresentationDomain.MainForm?.Window.Visible == true);
+			Assert.Equal (BusinessDomain.DefaultAdminName, BusinessDomain.LoggedUser.Name);
+			// The built part's menu launcher put its item after the core's help item.
+			Assert.Equal (new [] { "mnuHelpDocumentation", "mnuFeedback" },
+				Gui.Get (() => PresentationDomain.MainForm.MainMenu.FindMenuItem ("mnuHelp").SubItems.Select (i => i.Name).ToArray ()));
+
+			Gui.Start (() => PresentationDomain.Quit ());
+			Gui.WaitFor (() => ended);
+			Assert.Null (PresentationDomain.MainForm);
+		}
+
+		[Fact]
+		public void GenScanDataWritesTheScanDataAndExits ()
+		{
+			Directory.CreateDirectory (folder);
+			ProcessStartInfo start = new ProcessStartInfo ("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+			// The program from its own folder, where the add-in registry finds the parts beside it.
+			start.ArgumentList.Add (Path.Combine (AppContext.BaseDirectory.Replace (Path.Combine ("tests", "ValtaTro.Tests"), "002_ValtaTro"), "ValtaTro.dll"));
+			start.ArgumentList.Add ("--gen-scandata");
+			start.ArgumentList.Add (folder);
+			// No display: the scan data is written without the user interface.
+			start.Environment.Remove ("DISPLAY");
+			start.Environment [StoragePaths.DataFolderVariable] = folder;
+			using Process process = Process.Start (start);
+			Assert.True (process.WaitForExit (60000));
+
+			Assert.Equal (0, process.ExitCode);
+			string scan = File.ReadAllText (Path.Combine (folder, ValtaTro.Addins.AddinManager.ScanDataFile));
+			Assert.Contains ("[Feedback]\n/Warehouse/Presentation/Menu\tFeedback.FeedbackLauncher\n", scan);
+			Assert.Contains ("/Warehouse/Data/Paths\tWarehouse.Data.PeldevioStoragePathsAddin\n", scan);
+			Assert.False (File.Exists (Path.Combine (folder, "ValtaTro.db")));
+		}
+	}
+}
