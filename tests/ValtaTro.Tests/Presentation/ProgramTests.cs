@@ -65,6 +65,17 @@ namespace ValtaTro.Tests.Presentation
 		}
 
 		[Fact]
+		public void StoragePathsListTheProgramsOwnFiles ()
+		{
+			StoragePaths.UserAppDataFolder = folder;
+
+			string [] files = new StoragePaths ().GetAll ().ToArray ();
+
+			Assert.Contains (Path.Combine (folder, "backuprestore.xml"), files);
+			Assert.Contains (Path.Combine (folder, "ValtaTro.exe.config.back"), files);
+		}
+
+		[Fact]
 		public void GenScanDataWritesTheScanDataAndExits ()
 		{
 			Directory.CreateDirectory (folder);

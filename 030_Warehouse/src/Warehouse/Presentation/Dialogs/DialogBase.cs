@@ -9,7 +9,7 @@ namespace Warehouse.Presentation.Dialogs
 	/// A dialog of the program: the subclass builds <see cref="DialogControl"/> in
 	/// <see cref="InitializeForm"/> (which <see cref="Initialize"/> calls) and sets its texts in
 	/// <see cref="InitializeFormStrings"/>. Dialogs open over the one opened last
-	/// (<see cref="PushModalDialog"/>), F1 opens the dialog's help.
+	/// (<see cref="PushModalDialog"/>); F1 opens the help page named after the dialog's class.
 	/// </summary>
 	public abstract class DialogBase : IDisposable
 	{
@@ -20,9 +20,6 @@ namespace Warehouse.Presentation.Dialogs
 
 		/// <summary>Whether the dialog opens again at the size it was left at, while the program runs.</summary>
 		protected virtual bool SaveDialogSettings => true;
-
-		/// <summary>The help page of the dialog: its class name.</summary>
-		protected virtual string HelpName => GetType ().Name;
 
 		/// <summary>The window over which a new dialog opens: the last modal dialog shown, or the main window.</summary>
 		public static Window TopWindow => modalDialogs.LastOrDefault (w => w.Visible) ?? PresentationDomain.MainForm?.Window;
@@ -38,10 +35,6 @@ namespace Warehouse.Presentation.Dialogs
 			Dialog dialog = DialogControl;
 			if (dialog.TransientFor == null)
 				dialog.TransientFor = TopWindow;
-			dialog.KeyPressEvent += (o, args) => {
-				if (args.Event.Key == Gdk.Key.F1)
-					FormHelper.ShowWindowHelp (HelpName);
-			};
 			if (SaveDialogSettings && sizes.TryGetValue (GetType (), out (int width, int height) size))
 				dialog.SetDefaultSize (size.width, size.height);
 		}
@@ -54,7 +47,7 @@ namespace Warehouse.Presentation.Dialogs
 		public virtual ResponseType Run ()
 		{
 			Dialog dialog = DialogControl;
-			PushModalDialog (dialog);
+			PushModalDialog (dialog, GetType ().Name);
 			try {
 				return dialog.Run ();
 			} finally {
@@ -66,17 +59,30 @@ namespace Warehouse.Presentation.Dialogs
 		}
 
 		/// <summary>
-		/// Puts the dialog over the window on top and makes it the top one, until it is popped or hidden.
+		/// Puts the dialog over the window on top and makes it the top one, until it is popped or hidden;
+		/// F1 in it opens the help page helpName.
 		/// </summary>
 		public static void PushModalDialog (Window dialog, string helpName = null)
 		{
 			if (dialog.TransientFor == null && TopWindow != dialog)
 				dialog.TransientFor = TopWindow;
 			dialog.Modal = true;
+			if (helpName != null) {
+				if (dialog.Data ["help"] == null)
+					dialog.KeyPressEvent += OnHelpKey;
+				dialog.Data ["help"] = helpName;
+			}
 			modalDialogs.Remove (dialog);
 			modalDialogs.Add (dialog);
 		}
 
+		private static void OnHelpKey (object o, KeyPressEventArgs args)
+		{
+			if (args.Event.Key == Gdk.Key.F1)
+				FormHelper.ShowWindowHelp ((string) ((Window) o).Data ["help"]);
+		}
+
+		/// <summary>The dialog, pushed with the help page helpName, is no longer on top.</summary>
 		public static void PopModalDialog (Window dialog, string helpName = null)
 		{
 			modalDialogs.Remove (dialog);

@@ -34,8 +34,6 @@ namespace Warehouse.Presentation.OS
 
 		public MenuItemCollection SubItems { get; }
 
-		public bool Sensitive { get => Widget.Sensitive; set => Widget.Sensitive = value; }
-
 		public event EventHandler Activated;
 
 		/// <summary>Shows the program's image of that name before the title.</summary>
