@@ -21,8 +21,8 @@ namespace Warehouse.Presentation.Dialogs
 		/// <summary>Whether the dialog opens again at the size it was left at, while the program runs.</summary>
 		protected virtual bool SaveDialogSettings => true;
 
-		/// <summary>The window over which a new dialog opens: the last modal dialog shown, or the main window.</summary>
-		public static Window TopWindow => modalDialogs.LastOrDefault (w => w.Visible) ?? PresentationDomain.MainForm?.Window;
+		/// <summary>The window over which a new dialog opens: the last modal dialog shown, else the main window when shown.</summary>
+		public static Window TopWindow => modalDialogs.Prepend (PresentationDomain.MainForm?.Window).LastOrDefault (w => w != null && w.Visible);
 
 		protected void Initialize ()
 		{
