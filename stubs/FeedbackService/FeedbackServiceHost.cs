@@ -18,7 +18,8 @@ public static class FeedbackServiceHost
     /// Builds the service from the command line: <c>--Port</c> (default 3001; 0 picks a free one) and
     /// <c>--Store</c>, the folder the reports go to (default <c>feedback-reports</c>). A POST to any path
     /// with SOAPAction InsertBugDetails stores the <c>bug</c> element and answers an empty result, which the
-    /// client reads as success; any other body gets a SOAP fault.
+    /// client reads as success; a report without a description is refused with a non-empty result, and any
+    /// other body gets a SOAP fault.
     /// </summary>
     public static WebApplication Create(string[] args)
     {
@@ -42,6 +43,8 @@ public static class FeedbackServiceHost
                     new XElement("faultcode", "soap:Client"),
                     new XElement("faultstring", "Expected an InsertBugDetails request with a bug.")), 500);
             }
+            if (string.IsNullOrWhiteSpace((string?)bug.Element(Service + "Description")))
+                return Envelope(new XElement(Service + "InsertBugDetailsResponse", new XElement(Service + "InsertBugDetailsResult", "A description is required.")), 200);
             var file = Path.Combine(store, $"bug-{DateTime.UtcNow:yyyyMMddHHmmssfff}-{Guid.NewGuid():N}.xml");
             await File.WriteAllTextAsync(file, bug.ToString(), context.RequestAborted);
             return Envelope(new XElement(Service + "InsertBugDetailsResponse", new XElement(Service + "InsertBugDetailsResult", "")), 200);

@@ -38,8 +38,8 @@ namespace ValtaTro.Tests.Presentation
 			Directory.Delete (folder, true);
 		}
 
-		[Fact]
-		public async Task SendPostsTheReportToTheServiceAndClearsTheLog ()
+		/// <summary>Sends the description through the dialog to the stand-in; the files it stored.</summary>
+		private async Task<string []> SendAsync (string description)
 		{
 			string store = Path.Combine (folder, "reports");
 			await using WebApplication service = FeedbackServiceHost.Create (["--Port", "0", "--Store", store, "--Logging:LogLevel:Default", "Warning"]);
@@ -49,17 +49,29 @@ namespace ValtaTro.Tests.Presentation
 			File.WriteAllText (ErrorHandling.ErrLogFileName, "<error>The drawer port is closed.</error>");
 
 			SendingFeedbackDialog dialog = Gui.Get (() => new SendingFeedbackDialog ());
-			Gui.Run (() => dialog.Describe ("The drawer does not open."));
+			Gui.Run (() => dialog.Describe (description));
 			Gui.Start (dialog.Send);
-			// The thank-you message.
+			// The thank-you or the error message.
 			Gui.WaitFor (() => DialogBase.TopWindow != null);
 			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Ok));
+			Gui.Run (dialog.Dispose);
+			return Directory.GetFiles (store);
+		}
 
-			string report = File.ReadAllText (Directory.GetFiles (store).Single ());
+		[Fact]
+		public async Task SendPostsTheReportToTheServiceAndClearsTheLog ()
+		{
+			string report = File.ReadAllText ((await SendAsync ("The drawer does not open.")).Single ());
 			Assert.Contains ("<Description>The drawer does not open.</Description>", report);
 			Assert.Contains (Convert.ToBase64String (Encoding.UTF8.GetBytes ("<error>The drawer port is closed.</error>")), report);
 			Assert.False (File.Exists (ErrorHandling.ErrLogFileName));
-			Gui.Run (dialog.Dispose);
+		}
+
+		[Fact]
+		public async Task AReportWithoutDescriptionIsRefusedAndTheLogKept ()
+		{
+			Assert.Empty (await SendAsync (" "));
+			Assert.True (File.Exists (ErrorHandling.ErrLogFileName));
 		}
 	}
 }
