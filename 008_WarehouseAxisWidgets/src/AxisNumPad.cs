@@ -102,8 +102,7 @@ namespace Warehouse.AxisWidgets
 		public Entry Entry => valueWidget as Entry;
 
 		/// <summary>
-		/// InitializeForm runs before allowStrings and allowOkButton are assigned, so it always
-		/// sees allowOkButton false and builds the dot button rather than OK.
+		/// With allowOkButton the last row holds an OK button (see OkButton) instead of the dot.
 		/// </summary>
 		public AxisNumPad(double? value, Widget valueWidget, bool allowOkButton, bool allowStrings = false, bool textVisible = true) : base(Orientation.Vertical, 2)
 		{
@@ -124,10 +123,10 @@ namespace Warehouse.AxisWidgets
 			}
 
 			SetSizeRequest(-1, (int)(BUTTONS_SIZE * PresentationDomain.ScreenRetinaScale));
-			InitializeForm();
 			this.allowStrings = allowStrings;
 			this.allowOkButton = allowOkButton;
 			this.textVisible = textVisible;
+			InitializeForm();
 
 			numberFormat = new NumberFormatInfo {
 				NumberDecimalSeparator = ".",

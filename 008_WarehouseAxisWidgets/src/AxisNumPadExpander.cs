@@ -263,9 +263,8 @@ namespace Warehouse.AxisWidgets
 
 		protected void HideNumbers(object sender, EventArgs e)
 		{
-			// The timer is started only when the pad is closing, so it is already stopped
-			// (HideOnIddle returns false once isHidden is true).
-			if (!isHidden) {
+			// The idle timer starts as the pad opens; it stops once the pad is hidden again.
+			if (isHidden) {
 				GLib.Timeout.Add(3000, HideOnIddle);
 			}
 			if (isHidden) {

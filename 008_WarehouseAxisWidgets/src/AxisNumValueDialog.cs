@@ -48,7 +48,7 @@ namespace Warehouse.AxisWidgets
 				((Gtk.Label)rbtnPercentDicount.Child).Markup = new PangoStyle () {
 					Bold = true,
 					Text = Translator.GetString ("Percent discount"),
-					Color = new Cairo.Color (1.0, 1.0, 1.0)
+					Color = BusinessDomain.AppConfiguration.UseClasicIntefaceTheme ? new Cairo.Color (0.0, 0.0, 0.0) : new Cairo.Color (1.0, 1.0, 1.0)
 				};
 				hbox.PackStart (rbtnPercentDicount, false, false, 0);
 

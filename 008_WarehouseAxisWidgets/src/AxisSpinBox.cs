@@ -2,6 +2,7 @@ using System;
 using Gtk;
 using Warehouse.Business;
 using Warehouse.Component;
+using Warehouse.Data;
 using Warehouse.Presentation;
 using Warehouse.Presentation.Dialogs;
 
@@ -100,7 +101,7 @@ namespace Warehouse.AxisWidgets
 				container.PackStart (btnUp, false, false, 0);
 				switch (position) {
 
-				case ValtaTroition.Any:
+				default:
 					container.PackStart (lblNumber, false, false, 0);
 					break;
 				case ValtaTroition.Right:
@@ -136,8 +137,7 @@ namespace Warehouse.AxisWidgets
 
 		/// <summary>
 		/// Out-of-range values are clamped, or wrapped when cyclic, through the Value setter. That
-		/// nested call redraws the label and raises ValueChanged, and this outer call raises it
-		/// again.
+		/// nested call redraws the label and raises ValueChanged.
 		/// </summary>
 		void OnValueChanged ()
 		{
@@ -145,10 +145,12 @@ namespace Warehouse.AxisWidgets
 				Value = cyclic ? minValue : maxValue;
 				if (MaxReached != null)
 					MaxReached (null, EventArgs.Empty);
+				return;
 			} else if (val < minValue) {
 				Value = cyclic ? maxValue : minValue;
 				if (MinReached != null)
 					MinReached (null, EventArgs.Empty);
+				return;
 			}
 
 			lblNumber.Text = Number.ToString (val, Precision);
@@ -180,9 +182,6 @@ namespace Warehouse.AxisWidgets
 			Value = axisNumValueDialog.Value;
 		}
 
-		/// <summary>
-		/// ValueChanged fires here as well as inside the setter, so one click can raise it twice.
-		/// </summary>
 		void on_btnUp_clicked (object sender, EventArgs e)
 		{
 			if (val + step > maxValue) {
@@ -194,8 +193,6 @@ namespace Warehouse.AxisWidgets
 				// 15.
 				Value += step - val % step;
 			}
-			if (ValueChanged != null)
-				ValueChanged (val, EventArgs.Empty);
 		}
 
 		void on_btnDown_clicked (object sender, EventArgs e)
@@ -209,9 +206,6 @@ namespace Warehouse.AxisWidgets
 				// 1 always subtracts exactly 1.
 				Value = Value - ((step != 1 && val % step != 0) ? val % step : step);
 			}
-
-			if (ValueChanged != null)
-				ValueChanged (val, EventArgs.Empty);
 		}
 	}
 }

@@ -94,10 +94,11 @@ namespace Gtk {
 		}
 
 		/// <summary>
-		/// The widget that has the focus in this window, or null.
+		/// The widget that has the focus in this window, or null; setting it moves the focus there.
 		/// </summary>
 		public Widget Focus {
 			get { return GetObject (gtk_window_get_focus (Handle)) as Widget; }
+			set { gtk_window_set_focus (Handle, value == null ? IntPtr.Zero : value.Handle); }
 		}
 
 		public bool IsActive {
@@ -143,6 +144,7 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_window_get_type ();
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_window_new ();
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_window_get_focus (IntPtr window);
+		[DllImport (Libs.Gtk)] static extern void gtk_window_set_focus (IntPtr window, IntPtr focus);
 		[DllImport (Libs.Gtk)] static extern bool gtk_window_is_active (IntPtr window);
 		[DllImport (Libs.Gtk)] static extern void gtk_window_set_default_size (IntPtr window, int width, int height);
 		[DllImport (Libs.Gtk)] static extern void gtk_window_present (IntPtr window);

@@ -1,3 +1,5 @@
+using Warehouse.Data;
+
 namespace Warehouse.Business.Entities
 {
 	/// <summary>Percentages as the user types them, with or without a trailing '%'.</summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 
-namespace Warehouse.Business.Entities
+namespace Warehouse.Data
 {
 	/// <summary>
 	/// Plain numbers as the user types and reads them: in the current culture, and typed as an
