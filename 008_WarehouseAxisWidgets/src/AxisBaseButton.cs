@@ -23,7 +23,7 @@ namespace Warehouse.AxisWidgets
 		Gdk.Color? ink;
 
 		AxisButtonKind kind;
-		bool selected, enabled = true, drawBackground, opaqueBackground = true;
+		bool selected, enabled = true, drawBackground, opaqueBackground;
 		string caption, trailing, glyph, footer;
 		bool footerDanger;
 

@@ -241,11 +241,12 @@ namespace Warehouse.AxisWidgets
 		}
 		/// <summary>
 		/// Runs every 3 s while the keypad is open. The first idle tick only arms isIddle, and the
-		/// next tick hides the pad, so with no input it closes after about 6 s.
+		/// next tick hides the pad, so with no input it closes after about 6 s. A pad whose toggle
+		/// button was taken away (as the number dialog does) stays open.
 		/// </summary>
 		private bool HideOnIddle()
 		{
-			if (isHidden) {
+			if (isHidden || hideNumbers.Parent == null) {
 				return false;
 			}
 

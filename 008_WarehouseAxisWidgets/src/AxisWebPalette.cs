@@ -27,7 +27,7 @@ namespace Warehouse.AxisWidgets
 			IsDark = false,
 			AppBg = C (Background), Card = C (White), RailBorder = C (GrayBorder), Field = C ("#FAF8F4"), Key = C (GrayLight),
 			Ink = C (Black), InkMuted = C (Gray), Danger = C (Red),
-			Pay = C (Success), Send = C ("#2A72D4"), Refund = C ("#D27A22"), Accent = C ("#B8166F"), AccentHover = C ("#CC2E84"),
+			Pay = C (Success), Send = C ("#2A72D4"), Refund = C ("#D27A22"), Accent = C ("#F07DB8"), AccentHover = C ("#F497C6"),
 			Chrome = C ("#E9E3D9"), ChromeButton = C ("#DCD4C7"), SearchBg = C (White), SearchInk = C (Black),
 			Ticket = C ("#EFE8DC"), TicketBand = C ("#E4DACA"), TicketKey = C ("#D8CCB9"), TicketField = C ("#FBF8F2"),
 			TicketInk = C ("#2B2620"), TicketVat = C ("#A0661A"),
