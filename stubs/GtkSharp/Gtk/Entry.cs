@@ -109,6 +109,17 @@ namespace Gtk {
 			gtk_editable_select_region (Handle, start_pos, end_pos);
 		}
 
+		/// <summary>
+		/// Emits activate, as Enter in the entry does (GTK 4's widget activation does not reach an entry).
+		/// </summary>
+		public new bool Activate ()
+		{
+			GLib.Value[] instance = { new GLib.Value (GLib.GType.LookupGType (GetType ()).Val, this) };
+			g_signal_emitv (instance, g_signal_lookup ("activate", gtk_entry_get_type ()), 0, IntPtr.Zero);
+			instance [0].Unset ();
+			return true;
+		}
+
 		public event EventHandler Changed {
 			add { AddSignalHandler ("changed", value); }
 			remove { RemoveSignalHandler ("changed", value); }
@@ -139,5 +150,7 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_entry_get_icon_paintable (IntPtr entry, EntryIconPosition icon_pos);
 		[DllImport (Libs.Gtk)] static extern void gtk_entry_set_icon_from_paintable (IntPtr entry, EntryIconPosition icon_pos, IntPtr paintable);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_widget_get_focus_child (IntPtr widget);
+		[DllImport (Libs.GObject)] static extern uint g_signal_lookup ([MarshalAs (UnmanagedType.LPUTF8Str)] string name, IntPtr itype);
+		[DllImport (Libs.GObject)] static extern void g_signal_emitv (GLib.Value[] instance_and_params, uint signal_id, uint detail, IntPtr return_value);
 	}
 }
