@@ -110,6 +110,11 @@ namespace Warehouse.AxisWidgets
 
 		protected virtual bool IsToggled => false;
 
+		/// <summary>The size of the drop-down arrow at the button's end; 0 draws none.</summary>
+		protected virtual double ArrowSize => 0;
+
+		protected const double ArrowPadding = 6;
+
 		AxisTheme.ButtonState State {
 			get {
 				StateFlags flags = StateFlags;
@@ -146,7 +151,7 @@ namespace Warehouse.AxisWidgets
 		{
 			AxisTheme theme = AxisTheme.DefaultTheme;
 			var body = new Cairo.Rectangle (0, 0, Width, Height);
-			theme.DrawButton (cr, body, State, RoundSize, 1, 0, 0, false, this);
+			theme.DrawButton (cr, body, State, RoundSize, 1, ArrowSize, ArrowPadding, ArrowSize > 0, this);
 			theme.DrawCardOverlay (cr, body, this);
 
 			// The label takes the ink the theme gives for the fill; markup with its own colour

@@ -10,6 +10,9 @@ namespace Warehouse.AxisWidgets
 	public class AxisButton : AxisBaseButton
 	{
 		EventHandler longClicked, rightClicked, middleClicked;
+		Menu dropDownMenu;
+		GestureClick pressWatch;
+		double pressX = -1;
 
 		public AxisButton (IntPtr raw) : base (raw)
 		{
@@ -30,10 +33,35 @@ namespace Warehouse.AxisWidgets
 		public AxisButton (Widget image, string label) : base (image, label)
 		{
 			base.Clicked += (o, e) => {
-				if (Enabled)
+				double x = pressX;
+				pressX = -1;
+				if (dropDownMenu != null && (Enabled ? x >= Width - ArrowSize - 2 * ArrowPadding : ShowPopupOnDisable))
+					dropDownMenu.PopupAtWidget (this);
+				else if (Enabled)
 					Clicked?.Invoke (this, EventArgs.Empty);
 			};
 		}
+
+		/// <summary>
+		/// A menu that a click on the arrow at the button's end pops up (the rest of the button
+		/// still clicks), or a click anywhere on the disabled button with <see cref="ShowPopupOnDisable"/>.
+		/// </summary>
+		public Menu DropDownMenu {
+			get { return dropDownMenu; }
+			set {
+				dropDownMenu = value;
+				if (pressWatch == null) {
+					pressWatch = new GestureClick { Button = 1, PropagationPhase = PropagationPhase.Capture };
+					pressWatch.Pressed += OnPressed;
+					AddController (pressWatch);
+				}
+				QueueDraw ();
+			}
+		}
+
+		public bool ShowPopupOnDisable { get; set; }
+
+		protected override double ArrowSize => dropDownMenu == null ? 0 : 12;
 
 		/// <summary>A click (or <see cref="Button.Click"/>) on the enabled button.</summary>
 		public new event EventHandler Clicked;
@@ -84,6 +112,12 @@ namespace Warehouse.AxisWidgets
 			press.Claim ();
 			if (press.Widget is AxisButton button && button.Enabled)
 				button.longClicked?.Invoke (button, EventArgs.Empty);
+		}
+
+		static void OnPressed (object o, PressedArgs args)
+		{
+			if (((GestureClick) o).Widget is AxisButton button)
+				button.pressX = args.X;
 		}
 
 		static void OnReleased (object o, ReleasedArgs args)

@@ -12,6 +12,8 @@ namespace Warehouse.AxisWidgets
 	{
 		const double Radius = 12;
 
+		Label caption;
+
 		public AxisGroup (IntPtr raw) : base (raw)
 		{
 		}
@@ -23,15 +25,34 @@ namespace Warehouse.AxisWidgets
 		/// <summary>Whatever the caller keeps with the group.</summary>
 		public object CustomData { get; set; }
 
-		/// <summary>The first child; setting it replaces that child.</summary>
+		/// <summary>The first child under the caption; setting it replaces that child.</summary>
 		public Widget Child {
-			get { return FirstChild; }
+			get { return FirstChild == caption ? caption?.NextSibling : FirstChild; }
 			set {
-				if (FirstChild != null)
-					Remove (FirstChild);
+				if (Child != null)
+					Remove (Child);
 				if (value != null)
 					Add (value);
 			}
+		}
+
+		/// <summary>The caption over the child; shown once set.</summary>
+		public string Label {
+			get { return caption?.Text ?? string.Empty; }
+			set { Caption ().Text = value; }
+		}
+
+		public string Markup {
+			set { Caption ().Markup = value; }
+		}
+
+		Label Caption ()
+		{
+			if (caption == null) {
+				caption = new Label { Xalign = 0, MarginStart = 8, MarginTop = 4 };
+				Prepend (caption);
+			}
+			return caption;
 		}
 
 		/// <summary>The child fills the group.</summary>
