@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Gtk;
+using ValtaTro.Tests.Presentation;
 using Warehouse.AxisWidgets;
 using Warehouse.Business;
 using Xunit;
@@ -10,17 +11,10 @@ using Xunit;
 namespace ValtaTro.Tests.AxisWidgets
 {
 	/// <summary>
-	/// GTK is driven from one thread at a time and the widgets read the shared configuration, so these
-	/// tests run alone, after the parallel ones.
+	/// The touch widgets under a real GTK (Xvfb), on the tests' user interface thread, driven through
+	/// their own buttons and entries.
 	/// </summary>
-	[CollectionDefinition ("Gtk", DisableParallelization = true)]
-	public class GtkCollection
-	{
-	}
-
-	/// <summary>The touch widgets under a real GTK (Xvfb), driven through their own buttons and entries.</summary>
-	[Collection ("Gtk")]
-	public class AxisWidgetsTests
+	public class AxisWidgetsTests : IDisposable
 	{
 		private class MemoryConfiguration : ConfigurationHolder
 		{
@@ -31,20 +25,16 @@ namespace ValtaTro.Tests.AxisWidgets
 			}
 		}
 
+		private readonly ConfigurationHolder configuration = BusinessDomain.AppConfiguration;
+
 		public AxisWidgetsTests ()
 		{
-			Gtk.Application.Init ();
 			BusinessDomain.AppConfiguration = new MemoryConfiguration ();
 		}
 
-		private static IEnumerable<T> Descendants<T> (Widget widget) where T : Widget
+		public void Dispose ()
 		{
-			for (Widget child = widget.FirstChild; child != null; child = child.NextSibling) {
-				if (child is T match)
-					yield return match;
-				foreach (T inner in Descendants<T> (child))
-					yield return inner;
-			}
+			BusinessDomain.AppConfiguration = configuration;
 		}
 
 		/// <summary>Clicks the keypad's keys; the dot key shows the culture's decimal separator.</summary>
@@ -52,7 +42,7 @@ namespace ValtaTro.Tests.AxisWidgets
 		{
 			foreach (char key in keys) {
 				string label = key == '.' ? CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator : key.ToString ();
-				Descendants<AxisButton> (keypad).First (b => b.Label == label).Click ();
+				Gui.Descendants (keypad).OfType<AxisButton> ().First (b => b.Label == label).Click ();
 			}
 		}
 
@@ -83,119 +73,131 @@ namespace ValtaTro.Tests.AxisWidgets
 		[Fact]
 		public void NumberDialogClampsATypedPercentAndKeepsItsModesExclusive ()
 		{
-			AxisNumValueDialog dialog = new AxisNumValueDialog (0, true) { PercentDiscount = true };
-			Entry entry = Descendants<Entry> (dialog.Window).Single ();
+			Gui.Run (() => {
+				AxisNumValueDialog dialog = new AxisNumValueDialog (0, true) { PercentDiscount = true };
+				Entry entry = Gui.Descendants (dialog.Window).OfType<Entry> ().Single ();
 
-			AxisDialogResult result = RunWith (() => dialog.Run (), () => {
-				Press (dialog.Window, "150");
-				dialog.Window.OptionsButton.Click ();
-			}, () => dialog.Window.KillWindow (false));
+				AxisDialogResult result = RunWith (() => dialog.Run (), () => {
+					Press (dialog.Window, "150");
+					dialog.Window.OptionsButton.Click ();
+				}, () => dialog.Window.KillWindow (false));
 
-			Assert.Equal (AxisDialogResult.OK, result);
-			Assert.Equal ("150", entry.Text);
-			Assert.Equal (100, dialog.Value);
-			entry.Text = "-5";
-			Assert.Equal (0, dialog.Value);
+				Assert.Equal (AxisDialogResult.OK, result);
+				Assert.Equal ("150", entry.Text);
+				Assert.Equal (100, dialog.Value);
+				entry.Text = "-5";
+				Assert.Equal (0, dialog.Value);
 
-			entry.Text = "2*3.333";
-			dialog.ValueDiscount = true;
-			Assert.False (dialog.PercentDiscount);
-			Assert.Equal (6.67, dialog.Value);
-			dialog.ValueDiscountByTotal = true;
-			Assert.False (dialog.ValueDiscount);
-			Assert.Equal (6.67, dialog.Value);
-			entry.Text = "12,5 x";
-			Assert.Equal (0, dialog.Value);
+				entry.Text = "2*3.333";
+				dialog.ValueDiscount = true;
+				Assert.False (dialog.PercentDiscount);
+				Assert.Equal (6.67, dialog.Value);
+				dialog.ValueDiscountByTotal = true;
+				Assert.False (dialog.ValueDiscount);
+				Assert.Equal (6.67, dialog.Value);
+				entry.Text = "12,5 x";
+				Assert.Equal (0, dialog.Value);
+			});
 		}
 
 		[Fact]
 		public void NumberDialogWithoutModesReadsAPlainNumberAndCancels ()
 		{
-			AxisNumValueDialog dialog = new AxisNumValueDialog (2.5);
+			Gui.Run (() => {
+				AxisNumValueDialog dialog = new AxisNumValueDialog (2.5);
 
-			AxisDialogResult result = RunWith (() => dialog.Run (), () => {
-				Press (dialog.Window, "7.25");
-				dialog.Window.HideButton.Click ();
-			}, () => dialog.Window.KillWindow (false));
+				AxisDialogResult result = RunWith (() => dialog.Run (), () => {
+					Press (dialog.Window, "7.25");
+					dialog.Window.HideButton.Click ();
+				}, () => dialog.Window.KillWindow (false));
 
-			Assert.Equal (AxisDialogResult.Cancel, result);
-			Assert.Equal (7.25, dialog.Value);
-			Assert.Empty (Descendants<CheckButton> (dialog.Window));
+				Assert.Equal (AxisDialogResult.Cancel, result);
+				Assert.Equal (7.25, dialog.Value);
+				Assert.Empty (Gui.Descendants (dialog.Window).OfType<CheckButton> ());
+			});
 		}
 
 		[Fact]
 		public void SpinBoxSnapsToItsStepWrapsWhenCyclicAndClampsOtherwise ()
 		{
-			AxisSpinBox spin = new AxisSpinBox (7, 0, 20, 5);
-			int changes = 0;
-			spin.ValueChanged += (o, e) => changes++;
-			AxisButton[] buttons = Descendants<AxisButton> (spin.Container).ToArray ();
-			AxisButton up = buttons [0], down = buttons [1];
+			Gui.Run (() => {
+				AxisSpinBox spin = new AxisSpinBox (7, 0, 20, 5);
+				int changes = 0;
+				spin.ValueChanged += (o, e) => changes++;
+				AxisButton[] buttons = Gui.Descendants (spin.Container).OfType<AxisButton> ().ToArray ();
+				AxisButton up = buttons [0], down = buttons [1];
 
-			up.Click ();
-			Assert.Equal (10, spin.Value);
-			Assert.Equal (1, changes);
-			up.Click ();
-			down.Click ();
-			down.Click ();
-			Assert.Equal (5, spin.Value);
-			Assert.Equal (4, changes);
+				up.Click ();
+				Assert.Equal (10, spin.Value);
+				Assert.Equal (1, changes);
+				up.Click ();
+				down.Click ();
+				down.Click ();
+				Assert.Equal (5, spin.Value);
+				Assert.Equal (4, changes);
 
-			AxisSpinBox minutes = new AxisSpinBox (55, 0, 59, 5, 0, true, true);
-			AxisButton[] minuteButtons = Descendants<AxisButton> (minutes.Container).ToArray ();
-			minuteButtons [0].Click ();
-			Assert.Equal (0, minutes.Value);
-			Assert.Contains (Descendants<Label> (minutes.Container), l => l.Text == "00");
-			minuteButtons [1].Click ();
-			Assert.Equal (59, minutes.Value);
+				AxisSpinBox minutes = new AxisSpinBox (55, 0, 59, 5, 0, true, true);
+				AxisButton[] minuteButtons = Gui.Descendants (minutes.Container).OfType<AxisButton> ().ToArray ();
+				minuteButtons [0].Click ();
+				Assert.Equal (0, minutes.Value);
+				Assert.Contains (Gui.Descendants (minutes.Container).OfType<Label> (), l => l.Text == "00");
+				minuteButtons [1].Click ();
+				Assert.Equal (59, minutes.Value);
 
-			bool maxReached = false;
-			spin.MaxReached += (o, e) => maxReached = true;
-			changes = 0;
-			spin.Value = 25;
-			Assert.Equal (20, spin.Value);
-			Assert.True (maxReached);
-			Assert.Equal (1, changes);
-			up.Click ();
-			Assert.Equal (20, spin.Value);
+				bool maxReached = false;
+				spin.MaxReached += (o, e) => maxReached = true;
+				changes = 0;
+				spin.Value = 25;
+				Assert.Equal (20, spin.Value);
+				Assert.True (maxReached);
+				Assert.Equal (1, changes);
+				up.Click ();
+				Assert.Equal (20, spin.Value);
+			});
 		}
 
 		[Fact]
 		public void SpinBoxShowsItsNumberAboveOrBelowItsButtons ()
 		{
-			AxisSpinBox spin = new AxisSpinBox (3, 0, 9, 1, 0, false, false, AxisOrientation.Vertical, ValtaTroition.Top);
+			Gui.Run (() => {
+				AxisSpinBox spin = new AxisSpinBox (3, 0, 9, 1, 0, false, false, AxisOrientation.Vertical, ValtaTroition.Top);
 
-			Assert.Contains (Descendants<Label> (spin.Container), l => l.Parent == spin.Container && l.Text == "3");
+				Assert.Contains (Gui.Descendants (spin.Container).OfType<Label> (), l => l.Parent == spin.Container && l.Text == "3");
+			});
 		}
 
 		[Fact]
 		public void NumPadKeepsDigitsWithinItsMaximumQuantity ()
 		{
-			Label display = new Label ();
-			AxisNumPad pad = new AxisNumPad (null, display, true) { MaxQuantity = 50 };
+			Gui.Run (() => {
+				Label display = new Label ();
+				AxisNumPad pad = new AxisNumPad (null, display, true) { MaxQuantity = 50 };
 
-			Press (pad, "4999");
+				Press (pad, "4999");
 
-			Assert.Equal (49, pad.GetNumber ());
-			Assert.Contains (pad.OkButton, Descendants<AxisButton> (pad));
-			Assert.Equal ("2.346", new AxisNumPad (2.34567, new Label (), false).GetString ());
+				Assert.Equal (49, pad.GetNumber ());
+				Assert.Contains (pad.OkButton, Gui.Descendants (pad).OfType<AxisButton> ());
+				Assert.Equal ("2.346", new AxisNumPad (2.34567, new Label (), false).GetString ());
+			});
 		}
 
 		[Fact]
 		public void MessageEntryAcceptsWithEnterAndMasksAPassword ()
 		{
-			AxisMessageEntry message = new AxisMessageEntry ("Password", null, "Type it", null, true);
-			Entry entry = Descendants<Entry> (message.DialogControl).Single ();
+			Gui.Run (() => {
+				AxisMessageEntry message = new AxisMessageEntry ("Password", null, "Type it", null, true);
+				Entry entry = Gui.Descendants (message.DialogControl).OfType<Entry> ().Single ();
 
-			ResponseType result = RunWith (() => message.Run (), () => {
-				entry.Text = "s3cret";
-				entry.Activate ();
-			}, () => message.DialogControl.Respond (ResponseType.DeleteEvent));
+				ResponseType result = RunWith (() => message.Run (), () => {
+					entry.Text = "s3cret";
+					entry.Activate ();
+				}, () => message.DialogControl.Respond (ResponseType.DeleteEvent));
 
-			Assert.Equal (ResponseType.Ok, result);
-			Assert.Equal ("s3cret", message.Text);
-			Assert.False (entry.Visibility);
-			Assert.True (Descendants<Entry> (new AxisMessageEntry ("Name", null, "Type it", null).DialogControl).Single ().Visibility);
+				Assert.Equal (ResponseType.Ok, result);
+				Assert.Equal ("s3cret", message.Text);
+				Assert.False (entry.Visibility);
+				Assert.True (Gui.Descendants (new AxisMessageEntry ("Name", null, "Type it", null).DialogControl).OfType<Entry> ().Single ().Visibility);
+			});
 		}
 	}
 }
