@@ -241,11 +241,12 @@ namespace Warehouse.AxisWidgets
 		}
 		/// <summary>
 		/// Runs every 3 s while the keypad is open. The first idle tick only arms isIddle, and the
-		/// next tick hides the pad, so with no input it closes after about 6 s.
+		/// next tick hides the pad, so with no input it closes after about 6 s. A pad whose toggle
+		/// button was taken away (as the number dialog does) stays open.
 		/// </summary>
 		private bool HideOnIddle()
 		{
-			if (isHidden) {
+			if (isHidden || hideNumbers.Parent == null) {
 				return false;
 			}
 
@@ -263,9 +264,8 @@ namespace Warehouse.AxisWidgets
 
 		protected void HideNumbers(object sender, EventArgs e)
 		{
-			// The timer is started only when the pad is closing, so it is already stopped
-			// (HideOnIddle returns false once isHidden is true).
-			if (!isHidden) {
+			// The idle timer starts as the pad opens; it stops once the pad is hidden again.
+			if (isHidden) {
 				GLib.Timeout.Add(3000, HideOnIddle);
 			}
 			if (isHidden) {
