@@ -4,6 +4,7 @@ using System.Reflection;
 using ValtaTro.Addins;
 using Warehouse.Business.Devices;
 using Warehouse.Business.Entities;
+using Warehouse.Business.Licensing;
 using Warehouse.Data;
 
 namespace Warehouse.Business
@@ -30,6 +31,7 @@ namespace Warehouse.Business
 	{
 		public const string DBCustomizerPath = "/Warehouse/Business/DBCustomizer";
 		public const string DefaultAdminName = "admin";
+		public const string LicenseConsumerPath = "/Warehouse/Business/LicenseConsumer";
 
 		public static event EventHandler<DatabaseConnectedArgs> DatabaseConnected;
 		public static event EventHandler Deinitialized;
@@ -47,6 +49,8 @@ namespace Warehouse.Business
 		public static RestrictionTree RestrictionTree { get; } = new RestrictionTree ();
 
 		public static DeviceManagerBase DeviceManager { get; set; }
+
+		public static ILicenseConsumer [] AllLicenseConsumers => AddinManager.GetExtensionObjects<ILicenseConsumer> (LicenseConsumerPath);
 
 		public static DateTime Now => DateTime.Now;
 

@@ -86,6 +86,12 @@ namespace Warehouse.Presentation
 			Gtk.Application.Quit ();
 		}
 
+		/// <summary>Closes the dialogs open over the main window.</summary>
+		public static void CloseAllDialogs ()
+		{
+			Dialogs.DialogBase.CloseAll ();
+		}
+
 		/// <summary>The program starts again once it has closed.</summary>
 		public static void QueueRestart ()
 		{

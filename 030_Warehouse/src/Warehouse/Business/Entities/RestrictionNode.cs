@@ -9,7 +9,8 @@ namespace Warehouse.Business.Entities
 	{
 		Default,
 		Allowed,
-		Restricted
+		Restricted,
+		UserLevelRestricted = Restricted
 	}
 
 	/// <summary>

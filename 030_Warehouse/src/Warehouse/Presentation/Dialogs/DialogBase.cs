@@ -88,6 +88,13 @@ namespace Warehouse.Presentation.Dialogs
 			modalDialogs.Remove (dialog);
 		}
 
+		/// <summary>Closes the modal dialogs, the one on top first.</summary>
+		internal static void CloseAll ()
+		{
+			foreach (Window dialog in Enumerable.Reverse (modalDialogs.ToArray ()))
+				dialog.Close ();
+		}
+
 		public virtual void Dispose ()
 		{
 			DialogControl?.Destroy ();
