@@ -19,7 +19,7 @@ public sealed class LicenseManager
 
     public static string[] GetLicenseCode()
     {
-        var items = BuildCode(Localization.Labels.ac(), _li.ProductId != 0? _li.A():Localization.Labels.aD());
+        var items = BuildCode(Localization.Labels.ac(), LoadCurrentLicense().ProductId != 0? _li.A():Localization.Labels.aD());
 
         var timeRange = int.Parse(items[4][3].ToString());
         var timeRangeResult = Encode(items, timeRange);
@@ -78,7 +78,7 @@ public sealed class LicenseManager
         var license = LicenseStore.LoadLicense();
         _li = null;
         LoadCurrentLicense();
-        if (string.IsNullOrEmpty(license))
+        if (string.IsNullOrEmpty(license) || _li.Code == null)
         {
             return false;
         }
@@ -109,7 +109,7 @@ public sealed class LicenseManager
         if (_li != null)
             if (_li.TypeCode == LicenseType.Month || _li.TypeCode == LicenseType.Year)
             {
-                if (_li.B() <= 0)
+                if (_li.GetDaysRemaining() <= 0)
                 {
                     return false;
                 }
@@ -649,8 +649,7 @@ public sealed class LicenseManager
 
     private static string GetClientId()
     {
-        var license = LicenseStore.LoadLicense();
-        return string.IsNullOrEmpty(license) ? Localization.Labels.ad() : ParseCode(license)[3];
+        return LoadCurrentLicense().Code?[3] ?? Localization.Labels.ad();
     }
     
     public static Dictionary<LicenseType, string> GetLicenseTypeNames()

@@ -49,6 +49,7 @@ public sealed class LicenseStore
     public static void SaveLicense(string license)
     {
         License = license;
+        Directory.CreateDirectory(StoragePaths.LicenseFolder);
         File.WriteAllText(Path.Combine(StoragePaths.LicenseFolder, Localization.Labels.aC()),license);
     }
 }
