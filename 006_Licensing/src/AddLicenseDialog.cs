@@ -172,12 +172,12 @@ namespace Licensing
 		}
 
         /// <summary>
-        /// The machine code is shown as the first five values of ExtractInfo joined with '-'. An
+        /// The machine code is shown as the first five values of GetLicenseCode joined with '-'. An
         /// array shorter than five throws here.
         /// </summary>
         private void SetCopyCode(object sender, EventArgs e)
         {
-            string[] sernums = LicensingManager.ExtractInfo();
+            string[] sernums = LicenseManager.GetLicenseCode();
             entryCopyCode.Text = sernums[0] + "-" + sernums[1] + "-" + sernums[2] + "-" + sernums[3] + "-" + sernums[4];
         }
 
@@ -186,7 +186,7 @@ namespace Licensing
 			try
 			{
                 var keyInfo = new string[] { entryKey1.Text, entryKey2.Text, entryKey3.Text, entryKey4.Text, entryKey5.Text };
-                // All five parts must be non-empty before the key is sent to Register; no format
+                // All five parts must be non-empty before the key is sent to TryActivate; no format
                 // check is made here.
                 if ((string.IsNullOrEmpty(keyInfo[0])) || (string.IsNullOrEmpty(keyInfo[1])) || (string.IsNullOrEmpty(keyInfo[2])) || (string.IsNullOrEmpty(keyInfo[3])) || (string.IsNullOrEmpty(keyInfo[4])))
                 {
@@ -197,7 +197,7 @@ namespace Licensing
                     return;
                 }
 
-                if (!LicensingManager.Register(keyInfo))
+                if (!LicenseManager.TryActivate(keyInfo))
                 {
                     MessageError.ShowDialog(Translator.GetString("Invalid Key"), ErrorSeverity.Error, null, MessageButtons.Ok);
                     SetCopyCode(sender, e);
@@ -211,7 +211,7 @@ namespace Licensing
                 return;
             }
 
-            // Reached only when Register returned true.
+            // Reached only when TryActivate returned true.
             dlgAddLicense.Respond(ResponseType.Ok);
         }
 		

@@ -9,7 +9,6 @@ using Warehouse.Component;
 using Warehouse.Data;
 using Warehouse.Presentation;
 using Warehouse.Presentation.Dialogs;
-using ValtaTro.Core.License;
 
 namespace Licensing
 {
@@ -275,8 +274,8 @@ namespace Licensing
         /// </summary>
         private void Refresh()
         {
-            LicensingManager.Refresh();
-            var info = LicensingManager.GetLoadedLicense();
+            LicenseManager.ValidateCurrentLicense();
+            var info = LicenseManager.LoadCurrentLicense();
 
             string headline, detailText, statusColor;
             string[] details;
@@ -335,8 +334,8 @@ namespace Licensing
             lblHeadline.Markup = "<span size='x-large' weight='heavy'>" + GLib.Markup.EscapeText(headline) + "</span>";
             lblStatus.Markup = Markup(statusColor, detailText);
 
-            details = LicensingManager.ExtractInfo();
-            // Joins every value from ExtractInfo, while AddLicenseDialog uses only the first five.
+            details = LicenseManager.GetLicenseCode();
+            // Joins every value from GetLicenseCode, while AddLicenseDialog uses only the first five.
             lblMachineCode.SetText(String.Join("-", details));
             // The add button is highlighted only in demo mode.
             if (info.IsDemo)
