@@ -326,7 +326,7 @@ namespace BiometricDevices.Views {
 				case BiometricEventResult.Unauthorized:
 					return Translator.GetString(StringTable.CachedText116());
 				case BiometricEventResult.Rejected:
-					return Translator.GetString(StringTable.CachedText117());
+					return Translator.GetString(StringTable.CachedText335());
 				default:
 					return Translator.GetString(StringTable.CachedText118());
 			}
