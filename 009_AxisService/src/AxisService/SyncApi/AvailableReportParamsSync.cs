@@ -1,8 +1,6 @@
 using System;
-using Warehouse.Component.ViewModel;
 using Warehouse.Data;
 using Warehouse.Data.Model;
-using Warehouse.Data.Services;
 
 namespace AxisService.SyncApi
 {

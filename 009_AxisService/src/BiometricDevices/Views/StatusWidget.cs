@@ -4,7 +4,6 @@ using Gtk;
 using Warehouse.Business;
 using Warehouse.Presentation;
 using Warehouse.Presentation.OS;
-using Warehouse.Presentation.Widgets;
 using ValtaTro.Addins;
 
 namespace BiometricDevices.Views

@@ -6,5 +6,7 @@ namespace Warehouse.Business.Devices
 	/// </summary>
 	public abstract class DeviceManagerBase
 	{
+		/// <summary>Prints what the options name on the connected devices.</summary>
+		public abstract void FinalizeOperation (FinalizeOperationOptions options);
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Warehouse.Data;
 
 namespace Warehouse.Business.Entities
@@ -17,6 +18,33 @@ namespace Warehouse.Business.Entities
 
 		[DbColumn ("ExchangeRate")]
 		public double ExchangeRate { get; set; } = 1;
+
+		[DbColumn ("ExchangeRateOut")]
+		public double ExchangeRateOut { get; set; } = 1;
+
+		[DbColumn ("Symbol")]
+		public string Symbol { get; set; } = string.Empty;
+
+		[DbColumn ("SymbolFormat")]
+		public string SymbolFormat { get; set; } = string.Empty;
+
+		[DbColumn ("UnitName")]
+		public string UnitName { get; set; } = string.Empty;
+
+		[DbColumn ("MinorUnitName")]
+		public string MinorUnitName { get; set; } = string.Empty;
+
+		[DbColumn ("BankNotesAndCoins")]
+		public string BankNotesAndCoins { get; set; } = string.Empty;
+
+		[DbColumn ("MinorUnitDigits")]
+		public int MinorUnitDigits { get; set; } = 2;
+
+		[DbColumn ("Options")]
+		public CurrencyOptions Options { get; set; }
+
+		/// <summary>The program's own currency, the first one.</summary>
+		public static Currency Default => GetAll ().FirstOrDefault ();
 
 		public static List<Currency> GetAll ()
 		{

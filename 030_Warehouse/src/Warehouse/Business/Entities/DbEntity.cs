@@ -20,6 +20,13 @@ namespace Warehouse.Business.Entities
 		[DbColumn ("Deleted")]
 		public bool Deleted { get; set; }
 
+		/// <summary>The deleted mark as the number stored in the row.</summary>
+		public int DeletedDb
+		{
+			get => Deleted ? 1 : 0;
+			set => Deleted = value != 0;
+		}
+
 		protected abstract string TableName { get; }
 
 		/// <summary>The column holding the entity's name.</summary>
@@ -28,6 +35,12 @@ namespace Warehouse.Business.Entities
 		protected static string Table => table ??= new T ().TableName;
 
 		public static EntityCache<T> Cache { get; } = new EntityCache<T> ();
+
+		/// <summary>The name of the group of that id in the groups table of the entity.</summary>
+		protected static string GroupNameOf (string groupsTable, long groupId)
+		{
+			return BusinessDomain.DataAccessProvider.ExecuteScalar<string> ($"SELECT Name FROM {groupsTable} WHERE ID = @id", new DbParam ("id", groupId));
+		}
 
 		public static T GetById (long id)
 		{

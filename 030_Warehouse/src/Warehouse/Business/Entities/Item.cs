@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Warehouse.Data;
 
@@ -28,6 +29,76 @@ namespace Warehouse.Business.Entities
 
 		[DbColumn ("GroupID")]
 		public long GroupId { get; set; } = 1;
+
+		[DbColumn ("Name2")]
+		public string Name2 { get; set; } = string.Empty;
+
+		[DbColumn ("BarCode2")]
+		public string BarCode2 { get; set; } = string.Empty;
+
+		[DbColumn ("BarCode3")]
+		public string BarCode3 { get; set; } = string.Empty;
+
+		[DbColumn ("Catalog1")]
+		public string Catalog { get; set; } = string.Empty;
+
+		[DbColumn ("Catalog2")]
+		public string Catalog2 { get; set; } = string.Empty;
+
+		[DbColumn ("Catalog3")]
+		public string Catalog3 { get; set; } = string.Empty;
+
+		[DbColumn ("Description")]
+		public string Description { get; set; } = string.Empty;
+
+		public double RetailPrice => PriceOut;
+
+		public double Cost => PriceIn;
+
+		[DbColumn ("PriceOut2")]
+		public double WholesalePrice { get; set; }
+
+		[DbColumn ("PriceOut3")]
+		public double PriceGroup1 { get; set; }
+
+		[DbColumn ("PriceOut4")]
+		public double PriceGroup2 { get; set; }
+
+		[DbColumn ("PriceOut5")]
+		public double PriceGroup3 { get; set; }
+
+		[DbColumn ("PriceOut6")]
+		public double PriceGroup4 { get; set; }
+
+		[DbColumn ("PriceOut7")]
+		public double PriceGroup5 { get; set; }
+
+		[DbColumn ("PriceOut8")]
+		public double PriceGroup6 { get; set; }
+
+		[DbColumn ("PriceOut9")]
+		public double PriceGroup7 { get; set; }
+
+		[DbColumn ("PriceOut10")]
+		public double PriceGroup8 { get; set; }
+
+		public string GroupName => GroupNameOf ("goodsgroups", GroupId);
+
+		/// <summary>
+		/// The items of the group (all without one): only those in stock or only the favourites when asked,
+		/// without zero-priced ones unless included, and with the deleted ones when included.
+		/// </summary>
+		public static List<Item> GetAll (long? groupId = null, bool onlyAvailable = false, bool onlyFavorites = false,
+			bool includeZeroPriced = true, bool includeDeleted = false)
+		{
+			string where = (includeDeleted ? "1 = 1" : "Deleted = 0") +
+				(groupId == null ? string.Empty : " AND GroupID = @group") +
+				(onlyAvailable ? " AND ID IN (SELECT GoodID FROM store WHERE Qtty > 0)" : string.Empty) +
+				(onlyFavorites ? " AND IsVeryUsed = 1" : string.Empty) +
+				(includeZeroPriced ? string.Empty : " AND PriceOut1 <> 0");
+			return BusinessDomain.DataAccessProvider.ExecuteList<Item> ($"SELECT * FROM {Table} WHERE {where} ORDER BY ID",
+				new DbParam ("group", groupId ?? 0));
+		}
 
 		public static Item GetByBarCode (string barCode)
 		{

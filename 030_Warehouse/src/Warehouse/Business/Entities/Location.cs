@@ -17,10 +17,25 @@ namespace Warehouse.Business.Entities
 		[DbColumn ("GroupID")]
 		public long GroupId { get; set; } = 1;
 
-		/// <summary>The locations, all or those of the group.</summary>
-		public static List<Location> GetAll (long? groupId = null)
+		[DbColumn ("Name2")]
+		public string Name2 { get; set; } = string.Empty;
+
+		[DbColumn ("PriceGroup")]
+		public PriceGroup PriceGroup { get; set; }
+
+		[DbColumn ("Type")]
+		public LocationType Type { get; set; }
+
+		[DbColumn ("CurrencyID")]
+		public long CurrencyId { get; set; }
+
+		public string GroupName => GroupNameOf ("objectsgroups", GroupId);
+
+		/// <summary>The locations, all or those of the group; only the favourites when asked.</summary>
+		public static List<Location> GetAll (long? groupId = null, bool showOnlyFavorites = false)
 		{
-			return groupId == null ? Load ("1 = 1") : Load ("GroupID = @group", new DbParam ("group", groupId));
+			string favorites = showOnlyFavorites ? " AND IsVeryUsed = 1" : string.Empty;
+			return groupId == null ? Load ("1 = 1" + favorites) : Load ("GroupID = @group" + favorites, new DbParam ("group", groupId));
 		}
 	}
 }

@@ -35,6 +35,17 @@ namespace Warehouse.Business.Entities
 		[DbColumn ("GroupID")]
 		public long GroupId { get; set; } = 1;
 
+		[DbColumn ("City")]
+		public string City { get; set; } = string.Empty;
+
+		[DbColumn ("Note1")]
+		public string Note { get; set; } = string.Empty;
+
+		[DbColumn ("PriceGroup")]
+		public PriceGroup PriceGroup { get; set; }
+
+		public string GroupName => GroupNameOf ("partnersgroups", GroupId);
+
 		/// <summary>The partners, all or those of the group.</summary>
 		public static List<Partner> GetAll (long? groupId = null)
 		{

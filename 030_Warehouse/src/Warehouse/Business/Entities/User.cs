@@ -55,6 +55,36 @@ namespace Warehouse.Business.Entities
 		[DbColumn ("LockedPartnerID")]
 		public long LockedPartnerId { get; set; }
 
+		[DbColumn ("Name2")]
+		public string Name2 { get; set; } = string.Empty;
+
+		/// <summary>The stored (hashed) password, as it is kept in the row.</summary>
+		public string PasswordEncrypted
+		{
+			get => Password;
+			set => Password = value;
+		}
+
+		public string CardNo
+		{
+			get => CardNumber;
+			set => CardNumber = value;
+		}
+
+		[DbColumn ("LockedLocationID")]
+		public long LockedLocationId { get; set; }
+
+		[DbColumn ("LockedLocationGroupID")]
+		public long LockedLocationGroupId { get; set; }
+
+		[DbColumn ("DefaultPartnerID")]
+		public long DefaultPartnerId { get; set; }
+
+		[DbColumn ("DefaultCompanyID")]
+		public long DefaultCompanyId { get; set; }
+
+		public string GroupName => GroupNameOf ("usersgroups", GroupId);
+
 		public static List<User> GetAll ()
 		{
 			return Load ("1 = 1");

@@ -1,0 +1,14 @@
+namespace Warehouse.Business
+{
+	/// <summary>What the device layer prints when an operation is finished, and how.</summary>
+	public class FinalizeOperationOptions
+	{
+		public string Title { get; set; }
+
+		/// <summary>The text of the printout.</summary>
+		public string Text { get; set; }
+
+		/// <summary>Prints without asking the user anything.</summary>
+		public bool SilentMode { get; set; }
+	}
+}
