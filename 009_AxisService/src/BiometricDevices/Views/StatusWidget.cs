@@ -88,7 +88,7 @@ namespace BiometricDevices.Views
 			if (hboxStatus == null)
 				return;
 
-			if (!SettingsHolder.Get().GatewayEnabled)
+			if (!AxisService.SettingsHolder.Current().GatewayEnabled)
 			{
 				// Ο χρήστης απενεργοποίησε το gateway — κρύβει το status
 				// widget.

@@ -8,6 +8,11 @@ namespace Warehouse.Component
 			get { return Gdk.Display.Default?.GetMonitor (0)?.Geometry ?? new Gdk.Rectangle (); }
 		}
 
+		/// <summary>The first monitor's width in application pixels; 0 before GTK starts.</summary>
+		public static int Width {
+			get { return Gdk.Display.Default?.GetMonitor (0)?.Geometry.Width ?? 0; }
+		}
+
 		/// <summary>The first monitor's height in application pixels; 0 before GTK starts.</summary>
 		public static int Height {
 			get { return Gdk.Display.Default?.GetMonitor (0)?.Geometry.Height ?? 0; }

@@ -21,6 +21,9 @@ namespace Warehouse.Data
 		/// <summary>The beauty salon and spa mode (the "Saloon" switch).</summary>
 		public static bool SpaSaloonMode;
 
+		/// <summary>The assembly holding the program's images (set with the resources provider).</summary>
+		public static System.Reflection.Assembly ResourcesAssembly;
+
 		/// <summary>Days run from midnight to midnight instead of by work sessions.</summary>
 		public static bool Is24HoursMode;
 

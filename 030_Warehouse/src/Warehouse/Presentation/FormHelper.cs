@@ -16,6 +16,13 @@ namespace Warehouse.Presentation
 		public static void Init (ResourcesProviderBase provider)
 		{
 			resourcesProvider = provider;
+			Warehouse.Data.DataHelper.ResourcesAssembly = provider?.GetType ().Assembly;
+		}
+
+		/// <summary>The name of the embedded resource that holds the program's resource of that name.</summary>
+		public static string GetResourceName (string name)
+		{
+			return resourcesProvider?.GetResourceName (name);
 		}
 
 		/// <summary>

@@ -122,6 +122,14 @@ namespace Warehouse.Presentation
 			MainMenu.ReloadRestrictions ();
 		}
 
+		/// <summary>Sets the title again and, when asked, refreshes the status widgets.</summary>
+		public void RefreshTitleAndStatusBar (bool refreshStatusWidgets)
+		{
+			Window.Title = DataHelper.ProductName;
+			if (refreshStatusWidgets)
+				RefreshStatusWidgets ();
+		}
+
 		private void RefreshStatusWidgets ()
 		{
 			foreach (IStatusWidget widget in statusWidgets)
