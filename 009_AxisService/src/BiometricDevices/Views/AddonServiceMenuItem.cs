@@ -15,7 +15,7 @@ namespace BiometricDevices.Views
 		public void Run ()
 		{
 			SettingsHolder settings = SettingsHolder.Current ();
-			using Dialog dialog = new Dialog { Title = Translator.GetString ("Web service"), Modal = true, Resizable = false };
+			Dialog dialog = new Dialog { Title = Translator.GetString ("Web service"), Modal = true, Resizable = false };
 			Grid grid = new Grid { ColumnSpacing = 8, RowSpacing = 6, MarginTop = 12, MarginBottom = 12, MarginStart = 12, MarginEnd = 12 };
 			CheckButton chkEnabled = new CheckButton { Label = Translator.GetString ("Run the web server"), Active = settings.GatewayEnabled };
 			Entry txtAddress = new Entry { Text = settings.BindAddress ?? string.Empty, Hexpand = true };
@@ -40,7 +40,9 @@ namespace BiometricDevices.Views
 			dialog.AddButton (Translator.GetString ("Cancel"), ResponseType.Cancel);
 			dialog.AddButton (Translator.GetString ("OK"), ResponseType.Ok);
 
-			if (dialog.Run () != ResponseType.Ok)
+			ResponseType response = dialog.Run ();
+			dialog.Destroy ();
+			if (response != ResponseType.Ok)
 				return;
 			settings.GatewayEnabled = chkEnabled.Active;
 			settings.BindAddress = txtAddress.Text.Trim ();
