@@ -21,6 +21,12 @@ namespace Warehouse.Business
 			provider = translationProvider;
 		}
 
+		/// <summary>The caption of a report field's column.</summary>
+		public static string GetReportFieldColumnName (Data.DbField field)
+		{
+			return Reporting.ReportProvider.GetFieldCaption (field);
+		}
+
 		public static string GetString (string text, string context = null)
 		{
 			if (string.IsNullOrEmpty (text) || provider == null)

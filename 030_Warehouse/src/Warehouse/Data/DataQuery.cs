@@ -7,7 +7,9 @@ namespace Warehouse.Data
 		None,
 		Equal,
 		NotEqual,
-		GreaterThanOrEqual
+		GreaterThanOrEqual,
+		InRange,
+		Contains
 	}
 
 	/// <summary>
@@ -41,6 +43,10 @@ namespace Warehouse.Data
 	/// </summary>
 	public class DataQuery
 	{
+		public DataQuery () : this (new DataFilter [0])
+		{
+		}
+
 		public DataQuery (params DataFilter [] filters)
 		{
 			Filters = new List<DataFilter> (filters);

@@ -5,6 +5,10 @@ namespace Warehouse.Data
 	/// </summary>
 	public class DbField
 	{
+		public DbField ()
+		{
+		}
+
 		public DbField (DataField field)
 		{
 			StrongField = field;
@@ -15,10 +19,10 @@ namespace Warehouse.Data
 			Field = field;
 		}
 
-		public DataField? StrongField { get; }
+		public DataField? StrongField { get; set; }
 
 		/// <summary>The column named in text, when the field is not a <see cref="DataField"/>.</summary>
-		public string Field { get; }
+		public string Field { get; set; }
 
 		public static implicit operator DbField (DataField field)
 		{

@@ -17,6 +17,9 @@ namespace Warehouse.Data
 				fields [pair.Key] = pair.Value;
 		}
 
+		/// <summary>The fields that have a column or expression.</summary>
+		public IEnumerable<DataField> Keys => fields.Keys;
+
 		/// <summary>Adds or replaces the expression of a field.</summary>
 		public void Add (DataField field, string expression)
 		{

@@ -9,7 +9,7 @@ namespace Warehouse.Data.SQLite
 	/// The data provider on an SQLite database file. <see cref="CreateDatabase"/> makes the file with
 	/// the program's schema (the resource schema.sql).
 	/// </summary>
-	public class DataProvider : Warehouse.Data.DataProvider
+	public class DataProvider : Warehouse.Data.SQL.DataProvider
 	{
 		private static readonly Dictionary<DataField, string> fields = new Dictionary<DataField, string> {
 			{ DataField.LocationID, "objects.ID" }, { DataField.LocationCode, "objects.Code" }, { DataField.LocationName, "objects.Name" },
@@ -60,6 +60,14 @@ namespace Warehouse.Data.SQLite
 			}
 			return true;
 		}
+
+		public override string SqlHourOf (string expression) => $"CAST(strftime('%H', {expression}) AS INTEGER)";
+
+		public override string SqlWeekdayOf (string expression) => $"((CAST(strftime('%w', {expression}) AS INTEGER) + 6) % 7)";
+
+		public override string SqlYearMonthOf (string expression) => $"strftime('%Y-%m', {expression})";
+
+		public override string SqlYearOf (string expression) => $"CAST(strftime('%Y', {expression}) AS INTEGER)";
 
 		protected override IDbConnection OpenConnection ()
 		{

@@ -1,0 +1,11 @@
+namespace Warehouse.Business.Operations
+{
+	/// <summary>
+	/// The kind of a document, kept in operations.OperType.
+	/// </summary>
+	public enum OperationType
+	{
+		Purchases = 1,
+		Sales = 2
+	}
+}
