@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Warehouse.Data;
 
 namespace Warehouse.Business.Operations
 {

@@ -1,4 +1,4 @@
-namespace Warehouse.Business.Operations
+namespace Warehouse.Data
 {
 	/// <summary>
 	/// The kind of a document, kept in operations.OperType.

@@ -1,0 +1,257 @@
+// Stand-in for the binding's Gtk tree and list view (see GtkSharp.csproj): GtkTreeView with its columns, cell
+// renderer, selection and paths, and GtkListStore as its model (GTK 4.8 still has them).
+namespace Gtk {
+
+	using System;
+	using System.Runtime.InteropServices;
+
+	[StructLayout (LayoutKind.Sequential)]
+	public struct TreeIter {
+		public int Stamp;
+		public IntPtr UserData;
+		public IntPtr UserData2;
+		public IntPtr UserData3;
+	}
+
+	public interface ITreeModel {
+		object GetValue (TreeIter iter, int column);
+	}
+
+	/// <summary>
+	/// A row position: indices from the top level down.
+	/// </summary>
+	public class TreePath {
+
+		internal IntPtr Handle { get; }
+
+		public TreePath (int[] indices)
+		{
+			Handle = gtk_tree_path_new_from_indicesv (indices, (UIntPtr) indices.Length);
+		}
+
+		~TreePath ()
+		{
+			gtk_tree_path_free (Handle);
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_tree_path_new_from_indicesv (int[] indices, UIntPtr length);
+		[DllImport (Libs.Gtk)] static extern void gtk_tree_path_free (IntPtr path);
+	}
+
+	public class ListStore : GLib.Object, ITreeModel {
+
+		public ListStore (IntPtr raw) : base (raw) {}
+
+		/// <summary>
+		/// A list whose columns hold the given types: string, int, long, bool or double.
+		/// </summary>
+		public ListStore (params Type[] types)
+		{
+			IntPtr[] gtypes = Array.ConvertAll (types, t => (IntPtr) (t == typeof (string) ? 64 : t == typeof (int) ? 24
+				: t == typeof (long) ? 40 : t == typeof (bool) ? 20 : t == typeof (double) ? 60 : throw new ArgumentException (t.ToString ())));
+			Raw = gtk_list_store_newv (gtypes.Length, gtypes);
+		}
+
+		public void Clear ()
+		{
+			gtk_list_store_clear (Handle);
+		}
+
+		public TreeIter AppendValues (params object[] values)
+		{
+			gtk_list_store_append (Handle, out TreeIter iter);
+			for (int i = 0; i < values.Length; i++) {
+				GLib.Value v = new GLib.Value (gtk_tree_model_get_column_type (Handle, i), values [i]);
+				gtk_list_store_set_value (Handle, ref iter, i, ref v);
+				v.Unset ();
+			}
+			return iter;
+		}
+
+		public object GetValue (TreeIter iter, int column)
+		{
+			gtk_tree_model_get_value (Handle, ref iter, column, out GLib.Value v);
+			object val = v.Val;
+			v.Unset ();
+			return val;
+		}
+
+		public bool GetIterFirst (out TreeIter iter)
+		{
+			return gtk_tree_model_get_iter_first (Handle, out iter);
+		}
+
+		public bool IterNthChild (out TreeIter iter, int n)
+		{
+			return gtk_tree_model_iter_nth_child (Handle, out iter, IntPtr.Zero, n);
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_list_store_newv (int n_columns, IntPtr[] types);
+		[DllImport (Libs.Gtk)] static extern void gtk_list_store_clear (IntPtr store);
+		[DllImport (Libs.Gtk)] static extern void gtk_list_store_append (IntPtr store, out TreeIter iter);
+		[DllImport (Libs.Gtk)] static extern void gtk_list_store_set_value (IntPtr store, ref TreeIter iter, int column, ref GLib.Value value);
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_tree_model_get_column_type (IntPtr model, int index);
+		[DllImport (Libs.Gtk)] static extern void gtk_tree_model_get_value (IntPtr model, ref TreeIter iter, int column, out GLib.Value value);
+		[DllImport (Libs.Gtk)] static extern bool gtk_tree_model_get_iter_first (IntPtr model, out TreeIter iter);
+		[DllImport (Libs.Gtk)] static extern bool gtk_tree_model_iter_nth_child (IntPtr model, out TreeIter iter, IntPtr parent, int n);
+	}
+
+	public class CellRenderer : GLib.Object {
+
+		public CellRenderer (IntPtr raw) : base (raw) {}
+
+		protected CellRenderer () {}
+	}
+
+	public class CellRendererText : CellRenderer {
+
+		public CellRendererText (IntPtr raw) : base (raw) {}
+
+		public CellRendererText ()
+		{
+			Raw = gtk_cell_renderer_text_new ();
+		}
+
+		public Pango.EllipsizeMode Ellipsize {
+			get { return GetProperty<Pango.EllipsizeMode> ("ellipsize"); }
+			set { SetProperty ("ellipsize", value); }
+		}
+
+		public Pango.WrapMode WrapMode {
+			get { return GetProperty<Pango.WrapMode> ("wrap-mode"); }
+			set { SetProperty ("wrap-mode", value); }
+		}
+
+		public int WrapWidth {
+			get { return GetProperty<int> ("wrap-width"); }
+			set { SetProperty ("wrap-width", value); }
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_cell_renderer_text_new ();
+	}
+
+	public class TreeViewColumn : GLib.Object {
+
+		public TreeViewColumn (IntPtr raw) : base (raw) {}
+
+		public TreeViewColumn ()
+		{
+			Raw = gtk_tree_view_column_new ();
+		}
+
+		public string Title {
+			get { return GetProperty<string> ("title"); }
+			set { SetProperty ("title", value); }
+		}
+
+		public bool Expand {
+			get { return GetProperty<bool> ("expand"); }
+			set { SetProperty ("expand", value); }
+		}
+
+		public bool Resizable {
+			get { return GetProperty<bool> ("resizable"); }
+			set { SetProperty ("resizable", value); }
+		}
+
+		public void PackStart (CellRenderer cell, bool expand)
+		{
+			gtk_tree_view_column_pack_start (Handle, cell.Handle, expand);
+		}
+
+		/// <summary>
+		/// The cell's property shows the model's column.
+		/// </summary>
+		public void AddAttribute (CellRenderer cell, string attribute, int column)
+		{
+			gtk_tree_view_column_add_attribute (Handle, cell.Handle, attribute, column);
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_tree_view_column_new ();
+		[DllImport (Libs.Gtk)] static extern void gtk_tree_view_column_pack_start (IntPtr column, IntPtr cell, bool expand);
+		[DllImport (Libs.Gtk)] static extern void gtk_tree_view_column_add_attribute (IntPtr column, IntPtr cell, [MarshalAs (UnmanagedType.LPUTF8Str)] string attribute, int column_index);
+	}
+
+	public class TreeSelection : GLib.Object {
+
+		public TreeSelection (IntPtr raw) : base (raw) {}
+
+		public event EventHandler Changed {
+			add { AddSignalHandler ("changed", value); }
+			remove { RemoveSignalHandler ("changed", value); }
+		}
+
+		public bool GetSelected (out TreeIter iter)
+		{
+			return gtk_tree_selection_get_selected (Handle, IntPtr.Zero, out iter);
+		}
+
+		public bool GetSelected (out ITreeModel model, out TreeIter iter)
+		{
+			bool selected = gtk_tree_selection_get_selected (Handle, out IntPtr raw, out iter);
+			model = GLib.Object.GetObject (raw) as ITreeModel;
+			return selected;
+		}
+
+		public void SelectPath (TreePath path)
+		{
+			gtk_tree_selection_select_path (Handle, path.Handle);
+		}
+
+		public void SelectIter (TreeIter iter)
+		{
+			gtk_tree_selection_select_iter (Handle, ref iter);
+		}
+
+		[DllImport (Libs.Gtk)] static extern bool gtk_tree_selection_get_selected (IntPtr selection, IntPtr model, out TreeIter iter);
+		[DllImport (Libs.Gtk)] static extern bool gtk_tree_selection_get_selected (IntPtr selection, out IntPtr model, out TreeIter iter);
+		[DllImport (Libs.Gtk)] static extern void gtk_tree_selection_select_path (IntPtr selection, IntPtr path);
+		[DllImport (Libs.Gtk)] static extern void gtk_tree_selection_select_iter (IntPtr selection, ref TreeIter iter);
+	}
+
+	public class TreeView : Widget {
+
+		TreeSelection selection;
+
+		public TreeView (IntPtr raw) : base (raw) {}
+
+		public TreeView (ListStore model)
+		{
+			Raw = gtk_tree_view_new_with_model (model.Handle);
+		}
+
+		public bool HeadersVisible {
+			get { return GetProperty<bool> ("headers-visible"); }
+			set { SetProperty ("headers-visible", value); }
+		}
+
+		public TreeSelection Selection {
+			// The view owns the selection: the wrapper takes a reference of its own.
+			get { return selection ??= new TreeSelection (g_object_ref (gtk_tree_view_get_selection (Handle))); }
+		}
+
+		/// <summary>
+		/// A row is double-clicked or Enter is pressed on it.
+		/// </summary>
+		public event EventHandler RowActivated {
+			add { AddSignalHandler ("row-activated", value); }
+			remove { RemoveSignalHandler ("row-activated", value); }
+		}
+
+		public int AppendColumn (TreeViewColumn column)
+		{
+			return gtk_tree_view_append_column (Handle, column.Handle);
+		}
+
+		public void SetCursor (TreePath path, TreeViewColumn focus_column, bool start_editing)
+		{
+			gtk_tree_view_set_cursor (Handle, path.Handle, focus_column == null ? IntPtr.Zero : focus_column.Handle, start_editing);
+		}
+
+		[DllImport (Libs.GObject)] static extern IntPtr g_object_ref (IntPtr obj);
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_tree_view_new_with_model (IntPtr model);
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_tree_view_get_selection (IntPtr tree_view);
+		[DllImport (Libs.Gtk)] static extern int gtk_tree_view_append_column (IntPtr tree_view, IntPtr column);
+		[DllImport (Libs.Gtk)] static extern void gtk_tree_view_set_cursor (IntPtr tree_view, IntPtr path, IntPtr focus_column, bool start_editing);
+	}
+}
