@@ -17,7 +17,7 @@ namespace Warehouse.Presentation
 	/// <summary>
 	/// The program's user interface: it starts GTK, logs the user in and runs the main window.
 	/// </summary>
-	public static class PresentationDomain
+	public static partial class PresentationDomain
 	{
 		private static Thread guiThread;
 		private static bool restartQueued;

@@ -101,6 +101,11 @@ namespace Warehouse.Business.Entities
 			Children.Add (child);
 		}
 
+		public void RemoveNode (string name)
+		{
+			Children.RemoveAll (c => c.Name == name);
+		}
+
 		public void Insert (int index, RestrictionNode child)
 		{
 			child.Parent = this;
