@@ -393,7 +393,7 @@ namespace Warehouse.Reports
 						return response;
 					if (definition.Columns.Count > 0)
 						return ResponseType.Ok;
-					MessageError.ShowDialog(Translator.GetString("Add at least one column."), MessageType.Warning, buttons: ButtonsType.Ok);
+					MessageError.ShowDialog(Translator.GetString("Add at least one column."), MessageType.Warning, messageButtons: ButtonsType.OK);
 				}
 			}
 			finally

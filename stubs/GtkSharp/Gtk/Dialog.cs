@@ -104,4 +104,15 @@ namespace Gtk {
 
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_message_dialog_get_type ();
 	}
+
+	/// <summary>
+	/// GTK 3's gtk_dialog_run as a plain call: <see cref="Dialog.Run"/> with the response as a number.
+	/// </summary>
+	public static class WidgetCompat {
+
+		public static int Run (Dialog dialog)
+		{
+			return (int) dialog.Run ();
+		}
+	}
 }

@@ -45,6 +45,12 @@ namespace Gtk {
 			set { gtk_image_set_from_paintable (Handle, value == null ? IntPtr.Zero : value.Handle); }
 		}
 
+		/// <summary>The icon of the theme shown.</summary>
+		public string IconName {
+			get { return GetProperty<string> ("icon-name"); }
+			set { SetProperty ("icon-name", value); }
+		}
+
 		public int PixelSize {
 			get { return GetProperty<int> ("pixel-size"); }
 			set { SetProperty ("pixel-size", value); }

@@ -73,6 +73,11 @@ namespace Gtk {
 			set { SetProperty ("wrap", value); }
 		}
 
+		public Pango.EllipsizeMode Ellipsize {
+			get { return GetProperty<Pango.EllipsizeMode> ("ellipsize"); }
+			set { SetProperty ("ellipsize", value); }
+		}
+
 		public bool Selectable {
 			get { return GetProperty<bool> ("selectable"); }
 			set { SetProperty ("selectable", value); }

@@ -24,7 +24,7 @@ namespace Warehouse.Business
 		/// <summary>The caption of a report field's column.</summary>
 		public static string GetReportFieldColumnName (Data.DbField field)
 		{
-			return Reporting.ReportProvider.GetFieldCaption (field);
+			return ReportProvider.GetFieldCaption (field);
 		}
 
 		public static string GetString (string text, string context = null)

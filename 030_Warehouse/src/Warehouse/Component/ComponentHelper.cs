@@ -7,6 +7,9 @@ namespace Warehouse.Component
 {
 	public static class ComponentHelper
 	{
+		/// <summary>The window a new dialog opens over.</summary>
+		public static Gtk.Window TopWindow => Presentation.Dialogs.DialogBase.TopWindow;
+
 		/// <summary>
 		/// Builds the GTK builder layout embedded in the calling assembly under the resource name and
 		/// fills the owner's [Builder.Object] fields and signal handlers; the layout's root object

@@ -31,6 +31,11 @@ namespace Warehouse.Data
 			return field.ToString ();
 		}
 
+		public string GetFieldAlias (DbField field)
+		{
+			return field.ToString ();
+		}
+
 		/// <summary>The "table.Column" or expression of the field; a text field is itself.</summary>
 		public string GetFieldFullName (DbField field)
 		{

@@ -32,6 +32,12 @@ namespace Warehouse.Presentation.OS
 
 		public Button Widget { get; }
 
+		/// <summary>The title shown.</summary>
+		public string Text {
+			get { return box.Children.OfType<Label> ().First ().Text; }
+			set { box.Children.OfType<Label> ().First ().Text = value; }
+		}
+
 		public MenuItemCollection SubItems { get; }
 
 		public event EventHandler Activated;

@@ -33,6 +33,12 @@ namespace Warehouse.Presentation.OS
 			Insert (items.Count, item);
 		}
 
+		public void Remove (MenuItemBase item)
+		{
+			if (items.Remove (item))
+				Box.Remove (item.Widget);
+		}
+
 		/// <summary>
 		/// Puts the item after the named one; at the end of this menu when it is missing. The named
 		/// item is looked for in the sub-menus whatever recursive says: the parts pass false for

@@ -12,5 +12,14 @@ namespace Warehouse.Presentation.OS
 		{
 			return new MenuItemBase (name, getTitle, subItems);
 		}
+
+		/// <summary>A line between menu items, which does nothing when clicked.</summary>
+		public MenuItemBase CreateSeparator (string name)
+		{
+			MenuItemBase item = new MenuItemBase (name, null);
+			item.Widget.Child = new Gtk.Separator (Gtk.Orientation.Horizontal);
+			item.Widget.Sensitive = false;
+			return item;
+		}
 	}
 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Warehouse.Data;
 
-namespace Warehouse.Business.Reporting
+namespace Warehouse.Business
 {
 	/// <summary>
 	/// What reports know of the fields: the kind of value each holds and the column caption it is
