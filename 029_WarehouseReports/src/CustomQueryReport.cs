@@ -154,7 +154,7 @@ namespace Warehouse.Reports
 				// Example: sales at 10 bought at 8, qtty 5, plus sales at 20 bought at 20, qtty 1,
 				// give 100 * 10 / 70 = 14.3, while averaging the per-line margins 20 and 0 would
 				// give 10. NULLIF turns a zero sales total into NULL instead of a division error.
-				if (field.StrongField == DataField.GoodCostPart
+				if (field.StrongField == DataField.ReportValueOperationMarginRate
 					&& column.Aggregate != CustomQueryAggregate.None) {
 					// the margin over the summed sales amount - a non-linear
 					// figure, hence not derived from the two summed columns

@@ -89,5 +89,15 @@ namespace ValtaTro.Tests.Reports
 			Assert.Equal (new [] { 4.0, 10.0 }, rows ["Coffee"]);
 			Assert.Equal (new [] { 2.0, 3.0 }, rows ["Tea"]);
 		}
+
+		[Fact]
+		public void MarginPercentIsThePercentOfTheTotalsNotASumOfLinePercents ()
+		{
+			CustomReportDefinition definition = CustomReportTemplates.All.First (t => t.Name () == "Margin by item").Create ("Margin");
+
+			Dictionary<string, double []> rows = Rows (new CustomReportQuery (definition).ExecuteReport (true));
+			Assert.Equal (60, rows ["Coffee"] [3], 6);
+			Assert.Equal (100 / 3.0, rows ["Tea"] [3], 6);
+		}
 	}
 }

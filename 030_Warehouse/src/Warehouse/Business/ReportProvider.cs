@@ -20,9 +20,19 @@ namespace Warehouse.Business
 			{ DataField.OperationUserName, () => Translator.GetString ("Name") },
 			{ DataField.OperationNumber, () => Translator.GetString ("Document number") },
 			{ DataField.OperationType, () => Translator.GetString ("Type") },
-			{ DataField.OperationDate, () => Translator.GetString ("Date") },
+			{ DataField.ReportValueOperationDate, () => Translator.GetString ("Date") },
 			{ DataField.OperationTime, () => Translator.GetString ("Time") },
-			{ DataField.ProductQuantity, () => Translator.GetString ("Quantity") },
+			{ DataField.ReportValueOperationItemQuantity, () => Translator.GetString ("Quantity") },
+			{ DataField.ReportValueOperationSubtotal, () => Translator.GetString ("Amount") },
+			{ DataField.ReportValueOperationCost, () => Translator.GetString ("Cost") },
+			{ DataField.ReportValueOperationMargin, () => Translator.GetString ("Margin") },
+			{ DataField.ReportValueOperationMarginRate, () => Translator.GetString ("Margin %") },
+			{ DataField.ReportValueOperationHour, () => Translator.GetString ("Hour") },
+			{ DataField.ReportValueOperationDayOfWeek, () => Translator.GetString ("Day of the week") },
+			{ DataField.ReportValueOperationMonth, () => Translator.GetString ("Month") },
+			{ DataField.ReportValueOperationWaiterName, () => Translator.GetString ("Operator") },
+			{ DataField.ReportValueOperationPartnerName, () => Translator.GetString ("Partner") },
+			{ DataField.ReportValueOperationPartnerTypeName, () => Translator.GetString ("Partners group") },
 			{ DataField.ProductPrice, () => Translator.GetString ("Sale price") },
 			{ DataField.PriceIn, () => Translator.GetString ("Purchase price") },
 			{ DataField.Discount, () => Translator.GetString ("Discount") },
@@ -34,7 +44,9 @@ namespace Warehouse.Business
 			{ DataField.CustomQueryOperationYear, () => Translator.GetString ("Year") },
 			{ DataField.CustomQueryOperationMargin, () => Translator.GetString ("Margin") },
 			{ DataField.CustomQueryOperationMarginPercent, () => Translator.GetString ("Margin %") },
-			{ DataField.PaymentDate, () => Translator.GetString ("Date") },
+			{ DataField.ReportValuePaymentShortDate, () => Translator.GetString ("Date") },
+			{ DataField.ReportValuePaymentHour, () => Translator.GetString ("Hour") },
+			{ DataField.ReportValuePaymentId, () => Translator.GetString ("Payments") },
 			{ DataField.ReportValuePaymentAmount, () => Translator.GetString ("Amount") },
 			{ DataField.ReportValuePaymentPayMethod, () => Translator.GetString ("Name") },
 			{ DataField.ReportValuePaymentUserName, () => Translator.GetString ("Name") },
@@ -42,7 +54,9 @@ namespace Warehouse.Business
 			{ DataField.CustomQueryPaymentWeekday, () => Translator.GetString ("Day of the week") },
 			{ DataField.CustomQueryPaymentMonth, () => Translator.GetString ("Month") },
 			{ DataField.CustomQueryPaymentYear, () => Translator.GetString ("Year") },
-			{ DataField.StoreQuantity, () => Translator.GetString ("Quantity") }
+			{ DataField.ReportValueStoreQuantity, () => Translator.GetString ("Quantity") },
+			{ DataField.ReportValueLotLotCode, () => Translator.GetString ("Lot") },
+			{ DataField.ReportValueLotExpiryDate, () => Translator.GetString ("Expiry date") }
 		};
 
 		/// <summary>The caption of the field's column, or the field's name when it has none.</summary>
