@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using App.Resources;
 using ValtaTro.Addins;
-using ValtaTro.Widgets;
 using Warehouse.Business;
 using Warehouse.Business.Entities;
 using Warehouse.Business.Hr;
@@ -72,7 +71,7 @@ public class PunchMenuLauncher : IMenuLauncher
 		// Switches to an open time clock page instead of opening a second one.
 		for(int i = 0; i < PresentationDomain.MainForm.WorkBook.PagesCount; i++)
 		{
-			WorkBook.WorkBookPage page = PresentationDomain.MainForm.WorkBook.GetPageAt(i);
+			Warehouse.Component.WorkBook.WorkBookPage page = PresentationDomain.MainForm.WorkBook.GetPageAt(i);
 
 			if(page.GetType() != typeof(TimeClockPage))
 				continue;

@@ -25,7 +25,7 @@ namespace TimeClock
             var k = new Gtk.Label(i) { Xalign = 0f };
             k.AddCssClass(StringResources.GetString48());
             l.Append(k);
-            l.Append(AxisLayout.Field(j, AxisSurface.Surface2));
+            l.Append(AxisLayout.Field(j, AxisSurface.Card));
             return l;
         }
 
@@ -136,7 +136,7 @@ namespace TimeClock
             box.Append(checkButton);
 
             Gtk.Entry entry = null;
-            if (BiometricDevice.AnyFor(BiometricPurpose.ClockInOut))
+            if (BiometricDevice.AnyFor(BiometricPurpose.Punch))
             {
                 // A new employee has no id yet, so there is no identity to load and the field
                 // starts empty.

@@ -102,7 +102,7 @@ namespace TimeClock
         {
             // Only employee punches from a punch-clock device concern this panel; other devices
             // and person kinds are ignored.
-            if (movement.Device.Purpose != BiometricPurpose.PunchClock || movement.PersonKind != BiometricPersonKind.Employee)
+            if (movement.Device.Purpose != BiometricPurpose.Punch || movement.PersonKind != BiometricPersonKind.Employee)
                 return;
 
             // The reader event may come off the UI thread, so the work is marshalled to it, and
@@ -191,7 +191,7 @@ namespace TimeClock
                 aviso.Append(Theme.CreateLabel(StringResources.GetString4(), pointMessage, 0f));
 
                 // Only users with management rights get a button to go and pick a point.
-                if (TimeClockSecurity.A())
+                if (TimeClockSecurity.CanManage())
                 {
                     Button jump = Theme.CreateButton(Translator.GetString(StringResources.GetString170()), true, StringResources.GetString171(), StringResources.GetString172());
                     jump.Clicked += (_, _) => ChoosePointRequested?.Invoke(this, EventArgs.Empty);

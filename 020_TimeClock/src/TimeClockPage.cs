@@ -56,7 +56,7 @@ namespace TimeClock
 
             // Rights are read once at construction; the admin tabs are built or left out for the
             // page's whole life.
-            bool manage = TimeClockSecurity.A();
+            bool manage = TimeClockSecurity.CanManage();
 
             if (manage)
             {

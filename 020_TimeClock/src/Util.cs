@@ -387,7 +387,7 @@ namespace TimeClock
                 string text = string.Join(StringResources.GetString30(), punches
                     .Where(punch => punch.Moment.Date == day.Date.Date)
                     .OrderBy(punch => punch.Moment)
-                    .Select(punch => (punch.Direction == Hr.PunchDirection.Inbound ? StringResources.GetString250() : StringResources.GetString249()) + punch.Moment.ToString(StringResources.GetString46())));
+                    .Select(punch => (punch.Direction == Hr.PunchDirection.Entry ? StringResources.GetString250() : StringResources.GetString249()) + punch.Moment.ToString(StringResources.GetString46())));
                 if (text.Length > 0)
                     card.Append(Theme.CreateLabel(StringResources.GetString5(), text, 0.0f));
                 daysList.Append(card);

@@ -8,6 +8,8 @@ namespace Gtk {
 
 	public enum Align { Fill, Start, End, Center, Baseline }
 
+	public enum Justification { Left, Right, Center, Fill }
+
 	public enum PositionType { Left, Right, Top, Bottom }
 
 	public enum PolicyType { Always, Automatic, Never, External }

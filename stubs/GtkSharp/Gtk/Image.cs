@@ -45,6 +45,11 @@ namespace Gtk {
 			set { gtk_image_set_from_paintable (Handle, value == null ? IntPtr.Zero : value.Handle); }
 		}
 
+		public string IconName {
+			get { return GetProperty<string> ("icon-name"); }
+			set { SetProperty ("icon-name", value); }
+		}
+
 		public int PixelSize {
 			get { return GetProperty<int> ("pixel-size"); }
 			set { SetProperty ("pixel-size", value); }

@@ -73,6 +73,21 @@ namespace Gtk {
 			set { SetProperty ("wrap", value); }
 		}
 
+		public Pango.WrapMode LineWrapMode {
+			get { return GetProperty<Pango.WrapMode> ("wrap-mode"); }
+			set { SetProperty ("wrap-mode", value); }
+		}
+
+		public Pango.EllipsizeMode Ellipsize {
+			get { return GetProperty<Pango.EllipsizeMode> ("ellipsize"); }
+			set { SetProperty ("ellipsize", value); }
+		}
+
+		public Justification Justify {
+			get { return GetProperty<Justification> ("justify"); }
+			set { SetProperty ("justify", value); }
+		}
+
 		public bool Selectable {
 			get { return GetProperty<bool> ("selectable"); }
 			set { SetProperty ("selectable", value); }

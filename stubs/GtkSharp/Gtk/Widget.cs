@@ -161,6 +161,14 @@ namespace Gtk {
 			get { return GetObject (gtk_widget_get_first_child (Handle)) as Widget; }
 		}
 
+		public Widget LastChild {
+			get { return GetObject (gtk_widget_get_last_child (Handle)) as Widget; }
+		}
+
+		public bool IsMapped {
+			get { return gtk_widget_get_mapped (Handle); }
+		}
+
 		public Widget NextSibling {
 			get { return GetObject (gtk_widget_get_next_sibling (Handle)) as Widget; }
 		}
@@ -540,6 +548,8 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_widget_get_root (IntPtr widget);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_widget_get_first_child (IntPtr widget);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_widget_get_next_sibling (IntPtr widget);
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_widget_get_last_child (IntPtr widget);
+		[DllImport (Libs.Gtk)] static extern bool gtk_widget_get_mapped (IntPtr widget);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_widget_get_style_context (IntPtr widget);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_widget_get_clipboard (IntPtr widget);
 		[DllImport (Libs.Gtk)] static extern void gtk_widget_show (IntPtr widget);

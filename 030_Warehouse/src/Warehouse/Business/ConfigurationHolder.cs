@@ -78,6 +78,14 @@ namespace Warehouse.Business
 			SaveValues (GetMembers ().ToDictionary (m => m.key, m => Format (m.property.GetValue (m.target))));
 		}
 
+		/// <summary>Stores the settings, then reads them back from the store when reload is set.</summary>
+		public void Save (bool reload)
+		{
+			Save ();
+			if (reload)
+				Load ();
+		}
+
 		protected void OnPropertyChanged (string propertyName)
 		{
 			PropertyChanged?.Invoke (this, new PropertyChangedEventArgs (propertyName));

@@ -7,5 +7,7 @@ namespace Warehouse.Presentation
 	/// </summary>
 	public abstract class WbpBase : WorkBookPage
 	{
+		/// <summary>Whether the page's grids keep their column widths and order between runs.</summary>
+		protected virtual bool PersistGridsState => true;
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Warehouse.Business.Entities;
 using Warehouse.Data;
 
@@ -62,6 +63,12 @@ namespace Warehouse.Business.Biometrics
 		public static List<BiometricDevice> GetAll ()
 		{
 			return Load ("1 = 1");
+		}
+
+		/// <summary>Whether an active reader is set for that purpose.</summary>
+		public static bool AnyFor (BiometricPurpose purpose)
+		{
+			return GetAll ().Any (d => d.IsActive && d.Purpose == purpose);
 		}
 
 		public void Save ()

@@ -9,6 +9,7 @@ namespace Warehouse.Business.Entities
 	{
 		Default,
 		Allowed,
+		Enabled = Allowed,
 		Restricted,
 		UserLevelRestricted = Restricted
 	}

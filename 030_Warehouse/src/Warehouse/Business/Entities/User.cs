@@ -13,7 +13,9 @@ namespace Warehouse.Business.Entities
 		Regular,
 		Supervisor,
 		Administrator,
-		SystemAdmin
+		SystemAdmin,
+		/// <summary>The level of a user who has not been given more rights.</summary>
+		Default = Regular
 	}
 
 	/// <summary>
