@@ -35,7 +35,7 @@ namespace App.Resources
 		internal static string GetString28 () => "Automatic";
 		internal static string GetString29 () => "tc-muted";
 		internal static string GetString30 () => "   ";
-		internal static string GetString31 () => "TimeClockManage";
+		internal static string GetString31 () => "Warehouse";
 		internal static string GetString32 () => "Time clock";
 		internal static string GetString34 () => "clock";
 		internal static string GetString35 () => "clock";
