@@ -4,7 +4,7 @@ using System.Linq;
 using Gtk;
 using Localization;
 using Warehouse.Business;
-using Warehouse.Business.BusinessDomain;
+using static Warehouse.Business.BusinessDomain;
 using Warehouse.Business.Entities;
 using Warehouse.Business.Restaurant;
 using Warehouse.Component;
