@@ -9,5 +9,8 @@ namespace Warehouse.Presentation
 	{
 		/// <summary>Whether the page's grids keep their column widths and order between runs.</summary>
 		protected virtual bool PersistGridsState => true;
+
+		/// <summary>Which parts of the main window show while this page is current; null for all.</summary>
+		public virtual ViewProfile ViewProfile => null;
 	}
 }

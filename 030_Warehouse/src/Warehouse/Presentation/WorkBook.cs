@@ -80,8 +80,10 @@ namespace Warehouse.Component.WorkBook
 			Child = notebook;
 			// While a page is taken out the notebook still counts it and has no current page of the list.
 			notebook.AddNotification ("page", (o, args) => {
-				if (notebook.NPages == pages.Count)
-					CurrentPage?.OnPageShown ();
+				if (notebook.NPages != pages.Count)
+					return;
+				notebook.ShowTabs = (CurrentPage as Warehouse.Presentation.WbpBase)?.ViewProfile?.ShowTabs ?? true;
+				CurrentPage?.OnPageShown ();
 			});
 		}
 
