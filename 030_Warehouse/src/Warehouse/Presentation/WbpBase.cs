@@ -1,3 +1,4 @@
+using Warehouse.Component;
 using Warehouse.Component.WorkBook;
 
 namespace Warehouse.Presentation

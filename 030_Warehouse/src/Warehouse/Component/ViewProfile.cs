@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 
-namespace Warehouse.Presentation
+namespace Warehouse.Component
 {
 	/// <summary>
-	/// Which parts of the main window show while a page is current (<see cref="WbpBase.ViewProfile"/>).
+	/// Which parts of the main window show while a page is current (<see cref="Presentation.WbpBase.ViewProfile"/>).
 	/// </summary>
 	public class ViewProfile
 	{
