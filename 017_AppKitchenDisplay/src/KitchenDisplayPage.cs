@@ -169,7 +169,7 @@ namespace App.KitchenDisplay
 
             btnSettings.Label = Translator.GetString(StringDecoder.GetString217());
             btnSettings.AddCssClass(StringDecoder.GetString37());
-            btnSettings.Visible = RestrictionTree.GetRestriction(StringDecoder.GetString197()) == UserRestrictionState.Allowed;
+            btnSettings.Visible = BusinessDomain.RestrictionTree.GetRestriction(StringDecoder.GetString197()) == UserRestrictionState.Allowed;
             btnSettings.Clicked += OnSettingsClick;
             bar.Append(btnSettings);
 

@@ -63,6 +63,10 @@ namespace Gtk {
 			set { SetProperty ("child", value); }
 		}
 
+		public Adjustment Vadjustment {
+			get { return GetProperty<Adjustment> ("vadjustment"); }
+		}
+
 		public PolicyType HscrollbarPolicy {
 			get { return GetProperty<PolicyType> ("hscrollbar-policy"); }
 			set { SetProperty ("hscrollbar-policy", value); }
@@ -223,6 +227,12 @@ namespace Gtk {
 			get { return gtk_notebook_get_n_pages (Handle); }
 		}
 
+		/// <summary>The child of the page at that index, or null.</summary>
+		public Widget GetNthPage (int page_num)
+		{
+			return GLib.Object.GetObject (gtk_notebook_get_nth_page (Handle, page_num)) as Widget;
+		}
+
 		public bool ShowTabs {
 			get { return GetProperty<bool> ("show-tabs"); }
 			set { SetProperty ("show-tabs", value); }
@@ -239,6 +249,7 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern int gtk_notebook_get_current_page (IntPtr notebook);
 		[DllImport (Libs.Gtk)] static extern void gtk_notebook_set_current_page (IntPtr notebook, int page_num);
 		[DllImport (Libs.Gtk)] static extern int gtk_notebook_get_n_pages (IntPtr notebook);
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_notebook_get_nth_page (IntPtr notebook, int page_num);
 		[DllImport (Libs.Gtk)] static extern int gtk_notebook_page_num (IntPtr notebook, IntPtr child);
 		[DllImport (Libs.Gtk)] static extern void gtk_notebook_remove_page (IntPtr notebook, int page_num);
 	}

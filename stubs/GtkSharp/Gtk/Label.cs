@@ -73,6 +73,11 @@ namespace Gtk {
 			set { SetProperty ("wrap", value); }
 		}
 
+		public int WidthChars {
+			get { return GetProperty<int> ("width-chars"); }
+			set { SetProperty ("width-chars", value); }
+		}
+
 		public Pango.WrapMode LineWrapMode {
 			get { return GetProperty<Pango.WrapMode> ("wrap-mode"); }
 			set { SetProperty ("wrap-mode", value); }

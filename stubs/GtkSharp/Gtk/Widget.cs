@@ -45,6 +45,17 @@ namespace Gtk {
 			set { SetProperty ("sensitive", value); }
 		}
 
+		public bool Focusable {
+			get { return GetProperty<bool> ("focusable"); }
+			set { SetProperty ("focusable", value); }
+		}
+
+		/// <summary>Whether the widget (and its children) can take pointer input.</summary>
+		public bool CanTarget {
+			get { return GetProperty<bool> ("can-target"); }
+			set { SetProperty ("can-target", value); }
+		}
+
 		public bool CanFocus {
 			get { return GetProperty<bool> ("can-focus"); }
 			set { SetProperty ("can-focus", value); }

@@ -133,6 +133,20 @@ namespace Gtk {
 			gtk_window_fullscreen (Handle);
 		}
 
+		public void FullscreenOnMonitor (Gdk.Monitor monitor)
+		{
+			gtk_window_fullscreen_on_monitor (Handle, monitor.Handle);
+		}
+
+		public void Unfullscreen ()
+		{
+			gtk_window_unfullscreen (Handle);
+		}
+
+		public bool IsFullscreen {
+			get { return gtk_window_is_fullscreen (Handle); }
+		}
+
 		/// <summary>
 		/// The user asks to close the window; RetVal true keeps it open.
 		/// </summary>
@@ -151,5 +165,8 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern void gtk_window_close (IntPtr window);
 		[DllImport (Libs.Gtk)] static extern void gtk_window_destroy (IntPtr window);
 		[DllImport (Libs.Gtk)] static extern void gtk_window_fullscreen (IntPtr window);
+		[DllImport (Libs.Gtk)] static extern void gtk_window_fullscreen_on_monitor (IntPtr window, IntPtr monitor);
+		[DllImport (Libs.Gtk)] static extern void gtk_window_unfullscreen (IntPtr window);
+		[DllImport (Libs.Gtk)] static extern bool gtk_window_is_fullscreen (IntPtr window);
 	}
 }

@@ -13,6 +13,17 @@ namespace Warehouse.Component
 			get { return Gdk.Display.Default?.GetMonitor (0)?.Geometry.Width ?? 0; }
 		}
 
+		/// <summary>How many monitors the display has; 0 before GTK starts.</summary>
+		public static int MonitorCount {
+			get { return Gdk.Display.Default?.NMonitors ?? 0; }
+		}
+
+		/// <summary>The monitor of that number, or null.</summary>
+		public static Gdk.Monitor GetMonitor (int index)
+		{
+			return Gdk.Display.Default?.GetMonitor (index);
+		}
+
 		/// <summary>The first monitor's height in application pixels; 0 before GTK starts.</summary>
 		public static int Height {
 			get { return Gdk.Display.Default?.GetMonitor (0)?.Geometry.Height ?? 0; }

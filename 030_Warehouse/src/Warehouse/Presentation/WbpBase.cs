@@ -13,5 +13,11 @@ namespace Warehouse.Presentation
 
 		/// <summary>Which parts of the main window show while this page is current; null for all.</summary>
 		public virtual ViewProfile ViewProfile => null;
+
+		/// <summary>Closes the page in the main window's work book; the page may refuse.</summary>
+		public void Close ()
+		{
+			PresentationDomain.MainForm?.WorkBook.ClosePage (this, true);
+		}
 	}
 }

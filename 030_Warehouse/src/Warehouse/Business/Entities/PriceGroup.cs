@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Warehouse.Data;
 
 namespace Warehouse.Business.Entities
@@ -27,5 +28,29 @@ namespace Warehouse.Business.Entities
 
 		[DbColumn ("Name")]
 		public string Name { get; set; } = string.Empty;
+
+		/// <summary>All the groups, as one list.</summary>
+		public static List<LocationsGroup> GetAllFlat ()
+		{
+			return Load ("1 = 1");
+		}
+	}
+
+	/// <summary>A group of items (table goodsgroups).</summary>
+	public class ItemsGroup : DbEntity<ItemsGroup>
+	{
+		protected override string TableName => "goodsgroups";
+
+		[DbColumn ("Code")]
+		public string Code { get; set; } = string.Empty;
+
+		[DbColumn ("Name")]
+		public string Name { get; set; } = string.Empty;
+
+		/// <summary>All the groups, as one list.</summary>
+		public static List<ItemsGroup> GetAllFlat ()
+		{
+			return Load ("1 = 1");
+		}
 	}
 }

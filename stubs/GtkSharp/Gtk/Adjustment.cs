@@ -1,0 +1,23 @@
+// Stand-in for the binding's Gtk.Adjustment (see GtkSharp.csproj): a value within a range, as scrolled windows keep them.
+namespace Gtk {
+
+	using System;
+
+	public class Adjustment : GLib.Object {
+
+		public Adjustment (IntPtr raw) : base (raw) {}
+
+		public double Value {
+			get { return GetProperty<double> ("value"); }
+			set { SetProperty ("value", value); }
+		}
+
+		public double Upper {
+			get { return GetProperty<double> ("upper"); }
+		}
+
+		public double PageSize {
+			get { return GetProperty<double> ("page-size"); }
+		}
+	}
+}
