@@ -20,28 +20,21 @@ using Xunit;
 namespace ValtaTro.Tests.AxisService
 {
 	/// <summary>The web service over a database of its own, on a free loopback port.</summary>
-	public class AxisServiceTests : IDisposable
+	public class AxisServiceTests : DatabaseTest
 	{
-		private readonly string folder = Path.Combine (Path.GetTempPath (), "valtatro-axis-" + Guid.NewGuid ().ToString ("N"));
 		private readonly SettingsHolder settings;
 
 		public AxisServiceTests ()
 		{
-			StoragePaths.UserAppDataFolder = folder;
-			BusinessDomain.AppConfiguration = new ExeConfigurationHolder ();
-			BusinessDomain.InitDatabase ();
 			settings = SettingsHolder.Current ();
 			settings.GatewayEnabled = true;
 			settings.WebPort = 0;
 		}
 
-		public void Dispose ()
+		public override void Dispose ()
 		{
 			AxisWebServer.Stop ();
-			BusinessDomain.Deinitialize ();
-			BusinessDomain.AppConfiguration = null;
-			StoragePaths.UserAppDataFolder = null;
-			Directory.Delete (folder, true);
+			base.Dispose ();
 		}
 
 		[Fact]

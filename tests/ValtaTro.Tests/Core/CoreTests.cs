@@ -21,30 +21,8 @@ namespace ValtaTro.Tests.Core
 	/// The core as the program starts it: a data folder of its own, the configuration, the
 	/// database. The tests share the core's static state, so they run one at a time.
 	/// </summary>
-	public class CoreTests : IDisposable
+	public class CoreTests : DatabaseTest
 	{
-		private readonly string folder = Path.Combine (Path.GetTempPath (), "valtatro-core-" + Guid.NewGuid ().ToString ("N"));
-
-		public CoreTests ()
-		{
-			StoragePaths.UserAppDataFolder = folder;
-			Start ();
-		}
-
-		private static void Start ()
-		{
-			BusinessDomain.AppConfiguration = new ExeConfigurationHolder ();
-			BusinessDomain.InitDatabase ();
-		}
-
-		public void Dispose ()
-		{
-			BusinessDomain.Deinitialize ();
-			BusinessDomain.AppConfiguration = null;
-			StoragePaths.UserAppDataFolder = null;
-			Directory.Delete (folder, true);
-		}
-
 		[Fact]
 		public void RegistryListsTheExtensionsOfAPathOnceEach ()
 		{

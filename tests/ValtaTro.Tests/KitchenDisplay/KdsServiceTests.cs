@@ -12,25 +12,8 @@ using Xunit;
 namespace ValtaTro.Tests.KitchenDisplay
 {
 	/// <summary>The kitchen display's tickets over the waiters' orders, in a database of its own.</summary>
-	public class KdsServiceTests : IDisposable
+	public class KdsServiceTests : DatabaseTest
 	{
-		private readonly string folder = Path.Combine (Path.GetTempPath (), "valtatro-kds-" + Guid.NewGuid ().ToString ("N"));
-
-		public KdsServiceTests ()
-		{
-			StoragePaths.UserAppDataFolder = folder;
-			BusinessDomain.AppConfiguration = new ExeConfigurationHolder ();
-			BusinessDomain.InitDatabase ();
-		}
-
-		public void Dispose ()
-		{
-			BusinessDomain.Deinitialize ();
-			BusinessDomain.AppConfiguration = null;
-			StoragePaths.UserAppDataFolder = null;
-			Directory.Delete (folder, true);
-		}
-
 		[Fact]
 		public void WaiterOrderLoadsAsTicketAndMarkingALinePreparedIsKept ()
 		{

@@ -11,15 +11,10 @@ using Xunit;
 namespace ValtaTro.Tests.Reports
 {
 	/// <summary>The custom reports of 029 over a database of their own with a few sales.</summary>
-	public class CustomReportsTests : IDisposable
+	public class CustomReportsTests : DatabaseTest
 	{
-		private readonly string folder = Path.Combine (Path.GetTempPath (), "valtatro-reports-" + Guid.NewGuid ().ToString ("N"));
-
 		public CustomReportsTests ()
 		{
-			StoragePaths.UserAppDataFolder = folder;
-			BusinessDomain.AppConfiguration = new ExeConfigurationHolder ();
-			BusinessDomain.InitDatabase ();
 			DataProvider db = BusinessDomain.DataAccessProvider;
 			db.ExecuteNonQuery ("INSERT INTO goods (Name) VALUES ('Coffee'), ('Tea')");
 			DateTime now = BusinessDomain.Now;
@@ -30,14 +25,6 @@ namespace ValtaTro.Tests.Reports
 					"VALUES (@type, @acct, 1, @good, @qtty, 1, @price, @date, @date)",
 					new DbParam ("type", (int) OperationType.Sales), new DbParam ("acct", acct), new DbParam ("good", good),
 					new DbParam ("qtty", qtty), new DbParam ("price", price), new DbParam ("date", date.ToString ("yyyy-MM-dd HH:mm:ss")));
-		}
-
-		public void Dispose ()
-		{
-			BusinessDomain.Deinitialize ();
-			BusinessDomain.AppConfiguration = null;
-			StoragePaths.UserAppDataFolder = null;
-			Directory.Delete (folder, true);
 		}
 
 		private static Dictionary<string, double []> Rows (DataQueryResult result)

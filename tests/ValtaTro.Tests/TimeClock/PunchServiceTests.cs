@@ -10,30 +10,18 @@ using Xunit;
 namespace ValtaTro.Tests.TimeClock
 {
 	/// <summary>The time clock's punches over a database of its own, with this terminal bound to a punch point.</summary>
-	public class PunchServiceTests : IDisposable
+	public class PunchServiceTests : DatabaseTest
 	{
-		private readonly string folder = Path.Combine (Path.GetTempPath (), "valtatro-clock-" + Guid.NewGuid ().ToString ("N"));
 		private readonly PunchPoint point;
 		private readonly Employee employee;
 
 		public PunchServiceTests ()
 		{
-			StoragePaths.UserAppDataFolder = folder;
-			BusinessDomain.AppConfiguration = new ExeConfigurationHolder ();
-			BusinessDomain.InitDatabase ();
 			point = new PunchPoint { Name = "Door" }.CommitChanges ();
 			TimeClockConfiguration.Current.PointId = point.Id;
 			// A code of its own per test, as the lockout counts failures by code for the whole run.
 			employee = new Employee { Code = "E" + Guid.NewGuid ().ToString ("N"), FirstName = "Ann", LastName = "Lee" }.CommitChanges ();
 			EmployeePin.Set (employee.Id, "2468");
-		}
-
-		public void Dispose ()
-		{
-			BusinessDomain.Deinitialize ();
-			BusinessDomain.AppConfiguration = null;
-			StoragePaths.UserAppDataFolder = null;
-			Directory.Delete (folder, true);
 		}
 
 		private PunchResult Punch (out string reason)
