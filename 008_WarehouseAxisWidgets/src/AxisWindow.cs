@@ -34,6 +34,8 @@ namespace Warehouse.AxisWidgets
 			IsRounded = rounded;
 			Decorated = false;
 			SetDefaultSize (width, height);
+			// The theme paints the window, so its text takes the theme's ink rather than GTK's.
+			CssHelper.SetForegroundCss (this, StateType.Normal, AxisColorScheme.GetGdkColor (AxisTheme.DefaultTheme.LabelInk));
 
 			heading = new Label { Xalign = 0, Visible = false };
 			CssHelper.SetFontCss (heading, ExtraFonts.FromString ("Bold 16"));

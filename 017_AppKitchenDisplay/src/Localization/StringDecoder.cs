@@ -73,10 +73,10 @@ namespace Localization
 		public static string GetString73 () => "#4c1d1d";
 		public static string GetString74 () => "#b91c1c";
 		public static string GetString75 () => "#fca5a5";
-		public static string GetString76 () => "#dcfce7";
-		public static string GetString77 () => "#173d26";
-		public static string GetString78 () => "#166534";
-		public static string GetString79 () => "#86efac";
+		public static string GetString76 () => "#166534";
+		public static string GetString77 () => "#86efac";
+		public static string GetString78 () => "#dcfce7";
+		public static string GetString79 () => "#173d26";
 		public static string GetString80 () => "#86efac";
 		public static string GetString81 () => "#2f6b45";
 		public static string GetString82 () => "rgba(0,0,0,0.12)";
@@ -136,10 +136,10 @@ namespace Localization
 		public static string GetString136 () => "; }\n.";
 		public static string GetString137 () => " .course { border-top: 1px solid ";
 		public static string GetString138 () => " .mark-all { background-image: none; background-color: ";
-		public static string GetString139 () => "; color: white; }\n.";
+		public static string GetString139 () => "; }\n.";
 		public static string GetString140 () => " .mark-all:hover { border-color: ";
 		public static string GetString141 () => "; }\n.";
-		public static string GetString142 () => " .mark-all label { color: ";
+		public static string GetString142 () => " .mark-all:active { background-color: ";
 		public static string GetString143 () => "; }\n.";
 		public static string GetString144 () => " .bulk, .";
 		public static string GetString145 () => " .course-next { border-top: 1px dashed ";

@@ -53,6 +53,18 @@ namespace ValtaTro.Tests.AxisService
 		}
 
 		[Fact]
+		public async Task WaiterAppIconIsServed ()
+		{
+			Warehouse.Presentation.FormHelper.Init (new global::ValtaTro.Resources.ResourceHandler ());
+			await AxisWebServer.ApplyConfigurationAsync ();
+			using HttpClient http = new HttpClient ();
+			HttpResponseMessage icon = await http.GetAsync (AxisWebServer.Addresses (AxisWebServer.Port).Single () + "web/icon.png");
+
+			Assert.Equal (HttpStatusCode.OK, icon.StatusCode);
+			Assert.Equal ("image/png", icon.Content.Headers.ContentType.MediaType);
+		}
+
+		[Fact]
 		public void InOfficeModeOnlyTheTablesWaiterAddsToItsOrder ()
 		{
 			Item item = new Item { Code = "1", Name = "Coffee", PriceOut = 2.5 }.CommitChanges ();

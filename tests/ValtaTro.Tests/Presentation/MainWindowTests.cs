@@ -52,6 +52,20 @@ namespace ValtaTro.Tests.Presentation
 		}
 
 		[Fact]
+		public void AWidgetAPageHidesStaysHiddenWhenTheWorkBookShowsThePage ()
+		{
+			Gui.Run (() => {
+				SavedPage page = new SavedPage ();
+				Gtk.Label panel = new Gtk.Label { Visible = false };
+				page.Add (panel);
+				new WorkBook ().AddPage (page, true);
+
+				Assert.True (page.Visible);
+				Assert.False (panel.Visible);
+			});
+		}
+
+		[Fact]
 		public void MenuItemsGoBesideAnchorsInSubMenusOrAtTheEnd ()
 		{
 			Gui.Run (() => {

@@ -109,7 +109,7 @@ namespace Warehouse.Component.WorkBook
 			close.Clicked += (o, e) => ClosePage (page, true);
 			tab.Append (close);
 			pages.Add (page);
-			page.ShowAll ();
+			page.Show ();
 			notebook.AppendPage (page, tab);
 			if (select)
 				CurrentPage = page;

@@ -31,7 +31,7 @@ namespace Warehouse.Presentation.Dialogs
 			pages = AddinManager.GetExtensionObjects<SettingsPage> (PagesPath).OrderBy (p => p.Priority).ToArray ();
 			foreach (SettingsPage page in pages) {
 				page.LoadSettings ();
-				page.ShowAll ();
+				page.Show ();
 				nbkPages.AppendPage (page, page.PageLabel);
 			}
 
