@@ -66,6 +66,12 @@ namespace ValtaTro.Addins
 			return file;
 		}
 
+		/// <summary>The classes (not abstract) of the program's assemblies that derive from the type.</summary>
+		public static Type [] FindTypes (Type baseType)
+		{
+			return LoadAssemblies ().SelectMany (GetTypes).Where (t => !t.IsAbstract && baseType.IsAssignableFrom (t)).ToArray ();
+		}
+
 		private static List<TypeExtensionNode> GetNodes (string path)
 		{
 			return Scan ().TryGetValue (path, out var list) ? list : new List<TypeExtensionNode> ();

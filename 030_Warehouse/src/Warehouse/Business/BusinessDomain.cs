@@ -107,6 +107,11 @@ namespace Warehouse.Business
 					}
 			}
 
+			// Each registered operation type adds its loader by id in its static constructor.
+			foreach (ExtensionNode node in AddinManager.GetExtensionNodes (Operations.Operation.OperationsAddinPath))
+				if (node is TypeExtensionNode typeNode)
+					System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor (typeNode.Type.TypeHandle);
+
 			CurrentCompany = CompanyRecord.GetDefault ();
 			RestrictionTree.ReloadRestrictions ();
 			DatabaseConnected?.Invoke (null, new DatabaseConnectedArgs (file, created));

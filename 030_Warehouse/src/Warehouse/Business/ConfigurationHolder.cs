@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using ValtaTro.Addins;
+using Warehouse.Data;
 
 namespace Warehouse.Business
 {
@@ -25,6 +26,12 @@ namespace Warehouse.Business
 		private string startupPageClass;
 		private string feedbackServiceUrl;
 		private bool useClasicIntefaceTheme;
+		private bool allowNegativeAvailability;
+		private bool itemsManagementUseLots;
+		private ItemsManagementType itemsManagementType;
+		private bool vatIncluded;
+		private bool documentNumbersPerLocation;
+		private bool mode24Hours;
 
 		protected ConfigurationHolder ()
 		{
@@ -59,6 +66,29 @@ namespace Warehouse.Business
 		/// <summary>The touch screens use the light (classic) palette rather than the dark one.</summary>
 		[ConfigurationMember ("False")]
 		public bool UseClasicIntefaceTheme { get => useClasicIntefaceTheme; set => Set (ref useClasicIntefaceTheme, value); }
+
+		/// <summary>Documents may take more of an item than the location holds.</summary>
+		[ConfigurationMember ("True")]
+		public bool AllowNegativeAvailability { get => allowNegativeAvailability; set => Set (ref allowNegativeAvailability, value); }
+
+		/// <summary>The stock is kept by lots, which the lines of documents take.</summary>
+		[ConfigurationMember ("False")]
+		public bool ItemsManagementUseLots { get => itemsManagementUseLots; set => Set (ref itemsManagementUseLots, value); }
+
+		[ConfigurationMember ("AveragePrice")]
+		public ItemsManagementType ItemsManagementType { get => itemsManagementType; set => Set (ref itemsManagementType, value); }
+
+		/// <summary>Prices include VAT.</summary>
+		[ConfigurationMember ("False")]
+		public bool VATIncluded { get => vatIncluded; set => Set (ref vatIncluded, value); }
+
+		/// <summary>Each location numbers its documents on its own.</summary>
+		[ConfigurationMember ("False")]
+		public bool DocumentNumbersPerLocation { get => documentNumbersPerLocation; set => Set (ref documentNumbersPerLocation, value); }
+
+		/// <summary>Days run from midnight to midnight rather than by work sessions.</summary>
+		[ConfigurationMember ("False")]
+		public bool Mode24Hours { get => mode24Hours; set => Set (ref mode24Hours, value); }
 
 		/// <summary>The stored values by key.</summary>
 		protected abstract IDictionary<string, string> LoadValues ();

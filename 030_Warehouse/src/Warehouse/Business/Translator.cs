@@ -33,5 +33,12 @@ namespace Warehouse.Business
 				return text;
 			return provider.GetString (text, context) ?? text;
 		}
+
+		/// <summary>The name of the document type, its words apart ("ConsignmentSale": "Consignment sale").</summary>
+		public static string GetOperationTypeGlobalName (Data.OperationType type)
+		{
+			string name = System.Text.RegularExpressions.Regex.Replace (type.ToString (), "(?<=[a-z])(?=[A-Z])", " ");
+			return GetString (name.Substring (0, 1) + name.Substring (1).ToLowerInvariant ());
+		}
 	}
 }

@@ -15,7 +15,7 @@ namespace Warehouse.Data
 	/// simple values or into objects whose <see cref="DbColumnAttribute"/> members (or same-named
 	/// properties) match the result's columns or field aliases.
 	/// </summary>
-	public abstract class DataProvider
+	public abstract partial class DataProvider
 	{
 		private static readonly ConcurrentDictionary<Type, Dictionary<string, MemberInfo>> columnMaps = new ConcurrentDictionary<Type, Dictionary<string, MemberInfo>> ();
 

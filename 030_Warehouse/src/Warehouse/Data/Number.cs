@@ -26,6 +26,17 @@ namespace Warehouse.Data
 			return value;
 		}
 
+		/// <summary>Whether the value is zero, to a hundred-thousandth.</summary>
+		public static bool IsZero (this double value)
+		{
+			return Math.Abs (value) < 0.00001;
+		}
+
+		public static bool IsEqualTo (this double value, double other)
+		{
+			return IsZero (value - other);
+		}
+
 		/// <summary>The value with as many decimals as it has, up to ten.</summary>
 		public static string ToString (double value)
 		{

@@ -1,11 +1,60 @@
 namespace Warehouse.Data
 {
 	/// <summary>
-	/// The kind of a document, kept in operations.OperType.
+	/// The kind of a document, kept in operations.OperType. Where the parts name one kind by two
+	/// spellings, the second points at the first.
 	/// </summary>
 	public enum OperationType
 	{
-		Purchases = 1,
-		Sales = 2
+		Any = -1,
+		None = 0,
+		Unknown = None,
+		Purchase = 1,
+		Purchases = Purchase,
+		Sale = 2,
+		Sales = Sale,
+		Waste = 3,
+		AdminRevision = 4,
+		WriteOff = 5,
+		Transfer = 6,
+		StockIn = 7,
+		ComplexProducing = 8,
+		Offer = 9,
+		PurchaseOrder = 10,
+		SaleReturn = 11,
+		ReturnSale = SaleReturn,
+		SalesReturn = SaleReturn,
+		PurchaseReturn = 12,
+		RetailSale = 13,
+		TransferOut = 14,
+		Consignment = 15,
+		ConsignmentIn = Consignment,
+		ConsignmentSale = 16,
+		ConsignmentOut = ConsignmentSale,
+		ConsignmentReturn = 17,
+		SalesOrder = 18,
+		TransferOrder = 19,
+		AdvancePayment = 20,
+		IncomingPayment = 21,
+		CashInFlow = 22,
+		CashBook = 23,
+		GoodsOutClient = 24,
+		GoodsInClient = 25,
+		SupplierOrder = 26,
+		PartnerOrder = 27,
+		SaleTransferBack = 28,
+		SalesPreInvoice = 29,
+		Reservation = 30,
+		StockInOut = 31,
+		ProductionCostCalculation = 32,
+		RetailTransfer = 33,
+		InWayOut = 34,
+		InvLocMov = 35,
+		WorkOrderExecution = 36,
+		BookCharge = 37,
+		BookCheckin = 38,
+		Order = 39,
+		DeleteOrder = 40,
+		Response = 41
 	}
 }

@@ -56,5 +56,9 @@ namespace Warehouse.Business.Entities
 		{
 			return string.IsNullOrEmpty (cardNumber) ? null : Load ("CardNumber = @card", new DbParam ("card", cardNumber)).FirstOrDefault ();
 		}
+
+		/// <summary>The person who answers for the partner.</summary>
+		[DbColumn ("MOL")]
+		public string LiablePerson { get; set; } = string.Empty;
 	}
 }

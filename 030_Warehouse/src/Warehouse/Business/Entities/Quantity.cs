@@ -11,5 +11,11 @@ namespace Warehouse.Business.Entities
 		{
 			return Math.Round (value, Precision, MidpointRounding.AwayFromZero);
 		}
+
+		/// <summary>The quantity as the user reads it, to thousandths.</summary>
+		public static string ToString (double value)
+		{
+			return Data.Number.ToString (Round (value));
+		}
 	}
 }

@@ -7,7 +7,7 @@ namespace Warehouse.Data.Model
 	/// <summary>
 	/// The rows of a query, read on first use.
 	/// </summary>
-	public class LazyListModel<T> : IReadOnlyList<T>, IDisposable
+	public class LazyListModel<T> : IManageableListModel<T>, IDisposable
 	{
 		private Func<List<T>> load;
 		private List<T> rows;

@@ -189,3 +189,16 @@ CREATE TABLE ecrreceipts (
   ReceiptID INTEGER NOT NULL DEFAULT 0, ReceiptDate TEXT NOT NULL, Total REAL NOT NULL DEFAULT 0,
   ECRID TEXT NOT NULL DEFAULT '');
 ALTER TABLE payments ADD COLUMN CurrencyID INTEGER NOT NULL DEFAULT 1;
+
+-- Documents: the state a document's lines were saved in; the cash-book entries' direction, kind (TurnoverType),
+-- cash-book type (SubType, cashbooktypes) and currency rate; the location whose cash book a payment goes to.
+ALTER TABLE operations ADD COLUMN State INTEGER NOT NULL DEFAULT 7;
+ALTER TABLE cashbook ADD COLUMN Direction INTEGER NOT NULL DEFAULT 1;
+ALTER TABLE cashbook ADD COLUMN TurnoverType INTEGER NOT NULL DEFAULT 0;
+ALTER TABLE cashbook ADD COLUMN SubType INTEGER NOT NULL DEFAULT 0;
+ALTER TABLE cashbook ADD COLUMN CurrencyRate REAL NOT NULL DEFAULT 1;
+ALTER TABLE payments ADD COLUMN CashBookObjectID INTEGER NOT NULL DEFAULT 0;
+CREATE TABLE cashbooktypes (
+  ID INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT NOT NULL, BaseType INTEGER NOT NULL DEFAULT 0, Deleted INTEGER NOT NULL DEFAULT 0);
+-- The last document numbers (with their prefix) the documents of each numbered type reached; the stock close writes them.
+CREATE TABLE counters (ID INTEGER PRIMARY KEY AUTOINCREMENT, LastAcct TEXT NOT NULL DEFAULT '');

@@ -1,0 +1,25 @@
+using System;
+
+namespace Warehouse.Business.Documenting
+{
+	public enum FormMemberType
+	{
+		Default,
+		Detail
+	}
+
+	/// <summary>Binds a member of a printable document to the field of that name on its form.</summary>
+	[AttributeUsage (AttributeTargets.Property | AttributeTargets.Field)]
+	public class FormMemberMappingAttribute : Attribute
+	{
+		public FormMemberMappingAttribute (string memberName, FormMemberType type = FormMemberType.Default)
+		{
+			MemberName = memberName;
+			Type = type;
+		}
+
+		public string MemberName { get; }
+
+		public FormMemberType Type { get; }
+	}
+}

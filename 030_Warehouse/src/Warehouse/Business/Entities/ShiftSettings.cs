@@ -1,0 +1,34 @@
+namespace Warehouse.Business.Entities
+{
+	/// <summary>The settings of the work shifts of a profile that documents read.</summary>
+	public class ShiftSettings
+	{
+		/// <summary>The cash-book type of returns paid in cash (zero or less: the built-in one).</summary>
+		public long ReturnCBType { get; set; }
+
+		/// <summary>Every payment type, not only cash, reaches the cash book.</summary>
+		public bool EnablePaymentTypeToCashbook { get; set; }
+	}
+
+	/// <summary>The shift settings profile in use.</summary>
+	public static class ShiftSettingsGlobalDB
+	{
+		private static ShiftSettings current;
+
+		/// <summary>The profile in use; a new default one until one is set.</summary>
+		public static ShiftSettings CurrentProfile (bool reload)
+		{
+			return current ??= new ShiftSettings ();
+		}
+	}
+
+	/// <summary>A lot (batch) of goods.</summary>
+	public class Lot
+	{
+		/// <summary>Whether two lot codes name one lot; no code and an empty one are the same.</summary>
+		public static bool CompareLots (string first, string second)
+		{
+			return string.Equals ((first ?? string.Empty).Trim (), (second ?? string.Empty).Trim (), System.StringComparison.OrdinalIgnoreCase);
+		}
+	}
+}

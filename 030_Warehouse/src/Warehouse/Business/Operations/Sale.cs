@@ -1,0 +1,26 @@
+namespace Warehouse.Business.Operations
+{
+	/// <summary>A line of a sale.</summary>
+	public class SaleDetail : PriceOutOperationDetail
+	{
+	}
+
+	/// <summary>A sale with lines of a type of its own.</summary>
+	public abstract class Sale<TDetail> : Operation<TDetail> where TDetail : SaleDetail
+	{
+		/// <summary>The document as a plain sale.</summary>
+		public virtual Sale GetSale ()
+		{
+			return Clone<Sale, SaleDetail> ();
+		}
+	}
+
+	/// <summary>A plain sale.</summary>
+	public class Sale : Sale<SaleDetail>
+	{
+		public Sale ()
+		{
+			operationType = Data.OperationType.Sale;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Warehouse.Data.Model
+{
+	/// <summary>A list of rows a page shows and manages.</summary>
+	public interface IManageableListModel<T> : IReadOnlyList<T>
+	{
+	}
+}
