@@ -4,7 +4,6 @@ namespace Buffers
 	using App.Inventory;
 	using Warehouse.Data;
 	using Warehouse.Business;
-	using Warehouse.Business.Interfaces;
 	using Warehouse.Business.Operations;
 	using Warehouse.Data.Model;
 	using Warehouse.Business.Entities;

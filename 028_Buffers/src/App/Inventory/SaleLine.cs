@@ -7,7 +7,7 @@ namespace App.Inventory
 	using Warehouse.Business.Operations;
 	using Warehouse.Business.Entities;
 
-	public sealed class SaleLine : SaleDetail, IConsignedItem
+	public sealed class SaleLine : Warehouse.Business.Operations.SaleDetail, IConsignedItem
 	{
 		double remainingConsignedQuantity;
 		public double RemainingConsignedQuantity { get { return remainingConsignedQuantity; } set { remainingConsignedQuantity = value; } }
