@@ -123,7 +123,7 @@ namespace Warehouse.Business
 			User admin = new User { Code = "1", Name = DefaultAdminName, UserLevel = UserAccessLevel.Administrator };
 			admin.SetPassword (string.Empty);
 			admin.CommitChanges ();
-			new Location { Code = "1", Name = Translator.GetString ("Default location") }.CommitChanges ();
+			new Location { Code = "1", Name = Translator.GetString ("Default location"), CurrencyId = 1 }.CommitChanges ();
 			new Partner { Code = "1", Name = Translator.GetString ("Default partner") }.CommitChanges ();
 			new Currency { Name = Translator.GetString ("Local currency") }.CommitChanges ();
 			new PaymentType { Name = Translator.GetString ("Cash"), BaseType = BasePaymentType.Cash, OpenDrawer = true }.CommitChanges ();

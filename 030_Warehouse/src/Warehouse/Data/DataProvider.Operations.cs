@@ -159,11 +159,14 @@ namespace Warehouse.Data
 			transaction.Complete ();
 		}
 
-		/// <summary>Deletes the cash-book entries of the cash-book type written for the document.</summary>
+		/// <summary>
+		/// Deletes the cash-book entries of the cash-book type written for the document; a type of
+		/// zero or less is the built-in one (see <see cref="Business.Entities.CashbookType.GetById"/>).
+		/// </summary>
 		public void DeleteCashBookByDocId (string documentId, int cashbookType)
 		{
 			ExecuteNonQuery ("DELETE FROM cashbook WHERE Acct = @doc AND SubType = @type",
-				new DbParam ("doc", long.Parse (documentId)), new DbParam ("type", cashbookType));
+				new DbParam ("doc", long.Parse (documentId)), new DbParam ("type", cashbookType > 0 ? cashbookType : -1));
 		}
 
 		private void RemoveOperationRows (OperationType type, long id)
