@@ -10,5 +10,11 @@ namespace Warehouse.Business
 
 		/// <summary>Prints without asking the user anything.</summary>
 		public bool SilentMode { get; set; }
+
+		/// <summary>The sale being finished.</summary>
+		public Operations.Sale Sale { get; set; }
+
+		/// <summary>What finishing it does.</summary>
+		public FinalizeAction Action { get; set; }
 	}
 }

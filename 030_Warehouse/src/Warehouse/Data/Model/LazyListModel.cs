@@ -1,9 +1,19 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Warehouse.Data.Model
 {
+	public enum SortDirection
+	{
+		Ascending,
+		ASC = Ascending,
+		Descending,
+		DESC = Descending,
+		Desc = Descending
+	}
+
 	/// <summary>
 	/// The rows of a query, read on first use.
 	/// </summary>
@@ -22,6 +32,20 @@ namespace Warehouse.Data.Model
 		public int Count => Rows.Count;
 
 		public T this [int index] => Rows [index];
+
+		/// <summary>The value of the property of the row.</summary>
+		public object this [int index, string property] => typeof (T).GetProperty (property)?.GetValue (Rows [index]);
+
+		/// <summary>The properties of the rows that a search of the list looks in.</summary>
+		public List<string> FilterProperties { get; } = new List<string> ();
+
+		/// <summary>Orders the rows by the property.</summary>
+		public void Sort (string property, SortDirection direction)
+		{
+			var key = typeof (T).GetProperty (property);
+			var sorted = direction == SortDirection.Descending ? Rows.OrderByDescending (r => key.GetValue (r)) : Rows.OrderBy (r => key.GetValue (r));
+			rows = sorted.ToList ();
+		}
 
 		public IEnumerator<T> GetEnumerator ()
 		{
