@@ -258,5 +258,17 @@ namespace ValtaTro.Tests.Operations
 			Assert.Equal (5, Stock (bread));
 			Assert.NotNull (SaleOperation.GetById (recent.Id));
 		}
+
+		[Fact]
+		public void SaleBeyondStockIsRolledBackWhenNegativeStockIsNotAllowed ()
+		{
+			BusinessDomain.AppConfiguration.AllowNegativeAvailability = false;
+			SaleOperation sale = TwoLines<SaleOperation, SaleDetail2> ();
+			Assert.Throws<InsufficientItemAvailabilityException> (() => sale.Commit ());
+			Assert.Equal (-1, sale.Id);
+			Assert.Equal (OperationState.New, sale.State);
+			Assert.Equal (0, Stock (bread));
+			Assert.Equal (0, BusinessDomain.DataAccessProvider.ExecuteScalar<int> ("SELECT COUNT(*) FROM operations"));
+		}
 	}
 }
