@@ -107,6 +107,11 @@ namespace Warehouse.Business
 					}
 			}
 
+			// Each registered operation type adds its loader by id in its static constructor.
+			foreach (ExtensionNode node in AddinManager.GetExtensionNodes (Operations.Operation.OperationsAddinPath))
+				if (node is TypeExtensionNode typeNode)
+					System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor (typeNode.Type.TypeHandle);
+
 			CurrentCompany = CompanyRecord.GetDefault ();
 			RestrictionTree.ReloadRestrictions ();
 			DatabaseConnected?.Invoke (null, new DatabaseConnectedArgs (file, created));
@@ -118,7 +123,7 @@ namespace Warehouse.Business
 			User admin = new User { Code = "1", Name = DefaultAdminName, UserLevel = UserAccessLevel.Administrator };
 			admin.SetPassword (string.Empty);
 			admin.CommitChanges ();
-			new Location { Code = "1", Name = Translator.GetString ("Default location") }.CommitChanges ();
+			new Location { Code = "1", Name = Translator.GetString ("Default location"), CurrencyId = 1 }.CommitChanges ();
 			new Partner { Code = "1", Name = Translator.GetString ("Default partner") }.CommitChanges ();
 			new Currency { Name = Translator.GetString ("Local currency") }.CommitChanges ();
 			new PaymentType { Name = Translator.GetString ("Cash"), BaseType = BasePaymentType.Cash, OpenDrawer = true }.CommitChanges ();
