@@ -29,6 +29,24 @@ namespace Gtk {
 			Handle = gtk_tree_path_new_from_indicesv (indices, (UIntPtr) indices.Length);
 		}
 
+		/// <summary>
+		/// Takes the path, which the wrapper frees.
+		/// </summary>
+		internal TreePath (IntPtr owned)
+		{
+			Handle = owned;
+		}
+
+		public int[] Indices {
+			get {
+				IntPtr indices = gtk_tree_path_get_indices_with_depth (Handle, out int depth);
+				int[] result = new int [depth];
+				if (depth > 0)
+					Marshal.Copy (indices, result, 0, depth);
+				return result;
+			}
+		}
+
 		~TreePath ()
 		{
 			gtk_tree_path_free (Handle);
@@ -36,6 +54,7 @@ namespace Gtk {
 
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_tree_path_new_from_indicesv (int[] indices, UIntPtr length);
 		[DllImport (Libs.Gtk)] static extern void gtk_tree_path_free (IntPtr path);
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_tree_path_get_indices_with_depth (IntPtr path, out int depth);
 	}
 
 	public class ListStore : GLib.Object, ITreeModel {
@@ -203,10 +222,39 @@ namespace Gtk {
 			gtk_tree_selection_select_iter (Handle, ref iter);
 		}
 
+		public SelectionMode Mode {
+			get { return gtk_tree_selection_get_mode (Handle); }
+			set { gtk_tree_selection_set_mode (Handle, value); }
+		}
+
+		public void UnselectAll ()
+		{
+			gtk_tree_selection_unselect_all (Handle);
+		}
+
+		/// <summary>
+		/// The paths of the selected rows, in order.
+		/// </summary>
+		public TreePath[] GetSelectedRows ()
+		{
+			IntPtr list = gtk_tree_selection_get_selected_rows (Handle, IntPtr.Zero);
+			var paths = new System.Collections.Generic.List<TreePath> ();
+			// A GList: data, then next.
+			for (IntPtr node = list; node != IntPtr.Zero; node = Marshal.ReadIntPtr (node, IntPtr.Size))
+				paths.Add (new TreePath (Marshal.ReadIntPtr (node)));
+			g_list_free (list);
+			return paths.ToArray ();
+		}
+
 		[DllImport (Libs.Gtk)] static extern bool gtk_tree_selection_get_selected (IntPtr selection, IntPtr model, out TreeIter iter);
 		[DllImport (Libs.Gtk)] static extern bool gtk_tree_selection_get_selected (IntPtr selection, out IntPtr model, out TreeIter iter);
 		[DllImport (Libs.Gtk)] static extern void gtk_tree_selection_select_path (IntPtr selection, IntPtr path);
 		[DllImport (Libs.Gtk)] static extern void gtk_tree_selection_select_iter (IntPtr selection, ref TreeIter iter);
+		[DllImport (Libs.Gtk)] static extern SelectionMode gtk_tree_selection_get_mode (IntPtr selection);
+		[DllImport (Libs.Gtk)] static extern void gtk_tree_selection_set_mode (IntPtr selection, SelectionMode type);
+		[DllImport (Libs.Gtk)] static extern void gtk_tree_selection_unselect_all (IntPtr selection);
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_tree_selection_get_selected_rows (IntPtr selection, IntPtr model);
+		[DllImport ("libglib-2.0.so.0")] static extern void g_list_free (IntPtr list);
 	}
 
 	public class TreeView : Widget {

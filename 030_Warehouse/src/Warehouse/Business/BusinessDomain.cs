@@ -120,6 +120,10 @@ namespace Warehouse.Business
 			admin.CommitChanges ();
 			new Location { Code = "1", Name = Translator.GetString ("Default location") }.CommitChanges ();
 			new Partner { Code = "1", Name = Translator.GetString ("Default partner") }.CommitChanges ();
+			// Group 1, the group of each new item, partner and location.
+			new ItemsGroup { Code = "1", Name = Translator.GetString ("Default group") }.CommitChanges ();
+			new PartnersGroup { Code = "1", Name = Translator.GetString ("Default group") }.CommitChanges ();
+			new LocationsGroup { Code = "1", Name = Translator.GetString ("Default group") }.CommitChanges ();
 			new Currency { Name = Translator.GetString ("Local currency") }.CommitChanges ();
 			new PaymentType { Name = Translator.GetString ("Cash"), BaseType = BasePaymentType.Cash, OpenDrawer = true }.CommitChanges ();
 			new PaymentType { Name = Translator.GetString ("Bank transfer"), BaseType = BasePaymentType.BankTransfer }.CommitChanges ();

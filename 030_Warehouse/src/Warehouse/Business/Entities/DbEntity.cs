@@ -73,6 +73,13 @@ namespace Warehouse.Business.Entities
 		{
 			return BusinessDomain.DataAccessProvider.ExecuteList<T> ($"SELECT * FROM {Table} WHERE Deleted = 0 AND ({where}) ORDER BY ID", parameters);
 		}
+
+		/// <summary>Marks the entity deleted: its row stays, for the documents that name it.</summary>
+		public virtual void Delete ()
+		{
+			Deleted = true;
+			CommitChanges ();
+		}
 	}
 
 	/// <summary>

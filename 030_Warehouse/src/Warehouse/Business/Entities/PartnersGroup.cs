@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using Warehouse.Data;
+
+namespace Warehouse.Business.Entities
+{
+	/// <summary>A group of partners (table partnersgroups).</summary>
+	public class PartnersGroup : DbEntity<PartnersGroup>
+	{
+		protected override string TableName => "partnersgroups";
+
+		[DbColumn ("Code")]
+		public string Code { get; set; } = string.Empty;
+
+		[DbColumn ("Name")]
+		public string Name { get; set; } = string.Empty;
+
+		/// <summary>All the groups, as one list.</summary>
+		public static List<PartnersGroup> GetAllFlat ()
+		{
+			return Load ("1 = 1");
+		}
+	}
+}
