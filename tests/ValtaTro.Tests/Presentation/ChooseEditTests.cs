@@ -1,0 +1,110 @@
+using System.Linq;
+using Gtk;
+using Warehouse.Business.Entities;
+using Warehouse.Presentation.Dialogs;
+using Xunit;
+
+namespace ValtaTro.Tests.Presentation
+{
+	/// <summary>The lists and editors of items, partners and locations, driven as a user does.</summary>
+	public class ChooseEditTests : DatabaseTest
+	{
+		private static T Find<T> (string name) where T : Widget
+		{
+			return Gui.Descendants (DialogBase.TopWindow).OfType<T> ().First (w => w.Name == name);
+		}
+
+		/// <summary>Clicks the button of the dialog on top and waits for the dialog it opens.</summary>
+		private static void Open (string button)
+		{
+			Window before = Gui.Get (() => DialogBase.TopWindow);
+			Gui.Start (() => Find<Button> (button).Click ());
+			Gui.WaitFor (() => DialogBase.TopWindow != before);
+		}
+
+		private static void Answer (ResponseType response)
+		{
+			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (response));
+		}
+
+		[Fact]
+		public void AnItemMadeInTheListIsListedAndDeleteRemovesIt ()
+		{
+			ChooseEditItem dialog = Gui.Get (() => new ChooseEditItem (true));
+			DialogResponse? response = null;
+			Gui.Start (() => response = dialog.Run ());
+			Gui.WaitFor (() => DialogBase.TopWindow == dialog.DialogControl);
+
+			Open ("btnNew");
+			Gui.Run (() => {
+				Find<Entry> ("txtName").Text = "Coffee";
+				Find<Entry> ("txtPriceOut").Text = "2*1.25";
+				Find<Button> ("btnOK").Click ();
+			});
+			Gui.WaitFor (() => DialogBase.TopWindow == dialog.DialogControl);
+			Item made = Gui.Get (() => dialog.SelectedItems.Single ());
+			Assert.Equal (("Coffee", 2.5), (Item.GetById (made.Id).Name, Item.GetById (made.Id).PriceOut));
+
+			Open ("btnDelete");
+			Answer (ResponseType.Yes);
+			Gui.WaitFor (() => DialogBase.TopWindow == dialog.DialogControl);
+			Answer (ResponseType.Ok);
+			Gui.WaitFor (() => response != null);
+
+			Assert.Empty (Gui.Get (() => dialog.SelectedItems));
+			Assert.DoesNotContain (Item.GetAll (), i => i.Id == made.Id);
+			Gui.Run (dialog.Dispose);
+		}
+
+		[Fact]
+		public void AnEditorWithoutANameRefusesOkAndSavesNothing ()
+		{
+			EditNewItem editor = Gui.Get (() => new EditNewItem (null));
+			ResponseType? response = null;
+			Gui.Start (() => response = editor.Run ());
+			Gui.WaitFor (() => DialogBase.TopWindow == editor.DialogControl);
+
+			Open ("btnOK");
+			Answer (ResponseType.Ok);
+			Gui.WaitFor (() => DialogBase.TopWindow == editor.DialogControl);
+			Answer (ResponseType.Cancel);
+			Gui.WaitFor (() => response != null);
+
+			Assert.Empty (Item.GetAll ());
+			Gui.Run (editor.Dispose);
+		}
+
+		[Fact]
+		public void ANewPartnerGoesInTheGroupGivenAndTheCallerSavesIt ()
+		{
+			PartnersGroup vip = new PartnersGroup { Name = "VIP" }.CommitChanges ();
+			EditNewPartner editor = Gui.Get (() => new EditNewPartner (new Partner { CardNumber = "C-1" }, vip.Id, false));
+			ResponseType? response = null;
+			Gui.Start (() => response = editor.Run ());
+			Gui.WaitFor (() => DialogBase.TopWindow == editor.DialogControl);
+			Gui.Run (() => {
+				Find<Entry> ("txtName").Text = "Anna";
+				Find<Button> ("btnOK").Click ();
+			});
+			Gui.WaitFor (() => response != null);
+
+			Assert.Null (Partner.GetByCard ("C-1"));
+			editor.GetPartner ().CommitChanges ();
+			Partner saved = Partner.GetByCard ("C-1");
+			Assert.Equal (("Anna", vip.Id), (saved.Name, saved.GroupId));
+			Gui.Run (editor.Dispose);
+		}
+
+		[Fact]
+		public void TheLocationOfTheIdGivenIsTheOneSelected ()
+		{
+			Location bar = new Location { Name = "Bar" }.CommitChanges ();
+			new Location { Name = "Terrace" }.CommitChanges ();
+
+			ChooseEditLocation dialog = Gui.Get (() => new ChooseEditLocation (true, bar.Id));
+
+			Assert.Equal (bar.Id, Gui.Get (() => dialog.SelectedItems.Single ().Id));
+			Gui.Run (dialog.Dispose);
+		}
+	}
+}
