@@ -67,6 +67,11 @@ namespace Gtk {
 			get { return GetProperty<Adjustment> ("vadjustment"); }
 		}
 
+		public bool HasFrame {
+			get { return GetProperty<bool> ("has-frame"); }
+			set { SetProperty ("has-frame", value); }
+		}
+
 		public PolicyType HscrollbarPolicy {
 			get { return GetProperty<PolicyType> ("hscrollbar-policy"); }
 			set { SetProperty ("hscrollbar-policy", value); }

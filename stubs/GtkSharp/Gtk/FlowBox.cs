@@ -114,6 +114,16 @@ namespace Gtk {
 			set { gtk_spin_button_set_value (Handle, value); }
 		}
 
+		public int ValueAsInt {
+			get { return gtk_spin_button_get_value_as_int (Handle); }
+		}
+
+		public event EventHandler ValueChanged {
+			add { AddSignalHandler ("value-changed", value); }
+			remove { RemoveSignalHandler ("value-changed", value); }
+		}
+
+		[DllImport (Libs.Gtk)] static extern int gtk_spin_button_get_value_as_int (IntPtr spin);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_spin_button_get_type ();
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_spin_button_new_with_range (double min, double max, double step);
 		[DllImport (Libs.Gtk)] static extern double gtk_spin_button_get_value (IntPtr spin);

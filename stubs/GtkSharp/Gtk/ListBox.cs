@@ -67,6 +67,19 @@ namespace Gtk {
 			remove { RemoveSignalHandler ("row-activated", value); }
 		}
 
+		/// <summary>The row at the index; null past the last.</summary>
+		public ListBoxRow GetRowAtIndex (int index)
+		{
+			return GetObject (gtk_list_box_get_row_at_index (Handle, index)) as ListBoxRow;
+		}
+
+		/// <summary>The selected row changed (or none is selected any more).</summary>
+		public event EventHandler RowSelected {
+			add { AddSignalHandler ("row-selected", value); }
+			remove { RemoveSignalHandler ("row-selected", value); }
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_list_box_get_row_at_index (IntPtr box, int index);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_list_box_get_type ();
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_list_box_new ();
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_list_box_get_selected_row (IntPtr box);

@@ -26,7 +26,7 @@ namespace Warehouse.Data
 		SalesReturn = SaleReturn,
 		PurchaseReturn = 12,
 		RetailSale = 13,
-		TransferOut = 14,
+		TransferOut = Transfer,
 		Consignment = 15,
 		ConsignmentIn = Consignment,
 		ConsignmentSale = 16,

@@ -7,6 +7,7 @@ namespace Warehouse.Data
 		Windows,
 		Linux,
 		MacOS,
+		MacOs = MacOS,
 		Android
 	}
 

@@ -59,5 +59,11 @@ namespace Warehouse.Business.Entities
 		{
 			return Math.Round (Number.ParseExpression (text), 2, MidpointRounding.AwayFromZero);
 		}
+
+		/// <summary>An amount of the price type as text, to cents.</summary>
+		public static string ToString (double value, PriceType priceType)
+		{
+			return Number.ToString (value, 2);
+		}
 	}
 }

@@ -29,6 +29,9 @@ namespace Warehouse.Business.Entities
 		[FormMemberMapping ("receiptNumber")]
 		public string ReceiptNumber { get; set; } = string.Empty;
 
+		/// <summary>The number of the document printed, as text.</summary>
+		public string DocumentNumber { get; set; } = string.Empty;
+
 		[FormMemberMapping ("note")]
 		public string Note { get; set; } = string.Empty;
 

@@ -184,6 +184,7 @@ namespace Warehouse.Business.Operations
 			LotsEvaluate (lines);
 			BusinessDomain.DataAccessProvider.SaveOperation (this, lines.ToArray (), BusinessDomain.AppConfiguration.AllowNegativeAvailability);
 			transaction.Complete ();
+			OnCommitted ();
 		}
 
 		/// <summary>The next free number for a document of this type.</summary>

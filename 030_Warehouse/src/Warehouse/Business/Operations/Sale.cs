@@ -13,6 +13,14 @@ namespace Warehouse.Business.Operations
 		{
 			return Clone<Sale, SaleDetail> ();
 		}
+
+		/// <summary>The sale of that number with its lines; null when there is none.</summary>
+		public static Sale GetById (long id)
+		{
+			Sale sale = BusinessDomain.DataAccessProvider.GetOperationWithPartnerById<Sale> (Data.OperationType.Sale, id);
+			sale?.LoadDetails ();
+			return sale;
+		}
 	}
 
 	/// <summary>A plain sale.</summary>
