@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using App.Inventory;
 using Buffers;
+using PurchaseDetail = Buffers.PurchaseDetail;
+using SaleReceipt = Buffers.SaleReceipt;
 using Warehouse.Business;
 using Warehouse.Business.Entities;
 using Warehouse.Business.Operations;
