@@ -311,6 +311,7 @@ namespace EcrFiscal
                 catch (Exception)
                 {
                     b = -1;
+                    break;
                 }
             }
             if (b == -1 || msg.Count < 11)

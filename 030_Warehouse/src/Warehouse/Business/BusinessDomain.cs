@@ -109,6 +109,8 @@ namespace Warehouse.Business
 
 			CurrentCompany = CompanyRecord.GetDefault ();
 			RestrictionTree.ReloadRestrictions ();
+			(DeviceManager as DeviceManager)?.DisconnectAll ();
+			DeviceManager = new DeviceManager ();
 			DatabaseConnected?.Invoke (null, new DatabaseConnectedArgs (file, created));
 		}
 

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using Warehouse.Data;
 
-namespace Warehouse.Business.Entities
+namespace Warehouse.Data
 {
-	/// <summary>How a payment type moves money.</summary>
+	/// <summary>How a payment type moves money (the device drivers read it too, in this namespace).</summary>
 	public enum BasePaymentType
 	{
 		Cash = 1,
@@ -11,7 +11,10 @@ namespace Warehouse.Business.Entities
 		Card = 3,
 		Coupon = 4
 	}
+}
 
+namespace Warehouse.Business.Entities
+{
 	/// <summary>A way to pay, e.g. cash or a card terminal.</summary>
 	public class PaymentType : DbEntity<PaymentType>
 	{

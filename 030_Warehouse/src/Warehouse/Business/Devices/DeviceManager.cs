@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using ValtaTro.Addins;
+using Warehouse.Data;
+
+namespace Warehouse.Business.Devices
+{
+	/// <summary>One device the user set up: a registered driver, a model of it and its settings.</summary>
+	public class DeviceSettings
+	{
+		public string Name { get; set; }
+
+		/// <summary>The driver's type (its full name).</summary>
+		public string Driver { get; set; }
+
+		public string Model { get; set; }
+
+		public bool Enabled { get; set; } = true;
+
+		public Dictionary<string, string> Parameters { get; set; } = new Dictionary<string, string> ();
+
+		public ConnectParametersCollection GetConnectParameters ()
+		{
+			ConnectParametersCollection parameters = new ConnectParametersCollection ();
+			foreach (var pair in Parameters)
+				parameters [pair.Key] = pair.Value;
+			return parameters;
+		}
+	}
+
+	/// <summary>
+	/// The devices of this program: those set up (kept in <see cref="DevicesFile"/> in the data folder),
+	/// each through one of the drivers the add-ins register at <see cref="DriversPath"/>, connected when
+	/// first used.
+	/// </summary>
+	public class DeviceManager : DeviceManagerBase
+	{
+		public const string DriversPath = "/Warehouse/Business/Drivers";
+		public const string DevicesFile = "devices.json";
+
+		private readonly Dictionary<DeviceSettings, DriverBase> connected = new Dictionary<DeviceSettings, DriverBase> ();
+
+		public DeviceManager ()
+		{
+			DriverTypes = AddinManager.GetExtensionNodes (DriversPath).OfType<TypeExtensionNode> ()
+				.Where (n => typeof (DriverBase).IsAssignableFrom (n.Type)).ToArray ();
+			LoadDevices ();
+		}
+
+		/// <summary>The registered drivers.</summary>
+		public TypeExtensionNode [] DriverTypes { get; }
+
+		public List<DeviceSettings> Devices { get; private set; }
+
+		public static string DevicesFilePath => Path.Combine (StoragePaths.UserAppDataFolder, DevicesFile);
+
+		public void LoadDevices ()
+		{
+			DisconnectAll ();
+			string file = DevicesFilePath;
+			Devices = File.Exists (file) ?
+				JsonConvert.DeserializeObject<List<DeviceSettings>> (File.ReadAllText (file)) ?? new List<DeviceSettings> () :
+				new List<DeviceSettings> ();
+		}
+
+		/// <summary>Keeps the devices and drops their connections, so the next use connects with the new settings.</summary>
+		public void SaveDevices ()
+		{
+			DisconnectAll ();
+			Directory.CreateDirectory (Path.GetDirectoryName (DevicesFilePath));
+			File.WriteAllText (DevicesFilePath, JsonConvert.SerializeObject (Devices, Formatting.Indented));
+		}
+
+		/// <summary>A new driver of the device's type, from the registry.</summary>
+		public DriverBase CreateDriver (string driver)
+		{
+			TypeExtensionNode node = DriverTypes.FirstOrDefault (n => n.Type.FullName == driver);
+			if (node == null)
+				throw new HardwareErrorException (new ErrorState (string.Format (Translator.GetString ("The driver {0} is not installed."), driver),
+					HardwareErrorSeverity.CriticalError), null);
+			return (DriverBase) node.CreateInstance ();
+		}
+
+		/// <summary>Connects to the device (again, when it was connected) and returns its driver.</summary>
+		public DriverBase ConnectDevice (DeviceSettings device)
+		{
+			DisconnectDevice (device);
+			DriverBase driver = CreateDriver (device.Driver);
+			driver.Connect (device.GetConnectParameters ());
+			connected [device] = driver;
+			return driver;
+		}
+
+		public void DisconnectDevice (DeviceSettings device)
+		{
+			if (!connected.Remove (device, out DriverBase driver))
+				return;
+			try {
+				driver.Disconnect ();
+			} catch (Exception ex) {
+				ErrorHandling.LogException (ex);
+			}
+		}
+
+		public void DisconnectAll ()
+		{
+			foreach (DeviceSettings device in connected.Keys.ToList ())
+				DisconnectDevice (device);
+		}
+
+		private DriverBase GetDriver (DeviceSettings device)
+		{
+			return connected.TryGetValue (device, out DriverBase driver) ? driver : ConnectDevice (device);
+		}
+
+		private IEnumerable<DeviceSettings> EnabledDevices<T> (Func<Type, bool> also = null)
+		{
+			return Devices.Where (d => d.Enabled).Where (d => {
+				Type type = DriverTypes.FirstOrDefault (n => n.Type.FullName == d.Driver)?.Type;
+				return type != null && typeof (T).IsAssignableFrom (type) && (also == null || also (type));
+			});
+		}
+
+		public override ICashReceiptPrinterController CashReceiptPrinterDriver
+		{
+			get {
+				DeviceSettings device = EnabledDevices<ICashReceiptPrinterController> ().FirstOrDefault ();
+				return device == null ? null : (ICashReceiptPrinterController) GetDriver (device);
+			}
+		}
+
+		public override List<DeviceSettings> KitchenPrinters =>
+			EnabledDevices<IKitchenPrinterController> (t => !typeof (ICashReceiptPrinterController).IsAssignableFrom (t)).ToList ();
+
+		/// <summary>Prints the options' title and text on each printer set up for free text.</summary>
+		public override void FinalizeOperation (FinalizeOperationOptions options)
+		{
+			if (string.IsNullOrEmpty (options.Text))
+				return;
+			string text = string.IsNullOrEmpty (options.Title) ? options.Text : options.Title + "\n" + options.Text;
+			foreach (DeviceSettings device in KitchenPrinters)
+				((IKitchenPrinterController) GetDriver (device)).PrintFreeText (text);
+		}
+	}
+}

@@ -1,0 +1,48 @@
+using System;
+
+namespace Warehouse.Hardware
+{
+	/// <summary>
+	/// The line a driver talks to its device over (a serial port, a TCP connection, ...): bytes out
+	/// with <see cref="SendMessage"/>, bytes in one by one with <see cref="ReceiveByte"/>.
+	/// </summary>
+	public abstract class DeviceConnector : IDisposable
+	{
+		/// <summary>How long <see cref="ReceiveByte"/> waits for a byte, in milliseconds.</summary>
+		public int ReadTimeout { get; set; } = 1000;
+
+		/// <summary>The connection is closed after each message sent (write-only devices print on close).</summary>
+		public bool AutoDisconnect { get; set; } = true;
+
+		public abstract bool IsConnected { get; }
+
+		/// <summary>The bytes received and not read yet.</summary>
+		public abstract int BytesToRead { get; }
+
+		/// <summary>Opens the line; a line that can't be opened throws an <see cref="System.IO.IOException"/>.</summary>
+		public abstract void Connect ();
+
+		public abstract void Disconnect ();
+
+		/// <summary>Sends the bytes, connecting first when the line is closed.</summary>
+		public bool SendMessage (byte [] message)
+		{
+			if (!IsConnected)
+				Connect ();
+			Write (message);
+			if (AutoDisconnect)
+				Disconnect ();
+			return true;
+		}
+
+		protected abstract void Write (byte [] message);
+
+		/// <summary>The next byte received; throws a <see cref="TimeoutException"/> when none comes in <see cref="ReadTimeout"/>.</summary>
+		public abstract int ReceiveByte ();
+
+		public void Dispose ()
+		{
+			Disconnect ();
+		}
+	}
+}
