@@ -1,0 +1,16 @@
+// Stand-in for the program's devices: starts one DeviceEmulatorHost, e.g.
+// `--Mode ecr --Port 5555 --AdminPassword 1234 --OperatorPin 4321 --Log received.txt` or `--Mode raw --Port 9100`.
+var options = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+for (var i = 0; i + 1 < args.Length; i += 2)
+    options[args[i].TrimStart('-')] = args[i + 1];
+string Option(string name, string fallback) => options.TryGetValue(name, out var value) ? value : fallback;
+
+using var host = new DeviceEmulator.DeviceEmulatorHost(
+    Option("Mode", "raw") == "ecr" ? DeviceEmulator.EmulatorMode.Ecr : DeviceEmulator.EmulatorMode.Raw,
+    int.Parse(Option("Port", "9100")), Option("AdminPassword", "1234"), Option("OperatorPin", "1"));
+host.Log = options.GetValueOrDefault("Log");
+host.Start();
+Console.WriteLine($"Device emulator ({host.Mode}) on 127.0.0.1:{host.Port}; Ctrl+C ends it.");
+var done = new ManualResetEventSlim();
+Console.CancelKeyPress += (_, e) => { e.Cancel = true; done.Set(); };
+done.Wait();
