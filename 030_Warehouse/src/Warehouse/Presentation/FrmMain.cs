@@ -108,11 +108,16 @@ namespace Warehouse.Presentation
 					if (dialog.Run () == ResponseType.Ok)
 						RefreshStatusWidgets ();
 			};
+			MenuItemBase devices = os.CreateMenuItem ("mnuEditDevices", () => Translator.GetString ("Devices..."));
+			devices.Activated += (o, e) => {
+				using (ChooseEditDevice dialog = new ChooseEditDevice ())
+					dialog.Run ();
+			};
 			MenuItemBase documentation = os.CreateMenuItem ("mnuHelpDocumentation", () => Translator.GetString ("Documentation"));
 			documentation.Activated += (o, e) => FormHelper.ShowWindowHelp (nameof (FrmMain));
 
 			MainMenu.Add (os.CreateMenuItem ("mnuFile", () => Translator.GetString ("File"), exit));
-			MainMenu.Add (os.CreateMenuItem ("mnuTools", () => Translator.GetString ("Tools"), settings));
+			MainMenu.Add (os.CreateMenuItem ("mnuTools", () => Translator.GetString ("Tools"), settings, devices));
 			MainMenu.Add (os.CreateMenuItem ("mnuHelp", () => Translator.GetString ("Help"), documentation));
 		}
 
