@@ -1,9 +1,21 @@
 // Stand-in for the program's devices: starts one DeviceEmulatorHost, e.g.
-// `--Mode ecr --Port 5555 --AdminPassword 1234 --OperatorPin 4321 --Log received.txt` or `--Mode raw --Port 9100`.
+// `--Mode ecr --Port 5555 --AdminPassword 1234 --OperatorPin 4321 --Log received.txt` or `--Mode raw --Port 9100`;
+// `--Mode serial` opens a pseudo-terminal instead and prints the port name to set on the device.
 var options = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 for (var i = 0; i + 1 < args.Length; i += 2)
     options[args[i].TrimStart('-')] = args[i + 1];
 string Option(string name, string fallback) => options.TryGetValue(name, out var value) ? value : fallback;
+
+if (Option("Mode", "raw") == "serial")
+{
+    using var pty = new DeviceEmulator.SerialPty();
+    Console.WriteLine($"Device emulator on serial port {pty.SlavePath}; Ctrl+C ends it and shows what was received.");
+    var ended = new ManualResetEventSlim();
+    Console.CancelKeyPress += (_, e) => { e.Cancel = true; ended.Set(); };
+    ended.Wait();
+    Console.WriteLine(System.Text.Encoding.UTF8.GetString(pty.Received));
+    return;
+}
 
 using var host = new DeviceEmulator.DeviceEmulatorHost(
     Option("Mode", "raw") == "ecr" ? DeviceEmulator.EmulatorMode.Ecr : DeviceEmulator.EmulatorMode.Raw,

@@ -77,6 +77,19 @@ namespace ValtaTro.Tests.Devices
 		}
 
 		[Fact]
+		public void SerialDevicePassesTheBytes ()
+		{
+			using SerialPty port = new SerialPty ();
+			AddDevice ("DeviceDrivers.SerialDriver", (ConnectParameters.SerialPort, port.SlavePath), (ConnectParameters.BaudRate, 9600));
+
+			BusinessDomain.DeviceManager.FinalizeOperation (new FinalizeOperationOptions { Title = "Order 7", Text = "1 x Tea" });
+
+			byte [] expected = Encoding.UTF8.GetBytes ("Order 7\n1 x Tea\n");
+			Assert.True (SpinWait.SpinUntil (() => port.Received.Length >= expected.Length, 5000));
+			Assert.Equal (expected, port.Received);
+		}
+
+		[Fact]
 		public void DeviceThatCantBeReachedGivesTheDriversErrorToTheUser ()
 		{
 			AddDevice ("DeviceDrivers.EthernetDriver", (ConnectParameters.NetworkAddress, "127.0.0.1"), (ConnectParameters.NetworkPort, 1));

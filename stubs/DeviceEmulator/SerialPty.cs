@@ -1,0 +1,56 @@
+// Stand-in for a device on a serial port: a pseudo-terminal pair opened through libc, whose other end
+// (SlavePath, e.g. /dev/pts/5) the driver opens as its serial port. Like raw mode over TCP, it keeps every
+// byte the driver sends and answers nothing.
+using System.Runtime.InteropServices;
+
+namespace DeviceEmulator;
+
+public sealed class SerialPty : IDisposable
+{
+    [DllImport("libc", SetLastError = true)] static extern int posix_openpt(int flags);
+    [DllImport("libc", SetLastError = true)] static extern int grantpt(int fd);
+    [DllImport("libc", SetLastError = true)] static extern int unlockpt(int fd);
+    [DllImport("libc", SetLastError = true)] static extern int ptsname_r(int fd, byte[] buffer, nint length);
+    [DllImport("libc", SetLastError = true)] static extern nint read(int fd, byte[] buffer, nint count);
+    [DllImport("libc")] static extern int close(int fd);
+
+    const int O_RDWR = 2, O_NOCTTY = 0x100;
+    readonly int master;
+    readonly List<byte> received = new();
+    volatile bool closed;
+
+    public SerialPty()
+    {
+        master = posix_openpt(O_RDWR | O_NOCTTY);
+        var name = new byte[128];
+        if (master < 0 || grantpt(master) != 0 || unlockpt(master) != 0 || ptsname_r(master, name, name.Length) != 0)
+            throw new IOException("No pseudo-terminal: error " + Marshal.GetLastPInvokeError());
+        SlavePath = System.Text.Encoding.ASCII.GetString(name, 0, Array.IndexOf(name, (byte)0));
+        new Thread(Read) { IsBackground = true }.Start();
+    }
+
+    /// <summary>The port name the driver opens.</summary>
+    public string SlavePath { get; }
+
+    public byte[] Received { get { lock (received) return received.ToArray(); } }
+
+    void Read()
+    {
+        var buffer = new byte[1024];
+        while (!closed)
+        {
+            var n = (int)read(master, buffer, buffer.Length);
+            if (n > 0)
+                lock (received) received.AddRange(buffer.AsSpan(0, n).ToArray());
+            else
+                // No one has the other end open (EIO) until the driver opens it.
+                Thread.Sleep(20);
+        }
+    }
+
+    public void Dispose()
+    {
+        closed = true;
+        close(master);
+    }
+}
