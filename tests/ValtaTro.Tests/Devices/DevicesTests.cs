@@ -92,7 +92,11 @@ namespace ValtaTro.Tests.Devices
 		[Fact]
 		public void DeviceThatCantBeReachedGivesTheDriversErrorToTheUser ()
 		{
-			AddDevice ("DeviceDrivers.EthernetDriver", (ConnectParameters.NetworkAddress, "127.0.0.1"), (ConnectParameters.NetworkPort, 1));
+			System.Net.Sockets.TcpListener closed = new System.Net.Sockets.TcpListener (System.Net.IPAddress.Loopback, 0);
+			closed.Start ();
+			int port = ((System.Net.IPEndPoint) closed.LocalEndpoint).Port;
+			closed.Stop ();
+			AddDevice ("DeviceDrivers.EthernetDriver", (ConnectParameters.NetworkAddress, "127.0.0.1"), (ConnectParameters.NetworkPort, port));
 			var error = Assert.Throws<HardwareErrorException> (() => BusinessDomain.DeviceManager.FinalizeOperation (new FinalizeOperationOptions { Text = "x" }));
 			Assert.Equal (HardwareErrorSeverity.CriticalError, Assert.Single (error.Error.Errors).Value);
 			Assert.False (string.IsNullOrEmpty (error.Message));
