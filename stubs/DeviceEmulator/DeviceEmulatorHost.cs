@@ -31,6 +31,7 @@ public sealed class DeviceEmulatorHost : IDisposable
     readonly List<byte> received = new();
     readonly List<string> receipts = new();
     readonly CancellationTokenSource stop = new();
+    readonly List<TcpClient> clients = new();
 
     public DeviceEmulatorHost(EmulatorMode mode, int port, string adminPassword = "1234", string operatorPin = "1")
     {
@@ -66,6 +67,7 @@ public sealed class DeviceEmulatorHost : IDisposable
             TcpClient client;
             try { client = await listener.AcceptTcpClientAsync(stop.Token); }
             catch (Exception) { return; }
+            lock (clients) clients.Add(client);
             _ = Task.Run(() => Serve(client));
         }
     }
@@ -83,6 +85,18 @@ public sealed class DeviceEmulatorHost : IDisposable
                     ServeEcr(stream);
             }
             catch (IOException) { }
+            catch (ObjectDisposedException) { }
+        }
+    }
+
+    /// <summary>Closes the connections open now, as a device that is switched off and on again.</summary>
+    public void DropConnections()
+    {
+        lock (clients)
+        {
+            foreach (var client in clients)
+                client.Close();
+            clients.Clear();
         }
     }
 

@@ -77,6 +77,22 @@ namespace ValtaTro.Tests.Devices
 		}
 
 		[Fact]
+		public void PrintAfterTheDeviceDroppedTheConnectionConnectsAgain ()
+		{
+			DeviceEmulatorHost printer = Emulator (EmulatorMode.Raw);
+			AddDevice ("DeviceDrivers.EthernetDriver", (ConnectParameters.NetworkAddress, "127.0.0.1"), (ConnectParameters.NetworkPort, printer.Port));
+			BusinessDomain.DeviceManager.FinalizeOperation (new FinalizeOperationOptions { Text = "first" });
+			Assert.True (SpinWait.SpinUntil (() => printer.Received.Length == 6, 5000));
+
+			printer.DropConnections ();
+			Thread.Sleep (100);
+			BusinessDomain.DeviceManager.FinalizeOperation (new FinalizeOperationOptions { Text = "second" });
+
+			Assert.True (SpinWait.SpinUntil (() => printer.Received.Length == 13, 5000));
+			Assert.Equal ("first\nsecond\n", Encoding.UTF8.GetString (printer.Received));
+		}
+
+		[Fact]
 		public void SerialDevicePassesTheBytes ()
 		{
 			using SerialPty port = new SerialPty ();

@@ -15,7 +15,9 @@ namespace Warehouse.Hardware
 
 		public int NetworkPort { get; set; }
 
-		public override bool IsConnected => client != null && client.Connected;
+		/// <summary>Connected, and the device has not closed its end (readable with nothing to read).</summary>
+		public override bool IsConnected => client != null && client.Connected &&
+			!(client.Client.Poll (0, SelectMode.SelectRead) && client.Available == 0);
 
 		public override int BytesToRead => IsConnected ? client.Available : 0;
 
