@@ -1,10 +1,11 @@
 using System;
 
-namespace Warehouse.Hardware
+namespace Warehouse.Business.Devices
 {
 	/// <summary>
 	/// The line a driver talks to its device over (a serial port, a TCP connection, ...): bytes out
-	/// with <see cref="SendMessage"/>, bytes in one by one with <see cref="ReceiveByte"/>.
+	/// with <see cref="SendMessage"/>, bytes in one by one with <see cref="ReceiveByte"/>. In this
+	/// namespace because the drivers name it with only Warehouse.Business.Devices imported.
 	/// </summary>
 	public abstract class DeviceConnector : IDisposable
 	{

@@ -1,6 +1,7 @@
-namespace Warehouse.Business.Devices
+namespace Warehouse.Data
 {
-	/// <summary>What a driver can do besides its main job (<see cref="DriverBase.SupportedCommands"/>).</summary>
+	/// <summary>What a driver can do besides its main job (Warehouse.Business.Devices.DriverBase.SupportedCommands); in
+	/// this namespace because 024's displays name it as Warehouse.Data.DeviceCommands.</summary>
 	public enum DeviceCommands
 	{
 		PrintLogo,
