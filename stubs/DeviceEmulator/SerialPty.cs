@@ -1,6 +1,8 @@
 // Stand-in for a device on a serial port: a pseudo-terminal pair opened through libc, whose other end
 // (SlavePath, e.g. /dev/pts/5) the driver opens as its serial port. Like raw mode over TCP, it keeps every
-// byte the driver sends and answers nothing.
+// byte the driver sends (a customer display's commands and text). As a scale it answers the weight it was
+// told (Weight, in kg): to LF CR with 22 ASCII bytes, the grams in the first five; to AA with 4 BCD bytes, the
+// grams in six digits and then 00 (1.25 kg is 00 12 50 00).
 using System.Runtime.InteropServices;
 
 namespace DeviceEmulator;
@@ -12,6 +14,7 @@ public sealed class SerialPty : IDisposable
     [DllImport("libc", SetLastError = true)] static extern int unlockpt(int fd);
     [DllImport("libc", SetLastError = true)] static extern int ptsname_r(int fd, byte[] buffer, nint length);
     [DllImport("libc", SetLastError = true)] static extern nint read(int fd, byte[] buffer, nint count);
+    [DllImport("libc", SetLastError = true)] static extern nint write(int fd, byte[] buffer, nint count);
     [DllImport("libc")] static extern int close(int fd);
 
     const int O_RDWR = 2, O_NOCTTY = 0x100;
@@ -34,6 +37,21 @@ public sealed class SerialPty : IDisposable
 
     public byte[] Received { get { lock (received) return received.ToArray(); } }
 
+    /// <summary>The weight on the scale, in kilograms.</summary>
+    public double Weight { get; set; }
+
+    void Answer(byte last, byte previous)
+    {
+        var grams = (long)Math.Round(Weight * 1000);
+        byte[]? reply = null;
+        if (previous == 0x0a && last == 0x0d)
+            reply = System.Text.Encoding.ASCII.GetBytes(grams.ToString("00000").PadRight(20) + "\r\n");
+        else if (last == 0xaa)
+            reply = Convert.FromHexString(grams.ToString("000000") + "00");
+        if (reply != null)
+            write(master, reply, reply.Length);
+    }
+
     void Read()
     {
         var buffer = new byte[1024];
@@ -41,7 +59,13 @@ public sealed class SerialPty : IDisposable
         {
             var n = (int)read(master, buffer, buffer.Length);
             if (n > 0)
-                lock (received) received.AddRange(buffer.AsSpan(0, n).ToArray());
+            {
+                lock (received)
+                {
+                    received.AddRange(buffer.AsSpan(0, n).ToArray());
+                    Answer(received[^1], received.Count > 1 ? received[^2] : (byte)0);
+                }
+            }
             else
                 // No one has the other end open (EIO) until the driver opens it.
                 Thread.Sleep(20);

@@ -106,6 +106,37 @@ namespace ValtaTro.Tests.Devices
 		}
 
 		[Fact]
+		public void BothScalesGiveTheWeightOnThem ()
+		{
+			using SerialPty scale = new SerialPty { Weight = 1.25 };
+			DeviceSettings device = AddDevice ("DeviceDrivers.SerialScaleDriver", (ConnectParameters.SerialPort, scale.SlavePath), (ConnectParameters.BaudRate, 9600));
+			Assert.True (BusinessDomain.DeviceManager.ElectronicScaleConnected);
+			Assert.Equal (1.25, BusinessDomain.DeviceManager.GetWeightFromElectronicScale (3));
+
+			Manager.DisconnectAll ();
+			device.Driver = "DeviceDrivers.HexSerialScaleDriver";
+			scale.Weight = 0.732;
+			Assert.Equal (0.732, BusinessDomain.DeviceManager.GetWeightFromElectronicScale (3));
+			Assert.Equal (new byte [] { 0x0A, 0x0D, 0xAA }, scale.Received);
+		}
+
+		[Fact]
+		public void CustomerDisplayShowsTheItemOnTwoLines ()
+		{
+			using SerialPty display = new SerialPty ();
+			AddDevice ("DeviceDrivers2.DisplayDriver", (ConnectParameters.SerialPort, display.SlavePath), (ConnectParameters.BaudRate, 9600));
+
+			BusinessDomain.DeviceManager.DisplayNameQttyPrice ("Soup", 2, 4.5);
+
+			var expected = new List<byte> { 0x0C, 0x0D, 0x0B };
+			expected.AddRange (Encoding.ASCII.GetBytes ("Soup"));
+			expected.AddRange (new byte [] { 0x0D, 0x0B, 0x0A });
+			expected.AddRange (Encoding.ASCII.GetBytes ("2 x             4.50"));
+			Assert.True (SpinWait.SpinUntil (() => display.Received.Length >= expected.Count, 5000));
+			Assert.Equal (expected, display.Received);
+		}
+
+		[Fact]
 		public void DeviceThatCantBeReachedGivesTheDriversErrorToTheUser ()
 		{
 			System.Net.Sockets.TcpListener closed = new System.Net.Sockets.TcpListener (System.Net.IPAddress.Loopback, 0);

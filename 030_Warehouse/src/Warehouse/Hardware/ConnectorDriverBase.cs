@@ -17,6 +17,8 @@ namespace Warehouse.Hardware
 		}
 
 		protected Encoding defaultEnc = Encoding.UTF8;
+		protected CustomEncoding customEnc;
+		protected readonly object syncRoot = new object ();
 
 		public T Connector { get; } = new T ();
 
@@ -32,6 +34,11 @@ namespace Warehouse.Hardware
 			defaultEnc = int.TryParse (value, out int codePage) ? Encoding.GetEncoding (codePage) : Encoding.GetEncoding (value);
 		}
 
+		public byte [] GetTextBytes (string text)
+		{
+			return defaultEnc.GetBytes (text ?? string.Empty);
+		}
+
 		/// <summary>Opens the connector when it is closed.</summary>
 		public override void Initialize ()
 		{
@@ -42,7 +49,7 @@ namespace Warehouse.Hardware
 		/// <summary>Sends the text, a line feed after it, in the device's encoding.</summary>
 		public virtual void PrintFreeText (string text)
 		{
-			Connector.SendMessage (defaultEnc.GetBytes (text + "\n"));
+			Connector.SendMessage (GetTextBytes (text + "\n"));
 		}
 
 		public override void Disconnect ()

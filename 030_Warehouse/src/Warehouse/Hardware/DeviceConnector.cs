@@ -15,6 +15,9 @@ namespace Warehouse.Business.Devices
 		/// <summary>The connection is closed after each message sent (write-only devices print on close).</summary>
 		public bool AutoDisconnect { get; set; } = true;
 
+		/// <summary>How many times a driver sends a message before it gives up.</summary>
+		public int MaxSendRetries { get; set; } = 3;
+
 		public abstract bool IsConnected { get; }
 
 		/// <summary>The bytes received and not read yet.</summary>
@@ -39,7 +42,7 @@ namespace Warehouse.Business.Devices
 		protected abstract void Write (byte [] message);
 
 		/// <summary>The next byte received; throws a <see cref="TimeoutException"/> when none comes in <see cref="ReadTimeout"/>.</summary>
-		public abstract int ReceiveByte ();
+		public abstract byte ReceiveByte ();
 
 		public void Dispose ()
 		{

@@ -59,7 +59,7 @@ namespace Warehouse.Hardware
 			stream.Flush ();
 		}
 
-		public override int ReceiveByte ()
+		public override byte ReceiveByte ()
 		{
 			if (!IsConnected)
 				throw new IOException ("Not connected.");
@@ -72,7 +72,7 @@ namespace Warehouse.Hardware
 			}
 			if (b < 0)
 				throw new IOException ("The device closed the connection.");
-			return b;
+			return (byte) b;
 		}
 	}
 }

@@ -18,6 +18,10 @@ namespace Warehouse.Hardware
 
 		public int BaudRate { get; set; } = 9600;
 
+		public Parity Parity { get; set; } = Parity.None;
+
+		public StopBits StopBits { get; set; } = StopBits.One;
+
 		public override bool IsConnected => port != null && port.IsOpen;
 
 		public override int BytesToRead => IsConnected ? port.BytesToRead : 0;
@@ -35,7 +39,7 @@ namespace Warehouse.Hardware
 		public override void Connect ()
 		{
 			Disconnect ();
-			SerialPort newPort = new SerialPort (PortName, BaudRate);
+			SerialPort newPort = new SerialPort (PortName, BaudRate, Parity) { StopBits = StopBits };
 			// Opening a missing port throws an IOException, a port in use an UnauthorizedAccessException.
 			newPort.Open ();
 			port = newPort;
@@ -52,10 +56,10 @@ namespace Warehouse.Hardware
 			port.Write (message, 0, message.Length);
 		}
 
-		public override int ReceiveByte ()
+		public override byte ReceiveByte ()
 		{
 			port.ReadTimeout = ReadTimeout;
-			return port.ReadByte ();
+			return (byte) port.ReadByte ();
 		}
 	}
 }

@@ -10,6 +10,12 @@ namespace Warehouse.Data
 		Z,
 		Encash,
 		FiscalReport,
-		OpenCashDrawer
+		OpenCashDrawer,
+		SetZero,
+		Display81,
+		Display82,
+		Display83,
+		Display84,
+		Display86
 	}
 }

@@ -132,6 +132,77 @@ namespace Warehouse.Business.Devices
 			}
 		}
 
+		public override bool CashReceiptPrinterConnected => Connects<ICashReceiptPrinterController> ();
+
+		public override bool ElectronicScaleConnected => Connects<IElectronicScaleController> ();
+
+		private bool Connects<T> ()
+		{
+			DeviceSettings device = EnabledDevices<T> ().FirstOrDefault ();
+			if (device == null)
+				return false;
+			try {
+				GetDriver (device);
+				return true;
+			} catch (Exception ex) {
+				ErrorHandling.LogException (ex, ErrorSeverity.Warning);
+				return false;
+			}
+		}
+
+		public override double GetWeightFromElectronicScale (double price)
+		{
+			DeviceSettings device = EnabledDevices<IElectronicScaleController> ().FirstOrDefault ();
+			if (device == null)
+				return 0;
+			((IElectronicScaleController) GetDriver (device)).GetWeight (out double weight);
+			return weight;
+		}
+
+		private IEnumerable<IDisplayController> Displays =>
+			EnabledDevices<IDisplayController> ().ToList ().Select (d => (IDisplayController) GetDriver (d));
+
+		public override void DisplayClear ()
+		{
+			foreach (IDisplayController display in Displays)
+				display.DisplayClear ();
+		}
+
+		public override void DisplayNameQttyPrice (string name, double quantity, double price)
+		{
+			foreach (IDisplayController display in Displays) {
+				display.DisplayUpperText (name);
+				display.DisplayLowerText (DisplayLine (Number.ToString (quantity) + " x", price, display.DisplayCharsPerLine));
+			}
+		}
+
+		public override void DisplayTotal (double total)
+		{
+			ShowAmount (Translator.GetString ("Total"), total);
+		}
+
+		public override void DisplayPayment (double total, double received)
+		{
+			ShowAmount (Translator.GetString ("Change"), received - total);
+		}
+
+		/// <summary>A number display shows the amount; a display of two lines the label over it.</summary>
+		private void ShowAmount (string label, double amount)
+		{
+			foreach (IDisplayController display in Displays) {
+				display.DisplayNumber (amount.ToString ("0.00", System.Globalization.CultureInfo.InvariantCulture));
+				display.DisplayUpperText (label);
+				display.DisplayLowerText (DisplayLine (string.Empty, amount, display.DisplayCharsPerLine));
+			}
+		}
+
+		/// <summary>The text on the left and the amount flush right, on a line of the display's width.</summary>
+		private static string DisplayLine (string text, double amount, int width)
+		{
+			string value = amount.ToString ("0.00", System.Globalization.CultureInfo.InvariantCulture);
+			return text.PadRight (Math.Max (0, width - value.Length)) + value;
+		}
+
 		public override List<DeviceSettings> KitchenPrinters =>
 			EnabledDevices<IKitchenPrinterController> (t => !typeof (ICashReceiptPrinterController).IsAssignableFrom (t)).ToList ();
 

@@ -14,10 +14,25 @@ namespace Warehouse.Business.Devices
 		/// <summary>The cash receipt printer (fiscal device), connected; null when none is set up.</summary>
 		public abstract ICashReceiptPrinterController CashReceiptPrinterDriver { get; }
 
-		public bool CashReceiptPrinterConnected => CashReceiptPrinterDriver != null;
+		public abstract bool CashReceiptPrinterConnected { get; }
 
 		/// <summary>The devices set up to print orders and free text.</summary>
 		public abstract List<DeviceSettings> KitchenPrinters { get; }
+
+		/// <summary>A scale is set up and connects.</summary>
+		public abstract bool ElectronicScaleConnected { get; }
+
+		/// <summary>The weight on the scale, in kilograms, for an item of the price.</summary>
+		public abstract double GetWeightFromElectronicScale (double price);
+
+		/// <summary>The customer display: cleared, an item's line, the total, the change.</summary>
+		public abstract void DisplayClear ();
+
+		public abstract void DisplayNameQttyPrice (string name, double quantity, double price);
+
+		public abstract void DisplayTotal (double total);
+
+		public abstract void DisplayPayment (double total, double received);
 
 		/// <summary>The payment link an electronic payment left to show as a QR code, and its note.</summary>
 		public string QrUrl { get; set; }
