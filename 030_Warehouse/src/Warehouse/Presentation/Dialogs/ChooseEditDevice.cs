@@ -83,7 +83,8 @@ namespace Warehouse.Presentation.Dialogs
 
 		/// <summary>
 		/// The driver's models and settings: "Use" + a name (true) asks for that setting, "Default" + a name
-		/// gives its first value, any other attribute is a setting of its own with its value.
+		/// gives its first value, "Use" + a name set to false leaves it out, any other attribute is a setting
+		/// of its own with its value.
 		/// </summary>
 		private void ShowDriver (DeviceSettings shown)
 		{
@@ -100,7 +101,11 @@ namespace Warehouse.Presentation.Dialogs
 				cboModel.AppendText (info.ToString ());
 			cboModel.Active = 0;
 			var values = new List<KeyValuePair<string, string>> ();
-			foreach (var attribute in driver.GetAttributes ()) {
+			var attributes = driver.GetAttributes ();
+			// "Use" + a name set to false: the driver doesn't ask for that setting.
+			var unused = attributes.Where (a => a.Key.StartsWith (ConnectParametersCollection.UsePrefix, StringComparison.Ordinal) && false.Equals (a.Value))
+				.Select (a => a.Key.Substring (ConnectParametersCollection.UsePrefix.Length)).ToList ();
+			foreach (var attribute in attributes) {
 				string key = attribute.Key;
 				string value = attribute.Value is bool ? string.Empty : Convert.ToString (attribute.Value);
 				if (key.StartsWith (ConnectParametersCollection.UsePrefix, StringComparison.Ordinal) && attribute.Value is bool)
@@ -108,6 +113,8 @@ namespace Warehouse.Presentation.Dialogs
 				else if (key.StartsWith (ConnectParametersCollection.DefaultPrefix, StringComparison.Ordinal))
 					key = key.Substring (ConnectParametersCollection.DefaultPrefix.Length);
 				int at = values.FindIndex (v => v.Key == key);
+				if (unused.Contains (key))
+					continue;
 				if (at < 0)
 					values.Add (new KeyValuePair<string, string> (key, value));
 				else if (value.Length > 0)
