@@ -77,6 +77,25 @@ namespace ValtaTro.Tests.Devices
 		}
 
 		[Fact]
+		public void NetworkReceiptPrinterPrintsTheOrderInEscPos ()
+		{
+			DeviceEmulatorHost printer = Emulator (EmulatorMode.Raw);
+			AddDevice ("DeviceDrivers2.NetworkReceiptPrinter", (ConnectParameters.NetworkAddress, "127.0.0.1"), (ConnectParameters.NetworkPort, printer.Port),
+				(ConnectParameters.Header, "Shop"), (ConnectParameters.LinesBeforePaperCut, 2));
+
+			BusinessDomain.DeviceManager.FinalizeOperation (new FinalizeOperationOptions { Title = "Table 5", Text = "Soup x 2\n" });
+
+			var expected = new List<byte> { 0x1C, 0x70, 0x01, 0x00 };
+			expected.AddRange (Encoding.ASCII.GetBytes ("Shop\n"));
+			expected.AddRange (new byte [] { 0x1B, 0x21, 0x30 });
+			expected.AddRange (Encoding.ASCII.GetBytes ("Table 5\n"));
+			expected.AddRange (new byte [] { 0x1B, 0x21, 0x00 });
+			expected.AddRange (Encoding.ASCII.GetBytes ("Soup x 2\n\n\n"));
+			Assert.True (SpinWait.SpinUntil (() => printer.Received.Length >= expected.Count, 5000));
+			Assert.Equal (expected, printer.Received);
+		}
+
+		[Fact]
 		public void PrintAfterTheDeviceDroppedTheConnectionConnectsAgain ()
 		{
 			DeviceEmulatorHost printer = Emulator (EmulatorMode.Raw);

@@ -17,7 +17,12 @@ namespace Warehouse.Business.Devices
 		Password,
 		AdminPassword,
 		OperatorID,
-		TextCharsPerLine
+		TextCharsPerLine,
+		LinesBeforePaperCut,
+		Header,
+		Footer,
+		Logo,
+		Beep
 	}
 
 	/// <summary>The values of a device's settings, by name (a <see cref="ConnectParameters"/> name or a driver's own key).</summary>

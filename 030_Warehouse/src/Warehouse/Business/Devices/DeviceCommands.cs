@@ -16,6 +16,11 @@ namespace Warehouse.Data
 		Display82,
 		Display83,
 		Display84,
-		Display86
+		Display86,
+		PaperCut,
+		GetModelInfo,
+		SetDateTime,
+		ReceiptLogo,
+		RestartDeviceCommand
 	}
 }

@@ -22,11 +22,15 @@ namespace Warehouse.Business.Devices
 
 		public Dictionary<string, string> Parameters { get; set; } = new Dictionary<string, string> ();
 
+		/// <summary>The settings the numbers of which drivers read as int (unboxed), kept as text here.</summary>
+		private static readonly string [] numbers = { nameof (ConnectParameters.NetworkPort), nameof (ConnectParameters.BaudRate),
+			nameof (ConnectParameters.TextCharsPerLine), nameof (ConnectParameters.LinesBeforePaperCut), nameof (ConnectParameters.OperatorID) };
+
 		public ConnectParametersCollection GetConnectParameters ()
 		{
 			ConnectParametersCollection parameters = new ConnectParametersCollection ();
 			foreach (var pair in Parameters)
-				parameters [pair.Key] = pair.Value;
+				parameters [pair.Key] = numbers.Contains (pair.Key) && int.TryParse (pair.Value, out int number) ? number : pair.Value;
 			return parameters;
 		}
 	}
