@@ -4,6 +4,7 @@ using System.Linq;
 using Gtk;
 using Warehouse.Business;
 using Warehouse.Business.Entities;
+using Warehouse.Data;
 
 namespace Warehouse.Presentation.Dialogs
 {
