@@ -115,7 +115,7 @@ namespace ValtaTro.Tests.Devices
 		public void SerialDevicePassesTheBytes ()
 		{
 			using SerialPty port = new SerialPty ();
-			AddDevice ("DeviceDrivers.SerialDriver", (ConnectParameters.SerialPort, port.SlavePath), (ConnectParameters.BaudRate, 9600));
+			AddDevice ("DeviceDrivers.SerialDriver, 022_DeviceDrivers", (ConnectParameters.SerialPort, port.SlavePath), (ConnectParameters.BaudRate, 9600));
 
 			BusinessDomain.DeviceManager.FinalizeOperation (new FinalizeOperationOptions { Title = "Order 7", Text = "1 x Tea" });
 

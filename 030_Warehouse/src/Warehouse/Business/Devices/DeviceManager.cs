@@ -13,7 +13,7 @@ namespace Warehouse.Business.Devices
 	{
 		public string Name { get; set; }
 
-		/// <summary>The driver's type (its full name).</summary>
+		/// <summary>The driver's type: its full name, then ", " and its assembly's name (022 and 024 both have a DeviceDrivers.SerialDriver).</summary>
 		public string Driver { get; set; }
 
 		public string Model { get; set; }
@@ -57,6 +57,17 @@ namespace Warehouse.Business.Devices
 		/// <summary>The registered drivers.</summary>
 		public TypeExtensionNode [] DriverTypes { get; }
 
+		public static string DriverName (Type type)
+		{
+			return type.FullName + ", " + type.Assembly.GetName ().Name;
+		}
+
+		/// <summary>The registered driver of the name: with its assembly, or the first of the full name alone.</summary>
+		private TypeExtensionNode FindDriver (string driver)
+		{
+			return DriverTypes.FirstOrDefault (n => DriverName (n.Type) == driver) ?? DriverTypes.FirstOrDefault (n => n.Type.FullName == driver);
+		}
+
 		public List<DeviceSettings> Devices { get; private set; }
 
 		public static string DevicesFilePath => Path.Combine (StoragePaths.UserAppDataFolder, DevicesFile);
@@ -81,7 +92,7 @@ namespace Warehouse.Business.Devices
 		/// <summary>A new driver of the device's type, from the registry.</summary>
 		public DriverBase CreateDriver (string driver)
 		{
-			TypeExtensionNode node = DriverTypes.FirstOrDefault (n => n.Type.FullName == driver);
+			TypeExtensionNode node = FindDriver (driver);
 			if (node == null)
 				throw new HardwareErrorException (new ErrorState (string.Format (Translator.GetString ("The driver {0} is not installed."), driver),
 					HardwareErrorSeverity.CriticalError), null);
@@ -123,7 +134,7 @@ namespace Warehouse.Business.Devices
 		private IEnumerable<DeviceSettings> EnabledDevices<T> (Func<Type, bool> also = null)
 		{
 			return Devices.Where (d => d.Enabled).Where (d => {
-				Type type = DriverTypes.FirstOrDefault (n => n.Type.FullName == d.Driver)?.Type;
+				Type type = FindDriver (d.Driver)?.Type;
 				return type != null && typeof (T).IsAssignableFrom (type) && (also == null || also (type));
 			});
 		}

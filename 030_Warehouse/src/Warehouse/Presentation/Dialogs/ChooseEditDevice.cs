@@ -32,7 +32,7 @@ namespace Warehouse.Presentation.Dialogs
 			dialog = new Dialog { Title = Translator.GetString ("Devices"), Modal = true };
 			chkEnabled.Label = Translator.GetString ("Enabled");
 			foreach (TypeExtensionNode node in manager.DriverTypes)
-				cboDriver.Append (node.Type.FullName, node.Type.Name + " (" + node.Type.Assembly.GetName ().Name + ")");
+				cboDriver.Append (DeviceManager.DriverName (node.Type), node.Type.Name + " (" + node.Type.Assembly.GetName ().Name + ")");
 			cboDevice.Changed += (o, e) => ShowDevice ();
 			cboDriver.Changed += (o, e) => ShowDriver (null);
 
