@@ -5,6 +5,7 @@ using Gtk;
 using ValtaTro.Addins;
 using Warehouse.Business;
 using Warehouse.Business.Devices;
+using Warehouse.Hardware;
 
 namespace Warehouse.Presentation.Dialogs
 {
@@ -84,7 +85,8 @@ namespace Warehouse.Presentation.Dialogs
 		/// <summary>
 		/// The driver's models and settings: "Use" + a name (true) asks for that setting, "Default" + a name
 		/// gives its first value, "Use" + a name set to false leaves it out, any other attribute is a setting
-		/// of its own with its value.
+		/// of its own with its value; the port of the driver's connector (address and TCP port, or serial port
+		/// and baud rate) is always asked for.
 		/// </summary>
 		private void ShowDriver (DeviceSettings shown)
 		{
@@ -120,6 +122,13 @@ namespace Warehouse.Presentation.Dialogs
 				else if (value.Length > 0)
 					values [at] = new KeyValuePair<string, string> (key, value);
 			}
+			// The port of the driver's connector is asked for even when its attributes don't name it.
+			object connector = driver.GetType ().GetProperty ("Connector")?.GetValue (driver);
+			ConnectParameters [] port = connector is EthernetDeviceConnector ? new [] { ConnectParameters.NetworkAddress, ConnectParameters.NetworkPort } :
+				connector is SerialDeviceConnector ? new [] { ConnectParameters.SerialPort, ConnectParameters.BaudRate } : new ConnectParameters [0];
+			foreach (ConnectParameters parameter in port.Reverse ())
+				if (!values.Exists (v => v.Key == parameter.ToString ()) && !unused.Contains (parameter.ToString ()))
+					values.Insert (0, new KeyValuePair<string, string> (parameter.ToString (), string.Empty));
 			int row = 0;
 			foreach (var pair in values) {
 				string text = shown != null && shown.Parameters.TryGetValue (pair.Key, out string kept) ? kept : pair.Value;
