@@ -69,7 +69,7 @@ namespace AccessRestrictions
 				// The thanks screen lasts at least 2 seconds even if it is configured lower.
 				CustomerScreen.PaidSeconds = Max(2, settings.CustomerScreenThanksSeconds);
 				if (window == null || windowMonitor != settings.CustomerScreenMonitor) { ShowWindow(settings); }
-				window?.Update(state);
+				window?.Render(state);
 			}
 			catch (Exception ex)
 			{
@@ -105,7 +105,7 @@ namespace AccessRestrictions
 					return;
 				}
 	
-				closing.Discard();
+				closing.StopTimers();
 				if (window == closing) { window = null; windowMonitor = int.MinValue; }
 			};
 			if (output != null) { window.FullscreenOnMonitor(output); }
@@ -123,7 +123,7 @@ namespace AccessRestrictions
 			window = null;
 			windowMonitor = int.MinValue;
 			if (closing == null) { return; }
-			closing.Teardown();
+			closing.CloseScreen();
 		}
 
 		/// <summary>
@@ -135,7 +135,7 @@ namespace AccessRestrictions
 			if (settings == null) { return; }
 
 			CustomerScreen.PaidSeconds = Max(2, settings.CustomerScreenThanksSeconds);
-			if (window != null && windowMonitor == settings.CustomerScreenMonitor) { window.Update(settings); }
+			if (window != null && windowMonitor == settings.CustomerScreenMonitor) { window.ApplySettings(settings); }
 			else { DisposeWindow(); }
 			Apply(CustomerScreen.Current);
 		}
@@ -152,7 +152,7 @@ namespace AccessRestrictions
 			if (demoTimer > 0) { Source.Remove(demoTimer); demoTimer = 0; }
 
 			if (window == null || windowMonitor != settings.CustomerScreenMonitor) { ShowWindow(settings); }
-			else { window.Update(settings); }
+			else { window.ApplySettings(settings); }
 			if (window == null) { return; }
 
 			var lines = new[]
@@ -172,7 +172,7 @@ namespace AccessRestrictions
 				new CustomerScreenState { Mode = CustomerScreenMode.Paid, Message = new CustomerScreenMessage { Title = string.Format(Translator.GetString("{0} paid"), Translator.GetString("Invoice")), Subtitle = Translator.GetString("Sample"), Tone = CustomerScreenTone.Success } }
 			};
 			int step = 0;
-			window.Update(steps[step]);
+			window.Render(steps[step]);
 			// Runs every 3000 ms; returning true keeps the timer. After the last step, or once the
 			// window is gone, demoTimer is cleared before Apply, because Apply does nothing while
 			// it is nonzero.
@@ -181,7 +181,7 @@ namespace AccessRestrictions
 				step++;
 				if (step < steps.Length && window != null)
 				{
-					window.Update(steps[step]);
+					window.Render(steps[step]);
 					return true;
 				}
 				demoTimer = 0;

@@ -6,7 +6,6 @@ using System.Reflection;
 using Gdk;
 using Gtk;
 using Pango;
-using ValtaTro.Widgets;
 using App.Resources;
 using Warehouse.Business;
 using Warehouse.Business.Display;

@@ -110,6 +110,17 @@ namespace Gtk {
 			set { SetProperty ("propagate-natural-height", value); }
 		}
 
+		public int MaxContentHeight {
+			get { return GetProperty<int> ("max-content-height"); }
+			set { SetProperty ("max-content-height", value); }
+		}
+
+		public void SetPolicy (PolicyType hscrollbarPolicy, PolicyType vscrollbarPolicy)
+		{
+			HscrollbarPolicy = hscrollbarPolicy;
+			VscrollbarPolicy = vscrollbarPolicy;
+		}
+
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_scrolled_window_get_type ();
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_scrolled_window_new ();
 	}
@@ -158,14 +169,14 @@ namespace Gtk {
 			}
 		}
 
-		public int ColumnSpacing {
-			get { return GetProperty<int> ("column-spacing"); }
-			set { SetProperty ("column-spacing", value); }
+		public uint ColumnSpacing {
+			get { return (uint) GetProperty<int> ("column-spacing"); }
+			set { SetProperty ("column-spacing", (int) value); }
 		}
 
-		public int RowSpacing {
-			get { return GetProperty<int> ("row-spacing"); }
-			set { SetProperty ("row-spacing", value); }
+		public uint RowSpacing {
+			get { return (uint) GetProperty<int> ("row-spacing"); }
+			set { SetProperty ("row-spacing", (int) value); }
 		}
 
 		public bool ColumnHomogeneous {

@@ -27,6 +27,12 @@ namespace Gtk {
 			return GetObject (gtk_dialog_add_button (Handle, button_text, response_id)) as Button;
 		}
 
+		/// <summary>A button with a response of the caller's own number.</summary>
+		public Button AddButton (string button_text, int response_id)
+		{
+			return AddButton (button_text, (ResponseType) response_id);
+		}
+
 		public ResponseType DefaultResponse {
 			set { gtk_dialog_set_default_response (Handle, value); }
 		}
@@ -113,6 +119,12 @@ namespace Gtk {
 		public static int Run (Dialog dialog)
 		{
 			return (int) dialog.Run ();
+		}
+
+		/// <summary>GTK 3's gtk_widget_set_accel_path: the group records the widget under the path.</summary>
+		public static void SetAccelPath (Widget widget, string accelPath, AccelGroup accelGroup)
+		{
+			accelGroup?.SetPath (accelPath, widget);
 		}
 	}
 }

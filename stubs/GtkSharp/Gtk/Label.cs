@@ -98,6 +98,23 @@ namespace Gtk {
 			set { SetProperty ("selectable", value); }
 		}
 
+		/// <summary>The most lines an ellipsized, wrapped label shows; -1 for no limit.</summary>
+		public int Lines {
+			get { return GetProperty<int> ("lines"); }
+			set { SetProperty ("lines", value); }
+		}
+
+		public int MaxWidthChars {
+			get { return GetProperty<int> ("max-width-chars"); }
+			set { SetProperty ("max-width-chars", value); }
+		}
+
+		/// <summary>The same as <see cref="LineWrapMode"/>, under GTK 4's name.</summary>
+		public Pango.WrapMode WrapMode {
+			get { return LineWrapMode; }
+			set { LineWrapMode = value; }
+		}
+
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_label_get_type ();
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_label_new ([MarshalAs (UnmanagedType.LPUTF8Str)] string str);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_label_get_text (IntPtr label);

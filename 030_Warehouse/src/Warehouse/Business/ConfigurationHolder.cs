@@ -90,6 +90,12 @@ namespace Warehouse.Business
 		[ConfigurationMember ("False")]
 		public bool Mode24Hours { get => mode24Hours; set => Set (ref mode24Hours, value); }
 
+		private int currencyPrecision;
+
+		/// <summary>The decimals amounts are shown with.</summary>
+		[ConfigurationMember ("2")]
+		public int CurrencyPrecision { get => currencyPrecision; set => Set (ref currencyPrecision, value); }
+
 		/// <summary>The stored values by key.</summary>
 		protected abstract IDictionary<string, string> LoadValues ();
 

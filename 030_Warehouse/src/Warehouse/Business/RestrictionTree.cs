@@ -46,6 +46,14 @@ namespace Warehouse.Business
 			return node == null || user == null ? UserRestrictionState.Allowed : node.GetState (user);
 		}
 
+		/// <summary>The state of the named feature for the user of that id; allowed without such a user or node.</summary>
+		public UserRestrictionState GetRestriction (string name, long userId)
+		{
+			RestrictionNode node = FindNode (name);
+			User user = userId > 0 ? User.GetById (userId) : null;
+			return node == null || user == null ? UserRestrictionState.Allowed : node.GetState (user);
+		}
+
 		/// <summary>Stores the settings of the users.</summary>
 		public void SaveRestrictions ()
 		{

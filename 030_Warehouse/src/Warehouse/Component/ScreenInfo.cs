@@ -1,3 +1,5 @@
+using System;
+
 namespace Warehouse.Component
 {
 	/// <summary>The screen the program runs on: its first monitor.</summary>
@@ -16,6 +18,17 @@ namespace Warehouse.Component
 		/// <summary>How many monitors the display has; 0 before GTK starts.</summary>
 		public static int MonitorCount {
 			get { return Gdk.Display.Default?.NMonitors ?? 0; }
+		}
+
+		/// <summary>The area of the monitor of that number in application pixels; empty when there is none.</summary>
+		public static Gdk.Rectangle MonitorGeometry (int index)
+		{
+			return GetMonitor (index)?.Geometry ?? new Gdk.Rectangle ();
+		}
+
+		/// <summary>Device pixels per application pixel of the first monitor; 1 before GTK starts.</summary>
+		public static int DeviceScale {
+			get { return Math.Max (1, Gdk.Display.Default?.GetMonitor (0)?.ScaleFactor ?? 1); }
 		}
 
 		/// <summary>The monitor of that number, or null.</summary>

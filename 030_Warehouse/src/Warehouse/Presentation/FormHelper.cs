@@ -56,6 +56,27 @@ namespace Warehouse.Presentation
 			return image;
 		}
 
+		/// <summary>The extensions (without the dot) of the pictures the program reads.</summary>
+		public static string [] GetAllSupportedPictureExtensions ()
+		{
+			return new [] { "png", "jpg", "jpeg", "gif", "bmp", "svg" };
+		}
+
+		/// <summary>The names of the program's resources that start with the prefix.</summary>
+		public static string [] GetProductResources (string prefix)
+		{
+			Assembly assembly = resourcesProvider?.GetType ().Assembly;
+			if (assembly == null)
+				return new string [0];
+			return Array.FindAll (assembly.GetManifestResourceNames (), n => n.StartsWith (prefix ?? string.Empty, StringComparison.Ordinal));
+		}
+
+		/// <summary>Opens the program's resource of that full name; null when there is none.</summary>
+		public static Stream OpenProductResource (string name)
+		{
+			return resourcesProvider?.GetType ().Assembly.GetManifestResourceStream (name);
+		}
+
 		public static void ShowWindowHelp (string windowName)
 		{
 			resourcesProvider?.ShowWindowHelp (windowName);

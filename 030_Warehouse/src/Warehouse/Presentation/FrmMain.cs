@@ -122,8 +122,11 @@ namespace Warehouse.Presentation
 		}
 
 		/// <summary>Hides the menu items the logged user is restricted from.</summary>
-		public void RefreshRestrictions ()
+		/// <summary>Shows the menu by the restrictions; when asked, reads the stored restrictions again first.</summary>
+		public void RefreshRestrictions (bool reloadTree = false)
 		{
+			if (reloadTree)
+				BusinessDomain.RestrictionTree.ReloadRestrictions ();
 			MainMenu.ReloadRestrictions ();
 		}
 

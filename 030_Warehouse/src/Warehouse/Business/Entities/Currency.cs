@@ -65,5 +65,12 @@ namespace Warehouse.Business.Entities
 		{
 			return Number.ToString (value, 2);
 		}
+
+		/// <summary>An amount as text with that many decimals, followed by the symbol when one is given.</summary>
+		public static string ToString (double value, int precision, string symbol)
+		{
+			string text = Number.ToString (value, precision);
+			return string.IsNullOrEmpty (symbol) ? text : text + " " + symbol;
+		}
 	}
 }

@@ -6,10 +6,18 @@ namespace Warehouse.Data
 	/// <summary>How a payment type moves money (the device drivers read it too, in this namespace).</summary>
 	public enum BasePaymentType
 	{
+		/// <summary>No payment type (a document not paid).</summary>
+		None = 0,
 		Cash = 1,
 		BankTransfer = 2,
+		Bank = BankTransfer,
+		Debit = BankTransfer,
 		Card = 3,
-		Coupon = 4
+		Coupon = 4,
+		Voucher = Coupon,
+		Ticket = Coupon,
+		/// <summary>Several payment types at once.</summary>
+		Mixed = 5
 	}
 }
 

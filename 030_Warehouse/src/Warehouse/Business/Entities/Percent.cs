@@ -1,3 +1,4 @@
+using System;
 using Warehouse.Data;
 
 namespace Warehouse.Business.Entities
@@ -8,6 +9,12 @@ namespace Warehouse.Business.Entities
 		public static double ParseExpression (string text)
 		{
 			return Number.ParseExpression (text?.Trim ().TrimEnd ('%'));
+		}
+
+		/// <summary>A percentage as text, e.g. "12.5%".</summary>
+		public static string ToString (double value)
+		{
+			return Number.ToString (Math.Round (value, 2)) + "%";
 		}
 	}
 }

@@ -10,6 +10,7 @@ namespace Warehouse.Business.Entities
 		Default,
 		Allowed,
 		Enabled = Allowed,
+		Allow = Allowed,
 		Restricted,
 		UserLevelRestricted = Restricted
 	}
@@ -71,6 +72,9 @@ namespace Warehouse.Business.Entities
 		public string Name { get; }
 
 		public string Title => getTitle?.Invoke () ?? Name;
+
+		/// <summary>The node's title, under its other name.</summary>
+		public string Value => Title;
 
 		public RestrictionNode Parent { get; private set; }
 

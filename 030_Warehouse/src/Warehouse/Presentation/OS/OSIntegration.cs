@@ -5,7 +5,7 @@ namespace Warehouse.Presentation.OS
 	/// <summary>
 	/// What the program's windows take from the desktop they run on: here, GTK menu items.
 	/// </summary>
-	public class OSIntegration
+	public partial class OSIntegration
 	{
 		/// <summary>A menu item with the name (its id), its title and its sub-items.</summary>
 		public MenuItemBase CreateMenuItem (string name, Func<string> getTitle, params MenuItemBase [] subItems)
