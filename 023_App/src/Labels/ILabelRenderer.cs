@@ -10,5 +10,5 @@ namespace App.Labels;
 /// </summary>
 public interface ILabelRenderer
 {
-	(byte[] Data, IList<LabelPrintWarning> Warnings) Render(LabelDefinition definition, int width, int height, int compressThreshold, Encoding? encoding);
+	(byte[] data, IList<LabelPrintWarning> warnings) Render(LabelDefinition definition, int width, int height, int compressThreshold, Encoding? encoding);
 }

@@ -624,7 +624,7 @@ namespace App.Labels
 	{
 		private static readonly System.Globalization.CultureInfo Inv = CultureInfo.InvariantCulture;
 
-		public (byte[] output, IList<LabelPrintWarning> warnings) Render(LabelDefinition definition, int copies, int offset, int dpi, System.Text.Encoding encoding)
+		public (byte[] data, IList<LabelPrintWarning> warnings) Render(LabelDefinition definition, int copies, int offset, int dpi, System.Text.Encoding encoding)
 		{
 			List<LabelPrintWarning> list = new List<LabelPrintWarning>();
 			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
@@ -656,7 +656,7 @@ namespace App.Labels
 			stringBuilder.Append(StringTable.Text79());
 			// The whole command text is encoded with the driver's codepage, so element text must
 			// be something that encoding can represent.
-			return (output: encoding.GetBytes(stringBuilder.ToString()), warnings: list);
+			return (data: encoding.GetBytes(stringBuilder.ToString()), warnings: list);
 		}
 
 		private static void AppendElement(System.Text.StringBuilder builder, LabelElement element, int dpi, IList<LabelPrintWarning> warnings)

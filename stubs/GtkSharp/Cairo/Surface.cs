@@ -34,9 +34,13 @@ namespace Cairo {
 		/// <summary>Finishes pending drawing so the surface memory holds it.</summary>
 		public void Flush () => cairo_surface_flush (Handle);
 
+		/// <summary>Tells Cairo that the surface memory was written directly.</summary>
+		public void MarkDirty () => cairo_surface_mark_dirty (Handle);
+
 		[DllImport (Lib)] static extern IntPtr cairo_surface_reference (IntPtr surface);
 		[DllImport (Lib)] static extern void cairo_surface_destroy (IntPtr surface);
 		[DllImport (Lib)] static extern void cairo_surface_flush (IntPtr surface);
+		[DllImport (Lib)] static extern void cairo_surface_mark_dirty (IntPtr surface);
 	}
 
 	public class ImageSurface : Surface {

@@ -22,7 +22,11 @@ namespace Warehouse.Business.Devices
 		Header,
 		Footer,
 		Logo,
-		Beep
+		Beep,
+		/// <summary>The model name a label printer reads its head's resolution from ("... 300 dpi").</summary>
+		languageDpi,
+		/// <summary>The print queue of the operating system a raw printer driver sends to.</summary>
+		PrinterName
 	}
 
 	/// <summary>The values of a device's settings, by name (a <see cref="ConnectParameters"/> name or a driver's own key).</summary>
@@ -40,6 +44,11 @@ namespace Warehouse.Business.Devices
 		{
 			get { return TryGetValue (parameter.ToString (), out object value) ? value : null; }
 			set { base [parameter.ToString ()] = value; }
+		}
+
+		public bool TryGetValue (ConnectParameters parameter, out object value)
+		{
+			return TryGetValue (parameter.ToString (), out value);
 		}
 	}
 }

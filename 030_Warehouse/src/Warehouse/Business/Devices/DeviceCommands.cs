@@ -21,6 +21,7 @@ namespace Warehouse.Data
 		GetModelInfo,
 		SetDateTime,
 		ReceiptLogo,
-		RestartDeviceCommand
+		RestartDeviceCommand,
+		cmdLabelPrint
 	}
 }

@@ -31,6 +31,8 @@ namespace Warehouse.Business.Devices
 			ConnectParametersCollection parameters = new ConnectParametersCollection ();
 			foreach (var pair in Parameters)
 				parameters [pair.Key] = numbers.Contains (pair.Key) && int.TryParse (pair.Value, out int number) ? number : pair.Value;
+			if (!parameters.ContainsKey (nameof (ConnectParameters.languageDpi)))
+				parameters [ConnectParameters.languageDpi] = Model;
 			return parameters;
 		}
 	}
