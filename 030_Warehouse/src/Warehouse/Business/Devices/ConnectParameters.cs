@@ -26,7 +26,7 @@ namespace Warehouse.Business.Devices
 		/// <summary>The model name a label printer reads its head's resolution from ("... 300 dpi").</summary>
 		languageDpi,
 		/// <summary>The print queue of the operating system a raw printer driver sends to.</summary>
-		PrinterName
+		DocumentPrinter
 	}
 
 	/// <summary>The values of a device's settings, by name (a <see cref="ConnectParameters"/> name or a driver's own key).</summary>

@@ -22,7 +22,7 @@ namespace Warehouse.Hardware.Peldevio
 
 		public void setPrinterName (ConnectParametersCollection parameters)
 		{
-			PrinterName = Convert.ToString (parameters [ConnectParameters.PrinterName]);
+			PrinterName = Convert.ToString (parameters [ConnectParameters.DocumentPrinter]);
 		}
 
 		public override void Connect ()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Gtk;
 using ValtaTro.Addins;
 using Warehouse.Business;
@@ -108,6 +109,11 @@ namespace Warehouse.Presentation.Dialogs
 			foreach (var attribute in attributes) {
 				string key = attribute.Key;
 				string value = attribute.Value is bool ? string.Empty : Convert.ToString (attribute.Value);
+				// Some drivers spell the keys in capitals with underscores: USES_NETWORK_PORT, DEFAULT_NETWORK_PORT.
+				Match upper = Regex.Match (key, "^(USES|DEFAULT)_([A-Z0-9_]+)$");
+				if (upper.Success)
+					key = (upper.Groups [1].Value == "USES" ? ConnectParametersCollection.UsePrefix : ConnectParametersCollection.DefaultPrefix) +
+						string.Concat (upper.Groups [2].Value.Split ('_', StringSplitOptions.RemoveEmptyEntries).Select (w => w [0] + w.Substring (1).ToLowerInvariant ()));
 				if (key.StartsWith (ConnectParametersCollection.UsePrefix, StringComparison.Ordinal) && attribute.Value is bool)
 					key = key.Substring (ConnectParametersCollection.UsePrefix.Length);
 				else if (key.StartsWith (ConnectParametersCollection.DefaultPrefix, StringComparison.Ordinal))
