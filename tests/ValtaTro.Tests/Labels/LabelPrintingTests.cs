@@ -84,6 +84,17 @@ namespace ValtaTro.Tests.Labels
 		}
 
 		[Fact]
+		public void CpclPrinterPrintsTheQrCodeAsABitmap ()
+		{
+			string job = Print ("App.Labels.EthernetDriverOne", out var warnings);
+			Assert.Empty (warnings);
+			Assert.Contains ("BARCODE 128 ", job);
+			// The 15 mm QR code: 120 rows of 15 bytes at 240, 96, with dark modules in them.
+			string qr = job.Split ('\n').Single (l => l.StartsWith ("EG 15 120 240 96 "));
+			Assert.Contains ('F', qr.Substring ("EG 15 120 240 96 ".Length));
+		}
+
+		[Fact]
 		public void BarcodeGeneratorGivesTheModulesOfEanAndQr ()
 		{
 			var ean = new BarCodeGenerator (new BarCodeSettings { Type = BarCodeType.Ean13, Data = "400638133393" });
