@@ -3,7 +3,7 @@
 // the separator of a hex dump, error texts, a display's words); nothing was decoded.
 namespace App.Text
 {
-	internal static class StringTable
+	internal static partial class StringTable
 	{
 		// Attribute keys: "Use" + a connect parameter asks for it, "Default" + it gives its first value.
 		internal static string StringEntry10 () => "UseEncoding";

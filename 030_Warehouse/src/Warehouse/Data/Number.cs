@@ -37,6 +37,14 @@ namespace Warehouse.Data
 			return IsZero (value - other);
 		}
 
+		/// <summary>How many decimals the value has (up to ten): 2.5 has 1, 3.125 has 3.</summary>
+		public static int GetNumberOfSignificantDigits (double value)
+		{
+			string text = Math.Abs (value).ToString ("0.##########", CultureInfo.InvariantCulture);
+			int point = text.IndexOf ('.');
+			return point < 0 ? 0 : text.Length - point - 1;
+		}
+
 		/// <summary>The value with as many decimals as it has, up to ten.</summary>
 		public static string ToString (double value)
 		{

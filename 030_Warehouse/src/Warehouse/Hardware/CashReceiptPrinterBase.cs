@@ -8,7 +8,7 @@ namespace Warehouse.Hardware.Drivers
 	/// A fiscal cash register or receipt printer: a receipt is opened, gets its lines and payments,
 	/// and is closed (printed). A command the driver doesn't have throws <see cref="NotSupportedException"/>.
 	/// </summary>
-	public abstract class CashReceiptPrinterBase<T> : ConnectorDriverBase<T>, ICashReceiptPrinterController where T : DeviceConnector, new ()
+	public abstract partial class CashReceiptPrinterBase<T> : ConnectorDriverBase<T>, ICashReceiptPrinterController where T : DeviceConnector, new ()
 	{
 		/// <summary>Checks that the device is there and ready; throws a <see cref="HardwareErrorException"/> when not.</summary>
 		public virtual void GetStatus ()

@@ -18,6 +18,14 @@ namespace Warehouse.Business.Devices
 		/// <summary>How many times a driver sends a message before it gives up.</summary>
 		public int MaxSendRetries { get; set; } = 3;
 
+		/// <summary>Milliseconds between two sends of a message, and between two waits for a byte.</summary>
+		public int SendRetryWait { get; set; } = 100;
+
+		public int ReceiveRetryWait { get; set; } = 10;
+
+		/// <summary>How many waits for a byte in a row (<see cref="ReadTimeout"/> each) end the wait for an answer.</summary>
+		public int MaxReceiveRetries { get; set; } = 5;
+
 		public abstract bool IsConnected { get; }
 
 		/// <summary>The bytes received and not read yet.</summary>

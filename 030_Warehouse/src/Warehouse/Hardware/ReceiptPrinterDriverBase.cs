@@ -7,7 +7,7 @@ using Warehouse.Hardware;
 namespace Warehouse.Business.Devices
 {
 	/// <summary>The receipt a receipt printer is printing: its printer commands, title and lines.</summary>
-	public class ReceiptPrinter
+	public partial class ReceiptPrinter
 	{
 		public ReceiptPrinter (bool isFiscal)
 		{
@@ -202,6 +202,14 @@ namespace Warehouse.Business.Devices
 	}
 
 	public abstract class NetworkDriverBase : ReceiptPrinterDriverBase<EthernetDeviceConnector>
+	{
+	}
+}
+
+namespace Warehouse.Hardware
+{
+	/// <summary>The serial receipt printer base under the name 024's paper-cut printer gives it.</summary>
+	public abstract class ReceiptPrinterBase : Warehouse.Business.Devices.ReceiptPrinterDriverBase<SerialDeviceConnector>
 	{
 	}
 }

@@ -36,10 +36,18 @@ namespace Warehouse.Hardware
 			BaudRate = Convert.ToInt32 (parameters [ConnectParameters.BaudRate]);
 		}
 
+		/// <summary>The handshake of the settings (RTS/CTS or XON/XOFF by name); none when unset.</summary>
+		public void SetHandShake (ConnectParametersCollection parameters)
+		{
+			Handshake = Enum.TryParse (Convert.ToString (parameters [ConnectParameters.Handshake]), true, out Handshake handshake) ? handshake : Handshake.None;
+		}
+
+		public Handshake Handshake { get; set; } = Handshake.None;
+
 		public override void Connect ()
 		{
 			Disconnect ();
-			SerialPort newPort = new SerialPort (PortName, BaudRate, Parity) { StopBits = StopBits };
+			SerialPort newPort = new SerialPort (PortName, BaudRate, Parity) { StopBits = StopBits, Handshake = Handshake };
 			// Opening a missing port throws an IOException, a port in use an UnauthorizedAccessException.
 			newPort.Open ();
 			port = newPort;

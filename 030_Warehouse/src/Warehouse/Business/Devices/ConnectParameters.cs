@@ -22,7 +22,15 @@ namespace Warehouse.Business.Devices
 		Header,
 		Footer,
 		Logo,
-		Beep
+		Beep,
+		Details,
+		DetailsText,
+		LogicalAddress,
+		NonFiscalTextCharsPerLine,
+		OperatorPassword,
+		Printer_LineWidth,
+		languageDpi,
+		Handshake
 	}
 
 	/// <summary>The values of a device's settings, by name (a <see cref="ConnectParameters"/> name or a driver's own key).</summary>

@@ -7,7 +7,7 @@ namespace Warehouse.Business.Devices
 	/// <summary>
 	/// A device driver: the settings it asks for, the models it knows, and connecting to the device.
 	/// </summary>
-	public abstract class DriverBase
+	public abstract partial class DriverBase
 	{
 		/// <summary>
 		/// A device's own character table, set by a driver after the encoding of its settings. The tables
@@ -17,7 +17,9 @@ namespace Warehouse.Business.Devices
 		{
 			None,
 			KB2,
-			KBP
+			KBP,
+			CP1255,
+			Windows_1251
 		}
 
 		protected ErrorState lastErrorState = new ErrorState ();

@@ -9,11 +9,12 @@ namespace Warehouse.Business.Devices
 		Information,
 		Warning,
 		Error,
-		CriticalError
+		CriticalError,
+		Critical = CriticalError
 	}
 
 	/// <summary>The errors a device reported last, each with its severity.</summary>
-	public class ErrorState
+	public partial class ErrorState
 	{
 		public ErrorState ()
 		{
@@ -34,6 +35,7 @@ namespace Warehouse.Business.Devices
 		public void Clear ()
 		{
 			Errors.Clear ();
+			Notes.Clear ();
 		}
 
 		public override string ToString ()
@@ -43,7 +45,7 @@ namespace Warehouse.Business.Devices
 	}
 
 	/// <summary>A device failed; the message is the device's errors, for the user.</summary>
-	public class HardwareErrorException : Exception
+	public partial class HardwareErrorException : Exception
 	{
 		public HardwareErrorException (ErrorState error, Exception innerException)
 			: base (error.ToString (), innerException)

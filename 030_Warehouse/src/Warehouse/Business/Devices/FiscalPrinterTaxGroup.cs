@@ -7,6 +7,9 @@ namespace Warehouse.Business.Devices
 		B,
 		C,
 		D,
-		E
+		E,
+		TaxExempt,
+		NonTax,
+		NailedIVA
 	}
 }

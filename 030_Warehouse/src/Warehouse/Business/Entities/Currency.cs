@@ -6,7 +6,7 @@ using Warehouse.Data;
 namespace Warehouse.Business.Entities
 {
 	/// <summary>A currency and its rate to the default one (the first).</summary>
-	public class Currency : DbEntity<Currency>
+	public partial class Currency : DbEntity<Currency>
 	{
 		protected override string TableName => "currencies";
 

@@ -99,6 +99,12 @@ namespace Warehouse.Business.Entities
 			return Keep (DbEntity<T>.GetByName (name));
 		}
 
+		/// <summary>The entity of the name (a user by the name an operation's operator is given); the operation type doesn't narrow it.</summary>
+		public T GetByName2 (string name, OperationType operationType = OperationType.Any)
+		{
+			return GetByName (name);
+		}
+
 		public T GetByCode (string code)
 		{
 			return Keep (DbEntity<T>.GetByCode (code));

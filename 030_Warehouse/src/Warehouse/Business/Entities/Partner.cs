@@ -17,6 +17,10 @@ namespace Warehouse.Business.Entities
 		[DbColumn ("Company")]
 		public string Name { get; set; } = string.Empty;
 
+		/// <summary>The partner's second (printed) name.</summary>
+		[DbColumn ("Company2")]
+		public string Name2 { get; set; } = string.Empty;
+
 		[DbColumn ("Address")]
 		public string Address { get; set; } = string.Empty;
 

@@ -9,7 +9,21 @@ namespace Warehouse.Data
 		Cash = 1,
 		BankTransfer = 2,
 		Card = 3,
-		Coupon = 4
+		Coupon = 4,
+		// The other ways to pay the fiscal printers name
+		Advance,
+		Currency,
+		CreditCard,
+		ElectronicPayment,
+		ElectronicBankTransfer,
+		Voucher,
+		Check,
+		Bon,
+		Reimbursement,
+		Text,
+		CashCurrency,
+		CardCurrency,
+		BonusCard
 	}
 }
 

@@ -1,3 +1,4 @@
+using System;
 using Warehouse.Data;
 
 namespace Warehouse.Business.Entities
@@ -8,6 +9,12 @@ namespace Warehouse.Business.Entities
 		public static double ParseExpression (string text)
 		{
 			return Number.ParseExpression (text?.Trim ().TrimEnd ('%'));
+		}
+
+		/// <summary>The percentage as the user reads it, with a trailing '%'.</summary>
+		public static string ToString (double value)
+		{
+			return Number.ToString (Math.Round (value, 2, MidpointRounding.AwayFromZero)) + "%";
 		}
 	}
 }

@@ -15,7 +15,8 @@ namespace Warehouse.Business.Licensing
 	{
 		Active,
 		Expired,
-		Demo
+		Demo,
+		TrialExpired
 	}
 
 	public static class LicenseConsumerExtensions
