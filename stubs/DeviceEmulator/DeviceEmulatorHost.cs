@@ -17,9 +17,9 @@ using System.Text.Json.Nodes;
 
 namespace DeviceEmulator;
 
-public enum EmulatorMode { Raw, Ecr }
+public enum EmulatorMode { Raw, Ecr, Fiscal }
 
-public sealed class DeviceEmulatorHost : IDisposable
+public sealed partial class DeviceEmulatorHost : IDisposable
 {
     static readonly byte[] Magic = { 0xd5, 0x80, 0xd4, 0xb4, 0xd5, 0x84 };
     const int OK = 200, RequestError = 400, AccessDenied = 403, OperationCodeError = 404, OperatorPasswordError = 111,
@@ -81,6 +81,8 @@ public sealed class DeviceEmulatorHost : IDisposable
             {
                 if (Mode == EmulatorMode.Raw)
                     KeepRaw(stream);
+                else if (Mode == EmulatorMode.Fiscal)
+                    ServeFiscal(stream);
                 else
                     ServeEcr(stream);
             }

@@ -1,6 +1,6 @@
 // Stand-in for the program's devices: starts one DeviceEmulatorHost, e.g.
 // `--Mode ecr --Port 5555 --AdminPassword 1234 --OperatorPin 4321 --Log received.txt` or `--Mode raw --Port 9100`;
-// `--Mode serial` opens a pseudo-terminal instead and prints the port name to set on the device.
+// `--Mode fiscal --Port 4999` answers a fiscal printer's framed commands; `--Mode serial` opens a pseudo-terminal instead and prints the port name to set on the device.
 var options = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 for (var i = 0; i + 1 < args.Length; i += 2)
     options[args[i].TrimStart('-')] = args[i + 1];
@@ -18,7 +18,8 @@ if (Option("Mode", "raw") == "serial")
 }
 
 using var host = new DeviceEmulator.DeviceEmulatorHost(
-    Option("Mode", "raw") == "ecr" ? DeviceEmulator.EmulatorMode.Ecr : DeviceEmulator.EmulatorMode.Raw,
+    Option("Mode", "raw") == "ecr" ? DeviceEmulator.EmulatorMode.Ecr :
+    Option("Mode", "raw") == "fiscal" ? DeviceEmulator.EmulatorMode.Fiscal : DeviceEmulator.EmulatorMode.Raw,
     int.Parse(Option("Port", "9100")), Option("AdminPassword", "1234"), Option("OperatorPin", "1"));
 host.Log = options.GetValueOrDefault("Log");
 host.Start();

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DeviceEmulator;
+using Warehouse.Business;
+using Warehouse.Business.Devices;
+using Warehouse.Data;
+using Xunit;
+
+namespace ValtaTro.Tests.Devices
+{
+	/// <summary>024's fiscal printers through the device manager, against the emulator's fiscal printer.</summary>
+	public class FiscalPrinterTests : DatabaseTest
+	{
+		private readonly List<DeviceEmulatorHost> emulators = new List<DeviceEmulatorHost> ();
+
+		private DeviceEmulatorHost Emulator ()
+		{
+			DeviceEmulatorHost emulator = new DeviceEmulatorHost (EmulatorMode.Fiscal, 0);
+			emulator.Start ();
+			emulators.Add (emulator);
+			return emulator;
+		}
+
+		private static ICashReceiptPrinterController Printer (string driver, int port)
+		{
+			DeviceManager manager = (DeviceManager) BusinessDomain.DeviceManager;
+			DeviceSettings device = new DeviceSettings { Name = driver, Driver = driver + ", 024_DeviceDrivers" };
+			device.Parameters [ConnectParameters.NetworkAddress.ToString ()] = "127.0.0.1";
+			device.Parameters [ConnectParameters.NetworkPort.ToString ()] = port.ToString ();
+			device.Parameters [ConnectParameters.TextCharsPerLine.ToString ()] = "42";
+			manager.Devices.Add (device);
+			manager.SaveDevices ();
+			return manager.CashReceiptPrinterDriver;
+		}
+
+		private static void Receipt (ICashReceiptPrinterController printer)
+		{
+			printer.OpenFiscal ();
+			printer.AddItem ("1", "Bread", 2, "pcs", 1.5, 3, 0, FiscalPrinterTaxGroup.B);
+			printer.Payment (3, BasePaymentType.Cash, string.Empty);
+			printer.CloseFiscal ();
+		}
+
+		[Fact]
+		public void NibbleFramedPrinterTakesAReceiptOfItsLinesAndPayment ()
+		{
+			DeviceEmulatorHost emulator = Emulator ();
+			Receipt (Printer ("DeviceDrivers.EthernetFiscalDriver2", emulator.Port));
+
+			string [] commands = emulator.Commands;
+			Assert.Contains (commands, c => c.StartsWith ("30: "));
+			Assert.Contains (commands, c => c.StartsWith ("31: Bread\t"));
+			Assert.Contains (commands, c => c.StartsWith ("35: 0\t3.00"));
+			Assert.StartsWith ("38:", commands.Last ());
+		}
+
+		[Fact]
+		public void OneByteFramedPrinterTakesAReceiptOfItsLinesAndPayment ()
+		{
+			DeviceEmulatorHost emulator = Emulator ();
+			Receipt (Printer ("DeviceDrivers.EthernetFiscalDriver", emulator.Port));
+
+			string [] commands = emulator.Commands;
+			Assert.Contains (commands, c => c.StartsWith ("30: "));
+			Assert.Contains (commands, c => c.StartsWith ("31: ") && c.Contains ("Bread"));
+			Assert.Contains (commands, c => c.StartsWith ("35: "));
+			Assert.Contains (commands, c => c.StartsWith ("38: "));
+		}
+
+		[Fact]
+		public void FrameTheDeviceRefusesWithNakIsSentAgainAndDoneOnce ()
+		{
+			DeviceEmulatorHost emulator = Emulator ();
+			ICashReceiptPrinterController printer = Printer ("DeviceDrivers.EthernetFiscalDriver2", emulator.Port);
+			emulator.NakNext = 2;
+			printer.OpenFiscal ();
+
+			Assert.Single (emulator.Commands, c => c.StartsWith ("30: "));
+		}
+
+		[Fact]
+		public void PrinterThatNeverAcknowledgesIsAHardwareError ()
+		{
+			DeviceEmulatorHost emulator = Emulator ();
+			ICashReceiptPrinterController printer = Printer ("DeviceDrivers.EthernetFiscalDriver2", emulator.Port);
+			emulator.NakNext = 100;
+
+			Assert.Throws<HardwareErrorException> (() => printer.OpenFiscal ());
+			Assert.Empty (emulator.Commands);
+		}
+
+		public override void Dispose ()
+		{
+			((DeviceManager) BusinessDomain.DeviceManager).DisconnectAll ();
+			foreach (DeviceEmulatorHost emulator in emulators)
+				emulator.Dispose ();
+			base.Dispose ();
+		}
+	}
+}
