@@ -23,8 +23,15 @@ namespace Warehouse.Business.Devices
 		Footer,
 		Logo,
 		Beep,
+		Details,
+		DetailsText,
+		LogicalAddress,
+		NonFiscalTextCharsPerLine,
+		OperatorPassword,
+		Printer_LineWidth,
 		/// <summary>The model name a label printer reads its head's resolution from ("... 300 dpi").</summary>
 		languageDpi,
+		Handshake,
 		/// <summary>The print queue of the operating system a raw printer driver sends to.</summary>
 		DocumentPrinter
 	}

@@ -17,7 +17,20 @@ namespace Warehouse.Data
 		Voucher = Coupon,
 		Ticket = Coupon,
 		/// <summary>Several payment types at once.</summary>
-		Mixed = 5
+		Mixed = 5,
+		// The other ways to pay the fiscal printers name
+		Advance = 6,
+		Currency,
+		CreditCard,
+		ElectronicPayment,
+		ElectronicBankTransfer,
+		Check,
+		Bon,
+		Reimbursement,
+		Text,
+		CashCurrency,
+		CardCurrency,
+		BonusCard
 	}
 }
 

@@ -11,10 +11,10 @@ namespace Warehouse.Business.Entities
 			return Number.ParseExpression (text?.Trim ().TrimEnd ('%'));
 		}
 
-		/// <summary>A percentage as text, e.g. "12.5%".</summary>
+		/// <summary>The percentage as the user reads it, with a trailing '%'.</summary>
 		public static string ToString (double value)
 		{
-			return Number.ToString (Math.Round (value, 2)) + "%";
+			return Number.ToString (Math.Round (value, 2, MidpointRounding.AwayFromZero)) + "%";
 		}
 	}
 }
