@@ -4,7 +4,7 @@ namespace Gtk {
 	using System;
 	using System.Runtime.InteropServices;
 
-	public class ComboBoxText : Widget {
+	public class ComboBoxText : ComboBox {
 
 		public ComboBoxText (IntPtr raw) : base (raw) {}
 
@@ -40,29 +40,8 @@ namespace Gtk {
 			gtk_combo_box_text_remove_all (Handle);
 		}
 
-		/// <summary>
-		/// The index of the active entry, -1 for none.
-		/// </summary>
-		public int Active {
-			get { return gtk_combo_box_get_active (Handle); }
-			set { gtk_combo_box_set_active (Handle, value); }
-		}
-
-		/// <summary>
-		/// The id of the active entry; setting an id no entry has leaves none active.
-		/// </summary>
-		public string ActiveId {
-			get { return GLib.Marshaller.Utf8PtrToString (gtk_combo_box_get_active_id (Handle)); }
-			set { gtk_combo_box_set_active_id (Handle, value); }
-		}
-
 		public string ActiveText {
 			get { return GLib.Marshaller.PtrToStringGFree (gtk_combo_box_text_get_active_text (Handle)); }
-		}
-
-		public event EventHandler Changed {
-			add { AddSignalHandler ("changed", value); }
-			remove { RemoveSignalHandler ("changed", value); }
 		}
 
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_text_get_type ();
@@ -71,9 +50,5 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern void gtk_combo_box_text_append_text (IntPtr combo_box, [MarshalAs (UnmanagedType.LPUTF8Str)] string text);
 		[DllImport (Libs.Gtk)] static extern void gtk_combo_box_text_remove_all (IntPtr combo_box);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_text_get_active_text (IntPtr combo_box);
-		[DllImport (Libs.Gtk)] static extern int gtk_combo_box_get_active (IntPtr combo_box);
-		[DllImport (Libs.Gtk)] static extern void gtk_combo_box_set_active (IntPtr combo_box, int index);
-		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_get_active_id (IntPtr combo_box);
-		[DllImport (Libs.Gtk)] static extern bool gtk_combo_box_set_active_id (IntPtr combo_box, [MarshalAs (UnmanagedType.LPUTF8Str)] string active_id);
 	}
 }

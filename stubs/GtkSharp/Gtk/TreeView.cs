@@ -173,6 +173,11 @@ namespace Gtk {
 			set { SetProperty ("resizable", value); }
 		}
 
+		public int MinWidth {
+			get { return GetProperty<int> ("min-width"); }
+			set { SetProperty ("min-width", value); }
+		}
+
 		public void PackStart (CellRenderer cell, bool expand)
 		{
 			gtk_tree_view_column_pack_start (Handle, cell.Handle, expand);
@@ -296,6 +301,26 @@ namespace Gtk {
 			gtk_tree_view_set_cursor (Handle, path.Handle, focus_column == null ? IntPtr.Zero : focus_column.Handle, start_editing);
 		}
 
+		/// <summary>
+		/// The rows the view shows (set only).
+		/// </summary>
+		public ListStore Model {
+			set { gtk_tree_view_set_model (Handle, value == null ? IntPtr.Zero : value.Handle); }
+		}
+
+		public int Columns {
+			get { return (int) gtk_tree_view_get_n_columns (Handle); }
+		}
+
+		public void RemoveColumn (int index)
+		{
+			gtk_tree_view_remove_column (Handle, gtk_tree_view_get_column (Handle, index));
+		}
+
+		[DllImport (Libs.Gtk)] static extern void gtk_tree_view_set_model (IntPtr tree_view, IntPtr model);
+		[DllImport (Libs.Gtk)] static extern uint gtk_tree_view_get_n_columns (IntPtr tree_view);
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_tree_view_get_column (IntPtr tree_view, int n);
+		[DllImport (Libs.Gtk)] static extern int gtk_tree_view_remove_column (IntPtr tree_view, IntPtr column);
 		[DllImport (Libs.GObject)] static extern IntPtr g_object_ref (IntPtr obj);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_tree_view_new_with_model (IntPtr model);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_tree_view_get_selection (IntPtr tree_view);

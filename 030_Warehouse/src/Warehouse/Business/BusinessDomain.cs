@@ -27,7 +27,7 @@ namespace Warehouse.Business
 	/// <summary>
 	/// The program's state: its settings, its database, the logged user and the company.
 	/// </summary>
-	public static class BusinessDomain
+	public static partial class BusinessDomain
 	{
 		public const string DBCustomizerPath = "/Warehouse/Business/DBCustomizer";
 		public const string DefaultAdminName = "admin";

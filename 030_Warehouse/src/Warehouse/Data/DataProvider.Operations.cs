@@ -17,7 +17,8 @@ namespace Warehouse.Data
 		public static readonly Dictionary<OperationType, string> OperationAbbreviations = new Dictionary<OperationType, string> ();
 
 		private const string HeaderColumns = "o.Acct AS Acct, o.OperType AS OperType, o.ObjectID AS LocationID, o.PartnerID AS PartnerId, " +
-			"IFNULL(p.Company, '') AS PartnerName, o.Date AS Date, o.Note AS Note, o.OperatorID AS UserID, o.UserRealTime AS UserRealTime";
+			"IFNULL(p.Company, '') AS PartnerName, o.Date AS Date, o.Note AS Note, o.OperatorID AS UserID, o.UserRealTime AS UserRealTime, " +
+			"o.OperType AS OperationType, o.Date AS OperationDate, o.Date AS DocumentDate, o.Acct AS OperationNumber";
 
 		private QueryProviderBase queryProvider;
 
@@ -88,6 +89,12 @@ namespace Warehouse.Data
 		/// <summary>The documents of T's type that pass the query, one row each, by number.</summary>
 		public LazyListModel<T> GetAllOperations<T> (DataQuery dataQuery) where T : Operation
 		{
+			// Documents of any type (the query names the type) are read as plain documents.
+			if (typeof (T).IsAbstract) {
+				LazyListModel<DocumentOperation> all = ExecuteDataQuery<DocumentOperation> (dataQuery ?? new DataQuery (), $"SELECT {HeaderColumns} FROM operations o " +
+					"LEFT JOIN partners p ON p.ID = o.PartnerID GROUP BY o.OperType, o.Acct ORDER BY o.Acct");
+				return new LazyListModel<T> (() => all.Cast<T> ().ToList ());
+			}
 			OperationType type = ((Operation) Activator.CreateInstance (typeof (T), true)).OperationType;
 			return ExecuteDataQuery<T> (dataQuery ?? new DataQuery (), $"SELECT {HeaderColumns} FROM operations o LEFT JOIN partners p ON p.ID = o.PartnerID " +
 				$"WHERE o.OperType = {(int) type} GROUP BY o.Acct ORDER BY o.Acct");
@@ -189,6 +196,16 @@ namespace Warehouse.Data
 				"ON CONFLICT (ObjectID, GoodID, LotID) DO UPDATE SET Qtty = Qtty + @qtty", parameters);
 			if (checkName != null && ExecuteScalar<double> ("SELECT Qtty FROM store WHERE ObjectID = @loc AND GoodID = @item AND LotID = @lotid", parameters) < -0.0005)
 				throw new InsufficientItemAvailabilityException (checkName);
+		}
+	}
+
+	public abstract partial class DataProvider
+	{
+		/// <summary>The documents of the type that pass the query, one row each, by number.</summary>
+		public LazyListModel<DocumentOperation> GetAllOperations (OperationType type, DataQuery dataQuery)
+		{
+			return ExecuteDataQuery<DocumentOperation> (dataQuery ?? new DataQuery (), $"SELECT {HeaderColumns} FROM operations o LEFT JOIN partners p ON p.ID = o.PartnerID " +
+				"WHERE o.OperType = " + (int) type + " GROUP BY o.Acct ORDER BY o.Acct");
 		}
 	}
 

@@ -101,9 +101,15 @@ namespace Warehouse.Data
 			foreach (DataFilter filter in dataQuery.Filters.Where (f => f.IsValid && f.Logic != DataFilterLogic.None && f.Values.Length > 0)) {
 				string param = "dq" + parameters.Count;
 				parameters.Add (new DbParam (param, filter.Values [0]));
-				string op = filter.Logic == DataFilterLogic.Equal ? "=" : filter.Logic == DataFilterLogic.NotEqual ? "<>" : ">=";
-				conditions.Add ("(" + string.Join (" OR ", filter.FilteredFields.Select (f =>
-					"dq.[" + (f.StrongField != null ? FieldsTable.GetFieldAlias (f.StrongField.Value) : f.Field) + "] " + op + " @" + param)) + ")");
+				string op = filter.Logic == DataFilterLogic.Equal ? "=" : filter.Logic == DataFilterLogic.NotEqual ? "<>" : filter.Logic == DataFilterLogic.Contains ? "LIKE" : ">=";
+				if (filter.Logic == DataFilterLogic.Contains)
+					parameters [parameters.Count - 1] = new DbParam (param, "%" + filter.Values [0] + "%");
+				// A range with an upper bound takes it as a second parameter; a missing bound does not narrow.
+				string upper = filter.Logic == DataFilterLogic.InRange && filter.Values.Length > 1 && filter.Values [1] != null ? param + "u" : null;
+				if (upper != null)
+					parameters.Add (new DbParam (upper, filter.Values [1]));
+				conditions.Add ("(" + string.Join (" OR ", filter.FilteredFields.Select (f => "dq.[" + (f.StrongField != null ? FieldsTable.GetFieldAlias (f.StrongField.Value) : f.Field) + "]").Select (c =>
+					(filter.Values [0] == null ? "1 = 1" : c + " " + op + " @" + param) + (upper != null ? " AND " + c + " <= @" + upper : string.Empty))) + ")");
 			}
 			if (conditions.Count > 0)
 				sql = "SELECT * FROM (" + sql + ") AS dq WHERE " + string.Join (" AND ", conditions);

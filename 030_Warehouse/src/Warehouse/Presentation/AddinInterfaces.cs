@@ -28,3 +28,12 @@ namespace Warehouse.Presentation
 		void Refresh ();
 	}
 }
+
+namespace Warehouse.Presentation
+{
+	/// <summary>A check the program runs before it lets the user work ("/Warehouse/Presentation/Validate"); false refuses.</summary>
+	public interface ILValidator
+	{
+		bool Validate ();
+	}
+}

@@ -53,13 +53,15 @@ namespace Warehouse.Business.Entities
 		/// <summary>The type of the id; zero or less the built-in return type.</summary>
 		public static new CashbookType GetById (long id)
 		{
+			if (id > 0 && id <= 10)
+				return new CashbookType { Id = id, Name = Translator.GetString (((TurnoverType) id).ToString ()), BaseType = (TurnoverType) id };
 			return id > 0 ? DbEntity<CashbookType>.GetById (id) :
 				new CashbookType { Id = -1, Name = Translator.GetString ("Return"), BaseType = TurnoverType.Return };
 		}
 	}
 
 	/// <summary>A line of the cash book (cashbook): money in or out at a location, for a document or not.</summary>
-	public class CashBookEntry
+	public partial class CashBookEntry
 	{
 		[DbColumn ("ID")]
 		public long Id { get; set; } = -1;
@@ -99,7 +101,7 @@ namespace Warehouse.Business.Entities
 		public TurnoverDirection PaymentDirection { get; set; } = TurnoverDirection.Income;
 
 		[DbColumn ("TurnoverType")]
-		public TurnoverType TurnoverType { get; set; }
+		public TurnoverType TurnoverType { get => turnoverType; set { turnoverType = value; PaymentDirection = DirectionOf (value); } }
 
 		/// <summary>The id of the entry's <see cref="CashbookType"/>.</summary>
 		[DbColumn ("SubType")]

@@ -8,6 +8,11 @@ namespace Warehouse.Business.Entities
 
 		/// <summary>Every payment type, not only cash, reaches the cash book.</summary>
 		public bool EnablePaymentTypeToCashbook { get; set; }
+
+		/// <summary>The cash-book types of the two entries of a cash transfer (10 or less: a built-in <see cref="TurnoverType"/>).</summary>
+		public long TransferCBTypeOut { get; set; } = (long) TurnoverType.EntryExpense;
+
+		public long TransferCBTypeIn { get; set; } = (long) TurnoverType.EntryIncome;
 	}
 
 	/// <summary>The shift settings profile in use.</summary>

@@ -46,7 +46,7 @@ namespace Warehouse.Business.Reporting
 			return new DataQuery (Filters.Select (f => f.GetDataFilter ()).ToArray ());
 		}
 
-		public abstract DataQueryResult ExecuteReport (DataQuery dataQuery);
+		public virtual DataQueryResult ExecuteReport (DataQuery dataQuery) => null;
 
 		/// <summary>Runs the report with its filters as set, or with none.</summary>
 		public DataQueryResult ExecuteReport (bool filtered)

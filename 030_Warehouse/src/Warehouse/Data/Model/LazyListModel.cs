@@ -17,7 +17,7 @@ namespace Warehouse.Data.Model
 	/// <summary>
 	/// The rows of a query, read on first use.
 	/// </summary>
-	public class LazyListModel<T> : IManageableListModel<T>, IDisposable
+	public class LazyListModel<T> : IManageableListModel<T>, IDisposable, IListModel, IFilterable
 	{
 		private Func<List<T>> load;
 		private List<T> rows;
@@ -32,6 +32,8 @@ namespace Warehouse.Data.Model
 		public int Count => Rows.Count;
 
 		public T this [int index] => Rows [index];
+
+		object IListModel.this [int index] => Rows [index];
 
 		/// <summary>The value of the property of the row.</summary>
 		public object this [int index, string property] => typeof (T).GetProperty (property)?.GetValue (Rows [index]);

@@ -203,3 +203,10 @@ CREATE TABLE cashbooktypes (
   ID INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT NOT NULL, BaseType INTEGER NOT NULL DEFAULT 0, Deleted INTEGER NOT NULL DEFAULT 0);
 -- The last document numbers (with their prefix) the documents of each numbered type reached; the stock close writes them.
 CREATE TABLE counters (ID INTEGER PRIMARY KEY AUTOINCREMENT, LastAcct TEXT NOT NULL DEFAULT '');
+-- The source document of a cash-book entry ("TR-..." for the two entries of a transfer) and the location it refers to.
+ALTER TABLE cashbook ADD COLUMN SrcDocID TEXT NOT NULL DEFAULT '';
+ALTER TABLE cashbook ADD COLUMN RefObjectID INTEGER NOT NULL DEFAULT 0;
+-- Requests for approval of documents (Type: what kind of approval, Acct: the document's number); Status 0 pending, 1 approved, 2 rejected.
+CREATE TABLE approvals (
+  ID INTEGER PRIMARY KEY AUTOINCREMENT, Type TEXT NOT NULL, Acct INTEGER NOT NULL, Description TEXT NOT NULL DEFAULT '',
+  Amount REAL NOT NULL DEFAULT 0, UserID INTEGER NOT NULL DEFAULT 0, Status INTEGER NOT NULL DEFAULT 0, UserRealTime TEXT NOT NULL);

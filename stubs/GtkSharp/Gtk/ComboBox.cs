@@ -1,0 +1,111 @@
+// Stand-in for the binding's Gtk.ComboBox (see GtkSharp.csproj): GtkComboBox, with GTK 3 era Load, SetSelection and
+// GetSelectedValue over a list of objects (their key and text read by property name); the entries need a
+// GtkComboBoxText underneath (a .ui layout declares one).
+namespace Gtk {
+
+	using System;
+	using System.Collections;
+	using System.Collections.Generic;
+	using System.Runtime.InteropServices;
+
+	public class ComboBox : Widget {
+
+		readonly List<object> keys = new List<object> ();
+
+		public ComboBox (IntPtr raw) : base (raw) {}
+
+		protected ComboBox () {}
+
+		public static new GLib.GType GType {
+			get {
+				return new GLib.GType (gtk_combo_box_get_type ());
+			}
+		}
+
+		/// <summary>
+		/// The index of the active entry, -1 for none.
+		/// </summary>
+		public int Active {
+			get { return gtk_combo_box_get_active (Handle); }
+			set { gtk_combo_box_set_active (Handle, value); }
+		}
+
+		/// <summary>
+		/// The id of the active entry; setting an id no entry has leaves none active.
+		/// </summary>
+		public string ActiveId {
+			get { return GLib.Marshaller.Utf8PtrToString (gtk_combo_box_get_active_id (Handle)); }
+			set { gtk_combo_box_set_active_id (Handle, value); }
+		}
+
+		public event EventHandler Changed {
+			add { AddSignalHandler ("changed", value); }
+			remove { RemoveSignalHandler ("changed", value); }
+		}
+
+		/// <summary>
+		/// Fills the entries from the items: each shows its valueMember property and stands for its keyMember
+		/// property. The first entry is made active when activateFirst.
+		/// </summary>
+		public void Load (IEnumerable items, string keyMember, string valueMember, bool activateFirst = false)
+		{
+			gtk_combo_box_text_remove_all (Handle);
+			keys.Clear ();
+			foreach (object item in items) {
+				keys.Add (item.GetType ().GetProperty (keyMember).GetValue (item));
+				gtk_combo_box_text_append (Handle, null, Convert.ToString (item.GetType ().GetProperty (valueMember).GetValue (item)));
+			}
+			if (activateFirst && keys.Count > 0)
+				Active = 0;
+		}
+
+		/// <summary>
+		/// Makes the entry of the key active; an item of the list given to Load stands for its own key.
+		/// </summary>
+		public void SetSelection (object key)
+		{
+			int index = keys.FindIndex (k => Equals (k, key) || (key != null && k != null && key.GetType ().GetProperty ("Key")?.GetValue (key)?.Equals (k) == true));
+			if (index < 0 && key != null)
+				index = keys.FindIndex (k => k != null && Convert.ToString (k) == Convert.ToString (key));
+			Active = index;
+		}
+
+		/// <summary>
+		/// The key of the active entry, null for none.
+		/// </summary>
+		public object GetSelectedValue ()
+		{
+			int index = Active;
+			return index >= 0 && index < keys.Count ? keys [index] : null;
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_get_type ();
+		[DllImport (Libs.Gtk)] static extern int gtk_combo_box_get_active (IntPtr combo_box);
+		[DllImport (Libs.Gtk)] static extern void gtk_combo_box_set_active (IntPtr combo_box, int index);
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_get_active_id (IntPtr combo_box);
+		[DllImport (Libs.Gtk)] static extern bool gtk_combo_box_set_active_id (IntPtr combo_box, [MarshalAs (UnmanagedType.LPUTF8Str)] string active_id);
+		[DllImport (Libs.Gtk)] static extern void gtk_combo_box_text_append (IntPtr combo_box, [MarshalAs (UnmanagedType.LPUTF8Str)] string id, [MarshalAs (UnmanagedType.LPUTF8Str)] string text);
+		[DllImport (Libs.Gtk)] static extern void gtk_combo_box_text_remove_all (IntPtr combo_box);
+	}
+
+	/// <summary>
+	/// Stand-in for Gtk.EntryCompletion: the list an entry proposes from.
+	/// </summary>
+	public class EntryCompletion : GLib.Object {
+
+		public EntryCompletion (IntPtr raw) : base (raw) {}
+
+		public ITreeModel Model { get; set; }
+	}
+}
+
+namespace GLib {
+
+	/// <summary>
+	/// Marks a handler that runs before the default handler of its signal (the event controllers call
+	/// every handler in the capture phase already).
+	/// </summary>
+	[System.AttributeUsage (System.AttributeTargets.Method)]
+	public sealed class ConnectBeforeAttribute : System.Attribute {
+	}
+}
