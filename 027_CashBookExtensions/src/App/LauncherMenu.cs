@@ -10,6 +10,7 @@ using UI = Gtk;
 using ValtaTro.Addins;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using Extension = ValtaTro.Addins.ExtensionAttribute;
 using System.Runtime.InteropServices;
 using App.Localization;
 using Warehouse.Presentation.OS;

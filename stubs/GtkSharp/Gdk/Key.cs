@@ -25,6 +25,7 @@ namespace Gdk {
 		KP_Down = 0xff99,
 		KP_Delete = 0xff9f,
 		F1 = 0xffbe,
+		F2 = 0xffbf,
 		Delete = 0xffff,
 	}
 }

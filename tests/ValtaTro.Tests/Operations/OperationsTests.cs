@@ -94,7 +94,7 @@ namespace ValtaTro.Tests.Operations
 
 			SaleWithPayments loaded = Reload<SaleWithPayments> (sale);
 			Assert.Equal (19, loaded.Total);
-			Assert.Equal (2, new SaleReceipt (loaded).ReceiptDetails.Count);
+			Assert.Equal (2, new Buffers.SaleReceipt (loaded).ReceiptDetails.Count);
 			Payment payment = Assert.Single (Payment.GetForOperation (OperationType.SalesPreInvoice, sale.Id));
 			Assert.Equal (19, payment.Quantity);
 			CashBookEntry entry = Assert.Single (CashBookEntry.GetForOperation (OperationType.SalesPreInvoice, sale.Id));

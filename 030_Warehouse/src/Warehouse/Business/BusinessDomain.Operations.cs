@@ -8,6 +8,20 @@ namespace Warehouse.Business
 	{
 		private static DateTime closeOperationsDatetime = DateTime.MinValue;
 
+		/// <summary>The main menu's anchors and items of the documents (their menu and restriction ids).</summary>
+		public const string MnuOperSales = "mnuOperSales";
+		public const string MnuOperDeliveries = "mnuOperDeliveries";
+		public const string MnuOperWaste = "mnuOperWaste";
+		public const string MnuOperTransfer = "mnuOperTransfer";
+		public const string MnuEditAdminRevision = "mnuEditAdminRevision";
+		public const string MnuOperProductionComplexProducing = "mnuOperProductionComplexProducing";
+
+		/// <summary>Whether the logged user may use the menu item or action of that id.</summary>
+		public static bool IsAllowed (string name)
+		{
+			return RestrictionTree.GetRestriction (name) != Entities.UserRestrictionState.Restricted;
+		}
+
 		/// <summary>Documents and cash-book entries dated before this moment can no longer change.</summary>
 		public static DateTime GetCloseOperationsDatetime ()
 		{

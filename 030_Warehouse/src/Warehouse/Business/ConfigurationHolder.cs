@@ -90,6 +90,17 @@ namespace Warehouse.Business
 		[ConfigurationMember ("False")]
 		public bool Mode24Hours { get => mode24Hours; set => Set (ref mode24Hours, value); }
 
+		private bool lastChooseMoneyVisible;
+		private int documentNumberLength;
+
+		/// <summary>Whether the money counting panel of the cash-book entry was open last time.</summary>
+		[ConfigurationMember ("False")]
+		public bool LastChooseMoneyVisible { get => lastChooseMoneyVisible; set => Set (ref lastChooseMoneyVisible, value); }
+
+		/// <summary>The digits document numbers are shown with, padded with zeros.</summary>
+		[ConfigurationMember ("10")]
+		public int DocumentNumberLength { get => documentNumberLength; set => Set (ref documentNumberLength, value); }
+
 		/// <summary>The stored values by key.</summary>
 		protected abstract IDictionary<string, string> LoadValues ();
 

@@ -12,7 +12,8 @@ namespace Warehouse.Business
 		Medium,
 		Error,
 		High,
-		Critical
+		Critical,
+		FatalError = Critical
 	}
 
 	/// <summary>

@@ -48,7 +48,7 @@ namespace Warehouse.Component
 		}
 
 		/// <summary>The widget's font (inherited by its children, e.g. a button's label).</summary>
-		public static void SetFontCss (Widget widget, Pango.FontDescription font)
+		public static void SetFontCss (this Widget widget, Pango.FontDescription font)
 		{
 			if (font.Family != null)
 				SetCss (widget, StateType.Normal, "font-family", font.Family);

@@ -60,5 +60,25 @@ namespace Warehouse.Presentation
 		{
 			resourcesProvider?.ShowWindowHelp (windowName);
 		}
+
+		public static Image LoadImage (string name)
+		{
+			return LoadImage (name, 24, 24);
+		}
+
+		/// <summary>Opens the page of the document of the type and number, from the operation editor of its type.</summary>
+		public static void EditOperation (Warehouse.Data.OperationType type, long id)
+		{
+			WbpOperationBase page = WbpOperationFactory.GetEditor (type)?.GetEditorPage (id);
+			if (page != null)
+				PresentationDomain.MainForm?.AddNewPage (page);
+		}
+
+		/// <summary>Shows a document, report or grid as it will print, to print it from there.</summary>
+		public static void PrintPreviewObject (object document)
+		{
+			using Dialogs.PrintPreview preview = new Dialogs.PrintPreview (document);
+			preview.Run ();
+		}
 	}
 }

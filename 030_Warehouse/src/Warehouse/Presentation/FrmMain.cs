@@ -112,6 +112,14 @@ namespace Warehouse.Presentation
 			documentation.Activated += (o, e) => FormHelper.ShowWindowHelp (nameof (FrmMain));
 
 			MainMenu.Add (os.CreateMenuItem ("mnuFile", () => Translator.GetString ("File"), exit));
+			// The documents' menus: the parts put their items after these places (lines that do nothing).
+			MainMenu.Add (os.CreateMenuItem ("mnuOperations", () => Translator.GetString ("Operations"),
+				os.CreateSeparator (BusinessDomain.MnuOperSales), os.CreateSeparator (BusinessDomain.MnuOperDeliveries),
+				os.CreateSeparator (BusinessDomain.MnuOperTransfer), os.CreateSeparator (BusinessDomain.MnuOperWaste)));
+			MainMenu.Add (os.CreateMenuItem ("mnuEdit", () => Translator.GetString ("Edit"),
+				os.CreateSeparator ("mnuEditDocsDeliveries"), os.CreateSeparator ("mnuEditReprintDeliveries"), os.CreateSeparator ("mnuEditReprintWaste")));
+			MainMenu.Add (os.CreateMenuItem ("mnuReports", () => Translator.GetString ("Reports"),
+				os.CreateSeparator ("mnuRepPayments"), os.CreateSeparator ("mnuRepDeliveries"), os.CreateSeparator ("mnuRepWaste")));
 			MainMenu.Add (os.CreateMenuItem ("mnuTools", () => Translator.GetString ("Tools"), settings));
 			MainMenu.Add (os.CreateMenuItem ("mnuHelp", () => Translator.GetString ("Help"), documentation));
 		}
@@ -121,6 +129,25 @@ namespace Warehouse.Presentation
 		{
 			MainMenu.ReloadRestrictions ();
 		}
+
+		public void RefreshRestrictions (bool reload)
+		{
+			RefreshRestrictions ();
+		}
+
+		/// <summary>Opens the page of a new document of the type, from its operation editor.</summary>
+		private void CreateOperationForm (OperationType type)
+		{
+			WbpOperationBase page = WbpOperationFactory.Create (type);
+			if (page != null)
+				AddNewPage (page);
+		}
+
+		public void CreateComplexProductionForm () => CreateOperationForm (OperationType.ComplexProducing);
+
+		public void CreateStockTakingForm () => CreateOperationForm (OperationType.AdminRevision);
+
+		public void CreateTradeScreenForm () => CreateOperationForm (OperationType.Sale);
 
 		/// <summary>Sets the title again and, when asked, refreshes the status widgets.</summary>
 		public void RefreshTitleAndStatusBar (bool refreshStatusWidgets)
@@ -180,6 +207,7 @@ namespace Warehouse.Presentation
 		/// <summary>Keys typed faster than a person types, ending in Enter, are a scanned barcode.</summary>
 		private void OnKeyPress (object o, KeyPressEventArgs args)
 		{
+			(WorkBook.CurrentPage as WbpBase)?.OnOuterKeyPressed (args);
 			DateTime now = DateTime.Now;
 			if ((now - lastKey).TotalMilliseconds > ScannerKeyInterval)
 				scanned.Clear ();

@@ -14,6 +14,20 @@ namespace Warehouse.Presentation
 		/// <summary>Which parts of the main window show while this page is current; null for all.</summary>
 		public virtual ViewProfile ViewProfile => null;
 
+		/// <summary>Keys pressed in the main window while this page is current.</summary>
+		public event Gtk.KeyPressEventHandler OuterKeyPressed;
+
+		internal void OnOuterKeyPressed (Gtk.KeyPressEventArgs args)
+		{
+			OuterKeyPressed?.Invoke (this, args);
+		}
+
+		/// <summary>Asks the work book to close the page.</summary>
+		protected void RequestClose ()
+		{
+			Close ();
+		}
+
 		/// <summary>Closes the page in the main window's work book; the page may refuse.</summary>
 		public void Close ()
 		{

@@ -24,8 +24,14 @@ namespace Warehouse.Business.Entities
 		/// <summary>Logs the message as the logged user's, now.</summary>
 		public static void AddNew (string message)
 		{
+			AddNew (message, string.Empty);
+		}
+
+		/// <summary>Logs the message, from the source named, as the logged user's, now.</summary>
+		public static void AddNew (string message, string source)
+		{
 			BusinessDomain.DataAccessProvider.AddUpdateObject ("applicationlog", new ApplicationLogEntry {
-				Message = message, UserId = BusinessDomain.LoggedUser?.Id ?? 0, TimeStamp = BusinessDomain.Now
+				Message = message, UserId = BusinessDomain.LoggedUser?.Id ?? 0, TimeStamp = BusinessDomain.Now, MessageSource = source ?? string.Empty
 			});
 		}
 	}

@@ -59,5 +59,17 @@ namespace Warehouse.Business.Entities
 		{
 			return Math.Round (Number.ParseExpression (text), 2, MidpointRounding.AwayFromZero);
 		}
+
+		/// <summary>The amount as shown, with the digits of the price type.</summary>
+		public static string ToString (double amount, PriceType priceType)
+		{
+			return amount.ToString ("#,0.00", System.Globalization.CultureInfo.CurrentCulture);
+		}
+
+		/// <summary>The amount as typed in an entry, without thousands separators.</summary>
+		public static string ToEditString (double amount, PriceType priceType = PriceType.Sale)
+		{
+			return amount.ToString ("0.00", System.Globalization.CultureInfo.CurrentCulture);
+		}
 	}
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using Warehouse.Data;
 
@@ -36,6 +37,12 @@ namespace Warehouse.Business.Entities
 		{
 			string favorites = showOnlyFavorites ? " AND IsVeryUsed = 1" : string.Empty;
 			return groupId == null ? Load ("1 = 1" + favorites) : Load ("GroupID = @group" + favorites, new DbParam ("group", groupId));
+		}
+
+		/// <summary>The location of that name; null when there is none.</summary>
+		public static Location GetByName (string name)
+		{
+			return Load ("Name = @name", new DbParam ("name", name ?? string.Empty)).FirstOrDefault ();
 		}
 	}
 }

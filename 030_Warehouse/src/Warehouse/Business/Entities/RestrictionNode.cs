@@ -10,6 +10,8 @@ namespace Warehouse.Business.Entities
 		Default,
 		Allowed,
 		Enabled = Allowed,
+		Allow = Allowed,
+		UnRestricted = Allowed,
 		Restricted,
 		UserLevelRestricted = Restricted
 	}

@@ -14,6 +14,9 @@ namespace Warehouse.Business.Entities
 		Supervisor,
 		Administrator,
 		SystemAdmin,
+		/// <summary>No level: a node restricted for it is restricted for every user until allowed.</summary>
+		None = -1,
+		OPERATOR = Operator,
 		/// <summary>The level of a user who has not been given more rights.</summary>
 		Default = Regular
 	}

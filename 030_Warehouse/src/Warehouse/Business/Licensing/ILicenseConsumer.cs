@@ -14,6 +14,9 @@ namespace Warehouse.Business.Licensing
 	public enum LicenseConsumerStatus
 	{
 		Active,
+		Invalid,
+		NotLicensed,
+		Rejection,
 		Expired,
 		Demo
 	}

@@ -17,5 +17,19 @@ namespace Warehouse.Business.Operations
 				new KeyValuePair<int, string> ((int) OperationType.Sales, Translator.GetString ("Sale"))
 			}.OrderBy (p => p.Value).ToArray ();
 		}
+
+		/// <summary>A shallow copy of the document.</summary>
+		public object Clone ()
+		{
+			return MemberwiseClone ();
+		}
+
+		/// <summary>Annuls the document: its lines go and the stock they moved comes back; logged when asked.</summary>
+		public virtual void Annul (bool logChanges)
+		{
+			BusinessDomain.DataAccessProvider.DeleteOperationId (operationType, id);
+			if (logChanges)
+				Entities.ApplicationLogEntry.AddNew (string.Format (Translator.GetString ("Document {0} of {1} annulled"), FormattedOperationNumber, BusinessDomain.GetFormattedDate (date)));
+		}
 	}
 }

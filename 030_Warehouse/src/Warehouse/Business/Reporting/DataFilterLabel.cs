@@ -1,4 +1,4 @@
-namespace Warehouse.Business.Reporting
+namespace Warehouse.Business
 {
 	/// <summary>
 	/// The caption a report filter is shown with (<see cref="FilterBase.Label"/>).

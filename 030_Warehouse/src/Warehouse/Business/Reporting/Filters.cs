@@ -11,10 +11,10 @@ namespace Warehouse.Business.Reporting
 	/// </summary>
 	public abstract class FilterBase
 	{
-		protected FilterBase (bool columnVisible, bool enabled, DataFilterLabel label, params DbField [] fields)
+		protected FilterBase (bool initialCheck, bool prependSeparator, DataFilterLabel label, params DbField [] fields)
 		{
-			ColumnVisible = columnVisible;
-			Enabled = enabled;
+			ColumnVisible = initialCheck;
+			Enabled = prependSeparator;
 			Label = label;
 			FilteredFields = fields;
 		}
@@ -59,8 +59,8 @@ namespace Warehouse.Business.Reporting
 	/// <summary>A text the field contains.</summary>
 	public class FilterFind : FilterBase
 	{
-		public FilterFind (bool columnVisible, bool enabled, DataFilterLabel label, params DbField [] fields)
-			: base (columnVisible, enabled, label, fields)
+		public FilterFind (bool initialCheck, bool prependSeparator, DataFilterLabel label, params DbField [] fields)
+			: base (initialCheck, prependSeparator, label, fields)
 		{
 		}
 	}
@@ -68,8 +68,8 @@ namespace Warehouse.Business.Reporting
 	/// <summary>A value the field is equal to, or at least.</summary>
 	public class FilterCompare : FilterBase
 	{
-		public FilterCompare (bool columnVisible, bool enabled, DataFilterLabel label, params DbField [] fields)
-			: base (columnVisible, enabled, label, fields)
+		public FilterCompare (bool initialCheck, bool prependSeparator, DataFilterLabel label, params DbField [] fields)
+			: base (initialCheck, prependSeparator, label, fields)
 		{
 		}
 	}
@@ -77,8 +77,8 @@ namespace Warehouse.Business.Reporting
 	/// <summary>One of a list of values, by its code.</summary>
 	public class FilterChoose : FilterBase
 	{
-		public FilterChoose (bool columnVisible, bool enabled, KeyValuePair<int, string> [] choices, DataFilterLabel label, params DbField [] fields)
-			: base (columnVisible, enabled, label, fields)
+		public FilterChoose (bool initialCheck, bool prependSeparator, KeyValuePair<int, string> [] choices, DataFilterLabel label, params DbField [] fields)
+			: base (initialCheck, prependSeparator, label, fields)
 		{
 			Choices = choices;
 		}
@@ -102,8 +102,8 @@ namespace Warehouse.Business.Reporting
 			ThisYear
 		}
 
-		public FilterDateRange (bool columnVisible, bool enabled, DataFilterLabel label, params DbField [] fields)
-			: base (columnVisible, enabled, label, fields)
+		public FilterDateRange (bool initialCheck, bool prependSeparator, DataFilterLabel label, params DbField [] fields)
+			: base (initialCheck, prependSeparator, label, fields)
 		{
 		}
 
@@ -127,8 +127,8 @@ namespace Warehouse.Business.Reporting
 	/// <summary>A period between two moments.</summary>
 	public class FilterDateTimeRange : FilterDateRange
 	{
-		public FilterDateTimeRange (bool columnVisible, bool enabled, DataFilterLabel label, params DbField [] fields)
-			: base (columnVisible, enabled, label, fields)
+		public FilterDateTimeRange (bool initialCheck, bool prependSeparator, DataFilterLabel label, params DbField [] fields)
+			: base (initialCheck, prependSeparator, label, fields)
 		{
 		}
 	}
@@ -142,5 +142,23 @@ namespace Warehouse.Business.Reporting
 		}
 
 		public DbField [] Fields { get; }
+	}
+
+	/// <summary>A value from one to another.</summary>
+	public class FilterRange : FilterBase
+	{
+		public FilterRange (bool initialCheck, bool prependSeparator, DataFilterLabel label, params DbField [] fields)
+			: base (initialCheck, prependSeparator, label, fields)
+		{
+		}
+	}
+
+	/// <summary>A text the field or its group contains.</summary>
+	public class FilterGroupFind : FilterFind
+	{
+		public FilterGroupFind (bool initialCheck, bool prependSeparator, DataFilterLabel label, params DbField [] fields)
+			: base (initialCheck, prependSeparator, label, fields)
+		{
+		}
 	}
 }

@@ -12,7 +12,7 @@ namespace Warehouse.Business.Reporting
 		public ReportEntryNode (string name, params ReportEntryNode [] children)
 		{
 			Name = name;
-			Children.AddRange (children);
+			Children.AddRange (children.Where (c => c != null));
 		}
 
 		public ReportEntryNode (string name, object [] args, Type type)
@@ -20,6 +20,10 @@ namespace Warehouse.Business.Reporting
 			Name = name;
 			Args = args;
 			Value = type;
+		}
+
+		public ReportEntryNode (string name, Type type) : this (name, null, type)
+		{
 		}
 
 		public string Name { get; }
@@ -34,6 +38,31 @@ namespace Warehouse.Business.Reporting
 		public ReportEntryNode FindNode (string name)
 		{
 			return Name == name ? this : Children.Select (c => c.FindNode (name)).FirstOrDefault (n => n != null);
+		}
+
+		/// <summary>Puts the node after the named one (at any depth); at the end of this node's children when it is missing.</summary>
+		public void InsertAfter (string name, ReportEntryNode node)
+		{
+			Insert (name, 1, node);
+		}
+
+		public void InsertBefore (string name, ReportEntryNode node)
+		{
+			Insert (name, 0, node);
+		}
+
+		private void Insert (string name, int offset, ReportEntryNode node)
+		{
+			ReportEntryNode parent = FindParent (name);
+			if (parent == null)
+				Children.Add (node);
+			else
+				parent.Children.Insert (parent.Children.FindIndex (c => c.Name == name) + offset, node);
+		}
+
+		private ReportEntryNode FindParent (string name)
+		{
+			return Children.Any (c => c.Name == name) ? this : Children.Select (c => c.FindParent (name)).FirstOrDefault (n => n != null);
 		}
 
 		public void RemoveNode (string name)

@@ -28,6 +28,12 @@ namespace Warehouse.Business.Reporting
 			Filters.Add (filter);
 		}
 
+		/// <summary>Appends the filters on the lot of the lines.</summary>
+		public void AppendFiltersForLots ()
+		{
+			AppendFilter (new FilterFind (false, true, DataFilterLabel.Filter_Lot, DataField.Lot));
+		}
+
 		public void AppendOrder (Order order)
 		{
 			Order = order;
@@ -46,7 +52,28 @@ namespace Warehouse.Business.Reporting
 			return new DataQuery (Filters.Select (f => f.GetDataFilter ()).ToArray ());
 		}
 
-		public virtual DataQueryResult ExecuteReport (DataQuery dataQuery) => null;
+		/// <summary>The document type of the reports that list documents (their lines), by the report's class.</summary>
+		public static readonly Dictionary<System.Type, OperationType> DocumentReportTypes = new Dictionary<System.Type, OperationType> ();
+
+		private static readonly string [] documentTables = { "operations", "partners", "objects", "goods", "users" };
+
+		/// <summary>
+		/// The lines of the documents of the report's type (<see cref="DocumentReportTypes"/>), by number;
+		/// the filters on fields the documents have narrow them.
+		/// </summary>
+		public virtual DataQueryResult ExecuteReport (DataQuery dataQuery)
+		{
+			DataProvider provider = BusinessDomain.DataAccessProvider;
+			DataQuery usable = new DataQuery (dataQuery.Filters.Where (f => f.FilteredFields.All (field => field.StrongField != null &&
+				provider.FieldsTable.Keys.Contains (field.StrongField.Value) && documentTables.Contains (provider.FieldsTable.GetFieldTable (field)))).ToArray ());
+			int type = DocumentReportTypes.TryGetValue (GetType (), out OperationType documentType) ? (int) documentType : -1;
+			return provider.ExecuteDataQuery (usable, "SELECT operations.Acct AS OperationNumber, operations.Date AS OperationDate, " +
+				"IFNULL(partners.Company, '') AS PartnerName, IFNULL(objects.Name, '') AS LocationName, IFNULL(goods.Name, '') AS GoodName, " +
+				"operations.Qtty AS StoreQuantity, operations.PriceOut AS ProductPrice, operations.Qtty * operations.PriceOut AS OperationTotal " +
+				"FROM operations LEFT JOIN partners ON partners.ID = operations.PartnerID LEFT JOIN objects ON objects.ID = operations.ObjectID " +
+				"LEFT JOIN goods ON goods.ID = operations.GoodID LEFT JOIN users ON users.ID = operations.OperatorID " +
+				"WHERE operations.OperType = " + type + " ORDER BY operations.Acct, operations.ID");
+		}
 
 		/// <summary>Runs the report with its filters as set, or with none.</summary>
 		public DataQueryResult ExecuteReport (bool filtered)

@@ -62,9 +62,9 @@ namespace Warehouse.Data.Model
 namespace Warehouse.Component.ListView
 {
 	/// <summary>How a cell shows the value of its row's property.</summary>
-	public class CellText
+	public class Cell
 	{
-		public CellText (string propertyName)
+		public Cell (string propertyName)
 		{
 			PropertyName = propertyName;
 		}
@@ -81,7 +81,7 @@ namespace Warehouse.Component.ListView
 		}
 	}
 
-	public class CellTextDate : CellText
+	public class CellTextDate : Cell
 	{
 		public CellTextDate (string propertyName) : base (propertyName)
 		{
@@ -93,7 +93,7 @@ namespace Warehouse.Component.ListView
 		}
 	}
 
-	public class CellTextDateTime : CellText
+	public class CellTextDateTime : Cell
 	{
 		public CellTextDateTime (string propertyName) : base (propertyName)
 		{
@@ -105,7 +105,7 @@ namespace Warehouse.Component.ListView
 		}
 	}
 
-	public class CellTextNumber : CellText
+	public class CellTextNumber : Cell
 	{
 		public CellTextNumber (string propertyName) : base (propertyName)
 		{
@@ -125,11 +125,11 @@ namespace Warehouse.Component.ListView
 	{
 		private string footerText = string.Empty;
 
-		public Column (string caption, string propertyName, double width, string name) : this (caption, new CellText (propertyName), width, name)
+		public Column (string caption, string propertyName, double width, string name) : this (caption, new Cell (propertyName), width, name)
 		{
 		}
 
-		public Column (string caption, CellText cell, double width, string name)
+		public Column (string caption, Cell cell, double width, string name)
 		{
 			Caption = caption;
 			Cell = cell;
@@ -139,7 +139,7 @@ namespace Warehouse.Component.ListView
 
 		public string Caption { get; }
 
-		public CellText Cell { get; }
+		public Cell Cell { get; }
 
 		public double Width { get; }
 

@@ -19,7 +19,16 @@ namespace Warehouse.Presentation.Dialogs
 
 		public override Dialog DialogControl => dlgChooseDate;
 
-		public DateTime Selection => calendar.Date;
+		public ChooseDate () : this (Business.BusinessDomain.Today)
+		{
+		}
+
+		public DateTime Selection { get => calendar.Date; set => calendar.Date = value; }
+
+		public new DialogResponse Run ()
+		{
+			return new DialogResponse (base.Run ());
+		}
 
 		protected override void InitializeForm ()
 		{

@@ -51,6 +51,11 @@ namespace Warehouse.Presentation.Dialogs
 
 		public bool ReadOnlyView => readOnlyView;
 
+		public new DialogResponse Run ()
+		{
+			return new DialogResponse (base.Run ());
+		}
+
 		protected override void InitializeForm ()
 		{
 			dlgChoose = new Dialog { Name = "dlgChooseOperation", DefaultWidth = 820, DefaultHeight = 480 };

@@ -40,7 +40,17 @@ namespace Warehouse.Presentation.OS
 
 		public MenuItemCollection SubItems { get; }
 
+		/// <summary>The menu the item is in; null while it is in none.</summary>
+		public MenuItemCollection Parent { get; internal set; }
+
 		public event EventHandler Activated;
+
+		/// <summary>Adds the handler of activation; the item itself, to go on with.</summary>
+		public MenuItemBase OnActivated (EventHandler handler)
+		{
+			Activated += handler;
+			return this;
+		}
 
 		/// <summary>Shows the program's image of that name before the title.</summary>
 		public void SetImage (string image)
@@ -86,6 +96,15 @@ namespace Warehouse.Presentation.OS
 				if (w is Popover)
 					return true;
 			return false;
+		}
+	}
+
+	/// <summary>A menu item of GTK, with its sub-items (the flags and the accelerator are not used here).</summary>
+	public class GtkMenuItem : MenuItemBase
+	{
+		public GtkMenuItem (string name, Func<string> getTitle, bool isCheck, bool isRadio, string accelerator, params MenuItemBase [] subItems)
+			: base (name, getTitle, subItems)
+		{
 		}
 	}
 }

@@ -35,8 +35,10 @@ namespace Warehouse.Presentation.OS
 
 		public void Remove (MenuItemBase item)
 		{
-			if (items.Remove (item))
+			if (items.Remove (item)) {
 				Box.Remove (item.Widget);
+				item.Parent = null;
+			}
 		}
 
 		/// <summary>
@@ -85,7 +87,9 @@ namespace Warehouse.Presentation.OS
 
 		private void Insert (int index, MenuItemBase item)
 		{
+			item.Parent?.Remove (item);
 			items.Insert (index, item);
+			item.Parent = this;
 			Box.Append (item.Widget);
 			Box.ReorderChild (item.Widget, index);
 		}

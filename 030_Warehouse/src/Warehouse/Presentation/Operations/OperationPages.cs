@@ -7,7 +7,6 @@ using ValtaTro.Addins;
 using Warehouse.Business;
 using Warehouse.Business.Entities;
 using Warehouse.Business.Operations;
-using Warehouse.Business.Parameters;
 using Warehouse.Data;
 using Warehouse.Presentation.Dialogs;
 

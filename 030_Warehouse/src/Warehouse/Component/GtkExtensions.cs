@@ -1,0 +1,45 @@
+using Gtk;
+
+namespace Warehouse.Component
+{
+	/// <summary>The GTK 3 era helpers of labels and buttons the pages call by their class name.</summary>
+	public static class GtkExtensions
+	{
+		public static void SetText (Label label, string text)
+		{
+			label.SetText (text ?? string.Empty);
+		}
+
+		/// <summary>Shows the image in the button, before its label (the name is the image's, unused here).</summary>
+		public static void SetChildImage (Widget button, Image image, string name)
+		{
+			((Button) button).SetChildImage (image);
+		}
+
+		public static void SetChildLabelText (Widget button, string text, bool markup, float xalign)
+		{
+			((Button) button).SetChildLabelText (text);
+		}
+	}
+
+	/// <summary>The keys of the program's shortcuts.</summary>
+	public static class KeyShortcuts
+	{
+		/// <summary>Opens the help of the window.</summary>
+		public static readonly Gdk.Key HelpKey = Gdk.Key.F1;
+
+		/// <summary>Opens the chooser of the field.</summary>
+		public static readonly Gdk.Key ChooseKey = Gdk.Key.F2;
+
+		public static bool Equal (Gdk.EventKey key, Gdk.Key shortcut)
+		{
+			return key.Key == shortcut;
+		}
+	}
+
+	/// <summary>The colours the lists highlight rows with.</summary>
+	public static class Colors
+	{
+		public static readonly Cairo.Color Red = new Cairo.Color (0.8, 0, 0);
+	}
+}
