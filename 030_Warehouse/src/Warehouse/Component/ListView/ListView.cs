@@ -431,6 +431,7 @@ namespace Warehouse.Component.ListView
 			}
 			FocusedRow = Selection.Count > 0 ? Selection [0] : -1;
 			showingSelection = false;
+			SelectionChanged?.Invoke (this, EventArgs.Empty);
 		}
 
 		/// <summary>The rows shown as a table of texts, with the captions as column names when asked.</summary>
