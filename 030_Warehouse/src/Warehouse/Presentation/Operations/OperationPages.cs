@@ -81,7 +81,7 @@ namespace Warehouse.Presentation
 			AddRow (header, 1, Translator.GetString ("Location"), txtLocation, ChooserButton ("btnLocation", ChooseLocation));
 			AddRow (header, 2, Translator.GetString ("Date"), txtDate, null);
 			AddRow (header, 3, Translator.GetString ("Note"), txtNote, null);
-			Add (header);
+			Append (header);
 
 			grid = new TreeView (store) { Name = "grdDetails", HeadersVisible = true, Vexpand = true, Hexpand = true };
 			string [] captions = { "Code", "Item", "Quantity", "Price", "Amount" };
@@ -100,14 +100,14 @@ namespace Warehouse.Presentation
 			lines.Append (ActionButton ("btnAddItem", Translator.GetString ("Add item..."), (o, e) => AddItem ()));
 			lines.Append (ActionButton ("btnRemoveLine", Translator.GetString ("Remove line"), (o, e) => RemoveLine ()));
 			lines.Append (lblTotal);
-			Add (lines);
+			Append (lines);
 
 			Box buttons = new Box (Orientation.Horizontal, 6) { Halign = Align.End, MarginBottom = 6, MarginEnd = 6 };
 			btnSave.Label = Translator.GetString ("Save");
 			btnSave.Clicked += (o, e) => Save ();
 			buttons.Append (btnSave);
 			buttons.Append (ActionButton ("btnClose", Translator.GetString ("Close"), (o, e) => Close ()));
-			Add (buttons);
+			Append (buttons);
 			ShowOperation ();
 		}
 
@@ -133,7 +133,11 @@ namespace Warehouse.Presentation
 				ShowOperation ();
 			}
 			PresentationDomain.MainForm?.AddNewPage (this);
+			FormShown?.Invoke (this, EventArgs.Empty);
 		}
+
+		/// <summary>A page was shown with a document made elsewhere (<see cref="ShowForm"/>).</summary>
+		public static event EventHandler FormShown;
 
 		public WbpOperationBase SetReadOnly (bool value)
 		{
