@@ -96,6 +96,17 @@ namespace Warehouse.Business
 		[ConfigurationMember ("2")]
 		public int CurrencyPrecision { get => currencyPrecision; set => Set (ref currencyPrecision, value); }
 
+		private bool lastChooseMoneyVisible;
+		private int documentNumberLength;
+
+		/// <summary>Whether the money counting panel of the cash-book entry was open last time.</summary>
+		[ConfigurationMember ("False")]
+		public bool LastChooseMoneyVisible { get => lastChooseMoneyVisible; set => Set (ref lastChooseMoneyVisible, value); }
+
+		/// <summary>The digits document numbers are shown with, padded with zeros.</summary>
+		[ConfigurationMember ("10")]
+		public int DocumentNumberLength { get => documentNumberLength; set => Set (ref documentNumberLength, value); }
+
 		/// <summary>The stored values by key.</summary>
 		protected abstract IDictionary<string, string> LoadValues ();
 

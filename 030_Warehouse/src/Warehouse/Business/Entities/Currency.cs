@@ -72,5 +72,11 @@ namespace Warehouse.Business.Entities
 			string text = Number.ToString (value, precision);
 			return string.IsNullOrEmpty (symbol) ? text : text + " " + symbol;
 		}
+
+		/// <summary>The amount as typed in an entry, without thousands separators.</summary>
+		public static string ToEditString (double amount, PriceType priceType = PriceType.Sale)
+		{
+			return amount.ToString ("0.00", System.Globalization.CultureInfo.CurrentCulture);
+		}
 	}
 }

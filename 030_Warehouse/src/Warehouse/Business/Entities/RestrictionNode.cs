@@ -11,6 +11,7 @@ namespace Warehouse.Business.Entities
 		Allowed,
 		Enabled = Allowed,
 		Allow = Allowed,
+		UnRestricted = Allowed,
 		Restricted,
 		UserLevelRestricted = Restricted
 	}

@@ -23,12 +23,19 @@ namespace Warehouse.Business.Operations
 	/// <summary>A document page saved its document.</summary>
 	public class OperationSavedEventArgs : EventArgs
 	{
-		public OperationSavedEventArgs (Operation operation)
+		public OperationSavedEventArgs ()
 		{
-			Operation = operation;
 		}
 
-		public Operation Operation { get; }
+		public OperationSavedEventArgs (Operation operation, long locationId = 0)
+		{
+			Operation = operation;
+			LocationId = locationId;
+		}
+
+		public Operation Operation { get; set; }
+
+		public long LocationId { get; set; }
 	}
 
 	public abstract partial class Operation
