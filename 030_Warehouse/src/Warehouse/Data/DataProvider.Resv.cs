@@ -19,7 +19,7 @@ namespace Warehouse.Data
 		public long CountResvOverlaps (long resourceId, DateTime start, DateTime end, long excludeBookingId)
 		{
 			return ExecuteScalar<long> ("SELECT COUNT(DISTINCT l.BookingID) FROM resvbookinglines l JOIN resvbookings b ON b.ID = l.BookingID " +
-				"WHERE l.Deleted = 0 AND b.Deleted = 0 AND l.ResourceID = @resource AND l.StartDate < @end AND (l.EndDate IS NULL OR l.EndDate > @start) " +
+				"WHERE l.Deleted = 0 AND b.Deleted = 0 AND l.ResourceID = @resource AND l.StartDate < @end AND l.EndDate > @start " +
 				"AND b.Status NOT IN (@cancelled, @noshow) AND b.ID <> @exclude",
 				new DbParam ("resource", resourceId), new DbParam ("start", start), new DbParam ("end", end), new DbParam ("exclude", excludeBookingId),
 				new DbParam ("cancelled", BookingStatus.Cancelled), new DbParam ("noshow", BookingStatus.NoShow));

@@ -8,6 +8,7 @@ namespace Warehouse.Data
 		Equal,
 		NotEqual,
 		GreaterThanOrEqual,
+		ValueGreaterEqual = GreaterThanOrEqual,
 		InRange,
 		Contains
 	}

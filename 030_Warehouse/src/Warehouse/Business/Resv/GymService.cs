@@ -186,7 +186,7 @@ namespace Warehouse.Business.Resv
 			DateTime now = DateTime.Now;
 			Booking booking = new Booking {
 				Kind = BookingKind.Locker, Status = BookingStatus.CheckedIn, PartnerId = partnerId,
-				StartDate = now, EndDate = until?.Date.AddDays (1), UserId = userId
+				StartDate = now, EndDate = until?.Date.AddDays (1) ?? Booking.OpenEnd, UserId = userId
 			}.CommitChanges ();
 			new BookingLine {
 				BookingId = booking.Id, ResourceId = locker.Id, ItemId = itemId, Qty = 1,

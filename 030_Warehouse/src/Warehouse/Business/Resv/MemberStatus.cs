@@ -40,9 +40,9 @@ namespace Warehouse.Business.Resv
 
 		public Resource Locker { get; set; }
 
-		public bool HasEnd => Booking?.EndDate != null;
+		public bool HasEnd => Booking != null && Booking.EndDate < Booking.OpenEnd;
 
-		public DateTime Until => Booking?.EndDate ?? DateTime.MaxValue;
+		public DateTime Until => Booking?.EndDate ?? Booking.OpenEnd;
 	}
 
 	/// <summary>

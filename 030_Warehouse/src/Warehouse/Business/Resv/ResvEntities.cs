@@ -173,9 +173,12 @@ namespace Warehouse.Business.Resv
 		[DbColumn ("StartDate")]
 		public DateTime StartDate { get; set; }
 
-		/// <summary>The end; null when open-ended (a locker held with no end).</summary>
+		/// <summary>The end; <see cref="OpenEnd"/> when open-ended (a locker held with no end).</summary>
 		[DbColumn ("EndDate")]
-		public DateTime? EndDate { get; set; }
+		public DateTime EndDate { get; set; }
+
+		/// <summary>The end of a booking that has none.</summary>
+		public static readonly DateTime OpenEnd = DateTime.MaxValue.Date;
 
 		[DbColumn ("Persons")]
 		public int Persons { get; set; } = 1;
@@ -215,10 +218,10 @@ namespace Warehouse.Business.Resv
 			return this;
 		}
 
-		/// <summary>The bookings that start before to and end after from (or have no end).</summary>
+		/// <summary>The bookings that start before to and end after from.</summary>
 		public static List<Booking> GetInRange (DateTime from, DateTime to)
 		{
-			return Load ("StartDate < @to AND (EndDate IS NULL OR EndDate > @from)", new DbParam ("from", from), new DbParam ("to", to));
+			return Load ("StartDate < @to AND EndDate > @from", new DbParam ("from", from), new DbParam ("to", to));
 		}
 
 		public static BookingStatus [] GetAllStatuses ()
@@ -254,12 +257,12 @@ namespace Warehouse.Business.Resv
 		public DateTime StartDate { get; set; }
 
 		[DbColumn ("EndDate")]
-		public DateTime? EndDate { get; set; }
+		public DateTime EndDate { get; set; }
 
-		/// <summary>The lines that start before to and end after from (or have no end).</summary>
+		/// <summary>The lines that start before to and end after from.</summary>
 		public static List<BookingLine> GetInRange (DateTime from, DateTime to)
 		{
-			return Load ("StartDate < @to AND (EndDate IS NULL OR EndDate > @from)", new DbParam ("from", from), new DbParam ("to", to));
+			return Load ("StartDate < @to AND EndDate > @from", new DbParam ("from", from), new DbParam ("to", to));
 		}
 
 		public static List<BookingLine> GetForBooking (long bookingId)
@@ -338,11 +341,15 @@ namespace Warehouse.Business.Resv
 		[DbColumn ("RequiredKind")]
 		public ResourceKind RequiredKind { get; set; }
 
+		/// <summary>The resource the service is usually booked with; 0 for none.</summary>
 		[DbColumn ("ResourceID")]
-		public long? ResourceId { get; set; }
+		public long ResourceId { get; set; }
 
 		[DbColumn ("IsActive")]
 		public bool IsActive { get; set; } = true;
+
+		/// <summary>The name of the service's item.</summary>
+		public string Name => Item.Cache.GetById (ItemId)?.Name ?? string.Empty;
 
 		public static List<BookableService> GetAll ()
 		{
