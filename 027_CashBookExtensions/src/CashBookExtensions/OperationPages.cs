@@ -45,17 +45,17 @@ namespace CashBookExtensions
 		}
 	}
 
-	/// <summary>The page of a consignment sale; also the source of the documents its chooser lists.</summary>
+	/// <summary>The page of a consignment sale; also the source of the sales orders the sale chooser lists (to edit them).</summary>
 	public class MenuIds : WbpOperationBase
 	{
 		public MenuIds (long? id = null) : base (OperationType.ConsignmentSale, Translator.GetString (StringTable.GetString208 ()), id)
 		{
 		}
 
-		/// <summary>The consignment sales that pass the query.</summary>
+		/// <summary>The sales orders that pass the query.</summary>
 		public static Warehouse.Data.Model.IListModel A (DataQuery query)
 		{
-			return BusinessDomain.DataAccessProvider.GetAllOperations (OperationType.ConsignmentSale, query);
+			return BusinessDomain.DataAccessProvider.GetAllOperations (OperationType.SalesOrder, query);
 		}
 	}
 }

@@ -103,7 +103,8 @@ namespace Warehouse.Presentation.Reporting
 		{
 			int index = combo.Active - 1;
 			bool chosen = index >= 0 && index < choices.Length;
-			return new DataFilter (chosen ? DataFilterLogic.Equal : DataFilterLogic.None, FilteredFields) {
+			// Without a choice the value is null, which lets every row pass until a caller sets one.
+			return new DataFilter (DataFilterLogic.Equal, FilteredFields) {
 				Values = new object [] { chosen ? choices [index].Key : (object) null }, ShowColumns = ColumnVisible
 			};
 		}
