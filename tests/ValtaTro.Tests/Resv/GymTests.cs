@@ -129,5 +129,18 @@ namespace ValtaTro.Tests.Resv
 			Assert.Equal (MembershipStatus.Active, thawed.Status);
 			Assert.Throws<InvalidOperationException> (() => ResvBookingService.UnfreezeMembership (thawed));
 		}
+
+		[Fact]
+		public void MembershipsReportFiltersByState ()
+		{
+			NewMembership (DateTime.Today.AddDays (10));
+			Membership frozen = NewMembership (DateTime.Today.AddDays (3));
+			ResvBookingService.FreezeMembership (frozen);
+
+			DataQuery query = new DataQuery (new DataFilter (DataFilterLogic.Equal, DataField.Membership) { Values = new object [] { (int) MembershipStatus.Frozen } });
+			Assert.Equal (1, BusinessDomain.DataAccessProvider.ReportResvMemberships (query).Result.Count);
+			query.Filters [0].Values = new object [] { -1 };
+			Assert.Equal (2, BusinessDomain.DataAccessProvider.ReportResvMemberships (query).Result.Count);
+		}
 	}
 }
