@@ -1,6 +1,7 @@
 // Stand-in for the program's devices: starts one DeviceEmulatorHost, e.g.
 // `--Mode ecr --Port 5555 --AdminPassword 1234 --OperatorPin 4321 --Log received.txt` or `--Mode raw --Port 9100`;
-// `--Mode fiscal --Port 4999` answers a fiscal printer's framed commands; `--Mode serial` opens a pseudo-terminal instead and prints the port name to set on the device.
+// `--Mode fiscal --Port 4999` answers a fiscal printer's framed commands; `--Mode serial` opens a pseudo-terminal instead and prints the port name to set on the device
+// (a display, a scale, or an STX fiscal printer whose commands go to --Log).
 var options = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 for (var i = 0; i + 1 < args.Length; i += 2)
     options[args[i].TrimStart('-')] = args[i + 1];
@@ -9,11 +10,14 @@ string Option(string name, string fallback) => options.TryGetValue(name, out var
 if (Option("Mode", "raw") == "serial")
 {
     using var pty = new DeviceEmulator.SerialPty();
+    pty.Stx.Log = options.GetValueOrDefault("Log");
     Console.WriteLine($"Device emulator on serial port {pty.SlavePath}; Ctrl+C ends it and shows what was received.");
     var ended = new ManualResetEventSlim();
     Console.CancelKeyPress += (_, e) => { e.Cancel = true; ended.Set(); };
     ended.Wait();
     Console.WriteLine(System.Text.Encoding.UTF8.GetString(pty.Received));
+    foreach (var command in pty.Stx.Commands)
+        Console.WriteLine(command);
     return;
 }
 

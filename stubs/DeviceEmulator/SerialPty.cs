@@ -2,7 +2,7 @@
 // (SlavePath, e.g. /dev/pts/5) the driver opens as its serial port. Like raw mode over TCP, it keeps every
 // byte the driver sends (a customer display's commands and text). As a scale it answers the weight it was
 // told (Weight, in kg): to LF CR with 22 ASCII bytes, the grams in the first five; to AA with 4 BCD bytes, the
-// grams in six digits and then 00 (1.25 kg is 00 12 50 00).
+// grams in six digits and then 00 (1.25 kg is 00 12 50 00). As a fiscal printer it answers the STX frames (Stx).
 using System.Runtime.InteropServices;
 
 namespace DeviceEmulator;
@@ -37,6 +37,9 @@ public sealed class SerialPty : IDisposable
 
     public byte[] Received { get { lock (received) return received.ToArray(); } }
 
+    /// <summary>The fiscal printer of the STX frames on this port, with the commands it received.</summary>
+    public StxFiscalPrinter Stx { get; } = new();
+
     /// <summary>The weight on the scale, in kilograms.</summary>
     public double Weight { get; set; }
 
@@ -62,8 +65,14 @@ public sealed class SerialPty : IDisposable
             {
                 lock (received)
                 {
-                    received.AddRange(buffer.AsSpan(0, n).ToArray());
-                    Answer(received[^1], received.Count > 1 ? received[^2] : (byte)0);
+                    foreach (byte b in buffer.AsSpan(0, n))
+                    {
+                        received.Add(b);
+                        if (Stx.Take(b) is byte[] reply)
+                            write(master, reply, reply.Length);
+                    }
+                    if (!Stx.InFrame)
+                        Answer(received[^1], received.Count > 1 ? received[^2] : (byte)0);
                 }
             }
             else

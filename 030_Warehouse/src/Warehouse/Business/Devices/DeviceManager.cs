@@ -33,6 +33,11 @@ namespace Warehouse.Business.Devices
 				parameters [pair.Key] = numbers.Contains (pair.Key) && int.TryParse (pair.Value, out int number) ? number : pair.Value;
 			if (!parameters.ContainsKey (nameof (ConnectParameters.languageDpi)))
 				parameters [ConnectParameters.languageDpi] = Model;
+			// The STX printers read the line width under these names; the settings give it as TextCharsPerLine.
+			if (parameters.TryGetValue (ConnectParameters.TextCharsPerLine, out object width)) {
+				parameters [ConnectParameters.NonFiscalTextCharsPerLine] ??= width;
+				parameters [ConnectParameters.Printer_LineWidth] ??= width;
+			}
 			return parameters;
 		}
 	}
@@ -223,9 +228,10 @@ namespace Warehouse.Business.Devices
 		public override List<DeviceSettings> KitchenPrinters =>
 			EnabledDevices<IKitchenPrinterController> (t => !typeof (ICashReceiptPrinterController).IsAssignableFrom (t)).ToList ();
 
-		/// <summary>Prints the options' title and text on each printer set up for free text.</summary>
+		/// <summary>Prints a sale's receipt on the cash receipt printer, then the options' title and text on each printer set up for free text.</summary>
 		public override void FinalizeOperation (FinalizeOperationOptions options)
 		{
+			PrintSaleReceipt (options);
 			if (string.IsNullOrEmpty (options.Text))
 				return;
 			string text = string.IsNullOrEmpty (options.Title) ? options.Text : options.Title + "\n" + options.Text;

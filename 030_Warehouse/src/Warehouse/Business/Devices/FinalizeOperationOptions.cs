@@ -1,7 +1,7 @@
 namespace Warehouse.Business
 {
 	/// <summary>What the device layer prints when an operation is finished, and how.</summary>
-	public class FinalizeOperationOptions
+	public partial class FinalizeOperationOptions
 	{
 		public string Title { get; set; }
 

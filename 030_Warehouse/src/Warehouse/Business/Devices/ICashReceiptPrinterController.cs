@@ -17,5 +17,7 @@ namespace Warehouse.Business.Devices
 		void Payment (double amount, BasePaymentType type, string changeRcp, string txnResponseCode = "", double tipAmount = 0);
 
 		void CloseFiscal ();
+
+		void OpenCashDrawer ();
 	}
 }
