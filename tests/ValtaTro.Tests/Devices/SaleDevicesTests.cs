@@ -78,22 +78,20 @@ namespace ValtaTro.Tests.Devices
 		}
 
 		[Fact]
-		public void StxPrinterOnASerialPortTakesAReceipt ()
+		public void StxPrinterOnASerialPortPrintsTheFinalizedSalesReceipt ()
 		{
 			using SerialPty port = new SerialPty ();
 			AddDevice ("DeviceDrivers.FiscalPrinterDriver2", (ConnectParameters.SerialPort, port.SlavePath), (ConnectParameters.BaudRate, 9600),
 				(ConnectParameters.TextCharsPerLine, 34), (ConnectParameters.Encoding, 1251), (ConnectParameters.OperatorPassword, "7"));
 
-			ICashReceiptPrinterController printer = BusinessDomain.DeviceManager.CashReceiptPrinterDriver;
-			printer.OpenFiscal ();
-			printer.AddItem ("1", "Bread", 2, "pcs", 1.5, 3, 0, FiscalPrinterTaxGroup.B);
-			printer.Payment (3, BasePaymentType.Cash, string.Empty);
-			printer.CloseFiscal ();
+			BusinessDomain.DeviceManager.FinalizeOperation (SaleWithReceipt ());
 
-			Assert.Equal (new [] { "20", "30", "31", "35", "36" }, port.Stx.Commands.Select (c => c.Substring (0, 2)));
-			Assert.Equal ("30: 1,7,1", port.Stx.Commands [1]);
-			Assert.Equal ("31: " + "Bread".PadRight (36) + ",2,1.50*2.000", port.Stx.Commands [2]);
-			Assert.Equal ("35: 0;0;      3.00;", port.Stx.Commands [3]);
+			string [] commands = port.Stx.Commands;
+			Assert.Equal (new [] { "20", "30", "31", "31", "35", "36" }, commands.Select (c => c.Substring (0, 2)));
+			Assert.Equal ("30: 1,7,1", commands [1]);
+			Assert.Equal ("31: " + "Bread".PadRight (36) + ",1,1.50*2.000", commands [2]);
+			Assert.Equal ("31: " + "Milk".PadRight (36) + ",1,2.00*1.000", commands [3]);
+			Assert.Equal ("35: 0;0;      5.00;", commands [4]);
 		}
 
 		[Fact]
