@@ -13,7 +13,7 @@ namespace LabelPrinting;
 /// Registered as a main-menu launcher; Launch opens an empty designer page with no data source.
 /// </summary>
 [Extension("/Warehouse/Presentation/Menu")]
-public class LabelDesignerMenu : IMenuLauncher
+public partial class LabelDesignerMenu : IMenuLauncher
 {
     /// <summary>
     /// Restriction key shared by the menu entry and every print button below; only users left

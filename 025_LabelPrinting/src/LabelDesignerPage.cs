@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using Gtk;
 using Localization;
 using Warehouse.Business;
+using Warehouse.Business.Devices;
 using Warehouse.Business.Entities;
 using Warehouse.Business.Labels;
 using Warehouse.Business.Operations;
@@ -21,7 +22,7 @@ namespace LabelPrinting
 	/// <summary>
 	/// Canvas-based editor for a <see cref="LabelTemplate"/>.
 	/// </summary>
-	public class LabelDesignerPage : WbpBase
+	public partial class LabelDesignerPage : WbpBase
 	{
 		/// <summary>
 		/// These view settings are static, so they are shared by every designer page and carry over

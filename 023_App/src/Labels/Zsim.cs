@@ -898,7 +898,7 @@ namespace App.Labels
 		/// 45 gives 0 and 135 gives 2. Negative input wraps around: -90 gives -1, plus 4, which is
 		/// 3. Large input also wraps: 450 gives 5, which mod 4 is 1.
 		/// </summary>
-		public static int NormalizeRotation(int degrees)
+		public static int NormalizeRotation(double degrees)
 		{
 			return (int)(Math.Round((double)degrees / 90.0) % 4.0 + 4.0) % 4;
 		}

@@ -55,6 +55,7 @@ namespace Cairo {
 
 		public void Translate (double tx, double ty) => cairo_translate (Handle, tx, ty);
 		public void Scale (double sx, double sy) => cairo_scale (Handle, sx, sy);
+		public void Rotate (double angle) => cairo_rotate (Handle, angle);
 
 		public void NewPath () => cairo_new_path (Handle);
 		public void NewSubPath () => cairo_new_sub_path (Handle);
@@ -89,6 +90,7 @@ namespace Cairo {
 		[DllImport (Lib)] static extern void cairo_set_source_surface (IntPtr cr, IntPtr surface, double x, double y);
 		[DllImport (Lib)] static extern void cairo_translate (IntPtr cr, double tx, double ty);
 		[DllImport (Lib)] static extern void cairo_scale (IntPtr cr, double sx, double sy);
+		[DllImport (Lib)] static extern void cairo_rotate (IntPtr cr, double angle);
 		[DllImport (Lib)] static extern void cairo_new_path (IntPtr cr);
 		[DllImport (Lib)] static extern void cairo_new_sub_path (IntPtr cr);
 		[DllImport (Lib)] static extern void cairo_close_path (IntPtr cr);

@@ -25,6 +25,9 @@ namespace Gtk {
 
 		public Box (IntPtr raw) : base (raw) {}
 
+		/// <summary>A horizontal box without spacing (the orientation may be set afterwards).</summary>
+		public Box () : this (Orientation.Horizontal, 0) {}
+
 		public Box (Orientation orientation, int spacing)
 		{
 			if (GetType () == typeof (Box))

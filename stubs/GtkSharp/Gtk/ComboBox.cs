@@ -48,7 +48,7 @@ namespace Gtk {
 	}
 
 	/// <summary>The settings of a print job (a GtkPrintSettings).</summary>
-	public class PrintSettings : GLib.Object {
+	public partial class PrintSettings : GLib.Object {
 
 		public PrintSettings (IntPtr raw) : base (raw) {}
 

@@ -67,6 +67,10 @@ namespace Gtk {
 			get { return GetProperty<Adjustment> ("vadjustment"); }
 		}
 
+		public Adjustment Hadjustment {
+			get { return GetProperty<Adjustment> ("hadjustment"); }
+		}
+
 		public bool HasFrame {
 			get { return GetProperty<bool> ("has-frame"); }
 			set { SetProperty ("has-frame", value); }

@@ -16,6 +16,11 @@ namespace Gtk {
 				CreateNativeObject ();
 		}
 
+		public bool HasFrame {
+			get { return GetProperty<bool> ("has-frame"); }
+			set { SetProperty ("has-frame", value); }
+		}
+
 		public static new GLib.GType GType {
 			get {
 				return new GLib.GType (gtk_entry_get_type ());

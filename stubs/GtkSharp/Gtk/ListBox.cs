@@ -57,6 +57,13 @@ namespace Gtk {
 			gtk_list_box_remove (Handle, widget.Handle);
 		}
 
+		public void UnselectAll ()
+		{
+			gtk_list_box_unselect_all (Handle);
+		}
+
+		[DllImport (Libs.Gtk)] static extern void gtk_list_box_unselect_all (IntPtr box);
+
 		public void SelectRow (ListBoxRow row)
 		{
 			gtk_list_box_select_row (Handle, row == null ? IntPtr.Zero : row.Handle);
@@ -74,7 +81,7 @@ namespace Gtk {
 		}
 
 		/// <summary>The selected row changed (or none is selected any more).</summary>
-		public event EventHandler RowSelected {
+		public event RowSelectedHandler RowSelected {
 			add { AddSignalHandler ("row-selected", value); }
 			remove { RemoveSignalHandler ("row-selected", value); }
 		}

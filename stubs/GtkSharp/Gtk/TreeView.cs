@@ -268,6 +268,11 @@ namespace Gtk {
 			Raw = gtk_tree_view_new_with_model (model.Handle);
 		}
 
+		public int SearchColumn {
+			get { return GetProperty<int> ("search-column"); }
+			set { SetProperty ("search-column", value); }
+		}
+
 		public bool HeadersVisible {
 			get { return GetProperty<bool> ("headers-visible"); }
 			set { SetProperty ("headers-visible", value); }

@@ -26,6 +26,7 @@ namespace Warehouse.Business
 		private string startupPageClass;
 		private string feedbackServiceUrl;
 		private bool useClasicIntefaceTheme;
+		private bool useClassicMenu;
 		private bool allowNegativeAvailability;
 		private bool itemsManagementUseLots;
 		private ItemsManagementType itemsManagementType;
@@ -66,6 +67,10 @@ namespace Warehouse.Business
 		/// <summary>The touch screens use the light (classic) palette rather than the dark one.</summary>
 		[ConfigurationMember ("False")]
 		public bool UseClasicIntefaceTheme { get => useClasicIntefaceTheme; set => Set (ref useClasicIntefaceTheme, value); }
+
+		/// <summary>Pages show their commands as a tool strip of their own (the main window has a menu, no ribbon).</summary>
+		[ConfigurationMember ("True")]
+		public bool UseClassicMenu { get => useClassicMenu; set => Set (ref useClassicMenu, value); }
 
 		/// <summary>Documents may take more of an item than the location holds.</summary>
 		[ConfigurationMember ("True")]

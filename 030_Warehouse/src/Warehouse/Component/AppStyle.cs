@@ -3,7 +3,7 @@ using Warehouse.Business;
 namespace Warehouse.Component
 {
 	/// <summary>The look of the program: the palette its pages are drawn in.</summary>
-	public static class AppStyle
+	public static partial class AppStyle
 	{
 		private static readonly AppPalette light = new AppPalette (false);
 		private static readonly AppPalette dark = new AppPalette (true);
@@ -14,7 +14,7 @@ namespace Warehouse.Component
 		}
 	}
 
-	public class AppPalette
+	public partial class AppPalette
 	{
 		public AppPalette (bool isDark)
 		{

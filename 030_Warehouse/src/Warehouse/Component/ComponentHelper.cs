@@ -7,6 +7,12 @@ namespace Warehouse.Component
 {
 	public static class ComponentHelper
 	{
+		/// <summary>An image of the picture scaled to the size.</summary>
+		public static Image CreateSizedImage (Gdk.Pixbuf pixbuf, int width, int height)
+		{
+			return new Image (pixbuf.ScaleSimple (width, height, Gdk.InterpType.Bilinear));
+		}
+
 		/// <summary>The window a new dialog opens over.</summary>
 		public static Gtk.Window TopWindow => Presentation.Dialogs.DialogBase.TopWindow;
 

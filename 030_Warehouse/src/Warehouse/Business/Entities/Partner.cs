@@ -51,6 +51,9 @@ namespace Warehouse.Business.Entities
 		public string GroupName => GroupNameOf ("partnersgroups", GroupId);
 
 		/// <summary>The partners, all or those of the group.</summary>
+		/// <summary>The logged user's default partner (0: none).</summary>
+		public static long GetDefaultId () => BusinessDomain.LoggedUser?.DefaultPartnerId ?? 0;
+
 		public static List<Partner> GetAll (long? groupId = null)
 		{
 			return groupId == null ? Load ("1 = 1") : Load ("GroupID = @group", new DbParam ("group", groupId));

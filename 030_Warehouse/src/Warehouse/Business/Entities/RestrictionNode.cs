@@ -11,6 +11,7 @@ namespace Warehouse.Business.Entities
 		Allowed,
 		Enabled = Allowed,
 		Allow = Allowed,
+		Unrestricted = Allowed,
 		Restricted,
 		UserLevelRestricted = Restricted
 	}

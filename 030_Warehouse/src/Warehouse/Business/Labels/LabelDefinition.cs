@@ -15,8 +15,8 @@ namespace Warehouse.Business.Labels
 		/// <summary>The label's background colour (HTML form), none when empty.</summary>
 		public string Background { get; set; }
 
-		/// <summary>A frame is drawn around the label.</summary>
-		public bool Border { get; set; }
+		/// <summary>The colour (HTML form) of a frame drawn around the label, none when empty.</summary>
+		public string Border { get; set; }
 
 		public List<LabelElement> Elements { get; set; } = new List<LabelElement> ();
 
@@ -54,7 +54,7 @@ namespace Warehouse.Business.Labels
 		public double Height { get; set; }
 
 		/// <summary>Degrees, clockwise.</summary>
-		public int Rotation { get; set; }
+		public double Rotation { get; set; }
 
 		/// <summary>Points.</summary>
 		public double FontSize { get; set; } = 10;
@@ -90,7 +90,8 @@ namespace Warehouse.Business.Labels
 
 		public string Fill { get; set; }
 
-		public bool HideIfEmpty { get; set; }
+		/// <summary>The field of the row whose empty value leaves the element out; none when empty.</summary>
+		public string HideIfEmpty { get; set; }
 
 		public LabelElement Copy ()
 		{

@@ -9,7 +9,17 @@ namespace Warehouse.Business.Labels
 		Items,
 		Operation,
 		Partners,
-		GoodsInOperation
+		GoodsInOperation,
+		Item = Items,
+		Partner = Partners,
+		Document = Operation,
+		FirstItem = 4,
+		Remission,
+		Audit,
+		Project,
+		Service,
+		CashOrder,
+		BankAccounts
 	}
 
 	/// <summary>Which rows a label source gives: one document, and the ids picked.</summary>
@@ -17,16 +27,28 @@ namespace Warehouse.Business.Labels
 	{
 		public long OperationId { get; set; }
 
-		public List<long> Ids { get; } = new List<long> ();
+		/// <summary>The picked ids joined with commas.</summary>
+		public string Ids { get; set; }
+
+		/// <summary>Name, code or barcode contains it.</summary>
+		public string Text { get; set; }
+
+		public long GroupId { get; set; }
+
+		public bool OnlyWithBarcode { get; set; }
+
+		public bool IsEmpty => OperationId <= 0 && string.IsNullOrWhiteSpace (Ids) && string.IsNullOrWhiteSpace (Text) && GroupId <= 0 && !OnlyWithBarcode;
 
 		public IEnumerable<long> PickedIds ()
 		{
-			return Ids;
+			foreach (string id in (Ids ?? string.Empty).Split (',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+				if (long.TryParse (id, out long value))
+					yield return value;
 		}
 	}
 
 	/// <summary>The readers of label rows by source; each row is the label's fields by name.</summary>
-	public static class LabelRowSource
+	public static partial class LabelRowSource
 	{
 		private static readonly Dictionary<LabelSource, Func<LabelFilter, IList<IDictionary<string, string>>>> sources =
 			new Dictionary<LabelSource, Func<LabelFilter, IList<IDictionary<string, string>>>> ();

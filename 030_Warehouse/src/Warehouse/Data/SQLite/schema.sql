@@ -203,3 +203,9 @@ CREATE TABLE cashbooktypes (
   ID INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT NOT NULL, BaseType INTEGER NOT NULL DEFAULT 0, Deleted INTEGER NOT NULL DEFAULT 0);
 -- The last document numbers (with their prefix) the documents of each numbered type reached; the stock close writes them.
 CREATE TABLE counters (ID INTEGER PRIMARY KEY AUTOINCREMENT, LastAcct TEXT NOT NULL DEFAULT '');
+-- The label designer's saved templates (the definition as JSON) and the symbols kept in the database.
+CREATE TABLE labeltemplates (
+  ID INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT NOT NULL DEFAULT '', Source INTEGER NOT NULL DEFAULT 0,
+  Width REAL NOT NULL DEFAULT 0, Height REAL NOT NULL DEFAULT 0, Definition TEXT NOT NULL DEFAULT '',
+  UserID INTEGER NOT NULL DEFAULT 0, Deleted INTEGER NOT NULL DEFAULT 0);
+CREATE TABLE labelsymbols (ID INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT NOT NULL DEFAULT '', Data BLOB, Deleted INTEGER NOT NULL DEFAULT 0);

@@ -16,6 +16,7 @@ namespace Warehouse.Presentation.OS
 	public partial class OSIntegration
 	{
 		private const int ActionOpen = 0;
+		private const int ActionSave = 1;
 		private const int ActionSelectFolder = 2;
 
 		/// <summary>Asks for a folder, starting at the given one; false when cancelled.</summary>
@@ -30,7 +31,13 @@ namespace Warehouse.Presentation.OS
 			return Choose (title, ActionOpen, currentFolder, filters, out file);
 		}
 
-		private static bool Choose (string title, int action, string currentFolder, FileChooserFilter [] filters, out string path)
+		/// <summary>Asks for a file to write, starting in the given folder with the given name; false when cancelled.</summary>
+		public bool ChooseFileForSave (string title, string currentFolder, string currentName, out string file, params FileChooserFilter [] filters)
+		{
+			return Choose (title, ActionSave, currentFolder, filters, out file, currentName);
+		}
+
+		private static bool Choose (string title, int action, string currentFolder, FileChooserFilter [] filters, out string path, string currentName = null)
 		{
 			path = null;
 			IntPtr parent = PresentationDomain.MainForm?.Window?.Handle ?? IntPtr.Zero;
@@ -42,6 +49,8 @@ namespace Warehouse.Presentation.OS
 				gtk_file_chooser_set_current_folder (dialog.Handle, folder, IntPtr.Zero);
 				g_object_unref (folder);
 			}
+			if (!string.IsNullOrEmpty (currentName))
+				gtk_file_chooser_set_current_name (dialog.Handle, currentName);
 			foreach (FileChooserFilter filter in filters ?? new FileChooserFilter [0]) {
 				if (filter == null)
 					continue;
@@ -70,6 +79,7 @@ namespace Warehouse.Presentation.OS
 		[DllImport ("libgtk-4.so.1")] static extern IntPtr gtk_file_chooser_dialog_new ([MarshalAs (UnmanagedType.LPUTF8Str)] string title, IntPtr parent, int action, IntPtr firstButtonText);
 		[DllImport ("libgtk-4.so.1")] static extern bool gtk_file_chooser_set_current_folder (IntPtr chooser, IntPtr file, IntPtr error);
 		[DllImport ("libgtk-4.so.1")] static extern IntPtr gtk_file_chooser_get_file (IntPtr chooser);
+		[DllImport ("libgtk-4.so.1")] static extern void gtk_file_chooser_set_current_name (IntPtr chooser, [MarshalAs (UnmanagedType.LPUTF8Str)] string name);
 		[DllImport ("libgtk-4.so.1")] static extern void gtk_file_chooser_add_filter (IntPtr chooser, IntPtr filter);
 		[DllImport ("libgtk-4.so.1")] static extern IntPtr gtk_file_filter_new ();
 		[DllImport ("libgtk-4.so.1")] static extern void gtk_file_filter_set_name (IntPtr filter, [MarshalAs (UnmanagedType.LPUTF8Str)] string name);
