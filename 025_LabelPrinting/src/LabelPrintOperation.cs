@@ -135,6 +135,8 @@ public sealed class LabelPrintOperation : Gtk.PrintOperation
         }
 
         DefaultPageSetup = page;
+        // The sheet's own margins place the labels, so the origin is the paper's corner.
+        UseFullPage = true;
         // Existing settings are kept and only paper and orientation are overwritten.
         PrintSettings ??= new Gtk.PrintSettings();
         PrintSettings.PaperSize = page.PaperSize;

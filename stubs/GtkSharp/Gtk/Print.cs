@@ -147,6 +147,11 @@ namespace Gtk {
 			set => gtk_print_operation_set_n_pages (Handle, value);
 		}
 
+		/// <summary>The page's origin is the paper's corner, not the corner inside the paper's margins.</summary>
+		public bool UseFullPage {
+			set => gtk_print_operation_set_use_full_page (Handle, value);
+		}
+
 		/// <summary>The PDF file the Export action writes.</summary>
 		public string ExportFilename {
 			set => gtk_print_operation_set_export_filename (Handle, value);
@@ -174,6 +179,7 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_print_operation_get_print_settings (IntPtr op);
 		[DllImport (Libs.Gtk)] static extern void gtk_print_operation_set_print_settings (IntPtr op, IntPtr settings);
 		[DllImport (Libs.Gtk)] static extern void gtk_print_operation_set_n_pages (IntPtr op, int n_pages);
+		[DllImport (Libs.Gtk)] static extern void gtk_print_operation_set_use_full_page (IntPtr op, bool full_page);
 		[DllImport (Libs.Gtk)] static extern void gtk_print_operation_set_export_filename (IntPtr op, [MarshalAs (UnmanagedType.LPUTF8Str)] string filename);
 		[DllImport (Libs.Gtk)] static extern PrintOperationResult gtk_print_operation_run (IntPtr op, PrintOperationAction action, IntPtr parent, out IntPtr error);
 	}
