@@ -124,6 +124,8 @@ namespace LabelPrinting
 			// ShowAll above makes every child visible, including the classic toolbar, so its
 			// visibility is applied again afterwards.
 			classicTools.Visible = BusinessDomain.AppConfiguration.UseClassicMenu;
+			// So are the filter panel's boxes for its source (nothing picked yet).
+			filterPanel.SetPickedItems(null);
 
 			BusinessDomain.AppConfiguration.PropertyChanged += onAppConfigurationChanged;
 			canvas.SelectionChanged += onSelectionChanged;
