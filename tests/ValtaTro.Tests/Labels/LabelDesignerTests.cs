@@ -143,7 +143,7 @@ namespace ValtaTro.Tests.Labels
 		[Fact]
 		public void TheTrixImportReadsTheLabelsSizeLinesAndPlaceholders ()
 		{
-			string rtf = @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\paperw2835\paperh1701\f0\fs24 «Name»\par Price: <<Price>> EUR\par Made in \'c4sia\par}";
+			string rtf = @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\paperw2835\paperh1701\f0\fs24 \u171?Name\u187?\par Price: <<Price>> EUR\par Made in \'c4sia\par}";
 
 			LabelDefinition definition = LabelTrixImport.Read (rtf, out IList<string> placeholders);
 

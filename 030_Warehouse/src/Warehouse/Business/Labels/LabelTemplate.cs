@@ -120,6 +120,7 @@ namespace Warehouse.Business.Labels
 	/// </summary>
 	public static class LabelTrixImport
 	{
+		private static readonly Regex controlWord = new Regex (@"\G([a-z]+)(-?\d+)? ?");
 		private static readonly Regex placeholder = new Regex (@"«\s*([^«»]+?)\s*»|<<\s*([^<>]+?)\s*>>|\[\s*([A-Za-z][\w ]*?)\s*\]|\{\{\s*([^{}]+?)\s*\}\}");
 
 		/// <summary>The definition, or null when the text is no RTF; placeholders gets the field names the text held.</summary>
@@ -163,7 +164,7 @@ namespace Warehouse.Business.Labels
 			return twips > 0 ? Math.Round (twips / 1440 * 25.4, 1) : fallbackMm;
 		}
 
-		/// <summary>The RTF's text: tables and destinations dropped, paragraphs as new lines, escapes decoded.</summary>
+		/// <summary>The RTF's text: tables and destinations dropped, paragraphs as new lines, escapes (\'hh, \uN) decoded.</summary>
 		private static string Plain (string rtf)
 		{
 			var result = new StringBuilder ();
@@ -188,12 +189,16 @@ namespace Warehouse.Business.Labels
 							result.Append ((char) Convert.ToInt32 (rtf.Substring (i + 2, 2), 16));
 						i += 3;
 					} else {
-						Match word = Regex.Match (rtf.Substring (i + 1), @"^([a-z]+)(-?\d+)? ?");
+						Match word = controlWord.Match (rtf, i + 1);
 						if (!word.Success) {
 							i++;
 							continue;
 						}
-						if (!skipping && (word.Groups [1].Value == "par" || word.Groups [1].Value == "line"))
+						if (!skipping && word.Groups [1].Value == "u" && word.Groups [2].Success) {
+							// A Unicode character, followed by its fallback character, which is left out.
+							result.Append ((char) (ushort) short.Parse (word.Groups [2].Value, CultureInfo.InvariantCulture));
+							i++;
+						} else if (!skipping && (word.Groups [1].Value == "par" || word.Groups [1].Value == "line"))
 							result.Append ('\n');
 						else if (!skipping && word.Groups [1].Value == "tab")
 							result.Append (' ');
