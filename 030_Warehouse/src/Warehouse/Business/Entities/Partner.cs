@@ -51,8 +51,12 @@ namespace Warehouse.Business.Entities
 		public string GroupName => GroupNameOf ("partnersgroups", GroupId);
 
 		/// <summary>The partners, all or those of the group.</summary>
-		/// <summary>The logged user's default partner (0: none).</summary>
-		public static long GetDefaultId () => BusinessDomain.LoggedUser?.DefaultPartnerId ?? 0;
+		/// <summary>The logged user's default partner, else the one the first start makes (code 1); 0: none.</summary>
+		public static long GetDefaultId ()
+		{
+			long userDefault = BusinessDomain.LoggedUser?.DefaultPartnerId ?? 0;
+			return userDefault > 0 ? userDefault : GetByCode ("1")?.Id ?? 0;
+		}
 
 		public static List<Partner> GetAll (long? groupId = null)
 		{
