@@ -51,6 +51,7 @@ namespace Warehouse.Presentation
 		protected readonly TreeView grid;
 		protected readonly Label lblTotal = new Label { Xalign = 1, Hexpand = true };
 		protected readonly Button btnSave = new Button { Name = "btnSave" };
+		protected readonly Box additionalButtons = new Box (Orientation.Horizontal, 4);
 		private readonly string title;
 
 		public event EventHandler<OperationSavedEventArgs> OperationSaved;
@@ -90,6 +91,7 @@ namespace Warehouse.Presentation
 			Append (lines);
 
 			Box buttons = new Box (Orientation.Horizontal, 6) { Halign = Align.End, MarginBottom = 6, MarginEnd = 6 };
+			buttons.Append (additionalButtons);
 			btnSave.Label = Translator.GetString ("Save");
 			btnSave.Clicked += (o, e) => Save ();
 			buttons.Append (btnSave);
@@ -101,6 +103,12 @@ namespace Warehouse.Presentation
 		public override string PageTitle => operation.Id > 0 ? $"{title} {operation.FormattedOperationNumber}" : title;
 
 		public Operation Operation => operation;
+
+		/// <summary>Adds a button other parts bring to the row before Save.</summary>
+		public void AppendAdditionalButton (Widget button)
+		{
+			additionalButtons.Append (button);
+		}
 
 		/// <summary>A new document of the type: its own class when one is registered, else a <see cref="DocumentOperation"/>.</summary>
 		protected virtual Operation CreateOperation (OperationType type)
