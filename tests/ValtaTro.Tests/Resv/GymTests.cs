@@ -142,5 +142,37 @@ namespace ValtaTro.Tests.Resv
 			query.Filters [0].Values = new object [] { -1 };
 			Assert.Equal (2, BusinessDomain.DataAccessProvider.ReportResvMemberships (query).Result.Count);
 		}
+
+		[Fact]
+		public void ClassEnrolmentOverCapacityIsRefused ()
+		{
+			Resource room = new Resource { Code = "R1", Name = "Studio", Kind = ResourceKind.GymClass, Capacity = 2 }.CommitChanges ();
+			ClassSchedule yoga = new ClassSchedule { ResourceId = room.Id, ItemId = monthly.Id, DayOfWeek = 3, StartMinutes = 18 * 60 }.CommitChanges ();
+			DateTime next = yoga.NextOccurrence (DateTime.Now);
+
+			ResvBookingService.EnrollInClass (yoga, next, member.Id, 1);
+			ResvBookingService.EnrollInClass (yoga, next, new Partner { Name = "Bob" }.CommitChanges ().Id, 1);
+			Assert.Throws<InvalidOperationException> (() => ResvBookingService.EnrollInClass (yoga, next, new Partner { Name = "Cy" }.CommitChanges ().Id, 1));
+			Assert.Equal (2, BookingLine.GetInRange (next, next.AddMinutes (60)).Count);
+		}
+
+		[Fact]
+		public void AppointmentIsCheckedOutAsASale ()
+		{
+			Resource trainer = new Resource { Code = "S1", Name = "Eve", Kind = ResourceKind.Staff }.CommitChanges ();
+			BookableService session = new BookableService { ItemId = monthly.Id, DurationMinutes = 60 }.CommitChanges ();
+			Booking booking = ResvBookingService.SaveAppointment (null, member.Id, session, new List<Resource> { trainer }, DateTime.Today.AddHours (30), null, 1);
+			List<BookingLine> lines = BookingLine.GetForBooking (booking.Id);
+
+			Sale sale = ResvBookingService.BuildCheckoutSale (booking, lines, 1, 1);
+			sale.Commit ();
+			ResvBookingService.ApplyCheckout (booking, lines, sale.Id);
+
+			Booking done = Booking.GetById (booking.Id);
+			Assert.Equal (BookingStatus.CheckedOut, done.Status);
+			Assert.Equal (sale.Id, done.SaleId);
+			Assert.Equal (40, Sale.GetById (sale.Id).Total);
+			Assert.Throws<InvalidOperationException> (() => ResvBookingService.BuildCheckoutSale (done, lines, 1, 1));
+		}
 	}
 }
