@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using App.Gym;
 using SmtpServer;
 using Warehouse.Business;
 using Warehouse.Business.Entities;
@@ -73,14 +74,17 @@ namespace ValtaTro.Tests.Resv
 			Member ("Bob Jones", string.Empty, 1);
 			Member ("Cy Brown", "cy@example.com", 5);
 
+			SchedulingConfiguration profile = new SchedulingConfiguration {
+				SendExpiryReminders = true, ReminderHour = 0, ReminderDaysBefore = 1, ReminderSubject = "Bye {firstname}", ReminderBody = "Your {membership} ends."
+			};
 			GymReminderOutcome Run ()
 			{
 				DateTime now = DateTime.Now;
-				if (!GymReminders.IsDue ("GymRemindersLastSent", 0, now) || GymReminders.CheckSmtp () != EmailResult.Success)
+				if (!GymReminderService.IsExpiryDue (profile, now) || GymReminderService.CheckSmtp () != EmailResult.Sent)
 					return null;
-				IList<MemberStatus> members = GymReminders.GetRecipients (1, now);
-				GymReminders.MarkSent ("GymRemindersLastSent", now);
-				return GymReminders.Send (GymReminders.ComposeExpiry (members, new GymReminderOptions { DaysBefore = 1, Subject = "Bye {firstname}", Body = "Your {membership} ends." }), false);
+				IList<MemberStatus> members = GymReminderService.GetRecipients (profile.ReminderDaysBefore, now);
+				GymReminderService.MarkExpirySent (now.Date);
+				return GymReminderService.SendExpiryReminders (members, GymReminderService.BuildOptions (profile));
 			}
 
 			GymReminderOutcome first = Run ();
