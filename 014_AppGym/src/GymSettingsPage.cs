@@ -361,7 +361,7 @@ public class GymSettingsPage : SettingsPage
 				return;
 			}
 			// An explicit send still counts as that day's run, so the automatic one does not repeat it.
-			GymReminderService.MarkSent(SchedulingConfiguration.SettingGroup, now.Date);
+			GymReminderService.MarkSent(GymReminderService.AppointmentsLastSentKey, now.Date);
 			btnSendApptReminders.Sensitive = false;
 			GymReminderService.SendMailsInBackground(drafts, true, outcome =>
 			{
