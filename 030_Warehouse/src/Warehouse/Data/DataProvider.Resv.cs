@@ -152,14 +152,14 @@ namespace Warehouse.Data
 
 		/// <summary>
 		/// The rows of the query that pass the filters (each on the column its field names), grouped
-		/// by grouped ({0} the filtered rows) when given. A membership state filter of -1 passes all.
+		/// by grouped ({0} the filtered rows) when given. A membership, stay or clean state filter of -1 passes all.
 		/// </summary>
 		private DataQueryResult ResvReport (DataQuery query, string rows, string grouped, params DbParam [] extra)
 		{
 			List<DbParam> parameters = new List<DbParam> (extra ?? new DbParam [0]);
 			List<string> conditions = new List<string> ();
 			foreach (DataFilter filter in query.Filters.Where (f => f.IsValid && f.Logic != DataFilterLogic.None && f.Values.Length > 0 && f.Values [0] != null)) {
-				if (filter.FilteredFields.Any (f => f.StrongField == DataField.Membership) && Convert.ToInt64 (filter.Values [0]) < 0)
+				if (filter.FilteredFields.Any (f => f.StrongField == DataField.Membership || f.StrongField == DataField.DocType || f.StrongField == DataField.CleanState) && Convert.ToInt64 (filter.Values [0]) < 0)
 					continue;
 				string first = "@rf" + parameters.Count;
 				parameters.Add (new DbParam (first, filter.Values [0]));

@@ -73,7 +73,9 @@ namespace Warehouse.Business.Resv
 		/// <summary>A place in a class session.</summary>
 		Event = 2,
 		Locker = 3,
-		Stay = 4
+		Stay = 4,
+		/// <summary>A room held out of sale for some nights: by the desk, or for a booking a sales channel took.</summary>
+		Block = 5
 	}
 
 	/// <summary>

@@ -249,3 +249,18 @@ CREATE TABLE resvcheckins (
   ID INTEGER PRIMARY KEY AUTOINCREMENT, PartnerID INTEGER NOT NULL, At TEXT NOT NULL, IsExit INTEGER NOT NULL DEFAULT 0,
   Note TEXT, MembershipID INTEGER, PassID INTEGER, UserID INTEGER NOT NULL DEFAULT 0, Deleted INTEGER NOT NULL DEFAULT 0);
 CREATE INDEX resvcheckins_partner ON resvcheckins (PartnerID, At);
+
+-- The hotel desk (Warehouse.Business.Resv): stays and room blocks are resvbookings (kinds 4 and 5) whose lines hold
+-- a room, charges on a stay's account are its lines without one. The channels' settings (one JSON row), which
+-- booking each event of a channel's room feed became, the guests' hotel card and a stay's companions.
+CREATE TABLE resvchannelsettings (ID INTEGER PRIMARY KEY, Data TEXT NOT NULL);
+CREATE TABLE resvchannelbookings (
+  ID INTEGER PRIMARY KEY AUTOINCREMENT, ChannelKey TEXT NOT NULL, RoomID INTEGER NOT NULL, Uid TEXT NOT NULL,
+  BookingID INTEGER NOT NULL, Deleted INTEGER NOT NULL DEFAULT 0);
+CREATE TABLE resvguests (
+  ID INTEGER PRIMARY KEY AUTOINCREMENT, PartnerID INTEGER NOT NULL, Preferences TEXT NOT NULL DEFAULT '',
+  AgencyPartnerID INTEGER NOT NULL DEFAULT 0, Birthday TEXT, DocumentNumber TEXT NOT NULL DEFAULT '', Nationality TEXT NOT NULL DEFAULT '',
+  Deleted INTEGER NOT NULL DEFAULT 0);
+CREATE TABLE resvcompanions (
+  ID INTEGER PRIMARY KEY AUTOINCREMENT, BookingID INTEGER NOT NULL, Name TEXT NOT NULL DEFAULT '',
+  Deleted INTEGER NOT NULL DEFAULT 0);
