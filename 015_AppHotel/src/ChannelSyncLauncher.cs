@@ -138,6 +138,52 @@ namespace App.Hotel
 	// iCal para importar y para exportar, y el envío automático.
 	public static class ChannelDialogs
 	{
+		/// <summary>The main menu's items the hotel's item goes after.</summary>
+		public static class MenuNames
+		{
+			public const string MenuKiosk = Warehouse.Presentation.LateralMenu.MenuKiosk;
+			public const string MenuRetail = Warehouse.Presentation.LateralMenu.MenuRetail;
+			public const string MenuSalesTouch = Warehouse.Presentation.LateralMenu.MenuSalesTouch;
+		}
+
+		/// <summary>Charges an item (the pinned ones of the settings first) to the stay of a guest in house; false when nothing was charged.</summary>
+		public static bool ChargeToRoom ()
+		{
+			List<StayInfo> stays = HotelService.InHouse ();
+			if (stays.Count == 0) {
+				MessageError.ShowDialog (Warehouse.Business.Translator.GetString ("No guests currently in hotel."), ErrorSeverity.Warning);
+				return false;
+			}
+			List<long> pinned = ChannelConfig.Instance?.GetBoardItemIdList () ?? new List<long> ();
+			List<Warehouse.Business.Entities.Item> items = Warehouse.Business.Entities.Item.GetAll ().OrderBy (i => pinned.Contains (i.Id) ? 0 : 1).ThenBy (i => i.Name).ToList ();
+			ComboBoxText cmbStay = new ComboBoxText { Hexpand = true, Name = "cmbStay" };
+			foreach (StayInfo stay in stays)
+				cmbStay.Append (stay.Id.ToString (), stay.RoomsText + " — " + stay.GuestName);
+			cmbStay.Active = 0;
+			ComboBoxText cmbItem = new ComboBoxText { Hexpand = true, Name = "cmbItem" };
+			foreach (Warehouse.Business.Entities.Item item in items)
+				cmbItem.Append (item.Id.ToString (), item.Name);
+			cmbItem.Active = items.Count > 0 ? 0 : -1;
+			SpinButton spnQuantity = new SpinButton (1, 1000, 1) { Value = 1, Name = "spnQuantity" };
+			Box box = new Box (Orientation.Vertical, 10);
+			box.Append (line (Warehouse.Business.Translator.GetString ("Stay"), cmbStay));
+			box.Append (line (Warehouse.Business.Translator.GetString ("Item"), cmbItem));
+			box.Append (line (Warehouse.Business.Translator.GetString ("Quantity"), spnQuantity));
+			if (DialogFactory.ShowCustomDialog (box, "{2}", Warehouse.Business.Translator.GetString ("Charge to room")).Run (false) != AxisDialogResult.OK ||
+				!long.TryParse (cmbItem.ActiveId, out long itemId))
+				return false;
+			StayInfo target = stays.First (s => s.Id.ToString () == cmbStay.ActiveId);
+			try {
+				long userId = BusinessDomain.LoggedUser.Id;
+				long location = target.Rooms.Select (r => r.LocationId ?? 0).FirstOrDefault (l => l > 0);
+				HotelService.ChargeOrderToRoom (ResvBookingService.BuildItemSale (target.Booking.PartnerId, itemId, spnQuantity.Value, location > 0 ? location : 1, userId), target, userId);
+				return true;
+			} catch (InvalidOperationException ex) {
+				MessageError.ShowDialog (ex.Message, ErrorSeverity.Warning);
+				return false;
+			}
+		}
+
 		static Box line (string text, Widget w)
 		{
 			return DialogFactory.LabeledRow (text, w);

@@ -90,6 +90,11 @@ namespace Gtk {
 			set { SetProperty ("has-frame", value != ShadowType.None); }
 		}
 
+		public int MinContentHeight {
+			get { return GetProperty<int> ("min-content-height"); }
+			set { SetProperty ("min-content-height", value); }
+		}
+
 		public bool OverlayScrolling {
 			get { return GetProperty<bool> ("overlay-scrolling"); }
 			set { SetProperty ("overlay-scrolling", value); }

@@ -9,6 +9,7 @@ namespace Warehouse.Business
 	{
 		Information,
 		Warning,
+		Minor = Warning,
 		Medium,
 		Error,
 		High,

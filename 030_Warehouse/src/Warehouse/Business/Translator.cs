@@ -34,6 +34,12 @@ namespace Warehouse.Business
 			return provider.GetString (text, context) ?? text;
 		}
 
+		/// <summary>The day's name, translated.</summary>
+		public static string GetDayOfWeek (System.DayOfWeek day)
+		{
+			return GetString (day.ToString ());
+		}
+
 		/// <summary>The name of the document type, its words apart ("ConsignmentSale": "Consignment sale").</summary>
 		public static string GetOperationTypeGlobalName (Data.OperationType type)
 		{

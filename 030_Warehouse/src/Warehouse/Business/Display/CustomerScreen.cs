@@ -132,6 +132,19 @@ namespace Warehouse.Business.Display
 			});
 		}
 
+		/// <summary>Shows the message; after the seconds (above 0) the screen goes back to the welcome state unless it changed.</summary>
+		public static void ShowMessage (string title, string subtitle, CustomerScreenTone tone, int seconds)
+		{
+			ShowMessage (title, subtitle, tone);
+			CustomerScreenState shown = Current;
+			if (seconds > 0)
+				GLib.Timeout.Add ((uint) seconds * 1000, () => {
+					if (Current == shown)
+						Clear ();
+					return false;
+				});
+		}
+
 		/// <summary>Back to the welcome state (or off, with no sales page open).</summary>
 		public static void Clear ()
 		{

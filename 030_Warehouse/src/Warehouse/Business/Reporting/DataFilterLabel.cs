@@ -95,6 +95,14 @@ namespace Warehouse.Business
 		Tags,
 		TotalPlusVAT,
 		TransactionIdAndNumber,
-		User
+		User,
+		// The captions of the hotel reports' filters.
+		CleanState,
+		DateAndTime,
+		DeliveryDate,
+		IdentityCode,
+		Item,
+		PartyName,
+		Status
 	}
 }

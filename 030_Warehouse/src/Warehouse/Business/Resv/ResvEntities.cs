@@ -224,9 +224,10 @@ namespace Warehouse.Business.Resv
 			return Load ("StartDate < @to AND EndDate > @from", new DbParam ("from", from), new DbParam ("to", to));
 		}
 
-		public static BookingStatus [] GetAllStatuses ()
+		/// <summary>The states (each value once, under its first name) with their translated names, as a report's choices.</summary>
+		public static KeyValuePair<int, string> [] GetAllStatuses ()
 		{
-			return Enum.GetValues<BookingStatus> ().Distinct ().ToArray ();
+			return Enum.GetValues<BookingStatus> ().Distinct ().Select (s => new KeyValuePair<int, string> ((int) s, Translator.GetString (s.ToString ()))).ToArray ();
 		}
 	}
 
@@ -315,9 +316,10 @@ namespace Warehouse.Business.Resv
 			return Load ("1 = 1").OrderBy (r => r.Ordinal).ThenBy (r => r.Id).ToList ();
 		}
 
-		public static RoomCleanState [] GetAllCleanStates ()
+		/// <summary>The clean states with their translated names, as a report's choices.</summary>
+		public static KeyValuePair<int, string> [] GetAllCleanStates ()
 		{
-			return Enum.GetValues<RoomCleanState> ();
+			return Enum.GetValues<RoomCleanState> ().Select (s => new KeyValuePair<int, string> ((int) s, Translator.GetString (s.ToString ()))).ToArray ();
 		}
 	}
 
