@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using Warehouse.Business;
 using Warehouse.Business.Display;
+using Warehouse.Business.Entities;
+using Warehouse.Component;
 using Warehouse.Business.Resv;
 using Warehouse.Presentation;
 
@@ -22,6 +25,60 @@ namespace App.Hotel
         protected override bool PersistGridsState => false;
 
         private readonly Dictionary<string, Gtk.ToggleButton> navs;
+
+        public HotelPage ()
+        {
+            AppTheme.Refresh ();
+            RackStyles.ApplyTheme ();
+            Gtk.Box shell = new Gtk.Box (Gtk.Orientation.Horizontal, 0) { Hexpand = true, Vexpand = true };
+            Gtk.Box side = new Gtk.Box (Gtk.Orientation.Vertical, 6) { MarginTop = 16, MarginStart = 8 };
+            shell.Append (side);
+            stack = new Gtk.Stack { Hexpand = true, Vexpand = true, TransitionType = Gtk.StackTransitionType.Crossfade, TransitionDuration = 150u };
+            shell.Append (stack);
+
+            desk = new ArrivalsPanel ();
+            rack = new HotelRackPanel ();
+            rooms = new HotelBoardPanel ();
+            housekeeping = new RoomBoard ();
+            navs = new Dictionary<string, Gtk.ToggleButton> ();
+            AddSection (side, desk, Resources.StringPool.GetString466 (), "layout-dashboard", Translator.GetString ("Desk"));
+            AddSection (side, rack, Resources.StringPool.GetString467 (), "calendar", Translator.GetString ("Rack"));
+            AddSection (side, rooms, Resources.StringPool.GetString468 (), "bed", Translator.GetString ("Rooms"));
+            AddSection (side, housekeeping, Resources.StringPool.GetString469 (), "bucket", Translator.GetString ("Housekeeping"));
+
+            desk.Changed += OnDeskChanged;
+            desk.ShowInRack += ShowStayInRack;
+            rack.Changed += OnRackChanged;
+            rooms.Changed += OnRoomsChanged;
+            housekeeping.Changed += OnHousekeepingChanged;
+
+            Add (shell);
+            shell.ShowAll ();
+            // A section the user may not open keeps its button hidden; the first one left opens.
+            foreach (KeyValuePair<string, string> section in SectionPermissions)
+                navs [section.Key].Visible = BusinessDomain.RestrictionTree.GetRestriction (section.Value) != UserRestrictionState.Restricted;
+            foreach (KeyValuePair<string, Gtk.ToggleButton> nav in navs)
+                if (IsSectionVisible (nav.Key)) {
+                    ShowSection (nav.Key);
+                    break;
+                }
+        }
+
+        private void AddSection (Gtk.Box side, Gtk.Widget panel, string name, string icon, string label)
+        {
+            stack.AddNamed (panel, name);
+            Gtk.Stack icons = new Gtk.Stack ();
+            icons.AddNamed (TablerIcons.Image (icon, AppTheme.InkMuted, 26), Resources.StringPool.GetString476 ());
+            icons.AddNamed (TablerIcons.Image (icon, AppTheme.Primary, 26), Resources.StringPool.GetString477 ());
+            Gtk.Box content = new Gtk.Box (Gtk.Orientation.Vertical, 4) { Halign = Gtk.Align.Center };
+            content.Append (icons);
+            content.Append (new Gtk.Label (label));
+            Gtk.ToggleButton button = new Gtk.ToggleButton { Name = "nav" + name, Child = content };
+            TabButtonHandler handler = new TabButtonHandler { icons = icons, button = button, Owner = this, name = name };
+            button.Toggled += handler.OnNavToggled;
+            navs [name] = button;
+            side.Append (button);
+        }
 
         private void ShowSection (string name)
         {

@@ -10,7 +10,7 @@ namespace App.Hotel
 {
     // Guest-facing actions on a stay: the customer screen message, the date change
     // and the confirmation e-mail to the main guest.
-    public static class StayActions
+    public static partial class StayActions
     {
         private static long UserId => BusinessDomain.LoggedUser.Id;
 
