@@ -145,7 +145,7 @@ namespace Resources
 		internal static string GetString164 () => "btnBill";
 		internal static string GetString165 () => "Show the rack from";
 		internal static string GetString166 () => "mnuRepGymStaffCommissions";
-		internal static string GetString167 () => "mnuReports";
+		internal static string GetString167 () => "mnuRepWaste";
 		internal static string GetString173 () => "All";
 		internal static string GetString180 () => "mnuHotelDesk";
 		internal static string GetString181 () => "mnuHotelRack";
