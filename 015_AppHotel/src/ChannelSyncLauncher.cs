@@ -189,6 +189,18 @@ namespace App.Hotel
 			return DialogFactory.LabeledRow (text, w);
 		}
 
+		/// <summary>Edits the first channel (a new one when there is none) and keeps it when accepted.</summary>
+		public static void EditChannels ()
+		{
+			HotelChannelSettings s = HotelChannelSettings.Load ();
+			HotelChannel c = s.Channels.FirstOrDefault () ?? new HotelChannel ();
+			if (!editChannel (s, c))
+				return;
+			if (!s.Channels.Contains (c))
+				s.Channels.Add (c);
+			s.Save ();
+		}
+
 		static bool editChannel (HotelChannelSettings s, HotelChannel c)
 		{
 			List<Resource> rooms = HotelService.GetRooms (false);

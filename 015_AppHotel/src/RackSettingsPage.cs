@@ -95,6 +95,9 @@ namespace App.Hotel
             box.Append(new Separator(Orientation.Horizontal) { MarginTop = 8, MarginBottom = 4 });
             chbSyncChannels = new CheckButton { Name = Resources.StringPool.GetString222(), Label = Translator.GetString("Push availability to booking channels"), Active = s.SyncChannels };
             box.Append(chbSyncChannels);
+            var btnChannels = new Button { Label = Translator.GetString("Channels..."), Name = "btnChannels", Halign = Align.Start };
+            btnChannels.Clicked += (o, e) => ChannelDialogs.EditChannels();
+            box.Append(btnChannels);
 
             box.Append(new Separator(Orientation.Horizontal) { MarginTop = 8, MarginBottom = 4 });
             chbOfferMail = new CheckButton { Name = Resources.StringPool.GetString224(), Label = Translator.GetString("Offer to mail the guest a reservation confirmation after booking"), Active = s.OfferConfirmationMail };

@@ -117,6 +117,14 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_text_buffer_create_mark (IntPtr buffer, [MarshalAs (UnmanagedType.LPUTF8Str)] string mark_name, ref TextIter where, bool left_gravity);
 	}
 
+	/// <summary>GtkWrapMode: how a text view breaks its lines.</summary>
+	public enum WrapMode {
+		None = 0,
+		Char = 1,
+		Word = 2,
+		WordChar = 3,
+	}
+
 	public class TextView : Widget {
 
 		public TextView (IntPtr raw) : base (raw) {}
@@ -142,6 +150,11 @@ namespace Gtk {
 		public bool Editable {
 			get { return GetProperty<bool> ("editable"); }
 			set { SetProperty ("editable", value); }
+		}
+
+		public WrapMode WrapMode {
+			get { return GetProperty<WrapMode> ("wrap-mode"); }
+			set { SetProperty ("wrap-mode", value); }
 		}
 
 		/// <summary>
