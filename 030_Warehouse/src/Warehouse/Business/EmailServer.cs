@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Mail;
@@ -6,72 +7,94 @@ using ValtaTro.Addins;
 
 namespace Warehouse.Business
 {
-	/// <summary>How a mail went, or why it could not go. The parts name success three ways.</summary>
+	/// <summary>How a mail went, or why it could not be sent. Where the parts name one outcome by several spellings, the others point at the first.</summary>
 	public enum EmailResult
 	{
 		Ok = 0,
 		Success = Ok,
 		Sent = Ok,
+		/// <summary>No SMTP server is set.</summary>
 		NoServer = 1,
+		/// <summary>A password is set without a user name.</summary>
 		NoUsername = 2,
+		/// <summary>A user name is set without a password.</summary>
 		NoPassword = 3,
-		InvalidAddress = 4,
-		Failed = 5
+		/// <summary>The server refused the mail or could not be reached.</summary>
+		Failed = 4
 	}
 
-	/// <summary>The SMTP server the program's mails go through (host, port, TLS, user, password, sender).</summary>
+	/// <summary>The SMTP server mails go through: program settings (ValtaTro.exe.config).</summary>
 	[Extension ("/Warehouse/Business/Config")]
-	public class EmailSettings : IConfigurationAddin
+	public class EmailServerSettings : IConfigurationAddin
 	{
-		[ConfigurationMember ("")] public string SmtpServer { get; set; }
-		[ConfigurationMember ("25")] public int SmtpPort { get; set; } = 25;
-		[ConfigurationMember ("False")] public bool SmtpUseSsl { get; set; }
-		[ConfigurationMember ("")] public string SmtpUsername { get; set; }
-		[ConfigurationMember ("")] public string SmtpPassword { get; set; }
-		[ConfigurationMember ("")] public string SenderAddress { get; set; }
+		[ConfigurationMember ("127.0.0.1")]
+		public string SmtpServer { get; set; } = "127.0.0.1";
 
-		public static EmailSettings Current => BusinessDomain.AppConfiguration?.Addins != null &&
-			BusinessDomain.AppConfiguration.Addins.TryGetValue (typeof (EmailSettings), out IConfigurationAddin addin) ? addin as EmailSettings : null;
+		[ConfigurationMember ("2525")]
+		public int SmtpPort { get; set; } = 2525;
+
+		[ConfigurationMember ("False")]
+		public bool SmtpUseSsl { get; set; }
+
+		[ConfigurationMember ("")]
+		public string SmtpUserName { get; set; } = string.Empty;
+
+		[ConfigurationMember ("")]
+		public string SmtpPassword { get; set; } = string.Empty;
+
+		/// <summary>The address mails are sent from.</summary>
+		[ConfigurationMember ("valtatro@localhost")]
+		public string SenderAddress { get; set; } = "valtatro@localhost";
+
+		public static EmailServerSettings Current =>
+			BusinessDomain.AppConfiguration?.Addins.TryGetValue (typeof (EmailServerSettings), out IConfigurationAddin settings) == true
+				? (EmailServerSettings) settings : new EmailServerSettings ();
 	}
 
-	/// <summary>Sends the program's mails through the SMTP server of <see cref="EmailSettings"/>.</summary>
+	/// <summary>Sends mails through the SMTP server of <see cref="EmailServerSettings"/>.</summary>
 	public static class EmailServer
 	{
-		/// <summary>Whether a mail can go: a server, and with a user name its password.</summary>
-		public static EmailResult Check ()
+		/// <summary>Whether the settings let a mail be sent.</summary>
+		public static EmailResult CheckSettings ()
 		{
-			EmailSettings settings = EmailSettings.Current;
-			if (string.IsNullOrWhiteSpace (settings?.SmtpServer))
+			EmailServerSettings settings = EmailServerSettings.Current;
+			if (string.IsNullOrWhiteSpace (settings.SmtpServer) || settings.SmtpPort <= 0)
 				return EmailResult.NoServer;
-			if (!string.IsNullOrEmpty (settings.SmtpUsername) && string.IsNullOrEmpty (settings.SmtpPassword))
+			bool user = !string.IsNullOrEmpty (settings.SmtpUserName), password = !string.IsNullOrEmpty (settings.SmtpPassword);
+			if (password && !user)
+				return EmailResult.NoUsername;
+			if (user && !password)
 				return EmailResult.NoPassword;
 			return EmailResult.Ok;
 		}
 
-		/// <summary>Sends the mail to the recipients (separated by commas or semicolons) with the files attached.</summary>
+		/// <summary>Sends the mail to the recipients (separated by "," or ";") with the files attached.</summary>
 		public static EmailResult SendEmail (string recipients, string subject, string body, string [] attachments)
 		{
-			EmailResult check = Check ();
+			return SendEmail (recipients, subject, body, attachments, out _);
+		}
+
+		/// <summary>Sends the mail; error is the server's answer when it fails.</summary>
+		public static EmailResult SendEmail (string recipients, string subject, string body, string [] attachments, out string error)
+		{
+			error = null;
+			EmailResult check = CheckSettings ();
 			if (check != EmailResult.Ok)
 				return check;
-			EmailSettings settings = EmailSettings.Current;
-			string [] to = (recipients ?? string.Empty).Split (new [] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries).Select (r => r.Trim ()).ToArray ();
-			if (to.Length == 0 || !to.All (Validator.IsValidEmail))
-				return EmailResult.InvalidAddress;
-			string from = string.IsNullOrWhiteSpace (settings.SenderAddress) ? settings.SmtpUsername : settings.SenderAddress;
-			using MailMessage message = new MailMessage { From = new MailAddress (string.IsNullOrWhiteSpace (from) ? "noreply@localhost" : from), Subject = subject ?? string.Empty, Body = body ?? string.Empty };
-			foreach (string address in to)
-				message.To.Add (address);
-			foreach (string file in attachments ?? new string [0])
-				message.Attachments.Add (new Attachment (file));
-			using SmtpClient client = new SmtpClient (settings.SmtpServer.Trim (), settings.SmtpPort) { EnableSsl = settings.SmtpUseSsl };
-			if (!string.IsNullOrEmpty (settings.SmtpUsername))
-				client.Credentials = new NetworkCredential (settings.SmtpUsername, settings.SmtpPassword);
+			EmailServerSettings settings = EmailServerSettings.Current;
 			try {
+				using MailMessage message = new MailMessage { From = new MailAddress (settings.SenderAddress), Subject = subject ?? string.Empty, Body = body ?? string.Empty };
+				foreach (string to in (recipients ?? string.Empty).Split (new [] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+					message.To.Add (to);
+				foreach (string file in (attachments ?? new string [0]).Where (File.Exists))
+					message.Attachments.Add (new Attachment (file));
+				using SmtpClient client = new SmtpClient (settings.SmtpServer, settings.SmtpPort) { EnableSsl = settings.SmtpUseSsl };
+				if (!string.IsNullOrEmpty (settings.SmtpUserName))
+					client.Credentials = new NetworkCredential (settings.SmtpUserName, settings.SmtpPassword);
 				client.Send (message);
 				return EmailResult.Ok;
-			} catch (SmtpException ex) {
-				ErrorHandling.LogException (ex, ErrorSeverity.Warning);
+			} catch (Exception ex) when (ex is SmtpException || ex is FormatException || ex is InvalidOperationException) {
+				error = ex.InnerException?.Message ?? ex.Message;
 				return EmailResult.Failed;
 			}
 		}

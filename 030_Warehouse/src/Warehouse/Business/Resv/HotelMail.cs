@@ -28,14 +28,16 @@ namespace Warehouse.Business.Resv
 		{
 			HotelMailResult result = new HotelMailResult ();
 			if (stay?.Guest == null || !Validator.IsValidEmail (stay.Guest.Email)) {
-				result.Result = EmailResult.InvalidAddress;
+				result.Result = EmailResult.Failed;
 				result.FirstError = Translator.GetString ("The guest has no valid e-mail address.");
 				return result;
 			}
 			result.Result = EmailServer.SendEmail (stay.Guest.Email, Fill (string.IsNullOrWhiteSpace (subject) ? DefaultSubject : subject, stay),
-				Fill (string.IsNullOrWhiteSpace (body) ? DefaultBody : body, stay), null);
+				Fill (string.IsNullOrWhiteSpace (body) ? DefaultBody : body, stay), null, out string error);
 			if (result.Result == EmailResult.Ok)
 				result.Sent = 1;
+			else
+				result.FirstError = error;
 			return result;
 		}
 
