@@ -52,9 +52,21 @@ namespace Warehouse.Presentation
 			Commands = commands;
 		}
 
+		/// <summary>A group of main menu items (by name) under a title.</summary>
+		public RibbonContextGroup (Func<string> title, params string [] items)
+		{
+			Caption = title;
+			Items = items;
+		}
+
 		public Func<string> Caption { get; }
 
+		public Func<string> Title => Caption;
+
 		public RibbonCommand [] Commands { get; }
+
+		/// <summary>The main menu items of the group, by name.</summary>
+		public string [] Items { get; }
 
 		/// <summary>The caption of the tab the group is on.</summary>
 		public Func<string> Tab { get; set; }
@@ -66,11 +78,11 @@ namespace Warehouse.Presentation
 	/// </summary>
 	public static class RibbonContextualTabs
 	{
-		private static readonly Dictionary<Type, RibbonContextGroup []> groups = new Dictionary<Type, RibbonContextGroup []> ();
+		public static Dictionary<Type, RibbonContextGroup []> Groups { get; } = new Dictionary<Type, RibbonContextGroup []> ();
 
-		public static void Register (Type pageType, RibbonContextGroup [] pageGroups)
+		public static void Register (Type pageType, params RibbonContextGroup [] pageGroups)
 		{
-			groups [pageType] = pageGroups;
+			Groups [pageType] = pageGroups;
 		}
 
 		public static void Update ()
