@@ -149,6 +149,7 @@ public sealed class LabelPrintOperation : Gtk.PrintOperation
     static string GetPaperName(PaperSize paper) => paper switch
                                                    {
                                                        PaperSize.A4     => LabelTranslations.PaperA4,
+                                                       PaperSize.A5     => LabelTranslations.PaperA5,
                                                        PaperSize.Letter => LabelTranslations.PaperLetter,
                                                        PaperSize.Legal  => LabelTranslations.PaperLegal,
                                                        _                => LabelTranslations.PaperA4

@@ -111,6 +111,19 @@ namespace ValtaTro.Tests.Labels
 			Assert.Contains ("14.17", Regex.Match (Drawn (text), @"[\d.]+ [\d.]+ Tm").Value);
 		}
 
+		[Fact]
+		public void AnA5SheetLaysTheLabelsOnA5Pages ()
+		{
+			Item milk = NewItem ("0042", "Milk 1L", "4006381333931", 1.49);
+			string pdf = Path.Combine (folder, "sheet.pdf");
+
+			// 2 columns × 7 rows of 50 × 30 mm fit on 148 × 210 mm: 15 copies take two pages.
+			Gui.Run (() => LabelPrinter.PrintToFile (ShelfLabel (), new LabelSheetOptions { Paper = PaperSize.A5, Copies = 15 }, PickedRows (milk), pdf));
+
+			string text = Encoding.Latin1.GetString (File.ReadAllBytes (pdf));
+			Assert.Equal (2, Regex.Matches (text, @"/MediaBox \[ 0 0 419\.5\d* 595\.2\d* \]").Count);
+		}
+
 		/// <summary>The PDF's content streams, inflated.</summary>
 		private static string Drawn (string pdf)
 		{
