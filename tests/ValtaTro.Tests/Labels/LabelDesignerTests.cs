@@ -80,13 +80,13 @@ namespace ValtaTro.Tests.Labels
 				["NetworkAddress"] = "127.0.0.1", ["NetworkPort"] = emulator.Port.ToString () } });
 			manager.SaveDevices ();
 
-			var warnings = BarcodePrinting.PrintLabels (ShelfLabel (), new LabelSheetOptions { Copies = 2, GapY = 2 }, PickedRows (milk));
+			var warnings = BarcodePrinting.PrintLabels (ShelfLabel (), new LabelSheetOptions { Copies = 2, GapY = 3 }, PickedRows (milk));
 
 			Assert.Empty (warnings);
 			Assert.True (SpinWait.SpinUntil (() => Encoding.ASCII.GetString (emulator.Received).Contains ("PRINT"), 5000));
 			Thread.Sleep (200);
 			string job = Encoding.ASCII.GetString (emulator.Received);
-			Assert.Contains ("GAP 2 mm", job);
+			Assert.Contains ("GAP 3 mm", job);
 			Assert.Contains ("\"Milk 1L 1.49\"", job);
 			Assert.Contains ("BARCODE 40,80,\"128\"", job);
 			Assert.Contains ("\"4006381333931\"", job);
