@@ -25,3 +25,19 @@ namespace LabelPrinting
 		}
 	}
 }
+
+namespace LabelPrinting
+{
+	/// <summary>The count the panel takes of an operation's details (the core's DetailsBase is an untyped list).</summary>
+	internal static class OperationDetailsCount
+	{
+		public static int Count(this System.Collections.IList details, System.Func<Warehouse.Business.Operations.OperationDetail, bool> predicate)
+		{
+			int count = 0;
+			foreach (Warehouse.Business.Operations.OperationDetail detail in details)
+				if (predicate(detail))
+					count++;
+			return count;
+		}
+	}
+}
