@@ -80,13 +80,13 @@ namespace ValtaTro.Tests.Labels
 				["NetworkAddress"] = "127.0.0.1", ["NetworkPort"] = emulator.Port.ToString () } });
 			manager.SaveDevices ();
 
-			var warnings = BarcodePrinting.PrintLabels (ShelfLabel (), new LabelSheetOptions { Copies = 2, GapY = 2 }, PickedRows (milk));
+			var warnings = BarcodePrinting.PrintLabels (ShelfLabel (), new LabelSheetOptions { Copies = 2, GapY = 3 }, PickedRows (milk));
 
 			Assert.Empty (warnings);
 			Assert.True (SpinWait.SpinUntil (() => Encoding.ASCII.GetString (emulator.Received).Contains ("PRINT"), 5000));
 			Thread.Sleep (200);
 			string job = Encoding.ASCII.GetString (emulator.Received);
-			Assert.Contains ("GAP 2 mm", job);
+			Assert.Contains ("GAP 3 mm", job);
 			Assert.Contains ("\"Milk 1L 1.49\"", job);
 			Assert.Contains ("BARCODE 40,80,\"128\"", job);
 			Assert.Contains ("\"4006381333931\"", job);
@@ -109,6 +109,19 @@ namespace ValtaTro.Tests.Labels
 			Assert.Contains ("/Count 2", text);
 			// The first line's text starts 5 mm (14.17 pt) from the paper's left edge, not from inside its margins.
 			Assert.Contains ("14.17", Regex.Match (Drawn (text), @"[\d.]+ [\d.]+ Tm").Value);
+		}
+
+		[Fact]
+		public void AnA5SheetLaysTheLabelsOnA5Pages ()
+		{
+			Item milk = NewItem ("0042", "Milk 1L", "4006381333931", 1.49);
+			string pdf = Path.Combine (folder, "sheet.pdf");
+
+			// 2 columns × 7 rows of 50 × 30 mm fit on 148 × 210 mm: 15 copies take two pages.
+			Gui.Run (() => LabelPrinter.PrintToFile (ShelfLabel (), new LabelSheetOptions { Paper = PaperSize.A5, Copies = 15 }, PickedRows (milk), pdf));
+
+			string text = Encoding.Latin1.GetString (File.ReadAllBytes (pdf));
+			Assert.Equal (2, Regex.Matches (text, @"/MediaBox \[ 0 0 419\.5\d* 595\.2\d* \]").Count);
 		}
 
 		/// <summary>The PDF's content streams, inflated.</summary>
