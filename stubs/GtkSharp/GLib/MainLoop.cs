@@ -36,3 +36,21 @@ namespace GLib {
 		static extern void g_main_loop_unref (IntPtr loop);
 	}
 }
+
+namespace GLib {
+
+	using System.Runtime.InteropServices;
+
+	/// <summary>The default main context: lets a long task on the GUI thread handle the events waiting.</summary>
+	public static class MainContext {
+
+		/// <summary>Handles the events waiting, without blocking.</summary>
+		public static void IterateAll ()
+		{
+			while (g_main_context_iteration (System.IntPtr.Zero, false)) {}
+		}
+
+		[DllImport ("libglib-2.0.so.0")]
+		static extern bool g_main_context_iteration (System.IntPtr context, bool may_block);
+	}
+}

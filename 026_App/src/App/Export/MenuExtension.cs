@@ -72,7 +72,7 @@ namespace App.Export
         {
             DateTime curDate = BusinessDomain.GetCloseOperationsDatetime();
 
-            ChooseDateTime cdt = new ChooseDateTime(Translator.GetString("Set last execution datetime of Close operations", null)
+            DateTimeDialog cdt = new DateTimeDialog(Translator.GetString("Set last execution datetime of Close operations", null)
                 , curDate);
 
             ResponseType result = ResponseType.Reject;

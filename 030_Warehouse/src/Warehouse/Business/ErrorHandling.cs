@@ -13,7 +13,8 @@ namespace Warehouse.Business
 		Error,
 		High,
 		Critical,
-		FatalError = Critical
+		FatalError = Critical,
+		Notice = Information
 	}
 
 	/// <summary>

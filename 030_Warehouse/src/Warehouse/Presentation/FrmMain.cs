@@ -116,7 +116,8 @@ namespace Warehouse.Presentation
 			MenuItemBase documentation = os.CreateMenuItem ("mnuHelpDocumentation", () => Translator.GetString ("Documentation"));
 			documentation.Activated += (o, e) => FormHelper.ShowWindowHelp (nameof (FrmMain));
 
-			MainMenu.Add (os.CreateMenuItem ("mnuFile", () => Translator.GetString ("File"), exit));
+			// "menuExit" and "MenuReports": the places 026's tools and close-operations date go after.
+			MainMenu.Add (os.CreateMenuItem ("mnuFile", () => Translator.GetString ("File"), os.CreateSeparator ("menuExit"), exit));
 			// The documents' menus: the parts put their items after these places (lines that do nothing).
 			MainMenu.Add (os.CreateMenuItem ("mnuOperations", () => Translator.GetString ("Operations"),
 				os.CreateSeparator (BusinessDomain.MnuOperSales), os.CreateSeparator (BusinessDomain.MnuOperDeliveries),
@@ -124,7 +125,8 @@ namespace Warehouse.Presentation
 			MainMenu.Add (os.CreateMenuItem ("mnuEdit", () => Translator.GetString ("Edit"),
 				os.CreateSeparator ("mnuEditDocsDeliveries"), os.CreateSeparator ("mnuEditReprintDeliveries"), os.CreateSeparator ("mnuEditReprintWaste")));
 			MainMenu.Add (os.CreateMenuItem ("mnuReports", () => Translator.GetString ("Reports"),
-				os.CreateSeparator ("mnuRepPayments"), os.CreateSeparator ("mnuRepDeliveries"), os.CreateSeparator ("mnuRepWaste")));
+				os.CreateSeparator ("mnuRepPayments"), os.CreateSeparator ("mnuRepDeliveries"), os.CreateSeparator ("mnuRepWaste"),
+				os.CreateSeparator ("MenuReports")));
 			MainMenu.Add (os.CreateMenuItem ("mnuTools", () => Translator.GetString ("Tools"), settings, devices));
 			MainMenu.Add (os.CreateMenuItem ("mnuHelp", () => Translator.GetString ("Help"), documentation));
 		}

@@ -18,7 +18,9 @@ namespace Warehouse.Business.Entities
 		None = -1,
 		OPERATOR = Operator,
 		/// <summary>The level of a user who has not been given more rights.</summary>
-		Default = Regular
+		Default = Regular,
+		/// <summary>The floor worker's level, as 026 names it.</summary>
+		Warrior = Operator
 	}
 
 	/// <summary>

@@ -19,7 +19,10 @@ namespace Warehouse.Business.Licensing
 		Rejection,
 		Expired,
 		Demo,
-		TrialExpired
+		TrialExpired,
+		FreeTrialExpired = TrialExpired,
+		UnlicensedCommunity,
+		MissingLicense = NotLicensed
 	}
 
 	public static class LicenseConsumerExtensions

@@ -18,6 +18,12 @@ namespace Warehouse.Presentation.Dialogs
 
 		public abstract Dialog DialogControl { get; }
 
+		/// <summary>The id of the dialog in its layout: "dlg" and the class name without "Dialog".</summary>
+		protected virtual string DialogXmlId => "dlg" + GetType ().Name.Replace ("Dialog", string.Empty);
+
+		/// <summary>The resource name of the dialog's layout: the class's full name with ".ui".</summary>
+		protected virtual string DialogXmlGladeFile => GetType ().FullName + ".ui";
+
 		/// <summary>Whether the dialog opens again at the size it was left at, while the program runs.</summary>
 		protected virtual bool SaveDialogSettings => true;
 
