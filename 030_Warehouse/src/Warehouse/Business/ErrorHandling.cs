@@ -14,7 +14,9 @@ namespace Warehouse.Business
 		High,
 		Critical,
 		FatalError = Critical,
-		Notice = Information
+		Notice = Information,
+		/// <summary>A failure caught and logged, not shown as an error.</summary>
+		Exception = Medium
 	}
 
 	/// <summary>

@@ -64,5 +64,15 @@ namespace Warehouse.Component
 				box.Append (new Label (text));
 			return box;
 		}
+
+		/// <summary>Opens the address or file with the desktop's program for it.</summary>
+		public static void OpenUrlInBrowser (string url)
+		{
+			try {
+				System.Diagnostics.Process.Start (new System.Diagnostics.ProcessStartInfo (url) { UseShellExecute = true });
+			} catch (System.ComponentModel.Win32Exception ex) {
+				Business.ErrorHandling.LogException (ex, Business.ErrorSeverity.Warning);
+			}
+		}
 	}
 }

@@ -27,6 +27,9 @@ namespace Warehouse.Data
 		/// <summary>Days run from midnight to midnight instead of by work sessions.</summary>
 		public static bool Is24HoursMode;
 
+		/// <summary>The font of exported and printed documents.</summary>
+		public static string DefaultDocumentsFont = "DejaVu Sans";
+
 		/// <summary>
 		/// True on a database without the program's extra tables (custom configuration); the SQLite
 		/// database always has them.

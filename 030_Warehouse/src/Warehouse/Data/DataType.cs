@@ -16,6 +16,7 @@ namespace Warehouse.Data
 		Byte,
 		ByteArray,
 		NInt,
-		NIntID
+		NIntID,
+		Time
 	}
 }

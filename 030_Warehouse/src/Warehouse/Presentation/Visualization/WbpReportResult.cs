@@ -16,7 +16,12 @@ namespace Warehouse.Presentation
 			Result = result;
 			Settings = settings ?? new VisualizerSettingsCollection ();
 			Label count = new Label (string.Format (Business.Translator.GetString ("{0} rows"), result.Result.Count)) { Xalign = 0, MarginStart = 8, MarginTop = 4, MarginBottom = 4 };
-			Append (count);
+			Button btnExport = new Button { Label = Business.Translator.GetString ("Export..."), Name = "btnExport", Halign = Align.Start, MarginStart = 8 };
+			btnExport.Clicked += (o, e) => ReportExport.Run (this);
+			Box header = new Box (Orientation.Horizontal, 8);
+			header.Append (count);
+			header.Append (btnExport);
+			Append (header);
 			Append ((Widget) Activator.CreateInstance (Settings.GetVisualizerType (), result));
 		}
 

@@ -1,0 +1,13 @@
+namespace Warehouse.Presentation.OS
+{
+	public partial class OSIntegration
+	{
+		private const int ActionSave = 1;
+
+		/// <summary>Asks for a file to write, starting in the given folder; false when cancelled.</summary>
+		public bool ChooseFileForSave (string title, string currentFolder, out string file, params FileChooserFilter [] filters)
+		{
+			return Choose (title, ActionSave, currentFolder, filters, out file);
+		}
+	}
+}
