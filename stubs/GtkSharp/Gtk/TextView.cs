@@ -148,6 +148,18 @@ namespace Gtk {
 		/// Scrolls so that mark is in view, within_margin (a fraction of the view) from its edge, or at
 		/// (xalign, yalign) of the view with use_align.
 		/// </summary>
+		public WrapMode WrapMode {
+			get { return (WrapMode) GetProperty<int> ("wrap-mode"); }
+			set { gtk_text_view_set_wrap_mode (Handle, (int) value); }
+		}
+
+		public bool Monospace {
+			get { return GetProperty<bool> ("monospace"); }
+			set { SetProperty ("monospace", value); }
+		}
+
+		[DllImport (Libs.Gtk)] static extern void gtk_text_view_set_wrap_mode (IntPtr text_view, int wrap_mode);
+
 		public void ScrollToMark (TextMark mark, double within_margin, bool use_align, double xalign, double yalign)
 		{
 			gtk_text_view_scroll_to_mark (Handle, mark.Handle, within_margin, use_align, xalign, yalign);

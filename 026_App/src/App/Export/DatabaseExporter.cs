@@ -10,7 +10,7 @@ using Warehouse.Business;
 using Warehouse.Business.Entities;
 using Warehouse.Data;
 using Warehouse.Presentation.OS;
-using Warehouse.Presentation.PresentationDomain;
+
 using App.Text;
 
 namespace App.Export;

@@ -8,7 +8,7 @@ using Warehouse.Business.Entities;
 using Warehouse.Business.Operations;
 using Warehouse.Data;
 using Warehouse.Presentation.OS;
-using Warehouse.Presentation.PresentationDomain;
+
 using App.Text;
 
 namespace App.Export;

@@ -15,6 +15,7 @@ namespace Warehouse.Business
 		Critical,
 		FatalError = Critical,
 		Notice = Information,
+		Low = Information,
 		/// <summary>A failure caught and logged, not shown as an error.</summary>
 		Exception = Medium
 	}

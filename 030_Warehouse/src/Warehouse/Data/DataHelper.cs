@@ -27,6 +27,9 @@ namespace Warehouse.Data
 		/// <summary>Days run from midnight to midnight instead of by work sessions.</summary>
 		public static bool Is24HoursMode;
 
+		/// <summary>The pool of the background jobs of the data models.</summary>
+		public static ThreadPool.JobPool ModelThreadPool = new ThreadPool.JobPool ();
+
 		/// <summary>The font of exported and printed documents.</summary>
 		public static string DefaultDocumentsFont = "DejaVu Sans";
 

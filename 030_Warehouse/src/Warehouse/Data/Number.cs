@@ -109,5 +109,11 @@ namespace Warehouse.Data
 				i++;
 			return double.TryParse (s.AsSpan (start, i - start), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out value);
 		}
+
+		/// <summary>The value rounded to the digits after the point (halves away from zero).</summary>
+		public static double Round (double value, int digits)
+		{
+			return Math.Round (value, digits, MidpointRounding.AwayFromZero);
+		}
 	}
 }

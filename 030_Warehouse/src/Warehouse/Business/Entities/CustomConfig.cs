@@ -54,6 +54,12 @@ namespace Warehouse.Business.Entities
 				new DbParam ("key", valueName), new DbParam ("subKey", subKey));
 		}
 
+		/// <summary>The rows of the profile, key and sub-key; the format and the user (the last two) don't narrow them.</summary>
+		public static CustomConfig [] Get (string configName, string tableName, string valueName, string subKey, string format, bool onlyForUser)
+		{
+			return Get (configName, tableName, valueName, subKey);
+		}
+
 		/// <summary>The settings entities kept in the profile; a null key matches any.</summary>
 		public static T [] Get<T> (string configName, string tableName, string valueName = null, string subKey = null) where T : XmlEntityBase<T>
 		{

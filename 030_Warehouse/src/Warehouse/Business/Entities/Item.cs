@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Warehouse.Data;
@@ -51,7 +52,7 @@ namespace Warehouse.Business.Entities
 		[DbColumn ("Description")]
 		public string Description { get; set; } = string.Empty;
 
-		public double RetailPrice => PriceOut;
+		public double RetailPrice { get => PriceOut; set => PriceOut = value; }
 
 		public double Cost => PriceIn;
 
@@ -98,6 +99,25 @@ namespace Warehouse.Business.Entities
 				(includeZeroPriced ? string.Empty : " AND PriceOut1 <> 0");
 			return BusinessDomain.DataAccessProvider.ExecuteList<Item> ($"SELECT * FROM {Table} WHERE {where} ORDER BY ID",
 				new DbParam ("group", groupId ?? 0));
+		}
+
+		/// <summary>The place of the item in lists; 026's stock-taking import marks the items it brought with -1.</summary>
+		[DbColumn ("Ordinal")]
+		public long Order { get; set; }
+
+		/// <summary>The item of the code; with includeDeleted also a deleted one.</summary>
+		public static Item GetByCode (string code, bool includeDeleted)
+		{
+			return includeDeleted
+				? BusinessDomain.DataAccessProvider.ExecuteObject<Item> ("SELECT * FROM goods WHERE Code = @code ORDER BY ID LIMIT 1", new DbParam ("code", code))
+				: GetByCode (code);
+		}
+
+		/// <summary>The quantity of the item at the location after the documents up to the date.</summary>
+		public static double GetAvailabilityAtDate (long itemId, long locationId, DateTime date)
+		{
+			return BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT IFNULL(SUM(Sign * Qtty), 0) FROM operations " +
+				"WHERE GoodID = @item AND ObjectID = @loc AND Date <= @date", new DbParam ("item", itemId), new DbParam ("loc", locationId), new DbParam ("date", date));
 		}
 
 		public static Item GetByBarCode (string barCode)

@@ -12,6 +12,8 @@ namespace Warehouse.Business.Entities
 		Enabled = Allowed,
 		Allow = Allowed,
 		UnRestricted = Allowed,
+		On = Allowed,
+		ReadWriteModify = Allowed,
 		Restricted,
 		UserLevelRestricted = Restricted
 	}

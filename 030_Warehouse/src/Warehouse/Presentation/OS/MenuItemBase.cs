@@ -71,6 +71,12 @@ namespace Warehouse.Presentation.OS
 			box.Prepend (image);
 		}
 
+		/// <summary>Does what a click on the item does when it has no sub-items.</summary>
+		public void Activate ()
+		{
+			Activated?.Invoke (this, EventArgs.Empty);
+		}
+
 		private void OnClicked (object sender, EventArgs e)
 		{
 			if (SubItems.Count > 0) {
