@@ -191,7 +191,10 @@ namespace Gtk {
 
 		public Expander (string label)
 		{
-			Raw = gtk_expander_new (label);
+			if (GetType () == typeof (Expander))
+				Raw = gtk_expander_new (label);
+			else
+				CreateNativeObject ();
 		}
 
 		public Widget LabelWidget {
@@ -199,7 +202,13 @@ namespace Gtk {
 		}
 
 		public Widget Child {
+			get { return GetProperty<Widget> ("child"); }
 			set { gtk_expander_set_child (Handle, value?.Handle ?? IntPtr.Zero); }
+		}
+
+		public string Label {
+			get { return GetProperty<string> ("label"); }
+			set { gtk_expander_set_label (Handle, value); }
 		}
 
 		public bool Expanded {
@@ -210,6 +219,7 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_expander_new ([MarshalAs (UnmanagedType.LPUTF8Str)] string label);
 		[DllImport (Libs.Gtk)] static extern void gtk_expander_set_label_widget (IntPtr expander, IntPtr label);
 		[DllImport (Libs.Gtk)] static extern void gtk_expander_set_child (IntPtr expander, IntPtr child);
+		[DllImport (Libs.Gtk)] static extern void gtk_expander_set_label (IntPtr expander, [MarshalAs (UnmanagedType.LPUTF8Str)] string label);
 		[DllImport (Libs.Gtk)] static extern bool gtk_expander_get_expanded (IntPtr expander);
 		[DllImport (Libs.Gtk)] static extern void gtk_expander_set_expanded (IntPtr expander, bool expanded);
 	}

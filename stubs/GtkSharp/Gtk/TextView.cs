@@ -157,10 +157,16 @@ namespace Gtk {
 			set { SetProperty ("wrap-mode", value); }
 		}
 
+		public bool Monospace {
+			get { return GetProperty<bool> ("monospace"); }
+			set { SetProperty ("monospace", value); }
+		}
+
 		/// <summary>
 		/// Scrolls so that mark is in view, within_margin (a fraction of the view) from its edge, or at
 		/// (xalign, yalign) of the view with use_align.
 		/// </summary>
+
 		public void ScrollToMark (TextMark mark, double within_margin, bool use_align, double xalign, double yalign)
 		{
 			gtk_text_view_scroll_to_mark (Handle, mark.Handle, within_margin, use_align, xalign, yalign);

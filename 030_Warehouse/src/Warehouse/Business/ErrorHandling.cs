@@ -14,7 +14,11 @@ namespace Warehouse.Business
 		Error,
 		High,
 		Critical,
-		FatalError = Critical
+		FatalError = Critical,
+		Notice = Information,
+		Low = Information,
+		/// <summary>A failure caught and logged, not shown as an error.</summary>
+		Exception = Medium
 	}
 
 	/// <summary>

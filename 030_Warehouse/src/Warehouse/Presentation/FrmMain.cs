@@ -16,7 +16,7 @@ namespace Warehouse.Presentation
 	/// The main window: the main menu, which the menu add-ins fill, the work book of open pages and
 	/// the status bar with the user, the start-up messages and the status widget add-ins.
 	/// </summary>
-	public class FrmMain
+	public partial class FrmMain
 	{
 		public const string MenuPath = "/Warehouse/Presentation/Menu";
 		public const string StartupPath = "/Warehouse/Presentation/StartUp";
@@ -116,7 +116,8 @@ namespace Warehouse.Presentation
 			MenuItemBase documentation = os.CreateMenuItem ("mnuHelpDocumentation", () => Translator.GetString ("Documentation"));
 			documentation.Activated += (o, e) => FormHelper.ShowWindowHelp (nameof (FrmMain));
 
-			MainMenu.Add (os.CreateMenuItem ("mnuFile", () => Translator.GetString ("File"), exit));
+			// "menuExit" and "MenuReports": the places 026's tools and close-operations date go after.
+			MainMenu.Add (os.CreateMenuItem ("mnuFile", () => Translator.GetString ("File"), os.CreateSeparator ("menuExit"), exit));
 			// The documents' menus: the parts put their items after these places (lines that do nothing).
 			MainMenu.Add (os.CreateMenuItem ("mnuOperations", () => Translator.GetString ("Operations"),
 				os.CreateSeparator (BusinessDomain.MnuOperSales), os.CreateSeparator (BusinessDomain.MnuOperDeliveries),
@@ -124,7 +125,8 @@ namespace Warehouse.Presentation
 			MainMenu.Add (os.CreateMenuItem ("mnuEdit", () => Translator.GetString ("Edit"),
 				os.CreateSeparator ("mnuEditDocsDeliveries"), os.CreateSeparator ("mnuEditReprintDeliveries"), os.CreateSeparator ("mnuEditReprintWaste")));
 			MainMenu.Add (os.CreateMenuItem ("mnuReports", () => Translator.GetString ("Reports"),
-				os.CreateSeparator ("mnuRepPayments"), os.CreateSeparator ("mnuRepDeliveries"), os.CreateSeparator ("mnuRepWaste")));
+				os.CreateSeparator ("mnuRepPayments"), os.CreateSeparator ("mnuRepDeliveries"), os.CreateSeparator ("mnuRepWaste"),
+				os.CreateSeparator ("MenuReports")));
 			MainMenu.Add (os.CreateMenuItem ("mnuTools", () => Translator.GetString ("Tools"), settings, devices));
 			MainMenu.Add (os.CreateMenuItem ("mnuHelp", () => Translator.GetString ("Help"), documentation));
 		}
@@ -211,6 +213,8 @@ namespace Warehouse.Presentation
 		private void OnKeyPress (object o, KeyPressEventArgs args)
 		{
 			(WorkBook.CurrentPage as WbpBase)?.OnOuterKeyPressed (args);
+			if (RunKeyShortcut (args.Event))
+				return;
 			DateTime now = DateTime.Now;
 			if ((now - lastKey).TotalMilliseconds > ScannerKeyInterval)
 				scanned.Clear ();

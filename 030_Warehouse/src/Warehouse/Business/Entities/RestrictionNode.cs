@@ -13,6 +13,8 @@ namespace Warehouse.Business.Entities
 		Allow = Allowed,
 		UnRestricted = Allowed,
 		Unrestricted = Allowed,
+		On = Allowed,
+		ReadWriteModify = Allowed,
 		Restricted,
 		UserLevelRestricted = Restricted
 	}
