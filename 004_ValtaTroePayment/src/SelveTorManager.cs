@@ -16,19 +16,25 @@ namespace ValtaTro.ePayment;
 [Extension("/Warehouse/Payments/ePayment")]
 public class SelveTorManager : EPaymentManager
 {
-    private readonly HttpClient _httpClient;
+    private HttpClient client;
+    private string clientUrl;
     private readonly SelveTorXmlConfig config = SelveTorXmlConfig.GetConfig();
     private SelveTorOrderData currentOrder;
 
     public SelveTorManager()
     {
-        // The HTTP client is created only when a base URL is configured; with an empty URL it
-        // stays null, so the request methods need a URL set before this manager is built.
-        if (!string.IsNullOrEmpty(config.BaseUrl))
+    }
+
+    // The HTTP client of the URL set now: made on first use, and again after the URL changes in settings.
+    private HttpClient _httpClient
+    {
+        get
         {
-            _httpClient = CloudHttp.CreateClient(config.BaseUrl);
-            _httpClient.DefaultRequestHeaders.Add("Accept", "application/json");
-            _httpClient.DefaultRequestHeaders.Add("User-Agent", "HttpRequestsSample");
+            if (client != null && clientUrl == config.BaseUrl) return client;
+            client = CloudHttp.CreateClient(clientUrl = config.BaseUrl);
+            client.DefaultRequestHeaders.Add("Accept", "application/json");
+            client.DefaultRequestHeaders.Add("User-Agent", "HttpRequestsSample");
+            return client;
         }
     }
 

@@ -28,6 +28,12 @@ public class ePaymentSettingPage : SettingsPage
 
     public override int Priority => 11;
 
+    public ePaymentSettingPage()
+    {
+        Label = new Gtk.Label(Translator.GetString("ePayments"));
+        InitializeForm();
+    }
+
     void InitializeForm()
     {
         ComponentHelper.LoadLocalGlade(this, "ValtaTro.ePayment.ePaymentSettingPage.ui", "vboxSetting");

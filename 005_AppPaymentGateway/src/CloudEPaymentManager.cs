@@ -120,7 +120,11 @@ namespace App.PaymentGateway
 
             // The short URL is handed to the device manager, which shows it as the QR code.
             BusinessDomain.DeviceManager.QrUrl = paymentLink.shortUrl;
-            var order = (RestaurantOrder)dic[Api.ResourceKeys.GetRestaurantOrder()];
+            // The validator reads the lot from the sale's lines; a retail sale comes without an order.
+            foreach (SaleDetail detail in sale.Details)
+                detail.Lot = lot;
+            if (dic[Api.ResourceKeys.GetRestaurantOrder()] is not RestaurantOrder order)
+                return true;
             // Every order line gets the same lot; the validator later reads it from the first line
             // to verify payment.
             foreach (RestaurantOrderDetail restaurantOrderDetail in order.Details)

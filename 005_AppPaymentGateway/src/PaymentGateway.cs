@@ -373,7 +373,21 @@ public class AlawaoPaymentManager : EPaymentManager
         return result;
     }
 
-
+    /// <summary>Gives back a card debit: the same request as the debit, as a reversal (CardStatusRequest).</summary>
+    public async Task<GatewayResponse> ReverseTransaction(Warehouse.Business.Operations.Sale sale, string card, string cardpin)
+    {
+        Currency curr = Currency.Cache.GetByName(ResourceKeys.CUP) ?? throw new Exception(Translator.GetString(ResourceKeys.NOT_CURRENCY_ERROR, null));
+        CardStatusRequest reverse = new CardStatusRequest
+        {
+            apiuser = apiuser, apitoken = apitoken, cardnumber = card, cardpin = cardpin,
+            transactionid = BusinessDomain.CurrentCompany.Code.Trim() + DateTime.Now.Ticks.ToString(),
+            amount = Currency.Round(sale.TotalPlusVAT / curr.ExchangeRate, sale.TotalsPriceType),
+            merchantid = BusinessDomain.CurrentCompany.Code.Trim(),
+            agentid = BusinessDomain.LoggedUser.Id.ToString()
+        };
+        HttpResponseMessage response = await httpClient.PostAsync(ResourceKeys.DEBIT_URL, new StringContent(JsonConvert.SerializeObject(reverse), System.Text.Encoding.UTF8, ResourceKeys.APPLICATION_JSON_VALUE));
+        return JsonConvert.DeserializeObject<GatewayResponse>(await response.Content.ReadAsStringAsync());
+    }
 }
 
 public class PaymentValidator4 : IPaymentValidator

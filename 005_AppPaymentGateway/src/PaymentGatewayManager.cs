@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using System.Net.Http;
 using System.Text;
 using Newtonsoft.Json;
-using Warehouse.Business.BusinessDomain;
+using static Warehouse.Business.BusinessDomain;
 
 
 namespace App.PaymentGateway

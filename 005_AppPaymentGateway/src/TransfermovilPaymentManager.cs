@@ -4,7 +4,7 @@ using Warehouse.Business;
 using Warehouse.Business.Entities;
 using Warehouse.Business.Operations;
 using Warehouse.Presentation;
-using Warehouse.Business.BusinessDomain;
+using static Warehouse.Business.BusinessDomain;
 
 namespace App.PaymentGateway
 {

@@ -8,8 +8,6 @@ using Warehouse.Data;
 using Warehouse.Data.DataBinding;
 using Warehouse.Presentation;
 using Warehouse.Presentation.Dialogs;
-using Warehouse.Business.CurrencyConvertors;
-using Warehouse.Presentation.Forms;
 
 namespace App.PaymentGateway
 {

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using ValtaTro.Addins;
 using Gtk;
 using Warehouse.Business;
-using Warehouse.Business.BusinessDomain;
+using static Warehouse.Business.BusinessDomain;
 using Warehouse.Business.Entities;
 using Warehouse.Business.Operations;
 using Warehouse.Presentation;
@@ -47,13 +47,15 @@ namespace ValtaTro.ePayment.Bitcoin
             var cur = Currency.GetById(config.Currency);
             DeviceManager.QrUrlNote = config.ClientId;
             DeviceManager.QrUrl = $"bitcoin:{config.ClientSecret}?amount={(sale.TotalPlusVAT / cur.ExchangeRate).ToString(CultureInfo.InvariantCulture)}";
-            var order = (RestaurantOrder)dic["order"];
-            foreach (var det in order.Details)
+            if (dic["order"] is RestaurantOrder order)
             {
-                det.Lot = "1";
-            }
+                foreach (var det in order.Details)
+                {
+                    det.Lot = "1";
+                }
 
-            order.Commit();
+                order.Commit();
+            }
             return Task.FromResult(true);
         }
 

@@ -47,6 +47,19 @@ namespace Gtk {
 		}
 
 		/// <summary>
+		/// GTK 3's image of a button: the child becomes a box of the image and the button's text.
+		/// </summary>
+		public void SetImage (Widget image)
+		{
+			string text = Child is Label ? Label : null;
+			Box box = new Box (Orientation.Horizontal, 6);
+			box.Append (image);
+			if (!string.IsNullOrEmpty (text))
+				box.Append (new Label (text));
+			Child = box;
+		}
+
+		/// <summary>
 		/// Emits clicked now, as a click does.
 		/// </summary>
 		public void Click ()

@@ -121,6 +121,12 @@ namespace Gtk {
 			return (int) dialog.Run ();
 		}
 
+		/// <summary>GTK 3's gtk_button_set_image.</summary>
+		public static void SetImage (Button button, Widget image)
+		{
+			button.SetImage (image);
+		}
+
 		/// <summary>GTK 3's gtk_widget_set_accel_path: the group records the widget under the path.</summary>
 		public static void SetAccelPath (Widget widget, string accelPath, AccelGroup accelGroup)
 		{

@@ -57,6 +57,21 @@ namespace Gtk {
 			set { gtk_text_buffer_set_text (Handle, value ?? string.Empty, -1); }
 		}
 
+		/// <summary>
+		/// The end of the text.
+		/// </summary>
+		public TextIter EndIter {
+			get {
+				TextIter end;
+				gtk_text_buffer_get_end_iter (Handle, out end);
+				return end;
+			}
+		}
+
+		public int CharCount {
+			get { return gtk_text_buffer_get_char_count (Handle); }
+		}
+
 		public int LineCount {
 			get { return gtk_text_buffer_get_line_count (Handle); }
 		}
@@ -109,12 +124,21 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_text_buffer_get_text (IntPtr buffer, ref TextIter start, ref TextIter end, bool include_hidden_chars);
 		[DllImport (Libs.Gtk)] static extern void gtk_text_buffer_set_text (IntPtr buffer, [MarshalAs (UnmanagedType.LPUTF8Str)] string text, int len);
 		[DllImport (Libs.Gtk)] static extern int gtk_text_buffer_get_line_count (IntPtr buffer);
+		[DllImport (Libs.Gtk)] static extern void gtk_text_buffer_get_end_iter (IntPtr buffer, out TextIter iter);
+		[DllImport (Libs.Gtk)] static extern int gtk_text_buffer_get_char_count (IntPtr buffer);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_text_buffer_get_insert (IntPtr buffer);
 		[DllImport (Libs.Gtk)] static extern void gtk_text_buffer_get_iter_at_mark (IntPtr buffer, out TextIter iter, IntPtr mark);
 		[DllImport (Libs.Gtk)] static extern bool gtk_text_buffer_get_iter_at_line (IntPtr buffer, out TextIter iter, int line_number);
 		[DllImport (Libs.Gtk)] static extern void gtk_text_buffer_insert (IntPtr buffer, ref TextIter iter, [MarshalAs (UnmanagedType.LPUTF8Str)] string text, int len);
 		[DllImport (Libs.Gtk)] static extern void gtk_text_buffer_delete (IntPtr buffer, ref TextIter start, ref TextIter end);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_text_buffer_create_mark (IntPtr buffer, [MarshalAs (UnmanagedType.LPUTF8Str)] string mark_name, ref TextIter where, bool left_gravity);
+	}
+
+	public enum WrapMode {
+		None,
+		Char,
+		Word,
+		WordChar
 	}
 
 	public class TextView : Widget {
@@ -144,6 +168,24 @@ namespace Gtk {
 			set { SetProperty ("editable", value); }
 		}
 
+		public WrapMode WrapMode {
+			get { return (WrapMode) gtk_text_view_get_wrap_mode (Handle); }
+			set { gtk_text_view_set_wrap_mode (Handle, (int) value); }
+		}
+
+		public bool CursorVisible {
+			get { return GetProperty<bool> ("cursor-visible"); }
+			set { SetProperty ("cursor-visible", value); }
+		}
+
+		/// <summary>
+		/// Scrolls so that iter is in view (see <see cref="ScrollToMark"/>); true when it scrolled.
+		/// </summary>
+		public bool ScrollToIter (TextIter iter, double within_margin, bool use_align, double xalign, double yalign)
+		{
+			return gtk_text_view_scroll_to_iter (Handle, ref iter, within_margin, use_align, xalign, yalign);
+		}
+
 		/// <summary>
 		/// Scrolls so that mark is in view, within_margin (a fraction of the view) from its edge, or at
 		/// (xalign, yalign) of the view with use_align.
@@ -156,6 +198,9 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_text_view_get_type ();
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_text_view_new ();
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_text_view_get_buffer (IntPtr text_view);
+		[DllImport (Libs.Gtk)] static extern int gtk_text_view_get_wrap_mode (IntPtr text_view);
+		[DllImport (Libs.Gtk)] static extern void gtk_text_view_set_wrap_mode (IntPtr text_view, int wrap_mode);
+		[DllImport (Libs.Gtk)] static extern bool gtk_text_view_scroll_to_iter (IntPtr text_view, ref TextIter iter, double within_margin, bool use_align, double xalign, double yalign);
 		[DllImport (Libs.Gtk)] static extern void gtk_text_view_scroll_to_mark (IntPtr text_view, IntPtr mark, double within_margin, bool use_align, double xalign, double yalign);
 	}
 }

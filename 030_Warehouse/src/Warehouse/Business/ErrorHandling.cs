@@ -9,6 +9,8 @@ namespace Warehouse.Business
 	{
 		Information,
 		Warning,
+		/// <summary>A note to the user about what they are doing.</summary>
+		InUserWorking = Warning,
 		Medium,
 		Error,
 		High,

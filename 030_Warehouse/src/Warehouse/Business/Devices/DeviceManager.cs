@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using ValtaTro.Addins;
+using Warehouse.Business.Entities;
 using Warehouse.Data;
 
 namespace Warehouse.Business.Devices
@@ -223,14 +224,37 @@ namespace Warehouse.Business.Devices
 		public override List<DeviceSettings> KitchenPrinters =>
 			EnabledDevices<IKitchenPrinterController> (t => !typeof (ICashReceiptPrinterController).IsAssignableFrom (t)).ToList ();
 
-		/// <summary>Prints the options' title and text on each printer set up for free text.</summary>
+		/// <summary>
+		/// Prints the options' title and text on each printer set up for free text; for a customer receipt
+		/// of a sale, its lines and total, the total at <see cref="DeviceManagerBase.ExchangeRate"/> and the
+		/// payment link (<see cref="DeviceManagerBase.QrUrl"/>) with its note.
+		/// </summary>
 		public override void FinalizeOperation (FinalizeOperationOptions options)
 		{
+			if (options.Action.HasFlag (FinalizeAction.CreateCustomerOrder) && options.Sale != null)
+				options = new FinalizeOperationOptions { Title = options.CustomerOrderTitle ?? options.Title, Text = CustomerReceipt (options.Sale) };
 			if (string.IsNullOrEmpty (options.Text))
 				return;
 			string text = string.IsNullOrEmpty (options.Title) ? options.Text : options.Title + "\n" + options.Text;
 			foreach (DeviceSettings device in KitchenPrinters)
 				((IKitchenPrinterController) GetDriver (device)).PrintFreeText (text);
+		}
+	
+		private string CustomerReceipt (Operations.Sale sale)
+		{
+			System.Text.StringBuilder text = new System.Text.StringBuilder ();
+			foreach (Operations.SaleDetail line in sale.Details)
+				text.Append (line.ItemName).Append ('\n').Append (Number.ToString (line.Quantity)).Append (" x ")
+					.Append (Currency.ToString (line.PriceOut)).Append (" = ").Append (Currency.ToString (line.GetTotal (PriceType.None))).Append ('\n');
+			text.Append (Translator.GetString ("Total")).Append (": ").Append (Currency.ToString (sale.TotalPlusVAT));
+			if (ExchangeRate > 0)
+				text.Append ('\n').Append (Translator.GetString ("Exchange rate")).Append (": ").Append (Number.ToString (ExchangeRate))
+					.Append (" = ").Append (Number.ToString (sale.TotalPlusVAT / ExchangeRate));
+			if (!string.IsNullOrEmpty (QrUrlNote))
+				text.Append ('\n').Append (QrUrlNote);
+			if (!string.IsNullOrEmpty (QrUrl))
+				text.Append ('\n').Append (QrUrl);
+			return text.ToString ();
 		}
 	}
 }

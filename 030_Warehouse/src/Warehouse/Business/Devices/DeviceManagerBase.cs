@@ -38,5 +38,8 @@ namespace Warehouse.Business.Devices
 		public string QrUrl { get; set; }
 
 		public string QrUrlNote { get; set; }
+
+		/// <summary>The rate of the currency the customer receipt also gives the total in (0: none).</summary>
+		public double ExchangeRate { get; set; }
 	}
 }

@@ -14,6 +14,9 @@ namespace Warehouse.Business
 		/// <summary>The sale being finished.</summary>
 		public Operations.Sale Sale { get; set; }
 
+		/// <summary>The title of the customer receipt (<see cref="FinalizeAction.CreateCustomerOrder"/>).</summary>
+		public string CustomerOrderTitle { get; set; }
+
 		/// <summary>What finishing it does.</summary>
 		public FinalizeAction Action { get; set; }
 	}

@@ -112,7 +112,7 @@ namespace Warehouse.Business.Operations
 		/// <summary>The payments of the document; a payment not saved yet has a negative id.</summary>
 		public List<Payment> Payments => payments;
 
-		public abstract IList DetailsBase { get; }
+		public abstract OperationDetailsList DetailsBase { get; }
 
 		/// <summary>The price the document's total is counted in; none: each line's own.</summary>
 		public virtual PriceType TotalsPriceType => PriceType.None;
@@ -317,7 +317,7 @@ namespace Warehouse.Business.Operations
 
 		public List<TDetail> Details => details;
 
-		public override IList DetailsBase => details;
+		public override OperationDetailsList DetailsBase => new OperationDetailsList<TDetail> (details);
 
 		/// <summary>Reads the document's lines; usePriceIn makes them show their purchase prices.</summary>
 		protected override void LoadDetails (bool usePriceIn)

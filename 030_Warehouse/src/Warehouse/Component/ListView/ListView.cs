@@ -81,6 +81,16 @@ namespace Warehouse.Component.ListView
 		}
 	}
 
+	/// <summary>A cell of text, which the list shows and does not edit.</summary>
+	public class CellText : Cell
+	{
+		public CellText (string propertyName) : base (propertyName)
+		{
+		}
+
+		public bool IsEditable { get; set; }
+	}
+
 	public class CellTextDate : Cell
 	{
 		public CellTextDate (string propertyName) : base (propertyName)
@@ -126,6 +136,10 @@ namespace Warehouse.Component.ListView
 		private string footerText = string.Empty;
 
 		public Column (string caption, string propertyName, double width, string name) : this (caption, new Cell (propertyName), width, name)
+		{
+		}
+
+		public Column (string caption, Cell cell, double width) : this (caption, cell, width, cell.PropertyName)
 		{
 		}
 
@@ -222,6 +236,13 @@ namespace Warehouse.Component.ListView
 
 		public int this [int index] => rows [index];
 
+		/// <summary>The list's <see cref="ListView.SelectionChanged"/>.</summary>
+		public event EventHandler Changed
+		{
+			add => owner.SelectionChanged += value;
+			remove => owner.SelectionChanged -= value;
+		}
+
 		public void Clear ()
 		{
 			rows.Clear ();
@@ -299,6 +320,9 @@ namespace Warehouse.Component.ListView
 		}
 
 		public bool CellsFucusable { get; set; }
+
+		/// <summary>The focus moves between cells only when the code moves it.</summary>
+		public bool ManualFucusChange { get; set; }
 
 		public bool RulesHint { get; set; }
 

@@ -78,6 +78,12 @@ namespace Warehouse.Presentation.Dialogs
 			base.InitializeForm ();
 		}
 
+		/// <summary>Asks the question with the buttons given; the answer is the response.</summary>
+		public static ResponseType ShowQuestionDialog (string title, string message, string dialogIcon, string messageIcon, MessageButtons buttons)
+		{
+			return ShowDialog (title, dialogIcon, message, messageIcon, buttons);
+		}
+
 		public static ResponseType ShowDialog (string title, string dialogIcon, string message, string messageIcon, MessageButtons buttons = MessageButtons.OK)
 		{
 			using (Message dialog = new Message (title, dialogIcon, message, messageIcon) { Buttons = buttons })

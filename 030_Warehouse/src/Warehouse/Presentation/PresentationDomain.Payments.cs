@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Linq;
+using ValtaTro.Addins;
+using Warehouse.Presentation.Dialogs;
+
+namespace Warehouse.Presentation
+{
+	public static partial class PresentationDomain
+	{
+		private static List<EPaymentManager> ePayments;
+		private static List<IPaymentValidator> paymentValidators;
+
+		/// <summary>The e-payment managers the add-ins register, made when first asked for.</summary>
+		public static List<EPaymentManager> ePaymentsManagers =>
+			ePayments ??= AddinManager.GetExtensionObjects<EPaymentManager> (EPaymentManager.AddinPath).ToList ();
+
+		/// <summary>The checks of a payment the add-ins register.</summary>
+		public static List<IPaymentValidator> PaymentValidators =>
+			paymentValidators ??= AddinManager.GetExtensionObjects<IPaymentValidator> (PaymentValidation.AddinPath).ToList ();
+
+		/// <summary>Handles the events waiting in the main loop (redraws, clicks), for a long job on the thread of the user interface.</summary>
+		public static void ProcessUIEvents ()
+		{
+			while (g_main_context_iteration (System.IntPtr.Zero, false)) {
+			}
+		}
+
+		[DllImport ("libglib-2.0.so.0")]
+		private static extern bool g_main_context_iteration (System.IntPtr context, bool mayBlock);
+	}
+}

@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using App.PaymentGateway;
+using Gtk;
+using Microsoft.AspNetCore.Builder;
+using Newtonsoft.Json.Linq;
+using ValtaTro.ePayment;
+using ValtaTro.ePayment.Bitcoin;
+using ValtaTro.ePayment.ExchangeRate;
+using ValtaTro.ePayment.SelveTor;
+using ValtaTro.Tests.Presentation;
+using Warehouse.Business;
+using Warehouse.Business.Entities;
+using Warehouse.Business.Operations;
+using Warehouse.Business.Restaurant.Guest;
+using Warehouse.Data.DataBinding;
+using Warehouse.Presentation;
+using Warehouse.Presentation.Dialogs;
+using Xunit;
+
+namespace ValtaTro.Tests.Payments
+{
+	/// <summary>
+	/// The e-payment managers and validators (004, 005) against the SelveTor and PaymentGateway stand-ins, and
+	/// the SelveTor marketplace sync.
+	/// </summary>
+	public class PaymentsTests : DatabaseTest
+	{
+		/// <summary>
+		/// The gateway the registered CloudEPaymentManager reaches: its address is read once, as the manager
+		/// is made, so one gateway serves the process.
+		/// </summary>
+		private static readonly Lazy<string> gateway = new Lazy<string> (() => {
+			WebApplication app = PaymentGatewayService.PaymentGatewayHost.Create (new [] { "--Port", "0", "--ClientId", "shop", "--ClientSecret", "s3cret" });
+			app.StartAsync ().GetAwaiter ().GetResult ();
+			return app.Urls.First () + "/";
+		});
+
+		private readonly WebApplication market;
+		private readonly string marketUrl;
+		private readonly HttpClient http = new HttpClient ();
+
+		public PaymentsTests ()
+		{
+			((PaymentGatewaySettings) BusinessDomain.AppConfiguration.Addins [typeof (PaymentGatewaySettings)]).CloudEPaymentUrl = gateway.Value;
+			market = SelveTorMarket.SelveTorHost.Create (new [] { "--Port", "0", "--ApiKey", "key-1", "--Users", "ana@shop.example:pw:Ana's shop" });
+			market.StartAsync ().GetAwaiter ().GetResult ();
+			marketUrl = market.Urls.First ();
+		}
+
+		public override void Dispose ()
+		{
+			market.StopAsync ().GetAwaiter ().GetResult ();
+			http.Dispose ();
+			base.Dispose ();
+		}
+
+		private sealed class PaymentWindow : EditNewPaymentBase
+		{
+			public override Dialog DialogControl => null;
+		}
+
+		private static Sale NewSale ()
+		{
+			Item item = new Item { Code = "7", Name = "Pizza", PriceOut = 73 }.CommitChanges ();
+			Sale sale = new Sale { PartnerId = 1, LocationId = 1 };
+			SaleDetail line = new SaleDetail ();
+			line.SetItem (item);
+			line.Quantity = 2;
+			line.PriceOut = 73;
+			sale.Details.Add (line);
+			return sale;
+		}
+
+		private JObject Post (string url, string json)
+		{
+			HttpResponseMessage response = http.PostAsync (url, new StringContent (json, Encoding.UTF8, "application/json")).Result;
+			response.EnsureSuccessStatusCode ();
+			return JObject.Parse (response.Content.ReadAsStringAsync ().Result);
+		}
+
+		[Fact]
+		public void TheManagersAndValidatorsOfTheTwoPartsAreLoadedFromTheirPaths ()
+		{
+			Assert.Equal (new [] { typeof (BitcoinManager), typeof (CloudEPaymentManager), typeof (ExchangeRateManager), typeof (SelveTorManager) },
+				PresentationDomain.ePaymentsManagers.Select (m => m.GetType ()).OrderBy (t => t.Name));
+			Assert.Equal (new [] { typeof (BitcoinPaymentValidator), typeof (ExchangeRatePaymentValidator), typeof (PaymentValidator3), typeof (SelveTorPaymentValidator) },
+				PresentationDomain.PaymentValidators.Select (v => v.GetType ()).OrderBy (t => t.Name));
+		}
+
+		[Fact]
+		public async Task ASelveTorLinkIsPaidOnlyOnceTheMarketplaceConfirmsIt ()
+		{
+			new Currency { Name = "USD", ExchangeRate = 36.5 }.CommitChanges ();
+			SelveTorXmlConfig config = SelveTorXmlConfig.GetConfig ();
+			config.Enable = true;
+			config.BaseUrl = marketUrl;
+			config.ApiKey = "key-1";
+			config.Catalog = "cat-1";
+			config.CommitChanges ();
+			SelveTorManager manager = new SelveTorManager ();
+			Sale sale = NewSale ();
+
+			Assert.True (await manager.GeneratePaymentLink (new Dictionary<string, object> { { "sale", sale }, { "order", null } }));
+			string lot = sale.Details [0].Lot;
+			Assert.Equal (36, lot.Length);
+			Assert.Equal ("4", BusinessDomain.DeviceManager.QrUrlNote);
+			string order = BusinessDomain.DeviceManager.QrUrl.Split ('/').Last ();
+			Dictionary<string, object> verify = new Dictionary<string, object> { { "id", lot } };
+			Assert.False (await manager.VerifyPayment (verify));
+
+			Post ($"{marketUrl}/admin/external-orders/{order}/status", "{\"Status\":\"Confirmed\"}");
+			Assert.True (await manager.VerifyPayment (verify));
+		}
+
+		[Fact]
+		public async Task TheSyncFilesAnOnlineOrderOnceAndPushesItsStatusOnceAccepted ()
+		{
+			Location table = new Location { Code = "T9", Name = "Online orders" }.CommitChanges ();
+			SelveTorSyncConfig config = SelveTorSyncConfig.GetConfig ();
+			config.BaseUrl = marketUrl;
+			config.CommitChanges ();
+			SelveTorStore.SaveAll (new [] { new SelveTorStore { Name = "Ana's shop", User = "ana@shop.example", Password = "pw", LocationId = 1,
+				RestaurantMode = true, OrdersTableId = table.Id } });
+			new Item { Code = "P1", Name = "Pizza", PriceOut = 10 }.CommitChanges ();
+			JObject placed = Post ($"{marketUrl}/admin/catalogs/cat-1/orders",
+				"{\"Products\":[{\"ProductCode\":\"P1\",\"ProductName\":\"Pizza\",\"Quantity\":2,\"Price\":10}],\"TotalPrice\":20," +
+				"\"Payment\":\"Cash\",\"Customer\":{\"Name\":\"Luis\",\"DeliveryZoneId\":\"z-1\",\"DeliveryType\":\"Delivery\"}}");
+
+			SelveTorStoreResult first = (await SelveTorSync.SyncAllAsync (null)).Single ();
+			Assert.True (first.Ok, first.Error);
+			Assert.Equal ((1, 1, 1), (first.ItemsSent, first.StockSent, first.OrdersImported));
+			Assert.Equal (0, (await SelveTorSync.SyncAllAsync (null)).Single ().OrdersImported);
+
+			GuestRequestStore requests = new GuestRequestStore ();
+			GuestRequestRow request = requests.ForKind (GuestRequestKind.OnlineOrder, DateTime.MinValue).Single ();
+			OnlineOrderPayload payload = OnlineOrderPayload.FromJson (request.Payload);
+			Assert.Equal ((table.Id, "Luis", "Zona 1", 20.0), (request.LocationId, payload.Customer.Name, payload.Customer.Zone, payload.Total));
+
+			// The restaurant screen (018) takes it: the site hears Confirmed, then Processing.
+			Assert.True (requests.Handle (request.Id, GuestRequestState.Handled, 1, "", BusinessDomain.Now));
+			Assert.Equal (1, (await SelveTorSync.SyncAllAsync (null)).Single ().StatusesSent);
+			JObject catalog = JObject.Parse (await http.GetStringAsync ($"{marketUrl}/admin/catalogs/cat-1"));
+			Assert.Equal (new [] { "Confirmed", "Processing" }, catalog ["Orders"] [0] ["StatusHistory"].Select (s => (string) s));
+			Assert.Equal ((string) placed ["Id"], (string) catalog ["Orders"] [0] ["Id"]);
+		}
+
+		[Fact]
+		public async Task TheCloudGatewaysLinkIsRefusedByItsValidatorUntilPaid ()
+		{
+			CloudEPaymentManager cloud = PresentationDomain.ePaymentsManagers.OfType<CloudEPaymentManager> ().Single ();
+			long cash = PaymentType.GetAll ().First ().Id;
+			EditInSettingsDialog (cloud, "shop", "s3cret");
+			Sale sale = NewSale ();
+
+			Assert.True (await cloud.GeneratePaymentLink (new Dictionary<string, object> { { "sale", sale }, { "order", null } }));
+			string lot = sale.Details [0].Lot;
+			Assert.StartsWith ("EP-", lot);
+			Assert.StartsWith (gateway.Value, BusinessDomain.DeviceManager.QrUrl);
+
+			IPaymentValidator validator = PresentationDomain.PaymentValidators.OfType<PaymentValidator3> ().Single ();
+			PaymentWindow window = new PaymentWindow { Operation = sale };
+			BindList<Payment> payments = new BindList<Payment> { new Payment () };
+			bool? unpaid = null;
+			Window before = Gui.Get (() => DialogBase.TopWindow);
+			Gui.Start (() => unpaid = validator.Validate (window, payments, 0, 146, cash));
+			Gui.WaitFor (() => DialogBase.TopWindow != before);
+			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Ok));
+			Gui.WaitFor (() => unpaid != null);
+			Assert.False (unpaid);
+
+			Post ($"{gateway.Value}admin/payment-links/{lot}/paid", "{}");
+			Assert.True (Gui.Get (() => validator.Validate (window, payments, 0, 146, cash)));
+		}
+
+		/// <summary>Settings > e-payment's Edit: enabled, the client's id and secret, the first payment type; OK.</summary>
+		private static void EditInSettingsDialog (EPaymentManager manager, string clientId, string secret)
+		{
+			ResponseType? response = null;
+			Gui.Start (() => response = manager.ShowSettingsDialog ());
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
+			Window settings = Gui.Get (() => DialogBase.TopWindow);
+			T Find<T> (string name) where T : Widget => Gui.Descendants (DialogBase.TopWindow).OfType<T> ().First (w => w.Name == name);
+			Gui.Run (() => {
+				Find<CheckButton> ("chkEnable").Active = true;
+				Find<Entry> ("txtClientId").Text = clientId;
+				Find<Entry> ("txtClientSecret").Text = secret;
+			});
+			Gui.Start (() => Find<Button> ("btnPaymentTypeUsed").Click ());
+			Gui.WaitFor (() => DialogBase.TopWindow != settings);
+			Gui.Run (() => {
+				Find<TreeView> ("grid").Selection.SelectPath (new TreePath (new [] { 0 }));
+				((Dialog) DialogBase.TopWindow).Respond (ResponseType.Ok);
+			});
+			Gui.WaitFor (() => DialogBase.TopWindow == settings);
+			Gui.Run (() => Find<Button> ("btnOK").Click ());
+			Gui.WaitFor (() => response != null);
+			Assert.Equal (ResponseType.Ok, response);
+			manager.CommitChanges ();
+		}
+	}
+}
