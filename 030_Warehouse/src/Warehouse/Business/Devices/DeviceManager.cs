@@ -34,6 +34,11 @@ namespace Warehouse.Business.Devices
 				parameters [pair.Key] = numbers.Contains (pair.Key) && int.TryParse (pair.Value, out int number) ? number : pair.Value;
 			if (!parameters.ContainsKey (nameof (ConnectParameters.languageDpi)))
 				parameters [ConnectParameters.languageDpi] = Model;
+			// The STX printers read the line width under these names; the settings give it as TextCharsPerLine.
+			if (parameters.TryGetValue (ConnectParameters.TextCharsPerLine, out object width)) {
+				parameters [ConnectParameters.NonFiscalTextCharsPerLine] ??= width;
+				parameters [ConnectParameters.Printer_LineWidth] ??= width;
+			}
 			return parameters;
 		}
 	}
@@ -225,12 +230,13 @@ namespace Warehouse.Business.Devices
 			EnabledDevices<IKitchenPrinterController> (t => !typeof (ICashReceiptPrinterController).IsAssignableFrom (t)).ToList ();
 
 		/// <summary>
-		/// Prints the options' title and text on each printer set up for free text; for a customer receipt
-		/// of a sale, its lines and total, the total at <see cref="DeviceManagerBase.ExchangeRate"/> and the
-		/// payment link (<see cref="DeviceManagerBase.QrUrl"/>) with its note.
+		/// Prints a sale's receipt on the cash receipt printer, then the options' title and text on each printer set
+		/// up for free text; for a customer receipt of a sale, its lines and total, the total at
+		/// <see cref="DeviceManagerBase.ExchangeRate"/> and the payment link (<see cref="DeviceManagerBase.QrUrl"/>) with its note.
 		/// </summary>
 		public override void FinalizeOperation (FinalizeOperationOptions options)
 		{
+			PrintSaleReceipt (options);
 			if (options.Action.HasFlag (FinalizeAction.CreateCustomerOrder) && options.Sale != null)
 				options = new FinalizeOperationOptions { Title = options.CustomerOrderTitle ?? options.Title, Text = CustomerReceipt (options.Sale) };
 			if (string.IsNullOrEmpty (options.Text))
