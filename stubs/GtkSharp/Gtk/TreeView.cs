@@ -87,6 +87,13 @@ namespace Gtk {
 			return iter;
 		}
 
+		public void SetValue (TreeIter iter, int column, object value)
+		{
+			GLib.Value v = new GLib.Value (gtk_tree_model_get_column_type (Handle, column), value);
+			gtk_list_store_set_value (Handle, ref iter, column, ref v);
+			v.Unset ();
+		}
+
 		public object GetValue (TreeIter iter, int column)
 		{
 			gtk_tree_model_get_value (Handle, ref iter, column, out GLib.Value v);

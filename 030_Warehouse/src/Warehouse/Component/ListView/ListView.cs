@@ -283,6 +283,7 @@ namespace Warehouse.Component.ListView
 		private readonly TreeView view;
 		private readonly Box footer = new Box (Orientation.Horizontal, 12) { MarginStart = 4 };
 		private IListModel model;
+		private ListStore store;
 		private ColumnController columnController = new ColumnController ();
 		private List<int> shown = new List<int> ();
 		private bool showingSelection;
@@ -404,7 +405,7 @@ namespace Warehouse.Component.ListView
 			int columns = Math.Max (1, columnController.Count);
 			while (view.Columns > 0)
 				view.RemoveColumn (0);
-			ListStore store = new ListStore (Enumerable.Repeat (typeof (string), columns).ToArray ());
+			store = new ListStore (Enumerable.Repeat (typeof (string), columns).ToArray ());
 			for (int i = 0; i < columnController.Count; i++) {
 				CellRendererText cell = new CellRendererText ();
 				TreeViewColumn column = new TreeViewColumn { Title = columnController [i].Caption, Resizable = true, Expand = columnController [i].Width >= 0.2 };
@@ -425,6 +426,16 @@ namespace Warehouse.Component.ListView
 			}
 			view.Model = store;
 			RefreshFooter ();
+		}
+
+		/// <summary>Shows the values of the rows again (their owner changed them in place), keeping the selection, and redraws.</summary>
+		public new void QueueDraw ()
+		{
+			for (int i = 0; store != null && i < shown.Count; i++)
+				if (store.IterNthChild (out TreeIter iter, i))
+					for (int c = 0; c < columnController.Count; c++)
+						store.SetValue (iter, c, columnController [c].Cell.Format (ValueOf (shown [i], columnController [c].Cell.PropertyName)));
+			base.QueueDraw ();
 		}
 
 		private void RefreshFooter ()
