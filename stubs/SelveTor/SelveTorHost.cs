@@ -1,7 +1,7 @@
 // Stand-in for the SelveTor marketplace's HTTP API that 004_ValtaTroePayment calls. Payment links (header X-API-Key):
 // POST /api/catalog/{catalog}/external-orders makes an order awaiting payment with a short URL, GET .../{id} gives its
 // status. The sync (a user's Bearer token from POST api/public/auth/login): the catalogs search, a catalog's orders by
-// status and date, its municipalities, an order's status set by the store, the store's products and stock uploads,
+// status and date, its municipalities, the paid orders as operations since a time, an order's status set by the store, the store's products and stock uploads,
 // kept in memory. What a customer does: POST /admin/external-orders/{id}/status {"Status":"Confirmed"} (pays a link),
 // POST /admin/catalogs/{catalog}/orders (places an online order); GET /admin/catalogs/{catalog} shows the catalog.
 // JSON names as Newtonsoft writes them (PascalCase), read without regard to case. On 127.0.0.1 only.
@@ -123,6 +123,22 @@ public static class SelveTorHost
                 order["Status"] = status;
                 ((JsonArray)order["StatusHistory"]!).Add(status);
             }
+        });
+        // The paid orders placed since a time, as the operations a store that is not a restaurant's enters as sales.
+        app.MapGet("/api/public/operations", async context =>
+        {
+            if (Session(context) is not { } c) { context.Response.StatusCode = 401; return; }
+            DateTime from = DateTime.TryParse(context.Request.Query["from"], null, System.Globalization.DateTimeStyles.RoundtripKind, out var f) ? f.ToUniversalTime() : DateTime.MinValue;
+            var operations = new JsonArray();
+            lock (sync)
+                foreach (var o in c.Orders.Where(o => (string?)o["Status"] == "Confirmed" &&
+                    DateTime.Parse((string)o["CreatedAt"]!, null, System.Globalization.DateTimeStyles.RoundtripKind).ToUniversalTime() >= from))
+                    operations.Add(new JsonObject { ["OperationId"] = (string?)o["Id"], ["InvoiceNumber"] = (string?)o["OrderNumber"], ["Date"] = (string?)o["CreatedAt"],
+                        ["DateIssued"] = (string?)o["CreatedAt"], ["Note"] = (string?)o["Customer"]?["Note"], ["ObjectCode"] = "", ["OperType"] = 2,
+                        ["Items"] = new JsonArray((o["Products"] as JsonArray ?? new JsonArray()).Select(p => (JsonNode)new JsonObject {
+                            ["ItemCode"] = (string?)p!["ProductCode"], ["Qtty"] = (double?)p["Quantity"] ?? 0, ["Price"] = (double?)p["Price"] ?? 0 }).ToArray()),
+                        ["Payments"] = new JsonArray(new JsonObject { ["PaymentTypeName"] = (string?)o["Payment"], ["AmountTotal"] = (double?)o["TotalPrice"] ?? 0 }) });
+            await Answer(context, new JsonObject { ["SyncId"] = Guid.NewGuid().ToString("N"), ["Operations"] = operations });
         });
         app.MapPut("/api/public/items", async context =>
         {

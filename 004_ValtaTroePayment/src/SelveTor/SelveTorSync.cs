@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Warehouse.Business;
 using Warehouse.Business.Entities;
+using Warehouse.Business.Operations;
 using Warehouse.Data;
 
 namespace ValtaTro.ePayment.SelveTor
@@ -65,6 +66,8 @@ namespace ValtaTro.ePayment.SelveTor
                             await SendItemsAsync(http, store, result);
                         if (store.RestaurantMode)
                             await SelveTorOnlineOrders.SyncAsync(http, store, result);
+                        else if (all)
+                            await ImportOrdersAsync(http, store, result);
                         result.Ok = true;
                     }
                     catch (Exception e)
@@ -136,6 +139,49 @@ namespace ValtaTro.ePayment.SelveTor
             });
             await PutAsync(http, "api/public/availability", availability);
             result.StockSent = items.Count;
+        }
+
+        /// <summary>
+        /// A store that is not a restaurant's: the orders the site delivered since the last one here enter as sales
+        /// of the store's location, paid with its payment type; one already here (by its note) is skipped.
+        /// </summary>
+        private static async Task ImportOrdersAsync(HttpClient http, SelveTorStore store, SelveTorStoreResult result)
+        {
+            string from = Uri.EscapeDataString(AsUtc(store.LastDelivered == DateTime.MinValue ? DateTime.UtcNow.AddDays(-2) : store.LastDelivered).ToString("o"));
+            MarketOperationsResponse response = JsonConvert.DeserializeObject<MarketOperationsResponse>(await GetAsync(http, "api/public/operations?from=" + from),
+                new JsonSerializerSettings { DateTimeZoneHandling = DateTimeZoneHandling.Utc });
+            foreach (MarketOperation operation in response?.Operations ?? new List<MarketOperation>())
+            {
+                string note = "SelveTor #" + operation.OperationId;
+                if (BusinessDomain.DataAccessProvider.ExecuteScalar<long>("SELECT COUNT(*) FROM operations WHERE OperType = @type AND Note = @note",
+                    new DbParam("type", (int)OperationType.Sale), new DbParam("note", note)) > 0)
+                {
+                    result.OrdersSkipped++;
+                    continue;
+                }
+                Sale sale = new Sale { LocationId = Location.Cache.GetByCode(operation.ObjectCode ?? "")?.Id ?? store.LocationId, PartnerId = 1, Note = note };
+                foreach (MarketOperationItem line in operation.Items)
+                {
+                    Item item = Item.Cache.GetByCode(line.ItemCode);
+                    if (item == null)
+                    {
+                        result.Warnings.Add(string.Format(Translator.GetString("Order {0}: there is no product with the code {1}."), operation.InvoiceNumber, line.ItemCode));
+                        continue;
+                    }
+                    SaleDetail detail = new SaleDetail();
+                    detail.SetItem(item);
+                    detail.Quantity = line.Qtty;
+                    detail.PriceOut = line.Price;
+                    sale.Details.Add(detail);
+                }
+                if (sale.Details.Count == 0)
+                    continue;
+                sale.Commit();
+                sale.Payments.Add(new Payment { TypeId = store.PaymentTypeId, Quantity = sale.Total });
+                sale.CommitPayments();
+                result.OrdersImported++;
+                SelveTorStore.SaveLastDelivered(store.Name, operation.DateIssued);
+            }
         }
 
         public static async Task<string> GetAsync(HttpClient http, string path)
