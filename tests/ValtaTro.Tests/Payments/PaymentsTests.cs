@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using App.PaymentGateway;
+using DeviceEmulator;
 using Gtk;
 using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json.Linq;
@@ -14,6 +16,7 @@ using ValtaTro.ePayment.ExchangeRate;
 using ValtaTro.ePayment.SelveTor;
 using ValtaTro.Tests.Presentation;
 using Warehouse.Business;
+using Warehouse.Business.Devices;
 using Warehouse.Business.Entities;
 using Warehouse.Business.Operations;
 using Warehouse.Business.Restaurant.Guest;
@@ -93,28 +96,32 @@ namespace ValtaTro.Tests.Payments
 		}
 
 		[Fact]
-		public async Task ASelveTorLinkIsPaidOnlyOnceTheMarketplaceConfirmsIt ()
+		public void ASelveTorPaymentPrintsItsLinkAndPassesOnceTheMarketplaceConfirmsIt ()
 		{
 			new Currency { Name = "USD", ExchangeRate = 36.5 }.CommitChanges ();
-			SelveTorXmlConfig config = SelveTorXmlConfig.GetConfig ();
-			config.Enable = true;
-			config.BaseUrl = marketUrl;
-			config.ApiKey = "key-1";
-			config.Catalog = "cat-1";
-			config.CommitChanges ();
-			SelveTorManager manager = new SelveTorManager ();
+			using DeviceEmulatorHost printer = new DeviceEmulatorHost (EmulatorMode.Raw, 0);
+			printer.Start ();
+			DeviceManager devices = (DeviceManager) BusinessDomain.DeviceManager;
+			devices.Devices.Add (new DeviceSettings { Name = "Receipts", Driver = "DeviceDrivers.EthernetDriver, 022_DeviceDrivers",
+				Parameters = { ["NetworkAddress"] = "127.0.0.1", ["NetworkPort"] = printer.Port.ToString () } });
+			devices.SaveDevices ();
+			SelveTorManager manager = PresentationDomain.ePaymentsManagers.OfType<SelveTorManager> ().Single ();
+			EditInSettingsDialog (manager, 2, ("txtUrl", marketUrl), ("txtApiKey", "key-1"), ("txtCatalog", "cat-1"));
 			Sale sale = NewSale ();
 
-			Assert.True (await manager.GeneratePaymentLink (new Dictionary<string, object> { { "sale", sale }, { "order", null } }));
-			string lot = sale.Details [0].Lot;
-			Assert.Equal (36, lot.Length);
-			Assert.Equal ("4", BusinessDomain.DeviceManager.QrUrlNote);
-			string order = BusinessDomain.DeviceManager.QrUrl.Split ('/').Last ();
-			Dictionary<string, object> verify = new Dictionary<string, object> { { "id", lot } };
-			Assert.False (await manager.VerifyPayment (verify));
+			IPaymentValidator validator = PresentationDomain.PaymentValidators.OfType<SelveTorPaymentValidator> ().Single ();
+			bool? paid = null;
+			Gui.Start (() => paid = validator.Validate (new PaymentWindow { Operation = sale }, new BindList<Payment> { new Payment () }, 0, 146,
+				PaymentType.GetAll () [2].Id));
+			string receipt () => Encoding.UTF8.GetString (printer.Received);
+			Assert.True (SpinWait.SpinUntil (() => receipt ().Contains ("/o/"), 10000));
+			Assert.Contains ("CUSTOMER RECEIPT\nPizza\n2 x 73.00 = 146.00\nTotal: 146.00\n4\n" + marketUrl + "/o/", receipt ());
+			Assert.Null (paid);
 
-			Post ($"{marketUrl}/admin/external-orders/{order}/status", "{\"Status\":\"Confirmed\"}");
-			Assert.True (await manager.VerifyPayment (verify));
+			Post ($"{marketUrl}/admin/external-orders/{receipt ().Trim ().Split ('/').Last ()}/status", "{\"Status\":\"Confirmed\"}");
+			Gui.WaitFor (() => paid != null);
+			Assert.True (paid);
+			Assert.Equal (36, sale.Details [0].Lot.Length);
 		}
 
 		[Fact]
@@ -172,7 +179,7 @@ namespace ValtaTro.Tests.Payments
 		{
 			CloudEPaymentManager cloud = PresentationDomain.ePaymentsManagers.OfType<CloudEPaymentManager> ().Single ();
 			long cash = PaymentType.GetAll ().First ().Id;
-			EditInSettingsDialog (cloud, "shop", "s3cret");
+			EditInSettingsDialog (cloud, 0, ("txtClientId", "shop"), ("txtClientSecret", "s3cret"));
 			Sale sale = NewSale ();
 
 			Assert.True (await cloud.GeneratePaymentLink (new Dictionary<string, object> { { "sale", sale }, { "order", null } }));
@@ -195,8 +202,8 @@ namespace ValtaTro.Tests.Payments
 			Assert.True (Gui.Get (() => validator.Validate (window, payments, 0, 146, cash)));
 		}
 
-		/// <summary>Settings > e-payment's Edit: enabled, the client's id and secret, the first payment type; OK.</summary>
-		private static void EditInSettingsDialog (EPaymentManager manager, string clientId, string secret)
+		/// <summary>Settings > ePayments' Edit of the manager: enabled, the texts typed, the payment type of the row; OK.</summary>
+		private static void EditInSettingsDialog (EPaymentManager manager, int paymentTypeRow, params (string entry, string text) [] texts)
 		{
 			ResponseType? response = null;
 			Gui.Start (() => response = manager.ShowSettingsDialog ());
@@ -205,13 +212,13 @@ namespace ValtaTro.Tests.Payments
 			T Find<T> (string name) where T : Widget => Gui.Descendants (DialogBase.TopWindow).OfType<T> ().First (w => w.Name == name);
 			Gui.Run (() => {
 				Find<CheckButton> ("chkEnable").Active = true;
-				Find<Entry> ("txtClientId").Text = clientId;
-				Find<Entry> ("txtClientSecret").Text = secret;
+				foreach ((string entry, string text) in texts)
+					Find<Entry> (entry).Text = text;
 			});
 			Gui.Start (() => Find<Button> ("btnPaymentTypeUsed").Click ());
 			Gui.WaitFor (() => DialogBase.TopWindow != settings);
 			Gui.Run (() => {
-				Find<TreeView> ("grid").Selection.SelectPath (new TreePath (new [] { 0 }));
+				Find<TreeView> ("grid").Selection.SelectPath (new TreePath (new [] { paymentTypeRow }));
 				((Dialog) DialogBase.TopWindow).Respond (ResponseType.Ok);
 			});
 			Gui.WaitFor (() => DialogBase.TopWindow == settings);
