@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Gtk;
 using ValtaTro.Addins;
@@ -28,7 +29,8 @@ namespace Warehouse.Presentation.Dialogs
 		{
 			dlgSettings = new Dialog { Title = Translator.GetString ("Settings"), DefaultWidth = 720, DefaultHeight = 520 };
 			nbkPages = new Notebook { Vexpand = true, MarginTop = 6, MarginStart = 6, MarginEnd = 6 };
-			pages = AddinManager.GetExtensionObjects<SettingsPage> (PagesPath).OrderBy (p => p.Priority).ToArray ();
+			// Pages of their own: the dialog's end destroys the pages it showed.
+			pages = AddinManager.GetExtensionNodes (PagesPath).OfType<TypeExtensionNode> ().Select (NewPage).Where (p => p != null).OrderBy (p => p.Priority).ToArray ();
 			foreach (SettingsPage page in pages) {
 				page.LoadSettings ();
 				page.Show ();
@@ -46,6 +48,17 @@ namespace Warehouse.Presentation.Dialogs
 			dlgSettings.ContentArea.Append (nbkPages);
 			dlgSettings.ContentArea.Append (buttons);
 			base.InitializeForm ();
+		}
+
+		private static SettingsPage NewPage (TypeExtensionNode node)
+		{
+			try {
+				return node.CreateInstance () as SettingsPage;
+			} catch (Exception ex) {
+				// A page that fails to start leaves the others working.
+				ErrorHandling.LogException (ex);
+				return null;
+			}
 		}
 
 		private void Save ()
