@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using Gtk;
 using Localization;
 using Warehouse.Business;
+using Warehouse.Business.Devices;
 using Warehouse.Business.Entities;
 using Warehouse.Business.Labels;
 using Warehouse.Business.Operations;
@@ -21,7 +22,7 @@ namespace LabelPrinting
 	/// <summary>
 	/// Canvas-based editor for a <see cref="LabelTemplate"/>.
 	/// </summary>
-	public class LabelDesignerPage : WbpBase
+	public partial class LabelDesignerPage : WbpBase
 	{
 		/// <summary>
 		/// These view settings are static, so they are shared by every designer page and carry over
@@ -123,6 +124,8 @@ namespace LabelPrinting
 			// ShowAll above makes every child visible, including the classic toolbar, so its
 			// visibility is applied again afterwards.
 			classicTools.Visible = BusinessDomain.AppConfiguration.UseClassicMenu;
+			// So are the filter panel's boxes for its source (nothing picked yet).
+			filterPanel.SetPickedItems(null);
 
 			BusinessDomain.AppConfiguration.PropertyChanged += onAppConfigurationChanged;
 			canvas.SelectionChanged += onSelectionChanged;

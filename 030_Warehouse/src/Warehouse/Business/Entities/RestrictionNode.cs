@@ -12,6 +12,7 @@ namespace Warehouse.Business.Entities
 		Enabled = Allowed,
 		Allow = Allowed,
 		UnRestricted = Allowed,
+		Unrestricted = Allowed,
 		Restricted,
 		UserLevelRestricted = Restricted
 	}
