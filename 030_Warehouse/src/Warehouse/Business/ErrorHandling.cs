@@ -10,6 +10,8 @@ namespace Warehouse.Business
 		Information,
 		Warning,
 		Minor = Warning,
+		/// <summary>A note to the user about what they are doing.</summary>
+		InUserWorking = Warning,
 		Medium,
 		Error,
 		High,

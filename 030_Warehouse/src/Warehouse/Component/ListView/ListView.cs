@@ -81,6 +81,16 @@ namespace Warehouse.Component.ListView
 		}
 	}
 
+	/// <summary>A cell of text, which the list shows and does not edit.</summary>
+	public class CellText : Cell
+	{
+		public CellText (string propertyName) : base (propertyName)
+		{
+		}
+
+		public bool IsEditable { get; set; }
+	}
+
 	public class CellTextDate : Cell
 	{
 		public CellTextDate (string propertyName) : base (propertyName)
@@ -126,6 +136,10 @@ namespace Warehouse.Component.ListView
 		private string footerText = string.Empty;
 
 		public Column (string caption, string propertyName, double width, string name) : this (caption, new Cell (propertyName), width, name)
+		{
+		}
+
+		public Column (string caption, Cell cell, double width) : this (caption, cell, width, cell.PropertyName)
 		{
 		}
 
@@ -222,6 +236,13 @@ namespace Warehouse.Component.ListView
 
 		public int this [int index] => rows [index];
 
+		/// <summary>The list's <see cref="ListView.SelectionChanged"/>.</summary>
+		public event EventHandler Changed
+		{
+			add => owner.SelectionChanged += value;
+			remove => owner.SelectionChanged -= value;
+		}
+
 		public void Clear ()
 		{
 			rows.Clear ();
@@ -262,6 +283,7 @@ namespace Warehouse.Component.ListView
 		private readonly TreeView view;
 		private readonly Box footer = new Box (Orientation.Horizontal, 12) { MarginStart = 4 };
 		private IListModel model;
+		private ListStore store;
 		private ColumnController columnController = new ColumnController ();
 		private List<int> shown = new List<int> ();
 		private bool showingSelection;
@@ -299,6 +321,9 @@ namespace Warehouse.Component.ListView
 		}
 
 		public bool CellsFucusable { get; set; }
+
+		/// <summary>The focus moves between cells only when the code moves it.</summary>
+		public bool ManualFucusChange { get; set; }
 
 		public bool RulesHint { get; set; }
 
@@ -380,7 +405,7 @@ namespace Warehouse.Component.ListView
 			int columns = Math.Max (1, columnController.Count);
 			while (view.Columns > 0)
 				view.RemoveColumn (0);
-			ListStore store = new ListStore (Enumerable.Repeat (typeof (string), columns).ToArray ());
+			store = new ListStore (Enumerable.Repeat (typeof (string), columns).ToArray ());
 			for (int i = 0; i < columnController.Count; i++) {
 				CellRendererText cell = new CellRendererText ();
 				TreeViewColumn column = new TreeViewColumn { Title = columnController [i].Caption, Resizable = true, Expand = columnController [i].Width >= 0.2 };
@@ -401,6 +426,16 @@ namespace Warehouse.Component.ListView
 			}
 			view.Model = store;
 			RefreshFooter ();
+		}
+
+		/// <summary>Shows the values of the rows again (their owner changed them in place), keeping the selection, and redraws.</summary>
+		public new void QueueDraw ()
+		{
+			for (int i = 0; store != null && i < shown.Count; i++)
+				if (store.IterNthChild (out TreeIter iter, i))
+					for (int c = 0; c < columnController.Count; c++)
+						store.SetValue (iter, c, columnController [c].Cell.Format (ValueOf (shown [i], columnController [c].Cell.PropertyName)));
+			base.QueueDraw ();
 		}
 
 		private void RefreshFooter ()
