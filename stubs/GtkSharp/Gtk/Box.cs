@@ -172,5 +172,13 @@ namespace Gtk {
 		{
 			box.PackStart (child, expand, fill, padding);
 		}
+
+		/// <summary>
+		/// GTK 3's pack_end on a GTK 4 box, as Box.PackEnd.
+		/// </summary>
+		public static void PackEndClassic (this Box box, Widget child, bool expand, bool fill, uint padding)
+		{
+			box.PackEnd (child, expand, fill, padding);
+		}
 	}
 }

@@ -35,6 +35,14 @@ namespace Gtk {
 			gtk_combo_box_text_append_text (Handle, text);
 		}
 
+		/// <summary>
+		/// Puts text in the list at position (-1 or past the end: last).
+		/// </summary>
+		public void InsertText (int position, string text)
+		{
+			gtk_combo_box_text_insert_text (Handle, position, text);
+		}
+
 		public void RemoveAll ()
 		{
 			gtk_combo_box_text_remove_all (Handle);
@@ -68,6 +76,7 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_text_get_type ();
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_text_new ();
 		[DllImport (Libs.Gtk)] static extern void gtk_combo_box_text_append (IntPtr combo_box, [MarshalAs (UnmanagedType.LPUTF8Str)] string id, [MarshalAs (UnmanagedType.LPUTF8Str)] string text);
+		[DllImport (Libs.Gtk)] static extern void gtk_combo_box_text_insert_text (IntPtr combo_box, int position, [MarshalAs (UnmanagedType.LPUTF8Str)] string text);
 		[DllImport (Libs.Gtk)] static extern void gtk_combo_box_text_append_text (IntPtr combo_box, [MarshalAs (UnmanagedType.LPUTF8Str)] string text);
 		[DllImport (Libs.Gtk)] static extern void gtk_combo_box_text_remove_all (IntPtr combo_box);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_text_get_active_text (IntPtr combo_box);

@@ -15,7 +15,16 @@ namespace Warehouse.Component
 			Normal,
 			M,
 			L,
-			XM
+			XM,
+			// The names the touch pages use: the Pango size words, Medium and Large the two above
+			Tiny,
+			VerySmall,
+			Smaller,
+			Small,
+			Medium = M,
+			Large = L,
+			Big = XM,
+			Huge = Small + 1
 		}
 
 		public string Text { get; set; }
@@ -27,6 +36,15 @@ namespace Warehouse.Component
 		/// <summary>The foreground; null keeps the widget's colour.</summary>
 		public Cairo.Color? Color { get; set; }
 
+		public bool Italic { get; set; }
+
+		public bool Underline { get; set; }
+
+		public bool Strikethrough { get; set; }
+
+		/// <summary>The foreground as a colour word or #RRGGBB; set, it wins over <see cref="Color"/>.</summary>
+		public string ColorText { get; set; }
+
 		public override string ToString ()
 		{
 			StringBuilder markup = new StringBuilder ("<span");
@@ -34,7 +52,15 @@ namespace Warehouse.Component
 				markup.Append (" weight=\"bold\"");
 			if (Size != TextSize.Normal)
 				markup.Append (" size=\"").Append (SizeName (Size)).Append ('"');
-			if (Color is Cairo.Color c)
+			if (Italic)
+				markup.Append (" style=\"italic\"");
+			if (Underline)
+				markup.Append (" underline=\"single\"");
+			if (Strikethrough)
+				markup.Append (" strikethrough=\"true\"");
+			if (!string.IsNullOrEmpty (ColorText))
+				markup.Append (" foreground=\"").Append (GLib.Markup.EscapeText (ColorText)).Append ('"');
+			else if (Color is Cairo.Color c)
 				markup.Append (" foreground=\"#").Append (Channel (c.R)).Append (Channel (c.G)).Append (Channel (c.B)).Append ('"');
 			return markup.Append ('>').Append (GLib.Markup.EscapeText (Text ?? string.Empty)).Append ("</span>").ToString ();
 		}
@@ -51,6 +77,16 @@ namespace Warehouse.Component
 				return "medium";
 			case TextSize.L:
 				return "large";
+			case TextSize.Tiny:
+				return "xx-small";
+			case TextSize.VerySmall:
+				return "x-small";
+			case TextSize.Smaller:
+				return "smaller";
+			case TextSize.Small:
+				return "small";
+			case TextSize.Huge:
+				return "xx-large";
 			default:
 				return "x-large";
 			}

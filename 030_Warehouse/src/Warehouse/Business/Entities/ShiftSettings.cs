@@ -10,15 +10,15 @@ namespace Warehouse.Business.Entities
 		public bool EnablePaymentTypeToCashbook { get; set; }
 	}
 
-	/// <summary>The shift settings profile in use.</summary>
-	public static class ShiftSettingsGlobalDB
+	/// <summary>The shift settings profile in use (the front office reads its tips and cash-book members too).</summary>
+	public partial class ShiftSettingsGlobalDB : ShiftSettings
 	{
-		private static ShiftSettings current;
+		private static ShiftSettingsGlobalDB current;
 
 		/// <summary>The profile in use; a new default one until one is set.</summary>
-		public static ShiftSettings CurrentProfile (bool reload)
+		public static ShiftSettingsGlobalDB CurrentProfile (bool reload)
 		{
-			return current ??= new ShiftSettings ();
+			return current ??= new ShiftSettingsGlobalDB ();
 		}
 	}
 

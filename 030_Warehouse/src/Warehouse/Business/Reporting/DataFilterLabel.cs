@@ -6,6 +6,17 @@ namespace Warehouse.Business.Reporting
 	public enum DataFilterLabel
 	{
 		Date,
-		Type
+		Type,
+		// the receipt reports' captions
+		CashierOperatorName,
+		DateByArrivalDate,
+		DocumentDate,
+		FormBetweenUntilDates,
+		FormBetweenUntilSelectedUserShifts,
+		OperatorNameUsedForPrint,
+		Period,
+		ShiftCloseDate,
+		ShiftUserName,
+		UsersByOpenedByUserId
 	}
 }

@@ -203,3 +203,11 @@ CREATE TABLE cashbooktypes (
   ID INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT NOT NULL, BaseType INTEGER NOT NULL DEFAULT 0, Deleted INTEGER NOT NULL DEFAULT 0);
 -- The last document numbers (with their prefix) the documents of each numbered type reached; the stock close writes them.
 CREATE TABLE counters (ID INTEGER PRIMARY KEY AUTOINCREMENT, LastAcct TEXT NOT NULL DEFAULT '');
+-- A work shift's sales location, state, counts at opening and close, withdrawal and the count per currency (JSON).
+ALTER TABLE shift ADD COLUMN DiscountObjectID INTEGER NOT NULL DEFAULT 0;
+ALTER TABLE shift ADD COLUMN Status INTEGER NOT NULL DEFAULT 0;
+ALTER TABLE shift ADD COLUMN TotalOpen REAL NOT NULL DEFAULT 0;
+ALTER TABLE shift ADD COLUMN TotalFinal REAL NOT NULL DEFAULT 0;
+ALTER TABLE shift ADD COLUMN TotalWithdrawal REAL NOT NULL DEFAULT 0;
+ALTER TABLE shift ADD COLUMN DiffClose REAL NOT NULL DEFAULT 0;
+ALTER TABLE shift ADD COLUMN Details TEXT NOT NULL DEFAULT '';

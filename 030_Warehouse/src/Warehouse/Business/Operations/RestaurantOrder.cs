@@ -1,0 +1,42 @@
+using System;
+using System.Linq;
+using Warehouse.Data.Model;
+
+namespace Warehouse.Business.Operations
+{
+	/// <summary>A line of a restaurant order.</summary>
+	public class RestaurantOrderDetail : SaleDetail
+	{
+	}
+
+	/// <summary>An order taken at a table (a sales order) until it is paid as a sale.</summary>
+	public class RestaurantOrder : Operation<RestaurantOrderDetail>
+	{
+		public RestaurantOrder ()
+		{
+			operationType = Data.OperationType.SalesOrder;
+		}
+
+		/// <summary>The orders in the date range, of the user, location and partner given (null: any).</summary>
+		public static LazyListModel<RestaurantOrder> Get (DateTime? from, DateTime? to, long? userId, long? locationId, long? partnerId)
+		{
+			return new LazyListModel<RestaurantOrder> (() => BusinessDomain.DataAccessProvider.GetAllOperations<RestaurantOrder> (null)
+				.Where (o => (from == null || o.Date >= from) && (to == null || o.Date <= to) &&
+					(userId == null || o.UserId == userId) && (locationId == null || o.LocationId == locationId) &&
+					(partnerId == null || o.PartnerId == partnerId))
+				.ToList ());
+		}
+	}
+
+	/// <summary>The price rules of one kind of document, read once and kept until invalidated.</summary>
+	public class PriceRulesManager<TOperation, TDetail> where TOperation : Operation<TDetail> where TDetail : OperationDetail
+	{
+		/// <summary>Raised when the kept rules are dropped, so the next use reads them again.</summary>
+		public event EventHandler Invalidated;
+
+		public void Invalidate ()
+		{
+			Invalidated?.Invoke (this, EventArgs.Empty);
+		}
+	}
+}
