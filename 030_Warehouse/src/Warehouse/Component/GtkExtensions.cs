@@ -17,5 +17,37 @@ namespace Warehouse.Component
 			foreach (string value in values)
 				combo.AppendText (value);
 		}
+
+		/// <summary>Shows the image in the button, before its label (the name is the image's, unused here).</summary>
+		public static void SetChildImage (Widget button, Image image, string name)
+		{
+			((Button) button).SetChildImage (image);
+		}
+
+		public static void SetChildLabelText (Widget button, string text, bool markup, float xalign)
+		{
+			((Button) button).SetChildLabelText (text);
+		}
+	}
+
+	/// <summary>The keys of the program's shortcuts.</summary>
+	public static class KeyShortcuts
+	{
+		/// <summary>Opens the help of the window.</summary>
+		public static readonly Gdk.Key HelpKey = Gdk.Key.F1;
+
+		/// <summary>Opens the chooser of the field.</summary>
+		public static readonly Gdk.Key ChooseKey = Gdk.Key.F2;
+
+		public static bool Equal (Gdk.EventKey key, Gdk.Key shortcut)
+		{
+			return key.Key == shortcut;
+		}
+	}
+
+	/// <summary>The colours the lists highlight rows with.</summary>
+	public static class Colors
+	{
+		public static readonly Cairo.Color Red = new Cairo.Color (0.8, 0, 0);
 	}
 }

@@ -19,10 +19,6 @@ namespace Warehouse.Business.Entities
 
 		/// <summary>The cash-book location of each payment type, by its id.</summary>
 		public Dictionary<long, long> PaymentsTypeCashBookEntity { get; } = new Dictionary<long, long> ();
-
-		public long TransferCBTypeIn { get; set; }
-
-		public long TransferCBTypeOut { get; set; }
 	}
 
 	/// <summary>The shift settings of this workstation: whether shifts are kept, in which cash book, and what they print.</summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Warehouse.Data;
+using Warehouse.Business.Entities;
 using Warehouse.Data.Model;
 
 namespace Warehouse.Business.Entities
@@ -43,12 +44,15 @@ namespace Warehouse.Business.Entities
 		[DbColumn ("SubType")]
 		public long SubType { get; set; }
 	}
+}
 
+namespace Warehouse.Business
+{
 	/// <summary>
 	/// A cashier's work shift at a cash-book location: opened with a count, closed with a count per
 	/// currency (kept as JSON in <see cref="Details"/>) and the cash withdrawn.
 	/// </summary>
-	public class Shift
+	public partial class Shift
 	{
 		/// <summary>The open shift the sales pages work in; null and 0 while none is open.</summary>
 		public static Shift CURRENT_SHIFT;
