@@ -23,7 +23,7 @@ namespace Gtk {
 		/// Expand makes it take the spare room, Fill (without Expand) its cell's width; padding becomes margins.
 		/// </summary>
 		public static void AttachLegacy (this Grid grid, Widget child, int left, int right, int top, int bottom,
-			AttachOptions xoptions, AttachOptions yoptions, int xpadding, int ypadding)
+			AttachOptions xoptions, AttachOptions yoptions, int xpadding = 0, int ypadding = 0)
 		{
 			child.Hexpand = (xoptions & AttachOptions.Expand) != 0;
 			child.Vexpand = (yoptions & AttachOptions.Expand) != 0;

@@ -6,7 +6,7 @@ using Warehouse.AxisWidgets;
 using Warehouse.Business;
 using Warehouse.Business.Entities;
 using Warehouse.Component;
-using Warehouse.Component.PangoStyle;
+using static Warehouse.Component.PangoStyle;
 
 
 namespace App.ItemImages

@@ -14,6 +14,9 @@ namespace Warehouse.Presentation
 		/// <summary>Which parts of the main window show while this page is current; null for all.</summary>
 		public virtual ViewProfile ViewProfile => null;
 
+		/// <summary>Whether the page is made for touch screens (big buttons, no menus of its own).</summary>
+		public virtual bool UsesTouchStyle => false;
+
 		/// <summary>Keys pressed in the main window while this page is current.</summary>
 		public event Gtk.KeyPressEventHandler OuterKeyPressed;
 

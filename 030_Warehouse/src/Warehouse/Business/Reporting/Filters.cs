@@ -99,7 +99,9 @@ namespace Warehouse.Business.Reporting
 		{
 			Today,
 			ThisMonth,
-			ThisYear
+			ThisYear,
+			ThisWeek,
+			YesterdayAndToday
 		}
 
 		public FilterDateRange (bool initialCheck, bool prependSeparator, DataFilterLabel label, params DbField [] fields)
@@ -110,6 +112,11 @@ namespace Warehouse.Business.Reporting
 		public void SetDateRange (DateRanges range)
 		{
 			DateTime today = BusinessDomain.Now.Date;
+			if (range == DateRanges.ThisWeek || range == DateRanges.YesterdayAndToday) {
+				DateTime first = range == DateRanges.ThisWeek ? today.AddDays (-(((int) today.DayOfWeek + 6) % 7)) : today.AddDays (-1);
+				SetRange (first, (range == DateRanges.ThisWeek ? first.AddDays (7) : today.AddDays (1)).AddSeconds (-1));
+				return;
+			}
 			DateTime from = range == DateRanges.Today ? today
 				: range == DateRanges.ThisMonth ? new DateTime (today.Year, today.Month, 1) : new DateTime (today.Year, 1, 1);
 			DateTime to = range == DateRanges.Today ? today

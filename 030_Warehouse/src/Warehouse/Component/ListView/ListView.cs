@@ -125,11 +125,11 @@ namespace Warehouse.Component.ListView
 	{
 		private string footerText = string.Empty;
 
-		public Column (string caption, string propertyName, double width, string name) : this (caption, new Cell (propertyName), width, name)
+		public Column (string caption, string propertyName, double width, string name = null) : this (caption, new Cell (propertyName), width, name)
 		{
 		}
 
-		public Column (string caption, Cell cell, double width, string name)
+		public Column (string caption, Cell cell, double width, string name = null)
 		{
 			Caption = caption;
 			Cell = cell;
@@ -257,7 +257,7 @@ namespace Warehouse.Component.ListView
 	/// the value of its row's property, with a footer line under the columns and a text filter
 	/// (<see cref="AutoFilterValue"/>) on the model's filter properties.
 	/// </summary>
-	public class ListView : Box
+	public partial class ListView : Box
 	{
 		private readonly TreeView view;
 		private readonly Box footer = new Box (Orientation.Horizontal, 12) { MarginStart = 4 };
@@ -372,6 +372,9 @@ namespace Warehouse.Component.ListView
 		private object ValueOf (int row, string property)
 		{
 			object item = model [row];
+			// A cell of no property shows the row itself (as its cell formats it).
+			if (property == null)
+				return item;
 			return item?.GetType ().GetProperty (property)?.GetValue (item);
 		}
 

@@ -55,13 +55,12 @@ namespace Warehouse.Presentation.Dialogs
 	{
 		private static readonly PropertyInfo idProperty = typeof (T).GetProperty ("Id");
 		private readonly List<(string caption, Func<T, string> text)> columns = new List<(string, Func<T, string>)> ();
-		private List<T> shown = new List<T> ();
 
 		protected Dialog dlgChooseEdit;
 		protected Grid tblFilter;
 		protected Entry txtFilter;
-		protected TreeView grid;
-		protected ListStore store;
+		/// <summary>The list: in the columns <see cref="AddColumn"/> gave, or in those a dialog gives it (its ColumnController).</summary>
+		protected Warehouse.Component.ListView.ListView grid;
 		protected Box hboButtons;
 		protected Box hboExtraButtons;
 		protected Button btnNew;
@@ -69,7 +68,10 @@ namespace Warehouse.Presentation.Dialogs
 		protected Button btnDelete;
 		protected Button btnOK;
 		protected Button btnCancel;
-		protected List<T> entities = new List<T> ();
+		protected EntityList<T> entities = new List<T> ();
+		/// <summary>The panel beside the list the Groups toggle shows (the details of the selected row).</summary>
+		protected Box algGridGroups;
+		protected ToggleButton btnGroups;
 		/// <summary>The id of the row selected when the list is filled.</summary>
 		protected long? selectedId;
 		protected bool pickMode;
@@ -78,8 +80,14 @@ namespace Warehouse.Presentation.Dialogs
 		public override Dialog DialogControl => dlgChooseEdit;
 
 		/// <summary>The selected entities, in the list's order.</summary>
-		public T [] SelectedItems => grid.Selection.GetSelectedRows ()
-			.Select (path => path.Indices [0]).Where (i => i < shown.Count).Select (i => shown [i]).ToArray ();
+		public T [] SelectedItems => grid.Model == null ? new T [0]
+			: grid.Selection.Where (i => i < grid.Model.Count).Select (i => grid.Model [i] as T).Where (e => e != null).ToArray ();
+
+		/// <summary>The texts naming the selected entities; null when the list has none to give.</summary>
+		public virtual string [] SelectedEntitiesText => SelectedItems.Select (GetName).ToArray ();
+
+		/// <summary>The list is in columns of the dialog's own (set on the grid), filled by the dialog or when it runs.</summary>
+		private bool OwnColumns => columns.Count == 0;
 
 		public event ResponseHandler Response
 		{
@@ -103,6 +111,8 @@ namespace Warehouse.Presentation.Dialogs
 
 		public new DialogResponse Run ()
 		{
+			if (OwnColumns && grid.Model == null)
+				ReinitializeGrid ();
 			return new DialogResponse (base.Run ());
 		}
 
@@ -137,38 +147,42 @@ namespace Warehouse.Presentation.Dialogs
 			tblFilter.Attach (txtFilter, 1, 0, 1, 1);
 			vbox.Append (tblFilter);
 
+			grid = new Warehouse.Component.ListView.ListView { Name = "grid", AllowMultipleSelect = true, Vexpand = true };
 			InitializeGrid ();
-			store = new ListStore (columns.Select (c => typeof (string)).ToArray ());
-			grid = new TreeView (store) { Name = "grid", HeadersVisible = true };
-			for (int i = 0; i < columns.Count; i++) {
-				CellRendererText cell = new CellRendererText ();
-				TreeViewColumn column = new TreeViewColumn { Title = columns [i].caption, Resizable = true, Expand = i == 1 };
-				column.PackStart (cell, true);
-				column.AddAttribute (cell, "text", i);
-				grid.AppendColumn (column);
+			if (!OwnColumns) {
+				Warehouse.Component.ListView.ColumnController controller = new Warehouse.Component.ListView.ColumnController ();
+				for (int i = 0; i < columns.Count; i++)
+					controller.Add (new Warehouse.Component.ListView.Column (columns [i].caption, new Warehouse.Component.ListView.CellFunc<T> (columns [i].text), i == 1 ? 1 : 0.1));
+				grid.ColumnController = controller;
 			}
-			grid.Selection.Mode = SelectionMode.Multiple;
-			grid.Selection.Changed += (o, e) => btnEdit.Sensitive = btnDelete.Sensitive = grid.Selection.GetSelectedRows ().Length > 0;
+			grid.SelectionChanged += (o, e) => btnEdit.Sensitive = btnDelete.Sensitive = grid.Selection.Count > 0;
 			grid.RowActivated += (o, e) => {
 				if (pickMode)
 					dlgChooseEdit.Respond (ResponseType.Ok);
 				else
 					btnEdit_Clicked (o, e);
 			};
-			vbox.Append (new ScrolledWindow { Child = grid, Vexpand = true, Hexpand = true, HscrollbarPolicy = PolicyType.Automatic });
+			Box hboGrid = new Box (Orientation.Horizontal, 6) { Vexpand = true };
+			hboGrid.Append (new ScrolledWindow { Child = grid, Vexpand = true, Hexpand = true, HscrollbarPolicy = PolicyType.Automatic });
+			hboGrid.Append (algGridGroups = new Box (Orientation.Vertical, 0) { Visible = false });
+			vbox.Append (hboGrid);
 
 			hboButtons = new Box (Orientation.Horizontal, 6);
 			btnNew = AddButton ("btnNew", (o, e) => btnNew_Clicked (o, e));
 			btnEdit = AddButton ("btnEdit", (o, e) => btnEdit_Clicked (o, e));
 			btnDelete = AddButton ("btnDelete", (o, e) => btnDelete_Clicked (o, e));
 			hboButtons.Append (hboExtraButtons = new Box (Orientation.Horizontal, 6));
+			btnGroups = new ToggleButton { Name = "btnGroups", Label = Translator.GetString ("Details"), Visible = false };
+			btnGroups.Toggled += (o, e) => btnGroups_Toggled (o, e);
+			hboButtons.Append (btnGroups);
 			hboButtons.Append (new Label (string.Empty) { Hexpand = true });
 			btnCancel = AddButton ("btnCancel", (o, e) => dlgChooseEdit.Respond (ResponseType.Cancel));
 			btnOK = AddButton ("btnOK", (o, e) => dlgChooseEdit.Respond (ResponseType.Ok));
 			vbox.Append (hboButtons);
 			dlgChooseEdit.ContentArea.Append (vbox);
 
-			ReinitializeGrid ();
+			if (!OwnColumns)
+				ReinitializeGrid ();
 			InitializeFormStrings ();
 			base.InitializeForm ();
 		}
@@ -190,8 +204,16 @@ namespace Warehouse.Presentation.Dialogs
 			btnOK.Label = Translator.GetString ("OK");
 		}
 
-		/// <summary>Adds the columns with <see cref="AddColumn"/>.</summary>
-		protected abstract void InitializeGrid ();
+		/// <summary>Adds the columns with <see cref="AddColumn"/>, or gives the grid a ColumnController of its own.</summary>
+		protected virtual void InitializeGrid ()
+		{
+		}
+
+		/// <summary>The Groups (details) toggle shows or hides the panel beside the list.</summary>
+		protected virtual void btnGroups_Toggled (object sender, EventArgs e)
+		{
+			algGridGroups.Visible = btnGroups.Active;
+		}
 
 		protected void AddColumn (string caption, Func<T, string> text)
 		{
@@ -202,28 +224,39 @@ namespace Warehouse.Presentation.Dialogs
 		protected abstract void GetAllEntities ();
 
 		/// <summary>Shows the editor of the entity (a new one when null); the entity saved, or null.</summary>
-		protected abstract T EditEntity (T entity);
+		protected virtual T EditEntity (T entity)
+		{
+			return null;
+		}
 
 		/// <summary>Deletes the entity; false when it stays.</summary>
-		protected abstract bool DeleteEntity (T entity);
+		protected virtual bool DeleteEntity (T entity)
+		{
+			return false;
+		}
 
 		/// <summary>Reloads the entities and shows those the find text matches, the selected one selected.</summary>
 		protected virtual void ReinitializeGrid ()
 		{
 			long? keep = selectedId ?? SelectedItems.Select (GetId).Cast<long?> ().FirstOrDefault ();
 			GetAllEntities ();
-			string find = txtFilter.Text.Trim ();
-			shown = entities.Where (e => find.Length == 0 ||
-				columns.Any (c => (c.text (e) ?? string.Empty).Contains (find, StringComparison.CurrentCultureIgnoreCase))).ToList ();
-			store.Clear ();
-			grid.Selection.UnselectAll ();
-			foreach (T entity in shown) {
-				TreeIter iter = store.AppendValues (columns.Select (c => (object) (c.text (entity) ?? string.Empty)).ToArray ());
-				if (keep != null && GetId (entity) == keep)
-					grid.Selection.SelectIter (iter);
-			}
 			selectedId = null;
-			btnEdit.Sensitive = btnDelete.Sensitive = grid.Selection.GetSelectedRows ().Length > 0;
+			if (OwnColumns) {
+				grid.EnableAutoFilter = true;
+				grid.SetAutoFilter (txtFilter.Text.Trim (), false);
+				grid.Model = entities;
+				return;
+			}
+			string find = txtFilter.Text.Trim ();
+			List<T> shown = entities.Where (e => find.Length == 0 ||
+				columns.Any (c => (c.text (e) ?? string.Empty).Contains (find, StringComparison.CurrentCultureIgnoreCase))).ToList ();
+			grid.Model = new Warehouse.Data.Model.BindingListModel (shown);
+			int index = keep == null ? -1 : shown.FindIndex (e => GetId (e) == keep);
+			if (index >= 0)
+				grid.Selection.Select (index);
+			else
+				grid.Selection.Clear ();
+			btnEdit.Sensitive = btnDelete.Sensitive = grid.Selection.Count > 0;
 		}
 
 		protected static long GetId (T entity)
@@ -265,7 +298,10 @@ namespace Warehouse.Presentation.Dialogs
 		}
 
 		/// <summary>The text naming the entity in the question before it is deleted.</summary>
-		protected abstract string GetName (T entity);
+		protected virtual string GetName (T entity)
+		{
+			return entity?.ToString () ?? string.Empty;
+		}
 
 		protected virtual bool AskDeleteSingleEntity (T entity)
 		{

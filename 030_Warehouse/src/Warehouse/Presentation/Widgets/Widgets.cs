@@ -44,9 +44,13 @@ namespace Warehouse.Presentation.Widgets
 		{
 		}
 
-		public ChooseMoneyPanel (PriceType priceType) : base (Orientation.Vertical, 2)
+		public ChooseMoneyPanel (PriceType priceType) : this (priceType, Currency.Default?.BankNotesAndCoins)
 		{
-			string values = Currency.Default?.BankNotesAndCoins;
+		}
+
+		/// <summary>Counts the notes and coins listed (values separated by ';', ',' or spaces), else the default ones.</summary>
+		public ChooseMoneyPanel (PriceType priceType, string values) : base (Orientation.Vertical, 2)
+		{
 			IEnumerable<double> denominations = string.IsNullOrWhiteSpace (values) ? new [] { 500, 200, 100, 50, 20, 10, 5, 2, 1, 0.5, 0.2, 0.1, 0.05, 0.01 } :
 				values.Split (new [] { ';', ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select (v => double.Parse (v, CultureInfo.InvariantCulture));
 			foreach (double value in denominations) {
@@ -65,6 +69,20 @@ namespace Warehouse.Presentation.Widgets
 		public double GetTotal ()
 		{
 			return Math.Round (counts.Sum (c => c.value * Number.ParseExpression (c.count.Text)), 2);
+		}
+
+		/// <summary>The pieces counted, by their value; the values counted only.</summary>
+		public Dictionary<double, double> GetAmounts ()
+		{
+			return counts.Select (c => (c.value, pieces: Number.ParseExpression (c.count.Text))).Where (c => c.pieces > 0)
+				.ToDictionary (c => c.value, c => c.pieces);
+		}
+
+		/// <summary>Counts pieces of the value: as its count when replace, else added to it.</summary>
+		public void AddMoney (double value, int pieces, bool replace)
+		{
+			foreach ((double v, Entry count) in counts.Where (c => c.value == value))
+				count.Text = (replace ? pieces : Number.ParseExpression (count.Text) + pieces).ToString (CultureInfo.CurrentCulture);
 		}
 	}
 }
