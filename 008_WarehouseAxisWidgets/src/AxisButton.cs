@@ -61,6 +61,21 @@ namespace Warehouse.AxisWidgets
 
 		public bool ShowPopupOnDisable { get; set; }
 
+		/// <summary>A click from code: with <paramref name="direct"/>, raises <see cref="Clicked"/> on the enabled button whatever its drop-down; else as a click on it.</summary>
+		public void Click (bool direct)
+		{
+			if (!direct)
+				Click ();
+			else if (Enabled)
+				Clicked?.Invoke (this, EventArgs.Empty);
+		}
+
+		/// <summary>GTK 3's border width: the space around the button.</summary>
+		public uint BorderWidth {
+			get { return (uint) MarginTop; }
+			set { MarginTop = MarginBottom = MarginStart = MarginEnd = (int) value; }
+		}
+
 		protected override double ArrowSize => dropDownMenu == null ? 0 : 12;
 
 		/// <summary>A click (or <see cref="Button.Click"/>) on the enabled button.</summary>

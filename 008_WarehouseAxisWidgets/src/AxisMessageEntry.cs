@@ -14,6 +14,18 @@ namespace Warehouse.AxisWidgets
 
 		public string Text { get => txtEntry.Text; set => txtEntry.Text = value; }
 
+		/// <summary>
+		/// The same dialog, its arguments named as the settings pages name them; the entry starts with the
+		/// default value, focused (its text selected) unless asked not to.
+		/// </summary>
+		public AxisMessageEntry(string message, string defaultValue, string title, string icon, bool isPassword, bool focusDefault = true)
+			: this(title, icon, message, icon, isPassword)
+		{
+			txtEntry.Text = defaultValue ?? string.Empty;
+			if (focusDefault)
+				txtEntry.GrabFocus();
+		}
+
 		public AxisMessageEntry(string title, string dialogIcon, string message, string messageIcon,
 			bool password = false)
 			: base(title, dialogIcon, message, messageIcon)

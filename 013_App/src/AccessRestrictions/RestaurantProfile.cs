@@ -223,7 +223,7 @@ namespace AccessRestrictions
 		public bool PrintOnlyNewItems
 		{
 			get { return printOnlyNewItems; }
-			set { printOnlyNewItems = value; IsDirty = true; }
+			set { printOnlyNewItems = value; isDirty = true; }
 		}
 
         [DbColumn("AskBeforeSaving")]

@@ -108,6 +108,22 @@ namespace Gdk {
 			return GLib.Object.GetObject (gdk_pixbuf_apply_embedded_orientation (Handle), true) as Pixbuf;
 		}
 
+		/// <summary>
+		/// The image encoded in the format ("png", "jpeg"...).
+		/// </summary>
+		public byte[] SaveToBuffer (string type)
+		{
+			if (!gdk_pixbuf_save_to_bufferv (Handle, out IntPtr buffer, out UIntPtr size, type, null, null, out IntPtr error) || buffer == IntPtr.Zero)
+				throw new GLib.GException (error);
+			byte[] data = new byte [(int) size];
+			Marshal.Copy (buffer, data, 0, data.Length);
+			GLib.Marshaller.Free (buffer);
+			return data;
+		}
+
+		[DllImport (Lib)]
+		static extern bool gdk_pixbuf_save_to_bufferv (IntPtr pixbuf, out IntPtr buffer, out UIntPtr buffer_size, [MarshalAs (UnmanagedType.LPUTF8Str)] string type, string[] option_keys, string[] option_values, out IntPtr error);
+
 		[DllImport (Lib)]
 		static extern IntPtr gdk_pixbuf_new_from_file ([MarshalAs (UnmanagedType.LPUTF8Str)] string filename, out IntPtr error);
 

@@ -7,6 +7,16 @@ namespace Gtk {
 
 		public Adjustment (IntPtr raw) : base (raw) {}
 
+		public event EventHandler ValueChanged {
+			add { AddSignalHandler ("value-changed", value); }
+			remove { RemoveSignalHandler ("value-changed", value); }
+		}
+
+		public event EventHandler Changed {
+			add { AddSignalHandler ("changed", value); }
+			remove { RemoveSignalHandler ("changed", value); }
+		}
+
 		public double Value {
 			get { return GetProperty<double> ("value"); }
 			set { SetProperty ("value", value); }

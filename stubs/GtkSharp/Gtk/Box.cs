@@ -25,6 +25,11 @@ namespace Gtk {
 
 		public Box (IntPtr raw) : base (raw) {}
 
+		/// <summary>
+		/// GTK 3's VBox: a vertical box without spacing.
+		/// </summary>
+		public Box () : this (Orientation.Vertical, 0) {}
+
 		public Box (Orientation orientation, int spacing)
 		{
 			if (GetType () == typeof (Box))

@@ -74,11 +74,30 @@ namespace Gtk {
 			gtk_combo_box_text_remove_all (Handle);
 			keys.Clear ();
 			foreach (object item in items) {
-				keys.Add (item.GetType ().GetProperty (keyMember).GetValue (item));
-				gtk_combo_box_text_append (Handle, null, Convert.ToString (item.GetType ().GetProperty (valueMember).GetValue (item)));
+				// A pair's members are its Key and Value whatever names the caller gives them.
+				Type type = item.GetType ();
+				keys.Add ((type.GetProperty (keyMember) ?? type.GetProperty ("Key")).GetValue (item));
+				gtk_combo_box_text_append (Handle, null, Convert.ToString ((type.GetProperty (valueMember) ?? type.GetProperty ("Value")).GetValue (item)));
 			}
 			if (activateFirst && keys.Count > 0)
 				Active = 0;
+		}
+
+		/// <summary>
+		/// Fills the entries from the items and makes the one of the key active.
+		/// </summary>
+		public void Load (IEnumerable items, string keyMember, string valueMember, object selectedKey)
+		{
+			Load (items, keyMember, valueMember, false);
+			SetSelection (selectedKey);
+		}
+
+		/// <summary>
+		/// The index of the active entry, -1 for none.
+		/// </summary>
+		public int GetSelection ()
+		{
+			return Active;
 		}
 
 		/// <summary>

@@ -192,6 +192,15 @@ namespace Gtk {
 		/// <summary>
 		/// Places child at column left, row top, spanning width columns and height rows.
 		/// </summary>
+		/// <summary>
+		/// GTK 3's table attach (see CompatExtensions.AttachLegacy), reachable without importing Gtk.
+		/// </summary>
+		public void AttachLegacy (Widget child, int left, int right, int top, int bottom,
+			AttachOptions xoptions, AttachOptions yoptions, int xpadding = 0, int ypadding = 0)
+		{
+			CompatExtensions.AttachLegacy (this, child, left, right, top, bottom, xoptions, yoptions, xpadding, ypadding);
+		}
+
 		public void Attach (Widget child, int left, int top, int width, int height)
 		{
 			gtk_grid_attach (Handle, child.Handle, left, top, width, height);

@@ -10,6 +10,16 @@ namespace Gtk {
 
 		public Dialog () : base (WindowType.Toplevel) {}
 
+		/// <summary>
+		/// A dialog with the title over the parent, modal with DialogFlags.Modal.
+		/// </summary>
+		public Dialog (string title, Window parent, DialogFlags flags) : this ()
+		{
+			Title = title ?? string.Empty;
+			TransientFor = parent;
+			Modal = (flags & DialogFlags.Modal) != 0;
+		}
+
 		protected Dialog (string[] names, object[] vals) : base (names, vals) {}
 
 		public static new GLib.GType GType {
@@ -119,6 +129,20 @@ namespace Gtk {
 		public static int Run (Dialog dialog)
 		{
 			return (int) dialog.Run ();
+		}
+
+		/// <summary>GTK 3's gtk_button_set_image: the button shows the image (before its label).</summary>
+		public static void SetImage (Button button, Image image)
+		{
+			Box box = button.Child as Box;
+			if (box == null) {
+				string text = button.Label;
+				box = new Box (Orientation.Horizontal, 4) { Halign = Align.Center };
+				button.Child = box;
+				if (!string.IsNullOrEmpty (text))
+					box.Append (new Label (text));
+			}
+			box.Prepend (image);
 		}
 
 		/// <summary>GTK 3's gtk_widget_set_accel_path: the group records the widget under the path.</summary>

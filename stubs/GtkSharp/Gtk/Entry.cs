@@ -6,6 +6,14 @@ namespace Gtk {
 
 	public class Entry : Widget {
 
+		/// <summary>
+		/// Where the text sits in the entry, 0 (start) to 1 (end).
+		/// </summary>
+		public float Xalign {
+			get { return GetProperty<float> ("xalign"); }
+			set { SetProperty ("xalign", value); }
+		}
+
 		public Entry (IntPtr raw) : base (raw) {}
 
 		public Entry ()

@@ -53,4 +53,9 @@ namespace Gtk {
 	/// GTK 3's window kinds; every GTK 4 window is a toplevel.
 	/// </summary>
 	public enum WindowType { Toplevel, Popup }
+
+	/// <summary>
+	/// How a text view wraps its lines (GtkWrapMode).
+	/// </summary>
+	public enum WrapMode { None, Char, Word, WordChar }
 }

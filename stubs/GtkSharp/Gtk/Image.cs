@@ -36,8 +36,14 @@ namespace Gtk {
 			}
 		}
 
+		Gdk.Pixbuf pixbuf;
+
+		/// <summary>
+		/// The pixbuf shown; GTK 4 keeps none, so it is the one last set.
+		/// </summary>
 		public Gdk.Pixbuf Pixbuf {
-			set { gtk_image_set_from_pixbuf (Handle, value == null ? IntPtr.Zero : value.Handle); }
+			get { return pixbuf; }
+			set { pixbuf = value; gtk_image_set_from_pixbuf (Handle, value == null ? IntPtr.Zero : value.Handle); }
 		}
 
 		public Gdk.IPaintable Paintable {

@@ -139,6 +139,11 @@ namespace Gtk {
 			get { return GetObject (gtk_text_view_get_buffer (Handle)) as TextBuffer; }
 		}
 
+		public WrapMode WrapMode {
+			get { return (WrapMode) GetProperty<int> ("wrap-mode"); }
+			set { SetProperty ("wrap-mode", (int) value); }
+		}
+
 		public bool Editable {
 			get { return GetProperty<bool> ("editable"); }
 			set { SetProperty ("editable", value); }

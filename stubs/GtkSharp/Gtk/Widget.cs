@@ -116,6 +116,18 @@ namespace Gtk {
 			set { SetProperty ("height-request", value); }
 		}
 
+		public string TooltipMarkup {
+			get { return GetProperty<string> ("tooltip-markup"); }
+			set { SetProperty ("tooltip-markup", value); }
+		}
+
+		/// <summary>
+		/// GTK 3's event mask: GTK 4 delivers every event to the widget's controllers, so there is nothing to add.
+		/// </summary>
+		public void AddEvents (int events)
+		{
+		}
+
 		public string TooltipText {
 			get { return GetProperty<string> ("tooltip-text"); }
 			set { SetProperty ("tooltip-text", value); }

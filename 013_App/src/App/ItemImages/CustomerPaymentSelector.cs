@@ -94,7 +94,10 @@ namespace App.ItemImages
 		{
 			strChooseElement = Translator.GetString ("Choose a customer...");
 			strElementNotFound = Translator.GetString ("Customer not found");
+			strDefaultFormat = Translator.GetString ("{0}  {1:0.00}  {2}  {3}  {4:0.00}");
 		}
+
+		protected string strDefaultFormat;
 		
 		protected override string MatchesSearch (int index)
 		{

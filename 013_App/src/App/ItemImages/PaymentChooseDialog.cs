@@ -42,6 +42,7 @@ namespace App.ItemImages
 			this.paymentType = paymentType;
 			this.partnersGroupId = PartnerGroupId;
 			Initialize();
+			FiltersPanelAddReportFilter();
 			BuildCustomGridGroups();
 			btnGroups.Active = algGridGroups.Visible = PosConfigAddin.Addin.ShowDetailsForSelectedPayment;
 			btnGroups.Visible = true;
@@ -222,7 +223,7 @@ namespace App.ItemImages
 			// Advance payments are edited through their own dialog and committed payment by
 			// payment; every other allowed type goes through its parent operation.
 			selectedId = editPayment.Id;
-			if (editPayment.OperationType == (int)OperationType.AdvancePayment)
+			if (editPayment.OperationType == OperationType.AdvancePayment)
 			{
 				using (DbMasterScope masterScope = new DbMasterScope(BusinessDomain.DataAccessProvider))
 				{
@@ -273,10 +274,10 @@ namespace App.ItemImages
 
 		public void RefreshDetails(object sender, EventArgs e)
 		{
-			if (grid.Selection.Count > 0 && entities[grid.Selection[0]].OperationType == (int)OperationType.Sale)
+			if (grid.Selection.Count > 0 && entities[grid.Selection[0]].OperationType == OperationType.Sale)
 			{
 				Operation op = this.GetPaymentOperation();
-				detailsGrid.Model = op.DetailsBase;
+				detailsGrid.Model = new BindingListModel(op.DetailsBase);
 				lblLocationName.Text = op.Note;
 				return;
 			}
@@ -328,7 +329,7 @@ namespace App.ItemImages
 
 		private bool IsPaymentOperation(Payment payment)
 		{
-			if (payment.OperationType != (int)OperationType.Sale && payment.OperationType != (int)OperationType.AdvancePayment)
+			if (payment.OperationType != OperationType.Sale && payment.OperationType != OperationType.AdvancePayment)
 			{
 				return false;
 			}
@@ -336,7 +337,7 @@ namespace App.ItemImages
 			{
 				return false;
 			}
-			if (payment.OperationType == (int)OperationType.AdvancePayment && RestrictionChecks.RequireRestriction(RestrictionChecks.EditAdvancedPayment, false, false))
+			if (payment.OperationType == OperationType.AdvancePayment && RestrictionChecks.RequireRestriction(RestrictionChecks.EditAdvancedPayment, false, false))
 			{
 				return false;
 			}
@@ -353,7 +354,7 @@ namespace App.ItemImages
 			// reselects that row.
 			Payment p = payment ?? entities[grid.Selection[0]];
 			selectedId = p.Id;
-			Operation op = Operation.GetById((OperationType)p.OperationType, p.OperationId);
+			Operation op = Operation.GetById(p.OperationType, p.OperationId);
 			if (op == null)
 			{
 				return null;

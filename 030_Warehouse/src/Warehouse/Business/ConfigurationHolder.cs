@@ -15,7 +15,7 @@ namespace Warehouse.Business
 	/// those of every configuration add-in, kept as text by key ("Name" for its own,
 	/// "Type.FullName.Name" for an add-in's). Where they are kept is up to the subclass.
 	/// </summary>
-	public abstract class ConfigurationHolder : INotifyPropertyChanged
+	public abstract partial class ConfigurationHolder : INotifyPropertyChanged
 	{
 		public const string AddinPath = "/Warehouse/Business/Config";
 		public const string DefaultErrorLogFileName = "errlog.xml";

@@ -13,7 +13,10 @@ namespace Warehouse.Business
 		Error,
 		High,
 		Critical,
-		FatalError = Critical
+		FatalError = Critical,
+		// the front office's names
+		ApplicationWarning = Warning,
+		Important = High
 	}
 
 	/// <summary>

@@ -12,7 +12,7 @@ namespace Warehouse.Business
 	/// Translates the program's texts through the provider set by <see cref="Init"/>; without one,
 	/// or for a text it does not know, the text itself is returned.
 	/// </summary>
-	public static class Translator
+	public static partial class Translator
 	{
 		private static ITranslationProvider provider;
 

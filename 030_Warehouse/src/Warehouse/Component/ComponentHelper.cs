@@ -5,7 +5,7 @@ using Gtk;
 
 namespace Warehouse.Component
 {
-	public static class ComponentHelper
+	public static partial class ComponentHelper
 	{
 		/// <summary>The window a new dialog opens over.</summary>
 		public static Gtk.Window TopWindow => Presentation.Dialogs.DialogBase.TopWindow;
@@ -19,10 +19,17 @@ namespace Warehouse.Component
 		public static void LoadLocalGlade (this object owner, string resource, string root)
 		{
 			Assembly assembly = Assembly.GetCallingAssembly ();
-			if (assembly.GetManifestResourceInfo (resource) == null && assembly.GetManifestResourceInfo (root) != null)
+			// A layout whose names the caller keeps in a hidden string table is embedded under its owner's
+			// class name ("ShiftOpenDialog.ui"); its objects are found by the owner's field names.
+			bool byOwner = false;
+			if (assembly.GetManifestResourceInfo (resource) == null && assembly.GetManifestResourceInfo (root) == null &&
+				assembly.GetManifestResourceInfo (owner.GetType ().Name + ".ui") != null) {
+				resource = owner.GetType ().Name + ".ui";
+				byOwner = true;
+			} else if (assembly.GetManifestResourceInfo (resource) == null && assembly.GetManifestResourceInfo (root) != null)
 				(resource, root) = (root, resource);
 			Builder builder = new Builder (assembly, resource, null);
-			if (builder.GetObject (root) == null)
+			if (!byOwner && builder.GetObject (root) == null)
 				throw new System.ArgumentException ("No object " + root + " in " + resource);
 			builder.Autoconnect (owner);
 		}

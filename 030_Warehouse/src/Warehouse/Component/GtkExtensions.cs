@@ -31,7 +31,7 @@ namespace Warehouse.Component
 	}
 
 	/// <summary>The keys of the program's shortcuts.</summary>
-	public static class KeyShortcuts
+	public static partial class KeyShortcuts
 	{
 		/// <summary>Opens the help of the window.</summary>
 		public static readonly Gdk.Key HelpKey = Gdk.Key.F1;
@@ -49,5 +49,7 @@ namespace Warehouse.Component
 	public static class Colors
 	{
 		public static readonly Cairo.Color Red = new Cairo.Color (0.8, 0, 0);
+
+		public static readonly Cairo.Color Black = new Cairo.Color (0, 0, 0);
 	}
 }

@@ -7,7 +7,7 @@ namespace Warehouse.Data
 	/// <summary>
 	/// The program's branding, which the program sets at start, and the run modes.
 	/// </summary>
-	public static class DataHelper
+	public static partial class DataHelper
 	{
 		public static string ProductName = "ValtaTro";
 		public static string ProductFullName = string.Empty;

@@ -7,7 +7,7 @@ namespace Warehouse.Data
 	/// Plain numbers as the user types and reads them: in the current culture, and typed as an
 	/// arithmetic expression ("2*3.5", "(10-2)/4").
 	/// </summary>
-	public static class Number
+	public static partial class Number
 	{
 		/// <summary>
 		/// The value of an expression of numbers, + - * / and brackets. Both '.' and the culture's

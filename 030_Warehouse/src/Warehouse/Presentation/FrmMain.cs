@@ -16,7 +16,7 @@ namespace Warehouse.Presentation
 	/// The main window: the main menu, which the menu add-ins fill, the work book of open pages and
 	/// the status bar with the user, the start-up messages and the status widget add-ins.
 	/// </summary>
-	public class FrmMain
+	public partial class FrmMain
 	{
 		public const string MenuPath = "/Warehouse/Presentation/Menu";
 		public const string StartupPath = "/Warehouse/Presentation/StartUp";

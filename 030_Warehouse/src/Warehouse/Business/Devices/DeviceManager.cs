@@ -225,6 +225,9 @@ namespace Warehouse.Business.Devices
 			return text.PadRight (Math.Max (0, width - value.Length)) + value;
 		}
 
+		/// <summary>The printer of customer orders and shift slips: the first order printer's driver, else the cash receipt printer.</summary>
+		public override object CustomerOrderPrinter => KitchenPrinters.Count > 0 ? GetDriver (KitchenPrinters [0]) : CashReceiptPrinterDriver;
+
 		public override List<DeviceSettings> KitchenPrinters =>
 			EnabledDevices<IKitchenPrinterController> (t => !typeof (ICashReceiptPrinterController).IsAssignableFrom (t)).ToList ();
 

@@ -5,6 +5,9 @@ namespace Warehouse.Business
 	{
 		public string Title { get; set; }
 
+		/// <summary>The title of the order a customer-order printer prints.</summary>
+		public string CustomerOrderTitle { get; set; }
+
 		/// <summary>The text of the printout.</summary>
 		public string Text { get; set; }
 

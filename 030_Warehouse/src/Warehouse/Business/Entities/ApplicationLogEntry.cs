@@ -4,7 +4,7 @@ using Warehouse.Data;
 namespace Warehouse.Business.Entities
 {
 	/// <summary>A line of the program's log of what users did (applicationlog).</summary>
-	public class ApplicationLogEntry
+	public partial class ApplicationLogEntry
 	{
 		[DbColumn ("ID")]
 		public long Id { get; set; } = -1;

@@ -40,7 +40,7 @@ namespace Warehouse.Business.Entities
 	}
 
 	/// <summary>A kind of cash-book entry the user keeps (cashbooktypes); id -1 is the built-in return.</summary>
-	public class CashbookType : DbEntity<CashbookType>
+	public partial class CashbookType : DbEntity<CashbookType>
 	{
 		protected override string TableName => "cashbooktypes";
 

@@ -5,7 +5,7 @@ using Warehouse.Data;
 namespace Warehouse.Business.Entities
 {
 	/// <summary>A good or service that is bought and sold.</summary>
-	public class Item : DbEntity<Item>
+	public partial class Item : DbEntity<Item>
 	{
 		protected override string TableName => "goods";
 

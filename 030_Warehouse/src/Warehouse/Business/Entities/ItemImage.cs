@@ -4,7 +4,7 @@ using Warehouse.Data;
 namespace Warehouse.Business.Entities
 {
 	/// <summary>A picture of an item (table itemimages): by item, index, and whether it is the full-size one.</summary>
-	public class ItemImage : DbEntity<ItemImage>
+	public partial class ItemImage : DbEntity<ItemImage>
 	{
 		protected override string TableName => "itemimages";
 

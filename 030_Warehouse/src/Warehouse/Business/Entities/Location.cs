@@ -5,7 +5,7 @@ using Warehouse.Data;
 namespace Warehouse.Business.Entities
 {
 	/// <summary>A place that holds stock: a shop, a warehouse, a restaurant table.</summary>
-	public class Location : DbEntity<Location>
+	public partial class Location : DbEntity<Location>
 	{
 		protected override string TableName => "objects";
 

@@ -5,7 +5,7 @@ using Warehouse.Data;
 namespace Warehouse.Business.Entities
 {
 	/// <summary>A customer or supplier.</summary>
-	public class Partner : DbEntity<Partner>
+	public partial class Partner : DbEntity<Partner>
 	{
 		protected override string TableName => "partners";
 

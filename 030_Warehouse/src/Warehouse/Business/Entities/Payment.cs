@@ -5,7 +5,7 @@ using Warehouse.Data;
 namespace Warehouse.Business.Entities
 {
 	/// <summary>A payment of a document (a row of payments); one not saved yet has a negative id.</summary>
-	public class Payment
+	public partial class Payment
 	{
 		[DbColumn ("ID")]
 		public long Id { get; set; } = -1;

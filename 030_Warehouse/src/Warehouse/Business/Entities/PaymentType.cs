@@ -20,6 +20,7 @@ namespace Warehouse.Data
 		Mixed = 5,
 		// The other ways to pay the fiscal printers name
 		Advance = 6,
+		AdvancedPayment = Advance,
 		Currency,
 		CreditCard,
 		ElectronicPayment,
@@ -30,7 +31,9 @@ namespace Warehouse.Data
 		Text,
 		CashCurrency,
 		CardCurrency,
-		BonusCard
+		BonusCard,
+		/// <summary>A tip left for the staff (the touch sales page's tips entry).</summary>
+		Tips
 	}
 }
 

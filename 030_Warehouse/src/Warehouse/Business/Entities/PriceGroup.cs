@@ -19,7 +19,7 @@ namespace Warehouse.Business.Entities
 	}
 
 	/// <summary>A group of locations (table objectsgroups).</summary>
-	public class LocationsGroup : DbEntity<LocationsGroup>
+	public partial class LocationsGroup : DbEntity<LocationsGroup>
 	{
 		protected override string TableName => "objectsgroups";
 
@@ -37,7 +37,7 @@ namespace Warehouse.Business.Entities
 	}
 
 	/// <summary>A group of items (table goodsgroups).</summary>
-	public class ItemsGroup : DbEntity<ItemsGroup>
+	public partial class ItemsGroup : DbEntity<ItemsGroup>
 	{
 		protected override string TableName => "goodsgroups";
 

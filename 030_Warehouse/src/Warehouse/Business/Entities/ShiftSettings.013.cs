@@ -42,6 +42,9 @@ namespace Warehouse.Business.Entities
 
 		public long ShiftDefaultPaymentType { get; set; } = 1;
 
+		/// <summary>A payment window lets the payment type be chosen.</summary>
+		public bool UsePaymentTypesEnable { get; set; } = true;
+
 		/// <summary>A shift open more than 24 hours is warned about.</summary>
 		public bool Alert24Hours { get; set; } = true;
 

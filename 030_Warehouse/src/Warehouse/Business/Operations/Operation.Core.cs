@@ -72,7 +72,9 @@ namespace Warehouse.Business.Operations
 		public long LocationId { get => locationId; set { locationId = value; isDirty = true; } }
 
 		/// <summary>The name of the document's location.</summary>
-		public string Location => Entities.Location.Cache.GetById (locationId)?.Name ?? string.Empty;
+		public string Location { get => locationName ?? Entities.Location.Cache.GetById (locationId)?.Name ?? string.Empty; set => locationName = value; }
+
+		private string locationName;
 
 		[DbColumn ("UserID")]
 		public long UserId { get => userId; set => userId = value; }

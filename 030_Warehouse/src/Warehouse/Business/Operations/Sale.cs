@@ -1,12 +1,12 @@
 namespace Warehouse.Business.Operations
 {
 	/// <summary>A line of a sale.</summary>
-	public class SaleDetail : PriceOutOperationDetail
+	public partial class SaleDetail : PriceOutOperationDetail
 	{
 	}
 
 	/// <summary>A sale with lines of a type of its own.</summary>
-	public abstract class Sale<TDetail> : Operation<TDetail> where TDetail : SaleDetail
+	public abstract partial class Sale<TDetail> : Operation<TDetail> where TDetail : SaleDetail
 	{
 		/// <summary>The document as a plain sale.</summary>
 		public virtual Sale GetSale ()

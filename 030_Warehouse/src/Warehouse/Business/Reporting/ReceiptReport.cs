@@ -65,6 +65,12 @@ namespace Warehouse.Business.Reporting
 		/// </summary>
 		public string Display (KeyValuePair<string, string> [] lines)
 		{
+			return ToText (lines);
+		}
+
+		/// <summary>The lines as <see cref="Display"/> shows them.</summary>
+		public static string ToText (KeyValuePair<string, string> [] lines)
+		{
 			StringBuilder text = new StringBuilder ();
 			foreach (KeyValuePair<string, string> line in lines ?? new KeyValuePair<string, string> [0]) {
 				string key = line.Key ?? string.Empty;

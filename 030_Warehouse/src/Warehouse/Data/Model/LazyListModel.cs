@@ -17,7 +17,7 @@ namespace Warehouse.Data.Model
 	/// <summary>
 	/// The rows of a query, read on first use.
 	/// </summary>
-	public class LazyListModel<T> : IManageableListModel<T>, IDisposable, IListModel, IFilterable
+	public partial class LazyListModel<T> : IManageableListModel<T>, IDisposable, IListModel, IFilterable
 	{
 		private Func<List<T>> load;
 		private List<T> rows;

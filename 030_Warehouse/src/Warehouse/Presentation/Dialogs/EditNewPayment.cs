@@ -148,6 +148,8 @@ namespace Warehouse.Presentation.Dialogs
 				LocationId = operation?.LocationId ?? 1,
 				UserId = BusinessDomain.LoggedUser?.Id ?? 0,
 				TransactionNumber = TransactionNumber ?? string.Empty,
+				Mode = PaymentMode.Cash,
+				Sign = 1,
 				ParentOperation = operation
 			};
 		}

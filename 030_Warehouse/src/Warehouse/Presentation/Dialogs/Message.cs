@@ -9,7 +9,7 @@ namespace Warehouse.Presentation.Dialogs
 	/// subclass can add more) and a row of <see cref="Buttons"/>. GTK 4 windows show no icon of their
 	/// own, so the dialog icon is not shown.
 	/// </summary>
-	public class Message : DialogBase
+	public partial class Message : DialogBase
 	{
 		private readonly string title;
 		private readonly string message;
