@@ -21,6 +21,10 @@ namespace Gtk {
 
 		[System.Runtime.InteropServices.DllImport (Libs.Gtk)]
 		static extern IntPtr gtk_adjustment_new (double value, double lower, double upper, double step_increment, double page_increment, double page_size);
+		public event EventHandler Changed {
+			add { AddSignalHandler ("changed", value); }
+			remove { RemoveSignalHandler ("changed", value); }
+		}
 
 		public double Value {
 			get { return GetProperty<double> ("value"); }

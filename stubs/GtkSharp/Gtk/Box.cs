@@ -25,8 +25,10 @@ namespace Gtk {
 
 		public Box (IntPtr raw) : base (raw) {}
 
-		/// <summary>A horizontal box without spacing (the orientation may be set afterwards).</summary>
-		public Box () : this (Orientation.Horizontal, 0) {}
+		/// <summary>
+		/// GTK 3's VBox: a vertical box without spacing.
+		/// </summary>
+		public Box () : this (Orientation.Vertical, 0) {}
 
 		public Box (Orientation orientation, int spacing)
 		{

@@ -10,6 +10,16 @@ namespace Gtk {
 
 		public Dialog () : base (WindowType.Toplevel) {}
 
+		/// <summary>
+		/// A dialog with the title over the parent, modal with DialogFlags.Modal.
+		/// </summary>
+		public Dialog (string title, Window parent, DialogFlags flags) : this ()
+		{
+			Title = title ?? string.Empty;
+			TransientFor = parent;
+			Modal = (flags & DialogFlags.Modal) != 0;
+		}
+
 		protected Dialog (string[] names, object[] vals) : base (names, vals) {}
 
 		public static new GLib.GType GType {

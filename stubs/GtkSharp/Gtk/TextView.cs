@@ -134,14 +134,6 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_text_buffer_create_mark (IntPtr buffer, [MarshalAs (UnmanagedType.LPUTF8Str)] string mark_name, ref TextIter where, bool left_gravity);
 	}
 
-	/// <summary>GtkWrapMode: how a text view breaks its lines.</summary>
-	public enum WrapMode {
-		None = 0,
-		Char = 1,
-		Word = 2,
-		WordChar = 3,
-	}
-
 	public class TextView : Widget {
 
 		public TextView (IntPtr raw) : base (raw) {}
@@ -164,14 +156,14 @@ namespace Gtk {
 			get { return GetObject (gtk_text_view_get_buffer (Handle)) as TextBuffer; }
 		}
 
+		public WrapMode WrapMode {
+			get { return (WrapMode) GetProperty<int> ("wrap-mode"); }
+			set { SetProperty ("wrap-mode", (int) value); }
+		}
+
 		public bool Editable {
 			get { return GetProperty<bool> ("editable"); }
 			set { SetProperty ("editable", value); }
-		}
-
-		public WrapMode WrapMode {
-			get { return GetProperty<WrapMode> ("wrap-mode"); }
-			set { SetProperty ("wrap-mode", value); }
 		}
 
 		public bool Monospace {

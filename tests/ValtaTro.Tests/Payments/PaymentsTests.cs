@@ -218,7 +218,7 @@ namespace ValtaTro.Tests.Payments
 			Gui.Start (() => Find<Button> ("btnPaymentTypeUsed").Click ());
 			Gui.WaitFor (() => DialogBase.TopWindow != settings);
 			Gui.Run (() => {
-				Find<TreeView> ("grid").Selection.SelectPath (new TreePath (new [] { paymentTypeRow }));
+				Find<Warehouse.Component.ListView.ListView> ("grid").Selection.Select (paymentTypeRow);
 				((Dialog) DialogBase.TopWindow).Respond (ResponseType.Ok);
 			});
 			Gui.WaitFor (() => DialogBase.TopWindow == settings);

@@ -20,7 +20,10 @@ namespace Warehouse.Business
 		Notice = Information,
 		Low = Information,
 		/// <summary>A failure caught and logged, not shown as an error.</summary>
-		Exception = Medium
+		Exception = Medium,
+		// the front office's names
+		ApplicationWarning = Warning,
+		Important = High
 	}
 
 	/// <summary>

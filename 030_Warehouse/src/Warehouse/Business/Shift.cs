@@ -2,9 +2,9 @@ namespace Warehouse.Business
 {
 	/// <summary>
 	/// The work shift the program's records are written in. While disabled (a cash-book dialog is
-	/// open), new records take no shift.
+	/// open), new records take no shift. A shift itself (opened, counted and closed) is in Shift.Entity.cs.
 	/// </summary>
-	public static class Shift
+	public partial class Shift
 	{
 		private static int disabled;
 

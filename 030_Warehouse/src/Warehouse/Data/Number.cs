@@ -7,7 +7,7 @@ namespace Warehouse.Data
 	/// Plain numbers as the user types and reads them: in the current culture, and typed as an
 	/// arithmetic expression ("2*3.5", "(10-2)/4").
 	/// </summary>
-	public static class Number
+	public static partial class Number
 	{
 		/// <summary>
 		/// The value of an expression of numbers, + - * / and brackets. Both '.' and the culture's
@@ -108,12 +108,6 @@ namespace Warehouse.Data
 			while (i < s.Length && (char.IsDigit (s [i]) || s [i] == '.'))
 				i++;
 			return double.TryParse (s.AsSpan (start, i - start), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out value);
-		}
-
-		/// <summary>The value rounded to the digits after the point (halves away from zero).</summary>
-		public static double Round (double value, int digits)
-		{
-			return Math.Round (value, digits, MidpointRounding.AwayFromZero);
 		}
 	}
 }

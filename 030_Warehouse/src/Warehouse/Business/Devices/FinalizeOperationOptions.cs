@@ -5,6 +5,9 @@ namespace Warehouse.Business
 	{
 		public string Title { get; set; }
 
+		/// <summary>The title of the order a customer-order printer prints.</summary>
+		public string CustomerOrderTitle { get; set; }
+
 		/// <summary>The text of the printout.</summary>
 		public string Text { get; set; }
 
@@ -13,9 +16,6 @@ namespace Warehouse.Business
 
 		/// <summary>The sale being finished.</summary>
 		public Operations.Sale Sale { get; set; }
-
-		/// <summary>The title of the customer receipt (<see cref="FinalizeAction.CreateCustomerOrder"/>).</summary>
-		public string CustomerOrderTitle { get; set; }
 
 		/// <summary>What finishing it does.</summary>
 		public FinalizeAction Action { get; set; }

@@ -6,7 +6,7 @@ using Warehouse.Data;
 namespace Warehouse.Business.Entities
 {
 	/// <summary>A good or service that is bought and sold.</summary>
-	public class Item : DbEntity<Item>
+	public partial class Item : DbEntity<Item>
 	{
 		protected override string TableName => "goods";
 
@@ -101,9 +101,9 @@ namespace Warehouse.Business.Entities
 				new DbParam ("group", groupId ?? 0));
 		}
 
-		/// <summary>The place of the item in lists; 026's stock-taking import marks the items it brought with -1.</summary>
+		/// <summary>The item's place among the quick items; -1 (026's "use state") for an item shown in its group.</summary>
 		[DbColumn ("Ordinal")]
-		public long Order { get; set; }
+		public long Order { get; set; } = -1;
 
 		/// <summary>The item of the code; with includeDeleted also a deleted one.</summary>
 		public static Item GetByCode (string code, bool includeDeleted)

@@ -103,6 +103,17 @@ namespace Warehouse.Business
 		IdentityCode,
 		Item,
 		PartyName,
-		Status
+		Status,
+		// the receipt reports' captions
+		CashierOperatorName,
+		DateByArrivalDate,
+		DocumentDate,
+		FormBetweenUntilDates,
+		FormBetweenUntilSelectedUserShifts,
+		OperatorNameUsedForPrint,
+		Period,
+		ShiftCloseDate,
+		ShiftUserName,
+		UsersByOpenedByUserId
 	}
 }

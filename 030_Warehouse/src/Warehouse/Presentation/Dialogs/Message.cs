@@ -9,7 +9,7 @@ namespace Warehouse.Presentation.Dialogs
 	/// subclass can add more) and a row of <see cref="Buttons"/>. GTK 4 windows show no icon of their
 	/// own, so the dialog icon is not shown.
 	/// </summary>
-	public class Message : DialogBase
+	public partial class Message : DialogBase
 	{
 		private readonly string title;
 		private readonly string message;
@@ -76,12 +76,6 @@ namespace Warehouse.Presentation.Dialogs
 			dlgMessage.ContentArea.Append (algDialogMessage);
 			dlgMessage.ContentArea.Append (hboButtons);
 			base.InitializeForm ();
-		}
-
-		/// <summary>Asks the question with the buttons given; the answer is the response.</summary>
-		public static ResponseType ShowQuestionDialog (string title, string message, string dialogIcon, string messageIcon, MessageButtons buttons)
-		{
-			return ShowDialog (title, dialogIcon, message, messageIcon, buttons);
 		}
 
 		public static ResponseType ShowDialog (string title, string dialogIcon, string message, string messageIcon, MessageButtons buttons = MessageButtons.OK)
