@@ -34,7 +34,7 @@ namespace Warehouse.Business
 			return provider.GetString (text, context) ?? text;
 		}
 
-		/// <summary>The day's name, translated.</summary>
+		/// <summary>The day's name ("Monday"), translated.</summary>
 		public static string GetDayOfWeek (System.DayOfWeek day)
 		{
 			return GetString (day.ToString ());
