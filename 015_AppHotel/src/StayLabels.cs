@@ -32,6 +32,7 @@ namespace App.Hotel
             // An unlisted status, such as Cancelled, falls to the generic default text.
             switch (status) {
             case BookingStatus.Draft:
+            case BookingStatus.Tentative:
                 return Translator.GetString (Resources.StringPool.GetString440 ());
             case BookingStatus.Reserved:
                 return Translator.GetString (Resources.StringPool.GetString441 ());
@@ -41,6 +42,8 @@ namespace App.Hotel
                 return Translator.GetString (Resources.StringPool.GetString442 ());
             case BookingStatus.NoShow:
                 return Translator.GetString (Resources.StringPool.GetString443 ());
+            case BookingStatus.Cancelled:
+                return Translator.GetString ("Cancelled");
             default:
                 return Translator.GetString (Resources.StringPool.GetString159 ());
             }
