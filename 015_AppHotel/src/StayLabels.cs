@@ -29,7 +29,7 @@ namespace App.Hotel
 
         public static string StatusText (BookingStatus status)
         {
-            // An unlisted status, such as Cancelled, falls to the generic default text.
+            // An unlisted status, such as DayUse, falls to the generic default text.
             switch (status) {
             case BookingStatus.Draft:
             case BookingStatus.Tentative:
