@@ -30,8 +30,11 @@ namespace App.Hotel
                 text.Append (AppTheme.CreateLabel ("gy-title", room.Name));
                 text.Append (AppTheme.CreateLabel ("gy-sub", stay == null ? StayLabels.RoomKindText (room.CleanState) : stay.GuestName + " · " + StayLabels.StaySummary (stay)));
                 row.Append (text);
-                if (stay != null)
-                    row.Append (AppTheme.CreateLabel ("ht-row-total", Currency.ToString (stay.LodgingTotal + stay.Charges.Sum (c => c.Price * c.Qty), PriceType.Unknown), 1f));
+                if (stay != null) {
+                    Gtk.Label total = AppTheme.CreateLabel ("ht-row-total", Currency.ToString (stay.LodgingTotal + stay.Charges.Sum (c => c.Price * c.Qty), PriceType.Unknown), 1f);
+                    total.Wrap = false;
+                    row.Append (total);
+                }
                 rooms.Append (row);
             }
             List<long> pinned = ChannelConfig.Instance?.GetBoardItemIdList () ?? new List<long> ();
@@ -41,7 +44,9 @@ namespace App.Hotel
                 Gtk.Label name = AppTheme.CreateLabel ("gy-text", item.Name);
                 name.Hexpand = true;
                 row.Append (name);
-                row.Append (AppTheme.CreateLabel ("ht-total", Currency.ToString (item.PriceOut, PriceType.Unknown), 1f));
+                Gtk.Label price = AppTheme.CreateLabel ("ht-total", Currency.ToString (item.PriceOut, PriceType.Unknown), 1f);
+                price.Wrap = false;
+                row.Append (price);
                 rates.Append (row);
             }
         }
