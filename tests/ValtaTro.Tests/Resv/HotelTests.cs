@@ -67,7 +67,7 @@ namespace ValtaTro.Tests.Resv
 		}
 
 		[Fact]
-		public void RestaurantOrderChargedToTheRoomShowsOnTheStaysAccount ()
+		public void RestaurantOrderChargedToTheRoomShowsOnTheStaysAccountAndIsBilled ()
 		{
 			Item dinner = new Item { Code = "D1", Name = "Dinner", PriceOut = 25 }.CommitChanges ();
 			Booking booking = Book (room, DateTime.Today, 2);
@@ -82,7 +82,15 @@ namespace ValtaTro.Tests.Resv
 			Assert.Equal ("Dinner", charge [Array.IndexOf (result.Columns, "ItemName")]);
 			Assert.Equal (50.0, Convert.ToDouble (charge [Array.IndexOf (result.Columns, "Value")]));
 			Assert.Equal (booking.Code, charge [Array.IndexOf (result.Columns, "IdentityCode")]);
-			Assert.Equal (160, HotelService.Load (booking.Id).LodgingTotal);
+			StayInfo stay = HotelService.Load (booking.Id);
+			Assert.Equal (160, stay.LodgingTotal);
+
+			// Settled, the stay's sale bills the lodging and the charge.
+			Sale bill = ResvBookingService.BuildCheckoutSale (stay.Booking, stay.Lines, 1, 1);
+			bill.Commit ();
+			ResvBookingService.ApplyCheckout (stay.Booking, stay.Lines, bill.Id);
+			Assert.Equal (210, Sale.GetById (bill.Id).Total);
+			Assert.Empty (HotelService.InHouse ());
 		}
 
 		[Fact]
