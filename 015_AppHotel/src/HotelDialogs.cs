@@ -192,6 +192,7 @@ namespace App.Hotel
                     return false;
                 sale.Payments.Add (new Payment { Quantity = Math.Max (0, sale.Total - stay.Booking.AdvanceAmount), TypeId = Chosen (cmbType), PartnerId = sale.PartnerId, UserId = UserId });
                 sale.Commit ();
+                sale.CommitPayments ();
                 ResvBookingService.ApplyCheckout (stay.Booking, stay.Lines, sale.Id);
                 foreach (Resource room in stay.Rooms)
                     HotelService.SetCleanState (room, RoomCleanState.Dirty);
