@@ -11,12 +11,13 @@ namespace Warehouse.Business
 			return BusinessDomain.GetFormattedDate (date);
 		}
 
-		/// <summary>What tells the guest apart from a namesake: the code, else the phone, else the e-mail.</summary>
+		/// <summary>What tells the guest apart from a namesake: the code, else the phone, else the e-mail, else the name.</summary>
 		public static string FormatGuest (Partner guest)
 		{
 			if (guest == null)
 				return string.Empty;
-			return !string.IsNullOrWhiteSpace (guest.Code) ? guest.Code : !string.IsNullOrWhiteSpace (guest.Telephone) ? guest.Telephone : guest.Email ?? string.Empty;
+			return !string.IsNullOrWhiteSpace (guest.Code) ? guest.Code : !string.IsNullOrWhiteSpace (guest.Telephone) ? guest.Telephone :
+				!string.IsNullOrWhiteSpace (guest.Email) ? guest.Email : guest.Name;
 		}
 	}
 }
