@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -93,14 +94,13 @@ namespace ValtaTro.Tests.Resv
 			Assert.Empty (HotelService.InHouse ());
 		}
 
-		[Fact]
-		public async Task ChannelFeedAppliedBlocksTheNightsOnce ()
+		/// <summary>A channel's feed of the room with one event of the nights from start, served by the stand-in and synced the times.</summary>
+		private async Task<List<ChannelSyncResult>> SyncFeed (DateTime start, int nights, int times)
 		{
 			string feeds = Path.Combine (folder, "feeds");
 			Directory.CreateDirectory (feeds);
-			DateTime start = DateTime.Today.AddDays (5);
 			File.WriteAllText (Path.Combine (feeds, "room101.ics"), "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nBEGIN:VEVENT\r\nUID:abc-1@channel\r\n" +
-				$"DTSTART;VALUE=DATE:{start:yyyyMMdd}\r\nDTEND;VALUE=DATE:{start.AddDays (3):yyyyMMdd}\r\nSUMMARY:CLOSED - Not available\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n");
+				$"DTSTART;VALUE=DATE:{start:yyyyMMdd}\r\nDTEND;VALUE=DATE:{start.AddDays (nights):yyyyMMdd}\r\nSUMMARY:CLOSED - Not available\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n");
 			await using WebApplication server = HotelChannelFeedsHost.Create (["--Port", "0", "--Folder", feeds, "--Logging:LogLevel:Default", "Warning"]);
 			await server.StartAsync ();
 
@@ -110,12 +110,21 @@ namespace ValtaTro.Tests.Resv
 			settings.Save ();
 			Assert.True (HotelChannelSync.IsDue (settings, DateTime.Now));
 
-			for (int i = 0; i < 2; i++) {
+			List<ChannelSyncResult> results = new List<ChannelSyncResult> ();
+			for (int i = 0; i < times; i++) {
 				HotelChannelSettings loaded = HotelChannelSettings.Load ();
-				ChannelSyncResult result = await Task.Run (() => HotelChannelSync.Apply (loaded, HotelChannelSync.FetchAll (loaded), 1));
-				Assert.Empty (result.Errors);
-				Assert.Equal (i == 0 ? 1 : 0, result.Created);
+				results.Add (await Task.Run (() => HotelChannelSync.Apply (loaded, HotelChannelSync.FetchAll (loaded), 1)));
 			}
+			return results;
+		}
+
+		[Fact]
+		public async Task ChannelFeedAppliedBlocksTheNightsOnce ()
+		{
+			DateTime start = DateTime.Today.AddDays (5);
+			List<ChannelSyncResult> results = await SyncFeed (start, 3, 2);
+			Assert.All (results, r => Assert.Empty (r.Errors));
+			Assert.Equal (new [] { 1, 0 }, results.Select (r => r.Created));
 
 			HotelRack rack = HotelService.LoadRack (start, 4);
 			StayInfo block = Assert.Single (rack.Stays);
@@ -124,6 +133,20 @@ namespace ValtaTro.Tests.Resv
 			Assert.Null (rack.StayAt (room.Id, start.AddDays (3)));
 			Assert.False (HotelChannelSync.IsDue (HotelChannelSettings.Load (), DateTime.Now));
 			Assert.Empty (HotelChannelLinks.Problems ());
+		}
+
+		[Fact]
+		public async Task ChannelEventOnNightsTakenIsReportedNotBooked ()
+		{
+			DateTime start = DateTime.Today.AddDays (5);
+			Book (room, start.AddDays (1), 1);
+
+			ChannelSyncResult result = (await SyncFeed (start, 3, 1)) [0];
+
+			Assert.Single (result.Errors);
+			Assert.Equal (0, result.Created);
+			Assert.Single (HotelChannelLinks.Problems ());
+			Assert.Single (HotelService.LoadRack (start, 4).Stays);
 		}
 
 		[Fact]
