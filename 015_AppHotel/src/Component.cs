@@ -38,7 +38,7 @@ namespace App.Hotel
 
             // The node is inserted only when it is missing. The DatabaseConnected handler is
             // subscribed only in that case, so it is never attached twice.
-            if (BusinessDomain.RestrictionTree.FindNode ("Hospedaje") == null) {
+            if (BusinessDomain.RestrictionTree.FindNode (HotelMenuNames.MenuHotel) == null) {
                 string after = FindAnchor (name => BusinessDomain.RestrictionTree.FindNode (name) != null);
                 BusinessDomain.RestrictionTree.InsertAfter (after, new RestrictionNode[] { HotelMenuNames.BuildHotelMenuTree () });
                 BusinessDomain.DatabaseConnected += (sender, args) => RestrictionsFromDatabase ();
