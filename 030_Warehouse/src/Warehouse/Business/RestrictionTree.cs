@@ -71,7 +71,7 @@ namespace Warehouse.Business
 		{
 			List<UserRestriction> stored = UserRestriction.GetAll ();
 			foreach (RestrictionNode node in Root.GetAllNodes ()) {
-				node.Restrictions.Clear ();
+				node.ResetRestrictions ();
 				foreach (UserRestriction restriction in stored.Where (r => r.Name == node.Name))
 					node.Restrictions [restriction.UserId] = restriction;
 			}

@@ -100,7 +100,18 @@ namespace Warehouse.Business.Entities
 		public void SetRestriction (UserAccessLevel level, string name, UserRestrictionState state)
 		{
 			long key = UserRestriction.GetKey (level);
-			Restrictions [key] = new UserRestriction (key, name, state);
+			Restrictions [key] = defaults [key] = new UserRestriction (key, name, state);
+		}
+
+		/// <summary>The settings the program gave the node (SetRestriction), which stored settings override.</summary>
+		private readonly Dictionary<long, UserRestriction> defaults = new Dictionary<long, UserRestriction> ();
+
+		/// <summary>Drops the stored settings read before, keeping those the program gave.</summary>
+		internal void ResetRestrictions ()
+		{
+			Restrictions.Clear ();
+			foreach (var pair in defaults)
+				Restrictions [pair.Key] = pair.Value;
 		}
 
 		public void Add (RestrictionNode child)

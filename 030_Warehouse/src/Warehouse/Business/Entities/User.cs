@@ -20,7 +20,8 @@ namespace Warehouse.Business.Entities
 		/// <summary>The level of a user who has not been given more rights.</summary>
 		Default = Regular,
 		/// <summary>The floor worker's level, as 026 names it.</summary>
-		Warrior = Operator
+		Warrior = Operator,
+		Admin = Administrator
 	}
 
 	/// <summary>
