@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using AccessRestrictions;
+using Xunit;
+
+namespace ValtaTro.Tests.Sales
+{
+	/// <summary>013's retail profiles: one created is listed and loads, flags saved in the active one load again.</summary>
+	public class RetailProfileTests : DatabaseTest
+	{
+		[Fact]
+		public void ProfileCreatedIsListedAndItsSavedFlagsLoadAgain ()
+		{
+			RetailProfile profiles = new RetailProfile ();
+			profiles.CreateProfile ("Bar counter");
+			Assert.Contains ("Bar counter", profiles.GetProfileNames ());
+			Assert.Equal ("Bar counter", new RetailProfile ().LoadProfile ("Bar counter").Name);
+
+			RetailProfile current = new RetailProfile ();
+			current.LoadCurrentProfile ();
+			current.SaveProfile (new List<long> { 3 }, new KeyValuePair<long, string> (1, "Shop"), new KeyValuePair<long, string> (1, "Customers"),
+				new KeyValuePair<long, string> (1, "Customers"), 4, 6, 0, 1, true, false, true, false, true, false, false, false);
+
+			RetailProfile loaded = new RetailProfile ().LoadCurrentProfile ();
+			Assert.True (loaded.AutoLogout);
+			Assert.True (loaded.CheckAvailability);
+			Assert.Equal (4, loaded.ItemsGridWidth);
+			Assert.Equal (new List<long> { 3 }, loaded.ItemsGroupsToHide);
+		}
+	}
+}
