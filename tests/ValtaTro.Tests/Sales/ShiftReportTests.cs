@@ -31,6 +31,7 @@ namespace ValtaTro.Tests.Sales
 
 			Assert.Contains (Currency.ToString (50), values);
 			Assert.Contains (Currency.ToString (5), values);
+			Assert.Equal (55, Shift.GetLastShiftByLocationId (1).Pending ());
 
 			shift.DateTimeClose = BusinessDomain.Now;
 			shift.Status = ShiftStatus.CLOSED;

@@ -161,10 +161,12 @@ namespace Warehouse.Business
 			return LoadDetails<ShiftDetail> (this, null).Sum (d => d.Expense);
 		}
 
-		/// <summary>The cash that should be in the drawer: the opening count, plus income, less expenses.</summary>
+		/// <summary>The cash that should be in the drawer: the opening count, plus the shift's cash payments and other income, less expenses.</summary>
 		public double Pending ()
 		{
-			return TotalOpen + LoadDetails<ShiftDetail> (this, null).Sum (d => d.Profit - d.Expense);
+			double cash = BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT IFNULL(SUM(p.Qtty), 0) FROM payments p JOIN paymenttypes t ON t.ID = p.Type " +
+				"WHERE p.ShiftID = @shift AND p.Mode = 1 AND t.PaymentMethod = 1", new DbParam ("shift", Id));
+			return TotalOpen + cash + LoadDetails<ShiftDetail> (this, null).Sum (d => d.Profit - d.Expense);
 		}
 	}
 }
