@@ -1,4 +1,8 @@
 using System.Linq;
+using System.Text;
+using System.Threading;
+using DeviceEmulator;
+using Warehouse.Business.Devices;
 using App.ItemImages;
 using Gtk;
 using ValtaTro.Tests.Presentation;
@@ -13,6 +17,9 @@ namespace ValtaTro.Tests.Sales
 	/// <summary>A sale on 013's touch sales page, paid in cash through the payment window, saved in the open shift.</summary>
 	public class TouchSaleTests : DatabaseTest
 	{
+		private readonly DeviceEmulatorHost printer = new DeviceEmulatorHost (EmulatorMode.Raw, 0, "1234", "4321");
+
+		private static DeviceManager Manager => (DeviceManager) BusinessDomain.DeviceManager;
 		/// <summary>The page as a tap on an item and on Pay reach it.</summary>
 		private class TouchPage : SalesPage
 		{
@@ -29,6 +36,13 @@ namespace ValtaTro.Tests.Sales
 			Shift shift = new Shift { DateTimeOpen = BusinessDomain.Now.AddMinutes (-1), LocationId = 1, DiscountLocationId = 1, UserId = 1, TotalOpen = 10 };
 			shift.CommitChanges ();
 
+			printer.Start ();
+			DeviceSettings receiptPrinter = new DeviceSettings { Name = "Receipts", Driver = "DeviceDrivers2.NetworkReceiptPrinter" };
+			receiptPrinter.Parameters [ConnectParameters.NetworkAddress.ToString ()] = "127.0.0.1";
+			receiptPrinter.Parameters [ConnectParameters.NetworkPort.ToString ()] = printer.Port.ToString ();
+			Manager.Devices.Add (receiptPrinter);
+			Manager.SaveDevices ();
+
 			TouchPage page = Gui.Get (() => new TouchPage ());
 			Gui.Run (() => {
 				page.Tap (coffee);
@@ -41,6 +55,15 @@ namespace ValtaTro.Tests.Sales
 
 			Assert.Equal (2, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT SUM(Qtty) FROM operations WHERE OperType = 2 AND ShiftID = @shift", new DbParam ("shift", shift.Id)));
 			Assert.Equal (5, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT SUM(Qtty) FROM payments WHERE OperType = 2 AND Mode = 1 AND ShiftID = @shift", new DbParam ("shift", shift.Id)));
+			// The receipt reached the receipt printer: its line of two coffees
+			Assert.True (SpinWait.SpinUntil (() => Encoding.ASCII.GetString (printer.Received).Contains ("2 x Coffee"), 5000));
+		}
+
+		public override void Dispose ()
+		{
+			Manager.DisconnectAll ();
+			printer.Dispose ();
+			base.Dispose ();
 		}
 	}
 }
