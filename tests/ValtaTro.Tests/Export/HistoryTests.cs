@@ -80,8 +80,8 @@ namespace ValtaTro.Tests.Export
 		private static void Pick (Window dialog, string button, int row)
 		{
 			Gui.Start (() => Find<Button> (dialog, button).Click ());
-			Gui.WaitFor (() => DialogBase.TopWindow != dialog && DialogBase.TopWindow != null && Gui.Descendants (DialogBase.TopWindow).OfType<TreeView> ().Any ());
-			Gui.Run (() => Find<TreeView> (DialogBase.TopWindow, "grid").Selection.SelectPath (new TreePath (new [] { row })));
+			Gui.WaitFor (() => DialogBase.TopWindow != dialog && DialogBase.TopWindow != null && Gui.Descendants (DialogBase.TopWindow).OfType<Warehouse.Component.ListView.ListView> ().Any ());
+			Gui.Run (() => Find<Warehouse.Component.ListView.ListView> (DialogBase.TopWindow, "grid").Selection.Select (row));
 			Respond (ResponseType.Ok);
 		}
 

@@ -267,6 +267,7 @@ namespace ValtaTro.Tests.Operations
 			BusinessDomain.AppConfiguration.AllowNegativeAvailability = false;
 			SaleOperation sale = TwoLines<SaleOperation, SaleDetail2> ();
 			Assert.Throws<InsufficientItemAvailabilityException> (() => sale.Commit ());
+			BusinessDomain.AppConfiguration.AllowNegativeAvailability = true;
 			Assert.Equal (-1, sale.Id);
 			Assert.Equal (OperationState.New, sale.State);
 			Assert.Equal (0, Stock (bread));

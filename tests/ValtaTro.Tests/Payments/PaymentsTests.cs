@@ -37,8 +37,10 @@ namespace ValtaTro.Tests.Payments
 		/// The gateway the registered CloudEPaymentManager reaches: its address is read once, as the manager
 		/// is made, so one gateway serves the process.
 		/// </summary>
+		// The program makes each manager once and it reads the gateway's address then, so the stand-in listens
+		// where the setting's default points.
 		private static readonly Lazy<string> gateway = new Lazy<string> (() => {
-			WebApplication app = PaymentGatewayService.PaymentGatewayHost.Create (new [] { "--Port", "0", "--ClientId", "shop", "--ClientSecret", "s3cret" });
+			WebApplication app = PaymentGatewayService.PaymentGatewayHost.Create (new [] { "--Port", new Uri (PaymentGatewaySettings.DefaultUrl).Port.ToString (), "--ClientId", "shop", "--ClientSecret", "s3cret" });
 			app.StartAsync ().GetAwaiter ().GetResult ();
 			return app.Urls.First () + "/";
 		});
@@ -47,8 +49,16 @@ namespace ValtaTro.Tests.Payments
 		private readonly string marketUrl;
 		private readonly HttpClient http = new HttpClient ();
 
+		/// <summary>The program makes its managers once; each test here gets them new (their settings read again).</summary>
+		private static void ForgetManagers ()
+		{
+			foreach (string field in new [] { "ePayments", "paymentValidators" })
+				typeof (PresentationDomain).GetField (field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue (null, null);
+		}
+
 		public PaymentsTests ()
 		{
+			ForgetManagers ();
 			((PaymentGatewaySettings) BusinessDomain.AppConfiguration.Addins [typeof (PaymentGatewaySettings)]).CloudEPaymentUrl = gateway.Value;
 			market = SelveTorMarket.SelveTorHost.Create (new [] { "--Port", "0", "--ApiKey", "key-1", "--Users", "ana@shop.example:pw:Ana's shop" });
 			market.StartAsync ().GetAwaiter ().GetResult ();
@@ -59,6 +69,7 @@ namespace ValtaTro.Tests.Payments
 		{
 			market.StopAsync ().GetAwaiter ().GetResult ();
 			http.Dispose ();
+			ForgetManagers ();
 			base.Dispose ();
 		}
 

@@ -1,0 +1,71 @@
+using System.Linq;
+using System.Text;
+using System.Threading;
+using DeviceEmulator;
+using Warehouse.Business.Devices;
+using App.ItemImages;
+using Gtk;
+using ValtaTro.Tests.Presentation;
+using Warehouse.Business;
+using Warehouse.Business.Entities;
+using Warehouse.Data;
+using Warehouse.Presentation.Dialogs;
+using Xunit;
+
+namespace ValtaTro.Tests.Sales
+{
+	/// <summary>A sale on 013's touch sales page, paid in cash through the payment window, saved in the open shift.</summary>
+	public class TouchSaleTests : DatabaseTest
+	{
+		private readonly DeviceEmulatorHost printer = new DeviceEmulatorHost (EmulatorMode.Raw, 0, "1234", "4321");
+
+		private static DeviceManager Manager => (DeviceManager) BusinessDomain.DeviceManager;
+		/// <summary>The page as a tap on an item and on Pay reach it.</summary>
+		private class TouchPage : SalesPage
+		{
+			public void Tap (Item item) => OnItemQuickSelect (item, System.EventArgs.Empty);
+
+			public void Pay () => OnPaymentClick (btnFinishOperation, System.EventArgs.Empty);
+		}
+
+		[Fact]
+		public void SaleOfTwoItemsIsPaidInCashAndSavedInTheOpenShift ()
+		{
+			BusinessDomain.LoggedUser = User.Cache.GetById (1);
+			// The e-payment checks the payment tests switched on (the program makes them once) are not this sale's.
+			Warehouse.Presentation.PresentationDomain.PaymentValidators.Clear ();
+			Item coffee = new Item { Name = "Coffee", PriceOut = 2.5, MUnit = "pcs", GroupId = 1 }.CommitChanges ();
+			Shift shift = new Shift { DateTimeOpen = BusinessDomain.Now.AddMinutes (-1), LocationId = 1, DiscountLocationId = 1, UserId = 1, TotalOpen = 10 };
+			shift.CommitChanges ();
+
+			printer.Start ();
+			DeviceSettings receiptPrinter = new DeviceSettings { Name = "Receipts", Driver = "DeviceDrivers2.NetworkReceiptPrinter" };
+			receiptPrinter.Parameters [ConnectParameters.NetworkAddress.ToString ()] = "127.0.0.1";
+			receiptPrinter.Parameters [ConnectParameters.NetworkPort.ToString ()] = printer.Port.ToString ();
+			Manager.Devices.Add (receiptPrinter);
+			Manager.SaveDevices ();
+
+			TouchPage page = Gui.Get (() => new TouchPage ());
+			Gui.Run (() => {
+				page.Tap (coffee);
+				page.Tap (coffee);
+			});
+			Gui.Start (page.Pay);
+			Gui.WaitFor (() => DialogBase.TopWindow?.Name == "dlgEditNewPayment");
+			Gui.Run (() => ((Button) Gui.Descendants (DialogBase.TopWindow).First (w => w.Name == "btnOK")).Click ());
+			Gui.WaitFor (() => BusinessDomain.DataAccessProvider.ExecuteScalar<long> ("SELECT COUNT(*) FROM payments WHERE OperType = 2") > 0);
+
+			Assert.Equal (2, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT SUM(Qtty) FROM operations WHERE OperType = 2 AND ShiftID = @shift", new DbParam ("shift", shift.Id)));
+			Assert.Equal (5, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT SUM(Qtty) FROM payments WHERE OperType = 2 AND Mode = 1 AND ShiftID = @shift", new DbParam ("shift", shift.Id)));
+			// The receipt reached the receipt printer: its line of two coffees
+			Assert.True (SpinWait.SpinUntil (() => Encoding.ASCII.GetString (printer.Received).Contains ("2 x Coffee"), 5000));
+		}
+
+		public override void Dispose ()
+		{
+			Manager.DisconnectAll ();
+			printer.Dispose ();
+			base.Dispose ();
+		}
+	}
+}
