@@ -37,10 +37,19 @@ namespace Cairo {
 		/// <summary>Tells Cairo that the surface memory was written directly.</summary>
 		public void MarkDirty () => cairo_surface_mark_dirty (Handle);
 
+		/// <summary>Writes the surface as a PNG file.</summary>
+		public void WriteToPng (string filename)
+		{
+			int status = cairo_surface_write_to_png (Handle, filename);
+			if (status != 0)
+				throw new System.IO.IOException ("cairo_surface_write_to_png: status " + status);
+		}
+
 		[DllImport (Lib)] static extern IntPtr cairo_surface_reference (IntPtr surface);
 		[DllImport (Lib)] static extern void cairo_surface_destroy (IntPtr surface);
 		[DllImport (Lib)] static extern void cairo_surface_flush (IntPtr surface);
 		[DllImport (Lib)] static extern void cairo_surface_mark_dirty (IntPtr surface);
+		[DllImport (Lib)] static extern int cairo_surface_write_to_png (IntPtr surface, [MarshalAs (UnmanagedType.LPUTF8Str)] string filename);
 	}
 
 	public class ImageSurface : Surface {
