@@ -5,12 +5,17 @@ using Warehouse.Data;
 
 namespace Warehouse.Business
 {
+	/// <summary>How grave a logged error or shown message is. Where the parts name one grade by several spellings, the others point at the first.</summary>
 	public enum ErrorSeverity
 	{
 		Information,
+		Info = Information,
+		Low = Information,
 		Warning,
+		Minor = Warning,
 		Medium,
 		Error,
+		Danger = Error,
 		High,
 		Critical,
 		FatalError = Critical

@@ -95,6 +95,23 @@ namespace Warehouse.Business
 		Tags,
 		TotalPlusVAT,
 		TransactionIdAndNumber,
-		User
+		User,
+		// The captions of the gym desk's reports' filters.
+		BookingStart,
+		CheckinTime,
+		ClassTime,
+		ContactCode,
+		DocumentDate,
+		ItemsGroupName,
+		LastCheckinAt,
+		Member,
+		MembershipState,
+		PartnerLastName,
+		PartnerName,
+		ResourceName,
+		SoldAt,
+		StaffName,
+		Status,
+		Trainer
 	}
 }
