@@ -119,6 +119,8 @@ namespace App.Gym
         public const string Archive = "archive";
         public const string Download = "download";
         public const string Link = "link";
+        /// <summary>The classes' icon: a key of the paths (the calendar).</summary>
+        public const string ACADEMY = Calendar;
 
         /// <summary>
         /// Wraps each line of the path data in its own element, coloured with the given tone.

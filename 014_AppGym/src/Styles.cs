@@ -123,6 +123,13 @@ button.gy-small:hover { background-color: {Field}; }
         /// Dark only when the default theme is that particular theme type and its palette says
         /// dark; any other theme, or none, counts as light.
         /// </summary>
+        /// <summary>The classes (and a button's name) the dialogs name, as the sheet styles them.</summary>
+        public static string CARD_CSS { get { return StringTable.ii(); } }
+        public static string MemberNameClass { get { return StringTable.PartnerNameCssClass(); } }
+        public static string HintClass { get { return StringTable.fU(); } }
+        public static string IconButtonClass { get { return StringTable.GetString70(); } }
+        public const string ACTION_BUTTON_POSITIVE_CSS = "btnPresence";
+
         public static bool IsDark { get { var t = global::Warehouse.AxisWidgets.AxisTheme.DefaultTheme as global::Warehouse.AxisWidgets.AxisThemeAxisWeb; return t != null && t.Palette.IsDark; } }
         /// <summary>
         /// Read on every call, so each colour property reflects the mode at the moment it is read
