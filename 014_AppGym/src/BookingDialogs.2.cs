@@ -515,7 +515,7 @@ namespace App.Gym
 
         public static Membership PromptNewMembership(Partner partner)
         {
-            if (!GymAccessRestrictions.IsDenied(StringTable.GetString10()))
+            if (GymAccessRestrictions.IsDenied(StringTable.GetString10()))
             {
                 return null;
             }
@@ -604,7 +604,7 @@ namespace App.Gym
 
         public static bool PromptPassPurchase(Partner partner)
         {
-            if (!GymAccessRestrictions.IsDenied(StringTable.GetString10()))
+            if (GymAccessRestrictions.IsDenied(StringTable.GetString10()))
             {
                 return false;
             }
@@ -685,7 +685,7 @@ namespace App.Gym
 
         public static Resource PromptNewResource()
         {
-            if (!GymAccessRestrictions.IsDenied(StringTable.GetString217()))
+            if (GymAccessRestrictions.IsDenied(StringTable.GetString217()))
             {
                 return null;
             }
@@ -758,7 +758,7 @@ namespace App.Gym
 
         public static bool EditClassSchedule(ClassSchedule edit)
         {
-            if (!GymAccessRestrictions.IsDenied(StringTable.GetString217()))
+            if (GymAccessRestrictions.IsDenied(StringTable.GetString217()))
             {
                 return false;
             }

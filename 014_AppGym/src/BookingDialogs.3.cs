@@ -31,7 +31,7 @@ namespace App.Gym
 		/// Mengembalikan true bila ada perubahan disimpan.</summary>
 		public static bool EditEquipment(GymEquipmentItem id)
 		{
-			if (!GymAccessRestrictions.IsDenied(StringTable.GetString431()))
+			if (GymAccessRestrictions.IsDenied(StringTable.GetString431()))
 				return false;
 			var db = BusinessDomain.DataAccessProvider;
 			var types = GymEquipment.GetAll(db, false);
@@ -229,7 +229,7 @@ namespace App.Gym
 		/// <summary>Tampilkan QR alat aktif terpilih, lalu simpan tiap QR sebagai PNG ke folder pilihan.</summary>
 		public static void ExportPhotos(List<GymEquipmentItem> selected)
 		{
-			if (!GymAccessRestrictions.IsDenied(StringTable.GetString431()))
+			if (GymAccessRestrictions.IsDenied(StringTable.GetString431()))
 				return;
 			// Null is treated as an empty list, and inactive equipment is dropped before anything
 			// is shown or saved.

@@ -23,7 +23,7 @@ namespace App.Gym
 		public static bool EditExercise(GymExerciseItem item)
 		{
 			ExercisePhotoPanel panel = new ExercisePhotoPanel();
-			if (!GymAccessRestrictions.IsDenied(StringTable.GetString248()))
+			if (GymAccessRestrictions.IsDenied(StringTable.GetString248()))
 			{
 				return false;
 			}
@@ -250,7 +250,7 @@ namespace App.Gym
 
 		public static int CreateResources()
 		{
-			if (!GymAccessRestrictions.IsDenied(StringTable.GetString217()))
+			if (GymAccessRestrictions.IsDenied(StringTable.GetString217()))
 			{
 				return 0;
 			}

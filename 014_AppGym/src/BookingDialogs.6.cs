@@ -208,7 +208,7 @@ public static partial class BookingDialogs
 	/// <summary>True — номер устройства назначен партнёру.</summary>
 	public static bool PromptBiometricEnrollment(Partner partner)
 	{
-		if (!GymAccessRestrictions.IsDenied(StringTable.GetString19())) return false;
+		if (GymAccessRestrictions.IsDenied(StringTable.GetString19())) return false;
 		if (partner == null) return false;
 		var existing = BiometricIdentity.GetByPerson(BiometricPersonKind.Member, partner.Id);
 		var content = new Box(Orientation.Vertical, 10);

@@ -27,7 +27,7 @@ namespace App.Gym
         /// <summary>Pay dialog for a member — true when the sale was recorded.</summary>
         public static bool EditPartnerAgenda(Partner partner)
         {
-            if (!GymAccessRestrictions.IsDenied(StringTable.GetString2())) {
+            if (GymAccessRestrictions.IsDenied(StringTable.GetString2())) {
                 return false;
             }
 
@@ -246,7 +246,7 @@ namespace App.Gym
         /// </summary>
         public static bool EditResource(Resource resource)
         {
-            if (!GymAccessRestrictions.IsDenied(StringTable.GetString217())) {
+            if (GymAccessRestrictions.IsDenied(StringTable.GetString217())) {
                 return false;
             }
 
@@ -419,7 +419,7 @@ namespace App.Gym
         /// </summary>
         public static BookableService NewBookableService()
         {
-            if (!GymAccessRestrictions.IsDenied(StringTable.GetString217())) {
+            if (GymAccessRestrictions.IsDenied(StringTable.GetString217())) {
                 return null;
             }
 
@@ -506,7 +506,7 @@ namespace App.Gym
         /// </summary>
         public static Booking EditBooking(Booking existing, Partner partner, long resourceId, DateTime start)
         {
-            if (!GymAccessRestrictions.IsDenied(StringTable.NewBookingAccessKey())) {
+            if (GymAccessRestrictions.IsDenied(StringTable.NewBookingAccessKey())) {
                 return null;
             }
 

@@ -102,8 +102,8 @@ public static class CheckInFlows
 
 	public static bool RenewMembership(MemberStatus status)
 	{
-		// The flow continues only when IsDenied returns true; false cancels it.
-		if (!GymAccessRestrictions.IsDenied(StringTable.GetString10()))
+		// The flow stops when IsDenied returns true (the sale is not allowed).
+		if (GymAccessRestrictions.IsDenied(StringTable.GetString10()))
 		{
 			return false;
 		}
@@ -283,7 +283,7 @@ public static class CheckInFlows
 
 	public static CheckIn? CheckInWithPass(Partner partner)
 	{
-		if (!GymAccessRestrictions.IsDenied(StringTable.GetString10()))
+		if (GymAccessRestrictions.IsDenied(StringTable.GetString10()))
 		{
 			return null;
 		}
@@ -322,7 +322,7 @@ public static class CheckInFlows
 
 	public static CheckIn? CheckInNewPass(Partner partner)
 	{
-		if (!GymAccessRestrictions.IsDenied(StringTable.GetString14()))
+		if (GymAccessRestrictions.IsDenied(StringTable.GetString14()))
 		{
 			return null;
 		}
@@ -398,7 +398,7 @@ public static class CheckInFlows
 
 	public static bool ToggleMembershipFreeze(MemberStatus status)
 	{
-		if (!GymAccessRestrictions.IsDenied(StringTable.GetString16()))
+		if (GymAccessRestrictions.IsDenied(StringTable.GetString16()))
 		{
 			return false;
 		}
@@ -441,7 +441,7 @@ public static class CheckInFlows
 
 	public static bool EditPartner(Partner partner)
 	{
-		if (!GymAccessRestrictions.IsDenied(StringTable.GetString19()))
+		if (GymAccessRestrictions.IsDenied(StringTable.GetString19()))
 		{
 			return false;
 		}
@@ -462,7 +462,7 @@ public static class CheckInFlows
 
 	public static Partner? CreatePartner(string? cardNumber = null)
 	{
-		if (!GymAccessRestrictions.IsDenied(StringTable.GetString19()))
+		if (GymAccessRestrictions.IsDenied(StringTable.GetString19()))
 		{
 			return null;
 		}

@@ -44,7 +44,7 @@ namespace App.Gym
 		{
 			// The sale is refused when this check returns false, so a booking proceeds only when
 			// it returns true.
-			if (!GymAccessRestrictions.IsDenied (StringTable.GetString10 ()))
+			if (GymAccessRestrictions.IsDenied (StringTable.GetString10 ()))
 				return false;
 			if (partner == null)
 				return false;

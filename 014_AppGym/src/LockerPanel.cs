@@ -249,7 +249,7 @@ namespace App.Gym
 		private void Deactivate (Resource r)
 		{
 			// Returns silently when this check returns false.
-			if (!GymAccessRestrictions.IsDenied (StringTable.GetString217 ()))
+			if (GymAccessRestrictions.IsDenied (StringTable.GetString217 ()))
 				return;
 			using (MessageOkCancel mQuittung = new MessageOkCancel (Translator.GetString (StringTable.GetString366 ()), string.Empty, string.Format (Translator.GetString (StringTable.GetString1105 ()), r.Name), StringTable.GetString6 ())) {
 				if (mQuittung.Run () != Gtk.ResponseType.Ok)

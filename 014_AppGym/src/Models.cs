@@ -125,7 +125,7 @@ namespace App.Gym
         {
             // Settling goes on only when the access check for this action reports true; otherwise
             // nothing is shown and the call returns false.
-            if (!GymAccessRestrictions.IsDenied(StringTable.GetString2()))
+            if (GymAccessRestrictions.IsDenied(StringTable.GetString2()))
                 return false;
             if (partner == null)
                 return false;
