@@ -184,7 +184,7 @@ namespace App.Gym
             string slot = string.Format(Translator.GetString("Prochaine séance : {0} à {1} ({2} min)"),
                                         MemberDisplay.FormatDate(start),
                                         MemberDisplay.FormatTimeOfDay(start.TimeOfDay),
-                                        MemberDisplay.FormatTimeOfDay(end.TimeOfDay))
+                                        sch.DurationMinutes)
                          + " \u2022 " + (room != null ? room.Name : Translator.GetString("aucun équipement"));
             if (!sch.IsActive) slot += " \u2022 " + Translator.GetString("inactif");
             top.Append(Styles.CreateLabel(StringTable.GetString86(), slot, 0f));

@@ -308,12 +308,12 @@ public sealed class WorkoutPlanner : Box
 
 		if (partnerId > 0)
 		{
-			Button fromTemplate = Styles.CreateButton(Translator.GetString("From template"), false, StringTable.GetString1024(), StringTable.GetString328());
+			Button fromTemplate = Styles.CreateButton(Translator.GetString("Export PDF"), false, StringTable.GetString1024(), StringTable.GetString328());
 			fromTemplate.Hexpand = false;
 			fromTemplate.Clicked += (_, _) => ProgramPrintOperation.ExportProgram(partner, null, null);
 			tools.Append(fromTemplate);
 
-			Button availability = Styles.CreateButton(Translator.GetString("Availability"), false, StringTable.GetString1025(), StringTable.GetString330());
+			Button availability = Styles.CreateButton(Translator.GetString("From template"), false, StringTable.GetString1025(), StringTable.GetString330());
 			availability.Hexpand = false;
 			availability.Clicked += (_, _) =>
 			{
@@ -428,12 +428,12 @@ public sealed class WorkoutPlanner : Box
 		}
 
 		Tool(Translator.GetString("Edit"), StringTable.GetString316(), StringTable.GetString1029(), () => BookingDialogs.EditProgram(program));
-		Tool(Translator.GetString("+ Day"), StringTable.GetString314(), StringTable.GetString1030(), () => BookingDialogs.CopyWeekDialog(program));
+		Tool(Translator.GetString("Copy week"), StringTable.GetString314(), StringTable.GetString1030(), () => BookingDialogs.CopyWeekDialog(program));
 		if (!program.IsTemplate && partner != null)
 		{
 			// Captures the current member so later selection changes do not redirect this button.
 			Partner member = partner;
-			Tool("Availability", StringTable.GetString328(), StringTable.GetString1032(),
+			Tool(Translator.GetString("Export PDF"), StringTable.GetString328(), StringTable.GetString1032(),
 				() =>
 				{
 					ProgramPrintOperation.ExportProgram(member, program, null);
@@ -443,9 +443,9 @@ public sealed class WorkoutPlanner : Box
 		}
 
 		if (program.IsTemplate)
-			Tool(Translator.GetString("Save as template"), StringTable.GetString269(), StringTable.GetString1034(), () => BookingDialogs.AssignProgramToPartner(program, null));
+			Tool(Translator.GetString("Assign to members"), StringTable.GetString269(), StringTable.GetString1034(), () => BookingDialogs.AssignProgramToPartner(program, null));
 		else
-			Tool(Translator.GetString("Close"), StringTable.GetString330(), StringTable.GetString1035(), () => BookingDialogs.SaveAsTemplate(program));
+			Tool(Translator.GetString("Save as template"), StringTable.GetString330(), StringTable.GetString1035(), () => BookingDialogs.SaveAsTemplate(program));
 
 		Tool(Translator.GetString("Delete"), StringTable.GetString304(), StringTable.GetString1036(), () => BookingDialogs.ConfirmDeleteProgram(program));
 
