@@ -244,6 +244,8 @@ public static partial class BookingDialogs
 	private sealed class BookingDraft
 	{
 		public Partner Partner;
+		/// <summary>The member under the id the booking form sets it by.</summary>
+		public long PartnerId { get => Partner?.Id ?? 0L; set => Partner = Warehouse.Business.Entities.Partner.Cache.GetById(value); }
 		public long ServiceId;
 		public long ResourceId;
 		public DateTime Date;
