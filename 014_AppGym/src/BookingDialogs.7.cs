@@ -685,7 +685,7 @@ namespace App.Gym
             internal void AddExercise()
             {
                 // A null pick means the chooser was dismissed, and nothing is added.
-                GymExerciseItem picked = ExportPhotos(library);
+                GymExerciseItem picked = PickExercise(library);
                 if (picked == null)
                     return;
 

@@ -332,6 +332,7 @@ namespace App.Gym
         public static string MembersWord => IsSpa ? Translator.GetString(StringTable.GetString945()) : Translator.GetString(StringTable.GetString757());
         public static string StaffWord => IsSpa ? Translator.GetString(StringTable.GetString947()) : Translator.GetString(StringTable.GetString946());
         public static string RoomWord => IsSpa ? Translator.GetString(StringTable.GetString949()) : Translator.GetString(StringTable.GetString948());
+        public static string AlsoStaffOrRoom => string.Format(Translator.GetString("Also: {0} or {1}"), StaffWord, RoomWord);
         public static string FeePaid => IsSpa ? Translator.GetString(StringTable.GetString951()) : Translator.GetString(StringTable.GetString950());
         public static string FeeOverdue => IsSpa ? Translator.GetString(StringTable.GetString953()) : Translator.GetString(StringTable.GetString952());
         public static string RenewFee => IsSpa ? Translator.GetString(StringTable.GetString955()) : Translator.GetString(StringTable.GetString954());
