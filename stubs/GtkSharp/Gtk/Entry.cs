@@ -69,6 +69,12 @@ namespace Gtk {
 			set { gtk_entry_set_alignment (Handle, value); }
 		}
 
+		/// <summary>What the entry takes, for on-screen keyboards.</summary>
+		public InputPurpose InputPurpose {
+			get { return GetProperty<InputPurpose> ("input-purpose"); }
+			set { SetProperty ("input-purpose", value); }
+		}
+
 		public string PlaceholderText {
 			get { return GetProperty<string> ("placeholder-text"); }
 			set { SetProperty ("placeholder-text", value); }

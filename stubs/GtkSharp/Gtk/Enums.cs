@@ -53,4 +53,10 @@ namespace Gtk {
 	/// GTK 3's window kinds; every GTK 4 window is a toplevel.
 	/// </summary>
 	public enum WindowType { Toplevel, Popup }
+
+	/// <summary>GtkWrapMode: how a text view wraps its lines.</summary>
+	public enum WrapMode { None, Char, Word, WordChar }
+
+	/// <summary>GtkInputPurpose: what an entry takes, for on-screen keyboards.</summary>
+	public enum InputPurpose { FreeForm, Alpha, Digits, Number, Phone, Url, Email, Name, Password, Pin, Terminal }
 }

@@ -109,6 +109,12 @@ namespace Gtk {
 			set { SetProperty ("digits", value); }
 		}
 
+		/// <summary>Whether only numbers may be typed.</summary>
+		public bool Numeric {
+			get { return GetProperty<bool> ("numeric"); }
+			set { SetProperty ("numeric", value); }
+		}
+
 		public double Value {
 			get { return gtk_spin_button_get_value (Handle); }
 			set { gtk_spin_button_set_value (Handle, value); }

@@ -144,6 +144,38 @@ namespace Gtk {
 			set { SetProperty ("editable", value); }
 		}
 
+		public WrapMode WrapMode {
+			get { return GetProperty<WrapMode> ("wrap-mode"); }
+			set { SetProperty ("wrap-mode", value); }
+		}
+
+		/// <summary>Whether Tab inserts a tab rather than moving the focus.</summary>
+		public bool AcceptsTab {
+			get { return GetProperty<bool> ("accepts-tab"); }
+			set { SetProperty ("accepts-tab", value); }
+		}
+
+		/// <summary>The margins around the text, in pixels.</summary>
+		public int TopMargin {
+			get { return GetProperty<int> ("top-margin"); }
+			set { SetProperty ("top-margin", value); }
+		}
+
+		public int BottomMargin {
+			get { return GetProperty<int> ("bottom-margin"); }
+			set { SetProperty ("bottom-margin", value); }
+		}
+
+		public int LeftMargin {
+			get { return GetProperty<int> ("left-margin"); }
+			set { SetProperty ("left-margin", value); }
+		}
+
+		public int RightMargin {
+			get { return GetProperty<int> ("right-margin"); }
+			set { SetProperty ("right-margin", value); }
+		}
+
 		/// <summary>
 		/// Scrolls so that mark is in view, within_margin (a fraction of the view) from its edge, or at
 		/// (xalign, yalign) of the view with use_align.
