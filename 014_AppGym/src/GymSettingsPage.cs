@@ -253,7 +253,7 @@ public class GymSettingsPage : SettingsPage
 		BuildAppointmentReminders(root, settings);
 		// Everything is built into one vertical box and wrapped in a vertically scrolling window,
 		// since the page is taller than a typical settings dialog.
-		ScrolledWindow scroll = AxisLayout.VerticalScroll(root, horizontal: false);
+		ScrolledWindow scroll = AxisLayout.VerticalScroll(root, false);
 		scroll.Vexpand = true;
 		Add(scroll);
 		scroll.ShowAll();

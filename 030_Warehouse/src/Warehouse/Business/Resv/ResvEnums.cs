@@ -99,13 +99,3 @@ namespace Warehouse.Business.Resv
 		Inspected = 3
 	}
 }
-
-namespace Warehouse.Business
-{
-	/// <summary>What the member desk runs as: a gym, or a spa.</summary>
-	public enum FacilityType
-	{
-		Gym = 0,
-		Spa = 1
-	}
-}
