@@ -7,6 +7,13 @@ namespace Warehouse.Component
 {
 	public static class ComponentHelper
 	{
+		/// <summary>Opens the address (or file) in the system's browser or viewer.</summary>
+		public static void OpenUrlInBrowser (string url)
+		{
+			if (!string.IsNullOrWhiteSpace (url))
+				System.Diagnostics.Process.Start (new System.Diagnostics.ProcessStartInfo (url) { UseShellExecute = true });
+		}
+
 		/// <summary>The window a new dialog opens over.</summary>
 		public static Gtk.Window TopWindow => Presentation.Dialogs.DialogBase.TopWindow;
 

@@ -60,6 +60,13 @@ namespace Warehouse.Business.Entities
 			return Math.Round (Number.ParseExpression (text), 2, MidpointRounding.AwayFromZero);
 		}
 
+		/// <summary>The amount of an expression typed (see <see cref="ParseExpression"/>); false when the text is none.</summary>
+		public static bool TryParseExpression (string text, out double value, PriceType priceType = PriceType.Sale)
+		{
+			value = ParseExpression (text, priceType);
+			return !value.IsZero () || double.TryParse (text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out _);
+		}
+
 		/// <summary>An amount of the price type as text, to cents.</summary>
 		public static string ToString (double value, PriceType priceType)
 		{
