@@ -87,6 +87,12 @@ namespace Gtk {
 			set { gtk_picture_set_paintable (Handle, value == null ? IntPtr.Zero : value.Handle); }
 		}
 
+		/// <summary>GTK 4's picture has no pixel size (an image's): the square it asks for, the picture fitted in it.</summary>
+		public int PixelSize {
+			get { return WidthRequest; }
+			set { SetSizeRequest (value, value); }
+		}
+
 		public ContentFit ContentFit {
 			get { return GetProperty<ContentFit> ("content-fit"); }
 			set { SetProperty ("content-fit", value); }
