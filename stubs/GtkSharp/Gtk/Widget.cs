@@ -292,6 +292,12 @@ namespace Gtk {
 			gtk_widget_set_size_request (Handle, width, height);
 		}
 
+		/// <summary>The point (x, y) of this widget in the other's coordinates; false when they share no ancestor.</summary>
+		public bool TranslateCoordinates (Widget dest_widget, double src_x, double src_y, out double dest_x, out double dest_y)
+		{
+			return gtk_widget_translate_coordinates (Handle, dest_widget.Handle, src_x, src_y, out dest_x, out dest_y);
+		}
+
 		public void AddCssClass (string css_class)
 		{
 			gtk_widget_add_css_class (Handle, css_class);
@@ -569,6 +575,7 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern bool gtk_widget_activate (IntPtr widget);
 		[DllImport (Libs.Gtk)] static extern void gtk_widget_queue_draw (IntPtr widget);
 		[DllImport (Libs.Gtk)] static extern void gtk_widget_set_size_request (IntPtr widget, int width, int height);
+		[DllImport (Libs.Gtk)] static extern bool gtk_widget_translate_coordinates (IntPtr src_widget, IntPtr dest_widget, double src_x, double src_y, out double dest_x, out double dest_y);
 		[DllImport (Libs.Gtk)] static extern void gtk_widget_add_css_class (IntPtr widget, [MarshalAs (UnmanagedType.LPUTF8Str)] string css_class);
 		[DllImport (Libs.Gtk)] static extern void gtk_widget_remove_css_class (IntPtr widget, [MarshalAs (UnmanagedType.LPUTF8Str)] string css_class);
 		[DllImport (Libs.Gtk)] static extern void gtk_widget_add_controller (IntPtr widget, IntPtr controller);
