@@ -208,7 +208,7 @@ public static partial class BookingDialogs
 	/// <summary>True — номер устройства назначен партнёру.</summary>
 	public static bool PromptBiometricEnrollment(Partner partner)
 	{
-		if (!GymAccessRestrictions.IsDenied(StringTable.GetString19())) return false;
+		if (GymAccessRestrictions.IsDenied(StringTable.GetString19())) return false;
 		if (partner == null) return false;
 		var existing = BiometricIdentity.GetByPerson(BiometricPersonKind.Member, partner.Id);
 		var content = new Box(Orientation.Vertical, 10);
@@ -244,6 +244,8 @@ public static partial class BookingDialogs
 	private sealed class BookingDraft
 	{
 		public Partner Partner;
+		/// <summary>The member under the id the booking form sets it by.</summary>
+		public long PartnerId { get => Partner?.Id ?? 0L; set => Partner = Warehouse.Business.Entities.Partner.Cache.GetById(value); }
 		public long ServiceId;
 		public long ResourceId;
 		public DateTime Date;

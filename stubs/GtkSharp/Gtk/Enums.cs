@@ -58,4 +58,7 @@ namespace Gtk {
 	/// How a text view wraps its lines (GtkWrapMode).
 	/// </summary>
 	public enum WrapMode { None, Char, Word, WordChar }
+
+	/// <summary>GtkInputPurpose: what an entry takes, for on-screen keyboards.</summary>
+	public enum InputPurpose { FreeForm, Alpha, Digits, Number, Phone, Url, Email, Name, Password, Pin, Terminal }
 }

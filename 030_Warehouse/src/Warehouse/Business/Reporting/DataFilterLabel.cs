@@ -114,6 +114,21 @@ namespace Warehouse.Business
 		Period,
 		ShiftCloseDate,
 		ShiftUserName,
-		UsersByOpenedByUserId
+		UsersByOpenedByUserId,
+		// The captions of the gym desk's reports' filters.
+		BookingStart,
+		CheckinTime,
+		ClassTime,
+		ContactCode,
+		ItemsGroupName,
+		LastCheckinAt,
+		Member,
+		MembershipState,
+		PartnerLastName,
+		PartnerName,
+		ResourceName,
+		SoldAt,
+		StaffName,
+		Trainer
 	}
 }
