@@ -11,6 +11,10 @@ namespace ValtaTro.Tests.Sales
 		[Fact]
 		public void ReportsAllowedForTheAdministratorAndDeniedForAnOperator ()
 		{
+			// A node of that name another test's menu left in the program's tree would be found first.
+			foreach (RestrictionNode node in System.Linq.Enumerable.ToList (BusinessDomain.RestrictionTree.Root.GetAllNodes ()))
+				node.RemoveNode (RestrictionChecks.Reports);
+			BusinessDomain.RestrictionTree.Root.RemoveNode (RestrictionChecks.Reports);
 			BusinessDomain.RestrictionTree.InsertAfter (null, new RestrictionNode (RestrictionChecks.Reports, null).RestrictByDefaultFor (UserAccessLevel.Operator));
 			User saved = BusinessDomain.LoggedUser;
 			try {
