@@ -3,7 +3,7 @@ using Warehouse.Business.Entities;
 
 namespace Kiosk
 {
-    public class ItemGrid : Q
+    public class ItemGrid : App.ItemImages.ItemsGridView
     {
         private readonly ScreenLayout layout;
 

@@ -44,7 +44,7 @@ namespace Kiosk
 				var picture = ItemImage.Get(item.Id, 1, true);
 
 				if (picture?.Data == null || picture.Data.Length == 0)
-					picture = Q.a(item.Id);
+					picture = App.ItemImages.ItemsGridView.FindItemImage(item.Id);
 
 				if (picture?.Data != null && picture.Data.Length > 0)
 					using (var decoded = new Pixbuf(picture.Data, picture.Width, picture.Height))

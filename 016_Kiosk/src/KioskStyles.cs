@@ -137,7 +137,7 @@ button.ks-chip:checked { background-color: {PrimaryHover}; border-color: {Primar
                 .Replace(KioskStyles.Card, AxisWebPalette.White)
                 .Replace(KioskStyles.Field, AxisWebPalette.Background)
                 .Replace(KioskStyles.Border, AxisWebPalette.GrayBorder)
-                .Replace(KioskStyles.Danger, AxisWebPalette.Danger)
+                .Replace(KioskStyles.Danger, AxisWebPalette.Red)
                 .Replace(KioskStyles.Ok, AxisWebPalette.Success)
                 .Replace(KioskStyles.White, AxisWebPalette.White);
             // Matches only digits directly followed by "px". At scale 1.5, "14px" becomes 21 and

@@ -93,6 +93,13 @@ namespace Gtk {
 			set { gtk_picture_set_paintable (Handle, value == null ? IntPtr.Zero : value.Handle); }
 		}
 
+		/// <summary>
+		/// Shows a pixbuf (GTK makes a texture of it).
+		/// </summary>
+		public Gdk.Pixbuf Pixbuf {
+			set { gtk_picture_set_pixbuf (Handle, value == null ? IntPtr.Zero : value.Handle); }
+		}
+
 		public ContentFit ContentFit {
 			get { return GetProperty<ContentFit> ("content-fit"); }
 			set { SetProperty ("content-fit", value); }
@@ -110,5 +117,6 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_picture_new ();
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_picture_get_paintable (IntPtr self);
 		[DllImport (Libs.Gtk)] static extern void gtk_picture_set_paintable (IntPtr self, IntPtr paintable);
+		[DllImport (Libs.Gtk)] static extern void gtk_picture_set_pixbuf (IntPtr self, IntPtr pixbuf);
 	}
 }
