@@ -23,6 +23,7 @@ namespace Warehouse.Component
 			Small,
 			Medium = M,
 			Large = L,
+			L1 = L,
 			Big = XM,
 			Huge = Small + 1
 		}

@@ -8,7 +8,9 @@ namespace Warehouse.Business.Entities
 	public enum PriceGroup
 	{
 		Retail,
-		Wholesale
+		Wholesale,
+		/// <summary>The price to the public (016's name for the retail price).</summary>
+		Public = Retail
 	}
 
 	/// <summary>A currency's flags.</summary>

@@ -4,7 +4,7 @@ using System.Linq;
 namespace Warehouse.Business.Restaurant.Combo
 {
 	/// <summary>A combo (menu) item: groups of options the customer picks from.</summary>
-	public class ComboDefinition
+	public partial class ComboDefinition
 	{
 		/// <summary>The combos known, by their item's id.</summary>
 		public class ComboCache
@@ -61,7 +61,7 @@ namespace Warehouse.Business.Restaurant.Combo
 		}
 	}
 
-	public static class ComboService
+	public static partial class ComboService
 	{
 		/// <summary>Whether every group of the combo has an item not sold out.</summary>
 		public static bool IsAvailable (ComboDefinition combo, ICollection<long> soldOut)
