@@ -5,20 +5,23 @@ using Warehouse.Data;
 
 namespace Warehouse.Business
 {
+	/// <summary>How grave a logged error or shown message is. Where the parts name one grade by several spellings, the others point at the first.</summary>
 	public enum ErrorSeverity
 	{
 		Information,
+		Info = Information,
+		Low = Information,
 		Warning,
 		Minor = Warning,
 		/// <summary>A note to the user about what they are doing.</summary>
 		InUserWorking = Warning,
 		Medium,
 		Error,
+		Danger = Error,
 		High,
 		Critical,
 		FatalError = Critical,
 		Notice = Information,
-		Low = Information,
 		/// <summary>A failure caught and logged, not shown as an error.</summary>
 		Exception = Medium,
 		// the front office's names
