@@ -246,7 +246,7 @@ namespace Kiosk
 			// remove duplicates
 			var staticEntity = KioskConfig.staticEntity;
 			var parameters = new Dictionary<string, object>();
-			parameters.Add(nameof(name), this.name);
+			parameters.Add(nameof(Name), this.name);
 
 			// Entries are matched on name only, so after a commit only one configuration per name
 			// is left.
