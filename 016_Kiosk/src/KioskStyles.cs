@@ -126,6 +126,8 @@ button.ks-chip:checked { background-color: {PrimaryHover}; border-color: {Primar
         static string Scaled(string css, double scale) {
             // Replacement works on the literal hex text, so constants that share a value (Card and
             // White are both #FFFFFF) map to the same palette colour whichever comes first.
+            // The template's {Name} and {12} placeholders: a colour constant's value, or the number itself.
+            css = Regex.Replace(css, @"\{(\w+)\}", m => typeof(KioskStyles).GetField(m.Groups[1].Value)?.GetValue(null) as string ?? m.Groups[1].Value);
             css = css
                 .Replace(KioskStyles.Primary, AxisWebPalette.Red)
                 .Replace(KioskStyles.Ink, AxisWebPalette.Black)
@@ -144,7 +146,7 @@ button.ks-chip:checked { background-color: {PrimaryHover}; border-color: {Primar
             // "1px" rounds to 2.
             return Regex.Replace(css, @"([0-9]*\.?[0-9]+)px",
                 m => ((int)Math.Round(
-                        int.Parse(m.Groups[1].Value) * scale))
+                        double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) * scale))
                     .ToString(
                         System.Globalization.CultureInfo.InvariantCulture));
         }
