@@ -690,6 +690,12 @@ void OnRefundClick (object sender, System.EventArgs s)
 	btnRefund.Click (true);
 }
 
+void OnRefundButtonClicked (object sender, System.EventArgs s)
+{
+	// The return of the lines chosen from a recent sale is saved; a cancelled choice gives none.
+	SaleCopyHelper.CreateReturn (saleOperation, ResolvePriceGroup ())?.Commit ();
+}
+
 
 void OnTransferOrderClick (object sender, System.EventArgs s)
 {
