@@ -73,7 +73,7 @@ namespace Retail.Sales
         {
             // Unsaved sales with an id of zero or below and sales waiting for transport are never
             // listed.
-            if (sale.Id <= 0 || sale.State == Warehouse.Data.State.WaitingForTransport)
+            if (sale.Id <= 0 || sale.State == OperationState.WaitingForTransport)
             {
                 return false;
             }

@@ -10,7 +10,9 @@ namespace Warehouse.Business.Operations
 	public enum OperationState
 	{
 		New, NewSaved, NewSuspended, NewFinalized, NewPushed, Pending, Locked, Saved,
-		Closed, General, Invoiced, Issued, NotSynced, Nothing
+		Closed, General, Invoiced, Issued, NotSynced, Nothing,
+		/// <summary>A sale kept for its delivery (019 lists it apart from the drafts).</summary>
+		WaitingForTransport
 	}
 
 	/// <summary>The operation types the add-ins add (registered under "/Warehouse/Business/Operations").</summary>
@@ -92,7 +94,7 @@ namespace Warehouse.Business.Operations
 
 		public bool IsDirty { get => isDirty || DetailsBase.Cast<OperationDetail> ().Any (d => d.IsDirty); set => isDirty = value; }
 
-		protected void CopyHeaderTo (Operation copy)
+		protected internal void CopyHeaderTo (Operation copy)
 		{
 			copy.id = id;
 			copy.state = state;

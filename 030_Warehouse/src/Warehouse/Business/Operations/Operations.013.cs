@@ -54,3 +54,12 @@ namespace Warehouse.Business.Operations
 		}
 	}
 }
+
+namespace Warehouse.Business.Operations
+{
+	/// <summary>019's return dialog shows a line's unit price with its VAT.</summary>
+	public partial class SaleDetail
+	{
+		public double PriceOutPlusVAT => PriceOut + VAT;
+	}
+}

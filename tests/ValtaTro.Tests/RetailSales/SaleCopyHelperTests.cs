@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Retail.Sales;
+using Warehouse.Business;
+using Warehouse.Business.Entities;
+using Warehouse.Business.Operations;
+using Xunit;
+
+namespace ValtaTro.Tests.RetailSales
+{
+	/// <summary>019's return of a recent sale: the return it builds and saves, and what of the sale is still returnable after it.</summary>
+	public class SaleCopyHelperTests : DatabaseTest
+	{
+		[Fact]
+		public void ASavedReturnLeavesOnlyTheRestReturnable ()
+		{
+			Assert.True (BusinessDomain.LoginUser (BusinessDomain.DefaultAdminName, string.Empty));
+			Item bread = new Item { Code = "B", Name = "Bread", PriceIn = 1, PriceOut = 2 }.CommitChanges ();
+			Sale sale = new Sale { LocationId = 1, PartnerId = 1 };
+			SaleDetail line = sale.AddNewDetail ();
+			line.SetItem (bread);
+			line.Quantity = 3;
+			sale.Commit ();
+			Assert.Empty (SaleCopyHelper.LoadQuantities (sale));
+
+			// The return as the refund button builds it once the user picked 1 of the 3 in the lines dialog.
+			MethodInfo create = typeof (SaleCopyHelper).GetMethod ("CreateReturn", BindingFlags.NonPublic | BindingFlags.Static);
+			var picked = new List<KeyValuePair<SaleDetail, double>> { new (sale.Details [0], 1) };
+			SaleReturn ret = (SaleReturn) create.Invoke (null, new object [] { new Sale { LocationId = 1 }, sale, picked, PriceGroup.Retail });
+			ret.Commit ();
+
+			Assert.Equal (1, SaleCopyHelper.LoadQuantities (sale) [bread.Id]);
+		}
+	}
+}
