@@ -76,7 +76,7 @@ namespace Retail.Sales
 				// left as they are.
 				if (!AddItemByCode(retailGrid.EditedCell.Row, t.Barcode.Trim()))
 				{
-					ResolveScannedCode (TextTable.GetString40 ());
+					ResolveScannedCode (t.Barcode.Trim ());
 					return;
 				}
 
