@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Reflection;
 using Retail.Sales;
+using ValtaTro.Tests.Presentation;
+using Warehouse.AxisWidgets;
 using Warehouse.Business;
 using Warehouse.Business.Entities;
 using Warehouse.Business.Operations;
@@ -30,6 +32,18 @@ namespace ValtaTro.Tests.RetailSales
 			ret.Commit ();
 
 			Assert.Equal (1, SaleCopyHelper.LoadQuantities (sale) [bread.Id]);
+
+			// The lines dialog of the next return offers only the 2 still returnable, and OK takes them.
+			List<KeyValuePair<SaleDetail, double>> rest = null;
+			Gui.Run (() => {
+				SaleLinesDialog dialog = new SaleLinesDialog (sale, SaleCopyHelper.LoadQuantities (sale));
+				AxisWindow window = (AxisWindow) typeof (SaleLinesDialog).GetField ("window", BindingFlags.NonPublic | BindingFlags.Instance).GetValue (dialog);
+				uint timeout = GLib.Timeout.Add (5000, () => { window.KillWindow (false); return false; });
+				GLib.Idle.Add (() => { window.OptionsButton.Click (); return false; });
+				rest = dialog.GetSelectedLines ();
+				GLib.Timeout.Remove (timeout);
+			});
+			Assert.Equal (2, Assert.Single (rest).Value);
 		}
 	}
 }
