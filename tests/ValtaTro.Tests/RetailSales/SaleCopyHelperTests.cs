@@ -45,5 +45,32 @@ namespace ValtaTro.Tests.RetailSales
 			});
 			Assert.Equal (2, Assert.Single (rest).Value);
 		}
+
+		[Fact]
+		public void TheRecentSalesPickerListsTheSaleOfTheShopAndATapPicksIt ()
+		{
+			Assert.True (BusinessDomain.LoginUser (BusinessDomain.DefaultAdminName, string.Empty));
+			Item bread = new Item { Code = "B", Name = "Bread", PriceIn = 1, PriceOut = 2 }.CommitChanges ();
+			Sale sale = new Sale { LocationId = 1, PartnerId = 1, Date = BusinessDomain.Today };
+			SaleDetail line = sale.AddNewDetail ();
+			line.SetItem (bread);
+			line.Quantity = 1;
+			sale.Commit ();
+			App.ItemImages.ShellState.RetailProfile = new AccessRestrictions.RetailProfile { DiscountFromLocation = new (1, "Shop") };
+
+			Sale picked = null;
+			Gui.Run (() => {
+				RecentSalesChooser chooser = new RecentSalesChooser ();
+				AxisWindow window = (AxisWindow) typeof (App.ItemImages.ElementPicker<Sale>).GetField ("parentWindow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue (chooser);
+				uint timeout = GLib.Timeout.Add (5000, () => { window.KillWindow (false); return false; });
+				GLib.Idle.Add (() => {
+					System.Linq.Enumerable.First (System.Linq.Enumerable.OfType<AxisButton> (Gui.Descendants (window)), b => (b.CustomData as Sale)?.Id == sale.Id).Click (true);
+					return false;
+				});
+				picked = chooser.ChooseElement ();
+				GLib.Timeout.Remove (timeout);
+			});
+			Assert.Equal (sale.Id, picked.Id);
+		}
 	}
 }

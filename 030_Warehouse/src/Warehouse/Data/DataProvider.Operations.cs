@@ -18,7 +18,7 @@ namespace Warehouse.Data
 
 		private const string HeaderColumns = "o.Acct AS Acct, o.OperType AS OperType, o.ObjectID AS LocationID, o.PartnerID AS PartnerId, " +
 			"IFNULL(p.Company, '') AS PartnerName, o.Date AS Date, o.Note AS Note, o.OperatorID AS UserID, o.UserRealTime AS UserRealTime, " +
-			"o.OperType AS OperationType, o.Date AS OperationDate, o.Date AS DocumentDate, o.Acct AS OperationNumber";
+			"o.OperType AS OperationType, o.Date AS OperationDate, o.Date AS DocumentDate, o.Acct AS OperationNumber, o.ObjectID AS OperationLocationId";
 
 		private QueryProviderBase queryProvider;
 
