@@ -10,7 +10,7 @@ using Xunit;
 
 namespace ValtaTro.Tests.RetailSales
 {
-	/// <summary>019's return of a recent sale: the return it builds and saves, and what of the sale is still returnable after it.</summary>
+	/// <summary>019's return of a recent sale: the picker of recent sales, the return built and saved, and what of the sale is still returnable after it.</summary>
 	public class SaleCopyHelperTests : DatabaseTest
 	{
 		[Fact]
