@@ -76,7 +76,7 @@ namespace Retail.Sales
 				// left as they are.
 				if (!AddItemByCode(retailGrid.EditedCell.Row, t.Barcode.Trim()))
 				{
-					ResolveScannedCode (TextTable.GetString40 ());
+					ResolveScannedCode (t.Barcode.Trim ());
 					return;
 				}
 
@@ -688,6 +688,12 @@ void OnClearAllClick (object sender, System.EventArgs s)
 void OnRefundClick (object sender, System.EventArgs s)
 {
 	btnRefund.Click (true);
+}
+
+void OnRefundButtonClicked (object sender, System.EventArgs s)
+{
+	// The return of the lines chosen from a recent sale is saved; a cancelled choice gives none.
+	SaleCopyHelper.CreateReturn (saleOperation, ResolvePriceGroup ())?.Commit ();
 }
 
 
