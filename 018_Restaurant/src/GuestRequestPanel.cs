@@ -151,7 +151,7 @@ public sealed class GuestRequestPanel
         // clears after the last request is handled.
         if (salons.Count > 0 || pending.Count > 0)
         {
-            page.StOrders?.b();
+            page.StOrders?.RefreshAllRows();
         }
 
         // An open sheet is rebuilt in place so its cards track the latest pending list.
@@ -633,7 +633,7 @@ public sealed class GuestRequestPanel
 
         // The sheet is closed before entering the order; ShowSheet then disposes it and refreshes.
         sheet?.KillWindow(true);
-        List<string> list = page.A(request.LocationId, payload);
+        List<string> list = page.ApplyGuestOrder(request.LocationId, payload);
         ApplicationLogEntry.AddNew(string.Format(Translator.GetString("Pedido aceptado del celular de {0}"), LocationName(request.LocationId)));
         // Lines that could not be entered are reported after the fact; the request stays handled.
         if (list.Count > 0)
@@ -680,7 +680,7 @@ public sealed class GuestRequestPanel
         payload.AcceptedAt = now;
         guestRequestStore.UpdatePayload(request.Id, payload.ToJson());
         sheet?.KillWindow(true);
-        List<string> list = page.A(request.LocationId, payload, partner);
+        List<string> list = page.ApplyOnlineOrder(request.LocationId, payload, partner);
         ApplicationLogEntry.AddNew(string.Format(Translator.GetString("Pedido online #{0} aceptado de {1}"), payload.Number, partner?.Name ?? string.Empty));
         if (list.Count > 0)
         {

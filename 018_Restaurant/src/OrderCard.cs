@@ -120,7 +120,7 @@ namespace Restaurant
                 pills.Append (CardStyles.CreateStyledLabel (string.Format (Translator.GetString (StringTable.GetString13 ()), fired), StringTable.GetString14 ()));
             // Guest-desk pills appear only when that desk exists and is active; the counts are
             // asked per table location.
-            var guestDesk = AppState.GaltetroRestaurant?.GuestDesk;
+            var guestDesk = AppState.WbpRestaurant?.GuestDesk;
             if (guestDesk != null && guestDesk.Active) {
                 if (guestDesk.CountWaiterCalls (order.LocationId) > 0)
                     pills.Append (CardStyles.CreateStyledLabel (Translator.GetString (StringTable.GetString15 ()), StringTable.GetString14 ()));

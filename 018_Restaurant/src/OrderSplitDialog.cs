@@ -418,7 +418,7 @@ namespace Restaurant
         {
             widgetType = type;
             // Load left grid
-            LeftOrder = AppState.GaltetroRestaurant.OrdersWidget.Current().CustomData as RestaurantOrder;
+            LeftOrder = AppState.WbpRestaurant.OrdersWidget.Current().CustomData as RestaurantOrder;
             if (LeftOrder != null)
             {
                 LeftOrder.LoadDetails();
@@ -488,11 +488,11 @@ namespace Restaurant
         /// </summary>
         void LocationButtonHandler(object o, EventArgs args)
         {
-            AppState.GaltetroRestaurant.StLocations.LocationsWidget.Hidden += LocationWidgetHiddenHandler2;
+            AppState.WbpRestaurant.StLocations.LocationsWidget.Hidden += LocationWidgetHiddenHandler2;
             // IsActive marks that the picker was opened from this dialog.
             // LocationWidgetHiddenHandler ignores Hidden events raised while it is false.
             IsActive = true;
-            AppState.GaltetroRestaurant.StLocations.Start(null, true, false);
+            AppState.WbpRestaurant.StLocations.RefreshLocations(null, true, false);
         }
 
         /// <summary>
@@ -550,7 +550,7 @@ namespace Restaurant
             }
 
             // Locate corresponding order
-            foreach (AxisGroup child in AppState.GaltetroRestaurant.OrdersWidget.Children)
+            foreach (AxisGroup child in AppState.WbpRestaurant.OrdersWidget.Children)
             {
                 var order = child.CustomData as RestaurantOrder;
                 if (((RightLocation == null) || (order == null)) || ((order.LocationId == RightLocation.Id) && (RightPartner != null) && (order.PartnerId == RightPartner.Id) && (RightUser != null) && (order.UserId == RightUser.Id)))
@@ -577,7 +577,7 @@ namespace Restaurant
         void LocationWidgetHiddenHandler2(object sender, EventArgs e)
         {
             // Dispose and remove event to avoid duplicates
-            AppState.GaltetroRestaurant.StLocations.LocationsWidget.Hidden -= LocationWidgetHiddenHandler2;
+            AppState.WbpRestaurant.StLocations.LocationsWidget.Hidden -= LocationWidgetHiddenHandler2;
             IsActive = false;
 
             // Show the window again
@@ -816,7 +816,7 @@ namespace Restaurant
             Warehouse.Presentation.Dialogs.MessageError.ShowDialog(messageText, ErrorSeverity.Warning);
             if (revalidate)
             {
-                AppState.GaltetroRestaurant.StLocations.Start(null, true, false);
+                AppState.WbpRestaurant.StLocations.RefreshLocations(null, true, false);
             }
         }
 

@@ -576,7 +576,7 @@ namespace Restaurant
             if (AppState.WbpRestaurant.OrdersWidget.Current() == null || AppState.WbpRestaurant.OrdersWidget.Current().Label.Contains(StringTable.GetString219()))
             {
                 AppGlobals.CurrentLocation = chosenLocation;
-                group = AppState.WbpRestaurant.StOrders.CreateNewGroup(chosenLocation, ReservationScheduler.BuildOrderFromReservation(reservation), true);
+                group = AppState.WbpRestaurant.StOrders.CreateOrderGroup(chosenLocation, ReservationScheduler.BuildOrderFromReservation(reservation), true);
                 AppState.WbpRestaurant.OrdersWidget.Append(@group, true);
                 AppState.WbpRestaurant.UpdateTotals();
             }
@@ -613,7 +613,7 @@ namespace Restaurant
             // count too.
             bool nextReservation = difference.TotalMinutes <= AppState.Reservations.GetMinutesBeforeReservation();
 
-            AppState.WbpRestaurant.StLocations.ShowActiveLocationsTo(reservationDate, nextReservation, false);
+            AppState.WbpRestaurant.StLocations.RefreshLocations(reservationDate, nextReservation, false);
         }
 
         void OnLocationChosen(object sender, EventArgs args)
@@ -646,7 +646,7 @@ namespace Restaurant
                 }
                 OkButton.Enabled = ChosenLocation != null;
                 if (res != null)
-                    AppState.WbpRestaurant.StLocations.ShowActiveLocationsTo(res.TimeStamp, true, false);
+                    AppState.WbpRestaurant.StLocations.RefreshLocations(res.TimeStamp, true, false);
                 
                 AppState.WbpRestaurant.StLocations.LocationsWidget.Hidden += OnLocationCancel;
             }

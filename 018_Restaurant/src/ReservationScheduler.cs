@@ -208,7 +208,7 @@ namespace Restaurant
 				return false;
 			}
 
-			var group = AppState.WbpRestaurant.StOrders.GetGroup(null, newRestOrder);
+			var group = AppState.WbpRestaurant.StOrders.CreateOrderGroup(null, newRestOrder);
 			AppState.WbpRestaurant.OrdersWidget.Append(group);
 
 			AppGlobals.CurrentLocation = Location.Cache.GetById(reservation.LocationId);

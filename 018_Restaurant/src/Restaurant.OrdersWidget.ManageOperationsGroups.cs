@@ -523,7 +523,7 @@ public class RestaurantOrderPanel
 
 		if (row == null) return;
 
-		row.RebuildRows();
+		row.Refresh();
 		row.ShowAll();
 
 		// Walks up to the enclosing card so its totals refresh along with the row.

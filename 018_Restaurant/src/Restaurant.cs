@@ -223,7 +223,7 @@ namespace Restaurant
 			// Build list of location Ids that are used by other orders
 			RestaurantOrder ro;
 			List<Int64> idMesasEmUso = new List<Int64>();
-			List<Reservation> reservations = AppState.Reservations.GetReservations(now);
+			List<Reservation> reservations = AppState.Reservations.FindReservations(now);
 			// Each open order widget is expected to carry a RestaurantOrder. Its table counts as
 			// in use.
 			foreach (AxisGroup order in AppState.WbpRestaurant.OrdersWidget.Children)
@@ -259,7 +259,7 @@ namespace Restaurant
 						// Blue means at least half the lead time remains, and yellow means less
 						// than that but not yet due. With 60 minutes before, blue shows at ≥30
 						// minutes and yellow at 0–29.
-						if (diff.TotalMinutes >= AppState.Reservations.GetMinutesBefore() / 2)
+						if (diff.TotalMinutes >= AppState.Reservations.GetMinutesBeforeReservation() / 2)
 						{
 							btnLocation.Image = FormHelper.LoadImage("Scalpel3Blue", 32, 32);
 						}
