@@ -17,7 +17,7 @@ namespace Restaurant
     {
       // The string passed here depends on whether the configuration uses sales tax in place of
       // VAT; it is read once, when the startup page is built.
-      global::a.Q.A(global::Warehouse.Business.BusinessDomain.AppConfiguration.UseSalesTaxInsteadOfVAT ? StringTable.GetString301() : StringTable.GetString300());
+      global::AccessRestrictions.RestrictionChecks.EnsureRestrictionNodes(global::Warehouse.Business.BusinessDomain.AppConfiguration.UseSalesTaxInsteadOfVAT ? StringTable.GetString301() : StringTable.GetString300());
     }
   }
 
@@ -36,20 +36,20 @@ namespace Restaurant
         MainMenuLauncher.RegisterRibbonGroups();
         // Looking the menu item up first keeps Initialize from adding the menu entry, its click
         // handler and the access-right nodes a second time if they are already in the main menu.
-        global::Warehouse.Presentation.OS.MenuItemBase menuItemAt = form.MainMenu.FindMenuItem(global::a.Q.MenuRestaurant, true);
+        global::Warehouse.Presentation.OS.MenuItemBase menuItemAt = form.MainMenu.FindMenuItem(global::AccessRestrictions.RestrictionChecks.MenuRestaurant, true);
         if ((object) menuItemAt == null)
         {
           // The title is passed as a delegate, not a string, so the menu text is fetched each time
           // it is needed; a spa salon mode switch or a language change then shows without
           // rebuilding the menu.
-          menuItemAt = global::Warehouse.Presentation.PresentationDomain.OSIntegration.CreateMenuItem(global::a.Q.MenuRestaurant, MainMenuLauncher.CallbackCache.RestaurantMenuText ?? (MainMenuLauncher.CallbackCache.RestaurantMenuText = new System.Func<string>(MainMenuLauncher.CallbackCache.Instance.GetRestaurantMenuTitle)), System.Array.Empty<global::Warehouse.Presentation.OS.MenuItemBase>());
+          menuItemAt = global::Warehouse.Presentation.PresentationDomain.OSIntegration.CreateMenuItem(global::AccessRestrictions.RestrictionChecks.MenuRestaurant, MainMenuLauncher.CallbackCache.RestaurantMenuText ?? (MainMenuLauncher.CallbackCache.RestaurantMenuText = new System.Func<string>(MainMenuLauncher.CallbackCache.Instance.GetRestaurantMenuTitle)), System.Array.Empty<global::Warehouse.Presentation.OS.MenuItemBase>());
           menuItemAt.SetImage(StringTable.GetString75());
           menuItemAt.Activated += new System.EventHandler(this.OnMenuItemActivated);
           global::Warehouse.Business.Entities.TreeNodeBase<global::Warehouse.Business.Entities.RestrictionNode, string> restrictionTree = global::Warehouse.Business.BusinessDomain.RestrictionTree;
           string nodeName = StringTable.GetString302();
           global::Warehouse.Business.Entities.RestrictionNode[] nodes1 = new global::Warehouse.Business.Entities.RestrictionNode[1];
           int index1 = 0;
-          string name1 = global::a.Q.MenuSalesTouch;
+          string name1 = global::AccessRestrictions.RestrictionChecks.MenuSalesTouch;
           System.Func<string> fallback1;
           // Each delegate is created once and kept in a static field, so later calls reuse the
           // same instance instead of allocating a new one.
@@ -65,7 +65,7 @@ namespace Restaurant
           // is.
           restrictionTree.InsertAfter(nodeName, nodes1);
           global::Warehouse.Business.Entities.TreeNodeBase<global::Warehouse.Business.Entities.RestrictionNode, string> restrictionTree2 = global::Warehouse.Business.BusinessDomain.RestrictionTree;
-          string restrictionNode2 = global::a.Q.MenuSalesTouch;
+          string restrictionNode2 = global::AccessRestrictions.RestrictionChecks.MenuSalesTouch;
           global::Warehouse.Business.Entities.RestrictionNode[] nodes2 = new global::Warehouse.Business.Entities.RestrictionNode[1];
           int index2 = 0;
           string name2 = StringTable.GetString303();
