@@ -149,7 +149,7 @@ namespace App.Gym
                 if (appointment.Booking.AdvanceAmount > 0)
                     message += MessageResources.INFORM_LBL + string.Format(MemberDisplay.AdvanceStaysAsBalance, Currency.ToString(appointment.Booking.AdvanceAmount));
                 using (MessageOkCancel dialog = new MessageOkCancel(status == BookingStatus.Cancelled ? Translator.GetString(MessageResources.CUSTOMER_ARRIVED_QUESTION) : Translator.GetString(MessageResources.CUSTOMER_ABSENT_QUESTION), string.Empty, message, MessageResources.CONFIRM_LBL))
-                    if (dialog.Run() != (int) ResponseType.Ok) return false;
+                    if (dialog.Run() != ResponseType.Ok) return false;
             }
 
             // An InvalidOperationException is shown to the user as a refusal of the change; any

@@ -10,7 +10,6 @@ using Warehouse.Business.Entities;
 using Warehouse.Business.Resv;
 using Warehouse.Component;
 using Warehouse.Presentation.Dialogs;
-using Warehouse.Presentation.Forms;
 
 namespace App.Gym
 {

@@ -264,7 +264,7 @@ public static class CheckInFlows
 		sale.PartnerName2 = partner.Name2;
 		sale.Location = location?.Name;
 		sale.Location2 = location?.Name2;
-		sale.UserName = BusinessDomain.LoggedUser.Name;
+		sale.UserId = BusinessDomain.LoggedUser.Id;
 		sale.LoggedUserName = BusinessDomain.LoggedUser.Name;
 	}
 

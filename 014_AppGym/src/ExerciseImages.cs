@@ -118,6 +118,21 @@ namespace App.Gym
 			return TextureFromSvg (svg.ToString (), size, size);
 		}
 
+		/// <summary>Draws the QR code of the text as a square of the size at x, y; nothing for no text.</summary>
+		public static void DrawQr (Cairo.Context cr, string text, double x, double y, double size)
+		{
+			if (string.IsNullOrEmpty (text))
+				return;
+			BitMatrix matrix = Qr (text);
+			double cell = size / matrix.Width;
+			cr.SetSourceRGB (0, 0, 0);
+			for (int row = 0; row < matrix.Height; row++)
+				for (int col = 0; col < matrix.Width; col++)
+					if (matrix [col, row])
+						cr.Rectangle (x + col * cell, y + row * cell, cell, cell);
+			cr.Fill ();
+		}
+
 		/// <summary>Writes the QR code of the text as a PNG file of the size.</summary>
 		public static void SaveQrPng (string text, int size, string file)
 		{

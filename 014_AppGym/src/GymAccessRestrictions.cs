@@ -105,6 +105,6 @@ namespace App.Gym
         { return BusinessDomain.LoggedUser == null || BusinessDomain.RestrictionTree.GetRestriction(x) == UserRestrictionState.None; }
 
         public static bool IsDenied(string x)
-        { return !global::a.Q.A(x, true, true); }
+        { return global::AccessRestrictions.RestrictionChecks.RequireRestriction(x, true, true); }
     }
 }

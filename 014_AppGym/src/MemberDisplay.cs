@@ -269,6 +269,7 @@ namespace App.Gym
                 case BookingStatus.Confirmed:
                     return Translator.GetString(StringTable.GetString934());
 
+                case BookingStatus.Attended:
                 case BookingStatus.Completed:
                     return Translator.GetString(StringTable.GetString40());
 

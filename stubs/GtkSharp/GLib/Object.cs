@@ -39,8 +39,14 @@ namespace GLib {
 
 		public void Dispose ()
 		{
-			Raw = IntPtr.Zero;
+			Dispose (true);
 			GC.SuppressFinalize (this);
+		}
+
+		/// <summary>Lets the native object go; a subclass frees what it holds first.</summary>
+		protected virtual void Dispose (bool disposing)
+		{
+			Raw = IntPtr.Zero;
 		}
 
 		protected IntPtr Raw {

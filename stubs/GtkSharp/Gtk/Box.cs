@@ -82,6 +82,13 @@ namespace Gtk {
 			gtk_box_remove (Handle, widget.Handle);
 		}
 
+		/// <summary>Takes every child out of the box.</summary>
+		public void RemoveAll ()
+		{
+			while (FirstChild is Widget child)
+				gtk_box_remove (Handle, child.Handle);
+		}
+
 		public void PackStart (Widget child, bool expand, bool fill, uint padding)
 		{
 			Pack (child, expand, fill, padding, false);

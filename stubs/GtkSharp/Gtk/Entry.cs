@@ -56,6 +56,17 @@ namespace Gtk {
 			set { SetProperty ("max-length", value); }
 		}
 
+		/// <summary>The width the entry asks for, in characters (-1: its default).</summary>
+		public int WidthChars {
+			get { return GetProperty<int> ("width-chars"); }
+			set { SetProperty ("width-chars", value); }
+		}
+
+		public int MaxWidthChars {
+			get { return GetProperty<int> ("max-width-chars"); }
+			set { SetProperty ("max-width-chars", value); }
+		}
+
 		public bool IsEditable {
 			get { return GetProperty<bool> ("editable"); }
 			set { SetProperty ("editable", value); }

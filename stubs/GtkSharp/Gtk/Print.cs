@@ -105,6 +105,11 @@ namespace Gtk {
 		/// <summary>Device units per inch, horizontally.</summary>
 		public double DpiX => gtk_print_context_get_dpi_x (Handle);
 
+		/// <summary>The page's size in the operation's units.</summary>
+		public double Width => gtk_print_context_get_width (Handle);
+
+		public double Height => gtk_print_context_get_height (Handle);
+
 		/// <summary>A new Pango layout set up for the page.</summary>
 		public Pango.Layout CreatePangoLayout ()
 		{
@@ -113,6 +118,8 @@ namespace Gtk {
 
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_print_context_get_cairo_context (IntPtr context);
 		[DllImport (Libs.Gtk)] static extern double gtk_print_context_get_dpi_x (IntPtr context);
+		[DllImport (Libs.Gtk)] static extern double gtk_print_context_get_width (IntPtr context);
+		[DllImport (Libs.Gtk)] static extern double gtk_print_context_get_height (IntPtr context);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_print_context_create_pango_layout (IntPtr context);
 	}
 
@@ -132,6 +139,18 @@ namespace Gtk {
 		public PrintOperation () : base (gtk_print_operation_new ())
 		{
 			AddSignalHandler ("draw-page", new DrawPageHandler ((o, args) => OnDrawPage (args.Context, args.PageNr)));
+			AddSignalHandler ("begin-print", new BeginPrintHandler ((o, args) => OnBeginPrint (args.Context)));
+		}
+
+		delegate void BeginPrintHandler (object o, BeginPrintArgs args);
+
+		class BeginPrintArgs : GLib.SignalArgs {
+			public PrintContext Context => (PrintContext) Args [0];
+		}
+
+		/// <summary>Before the first page: lays the job out on the context (e.g. sets NPages).</summary>
+		protected virtual void OnBeginPrint (PrintContext context)
+		{
 		}
 
 		public PageSetup DefaultPageSetup {
@@ -145,6 +164,11 @@ namespace Gtk {
 
 		public int NPages {
 			set => gtk_print_operation_set_n_pages (Handle, value);
+		}
+
+		/// <summary>The units the pages are laid out in.</summary>
+		public Unit Unit {
+			set => gtk_print_operation_set_unit (Handle, value);
 		}
 
 		/// <summary>The page's origin is the paper's corner, not the corner inside the paper's margins.</summary>
@@ -179,6 +203,7 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_print_operation_get_print_settings (IntPtr op);
 		[DllImport (Libs.Gtk)] static extern void gtk_print_operation_set_print_settings (IntPtr op, IntPtr settings);
 		[DllImport (Libs.Gtk)] static extern void gtk_print_operation_set_n_pages (IntPtr op, int n_pages);
+		[DllImport (Libs.Gtk)] static extern void gtk_print_operation_set_unit (IntPtr op, Unit unit);
 		[DllImport (Libs.Gtk)] static extern void gtk_print_operation_set_use_full_page (IntPtr op, bool full_page);
 		[DllImport (Libs.Gtk)] static extern void gtk_print_operation_set_export_filename (IntPtr op, [MarshalAs (UnmanagedType.LPUTF8Str)] string filename);
 		[DllImport (Libs.Gtk)] static extern PrintOperationResult gtk_print_operation_run (IntPtr op, PrintOperationAction action, IntPtr parent, out IntPtr error);

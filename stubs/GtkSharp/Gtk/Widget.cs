@@ -180,6 +180,9 @@ namespace Gtk {
 			get { return GetObject (gtk_widget_get_root (Handle)) as IRoot; }
 		}
 
+		/// <summary>GTK 3's name of the window the widget is in.</summary>
+		public Widget Toplevel => Root as Widget;
+
 		public Widget FirstChild {
 			get { return GetObject (gtk_widget_get_first_child (Handle)) as Widget; }
 		}

@@ -18,6 +18,12 @@ namespace Warehouse.Component
 				combo.AppendText (value);
 		}
 
+		/// <summary>Puts the texts in the list of a combo box with an entry (the key and value fields name an object's members, unused for texts; the flag is the gym desk's, unused).</summary>
+		public static void Load (ComboBox combo, string [] values, string keyField, string valueField, bool selectFirst)
+		{
+			combo.Load (values);
+		}
+
 		/// <summary>Shows the image in the button, before its label (the name is the image's, unused here).</summary>
 		public static void SetChildImage (Widget button, Image image, string name)
 		{

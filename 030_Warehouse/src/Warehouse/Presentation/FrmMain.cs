@@ -126,7 +126,7 @@ namespace Warehouse.Presentation
 				os.CreateSeparator ("mnuEditDocsDeliveries"), os.CreateSeparator ("mnuEditReprintDeliveries"), os.CreateSeparator ("mnuEditReprintWaste")));
 			MainMenu.Add (os.CreateMenuItem ("mnuReports", () => Translator.GetString ("Reports"),
 				os.CreateSeparator ("mnuRepPayments"), os.CreateSeparator ("mnuRepDeliveries"), os.CreateSeparator ("mnuRepWaste"),
-				os.CreateSeparator ("MenuReports")));
+				os.CreateSeparator ("MenuReports"), os.CreateSeparator ("mnuRepLast")));
 			MainMenu.Add (os.CreateMenuItem ("mnuTools", () => Translator.GetString ("Tools"), settings, devices));
 			MainMenu.Add (os.CreateMenuItem ("mnuHelp", () => Translator.GetString ("Help"), documentation));
 		}

@@ -11,7 +11,9 @@ namespace Warehouse.Business.Biometrics
 	{
 		Passive,
 		Punch,
-		Standalone
+		Standalone,
+		/// <summary>The gym's entrance: members' readings are check-ins and check-outs.</summary>
+		GymEntrance
 	}
 
 	/// <summary>A biometric reader that registered with the web server (table biometricdevices).</summary>

@@ -10,7 +10,9 @@ namespace Warehouse.Business.Biometrics
 	{
 		None,
 		Employee,
-		Partner
+		Partner,
+		/// <summary>A gym member: a partner.</summary>
+		Member = Partner
 	}
 
 	/// <summary>Who a device user id stands for (table biometricidentities).</summary>

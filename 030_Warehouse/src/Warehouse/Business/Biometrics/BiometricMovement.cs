@@ -3,7 +3,7 @@ using System;
 namespace Warehouse.Business.Biometrics
 {
 	/// <summary>A person's reading at a reader, as <see cref="BiometricRouter.Recorded"/> reports it.</summary>
-	public class BiometricMovement : EventArgs
+	public partial class BiometricMovement : EventArgs
 	{
 		public BiometricDevice Device { get; set; }
 

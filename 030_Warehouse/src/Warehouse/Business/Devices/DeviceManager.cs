@@ -239,6 +239,7 @@ namespace Warehouse.Business.Devices
 		/// </summary>
 		public override void FinalizeOperation (FinalizeOperationOptions options)
 		{
+			CommitSale (options);
 			PrintSaleReceipt (options);
 			if (options.Action.HasFlag (FinalizeAction.CreateCustomerOrder) && options.Sale != null)
 				options = new FinalizeOperationOptions { Title = options.CustomerOrderTitle ?? options.Title, Text = CustomerReceipt (options.Sale) };

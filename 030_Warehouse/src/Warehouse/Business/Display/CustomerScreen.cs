@@ -26,7 +26,8 @@ namespace Warehouse.Business.Display
 		Info,
 		Success,
 		Warning,
-		Danger
+		Danger,
+		Neutral = Info
 	}
 
 	/// <summary>A line of the bill on the customer screen.</summary>

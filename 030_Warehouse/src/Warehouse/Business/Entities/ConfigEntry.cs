@@ -3,7 +3,7 @@ using Warehouse.Data;
 namespace Warehouse.Business.Entities
 {
 	/// <summary>A single setting kept in the database (table configuration): a value by key, per user.</summary>
-	public class ConfigEntry
+	public partial class ConfigEntry
 	{
 		[DbColumn ("ID")]
 		public long Id { get; set; }

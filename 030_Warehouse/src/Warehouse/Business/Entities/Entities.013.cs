@@ -23,6 +23,8 @@ namespace Warehouse.Business.Entities
 		public const int Due = 0;
 		public const int Cash = 1;
 		public const int Expense = 2;
+		/// <summary>Paid: money received, as the gym desk names it.</summary>
+		public const int Receive = Cash;
 	}
 
 	/// <summary>The user levels under the front office's name.</summary>

@@ -40,7 +40,7 @@ namespace Warehouse.Data
 namespace Warehouse.Business.Entities
 {
 	/// <summary>A way to pay, e.g. cash or a card terminal.</summary>
-	public class PaymentType : DbEntity<PaymentType>
+	public partial class PaymentType : DbEntity<PaymentType>
 	{
 		protected override string TableName => "paymenttypes";
 

@@ -16,14 +16,17 @@ namespace Warehouse.Business.Entities
 		On = Allowed,
 		ReadWriteModify = Allowed,
 		Restricted,
-		UserLevelRestricted = Restricted
+		UserLevelRestricted = Restricted,
+		/// <summary>No restriction, as the gym's checks name it.</summary>
+		None = Allowed,
+		Granted = Allowed
 	}
 
 	/// <summary>
 	/// A stored setting of one node for one user (a positive user id) or for one access level
 	/// (the level minus 10).
 	/// </summary>
-	public class UserRestriction
+	public partial class UserRestriction
 	{
 		private UserRestriction ()
 		{
@@ -93,7 +96,9 @@ namespace Warehouse.Business.Entities
 		public RestrictionNode RestrictByDefaultFor (params UserAccessLevel [] levels)
 		{
 			foreach (UserAccessLevel level in levels)
-				for (UserAccessLevel l = UserAccessLevel.Operator; l <= level; l++)
+				if (level == UserAccessLevel.PortalOnly)
+					restrictedByDefault.Add (level);
+				else for (UserAccessLevel l = UserAccessLevel.Operator; l <= level; l++)
 					restrictedByDefault.Add (l);
 			return this;
 		}

@@ -21,7 +21,9 @@ namespace Warehouse.Business.Entities
 		Default = Regular,
 		/// <summary>The floor worker's level, as 026 names it.</summary>
 		Warrior = Operator,
-		Admin = Administrator
+		Admin = Administrator,
+		/// <summary>A login of the members' portal only: below every level, restricted only where a node says so.</summary>
+		PortalOnly = -2
 	}
 
 	/// <summary>

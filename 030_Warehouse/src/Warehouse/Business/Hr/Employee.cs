@@ -6,7 +6,7 @@ using Warehouse.Data;
 namespace Warehouse.Business.Hr
 {
 	/// <summary>An employee (table employees).</summary>
-	public class Employee : DbEntity<Employee>
+	public partial class Employee : DbEntity<Employee>
 	{
 		protected override string TableName => "employees";
 

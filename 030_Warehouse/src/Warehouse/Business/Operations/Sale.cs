@@ -30,5 +30,11 @@ namespace Warehouse.Business.Operations
 		{
 			operationType = Data.OperationType.Sale;
 		}
+
+		/// <summary>A plain sale is itself, with its payments.</summary>
+		public override Sale GetSale ()
+		{
+			return this;
+		}
 	}
 }

@@ -9,7 +9,7 @@ namespace Warehouse.Business.Reporting
 	/// A condition of a report on one or more fields, set by the user before the report runs and
 	/// handed to the query as a <see cref="DataFilter"/>.
 	/// </summary>
-	public abstract class FilterBase
+	public abstract partial class FilterBase
 	{
 		protected FilterBase (bool initialCheck, bool prependSeparator, DataFilterLabel label, params DbField [] fields)
 		{
@@ -141,7 +141,7 @@ namespace Warehouse.Business.Reporting
 	}
 
 	/// <summary>The fields a report's rows are sorted by.</summary>
-	public class Order
+	public partial class Order
 	{
 		public Order (params DbField [] fields)
 		{

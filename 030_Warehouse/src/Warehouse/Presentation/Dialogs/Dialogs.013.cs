@@ -168,7 +168,7 @@ namespace Warehouse.Presentation.Dialogs
 	}
 
 	/// <summary>Takes an advance payment of a partner, or edits one.</summary>
-	public class EditNewAdvancePayment : EditNewPayment
+	public partial class EditNewAdvancePayment : EditNewPayment
 	{
 		/// <summary>Edits the advance payment.</summary>
 		public EditNewAdvancePayment (Payment payment) : base (null, payment?.Type, true)

@@ -16,7 +16,7 @@ namespace Warehouse.Presentation.Dialogs
 	/// The base of the windows that take a payment: their <see cref="PaymentWidget"/>, the transaction
 	/// number of a card payment, and what the window does once paid.
 	/// </summary>
-	public abstract class EditNewPaymentBase : DialogBase
+	public abstract partial class EditNewPaymentBase : DialogBase
 	{
 		protected PaymentWidget paymentWidget;
 

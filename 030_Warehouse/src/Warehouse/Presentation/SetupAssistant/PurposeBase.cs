@@ -6,7 +6,7 @@ namespace Warehouse.Presentation.SetupAssistant
 	/// A use of the program offered at the first start ("/Warehouse/Presentation/SetupAssistant/Purpose"),
 	/// lowest ordinal first; choosing it sets up the program for it (e.g. its start page).
 	/// </summary>
-	public abstract class PurposeBase
+	public abstract partial class PurposeBase
 	{
 		public abstract int Ordinal { get; }
 

@@ -19,10 +19,12 @@ namespace Warehouse.Presentation.SetupAssistant
 		{
 			this.purposes = purposes;
 			choices = new CheckButton [purposes.Length];
+			RadioButton group = null;
 			for (int i = 0; i < purposes.Length; i++) {
-				choices [i] = new CheckButton { Child = purposes [i].GetSelectionWidget (), Group = i > 0 ? choices [0] : null, Active = i == 0 };
-				vboContents.Append (choices [i]);
+				vboContents.Append (purposes [i].GetSelectionWidget (ref group));
+				choices [i] = purposes [i].Button;
 			}
+			choices [0].Active = true;
 			Buttons = MessageButtons.OkCancel;
 		}
 
