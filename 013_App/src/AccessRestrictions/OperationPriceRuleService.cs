@@ -18,13 +18,19 @@ namespace AccessRestrictions
 	/// Wraps the PriceRule calls for one operation type and keeps the rule list cached for up to
 	/// ten minutes, so repeated reads do not reload it.
 	/// </summary>
-	public class OperationPriceRuleService<TOperation, TDetail>
+	public class OperationPriceRuleService<TOperation, TDetail> : PriceRulesManager<TOperation, TDetail>
 		where TOperation : Operation<TDetail>, new()
 		where TDetail : OperationDetail, new()
 	{
 		private static readonly TimeSpan priceRulesMaxAge = TimeSpan.FromMinutes(10);
 		private IManageableListModel<PriceRule> priceRules;
 		private DateTime priceRulesAt;
+
+		public OperationPriceRuleService()
+		{
+			// ShellState.ResetCaches invalidates the manager kept there: the next read reloads the rules.
+			Invalidated += (sender, e) => ClearPriceRuleCache();
+		}
 
 		public IEnumerable<PriceRule> PriceRules
 		{

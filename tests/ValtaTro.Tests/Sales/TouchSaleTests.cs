@@ -61,6 +61,30 @@ namespace ValtaTro.Tests.Sales
 			Assert.True (SpinWait.SpinUntil (() => Encoding.ASCII.GetString (printer.Received).Contains ("2 x Coffee"), 5000));
 		}
 
+		[Fact]
+		public void PriceRuleAgreedToBeforePaymentDiscountsTheSale ()
+		{
+			BusinessDomain.LoggedUser = User.Cache.GetById (1);
+			Warehouse.Presentation.PresentationDomain.PaymentValidators.Clear ();
+			Item tea = new Item { Name = "Tea", PriceOut = 3, MUnit = "pcs", GroupId = 1 }.CommitChanges ();
+			new PriceRule { Name = "Tea a third off", ConditionsData = "[{\"Type\":\"Item\",\"Values\":[" + tea.Id + "]}]", ActionsData = "[{\"Type\":\"Discount\",\"Values\":[33.34]}]" }.CommitChanges ();
+			new Shift { DateTimeOpen = BusinessDomain.Now.AddMinutes (-1), LocationId = 1, DiscountLocationId = 1, UserId = 1 }.CommitChanges ();
+
+			TouchPage page = Gui.Get (() => new TouchPage ());
+			Gui.Run (() => page.Tap (tea));
+			Gui.Start (page.Pay);
+			// The rule is asked about (the confirmation is on by default), ticked, and agreed to
+			Gui.WaitFor (() => DialogBase.TopWindow?.Title == "Price rules");
+			Gui.Run (() => Assert.Contains (Gui.Descendants (DialogBase.TopWindow).OfType<CheckButton> (), c => c.Label == "Tea a third off" && c.Active));
+			Gui.Run (() => Gui.Descendants (DialogBase.TopWindow).OfType<Button> ().First (b => b.Label == "OK").Click ());
+			Gui.WaitFor (() => DialogBase.TopWindow?.Name == "dlgEditNewPayment");
+			Gui.Run (() => ((Button) Gui.Descendants (DialogBase.TopWindow).First (w => w.Name == "btnOK")).Click ());
+			Gui.WaitFor (() => BusinessDomain.DataAccessProvider.ExecuteScalar<long> ("SELECT COUNT(*) FROM payments WHERE OperType = 2") > 0);
+
+			Assert.Equal (2, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT PriceOut FROM operations WHERE OperType = 2 AND GoodID = @tea", new DbParam ("tea", tea.Id)));
+			Assert.Equal (2, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT SUM(Qtty) FROM payments WHERE OperType = 2"));
+		}
+
 		public override void Dispose ()
 		{
 			Manager.DisconnectAll ();

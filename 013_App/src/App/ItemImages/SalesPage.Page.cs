@@ -35,6 +35,8 @@ namespace App.ItemImages
 		protected Label lblAmountValue = new Label ("0") { Name = "lblAmountValue" };
 		protected Entry txtSearch;
 		protected double discountPercent;
+		/// <summary>The price rules of the sales, applied when a sale is paid.</summary>
+		protected readonly OperationPriceRuleService<Sale, SaleDetail> priceRules = new OperationPriceRuleService<Sale, SaleDetail> ();
 
 		public SalesPage ()
 		{
@@ -53,6 +55,7 @@ namespace App.ItemImages
 			ShellState.ShiftSettingsGlobal = ShiftSettingsGlobalDB.CurrentProfile (true);
 			ShellState.RetailProfile = new RetailProfile ().LoadCurrentProfile ();
 			ShellState.WbpRetail = this;
+			ShellState.PriceRulesOnSale = priceRules;
 			RestrictionChecks.EnsureRestrictionNodes (strTaxVAT);
 
 			RetailProfile profile = ShellState.RetailProfile;
@@ -291,16 +294,22 @@ namespace App.ItemImages
 				if (!validator.Validate (saleOperation))
 					return;
 
+			if (!(BusinessDomain.AppConfiguration.ConfirmPriceRules ? priceRules.ApplyBeforeSaveConfirmed (saleOperation) : priceRules.ApplyBeforeSaveSilently (saleOperation)))
+				return;
+			RefreshSale ();
 			using (EditNewPayment dialog = new EditNewPayment (saleOperation, paymentType, false)) {
-				if (dialog.Run () != ResponseType.Ok)
+				if (dialog.Run () != ResponseType.Ok || !TryCommitTransaction ()) {
+					priceRules.RollbackOnSaveFailed (saleOperation);
+					RefreshSale ();
 					return;
-				if (!TryCommitTransaction ())
-					return;
+				}
 				saleOperation.UserId = BusinessDomain.LoggedUser.Id;
 				saleOperation.Commit ();
 				saleOperation.CommitPayments ();
 				BusinessDomain.DataAccessProvider.UpdateShiftIdSaleOperationsAndPayments (saleOperation.Id, Shift.CURRENT_SHIFTID);
 				ApplicationLogEntry.AddNew (string.Format (Translator.GetString ("Sale {0} paid"), saleOperation.FormattedOperationNumber));
+				priceRules.ApplyOnOperationSaved (saleOperation);
+				priceRules.ApplyAfterOperationSaved (saleOperation);
 
 				BusinessDomain.DeviceManager.TryReceiptPrinterCommand (response => {
 					BusinessDomain.DeviceManager.FinalizeOperation (new FinalizeOperationOptions {

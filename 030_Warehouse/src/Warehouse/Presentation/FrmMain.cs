@@ -49,6 +49,7 @@ namespace Warehouse.Presentation
 			WorkBook = new WorkBook { Vexpand = true };
 			hboStatus.Append (lblUser);
 			hboStatus.Append (lblStatus);
+			BusinessDomain.PriceRuleMessage += (o, e) => PresentationDomain.Invoke (() => ShowNotification (e.Message));
 
 			Box vbox = new Box (Orientation.Vertical, 0);
 			vbox.Append (MainMenu.Box);

@@ -110,6 +110,12 @@ namespace Warehouse.Business.Entities
 			return Keep (DbEntity<T>.GetByCode (code));
 		}
 
+		/// <summary>The entity of the code; the operation type doesn't narrow it.</summary>
+		public T GetByCode (string code, OperationType operationType)
+		{
+			return GetByCode (code);
+		}
+
 		private T Keep (T entity)
 		{
 			if (entity != null)
