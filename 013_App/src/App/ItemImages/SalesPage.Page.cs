@@ -10,6 +10,8 @@ using Warehouse.Business.Display;
 using Warehouse.Business.Entities;
 using Warehouse.Business.Operations;
 using Warehouse.Business.Reporting;
+using Warehouse.Business.Restaurant;
+using Warehouse.Business.Restaurant.Combo;
 using Warehouse.Component;
 using Warehouse.Component.ListView;
 using Warehouse.Data;
@@ -167,6 +169,10 @@ namespace App.ItemImages
 		{
 			if (item == null)
 				return;
+			if (quantity > 0 && ComboDefinition.Cache.Get (item.Id) is ComboDefinition combo) {
+				AddCombo (item, combo);
+				return;
+			}
 			SaleDetail detail = saleOperation.Details.FirstOrDefault (d => d.ItemId == item.Id);
 			if (detail == null) {
 				detail = saleOperation.AddNewDetail ();
@@ -185,6 +191,23 @@ namespace App.ItemImages
 				}
 			if (detail.Quantity <= 0)
 				saleOperation.Details.Remove (detail);
+			ApplyDiscount ();
+			RefreshSale ();
+		}
+
+		/// <summary>A combo item: its options are picked in the combo dialog, the line is priced with the extras picked and notes them.</summary>
+		private void AddCombo (Item item, ComboDefinition combo)
+		{
+			ComboDialog dialog = new ComboDialog (item, combo, PriceGroup.Retail, SoldOutList.Get (), new ComboSelectionOptions { Modifiers = combo.Modifiers });
+			if (dialog.ShowDialog () != AxisDialogResult.Accepted)
+				return;
+			ComboSelection selection = dialog.Selection;
+			SaleDetail detail = saleOperation.AddNewDetail ();
+			detail.SetItem (item);
+			detail.Quantity = dialog.Quantity;
+			detail.OriginalPriceOut = detail.PriceOut = ComboService.Quote (combo, selection, PriceGroup.Retail).UnitTotal;
+			detail.Note = RestaurantNote.Compose (dialog.SelectedModifiers, dialog.Note,
+				string.Join (", ", combo.Groups.SelectMany (g => g.Options).Where (o => selection.Contains (o.Id)).Select (o => o.Item?.Name)));
 			ApplyDiscount ();
 			RefreshSale ();
 		}

@@ -56,7 +56,7 @@ namespace Warehouse.Business.Restaurant.Combo
 	}
 
 	/// <summary>The options picked for one combo, each with how many times.</summary>
-	public class ComboSelection
+	public partial class ComboSelection
 	{
 		public long ItemId { get; set; }
 
