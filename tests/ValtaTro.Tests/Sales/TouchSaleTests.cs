@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using DeviceEmulator;
@@ -6,7 +9,10 @@ using Warehouse.Business.Devices;
 using App.ItemImages;
 using Gtk;
 using ValtaTro.Tests.Presentation;
+using Warehouse.AxisWidgets;
 using Warehouse.Business;
+using Warehouse.Business.Operations;
+using Warehouse.Business.Restaurant.Combo;
 using Warehouse.Business.Entities;
 using Warehouse.Data;
 using Warehouse.Presentation.Dialogs;
@@ -26,6 +32,8 @@ namespace ValtaTro.Tests.Sales
 			public void Tap (Item item) => OnItemQuickSelect (item, System.EventArgs.Empty);
 
 			public void Pay () => OnPaymentClick (btnFinishOperation, System.EventArgs.Empty);
+
+			public Sale Sale => saleOperation;
 		}
 
 		[Fact]
@@ -83,6 +91,53 @@ namespace ValtaTro.Tests.Sales
 
 			Assert.Equal (2, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT PriceOut FROM operations WHERE OperType = 2 AND GoodID = @tea", new DbParam ("tea", tea.Id)));
 			Assert.Equal (2, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT SUM(Qtty) FROM payments WHERE OperType = 2"));
+		}
+
+		[DllImport ("libgtk-4.so.1")]
+		private static extern IntPtr gtk_window_list_toplevels ();
+
+		[DllImport ("libglib-2.0.so.0")]
+		private static extern void g_list_free (IntPtr list);
+
+		/// <summary>The windows shown now (a combo dialog is a window of its own).</summary>
+		private static List<Window> Toplevels ()
+		{
+			List<Window> windows = new List<Window> ();
+			IntPtr list = gtk_window_list_toplevels ();
+			for (IntPtr l = list; l != IntPtr.Zero; l = Marshal.ReadIntPtr (l, IntPtr.Size))
+				if (GLib.Object.TryGetObject (Marshal.ReadIntPtr (l)) is Window window && window.Visible)
+					windows.Add (window);
+			g_list_free (list);
+			return windows;
+		}
+
+		[Fact]
+		public void ComboItemTappedIsSoldWithTheOptionPickedInTheComboDialog ()
+		{
+			BusinessDomain.LoggedUser = User.Cache.GetById (1);
+			Item menu = new Item { Name = "Burger menu", PriceOut = 8, GroupId = 1 }.CommitChanges ();
+			ComboGroup sides = new ComboGroup { Name = "Sides", MinSelect = 1, MaxSelect = 1 };
+			foreach (string name in new [] { "Fries", "Onion rings" })
+				sides.Options.Add (new ComboOption { Id = sides.Options.Count + 1, ItemId = new Item { Name = name, PriceOut = 2 }.CommitChanges ().Id, Extra = name == "Onion rings" ? 1.5 : 0 });
+			ComboDefinition combo = new ComboDefinition { ItemId = menu.Id };
+			combo.Groups.Add (sides);
+			ComboDefinition.Cache.Set (combo);
+
+			TouchPage page = Gui.Get (() => new TouchPage ());
+			Gui.Start (() => page.Tap (menu));
+			AxisWindow dialog = null;
+			Gui.WaitFor (() => (dialog = Toplevels ().OfType<AxisWindow> ().FirstOrDefault (w => w.Heading == "Burger menu")) != null);
+			Gui.Run (() => {
+				AxisToggleButton [] chips = Gui.Descendants (dialog).OfType<AxisToggleButton> ().ToArray ();
+				Assert.False (dialog.OptionsButton.Sensitive);
+				chips [1].Click ();
+				Assert.True (dialog.OptionsButton.Sensitive);
+				dialog.OptionsButton.Click ();
+			});
+			Gui.WaitFor (() => page.Sale.Details.Count == 1);
+
+			Assert.Equal (9.5, page.Sale.Details [0].PriceOut);
+			Assert.Contains ("Onion rings", page.Sale.Details [0].Note);
 		}
 
 		public override void Dispose ()

@@ -11,6 +11,15 @@ namespace Warehouse.Business.Restaurant.Combo
 		{
 			private readonly Dictionary<long, ComboDefinition> combos = new Dictionary<long, ComboDefinition> ();
 
+			public ComboCache ()
+			{
+				// The combos are known by the item ids of the database open: closing it forgets them.
+				BusinessDomain.Deinitialized += (o, e) => {
+					lock (combos)
+						combos.Clear ();
+				};
+			}
+
 			public bool IsCombo (long itemId)
 			{
 				lock (combos)
