@@ -65,7 +65,7 @@ namespace Kiosk
 
             // The plus button sits outside body, so tapping it raises only PlusTapped, never
             // Tapped.
-            var configure = KioskStyles.CreateNamedButton("ks-btn", "iOS-Plus", "plusIcon");
+            var configure = KioskStyles.CreateNamedButton("+", "ks-plus", "plusIcon");
             configure.TooltipText = Translator.GetString("Customize");
 			configure.Clicked += OnPlus;
             info.Append(configure);

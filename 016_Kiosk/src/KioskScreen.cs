@@ -142,7 +142,7 @@ namespace Kiosk
                 CheckAvailability = profile.CheckAvailability,
                 DiscountLocationId = saleLocation.Id,
                 ItemsGroupsToHide = profile.ItemsGroupsToHide ?? new List<long>(),
-                WbpType = P.picture
+                WbpType = App.ItemImages.SaleChannel.Kiosk
             };
             stItems = kioskItems;
             kioskItems.ItemTapped += KioskItems_ItemTapped;
@@ -234,7 +234,7 @@ namespace Kiosk
             foreach (AxisButton groupButton in kioskItems.BuildGroupButtons(layout.RailWidth, layout.RailTileHeight))
             {
                 groupButton.SetSizeRequest(layout.RailWidth, layout.RailTileHeight);
-                AddCssClass(groupButton);
+                AddToItemsRail(groupButton);
             }
             // The group scroller is moved out of its tabs into the side rail; the group buttons
             // are sized to the rail width before that.

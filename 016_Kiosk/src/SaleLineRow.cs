@@ -127,7 +127,7 @@ namespace Kiosk
 
 			// --- edit ---
 			Append(Separator(j));
-			var edit = KioskStyles.CreateNamedButton("ks-btn", "ks-edit", "ks-edit");
+			var edit = KioskStyles.CreateNamedButton("✎", "ks-icon", "ks-edit");
 			edit.Valign = Align.Center;
 			edit.MarginStart = edit.MarginEnd = margin;
 			edit.TooltipText = Translator.GetString("Edit");
@@ -137,10 +137,10 @@ namespace Kiosk
 
 			// --- -/qty/+ ---
 			var controls = new Box(Gtk.Orientation.Horizontal, j.Scaled(10)) { Valign = Align.Center, MarginStart = margin, MarginEnd = margin };
-			var minus = KioskStyles.CreateNamedButton("ks-stepper-button", "ks-minus", "ks-minus");
+			var minus = KioskStyles.CreateNamedButton("−", "ks-step", "ks-minus");
 			minus.Clicked += OnMinus;
 			qty = KioskStyles.CreateLabel("ks-chip-qty", KioskStyles.FormatQuantity(i.UnitQuantity), 0.5f);
-			var plus = KioskStyles.CreateNamedButton("ks-btn", "ks-plus", "ks-plus");
+			var plus = KioskStyles.CreateNamedButton("+", "ks-step", "ks-plus");
 			plus.Clicked += OnPlus;
 			controls.Append(minus);
 			controls.Append(qty);
@@ -159,7 +159,7 @@ namespace Kiosk
 			Append(Separator(j));
 
 			// --- x | remove ---
-			var remove = KioskStyles.CreateNamedButton("ks-btn", "ks-drop", "ks-remove");
+			var remove = KioskStyles.CreateNamedButton("✕", "ks-remove", "ks-remove");
 			remove.Valign = Align.Center;
 			remove.MarginStart = remove.MarginEnd = margin;
 			remove.TooltipText = Translator.GetString("Remove");

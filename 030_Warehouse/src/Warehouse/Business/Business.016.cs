@@ -24,3 +24,48 @@ namespace Warehouse.Business.Entities
 		}
 	}
 }
+
+namespace Warehouse.Business
+{
+	public abstract partial class ConfigurationHolder
+	{
+		/// <summary>Prices carry a sales tax instead of VAT (the restriction nodes name the tax so).</summary>
+		[ConfigurationMember ("False")]
+		public bool UseSalesTaxInsteadOfVAT { get; set; }
+	}
+}
+
+namespace Warehouse.Business.Entities
+{
+	public partial class Payment
+	{
+		public Payment ()
+		{
+		}
+
+		/// <summary>A payment of the whole of the document in the payment type, of the mode (<see cref="PaymentMode"/>).</summary>
+		public Payment (Operations.Operation operation, long typeId, int mode)
+		{
+			ParentOperation = operation;
+			OperationType = operation.OperationType;
+			PartnerId = operation.PartnerId;
+			LocationId = operation.LocationId;
+			UserId = operation.UserId;
+			Quantity = operation.TotalPlusVAT;
+			TypeId = typeId;
+			Mode = mode;
+			Sign = 1;
+		}
+	}
+}
+
+namespace Warehouse.Presentation
+{
+	/// <summary>A page refuses to join the work book (the user may not open it); the message says why.</summary>
+	public class WorkPageAddException : System.Exception
+	{
+		public WorkPageAddException (string message) : base (message)
+		{
+		}
+	}
+}

@@ -3,7 +3,7 @@ using Gtk;
 namespace Warehouse.Component
 {
 	/// <summary>Small helpers over the GTK widgets.</summary>
-	public static class GtkExtensions
+	public static partial class GtkExtensions
 	{
 		public static void SetText (Label label, string text)
 		{

@@ -170,7 +170,11 @@ namespace Warehouse.Presentation
 
 		public void AddNewPage (WbpBase page)
 		{
-			WorkBook.AddPage (page, true);
+			try {
+				WorkBook.AddPage (page, true);
+			} catch (WorkPageAddException ex) {
+				MessageError.ShowDialog (ex.Message, ErrorSeverity.Warning);
+			}
 		}
 
 		/// <summary>

@@ -239,7 +239,10 @@ namespace Warehouse.Business.Devices
 		/// </summary>
 		public override void FinalizeOperation (FinalizeOperationOptions options)
 		{
+			CommitFinalized (options);
 			PrintSaleReceipt (options);
+			foreach (FinalizeOperationOptions copy in OrderCopies (options))
+				FinalizeOperation (copy);
 			if (options.Action.HasFlag (FinalizeAction.CreateCustomerOrder) && options.Sale != null)
 				options = new FinalizeOperationOptions { Title = options.CustomerOrderTitle ?? options.Title, Text = CustomerReceipt (options.Sale) };
 			if (string.IsNullOrEmpty (options.Text))

@@ -22,6 +22,8 @@ namespace Warehouse.Business.Entities
 		public const int All = -1;
 		public const int Due = 0;
 		public const int Cash = 1;
+		/// <summary>Paid to the document (016's name for a payment received by any means).</summary>
+		public const int Credit = Cash;
 		public const int Expense = 2;
 	}
 

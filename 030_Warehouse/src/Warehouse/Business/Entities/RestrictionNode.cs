@@ -16,7 +16,8 @@ namespace Warehouse.Business.Entities
 		On = Allowed,
 		ReadWriteModify = Allowed,
 		Restricted,
-		UserLevelRestricted = Restricted
+		UserLevelRestricted = Restricted,
+		Visible = Allowed
 	}
 
 	/// <summary>

@@ -8,7 +8,9 @@ namespace Warehouse.Business.Operations
 	public partial class Operation
 	{
 		/// <summary>The name of the user who made the document.</summary>
-		public string UserName => User.Cache.GetById (UserId)?.Name ?? string.Empty;
+		public string UserName { get => userName ?? User.Cache.GetById (UserId)?.Name ?? string.Empty; set => userName = value; }
+
+		private string userName;
 
 		/// <summary>The payment of what is still due (a debt), when the document keeps one.</summary>
 		public Payment Debt { get; set; }

@@ -10,7 +10,7 @@ namespace Warehouse.Business.Operations
 	}
 
 	/// <summary>An order taken at a table (a sales order) until it is paid as a sale.</summary>
-	public class RestaurantOrder : Operation<RestaurantOrderDetail>
+	public partial class RestaurantOrder : Operation<RestaurantOrderDetail>
 	{
 		public RestaurantOrder ()
 		{
