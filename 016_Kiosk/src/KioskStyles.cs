@@ -148,7 +148,7 @@ button.ks-chip:checked { background-color: {PrimaryHover}; border-color: {Primar
                 m => ((int)Math.Round(
                         double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) * scale))
                     .ToString(
-                        System.Globalization.CultureInfo.InvariantCulture));
+                        System.Globalization.CultureInfo.InvariantCulture) + "px");
         }
 
         /// <summary>

@@ -29,6 +29,7 @@ namespace Warehouse.Presentation
 
 		protected WorkPageBase ()
 		{
+			ShellState.AppConfig = BusinessDomain.AppConfiguration;
 			OuterKeyPressed += (o, args) => {
 				if (OnKeyPressed (args.Event))
 					args.RetVal = true;

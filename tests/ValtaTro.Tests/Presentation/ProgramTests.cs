@@ -55,6 +55,9 @@ namespace ValtaTro.Tests.Presentation
 			EnterPassword (login, string.Empty);
 			Gui.WaitFor (() => PresentationDomain.MainForm?.Window.Visible == true);
 			Assert.Equal (BusinessDomain.DefaultAdminName, BusinessDomain.LoggedUser.Name);
+			// The first start asks what the program is for (the parts' set-up purposes); cancelled, no start page is set.
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog purpose && purpose.Title == "Set-up");
+			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Cancel));
 			// The built part's menu launcher put its item after the core's help item.
 			Assert.Equal (new [] { "mnuHelpDocumentation", "mnuFeedback" },
 				Gui.Get (() => PresentationDomain.MainForm.MainMenu.FindMenuItem ("mnuHelp").SubItems.Select (i => i.Name).ToArray ()));
