@@ -8,7 +8,7 @@ namespace Warehouse.AxisWidgets
 	/// it is on: the card colour, or the ticket, ticket band or chrome colour once
 	/// <see cref="AxisSurfaces.Set"/> tags it or a parent.
 	/// </summary>
-	public class AxisGroup : Box
+	public partial class AxisGroup : Box
 	{
 		const double Radius = 12;
 
@@ -27,7 +27,12 @@ namespace Warehouse.AxisWidgets
 
 		/// <summary>The first child under the caption; setting it replaces that child.</summary>
 		public Widget Child {
-			get { return FirstChild == caption ? caption?.NextSibling : FirstChild; }
+			get {
+				Widget child = FirstChild;
+				while (child != null && (child == caption || child == headerWidget))
+					child = child.NextSibling;
+				return child;
+			}
 			set {
 				if (Child != null)
 					Remove (Child);

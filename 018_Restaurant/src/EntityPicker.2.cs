@@ -30,7 +30,7 @@ namespace Restaurant {
             // the same name.
             btnNewOrder.Name = AccessRights.NewOperation;
             buttons.Add(btnNewOrder);
-            btnSaveOrder = ButtonFactory.CreateSaveButton();
+            btnSaveOrder = CreateSaveButton();
             btnSaveOrder.Clicked += OnSaveOrderClicked;
             buttons.Add(btnSaveOrder);
             btnPrintReceipt = new Warehouse.AxisWidgets.AxisButton {
@@ -56,7 +56,7 @@ namespace Restaurant {
             // cash-drawer right is missing and no payment manager shows a print button.
             Gtk.Menu menuPrint = new Gtk.Menu();
             if (AccessRights.HasAccess(AccessRights.OpenCashDrawer)) {
-                btnOpenCashDrawer = ButtonFactory.CreateCashDrawerButton(false);
+                btnOpenCashDrawer = CreateOpenCashDrawerButton(false);
                 // Xalign 0.05 puts the label near the left edge of the wide menu item, with Yalign
                 // 0.5 centring it vertically.
                 btnOpenCashDrawer.GtkLabel.Xalign = 0.05f;
@@ -94,7 +94,7 @@ namespace Restaurant {
                     Warehouse.AxisWidgets.AxisButton menuItemEPayment = new Warehouse.AxisWidgets.AxisButton(Warehouse.Presentation.FormHelper.LoadImage(imagePath, 48, 48), ePaymentManager.GetName()) {
                         TooltipText= ePaymentManager.GetName()
                     };
-                    menuItemEPayment.GtkLabel.Markup = RestaurantSession.GetMarkup(menuItemEPayment.Label, Warehouse.Component.PangoStyle.TextSize.Normal);
+                    menuItemEPayment.GtkLabel.Markup = RestaurantSession.CreatePangoStyle(menuItemEPayment.Label, Warehouse.Component.PangoStyle.TextSize.Normal);
                     menuItemEPayment.GtkLabel.Xalign = 0.05f;
                     menuItemEPayment.GtkLabel.Yalign = 0.5f;
                     // The manager is stored in the button's Data under a key, so the shared
@@ -106,7 +106,7 @@ namespace Restaurant {
                     menuItem.Child = menuItemEPayment;
                     // Activating the menu item goes through a shared cached handler instead of a
                     // handler for each manager.
-                    menuItem.Activated += DelegateCache.SortKeys.ActivateMenuItemButton;
+                    menuItem.Activated += ActivateMenuItemButton;
                     menuPrint.Append(menuItem);
                 }
             }
@@ -132,7 +132,7 @@ namespace Restaurant {
             btnTransferOrder.Name= AccessRights.TransferOrder;
             btnTransferOrder.GtkLabel.Xalign = 0.0f;
             btnTransferOrder.GtkLabel.Yalign = 0.5f;
-            btnTransferOrder.GtkLabel.Markup = RestaurantSession.GetMarkup(Warehouse.Business.Translator.GetString(StringTable.GetString341()), Warehouse.Component.PangoStyle.TextSize.Normal);
+            btnTransferOrder.GtkLabel.Markup = RestaurantSession.CreatePangoStyle(Warehouse.Business.Translator.GetString(StringTable.GetString341()), Warehouse.Component.PangoStyle.TextSize.Normal);
             Warehouse.Component.CssHelper.SetForegroundCss(btnTransferOrder.Child, Gtk.StateType.Selected, new Gdk.Color(0, 0, 0));
             Warehouse.Component.CssHelper.SetForegroundCss(btnTransferOrder.Child, Gtk.StateType.Normal, new Gdk.Color(255, 255, 255));
             btnTransferOrder.Clicked += OnDiscountClicked;
@@ -145,8 +145,8 @@ namespace Restaurant {
             menuItemTransferToWaiter.Activated += OnTransferOrderClicked;
             // The finish button's drop-down may not exist, so the transfer item is added only when
             // it does; the button is still registered in buttons.
-            if(this.btnFinishOperation.dropDownMenu != null)
-            this.btnFinishOperation.dropDownMenu.Add(menuItemTransferToWaiter);
+            if(this.btnFinishOperation.DropDownMenu != null)
+            this.btnFinishOperation.DropDownMenu.Add(menuItemTransferToWaiter);
             buttons.Add(btnTransferOrder);
             // The charge-to-room button is created only when the hotel service is in use, so
             // btnChargeToRoom stays unassigned otherwise.
@@ -160,7 +160,7 @@ namespace Restaurant {
                 btnChargeToRoom.Name= StringTable.GetString344();
                 btnChargeToRoom.GtkLabel.Xalign = 0.0f;
                 btnChargeToRoom.GtkLabel.Yalign = 0.5f;
-                btnChargeToRoom.GtkLabel.Markup = RestaurantSession.GetMarkup(Warehouse.Business.Translator.GetString(StringTable.GetString343()), Warehouse.Component.PangoStyle.TextSize.Normal);
+                btnChargeToRoom.GtkLabel.Markup = RestaurantSession.CreatePangoStyle(Warehouse.Business.Translator.GetString(StringTable.GetString343()), Warehouse.Component.PangoStyle.TextSize.Normal);
                 Warehouse.Component.CssHelper.SetForegroundCss(btnChargeToRoom.Child, Gtk.StateType.Selected, new Gdk.Color(0, 0, 0));
                 Warehouse.Component.CssHelper.SetForegroundCss(btnChargeToRoom.Child, Gtk.StateType.Normal, new Gdk.Color(255, 255, 255));
                 btnChargeToRoom.Clicked += OnChargeToRoomClicked2;
@@ -171,8 +171,8 @@ namespace Restaurant {
                 // button is.
                 mDeber.Sensitive = btnChargeToRoom.Enabled;
                 mDeber.Activated += OnChargeToRoomClicked;
-                if (this.btnFinishOperation.dropDownMenu != null)
-                    this.btnFinishOperation.dropDownMenu.Add(mDeber);
+                if (this.btnFinishOperation.DropDownMenu != null)
+                    this.btnFinishOperation.DropDownMenu.Add(mDeber);
                 buttons.Add(btnChargeToRoom);
             }
             
@@ -180,7 +180,7 @@ namespace Restaurant {
                 TooltipText = Warehouse.Business.Translator.GetString(StringTable.GetString83())
             };
          
-            btnReservations.GtkLabel.Markup = RestaurantSession.GetMarkup(btnReservations.Label, Warehouse.Component.PangoStyle.TextSize.Normal);
+            btnReservations.GtkLabel.Markup = RestaurantSession.CreatePangoStyle(btnReservations.Label, Warehouse.Component.PangoStyle.TextSize.Normal);
             btnReservations.GtkLabel.Xalign = 0.05f;
             btnReservations.GtkLabel.Yalign = 0.5f;
             btnReservations.Name = AccessRights.Reservations;
@@ -189,15 +189,15 @@ namespace Restaurant {
             btnReloadOrders = new Warehouse.AxisWidgets.AxisButton(RestaurantSession.LoadImage(StringTable.GetString345(), 48, 48), Warehouse.Business.Translator.GetString(StringTable.GetString346())) {
                 TooltipText = Warehouse.Business.Translator.GetString(StringTable.GetString346())
             };
-            btnReloadOrders.GtkLabel.Markup = RestaurantSession.GetMarkup(btnReloadOrders.Label, Warehouse.Component.PangoStyle.TextSize.Normal);
+            btnReloadOrders.GtkLabel.Markup = RestaurantSession.CreatePangoStyle(btnReloadOrders.Label, Warehouse.Component.PangoStyle.TextSize.Normal);
             btnReloadOrders.GtkLabel.Xalign = 0.05f;
             btnReloadOrders.GtkLabel.Yalign = 0.5f;
             btnReloadOrders.Name = AccessRights.ReloadAllOrders;
             btnReloadOrders.Clicked += BtnReloadOrderesClicked;
             buttons.Add(btnReloadOrders);
-            btnCancelOrder = ButtonFactory.CreateCancelButton();
+            btnCancelOrder = CreateCancelButton();
             btnCancelOrder.Label = Warehouse.Business.Translator.GetString(StringTable.GetString347());
-            btnCancelOrder.GtkLabel.Markup = RestaurantSession.GetMarkup(btnCancelOrder.Label, Warehouse.Component.PangoStyle.TextSize.Normal);
+            btnCancelOrder.GtkLabel.Markup = RestaurantSession.CreatePangoStyle(btnCancelOrder.Label, Warehouse.Component.PangoStyle.TextSize.Normal);
             btnCancelOrder.GtkLabel.Xalign = 0.05f;
             btnCancelOrder.GtkLabel.Yalign = 0.5f;
             btnCancelOrder.Clicked += OnCancelOrderClicked;
@@ -205,7 +205,7 @@ namespace Restaurant {
             btnSplitOrder = new Warehouse.AxisWidgets.AxisButton(RestaurantSession.LoadImage(StringTable.GetString348(), 48, 48), Warehouse.Business.Translator.GetString(StringTable.GetString349())) {
                 TooltipText = Warehouse.Business.Translator.GetString(StringTable.GetString350())
             };
-            btnSplitOrder.GtkLabel.Markup = RestaurantSession.GetMarkup(btnSplitOrder.Label, Warehouse.Component.PangoStyle.TextSize.Normal);
+            btnSplitOrder.GtkLabel.Markup = RestaurantSession.CreatePangoStyle(btnSplitOrder.Label, Warehouse.Component.PangoStyle.TextSize.Normal);
             btnSplitOrder.GtkLabel.Xalign = 0.05f;
             btnSplitOrder.GtkLabel.Yalign = 0.5f;
             btnSplitOrder.Name = AccessRights.SplitOperation;
@@ -214,7 +214,7 @@ namespace Restaurant {
             btnMergeMoveOrder = new Warehouse.AxisWidgets.AxisButton(RestaurantSession.LoadImage(StringTable.GetString351(), 48, 48), Warehouse.Business.Translator.GetString(StringTable.GetString352())) {
                 TooltipText = Warehouse.Business.Translator.GetString(StringTable.GetString353())
             };
-            btnMergeMoveOrder.GtkLabel.Markup = RestaurantSession.GetMarkup(btnMergeMoveOrder.Label, Warehouse.Component.PangoStyle.TextSize.Normal);
+            btnMergeMoveOrder.GtkLabel.Markup = RestaurantSession.CreatePangoStyle(btnMergeMoveOrder.Label, Warehouse.Component.PangoStyle.TextSize.Normal);
             btnMergeMoveOrder.GtkLabel.Xalign = 0.05f;
             btnMergeMoveOrder.GtkLabel.Yalign = 0.5f;
             btnMergeMoveOrder.Name = AccessRights.MergeOperation;
@@ -224,7 +224,7 @@ namespace Restaurant {
             btnOpenBottle =  new Warehouse.AxisWidgets.AxisButton(RestaurantSession.LoadImage(StringTable.GetString354(), 48, 48), Warehouse.Business.Translator.GetString(StringTable.GetString355())) {
                 TooltipText = Warehouse.Business.Translator.GetString(StringTable.GetString355())
             };
-            btnOpenBottle.GtkLabel.Markup = RestaurantSession.GetMarkup(btnOpenBottle.Label, Warehouse.Component.PangoStyle.TextSize.Normal);
+            btnOpenBottle.GtkLabel.Markup = RestaurantSession.CreatePangoStyle(btnOpenBottle.Label, Warehouse.Component.PangoStyle.TextSize.Normal);
             btnOpenBottle.GtkLabel.Xalign = 0.05f;
             btnOpenBottle.GtkLabel.Yalign = 0.5f;
             btnOpenBottle.Name = AccessRights.OpenBottleOperation;

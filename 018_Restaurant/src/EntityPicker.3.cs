@@ -154,16 +154,16 @@ namespace Restaurant
         
 		private AxisGroup BuildButtonGroup ()
 		{
-            btnPartner = new AxisButton (IconsUtils.LoadImage ("axis-partner-add", 24, 24), Translator.GetString ("Change Client"));
+            btnPartner = new AxisButton (RestaurantSession.LoadImage ("axis-partner-add", 24, 24), Translator.GetString ("Change Client"));
             btnPartner.GtkLabel.MaxWidthChars = 10;
             btnPartner.Clicked += new EventHandler(ChangeOrderPartner);
             btnPartner.Sensitive = AccessRights.HasRestriction(AccessRights.ChangePartner);
             buttons.Add(btnPartner);
 
-            var btnAddPartner = new AxisButton(IconsUtils.LoadImage("axis-partner-add", 24, 24), Translator.GetString("Add Client"));
+            var btnAddPartner = new AxisButton(RestaurantSession.LoadImage("axis-partner-add", 24, 24), Translator.GetString("Add Client"));
             btnAddPartner.SetSizeRequest((int)(300 * PresentationDomain.ScreenRetinaScale), (int)(64 * PresentationDomain.ScreenRetinaScale));
             btnAddPartner.TooltipText = Translator.GetString("Add Client");
-            btnAddPartner.GtkLabel.Markup = PangoStyle.Make(Translator.GetString("Add Client"), PangoStyle.TextSize.Large).ToString();
+            btnAddPartner.GtkLabel.Markup = RestaurantSession.CreatePangoStyle(Translator.GetString("Add Client"), PangoStyle.TextSize.Large).ToString();
             btnAddPartner.GtkLabel.Xalign = 0.05f;
             btnAddPartner.GtkLabel.Yalign = 0.5f;
             buttons.Add(btnAddPartner);
@@ -326,7 +326,7 @@ namespace Restaurant
             // The shown discount is the undiscounted amount minus the document total, floored at
             // zero. Example: items worth 120 and a total of 100 show 20; a total of 130 shows 0.
             lblDiscountValue.Text = Currency.ToString(Math.Max(0.0d,items - docDiscount), PriceType.None);
-            lblDiscountValue.Markup = PangoStyle.Make(lblDiscountValue.Text, PangoStyle.TextSize.Large);
+            lblDiscountValue.Markup = RestaurantSession.CreatePangoStyle(lblDiscountValue.Text, PangoStyle.TextSize.Large);
         }
         
 		public void UpdateTotals()
@@ -491,7 +491,7 @@ namespace Restaurant
                 return;
             }
 
-            group.Markup = PangoStyle.Make("Cooking.." + group.Label, PangoStyle.TextSize.Large);
+            group.Markup = RestaurantSession.CreatePangoStyle("Cooking.." + group.Label, PangoStyle.TextSize.Large);
             ordersWidget.Current().Hide();
             ordersWidget.Current().Show();
         }
@@ -509,7 +509,7 @@ namespace Restaurant
                 return;
             }
 
-            current.Markup = PangoStyle.Make(current.Label, PangoStyle.TextSize.Large);
+            current.Markup = RestaurantSession.CreatePangoStyle(current.Label, PangoStyle.TextSize.Large);
             current.Hide();
             current.Show();
         }

@@ -28,11 +28,11 @@ public partial class EntityPicker : MainWindowBase
 		{
 			return;
 		}
-		if (!MainWindowBase.C())
+		if (!TryCommitTransaction())
 		{
 			return;
 		}
-		if (!base.E())
+		if (!IsShiftReady())
 		{
 			return;
 		}
@@ -124,7 +124,7 @@ public partial class EntityPicker : MainWindowBase
 				{
 					saleOperation = sale;
 				}
-				RestaurantSession.A(saleOperation);
+				RestaurantSession.ApplyRoundingAdjustment(saleOperation);
 				HardwareErrorResponse hardwareErrorResponse = default(HardwareErrorResponse);
 				hardwareErrorResponse.RetryWithoutPrint = false;
 				do
@@ -167,7 +167,7 @@ public partial class EntityPicker : MainWindowBase
 				settings = editNewPayment.GetSettings();
 				double totalReceived = editNewPayment.TotalReceived;
 				BindList<Payment> originalPayments = editNewPayment.OriginalPayments;
-				stItems.A(editNewPayment.ChangeValue);
+				stItems.ShowChange(editNewPayment.ChangeValue);
 				do
 				{
 					hardwareErrorResponse.Retry = false;
@@ -215,7 +215,7 @@ public partial class EntityPicker : MainWindowBase
 						ApplicationLogEntry.AddNew($"Για: {restaurantOrder.Location}, {restaurantOrder.PartnerName}, {restaurantOrder.UserName}. sWere successfully paid. Total: {saleOperation.Total}", $"{text} paid with an amount of: {saleOperation.Total}, Partner: {restaurantOrder.PartnerName}, Location: {restaurantOrder.Location} and by {restaurantOrder.UserName}. SaleId: {saleOperation.Id}");
 						if (editNewPayment.ChangeIsTip && RestaurantSession.ShiftSettingsGlobal.IsTipsEnable)
 						{
-							base.D(editNewPayment, null);
+							OnFinishOperationClick(editNewPayment, null);
 						}
 					}
 					catch (InsufficientItemAvailabilityException ex)
@@ -263,7 +263,7 @@ public partial class EntityPicker : MainWindowBase
 		// removed and the screen reset.
 		RestaurantSession.PriceRulesOnSale.C(saleOperation);
 		RestaurantSession.CurrentItem = null;
-		base.D();
+		ResetSaleView();
 		ordersWidget.Hide();
 		RemoveOrderGroup(null, true);
 		OnOrdersSelectionChanged(ordersWidget.Current(), EventArgs.Empty);
@@ -320,7 +320,7 @@ public partial class EntityPicker : MainWindowBase
 		// same while the picker is open.
 		PresentationDomain.BarcodeRecognized -= OnBarcodeScanned;
 		PresentationDomain.BarcodeRecognized -= OnBarcodeScanned;
-		if (partnerPicker.C() is Partner partner && restaurantOrder.PartnerId != partner.Id)
+		if (partnerPicker.ShowDialog() is Partner partner && restaurantOrder.PartnerId != partner.Id)
 		{
 			PresentationDomain.BarcodeRecognized += OnBarcodeScanned;
 			PresentationDomain.BarcodeRecognized += OnBarcodeScanned;
@@ -335,7 +335,7 @@ public partial class EntityPicker : MainWindowBase
 
 	private void ChangeOrderUser(object sender, EventArgs args)
 	{
-		if (new UserPicker().C() is User user && ordersWidget.Current().CustomData is RestaurantOrder restaurantOrder && restaurantOrder.UserId != user.Id)
+		if (new UserPicker().ShowDialog() is User user && ordersWidget.Current().CustomData is RestaurantOrder restaurantOrder && restaurantOrder.UserId != user.Id)
 		{
 			ChangeOrderUser(restaurantOrder, user);
 		}
@@ -373,8 +373,8 @@ public partial class EntityPicker : MainWindowBase
 		num2 = Math.Max(0.0, num2);
 		AxisNumValueDialog axisNumValueDialog = new AxisNumValueDialog(num2, true, 1f);
 		axisNumValueDialog.Window.Heading = Translator.GetString("Discount", (string)null);
-		axisNumValueDialog.Window.OptionsButton.GtkLabel.Markup = (string)RestaurantSession.A(Translator.GetString("% (Value between 0 and 100)", (string)null), (PangoStyle.TextSize)4, null, true, false, false, false);
-		axisNumValueDialog.Window.HideButton.GtkLabel.Markup = (string)RestaurantSession.A(Translator.GetString("off (value)", (string)null), (PangoStyle.TextSize)4, null, true, false, false, false);
+		axisNumValueDialog.Window.OptionsButton.GtkLabel.Markup = (string)RestaurantSession.CreatePangoStyle(Translator.GetString("% (Value between 0 and 100)", (string)null), (PangoStyle.TextSize)4, null, true, false, false, false);
+		axisNumValueDialog.Window.HideButton.GtkLabel.Markup = (string)RestaurantSession.CreatePangoStyle(Translator.GetString("off (value)", (string)null), (PangoStyle.TextSize)4, null, true, false, false, false);
 		if (axisNumValueDialog.Run() != AxisDialogResult.OK)
 		{
 			return;

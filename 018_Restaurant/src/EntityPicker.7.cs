@@ -4,7 +4,7 @@ using System.Linq;
 
 using Gtk;
 
-using a;
+
 
 using Localization;
 
@@ -16,7 +16,7 @@ using Warehouse.Business.Operations;
 using Warehouse.Business.Restaurant;
 using Warehouse.Business.Restaurant.Combo;
 using Warehouse.Business.Restaurant.Guest;
-using Warehouse.Component.PangoStyle;
+using static Warehouse.Component.PangoStyle;
 using Warehouse.Data;
 using Warehouse.Presentation;
 using Warehouse.Presentation.Dialogs;
@@ -202,8 +202,8 @@ namespace Restaurant
                         v.PackStart(pad, true, true, 0);
 
                         AxisWindow window = new AxisWindow(v, StringTable.GetString179(), WindowType.Toplevel, false, 300, -1) { Heading = Translator.GetString(StringTable.GetString179()) };
-                        window.OptionsButton.GtkLabel.Markup = RestaurantSession.Util(Translator.GetString(StringTable.GetString186()), TextSize.Large);
-                        window.HideButton.GtkLabel.Markup = RestaurantSession.Util(Translator.GetString(StringTable.GetString187()), TextSize.Large);
+                        window.OptionsButton.GtkLabel.Markup = RestaurantSession.CreatePangoStyle(Translator.GetString(StringTable.GetString186()), TextSize.Large);
+                        window.HideButton.GtkLabel.Markup = RestaurantSession.CreatePangoStyle(Translator.GetString(StringTable.GetString187()), TextSize.Large);
                         bool result = window.Run(true) == AxisDialogResult.Ok;
 
                         // Cancelling the pad leaves the quantity unchanged.
@@ -312,7 +312,7 @@ namespace Restaurant
 
                         // Nothing is applied when nothing changed, or when a quantity increase is
                         // refused by the item selection for the extra amount.
-                        if (!detail.IsDirty || detail.UnitQuantity < Quantity && !stItems.SelectItem(RestaurantSession.CurrentItem, Quantity - detail.UnitQuantity, true))
+                        if (!detail.IsDirty || detail.UnitQuantity < Quantity && !stItems.CheckItemAvailability(RestaurantSession.CurrentItem, Quantity - detail.UnitQuantity, true))
                         {
                             isRunning = true;
                             return;
@@ -389,7 +389,7 @@ namespace Restaurant
                         Item item = detail.PickedItem;
                         // An increase must pass item selection, which can refuse it; decreases
                         // skip this check.
-                        if (value > 0 && item != null && !stItems.SelectItem(item, amount, true))
+                        if (value > 0 && item != null && !stItems.CheckItemAvailability(item, amount, true))
                             return;
                         ModifyDetailQuantity(o, detail, amount);
 

@@ -106,10 +106,10 @@ namespace Restaurant
             RestaurantSession.RestaurantProfile = restaurantProfile;
 
             //Shift Settings Profile
-            RestaurantSession.ShiftSettingProfile = Warehouse.Business.ShiftSettingsProfileDB.CurrentProfile(true);
+            RestaurantSession.ShiftSettingProfile = Warehouse.Business.Entities.ShiftSettingsProfileDB.CurrentProfile(true);
 
             //Shift Settings Global
-            RestaurantSession.ShiftSettingsGlobal = Warehouse.Business.ShiftSettingsGlobalDB.CurrentProfile(true);
+            RestaurantSession.ShiftSettingsGlobal = Warehouse.Business.Entities.ShiftSettingsGlobalDB.CurrentProfile(true);
 
             partnersGroupId = restaurantProfile.PartnersGroupToShow.Key;
 
@@ -247,13 +247,13 @@ namespace Restaurant
             Box leftBox = new Box(Orientation.Vertical, 0);
 
             itemsContainer.PackStart(stItems.ItemsView, true, true, 0);
-            itemsContainer.PackStartClassic(stItems.BuildPagingBox(buttons), false, false, 3);
+            itemsContainer.PackStartClassic(stItems.BuildSortBar(buttons), false, false, 3);
             // Command buttons shrink to 30 on screens under 600 pixels high, to 36 on compact
             // screens, and are 45 otherwise. They are sized to one seventh of the screen width.
             int buttonSize = Warehouse.Component.ScreenInfo.Height < 600 ? 30 : (RestaurantSession.CompactScreen ? 36 : 45);
-            foreach (AxisButton b in stItems.CreateCommandButtons(RestaurantSession.ScreenWidth / 7, buttonSize))
+            foreach (AxisButton b in stItems.BuildGroupButtons(RestaurantSession.ScreenWidth / 7, buttonSize))
             {
-                AddToWidget(b);
+                AddToItemsRail(b);
             }
 
             AxisGroup moreCommands = new AxisGroup();
@@ -294,9 +294,9 @@ namespace Restaurant
             {
                 // Shortcuts are registered only after the layout is built, so every button added
                 // during layout gets its accelerator.
-                RestaurantSession.RegisterCommand(b, Warehouse.Presentation.FrmMain.AccelGroup, b.Name);
+                RestaurantSession.SetShortcutTooltip(b, Warehouse.Presentation.FrmMain.AccelGroup, b.Name);
             }
-            stItems.LoadItems();
+            stItems.Refresh();
         }
 
         #endregion Métodos Privados

@@ -170,7 +170,7 @@ public sealed class GuestRequestPanel
         salonsAt = now;
         // Group ids are taken as absolute values and non-positive ones dropped, so a sign on a
         // group id does not split one group in two.
-        groups = AppGlobals.A(AppGlobals.RestaurantProfile.LocationsGroupToShow.Key).Select(static location =>
+        groups = AppGlobals.GetLocationsToShow(AppGlobals.RestaurantProfile.LocationsGroupToShow.Key).Select(static location =>
             {
                 return Math.Abs(location.GroupId);
             })
@@ -609,7 +609,7 @@ public sealed class GuestRequestPanel
 
     private void AcceptOrder(GuestRequestRow request, GuestOrderPayload payload)
     {
-        if (AccessGuard.IsDenied(AccessGuard.NewOperation, true, false))
+        if (AccessRights.IsDenied(AccessRights.NewOperation, true, false))
         {
             return;
         }
@@ -646,7 +646,7 @@ public sealed class GuestRequestPanel
 
     private void AcceptOnlineOrder(GuestRequestRow request, OnlineOrderPayload payload)
     {
-        if (AccessGuard.IsDenied(AccessGuard.NewOperation, true, false))
+        if (AccessRights.IsDenied(AccessRights.NewOperation, true, false))
         {
             return;
         }

@@ -58,7 +58,7 @@ namespace Restaurant
 			
 			AxisKeyboard.Attach (txtFilter, AppGlobals.CompactScreen ? 0.8 : 1, false, true);
             //Clear button
-            btnClear = new AxisButton(AppGlobals.GetAxisResource(StringTable.GetString260(), 24, 24));
+            btnClear = new AxisButton(RestaurantSession.LoadImage(StringTable.GetString260(), 24, 24));
             btnClear.SetSizeRequest(buttonWidth, 40);
             btnClear.DrawBackground = true;
             btnClear.OpaqueBackground = !BusinessDomain.AppConfiguration.UseClasicIntefaceTheme;
@@ -76,7 +76,7 @@ namespace Restaurant
 				txtFilter.Changed += ChangedTxtFilter;
 			}
 			
-			btnAddItem = new AxisButton(AppGlobals.GetAxisResource(StringTable.GetString262(), 24, 24));
+			btnAddItem = new AxisButton(RestaurantSession.LoadImage(StringTable.GetString262(), 24, 24));
             btnAddItem.SetSizeRequest(buttonWidth, 40);
             btnAddItem.DrawBackground = true;
             btnAddItem.OpaqueBackground = !BusinessDomain.AppConfiguration.UseClasicIntefaceTheme;
@@ -143,7 +143,7 @@ namespace Restaurant
 
 			buttonTable.PackStart(btnAsterisk, !compactMode, !compactMode, 0);
 			
-            btnShift = new AxisButton(AppGlobals.GetAxisResource(StringTable.GetString267(), 32, 32)) {Name = AccessRights.Shift};
+            btnShift = new AxisButton(RestaurantSession.LoadImage(StringTable.GetString267(), 32, 32)) {Name = AccessRights.Shift};
             btnShift.SetSizeRequest(buttonWidth, 40);
             btnShift.DrawBackground = true;
             btnShift.OpaqueBackground = !BusinessDomain.AppConfiguration.UseClasicIntefaceTheme;
@@ -254,7 +254,7 @@ namespace Restaurant
             btnAddItem.Enabled = btnClear.Enabled = btnShift.Enabled = !subQuantity.Equals(string.Empty);
             // Fuzzy matching runs only when the first character is not in this set.
             if (subQuantity.Length > 0 && !StringTable.GetString271().Contains(subQuantity.Substring(0, 1)))
-                AppState.WbpRestaurant.StItems.FindItemByLevenshteinDistance(subQuantity);
+                AppState.WbpRestaurant.StItems.SearchItems(subQuantity);
         }
 
         public void ClearFilter(object sender, EventArgs e)

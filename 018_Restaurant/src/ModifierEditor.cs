@@ -125,25 +125,25 @@ namespace Restaurant
             txtNewModifier.Completion = new EntryCompletion() { Model = CompletionModelData(), TextColumn = 0 };
 
             // Button Add
-            btnAddModifiers = new AxisButton(IconLoader.LoadIcon(StringTable.GetString188(), 32, 32), Translator.GetString(StringTable.GetString189()))
+            btnAddModifiers = new AxisButton(RestaurantSession.LoadImage(StringTable.GetString188(), 32, 32), Translator.GetString(StringTable.GetString189()))
             {
                 DrawBackground = true,
             };
             btnAddModifiers.SetSizeRequest((int)(120 * PresentationDomain.ScreenRetinaScale), (int)(40 * PresentationDomain.ScreenRetinaScale));
-            btnAddModifiers.GtkLabel.Markup = IconLoader.HeaderMarkup(btnAddModifiers.Label, PangoStyle.TextSize.Small);
+            btnAddModifiers.GtkLabel.Markup = RestaurantSession.CreatePangoStyle(btnAddModifiers.Label, PangoStyle.TextSize.Small);
 
             btnAddModifiers.Clicked += BtnAddModifiers_Clicked;
             txtNewModifier.Activated += BtnAddModifiers_Trigger;
 
             // Button remove
-            btnRemoveModifiers = new AxisToggleButton(IconLoader.LoadIcon(StringTable.GetString190(), 32, 32), Translator.GetString(StringTable.GetString59()))
+            btnRemoveModifiers = new AxisToggleButton(RestaurantSession.LoadImage(StringTable.GetString190(), 32, 32), Translator.GetString(StringTable.GetString59()))
             {
                 ImagePosition = PositionType.Left,
                 DrawBackground = true,
                 OpaqueBackground = false
             };
             btnRemoveModifiers.SetSizeRequest((int)(120 * PresentationDomain.ScreenRetinaScale), (int)(40 * PresentationDomain.ScreenRetinaScale));
-            btnRemoveModifiers.GtkLabel.Markup = IconLoader.HeaderMarkup(btnRemoveModifiers.Label, PangoStyle.TextSize.Small);
+            btnRemoveModifiers.GtkLabel.Markup = RestaurantSession.CreatePangoStyle(btnRemoveModifiers.Label, PangoStyle.TextSize.Small);
             btnRemoveModifiers.ToggledChanged += BtnRemoveModifiers_Toggled;
 
             // Agregamos los componentes
@@ -158,7 +158,7 @@ namespace Restaurant
             if (AxisKeyboard.Enabled)
             {
                 var keyboard = new AxisKeyboard(txtNewModifier,
-                                            IconLoader.CompactScreen ? 0.6 : 0.72,
+                                            RestaurantSession.CompactScreen ? 0.6 : 0.72,
                                             true,
                                             false)
                                {
@@ -212,7 +212,7 @@ namespace Restaurant
                 button.Toggled = selectedModifiers.Select(c => c.Name).Contains(modifiers[index].Name);
                 button.ToggledChanged += Modifier_ToggledChanged;
 
-                button.GtkLabel.Markup = IconLoader.HeaderMarkup(button.Label, PangoStyle.TextSize.Tiny);
+                button.GtkLabel.Markup = RestaurantSession.CreatePangoStyle(button.Label, PangoStyle.TextSize.Tiny);
 
                 // Calculamos la fila y la columna
                 uint rowModifier = (uint)index / columns;
@@ -415,7 +415,7 @@ namespace Restaurant
                         // so no note is removed while the buttons enter remove mode.
                         button.Toggled = false;
 
-                        button.Image = IconLoader.LoadIcon(StringTable.GetString190(), 16, 16);
+                        button.Image = RestaurantSession.LoadImage(StringTable.GetString190(), 16, 16);
                         button.ImagePosition = PositionType.Right;
 
                         // Añadimos al botón el evento de eliminación

@@ -192,7 +192,7 @@ namespace Restaurant
 				Gtk.Label lblPriceUp = new Gtk.Label()
 				{
 					UseMarkup = true,
-					Markup = RestaurantSession.GetBoldLabelMarkup( Translator.GetString( StringTable.GetString176() ), PangoStyle.TextSize.Normal )
+					Markup = RestaurantSession.CreatePangoStyle( Translator.GetString( StringTable.GetString176() ), PangoStyle.TextSize.Normal )
 				};
 				lblPriceUp.Xalign = 0f;
 				lblPriceUp.Yalign = 0.5f;
@@ -228,7 +228,7 @@ namespace Restaurant
 			Gtk.Label lblKeypadUp = new Gtk.Label()
 			{
 				UseMarkup = true,
-				Markup = RestaurantSession.GetBoldLabelMarkup(Translator.GetString( StringTable.GetString179() ), PangoStyle.TextSize.Normal)
+				Markup = RestaurantSession.CreatePangoStyle(Translator.GetString( StringTable.GetString179() ), PangoStyle.TextSize.Normal)
 			};
 
 			frmNumpad.PackStart(lblKeypadUp, false, false, 0);
@@ -252,7 +252,7 @@ namespace Restaurant
 				Gtk.Label lblPercent = new Gtk.Label()
 				{
 					UseMarkup = true,
-					Markup = RestaurantSession.GetBoldLabelMarkup( Translator.GetString( StringTable.GetString180() ) + StringTable.GetString181(), PangoStyle.TextSize.Normal )
+					Markup = RestaurantSession.CreatePangoStyle( Translator.GetString( StringTable.GetString180() ) + StringTable.GetString181(), PangoStyle.TextSize.Normal )
 				};
 
 				percentDiscount = new AxisSpinBox(0, 0.0, 100.0, 1, currencyPrecision, false, false, AxisOrientation.Horizontal)
@@ -277,7 +277,7 @@ namespace Restaurant
 					Gtk.Label lblValueDiscount = new Gtk.Label()
 					{
 						UseMarkup = true,
-						Markup = RestaurantSession.GetBoldLabelMarkup( Translator.GetString( StringTable.GetString178() ) + StringTable.GetString181(), PangoStyle.TextSize.Normal )
+						Markup = RestaurantSession.CreatePangoStyle( Translator.GetString( StringTable.GetString178() ) + StringTable.GetString181(), PangoStyle.TextSize.Normal )
 					};
 
 					valueDiscount = new AxisSpinBox(0, 0.0, 100000.0, 1, currencyPrecision, false, false, AxisOrientation.Horizontal)
@@ -296,7 +296,7 @@ namespace Restaurant
 				lblKeypadUp = new Gtk.Label()
 				{
 					UseMarkup = true,
-					Markup = RestaurantSession.GetBoldLabelMarkup(Translator.GetString(StringTable.GetString184()), PangoStyle.TextSize.Normal)
+					Markup = RestaurantSession.CreatePangoStyle(Translator.GetString(StringTable.GetString184()), PangoStyle.TextSize.Normal)
 				};
 				lblKeypadUp.Xalign = 0f;
 				lblKeypadUp.Yalign = 0.5f;
@@ -338,8 +338,8 @@ namespace Restaurant
 
 			// OkButton is the window's options button, so the OK label and the handler below both
 			// belong to that button.
-			OkButton.GtkLabel.Markup =	RestaurantSession.GetBoldLabelMarkup( Translator.GetString( StringTable.GetString186() ), PangoStyle.TextSize.Normal );
-			HideButton.GtkLabel.Markup = RestaurantSession.GetBoldLabelMarkup( Translator.GetString( StringTable.GetString187() ), PangoStyle.TextSize.Normal );
+			OkButton.GtkLabel.Markup =	RestaurantSession.CreatePangoStyle( Translator.GetString( StringTable.GetString186() ), PangoStyle.TextSize.Normal );
+			HideButton.GtkLabel.Markup = RestaurantSession.CreatePangoStyle( Translator.GetString( StringTable.GetString187() ), PangoStyle.TextSize.Normal );
 
 			window.OptionsButton.Clicked += OptionsButton_Clicked;
 

@@ -212,12 +212,12 @@ namespace Restaurant
             lbL.SetSizeRequest(100, 40);
             lbL.Xalign = (float)0.95;
             lbL.Yalign = (float)0.5;
-            lbL.Markup = (string)AppGlobals.GetMarkup(lbL.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
+            lbL.Markup = (string)AppGlobals.CreatePangoStyle(lbL.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
             lbLocation = new Label("Location");
             lbLocation.SetSizeRequest(-1, 40);
             lbLocation.Xalign = (float)0.05;
             lbLocation.Yalign = (float)0.5;
-            lbLocation.Markup = (string)AppGlobals.GetMarkup(lbLocation.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
+            lbLocation.Markup = (string)AppGlobals.CreatePangoStyle(lbLocation.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
             var hboxLoc = new Box(Orientation.Horizontal, 5);
             hboxLoc.PackStart(lbL, false, false, 0);
             hboxLoc.PackStart(lbLocation, false, false, 0);
@@ -230,12 +230,12 @@ namespace Restaurant
             lbL.SetSizeRequest(100, 40);
             lbL.Xalign = (float)0.95;
             lbL.Yalign = (float)0.5;
-            lbL.Markup = (string)AppGlobals.GetMarkup(lbL.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
+            lbL.Markup = (string)AppGlobals.CreatePangoStyle(lbL.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
             lbCustomer = new Label(Localization.StringTable.GetString87());
             lbCustomer.SetSizeRequest(-1, 40);
             lbCustomer.Xalign = (float)0.05;
             lbCustomer.Yalign = (float)0.5;
-            lbCustomer.Markup = (string)AppGlobals.GetMarkup(lbCustomer.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
+            lbCustomer.Markup = (string)AppGlobals.CreatePangoStyle(lbCustomer.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
             var hboxCust = new Box(Orientation.Horizontal, 5);
             hboxCust.PackStart(lbL, false, false, 0);
             hboxCust.PackStart(lbCustomer, false, false, 0);
@@ -244,12 +244,12 @@ namespace Restaurant
             lbL.SetSizeRequest(100, 40);
             lbL.Xalign = (float)0.95;
             lbL.Yalign = (float)0.5;
-            lbL.Markup = (string)AppGlobals.GetMarkup(lbL.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
+            lbL.Markup = (string)AppGlobals.CreatePangoStyle(lbL.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
             lbUser = new Label(Localization.StringTable.GetString273());
             lbUser.SetSizeRequest(-1, 40);
             lbUser.Xalign = (float)0.05;
             lbUser.Yalign = (float)0.5;
-            lbUser.Markup = (string)AppGlobals.GetMarkup(lbUser.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
+            lbUser.Markup = (string)AppGlobals.CreatePangoStyle(lbUser.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
             var hboxUser = new Box(Orientation.Horizontal, 5);
             hboxUser.PackStart(lbL, false, false, 0);
             hboxUser.PackStart(lbUser, false, false, 0);
@@ -259,13 +259,13 @@ namespace Restaurant
             lbL.SetSizeRequest(100, 40);
             lbL.Xalign = (float)0.95;
             lbL.Yalign = (float)0.5;
-            lbL.Markup = (string)AppGlobals.GetMarkup(lbL.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
+            lbL.Markup = (string)AppGlobals.CreatePangoStyle(lbL.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
             // The target location starts unset. Every transfer button requires RightLocation, so
             // nothing can be moved until a location is picked.
             btnLocation = new AxisButton(Warehouse.Business.Translator.GetString("<Choose>"));
             btnLocation.SetSizeRequest(-1, 40);
             btnLocation.DrawBackground = true;
-            btnLocation.GtkLabel.Markup = (string)AppGlobals.GetMarkup(btnLocation.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
+            btnLocation.GtkLabel.Markup = (string)AppGlobals.CreatePangoStyle(btnLocation.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
             btnLocation.Clicked += LocationButtonHandler;
             hboxLoc = new Box(Orientation.Horizontal, 5);
             hboxLoc.PackStart(lbL, false, false, 0);
@@ -277,11 +277,11 @@ namespace Restaurant
             lbL.SetSizeRequest(100, 40);
             lbL.Xalign = (float)0.95;
             lbL.Yalign = (float)0.5;
-            lbL.Markup = (string)AppGlobals.GetMarkup(lbL.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
+            lbL.Markup = (string)AppGlobals.CreatePangoStyle(lbL.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
             btnCustomer = new AxisButton(Warehouse.Business.Translator.GetString("<Choose>"));
             btnCustomer.SetSizeRequest(-1, 40);
             btnCustomer.DrawBackground = true;
-            btnCustomer.GtkLabel.Markup = (string)AppGlobals.GetMarkup(btnCustomer.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
+            btnCustomer.GtkLabel.Markup = (string)AppGlobals.CreatePangoStyle(btnCustomer.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
             btnCustomer.Clicked += PartnerButtonHandler;
             hboxCust = new Box(Orientation.Horizontal, 5);
             hboxCust.PackStart(lbL, false, false, 0);
@@ -291,11 +291,11 @@ namespace Restaurant
             lbL.SetSizeRequest(100, 40);
             lbL.Xalign = (float)0.95;
             lbL.Yalign = (float)0.5;
-            lbL.Markup = (string)AppGlobals.GetMarkup(lbL.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
+            lbL.Markup = (string)AppGlobals.CreatePangoStyle(lbL.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
             btnUser = new AxisButton(Warehouse.Business.Translator.GetString("<Choose>"));
             btnUser.SetSizeRequest(-1, 40);
             btnUser.DrawBackground = true;
-            btnUser.GtkLabel.Markup = (string)AppGlobals.GetMarkup(btnUser.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
+            btnUser.GtkLabel.Markup = (string)AppGlobals.CreatePangoStyle(btnUser.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
             btnUser.Clicked += UserButtonHandler;
             hboxUser = new Box(Orientation.Horizontal, 5);
             hboxUser.PackStart(lbL, false, false, 0);
@@ -334,27 +334,27 @@ namespace Restaurant
             // them according to the split or merge mode.
             buttonsBox = new Box(Orientation.Vertical, 5);
             buttonsBox.Homogeneous = true;
-            btnAddOneQtty = new AxisButton(AppGlobals.GetImage("styles/libretto/minimal/res/images/forward.png", 24, 24)) { TooltipText = Warehouse.Business.Translator.GetString("Transfers one quantity of selected item to the right.") };   
+            btnAddOneQtty = new AxisButton(RestaurantSession.LoadImage("styles/libretto/minimal/res/images/forward.png", 24, 24)) { TooltipText = Warehouse.Business.Translator.GetString("Transfers one quantity of selected item to the right.") };   
             btnAddOneQtty.SetSizeRequest(40, -1);
             btnAddOneQtty.DrawBackground = true;
             btnAddOneQtty.Clicked += AddQttyHandler;
-            btnAddAllQtty = new AxisButton(AppGlobals.GetImage("styles/libretto/minimal/res/images/fastforward.png", 24, 24)) { TooltipText = Warehouse.Business.Translator.GetString("Transfers all quantity of selected items to the right.") };
+            btnAddAllQtty = new AxisButton(RestaurantSession.LoadImage("styles/libretto/minimal/res/images/fastforward.png", 24, 24)) { TooltipText = Warehouse.Business.Translator.GetString("Transfers all quantity of selected items to the right.") };
             btnAddAllQtty.SetSizeRequest(40, -1);
             btnAddAllQtty.DrawBackground = true;
             btnAddAllQtty.Clicked += AddAllQttyHandler;
-            btnMerge = new AxisButton(AppGlobals.GetImage("styles/libretto/minimal/res/images/stop.png", 24, 24)) { TooltipText = Warehouse.Business.Translator.GetString("Transfers all quantity of all items to the right.") };
+            btnMerge = new AxisButton(RestaurantSession.LoadImage("styles/libretto/minimal/res/images/stop.png", 24, 24)) { TooltipText = Warehouse.Business.Translator.GetString("Transfers all quantity of all items to the right.") };
             btnMerge.SetSizeRequest(40, -1);
             btnMerge.DrawBackground = true;
             btnMerge.Clicked += MergeHandler;
-            btnDelOneQtty = new AxisButton(AppGlobals.GetImage("styles/libretto/minimal/res/images/rewind.png", 24, 24)){ TooltipText = Warehouse.Business.Translator.GetString("Transfers one quantity of selected item to the left.") };
+            btnDelOneQtty = new AxisButton(RestaurantSession.LoadImage("styles/libretto/minimal/res/images/rewind.png", 24, 24)){ TooltipText = Warehouse.Business.Translator.GetString("Transfers one quantity of selected item to the left.") };
             btnDelOneQtty.SetSizeRequest(40, -1);
             btnDelOneQtty.DrawBackground = true;
             btnDelOneQtty.Clicked += DelQttyHandler;
-            btnDelAllQtty = new AxisButton(AppGlobals.GetImage("styles/libretto/minimal/res/images/fastrewind.png", 24, 24)) { TooltipText = Warehouse.Business.Translator.GetString("Transfers all quantity of selected items to the left.") };
+            btnDelAllQtty = new AxisButton(RestaurantSession.LoadImage("styles/libretto/minimal/res/images/fastrewind.png", 24, 24)) { TooltipText = Warehouse.Business.Translator.GetString("Transfers all quantity of selected items to the left.") };
             btnDelAllQtty.SetSizeRequest(40, -1);
             btnDelAllQtty.DrawBackground = true;
             btnDelAllQtty.Clicked += DelAllQttyHandler;
-            btnMergeUndo = new AxisButton(AppGlobals.GetImage("styles/libretto/minimal/res/images/cancel.png", 24, 24)) { TooltipText = Warehouse.Business.Translator.GetString("Transfers all quantity of all items to the right.") };
+            btnMergeUndo = new AxisButton(RestaurantSession.LoadImage("styles/libretto/minimal/res/images/cancel.png", 24, 24)) { TooltipText = Warehouse.Business.Translator.GetString("Transfers all quantity of all items to the right.") };
             btnMergeUndo.SetSizeRequest(40, -1);
             btnMergeUndo.DrawBackground = true;
             btnMergeUndo.Clicked += MergeUndoHandler;
@@ -403,8 +403,8 @@ namespace Restaurant
             window = new AxisWindow(vbox, Localization.StringTable.GetString291(), WindowType.Toplevel, false);
 
             window.SetSizeRequest(850, 505);
-            window.OptionsButton.GtkLabel.Markup = (string)AppGlobals.GetMarkup(Warehouse.Business.Translator.GetString("Confirm"), PangoStyle.TextSize.Large, null, true, false, false, false);
-            window.HideButton.GtkLabel.Markup = (string)AppGlobals.GetMarkup(Warehouse.Business.Translator.GetString("Close"), PangoStyle.TextSize.Large, null, true, false, false, false);
+            window.OptionsButton.GtkLabel.Markup = (string)AppGlobals.CreatePangoStyle(Warehouse.Business.Translator.GetString("Confirm"), PangoStyle.TextSize.Large, null, true, false, false, false);
+            window.HideButton.GtkLabel.Markup = (string)AppGlobals.CreatePangoStyle(Warehouse.Business.Translator.GetString("Close"), PangoStyle.TextSize.Large, null, true, false, false, false);
             window.OptionsButton.Clicked += ButtonOptionsClick;
             window.HideButton.Clicked += ButtonCancelHandler;
         }
@@ -441,18 +441,18 @@ namespace Restaurant
                 RightLocation = null;
                 RightUser = User.Cache.GetById(LeftOrder.UserId);
                 lbCustomer.Text = LeftOrder.PartnerName;
-                lbCustomer.Markup = (string)AppGlobals.GetMarkup(lbCustomer.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
+                lbCustomer.Markup = (string)AppGlobals.CreatePangoStyle(lbCustomer.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
                 lbLocation.Text = LeftOrder.Location;
-                lbLocation.Markup = (string)AppGlobals.GetMarkup(lbLocation.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
+                lbLocation.Markup = (string)AppGlobals.CreatePangoStyle(lbLocation.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
                 lbUser.Text = LeftOrder.UserName;
             }
-            lbUser.Markup = (string)AppGlobals.GetMarkup(lbUser.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
+            lbUser.Markup = (string)AppGlobals.CreatePangoStyle(lbUser.Text, PangoStyle.TextSize.Large, null, true, false, false, false);
 
-            btnCustomer.GtkLabel.Markup = (string)AppGlobals.GetMarkup(btnCustomer.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
+            btnCustomer.GtkLabel.Markup = (string)AppGlobals.CreatePangoStyle(btnCustomer.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
             btnLocation.Label = Warehouse.Business.Translator.GetString("<Choose>");
-            btnLocation.GtkLabel.Markup = (string)AppGlobals.GetMarkup(btnLocation.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
+            btnLocation.GtkLabel.Markup = (string)AppGlobals.CreatePangoStyle(btnLocation.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
             btnUser.Label = RightUser.Name; 
-            btnUser.GtkLabel.Markup = (string)AppGlobals.GetMarkup(btnUser.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
+            btnUser.GtkLabel.Markup = (string)AppGlobals.CreatePangoStyle(btnUser.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
 
 			// Buttons order and transfer
 			buttonsBox.Remove(btnAddOneQtty);
@@ -517,7 +517,7 @@ namespace Restaurant
             {
                 RightLocation = null;
                 btnLocation.Label = Warehouse.Business.Translator.GetString("<Choose>");
-                btnLocation.GtkLabel.Markup = (string)AppGlobals.GetMarkup(btnLocation.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
+                btnLocation.GtkLabel.Markup = (string)AppGlobals.CreatePangoStyle(btnLocation.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
                 ShowErrorAndRevalidate(Warehouse.Business.Translator.GetString("You must select a location."), true);
                 return;
             }
@@ -533,7 +533,7 @@ namespace Restaurant
                 {
                     RightLocation = null;
                     btnLocation.Label = Warehouse.Business.Translator.GetString("<Choose>");
-                    btnLocation.GtkLabel.Markup = (string)AppGlobals.GetMarkup(btnLocation.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
+                    btnLocation.GtkLabel.Markup = (string)AppGlobals.CreatePangoStyle(btnLocation.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
                     ShowErrorAndRevalidate(Warehouse.Business.Translator.GetString("You cannot split to the same location, customer and user."), true);
                     OriginalRightOrder = null;
                     LoadRightGrid();
@@ -563,7 +563,7 @@ namespace Restaurant
             // This assumes RightLocation is set by this point. It is only reached after a location
             // has been chosen.
             btnLocation.Label = RightLocation.Name;
-            btnLocation.GtkLabel.Markup = (string)AppGlobals.GetMarkup(btnLocation.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
+            btnLocation.GtkLabel.Markup = (string)AppGlobals.CreatePangoStyle(btnLocation.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
             CalculateOrder();
             // Cleared after the UI is updated, so later Hidden events from the shared picker are
             // ignored.
@@ -590,12 +590,12 @@ namespace Restaurant
         /// </summary>
         void PartnerButtonHandler(object o, EventArgs args)
         {
-            if (OrderDetailRow.AccessRights.IsRestricted(OrderDetailRow.AccessRights.ChangePartner, true, false))
+            if (AccessRights.IsRestricted(AccessRights.ChangePartner, true, false))
             {
                 return;
             }
             var page = new PartnerPicker(AppGlobals.RestaurantProfile.PartnersGroupToShow.Key);
-            Partner partner = page.RunAndGetResult();
+            Partner partner = page.ShowDialog();
             if (partner == null)
             {
                 return;
@@ -634,7 +634,7 @@ namespace Restaurant
                 btnCustomer.Label = RightPartner.Name;
             }
             LoadRightGrid();
-            btnCustomer.GtkLabel.Markup = (string)AppGlobals.GetMarkup(btnCustomer.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
+            btnCustomer.GtkLabel.Markup = (string)AppGlobals.CreatePangoStyle(btnCustomer.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
             CalculateOrder();
             ShowWindow();
         }
@@ -647,7 +647,7 @@ namespace Restaurant
         {
             var page = new UserPicker();
             MergeUndoHandler(null, EventArgs.Empty);
-            User user = page.RunAndGetResult();
+            User user = page.ShowDialog();
             if (user == null)
             {
                 return;
@@ -679,7 +679,7 @@ namespace Restaurant
                 btnUser.Label = RightUser.Name;
             }
             LoadRightGrid();
-            btnUser.GtkLabel.Markup = (string)AppGlobals.GetMarkup(btnUser.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
+            btnUser.GtkLabel.Markup = (string)AppGlobals.CreatePangoStyle(btnUser.Label, PangoStyle.TextSize.Large, null, true, false, false, false);
             btnUser.ShowAll();
             CalculateOrder();
         }
@@ -1025,7 +1025,7 @@ namespace Restaurant
         {
             if (ScreenInfo.Height < 600)
                 window.SetSizeRequest(600, 480);
-            window.Run(true);
+            window.Run(false);
             while (window.Result == AxisDialogResult.None)
                 PresentationDomain.ProcessUIEvents();
             return true;
@@ -1038,7 +1038,7 @@ namespace Restaurant
 
         public void CloseWindow()
         {
-            window.KillWindow(true);
+            window.KillWindow(false);
         }
         #endregion Window Methods
     }

@@ -180,7 +180,7 @@ namespace Restaurant
             Label lbPersons = new Label(Translator.GetString(StringTable.GetString90()) + StringTable.GetString181());
             lbPersons.Xalign = 1f;
             lbPersons.Yalign = 0.5f;
-            lbPersons.Markup = AppGlobals.MainTextClr(lbPersons.Text, PangoStyle.TextSize.Medium, null, true, false, false, false);
+            lbPersons.Markup = AppGlobals.CreatePangoStyle(lbPersons.Text, PangoStyle.TextSize.Medium, null, true, false, false, false);
             spinPersons = new AxisSpinBox(persons, 1, 100, 1, 0, false, false, AxisOrientation.Vertical
                 , ValtaTroition.Undescribed) {Caption = Translator.GetString(StringTable.GetString90())};
             spinPersons.SetSizeRequest(70, 30);
@@ -197,7 +197,7 @@ namespace Restaurant
             btnPartner.CustomWidget = descriptionPartner();
             btnPartner.Clicked += OnPartnerEvent;
             AxisButton btnEvent = new AxisButton(Translator.GetString(StringTable.GetString237()));
-            btnEvent.GtkLabel.Markup = AppGlobals.MainTextClr(btnEvent.Label, PangoStyle.TextSize.Medium, null, true, false, false, false);
+            btnEvent.GtkLabel.Markup = AppGlobals.CreatePangoStyle(btnEvent.Label, PangoStyle.TextSize.Medium, null, true, false, false, false);
             Menu menuEvent = new Menu();
             MenuItem myCat = new MenuItem();
             myCat.SetSizeRequest(150, 50);
@@ -224,7 +224,7 @@ namespace Restaurant
             lbNote.Xalign = 0f;
             lbNote.Yalign = 0.5f;
             lbNote.SetSizeRequest(150, -1);
-            lbNote.Markup = AppGlobals.MainTextClr(lbNote.Text, PangoStyle.TextSize.Medium, null, true, false, false, false);
+            lbNote.Markup = AppGlobals.CreatePangoStyle(lbNote.Text, PangoStyle.TextSize.Medium, null, true, false, false, false);
 
             txtNote.BorderWidth = 3;
             txtNote.SetSizeRequest(-1, 120);
@@ -256,8 +256,8 @@ namespace Restaurant
 
             window = new AxisWindow(vMainRoot, StringTable.GetString240()) {Focus = txtNote, Heading = caption, CloseOnLoseFocus = false};
             window.SetSizeRequest(800 ,600);
-            OkButton.GtkLabel.Markup = AppGlobals.MainTextClr(Translator.GetString(StringTable.GetString241()), PangoStyle.TextSize.Medium, null, true, false, false, false);
-            HideButton.GtkLabel.Markup = AppGlobals.MainTextClr(Translator.GetString(StringTable.GetString187()), PangoStyle.TextSize.Medium, null, true, false, false, false);
+            OkButton.GtkLabel.Markup = AppGlobals.CreatePangoStyle(Translator.GetString(StringTable.GetString241()), PangoStyle.TextSize.Medium, null, true, false, false, false);
+            HideButton.GtkLabel.Markup = AppGlobals.CreatePangoStyle(Translator.GetString(StringTable.GetString187()), PangoStyle.TextSize.Medium, null, true, false, false, false);
             // OK stays disabled until a location is chosen.
             OkButton.Enabled = false;
             OkButton.Clicked += OnOkPressed;
@@ -271,7 +271,7 @@ namespace Restaurant
             Label lbPreOrderText = new Label(Translator.GetString(StringTable.GetString242()) + StringTable.GetString181());
             lbPreOrderText.Xalign = 0.05f;
             lbPreOrderText.Yalign = 0.5f;
-            lbPreOrderText.Markup = AppGlobals.MainTextClr(lbPreOrderText.Text, PangoStyle.TextSize.Medium, null, true, false, false, false);
+            lbPreOrderText.Markup = AppGlobals.CreatePangoStyle(lbPreOrderText.Text, PangoStyle.TextSize.Medium, null, true, false, false, false);
 
             // The total quantity is cut to an int for display, e.g. 2.5 portions show as 2.
             string final = preOrder != null ? ((int) preOrder.Details.Sum(d => d.Quantity)) + StringTable.GetString244() + Translator.GetString(StringTable.GetString245()) : Translator.GetString(StringTable.GetString243());
@@ -280,7 +280,7 @@ namespace Restaurant
             lbPreOrder.Text = final;
             lbPreOrder.Xalign = 0.95f;
             lbPreOrder.Yalign = 0.5f;
-            lbPreOrder.Markup = AppGlobals.MainTextClr(lbPreOrder.Text, PangoStyle.TextSize.Medium, null, true, false, true, false);
+            lbPreOrder.Markup = AppGlobals.CreatePangoStyle(lbPreOrder.Text, PangoStyle.TextSize.Medium, null, true, false, true, false);
 
             boxButton.PackStart(lbPreOrderText, true, true, 0);
             boxButton.PackStart(lbPreOrder, true, true, 0);
@@ -293,7 +293,7 @@ namespace Restaurant
             Label lbLblLocation = new Label(Translator.GetString(StringTable.GetString85()) + StringTable.GetString181());
             lbLblLocation.Xalign = 0.05f;
             lbLblLocation.Yalign = 0.5f;
-            lbLblLocation.Markup = AppGlobals.MainTextClr(lbLblLocation.Text, PangoStyle.TextSize.Medium, null, true, false, false, false);
+            lbLblLocation.Markup = AppGlobals.CreatePangoStyle(lbLblLocation.Text, PangoStyle.TextSize.Medium, null, true, false, false, false);
 
             lbLocation.Xalign = 0.95f;
             lbLocation.Yalign = 0.5f;
@@ -309,7 +309,7 @@ namespace Restaurant
             Label lbLblCustomer = new Label(Translator.GetString(StringTable.GetString86()) + StringTable.GetString181());
             lbLblCustomer.Xalign = 0.05f;
             lbLblCustomer.Yalign = 0.5f;
-            lbLblCustomer.Markup = AppGlobals.MainTextClr(lbLblCustomer.Text, PangoStyle.TextSize.Medium, null, true, false, false, false);
+            lbLblCustomer.Markup = AppGlobals.CreatePangoStyle(lbLblCustomer.Text, PangoStyle.TextSize.Medium, null, true, false, false, false);
 
             lbCustomer.Xalign = 0.95f;
             lbCustomer.Yalign = 0.5f;
@@ -324,7 +324,7 @@ namespace Restaurant
             Label lbTimeDate = new Label(Translator.GetString(StringTable.GetString246()) + StringTable.GetString181());
             lbTimeDate.Xalign = 1;
             lbTimeDate.Yalign = 0.5f;
-            lbTimeDate.Markup = AppGlobals.MainTextClr(lbTimeDate.Text, PangoStyle.TextSize.Medium, null, true, false, false, false);
+            lbTimeDate.Markup = AppGlobals.CreatePangoStyle(lbTimeDate.Text, PangoStyle.TextSize.Medium, null, true, false, false, false);
 
             spinHours = new AxisSpinBox(reservationDate.Hour, 0, 23, 1, 0, true, true, AxisOrientation.Vertical, ValtaTroition.End)
             {
@@ -336,7 +336,7 @@ namespace Restaurant
             Label lbTwoDots = new Label(StringTable.GetString181());
             lbTwoDots.Xalign = 0.5f;
             lbTwoDots.Yalign = 0.5f;
-            lbTwoDots.Markup = AppGlobals.MainTextClr(lbTwoDots.Text, PangoStyle.TextSize.Medium, null, true, false, false, false);
+            lbTwoDots.Markup = AppGlobals.CreatePangoStyle(lbTwoDots.Text, PangoStyle.TextSize.Medium, null, true, false, false, false);
 
             spinMinutes = new AxisSpinBox(reservationDate.Minute, 0, 59, 5, 0, true, true, AxisOrientation.Vertical
                 , ValtaTroition.Undescribed) {Caption = Translator.GetString(StringTable.GetString248())};
@@ -359,12 +359,12 @@ namespace Restaurant
             Label lbLblTimeDate = new Label(Translator.GetString(StringTable.GetString93()) + StringTable.GetString181());
             lbLblTimeDate.Xalign = 0.05f;
             lbLblTimeDate.Yalign = 0.5f;
-            lbLblTimeDate.Markup = AppGlobals.MainTextClr(lbLblTimeDate.Text, PangoStyle.TextSize.Medium, null, true, false, false, false);
+            lbLblTimeDate.Markup = AppGlobals.CreatePangoStyle(lbLblTimeDate.Text, PangoStyle.TextSize.Medium, null, true, false, false, false);
 
             lbDate = new Label(BusinessDomain.GetFormattedDate(reservationDate));
             lbDate.Xalign = 0.95f;
             lbDate.Yalign = 0.5f;
-            lbDate.Markup = AppGlobals.MainTextClr(BusinessDomain.GetFormattedDate(reservationDate), PangoStyle.TextSize.Medium, null, true, false, false, false);
+            lbDate.Markup = AppGlobals.CreatePangoStyle(BusinessDomain.GetFormattedDate(reservationDate), PangoStyle.TextSize.Medium, null, true, false, false, false);
 
             boxButton.PackStart(lbLblTimeDate, true, true, 0);
             boxButton.PackStart(lbDate, true, true, 0);
@@ -395,7 +395,7 @@ namespace Restaurant
                     // pressed, so the locations view can show availability at the date being
                     // edited.
                     reservation.TimeStamp = reservationDate;
-                    lbDate.Markup = AppGlobals.MainTextClr(BusinessDomain.GetFormattedDate(reservationDate), PangoStyle.TextSize.Medium, null, true, false, false, false);
+                    lbDate.Markup = AppGlobals.CreatePangoStyle(BusinessDomain.GetFormattedDate(reservationDate), PangoStyle.TextSize.Medium, null, true, false, false, false);
                    
                     spinHours.Value = reservationDate.Hour;
                     if (reservationDate.Minute % 5 != 0)
@@ -415,7 +415,7 @@ namespace Restaurant
                     // cache, so the customer label always shows a name.
                     chosenPartner ??= Partner.Cache.GetById(AppGlobals.RestaurantDefaultPartner.Id);
                     lbCustomer.Text = chosenPartner.Name;
-                    lbCustomer.Markup = AppGlobals.MainTextClr(chosenPartner.Name, PangoStyle.TextSize.Medium, null, true, false, true, false);
+                    lbCustomer.Markup = AppGlobals.CreatePangoStyle(chosenPartner.Name, PangoStyle.TextSize.Medium, null, true, false, true, false);
                     break;
                 case var str when str == StringTable.GetString233():
                     if (chosenLocation != null)
@@ -428,7 +428,7 @@ namespace Restaurant
                         lbLocation.Text = Translator.GetString(StringTable.GetString243());
                     }
 
-                    lbLocation.Markup = AppGlobals.MainTextClr(lbLocation.Text, PangoStyle.TextSize.Medium, null, true, false, true, false);
+                    lbLocation.Markup = AppGlobals.CreatePangoStyle(lbLocation.Text, PangoStyle.TextSize.Medium, null, true, false, true, false);
                     btnPreOrder.Enabled = chosenLocation != null;
                     // OK is enabled only once a table is chosen, because OnOkPressed reads
                     // chosenLocation.Id without a null check. The window check covers the
@@ -598,7 +598,7 @@ namespace Restaurant
                 lbPreOrder.Text = Translator.GetString(StringTable.GetString243());
             }
 
-            lbPreOrder.Markup = AppGlobals.MainTextClr(lbPreOrder.Text, PangoStyle.TextSize.Medium, null, true, false, true, false);
+            lbPreOrder.Markup = AppGlobals.CreatePangoStyle(lbPreOrder.Text, PangoStyle.TextSize.Medium, null, true, false, true, false);
             
         }
 
@@ -638,7 +638,7 @@ namespace Restaurant
                 // The Hidden handler is detached while the view is killed and reopened, so the
                 // close does not count as a cancel. It is attached again afterwards.
                 AppState.WbpRestaurant.StLocations.LocationsWidget.Hidden -= OnLocationCancel;
-                AppState.WbpRestaurant.StLocations.LocationsWidget.KillWindow(true);
+                AppState.WbpRestaurant.StLocations.LocationsWidget.KillWindow(false);
                 
                 using (Message dialog = new Message(Translator.GetString(StringTable.GetString254()), null, Translator.GetString(StringTable.GetString255()), null))
                 {
@@ -678,7 +678,7 @@ namespace Restaurant
             PartnerPicker gr = new PartnerPicker(AppGlobals.RestaurantProfile.PartnersGroupToShow
             .Key);
             
-            ChosenPartner = gr.Choose();
+            ChosenPartner = gr.ShowDialog();
         }
         void OnDescriptionEvent(object obj, EventArgs args)
         {
@@ -703,7 +703,7 @@ namespace Restaurant
                 if ((ResponseType) dateDialog.Run() != ResponseType.Ok)
                     return;
                 ChosenDate = dateDialog.Selection;
-                lbDate.Markup = AppGlobals.MainTextClr(BusinessDomain.GetFormattedDate(chosenDate), PangoStyle.TextSize.Medium, null, true, false, false, false);
+                lbDate.Markup = AppGlobals.CreatePangoStyle(BusinessDomain.GetFormattedDate(chosenDate), PangoStyle.TextSize.Medium, null, true, false, false, false);
             }
         }
 
@@ -711,7 +711,7 @@ namespace Restaurant
 
         public void CloseWindow()
         {
-            window.KillWindow(true);
+            window.KillWindow(false);
         }
 
         public void ShowWindow(bool reinit = false)
@@ -721,7 +721,7 @@ namespace Restaurant
 
         public bool RunWindowModal()
         {
-            window.Run(true);
+            window.Run(false);
             // This polls the window result and keeps pumping UI events until the dialog closes,
             // which blocks the caller in the meantime.
             while (true)

@@ -123,7 +123,7 @@ namespace Restaurant
 		{
 			_ = BusinessDomain.DataAccessProvider.FieldsTable;
 
-			var locationIds = from l in AppGlobals.GetActualGroup(AppGlobals.RestaurantProfile.LocationsGroupToShow.Key)
+			var locationIds = from l in AppGlobals.GetLocationsToShow(AppGlobals.RestaurantProfile.LocationsGroupToShow.Key)
 							  select l.Id;
 
 			var reservations = BusinessDomain.DataAccessProvider.GetReservations<Reservation>(locationIds.ToList(), dateReservationStart, dateReservationStop);

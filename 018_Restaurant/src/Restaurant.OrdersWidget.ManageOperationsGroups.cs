@@ -55,7 +55,7 @@ public class RestaurantOrderPanel
 
 	public static bool IsLocationShown(long locationId)
 	{
-		return AppGlobals.A(AppGlobals.RestaurantProfile.LocationsGroupToShow.Key).Select(b => b.Id).Contains(locationId);
+		return AppGlobals.GetLocationsToShow(AppGlobals.RestaurantProfile.LocationsGroupToShow.Key).Select(b => b.Id).Contains(locationId);
 	}
 
 	/// <summary>

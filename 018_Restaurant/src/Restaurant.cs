@@ -92,7 +92,7 @@ namespace Restaurant
 					Location loc = locations[locationsGrid.Children.Length];
 					var btn = new AxisButton(loc.Name);
 					btn.GtkLabel.SetFontCss(ExtraFonts.FromString("Bold 20"));
-					btn.GtkLabel.Markup = RestaurantSession.StringEllipsize(loc.Name, PangoStyle.TextSize.Bigger4x, null);
+					btn.GtkLabel.Markup = RestaurantSession.CreatePangoStyle(loc.Name, PangoStyle.TextSize.Huge, null);
 					btn.ImagePosition = PositionType.Top;
 					btn.DrawBackground = true;
 					// Only the first cell starts highlighted, matching selectedTable = 0.
@@ -112,18 +112,18 @@ namespace Restaurant
 										   (int)(RestaurantSession.ScreenHeight - RestaurantSession.ScreenHeight * 0.1));
 			locationsWidget.BorderWidth = 3;
 			locationsWidget.HideButton.GtkLabel.Markup =
-				RestaurantSession.StringEllipsize(Translator.GetString("BalcãoTemporário"), PangoStyle.TextSize.Bigger4x, null);
+				RestaurantSession.CreatePangoStyle(Translator.GetString("BalcãoTemporário"), PangoStyle.TextSize.Huge, null);
 			locationsWidget.OptionsButton.Hide();
 			locationsWidget.Decorated = false;
 
 			//Cria botão para repor vendedor
-			changePartner = new AxisButton(RestaurantSession.GetImage("Compass", 24, 24), RestaurantSession.RestaurantDefaultPartner.Name)
+			changePartner = new AxisButton(RestaurantSession.LoadImage("Compass", 24, 24), RestaurantSession.RestaurantDefaultPartner.Name)
 									{
 										Kind = AxisButtonKind.BeveldGrayYellow,
 										DrawBackground = true
 									};
 			changePartner.GtkLabel.Markup =
-				RestaurantSession.StringEllipsize(RestaurantSession.CurrentPartner.Name, PangoStyle.TextSize.Bigger4x, null);
+				RestaurantSession.CreatePangoStyle(RestaurantSession.CurrentPartner.Name, PangoStyle.TextSize.Huge, null);
 
 			changePartner.SetSizeRequest(120, 44);
 			changePartner.Clicked += changePartner_Clicked;
@@ -135,16 +135,16 @@ namespace Restaurant
 		{
 			// The picker is closed first. When DisplayAccess returns true, it is not reopened and
 			// the current partner stays as it was.
-			locationsWidget.KillWindow(true);
+			locationsWidget.KillWindow(false);
 
 			if (AccessRights.DisplayAccess(AccessRights.ChangePartner, true, false))
 				return;
 
-			RestaurantSession.CurrentPartner = new PartnerPicker(RestaurantSession.RestaurantProfile.PartnersGroupToShow.Key).Run();
-			changePartner.GtkLabel.Markup = RestaurantSession.StringEllipsize(RestaurantSession.CurrentPartner.Name,
-															  PangoStyle.TextSize.Bigger4x, null);
+			RestaurantSession.CurrentPartner = new PartnerPicker(RestaurantSession.RestaurantProfile.PartnersGroupToShow.Key).ShowDialog();
+			changePartner.GtkLabel.Markup = RestaurantSession.CreatePangoStyle(RestaurantSession.CurrentPartner.Name,
+															  PangoStyle.TextSize.Huge, null);
 			// The picker reopens showing the newly chosen partner's name.
-			locationsWidget.Run(true);
+			locationsWidget.Run(false);
 		}
 
 		private void OnKeyReleaseEvent(object sender, KeyReleaseEventArgs args)
@@ -174,7 +174,7 @@ namespace Restaurant
 					(locationsGrid.Children[locations.Count - 1 - (int)selectedTable] as AxisButton).Click(true);
 					break;
 				case Gdk.Key.Escape:
-					locationsWidget.KillWindow(true);
+					locationsWidget.KillWindow(false);
 					break;
 				default:
 					// Any other key leaves the highlight removed above unchanged and returns
@@ -196,8 +196,8 @@ namespace Restaurant
 
 		public void RefreshLocations(DateTime? now, bool granularChooseTable = true, bool showChangePartner = true)
 		{
-			changePartner.GtkLabel.Markup = RestaurantSession.StringEllipsize(RestaurantSession.CurrentPartner.Name,
-															  PangoStyle.TextSize.Bigger4x, null);
+			changePartner.GtkLabel.Markup = RestaurantSession.CreatePangoStyle(RestaurantSession.CurrentPartner.Name,
+															  PangoStyle.TextSize.Huge, null);
 			AxisButton btnLocation = null;
 
 			// When the group's tables differ from what is shown, the old widgets are disposed and
@@ -274,7 +274,7 @@ namespace Restaurant
 				// table gets the normal style. An in-use icon replaces any reservation icon.
 				var locOnUse = idMesasEmUso.Contains(loc.Id) && granularChooseTable;
 				if (locOnUse)
-					btnLocation.Image = RestaurantSession.GetImage("Compass", 32, 32);
+					btnLocation.Image = RestaurantSession.LoadImage("Compass", 32, 32);
 				btnLocation.Kind = locOnUse ? AxisButtonKind.BeveldGreenRedWhite : AxisButtonKind.CronosDarkBlueYellow;
 				btnLocation.QueueDraw();
 			}
@@ -289,7 +289,7 @@ namespace Restaurant
 				locationsWidget.hButtons.Show();
 			// Run shows the window. changePartner is shown again afterwards, so hiding it applies
 			// only to this run's initial display.
-			locationsWidget.Run(true);
+			locationsWidget.Run(false);
 			changePartner.Show();
 		}
 
@@ -298,7 +298,7 @@ namespace Restaurant
 			var data = (btn as AxisButton).CustomData as Object[];
 			RestaurantSession.CurrentLocation = data[0] as Location;
 			LocationChosen(data, EventArgs.Empty);
-			locationsWidget.KillWindow(true);
+			locationsWidget.KillWindow(false);
 		}
 
 		private bool HasGroupLocationsChanged()
@@ -312,7 +312,7 @@ namespace Restaurant
 
 			// A changed table set also clears the remembered sale state.
 			if (isModified)
-				RestaurantSession.ResetSaleMemory();
+				RestaurantSession.ResetCaches();
 
 			return isModified;
 		}

@@ -136,7 +136,7 @@ namespace Restaurant
         }
       }
       // ItemsGrid.B runs only on the path that creates a new page, before the page is built.
-      ItemsGrid.B();
+      ItemsGrid.ReloadItemImages();
       global::Warehouse.Presentation.PresentationDomain.MainForm.AddNewPage((global::Warehouse.Presentation.WbpBase) new global::Restaurant.EntityPicker());
     }
 

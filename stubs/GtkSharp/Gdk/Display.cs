@@ -9,6 +9,17 @@ namespace Gdk {
 		public Display (IntPtr raw) : base (raw) {}
 
 		/// <summary>
+		/// Sounds the display's bell.
+		/// </summary>
+		public void Beep ()
+		{
+			gdk_display_beep (Handle);
+		}
+
+		[DllImport ("libgtk-4.so.1")]
+		static extern void gdk_display_beep (IntPtr display);
+
+		/// <summary>
 		/// The display GTK opened at start, or null before gtk_init.
 		/// </summary>
 		public static Display Default {

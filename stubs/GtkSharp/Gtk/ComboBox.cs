@@ -14,7 +14,16 @@ namespace Gtk {
 
 		public ComboBox (IntPtr raw) : base (raw) {}
 
-		protected ComboBox () {}
+		/// <summary>
+		/// A combo box of texts (a GtkComboBoxText); a subclass makes its own.
+		/// </summary>
+		public ComboBox ()
+		{
+			if (GetType () == typeof (ComboBox))
+				Raw = gtk_combo_box_text_new ();
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_text_new ();
 
 		public static new GLib.GType GType {
 			get {
@@ -139,7 +148,30 @@ namespace Gtk {
 
 		public EntryCompletion (IntPtr raw) : base (raw) {}
 
-		public ITreeModel Model { get; set; }
+		public EntryCompletion () : base (gtk_entry_completion_new ()) {}
+
+		/// <summary>
+		/// The model proposed from; a GtkListStore is handed to GTK, whose column <see cref="TextColumn"/> is matched.
+		/// </summary>
+		public ITreeModel Model {
+			get { return model; }
+			set {
+				model = value;
+				gtk_entry_completion_set_model (Handle, (value as GLib.Object)?.Handle ?? IntPtr.Zero);
+			}
+		}
+
+		ITreeModel model;
+
+		public int TextColumn {
+			get { return gtk_entry_completion_get_text_column (Handle); }
+			set { gtk_entry_completion_set_text_column (Handle, value); }
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_entry_completion_new ();
+		[DllImport (Libs.Gtk)] static extern void gtk_entry_completion_set_model (IntPtr completion, IntPtr model);
+		[DllImport (Libs.Gtk)] static extern int gtk_entry_completion_get_text_column (IntPtr completion);
+		[DllImport (Libs.Gtk)] static extern void gtk_entry_completion_set_text_column (IntPtr completion, int column);
 	}
 
 	/// <summary>The settings of a print job (a GtkPrintSettings).</summary>

@@ -138,6 +138,10 @@ namespace Gtk {
 
 		public Viewport (IntPtr raw) : base (raw) {}
 
+		public Viewport () : base (gtk_viewport_new (IntPtr.Zero, IntPtr.Zero)) {}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_viewport_new (IntPtr hadjustment, IntPtr vadjustment);
+
 		public static new GLib.GType GType {
 			get {
 				return new GLib.GType (gtk_viewport_get_type ());
@@ -220,6 +224,15 @@ namespace Gtk {
 			gtk_grid_remove (Handle, widget.Handle);
 		}
 
+		/// <summary>
+		/// Where child is placed: its column, row and how many of each it spans.
+		/// </summary>
+		public void QueryChild (Widget child, out int column, out int row, out int width, out int height)
+		{
+			gtk_grid_query_child (Handle, child.Handle, out column, out row, out width, out height);
+		}
+
+		[DllImport (Libs.Gtk)] static extern void gtk_grid_query_child (IntPtr grid, IntPtr child, out int column, out int row, out int width, out int height);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_grid_get_type ();
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_grid_new ();
 		[DllImport (Libs.Gtk)] static extern void gtk_grid_attach (IntPtr grid, IntPtr child, int column, int row, int width, int height);

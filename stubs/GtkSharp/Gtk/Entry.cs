@@ -100,6 +100,24 @@ namespace Gtk {
 			get { return gtk_widget_get_focus_child (Handle) != IntPtr.Zero || base.HasFocus; }
 		}
 
+		/// <summary>
+		/// GTK 3's name of <see cref="HasFocus"/>.
+		/// </summary>
+		public bool IsFocus {
+			get { return HasFocus; }
+		}
+
+		/// <summary>
+		/// The list the entry proposes completions from as it is typed in.
+		/// </summary>
+		public EntryCompletion Completion {
+			get { return GetObject (gtk_entry_get_completion (Handle)) as EntryCompletion; }
+			set { gtk_entry_set_completion (Handle, value == null ? IntPtr.Zero : value.Handle); }
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_entry_get_completion (IntPtr entry);
+		[DllImport (Libs.Gtk)] static extern void gtk_entry_set_completion (IntPtr entry, IntPtr completion);
+
 		public Gdk.IPaintable SecondaryIconPaintable {
 			get { return GetObject (gtk_entry_get_icon_paintable (Handle, EntryIconPosition.Secondary)) as Gdk.IPaintable; }
 			set { gtk_entry_set_icon_from_paintable (Handle, EntryIconPosition.Secondary, value == null ? IntPtr.Zero : value.Handle); }

@@ -42,6 +42,14 @@ namespace Gtk {
 
 		public TextBuffer (IntPtr raw) : base (raw) {}
 
+		/// <summary>
+		/// The text changed.
+		/// </summary>
+		public event EventHandler Changed {
+			add { AddSignalHandler ("changed", value); }
+			remove { RemoveSignalHandler ("changed", value); }
+		}
+
 		public static new GLib.GType GType {
 			get {
 				return new GLib.GType (gtk_text_buffer_get_type ());

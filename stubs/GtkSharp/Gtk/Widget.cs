@@ -138,6 +138,31 @@ namespace Gtk {
 		}
 
 		/// <summary>
+		/// How opaque the widget is drawn, 0 to 1.
+		/// </summary>
+		public double Opacity {
+			get { return GetProperty<double> ("opacity"); }
+			set { SetProperty ("opacity", value); }
+		}
+
+		/// <summary>
+		/// GTK 3's container border: the same space on the four sides, as margins.
+		/// </summary>
+		public int BorderWidth {
+			get { return MarginTop; }
+			set { MarginTop = MarginBottom = MarginStart = MarginEnd = value; }
+		}
+
+		/// <summary>
+		/// The display the widget is on.
+		/// </summary>
+		public Gdk.Display Display {
+			get { return GetObject (gtk_widget_get_display (Handle)) as Gdk.Display; }
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_widget_get_display (IntPtr widget);
+
+		/// <summary>
 		/// The widget's current states (hovered, pressed, checked, ...), as its CSS sees them.
 		/// </summary>
 		public StateFlags StateFlags {

@@ -242,6 +242,13 @@ namespace Warehouse.Component.ListView
 			owner.ShowSelection ();
 		}
 
+		/// <summary>Takes the row out of the selection without telling <see cref="Changed"/>.</summary>
+		public void QuietUnselect (int row)
+		{
+			if (rows.Remove (row))
+				owner.ShowSelectionQuietly ();
+		}
+
 		internal void Set (IEnumerable<int> selected)
 		{
 			rows.Clear ();
