@@ -9,6 +9,14 @@ namespace Warehouse.Presentation.Licensing
 {
 }
 
+namespace Warehouse.Business.Manager
+{
+}
+
+namespace Warehouse.Presentation.ActionContexts
+{
+}
+
 namespace Gtk
 {
 	// GTK 3's actions, named by aliases in 026's files; GTK 4 has none and nothing here uses one. Kept

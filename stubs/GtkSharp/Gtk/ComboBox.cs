@@ -14,7 +14,19 @@ namespace Gtk {
 
 		public ComboBox (IntPtr raw) : base (raw) {}
 
-		protected ComboBox () {}
+		/// <summary>A combo box of texts (GTK 3's new ComboBox ()); a subclass makes its own widget.</summary>
+		public ComboBox ()
+		{
+			if (GetType () == typeof (ComboBox))
+				Raw = gtk_combo_box_text_new ();
+		}
+
+		/// <summary>A combo box offering the texts (GTK 3's ComboBox (string[])).</summary>
+		public ComboBox (string [] entries) : this (gtk_combo_box_text_new ())
+		{
+			foreach (string entry in entries)
+				AppendText (entry);
+		}
 
 		public static new GLib.GType GType {
 			get {
@@ -121,6 +133,7 @@ namespace Gtk {
 		}
 
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_text_new_with_entry ();
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_text_new ();
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_get_child (IntPtr combo);
 		[DllImport (Libs.Gtk)] static extern void gtk_combo_box_text_append_text (IntPtr combo, string text);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_get_type ();

@@ -105,7 +105,7 @@ namespace App.Export
                 DateSelectDialog frmChoose = new DateSelectDialog();
                 // A date is only used when the dialog returns Ok and a day was picked; MinValue
                 // means none was chosen.
-                if (frmChoose.Run() == (int)ResponseType.Ok &&
+                if (frmChoose.Run() == ResponseType.Ok &&
                     frmChoose.Date != DateTime.MinValue)
                 {
                     AutoTransferStatusWidget.TransferAt(frmChoose.Date);
@@ -250,7 +250,7 @@ namespace App.Export
             try
             {
                 frmSelector.Refill(automaticTransfers[index].AutoTransferGroups);
-                if (frmSelector.Run() == (int)ResponseType.Ok)
+                if (frmSelector.Run() == ResponseType.Ok)
                 {
                     automaticTransfers[index].AutoTransferGroups = frmSelector.Selections;
                 }

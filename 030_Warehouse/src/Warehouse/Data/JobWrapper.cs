@@ -18,7 +18,7 @@ namespace Warehouse.Data.ThreadPool
 	/// A job for <see cref="JobPool"/>: the method and its argument (the caller's objects, e.g. its
 	/// transaction context); Finished tells when it returned.
 	/// </summary>
-	public class JobWrapper
+	public partial class JobWrapper
 	{
 		private readonly ParameterizedThreadStart start;
 		private readonly object argument;

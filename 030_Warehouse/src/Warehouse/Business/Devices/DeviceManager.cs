@@ -48,7 +48,7 @@ namespace Warehouse.Business.Devices
 	/// each through one of the drivers the add-ins register at <see cref="DriversPath"/>, connected when
 	/// first used.
 	/// </summary>
-	public class DeviceManager : DeviceManagerBase
+	public partial class DeviceManager : DeviceManagerBase
 	{
 		public const string DriversPath = "/Warehouse/Business/Drivers";
 		public const string DevicesFile = "devices.json";
@@ -240,6 +240,7 @@ namespace Warehouse.Business.Devices
 		public override void FinalizeOperation (FinalizeOperationOptions options)
 		{
 			PrintSaleReceipt (options);
+			PrintOrders (options);
 			if (options.Action.HasFlag (FinalizeAction.CreateCustomerOrder) && options.Sale != null)
 				options = new FinalizeOperationOptions { Title = options.CustomerOrderTitle ?? options.Title, Text = CustomerReceipt (options.Sale) };
 			if (string.IsNullOrEmpty (options.Text))

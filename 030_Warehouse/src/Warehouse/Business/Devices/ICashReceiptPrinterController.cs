@@ -4,7 +4,7 @@ using Warehouse.Data;
 namespace Warehouse.Business.Devices
 {
 	/// <summary>The cash receipt printer as the device manager hands it out.</summary>
-	public interface ICashReceiptPrinterController
+	public partial interface ICashReceiptPrinterController
 	{
 		List<DeviceCommands> SupportedCommands { get; }
 

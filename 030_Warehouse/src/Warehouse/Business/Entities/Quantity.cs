@@ -17,5 +17,11 @@ namespace Warehouse.Business.Entities
 		{
 			return Data.Number.ToString (Round (value));
 		}
+
+		/// <summary>A quantity typed as an expression (see <see cref="Data.Number.ParseExpression"/>), to thousandths.</summary>
+		public static double ParseExpression (string text)
+		{
+			return Round (Data.Number.ParseExpression (text));
+		}
 	}
 }

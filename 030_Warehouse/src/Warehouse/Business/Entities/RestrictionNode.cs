@@ -13,10 +13,12 @@ namespace Warehouse.Business.Entities
 		Allow = Allowed,
 		UnRestricted = Allowed,
 		Unrestricted = Allowed,
-		On = Allowed,
 		ReadWriteModify = Allowed,
+		Visible = Allowed,
 		Restricted,
-		UserLevelRestricted = Restricted
+		UserLevelRestricted = Restricted,
+		// A restriction that is on: the feature is refused (026's export settings tab is left out then)
+		On = Restricted
 	}
 
 	/// <summary>

@@ -76,7 +76,7 @@ namespace Warehouse.Business.Operations
 	}
 
 	/// <summary>Goods moved between two locations; the document's location is the one they leave.</summary>
-	public class Transfer : Operation<TransferDetail>
+	public partial class Transfer : Operation<TransferDetail>
 	{
 		public Transfer ()
 		{

@@ -10,7 +10,7 @@ namespace Warehouse.Presentation.OS
 	/// opens them in a popover beside it, without it raises <see cref="Activated"/> and closes the
 	/// menus it is in.
 	/// </summary>
-	public class MenuItemBase
+	public partial class MenuItemBase
 	{
 		private readonly Box box;
 		private Popover popover;
