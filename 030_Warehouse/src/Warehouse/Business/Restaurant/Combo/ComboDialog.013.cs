@@ -17,12 +17,6 @@ namespace Warehouse.Business.Entities
 {
 	public partial class Item
 	{
-		/// <summary>The item's sale price in the price group.</summary>
-		public double GetPriceGroupPrice (PriceGroup priceGroup)
-		{
-			return priceGroup == PriceGroup.Wholesale ? WholesalePrice : RetailPrice;
-		}
-
 		/// <summary>A price of the item with VAT in the price type (see <see cref="GetPriceWithVAT(double)"/>).</summary>
 		public double GetPriceWithVAT (double price, PriceType priceType)
 		{
