@@ -10,6 +10,8 @@ using Warehouse.Business.Display;
 using Warehouse.Business.Entities;
 using Warehouse.Business.Operations;
 using Warehouse.Business.Reporting;
+using Warehouse.Business.Restaurant;
+using Warehouse.Business.Restaurant.Combo;
 using Warehouse.Component;
 using Warehouse.Component.ListView;
 using Warehouse.Data;
@@ -35,6 +37,8 @@ namespace App.ItemImages
 		protected Label lblAmountValue = new Label ("0") { Name = "lblAmountValue" };
 		protected Entry txtSearch;
 		protected double discountPercent;
+		/// <summary>The price rules of the sales, applied when a sale is paid.</summary>
+		protected readonly OperationPriceRuleService<Sale, SaleDetail> priceRules = new OperationPriceRuleService<Sale, SaleDetail> ();
 
 		public SalesPage ()
 		{
@@ -53,6 +57,7 @@ namespace App.ItemImages
 			ShellState.ShiftSettingsGlobal = ShiftSettingsGlobalDB.CurrentProfile (true);
 			ShellState.RetailProfile = new RetailProfile ().LoadCurrentProfile ();
 			ShellState.WbpRetail = this;
+			ShellState.PriceRulesOnSale = priceRules;
 			RestrictionChecks.EnsureRestrictionNodes (strTaxVAT);
 
 			RetailProfile profile = ShellState.RetailProfile;
@@ -164,6 +169,10 @@ namespace App.ItemImages
 		{
 			if (item == null)
 				return;
+			if (quantity > 0 && ComboDefinition.Cache.Get (item.Id) is ComboDefinition combo) {
+				AddCombo (item, combo);
+				return;
+			}
 			SaleDetail detail = saleOperation.Details.FirstOrDefault (d => d.ItemId == item.Id);
 			if (detail == null) {
 				detail = saleOperation.AddNewDetail ();
@@ -182,6 +191,23 @@ namespace App.ItemImages
 				}
 			if (detail.Quantity <= 0)
 				saleOperation.Details.Remove (detail);
+			ApplyDiscount ();
+			RefreshSale ();
+		}
+
+		/// <summary>A combo item: its options are picked in the combo dialog, the line is priced with the extras picked and notes them.</summary>
+		private void AddCombo (Item item, ComboDefinition combo)
+		{
+			ComboDialog dialog = new ComboDialog (item, combo, PriceGroup.Retail, SoldOutList.Get (), new ComboSelectionOptions { Modifiers = combo.Modifiers });
+			if (dialog.ShowDialog () != AxisDialogResult.Accepted)
+				return;
+			ComboSelection selection = dialog.Selection;
+			SaleDetail detail = saleOperation.AddNewDetail ();
+			detail.SetItem (item);
+			detail.Quantity = dialog.Quantity;
+			detail.OriginalPriceOut = detail.PriceOut = ComboService.Quote (combo, selection, PriceGroup.Retail).UnitTotal;
+			detail.Note = RestaurantNote.Compose (dialog.SelectedModifiers, dialog.Note,
+				string.Join (", ", combo.Groups.SelectMany (g => g.Options).Where (o => selection.Contains (o.Id)).Select (o => o.Item?.Name)));
 			ApplyDiscount ();
 			RefreshSale ();
 		}
@@ -291,16 +317,22 @@ namespace App.ItemImages
 				if (!validator.Validate (saleOperation))
 					return;
 
+			if (!(BusinessDomain.AppConfiguration.ConfirmPriceRules ? priceRules.ApplyBeforeSaveConfirmed (saleOperation) : priceRules.ApplyBeforeSaveSilently (saleOperation)))
+				return;
+			RefreshSale ();
 			using (EditNewPayment dialog = new EditNewPayment (saleOperation, paymentType, false)) {
-				if (dialog.Run () != ResponseType.Ok)
+				if (dialog.Run () != ResponseType.Ok || !TryCommitTransaction ()) {
+					priceRules.RollbackOnSaveFailed (saleOperation);
+					RefreshSale ();
 					return;
-				if (!TryCommitTransaction ())
-					return;
+				}
 				saleOperation.UserId = BusinessDomain.LoggedUser.Id;
 				saleOperation.Commit ();
 				saleOperation.CommitPayments ();
 				BusinessDomain.DataAccessProvider.UpdateShiftIdSaleOperationsAndPayments (saleOperation.Id, Shift.CURRENT_SHIFTID);
 				ApplicationLogEntry.AddNew (string.Format (Translator.GetString ("Sale {0} paid"), saleOperation.FormattedOperationNumber));
+				priceRules.ApplyOnOperationSaved (saleOperation);
+				priceRules.ApplyAfterOperationSaved (saleOperation);
 
 				BusinessDomain.DeviceManager.TryReceiptPrinterCommand (response => {
 					BusinessDomain.DeviceManager.FinalizeOperation (new FinalizeOperationOptions {

@@ -177,42 +177,6 @@ namespace Warehouse.Business.Operations
 	}
 }
 
-namespace Warehouse.Business
-{
-	public partial class FinalizeOperationOptions
-	{
-		/// <summary>Called once the sale is saved (<see cref="FinalizeAction.CommitEntities"/> or <see cref="FinalizeAction.ReceivableMode"/>).</summary>
-		public Action OnSaleCommitted { get; set; }
-	}
-}
-
-namespace Warehouse.Business.Devices
-{
-	public abstract partial class DeviceManagerBase
-	{
-		/// <summary>
-		/// Saves the options' sale when asked (with its payments; on the partner's account in receivable mode,
-		/// without), once: a sale already saved (a retry after a device's error) is not saved again. Then tells
-		/// <see cref="FinalizeOperationOptions.OnSaleCommitted"/>.
-		/// </summary>
-		protected void CommitSale (FinalizeOperationOptions options)
-		{
-			Sale sale = options.Sale;
-			if (sale == null || (options.Action & (FinalizeAction.CommitEntities | FinalizeAction.ReceivableMode)) == 0)
-				return;
-			if (sale.Id <= 0) {
-				using (DbTransaction transaction = new DbTransaction (BusinessDomain.DataAccessProvider)) {
-					sale.Commit ();
-					if (!options.Action.HasFlag (FinalizeAction.ReceivableMode))
-						sale.CommitPayments ();
-					transaction.Complete ();
-				}
-			}
-			options.OnSaleCommitted?.Invoke ();
-		}
-	}
-}
-
 namespace Warehouse.Business.Entities
 {
 	public partial class UserRestriction

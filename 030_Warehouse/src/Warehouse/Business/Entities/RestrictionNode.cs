@@ -13,13 +13,15 @@ namespace Warehouse.Business.Entities
 		Allow = Allowed,
 		UnRestricted = Allowed,
 		Unrestricted = Allowed,
-		On = Allowed,
 		ReadWriteModify = Allowed,
+		Visible = Allowed,
 		Restricted,
 		UserLevelRestricted = Restricted,
 		/// <summary>No restriction, as the gym's checks name it.</summary>
 		None = Allowed,
-		Granted = Allowed
+		Granted = Allowed,
+		// A restriction that is on: the feature is refused (026's export settings tab is left out then)
+		On = Restricted
 	}
 
 	/// <summary>
