@@ -459,7 +459,7 @@ namespace App.Gym
             AxisWebPalette palette;
             AxisThemeAxisWeb web = AxisTheme.DefaultTheme as AxisThemeAxisWeb;
             palette = web != null ? web.Palette : AxisWebPalette.Dark;
-            CssHelper.SetCss(b, StateType.Normal, "background-color", CssHelper.ToCss(AxisWebPalette.ToGdk(palette.TicketField)));
+            CssHelper.SetCss(b, StateType.Normal, "background", CssHelper.ToCss(AxisWebPalette.ToGdk(palette.TicketField)));
             CssHelper.SetCss(b, StateType.Normal, "border-radius", "4px");
             CssHelper.SetCss(b, StateType.Normal, "color", CssHelper.ToCss(AxisWebPalette.ToGdk(palette.TicketInk)));
             // Padding is set per side so the themed button keeps its text clear of the rounded
