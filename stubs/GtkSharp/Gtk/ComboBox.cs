@@ -88,10 +88,13 @@ namespace Gtk {
 			gtk_combo_box_text_remove_all (Handle);
 			keys.Clear ();
 			foreach (object item in items) {
-				// A pair's members are its Key and Value whatever names the caller gives them.
+				// A pair's members are its Key and Value whatever names the caller gives them; an item
+				// without them (a text, no members named) is its own key and value.
 				Type type = item.GetType ();
-				keys.Add ((type.GetProperty (keyMember) ?? type.GetProperty ("Key")).GetValue (item));
-				gtk_combo_box_text_append (Handle, null, Convert.ToString ((type.GetProperty (valueMember) ?? type.GetProperty ("Value")).GetValue (item)));
+				System.Reflection.PropertyInfo key = (keyMember == null ? null : type.GetProperty (keyMember)) ?? type.GetProperty ("Key");
+				System.Reflection.PropertyInfo value = (valueMember == null ? null : type.GetProperty (valueMember)) ?? type.GetProperty ("Value");
+				keys.Add (key != null ? key.GetValue (item) : item);
+				gtk_combo_box_text_append (Handle, null, Convert.ToString (value != null ? value.GetValue (item) : item));
 			}
 			if (activateFirst && keys.Count > 0)
 				Active = 0;
