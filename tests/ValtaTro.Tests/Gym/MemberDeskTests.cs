@@ -137,6 +137,27 @@ namespace ValtaTro.Tests.Gym
 		}
 
 		[Fact]
+		public void ACardScannedAtTheDeskLetsAPaidMemberInAndOnlyShowsOneWithout ()
+		{
+			new Membership {
+				PartnerId = member.Id, ItemId = monthly.Id, Periodicity = MembershipPeriodicity.Monthly,
+				StartDate = DateTime.Today, PaidThrough = DateTime.Today.AddDays (20), CreatedAt = DateTime.Now
+			}.CommitChanges ();
+			Partner unpaid = new Partner { Name = "Bob Unpaid", CardNumber = "C-2" }.CommitChanges ();
+
+			Gui.Run (() => {
+				MemberDeskPage page = new MemberDeskPage ();
+				CheckInPanel desk = Gui.Descendants (page).OfType<CheckInPanel> ().Single ();
+				desk.SearchMember ("c-1");
+				desk.SearchMember ("C-2");
+				desk.StopListening ();
+			});
+
+			Assert.Single (CheckIn.GetByPartner (member.Id, DateTime.Today));
+			Assert.Empty (CheckIn.GetByPartner (unpaid.Id, DateTime.Today));
+		}
+
+		[Fact]
 		public void InactiveMembersReportOpensAtFifteenDaysWithoutACheckIn ()
 		{
 			Partner away = new Partner { Name = "Bob Away" }.CommitChanges ();
