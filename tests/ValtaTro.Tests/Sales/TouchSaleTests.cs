@@ -11,6 +11,7 @@ using Gtk;
 using ValtaTro.Tests.Presentation;
 using Warehouse.AxisWidgets;
 using Warehouse.Business;
+using Warehouse.Business.Display;
 using Warehouse.Business.Operations;
 using Warehouse.Business.Restaurant.Combo;
 using Warehouse.Business.Entities;
@@ -91,6 +92,38 @@ namespace ValtaTro.Tests.Sales
 
 			Assert.Equal (2, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT PriceOut FROM operations WHERE OperType = 2 AND GoodID = @tea", new DbParam ("tea", tea.Id)));
 			Assert.Equal (2, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT SUM(Qtty) FROM payments WHERE OperType = 2"));
+		}
+
+		[Fact]
+		public void CustomerScreenFollowsTheTouchSaleAndGivesTheChangeOfItsPayment ()
+		{
+			BusinessDomain.LoggedUser = User.Cache.GetById (1);
+			Warehouse.Presentation.PresentationDomain.PaymentValidators.Clear ();
+			Item tea = new Item { Name = "Tea", PriceOut = 3, MUnit = "pcs", GroupId = 1 }.CommitChanges ();
+			new Shift { DateTimeOpen = BusinessDomain.Now.AddMinutes (-1), LocationId = 1, DiscountLocationId = 1, UserId = 1 }.CommitChanges ();
+			List<CustomerScreenState> shown = new List<CustomerScreenState> ();
+			EventHandler<CustomerScreenState> follow = (o, state) => shown.Add (state);
+			CustomerScreen.Changed += follow;
+			try {
+				TouchPage page = Gui.Get (() => new TouchPage ());
+				Gui.Run (() => page.Tap (tea));
+				CustomerScreenState bill = shown.Last ();
+				Assert.Equal (CustomerScreenMode.Bill, bill.Mode);
+				Assert.Equal ("Tea", Assert.Single (bill.Lines).Name);
+				Assert.Equal (3, bill.Total);
+
+				// Paid with 10: the change of 7 is shown, though the sale's payment is saved by then
+				Gui.Start (page.Pay);
+				Gui.WaitFor (() => DialogBase.TopWindow?.Name == "dlgEditNewPayment");
+				Gui.Run (() => {
+					((Entry) Gui.Descendants (DialogBase.TopWindow).First (w => w.Name == "txtReceived")).Text = "10";
+					((Button) Gui.Descendants (DialogBase.TopWindow).First (w => w.Name == "btnOK")).Click ();
+				});
+				Gui.WaitFor (() => shown.Any (s => s.Mode == CustomerScreenMode.Message));
+				Assert.Equal (Currency.ToString (7, PriceType.Sale), shown.First (s => s.Mode == CustomerScreenMode.Message).Message.Subtitle);
+			} finally {
+				CustomerScreen.Changed -= follow;
+			}
 		}
 
 		[DllImport ("libgtk-4.so.1")]

@@ -46,6 +46,7 @@ namespace Warehouse.Presentation.Dialogs
 	{
 		private readonly Operation operation;
 		private readonly bool advance;
+		private readonly double paidBefore;
 		private Dialog dlgEditNewPayment;
 		private Label lblTotalValue;
 		private Label lblChangeValue;
@@ -55,6 +56,7 @@ namespace Warehouse.Presentation.Dialogs
 			this.operation = operation;
 			Operation = operation;
 			this.advance = advance;
+			paidBefore = operation?.Payments.Where (p => p.Id > 0).Sum (p => p.Quantity) ?? 0;
 			paymentWidget = new PaymentWidget (Payments, PriceType.Sale);
 			Initialize ();
 			paymentWidget.SetSelectedPaymentType (paymentType);
@@ -63,8 +65,9 @@ namespace Warehouse.Presentation.Dialogs
 
 		public override Dialog DialogControl => dlgEditNewPayment;
 
-		/// <summary>What is due: the document's total with VAT, less what was paid already.</summary>
-		public double Total => Math.Max (0, (operation?.TotalPlusVAT ?? 0) - (operation?.Payments.Where (p => p.Id > 0).Sum (p => p.Quantity) ?? 0));
+		/// <summary>What is due: the document's total with VAT, less what was paid before the dialog (the payments it
+		/// takes, once saved, leave it and the change as they were).</summary>
+		public double Total => Math.Max (0, (operation?.TotalPlusVAT ?? 0) - paidBefore);
 
 		public double TotalReceived => paymentWidget.Received;
 
