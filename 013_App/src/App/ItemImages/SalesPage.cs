@@ -56,6 +56,9 @@ namespace App.ItemImages
 			btnMenu.TooltipText = Translator.GetString("More options");
 			btnMenu.SetSizeRequest(60, -1);
 			btnMenu.Name = RestrictionChecks.LogoOut;
+			// The items draw the touch theme's background behind their light labels (the popover itself is light).
+			foreach (AxisButton item in new [] { btnHelp, btnReports, btnClose, btnFiscal, btnShift }.Where (b => b != null))
+				item.DrawBackground = item.OpaqueBackground = true;
 			btnHelp.TooltipText = Translator.GetString("Help");
 			btnHelp.GtkLabel.Xalign = 0.05f;
 			btnHelp.GtkLabel.Yalign = 0.5f;
