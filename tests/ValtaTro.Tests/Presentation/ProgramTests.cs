@@ -59,7 +59,7 @@ namespace ValtaTro.Tests.Presentation
 			Gui.WaitFor (() => DialogBase.TopWindow is Dialog purpose && purpose.Title == "Set-up");
 			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Cancel));
 			// The built part's menu launcher put its item after the core's help item.
-			Assert.Equal (new [] { "mnuHelpDocumentation", "mnuFeedback" },
+			Assert.Equal (new [] { "mnuHelpDocumentation", "mnuFeedback", "License" },
 				Gui.Get (() => PresentationDomain.MainForm.MainMenu.FindMenuItem ("mnuHelp").SubItems.Select (i => i.Name).ToArray ()));
 
 			Gui.Start (() => PresentationDomain.Quit ());

@@ -122,14 +122,16 @@ namespace Warehouse.Presentation
 			// The documents' menus: the parts put their items after these places (lines that do nothing).
 			MainMenu.Add (os.CreateMenuItem ("mnuOperations", () => Translator.GetString ("Operations"),
 				os.CreateSeparator (BusinessDomain.MnuOperSales), os.CreateSeparator (BusinessDomain.MnuOperDeliveries),
-				os.CreateSeparator (BusinessDomain.MnuOperTransfer), os.CreateSeparator (BusinessDomain.MnuOperWaste)));
+				os.CreateSeparator (BusinessDomain.MnuOperTransfer), os.CreateSeparator (BusinessDomain.MnuOperWaste),
+				os.CreateSeparator ("mnuOperRestaurant")));
 			MainMenu.Add (os.CreateMenuItem ("mnuEdit", () => Translator.GetString ("Edit"),
-				os.CreateSeparator ("mnuEditDocsDeliveries"), os.CreateSeparator ("mnuEditReprintDeliveries"), os.CreateSeparator ("mnuEditReprintWaste")));
+				os.CreateSeparator ("mnuEditDocsDeliveries"), os.CreateSeparator ("mnuEditDocsTransfer"), os.CreateSeparator ("mnuEditReprintDeliveries"),
+				os.CreateSeparator ("mnuEditReprintWaste"), os.CreateSeparator (BusinessDomain.MnuEditAdminRevision), os.CreateSeparator ("mnuEditAdminFReports")));
 			MainMenu.Add (os.CreateMenuItem ("mnuReports", () => Translator.GetString ("Reports"),
 				os.CreateSeparator ("mnuRepPayments"), os.CreateSeparator ("mnuRepDeliveries"), os.CreateSeparator ("mnuRepWaste"),
-				os.CreateSeparator ("MenuReports")));
+				os.CreateSeparator ("MenuReports"), os.CreateSeparator ("mnuRepLast")));
 			MainMenu.Add (os.CreateMenuItem ("mnuTools", () => Translator.GetString ("Tools"), settings, devices));
-			MainMenu.Add (os.CreateMenuItem ("mnuHelp", () => Translator.GetString ("Help"), documentation));
+			MainMenu.Add (os.CreateMenuItem ("mnuHelp", () => Translator.GetString ("Help"), documentation, os.CreateSeparator ("License")));
 		}
 
 		/// <summary>Hides the menu items the logged user is restricted from.</summary>

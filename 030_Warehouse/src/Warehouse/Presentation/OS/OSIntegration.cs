@@ -17,7 +17,7 @@ namespace Warehouse.Presentation.OS
 		public MenuItemBase CreateSeparator (string name)
 		{
 			MenuItemBase item = new MenuItemBase (name, null);
-			item.Widget.Child = new Gtk.Separator (Gtk.Orientation.Horizontal);
+			item.Widget.Child = new Gtk.Separator (Gtk.Orientation.Horizontal) { Valign = Gtk.Align.Center };
 			item.Widget.Sensitive = false;
 			return item;
 		}
