@@ -161,12 +161,16 @@ namespace Warehouse.Business
 			return LoadDetails<ShiftDetail> (this, null).Sum (d => d.Expense);
 		}
 
-		/// <summary>The cash that should be in the drawer: the opening count, plus the shift's cash payments and other income, less expenses.</summary>
+		/// <summary>
+		/// The cash pending in the drawer: the opening count, plus the shift's cash payments and other income, less
+		/// expenses, less the final count once the shift is closed (what the withdrawal should then take; the shift
+		/// dialog shows the difference as missing or over, as the close count did).
+		/// </summary>
 		public double Pending ()
 		{
 			double cash = BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT IFNULL(SUM(p.Qtty), 0) FROM payments p JOIN paymenttypes t ON t.ID = p.Type " +
 				"WHERE p.ShiftID = @shift AND p.Mode = 1 AND t.PaymentMethod = 1", new DbParam ("shift", Id));
-			return TotalOpen + cash + LoadDetails<ShiftDetail> (this, null).Sum (d => d.Profit - d.Expense);
+			return TotalOpen + cash + LoadDetails<ShiftDetail> (this, null).Sum (d => d.Profit - d.Expense) - TotalFinal;
 		}
 	}
 }

@@ -304,13 +304,23 @@ namespace Warehouse.Business.Entities
 		/// <summary>Flags of the type: 1 prints a cash order when an entry of it is saved.</summary>
 		public int TypeOption { get; set; }
 
-		/// <summary>The types a shift's cash-book entry may be of: income and expense, built-in and the user's.</summary>
-		public static KeyValuePair<long, string> [] GetShiftTypes ()
+		/// <summary>The types by id as <see cref="GetById"/> gives them: the built-in ones too.</summary>
+		public static new TypeCache Cache { get; } = new TypeCache ();
+
+		public class TypeCache
 		{
-			return new [] { TurnoverType.IncomeOther, TurnoverType.EntryIncome, TurnoverType.EntryExpense }
-				.Select (t => new KeyValuePair<long, string> ((long) t, Translator.GetString (t.ToString ())))
+			public CashbookType GetById (long id) => CashbookType.GetById (id);
+		}
+
+		/// <summary>The types a shift's cash-book entry may be of: income and expense, built-in and the user's.</summary>
+		public static KeyValuePair<int, string> [] GetShiftTypes ()
+		{
+			// Keyed by int, as the shift entry dialog reads the key picked both as a number and as a TurnoverType;
+			// the built-in types are those of ids up to 10 (see GetById), the user's come after.
+			return new [] { TurnoverType.EntryIncome, TurnoverType.EntryExpense }
+				.Select (t => new KeyValuePair<int, string> ((int) t, Translator.GetString (t.ToString ())))
 				.Concat (BusinessDomain.DataAccessProvider.ExecuteList<CashbookType> ("SELECT * FROM cashbooktypes WHERE Deleted = 0 ORDER BY Name")
-					.Select (t => new KeyValuePair<long, string> (t.Id, t.Name))).ToArray ();
+					.Select (t => new KeyValuePair<int, string> ((int) t.Id, t.Name))).ToArray ();
 		}
 	}
 

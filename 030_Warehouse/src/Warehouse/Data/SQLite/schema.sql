@@ -201,6 +201,8 @@ ALTER TABLE cashbook ADD COLUMN CurrencyRate REAL NOT NULL DEFAULT 1;
 ALTER TABLE payments ADD COLUMN CashBookObjectID INTEGER NOT NULL DEFAULT 0;
 CREATE TABLE cashbooktypes (
   ID INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT NOT NULL, BaseType INTEGER NOT NULL DEFAULT 0, Deleted INTEGER NOT NULL DEFAULT 0);
+-- The ids up to 10 are the built-in cash-book types (CashbookType.GetById): the user's types come after.
+INSERT INTO sqlite_sequence (name, seq) VALUES ('cashbooktypes', 10);
 -- The last document numbers (with their prefix) the documents of each numbered type reached; the stock close writes them.
 CREATE TABLE counters (ID INTEGER PRIMARY KEY AUTOINCREMENT, LastAcct TEXT NOT NULL DEFAULT '');
 -- The source document of a cash-book entry ("TR-..." for the two entries of a transfer) and the location it refers to.
