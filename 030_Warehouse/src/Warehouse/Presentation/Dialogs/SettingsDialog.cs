@@ -34,7 +34,8 @@ namespace Warehouse.Presentation.Dialogs
 			foreach (SettingsPage page in pages) {
 				page.LoadSettings ();
 				page.Show ();
-				nbkPages.AppendPage (page, page.PageLabel);
+				// A page taller than the screen scrolls, so the dialog's buttons stay on it.
+				nbkPages.AppendPage (new ScrolledWindow { Child = page, HscrollbarPolicy = PolicyType.Never, PropagateNaturalHeight = true, MaxContentHeight = 560 }, page.PageLabel);
 			}
 
 			Box buttons = new Box (Orientation.Horizontal, 6) { Halign = Align.End, MarginTop = 12, MarginBottom = 12, MarginEnd = 12 };
