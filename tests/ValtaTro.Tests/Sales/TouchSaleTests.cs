@@ -95,6 +95,29 @@ namespace ValtaTro.Tests.Sales
 		}
 
 		[Fact]
+		public void PaymentCancelledTakesThePriceRulesDiscountBack ()
+		{
+			BusinessDomain.LoggedUser = User.Cache.GetById (1);
+			Warehouse.Presentation.PresentationDomain.PaymentValidators.Clear ();
+			BusinessDomain.AppConfiguration.ConfirmPriceRules = false;
+			Item tea = new Item { Name = "Tea", PriceOut = 3, MUnit = "pcs", GroupId = 1 }.CommitChanges ();
+			new PriceRule { Name = "Half price", ConditionsData = "[{\"Type\":\"Location\",\"Values\":[1]}]", ActionsData = "[{\"Type\":\"Discount\",\"Values\":[50]}]" }.CommitChanges ();
+			new Shift { DateTimeOpen = BusinessDomain.Now.AddMinutes (-1), LocationId = 1, DiscountLocationId = 1, UserId = 1 }.CommitChanges ();
+
+			TouchPage page = Gui.Get (() => new TouchPage ());
+			Gui.Run (() => page.Tap (tea));
+			Gui.Start (page.Pay);
+			Gui.WaitFor (() => DialogBase.TopWindow?.Name == "dlgEditNewPayment");
+			// The rule applied without asking: the payment window asks for half
+			Assert.Equal (1.5, page.Sale.Details [0].PriceOut);
+			Gui.Run (() => Gui.Descendants (DialogBase.TopWindow).OfType<Button> ().First (b => b.Label == "Cancel").Click ());
+			Gui.WaitFor (() => DialogBase.TopWindow?.Name != "dlgEditNewPayment");
+
+			Assert.Equal (3, page.Sale.Details [0].PriceOut);
+			Assert.Equal (PriceRule.AppliedActions.None, page.Sale.Details [0].AppliedPriceRules);
+		}
+
+		[Fact]
 		public void CustomerScreenFollowsTheTouchSaleAndGivesTheChangeOfItsPayment ()
 		{
 			BusinessDomain.LoggedUser = User.Cache.GetById (1);
