@@ -20,7 +20,10 @@ namespace App.Hotel
 
         private static bool Ask (Widget content, string title)
         {
-            return DialogFactory.ShowCustomDialog (content, "{2}", title).Run (false) == AxisDialogResult.OK;
+            bool ok = DialogFactory.ShowCustomDialog (content, "{2}", title).Run (false) == AxisDialogResult.OK;
+            // Taken out of the closed window, so a dialog asked again after a refusal shows its fields.
+            (content.Parent as Box)?.Remove (content);
+            return ok;
         }
 
         private static void Refuse (Exception ex)
@@ -94,6 +97,9 @@ namespace App.Hotel
                     DateTime? arrival = ParseDate (txtArrival);
                     if (name.Length == 0 || arrival == null)
                         throw new InvalidOperationException (Translator.GetString ("Enter the guest's name and the arrival day."));
+                    // The nights are billed as the lodging item: a price with none would be left off the bill.
+                    if (Chosen (cmbItem) == 0 && spnPrice.Value > 0)
+                        throw new InvalidOperationException (Translator.GetString ("Choose the lodging item the nights are billed as."));
                     Partner guest = Partner.GetByName (name) ?? new Partner { Name = name };
                     if (txtEmail.Text.Trim ().Length > 0)
                         guest.Email = txtEmail.Text.Trim ();

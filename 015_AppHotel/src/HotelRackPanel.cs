@@ -149,7 +149,7 @@ namespace App.Hotel
             lblCount.Text = rack.Rooms.Count == 0 ?
                 string.Empty :
                 string.Format (Translator.GetString (StringPool.GetString96 ()), rack.Rooms.Count, occupied,
-                    rack.Stays.Count (s => s.ArrivalDay == DateTime.Today && (s.Status == BookingStatus.Confirmed || s.Status == BookingStatus.Tentative)));
+                    rack.Stays.Count (s => !s.IsBlock && s.ArrivalDay == DateTime.Today && (s.Status == BookingStatus.Confirmed || s.Status == BookingStatus.Tentative)));
 
             // The scroll position is read before the old rack is cleared, because rebuilding the
             // grid resets the adjustment and the value would be lost.
