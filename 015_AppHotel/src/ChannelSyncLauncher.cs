@@ -300,7 +300,9 @@ namespace App.Hotel
 		{
 			try
 			{
-				string url = System.Type.GetType ("Warehouse.FrontOffice.Gym.BookingAccess")?.GetProperty ("BaseUrl")?.GetValue (null) as string;
+				// The web service's tunnel hostname: the program's address on the internet, where its export links are served.
+				object service = System.Type.GetType ("AxisService.SettingsHolder, 009_AxisService")?.GetMethod ("Current")?.Invoke (null, null);
+				string url = service?.GetType ().GetProperty ("TunnelHostname")?.GetValue (service) as string;
 				return string.IsNullOrWhiteSpace (url) ? null : "https://" + url.Trim ().TrimEnd ('/');
 			}
 			catch (Exception e)

@@ -102,6 +102,7 @@ namespace AxisService
 				web.UseAuthentication ();
 				web.UseAuthorization ();
 				WaiterWebRoutes.Map (web);
+				HotelIcalRoutes.Map (web);
 				await web.StartAsync ();
 				app = web;
 				boundAddress = address.ToString ();

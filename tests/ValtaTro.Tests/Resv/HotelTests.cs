@@ -150,6 +150,30 @@ namespace ValtaTro.Tests.Resv
 		}
 
 		[Fact]
+		public async Task ExportLinkServesTheNightsTheRoomIsHeld ()
+		{
+			DateTime arrival = DateTime.Today.AddDays (2);
+			Book (room, arrival, 3);
+			HotelChannelSettings settings = HotelChannelSettings.Load ();
+			settings.Channels.Add (new HotelChannel { Name = "Booking site", Key = settings.KeyFor ("Booking site") });
+			settings.Save ();
+			global::AxisService.SettingsHolder web = global::AxisService.SettingsHolder.Current ();
+			web.GatewayEnabled = true;
+			web.WebPort = 0;
+			await global::AxisService.AxisWebServer.ApplyConfigurationAsync ();
+			try {
+				string address = global::AxisService.AxisWebServer.Addresses (global::AxisService.AxisWebServer.Port).Single ().TrimEnd ('/');
+				using System.Net.Http.HttpClient http = new System.Net.Http.HttpClient ();
+				string feed = await http.GetStringAsync (address + HotelIcalExport.PathFor (settings.ExportToken, settings.Channels [0].Key, room));
+				Assert.Contains ($"DTSTART;VALUE=DATE:{arrival:yyyyMMdd}\r\nDTEND;VALUE=DATE:{arrival.AddDays (3):yyyyMMdd}", feed);
+				Assert.Equal (System.Net.HttpStatusCode.NotFound,
+					(await http.GetAsync (address + HotelIcalExport.PathFor ("other", settings.Channels [0].Key, room))).StatusCode);
+			} finally {
+				global::AxisService.AxisWebServer.Stop ();
+			}
+		}
+
+		[Fact]
 		public void OccupancyOfADayCountsGuestsRoomsNotBlocks ()
 		{
 			Resource second = new Resource { Code = "102", Name = "Room 102", Kind = ResourceKind.Room }.CommitChanges ();

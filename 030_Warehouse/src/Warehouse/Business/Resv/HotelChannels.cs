@@ -280,5 +280,25 @@ namespace Warehouse.Business.Resv
 		{
 			return "/hotel/ical/" + Uri.EscapeDataString (token ?? string.Empty) + "/" + Uri.EscapeDataString (channelKey ?? string.Empty) + "/" + room.Id + ".ics";
 		}
+
+		/// <summary>
+		/// The feed behind that path: the nights the room is held from today on (stays and blocks) as all-day
+		/// events; null when the token, the channel or the room is not known.
+		/// </summary>
+		public static string Feed (string token, string channelKey, long roomId)
+		{
+			HotelChannelSettings settings = HotelChannelSettings.Load ();
+			if (string.IsNullOrEmpty (token) || token != settings.ExportToken || settings.Channels.All (c => c.Key != channelKey) ||
+				HotelService.GetRooms (true).All (r => r.Id != roomId))
+				return null;
+			System.Text.StringBuilder ical = new System.Text.StringBuilder ("BEGIN:VCALENDAR\r\nVERSION:2.0\r\nPRODID:-//" + DataHelper.ProductName + "//Hotel//EN\r\n");
+			foreach (StayInfo stay in HotelService.LoadRack (DateTime.Today, 366).Stays.Where (s => s.IsActive))
+				foreach (BookingLine line in stay.LodgingLines.Where (l => l.ResourceId == roomId && l.EndDate.Date > DateTime.Today))
+					ical.Append ("BEGIN:VEVENT\r\nUID:" + stay.Booking.Code + "-" + line.Id + "@" + DataHelper.ProductName +
+						"\r\nDTSTART;VALUE=DATE:" + line.StartDate.ToString ("yyyyMMdd", CultureInfo.InvariantCulture) +
+						"\r\nDTEND;VALUE=DATE:" + line.EndDate.ToString ("yyyyMMdd", CultureInfo.InvariantCulture) +
+						"\r\nSUMMARY:CLOSED - Not available\r\nEND:VEVENT\r\n");
+			return ical.Append ("END:VCALENDAR\r\n").ToString ();
+		}
 	}
 }
