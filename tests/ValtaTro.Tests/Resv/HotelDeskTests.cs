@@ -145,6 +145,31 @@ namespace ValtaTro.Tests.Resv
 		}
 
 		[Fact]
+		public void RoomsBoardChargesAnItemToTheGuestInHouseAndTakesItBack ()
+		{
+			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room }.CommitChanges ();
+			Partner guest = new Partner { Name = "Ann Guest" }.CommitChanges ();
+			Booking booking = HotelService.BookStay (BookingKind.Stay, guest.Id, new [] { room }, DateTime.Today, DateTime.Today.AddDays (2), 1, night.Id, 80, null, 1);
+			ResvBookingService.SetStatus (booking, BookingStatus.CheckedIn);
+			Item minibar = new Item { Code = "MB", Name = "Minibar", PriceOut = 6 }.CommitChanges ();
+			Gui.Run (() => {
+				HotelBoardPanel board = new HotelBoardPanel ();
+				OnDialog (dialog => {
+					Find<ComboBoxText> (dialog, "cmbItem").ActiveId = minibar.Id.ToString ();
+					Find<SpinButton> (dialog, "spnQuantity").Value = 2;
+					dialog.OptionsButton.Click ();
+				});
+				Find<Button> (board, "btnChargeToRoom").Click ();
+				Assert.Contains (Gui.Descendants (board).OfType<Label> (), l => l.Text == Currency.ToString (172, PriceType.Unknown));
+
+				OnDialog (dialog => dialog.OptionsButton.Click ());
+				Find<Button> (board, "btnRemoveCharge").Click ();
+			});
+			Assert.Empty (HotelService.Load (booking.Id).Charges);
+			Assert.Single (HotelService.Load (booking.Id).Lines);
+		}
+
+		[Fact]
 		public void ConfirmationMailReachesTheSmtpStandInAndAnInvalidAddressIsRefused ()
 		{
 			using SmtpServerHost smtp = SmtpServerHost.Start (0, Path.Combine (folder, "mails"));
