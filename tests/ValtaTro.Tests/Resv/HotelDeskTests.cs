@@ -170,6 +170,33 @@ namespace ValtaTro.Tests.Resv
 		}
 
 		[Fact]
+		public void CheckOutBillsTheStayAsASalePaidInTheTypeChosenAndLeavesTheRoomDirty ()
+		{
+			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room }.CommitChanges ();
+			Partner guest = new Partner { Name = "Ann Guest" }.CommitChanges ();
+			Booking booking = HotelService.BookStay (BookingKind.Stay, guest.Id, new [] { room }, DateTime.Today, DateTime.Today.AddDays (2), 1, night.Id, 80, null, 1);
+			ResvBookingService.SetStatus (booking, BookingStatus.CheckedIn);
+			PaymentType type = PaymentType.GetAll ().Last ();
+
+			Assert.True (Gui.Get (() => {
+				OnDialog (dialog => {
+					Find<ComboBoxText> (dialog, "cmbPaymentType").ActiveId = type.Id.ToString ();
+					dialog.OptionsButton.Click ();
+				});
+				return HotelDialogs.Settle (HotelService.Load (booking.Id));
+			}));
+
+			booking = Booking.GetById (booking.Id);
+			Assert.Equal (BookingStatus.CheckedOut, booking.Status);
+			Warehouse.Business.Operations.Sale sale = Warehouse.Business.Operations.Sale.GetById (booking.SaleId.Value);
+			Assert.Equal (160, sale.Total);
+			Payment payment = Assert.Single (Payment.GetForOperation (Warehouse.Data.OperationType.Sale, sale.Id));
+			Assert.Equal (160, payment.Quantity);
+			Assert.Equal (type.Id, payment.TypeId);
+			Assert.Equal ((int) RoomCleanState.Dirty, HotelService.GetRooms ().Single ().CleanState);
+		}
+
+		[Fact]
 		public void ConfirmationMailReachesTheSmtpStandInAndAnInvalidAddressIsRefused ()
 		{
 			using SmtpServerHost smtp = SmtpServerHost.Start (0, Path.Combine (folder, "mails"));
