@@ -197,6 +197,39 @@ namespace ValtaTro.Tests.Resv
 		}
 
 		[Fact]
+		public void ARoomBlockedFromTodayAndReleasedIsFreeAgain ()
+		{
+			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room }.CommitChanges ();
+			Booking block = Gui.Get (() => {
+				OnDialog (dialog => {
+					Find<SpinButton> (dialog, "spnNights").Value = 2;
+					dialog.OptionsButton.Click ();
+				});
+				return HotelDialogs.NewBlock (room, DateTime.Today);
+			});
+			StayInfo held = HotelService.LoadRack (DateTime.Today, 7).StayAt (room.Id, DateTime.Today.AddDays (1));
+			Assert.Equal (block.Id, held.Id);
+			Assert.True (held.IsBlock);
+
+			Assert.True (StayActions.ReleaseBlock (held));
+			Assert.Null (HotelService.LoadRack (DateTime.Today, 7).StayAt (room.Id, DateTime.Today));
+		}
+
+		[Fact]
+		public void OccupancyByDayReportMarksTheNightsAStayHolds ()
+		{
+			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room }.CommitChanges ();
+			Partner guest = new Partner { Name = "Ann Guest" }.CommitChanges ();
+			HotelService.BookStay (BookingKind.Stay, guest.Id, new [] { room }, DateTime.Today.AddDays (1), DateTime.Today.AddDays (3), 1, night.Id, 80, null, 1);
+
+			Warehouse.Data.DataQueryResult result = new OccupancyByDayReport ().ExecuteReport (new Warehouse.Data.DataQuery ());
+			int day = Array.IndexOf (result.Columns, "ResvDay"), value = Array.IndexOf (result.Columns, "Value");
+			Assert.Equal (91, result.Result.Count ());
+			string [] held = result.Result.Where (r => Convert.ToInt32 (r [value]) == 1).Select (r => Convert.ToString (r [day])).ToArray ();
+			Assert.Equal (new [] { DateTime.Today.AddDays (1), DateTime.Today.AddDays (2) }.Select (d => d.ToString ("yyyy-MM-dd")), held);
+		}
+
+		[Fact]
 		public void ConfirmationMailReachesTheSmtpStandInAndAnInvalidAddressIsRefused ()
 		{
 			using SmtpServerHost smtp = SmtpServerHost.Start (0, Path.Combine (folder, "mails"));
