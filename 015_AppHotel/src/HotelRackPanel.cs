@@ -520,7 +520,7 @@ namespace App.Hotel
 
             // A checked-out stay that has no billing action above is billed here. The settle
             // button above requires an active, unbilled stay.
-            if (booking.Status == BookingStatus.CheckedOut) {
+            if (unbilled && booking.Status == BookingStatus.CheckedOut) {
                 Gtk.Button btnBill = AppTheme.CreateButton (Translator.GetString (StringPool.GetString130 ()), false, StringPool.GetString164 (), StringPool.GetString133 ());
                 btnBill.Clicked += (sender, e) => afterChange (HotelDialogs.Settle (stay));
                 addAction (btnBill);

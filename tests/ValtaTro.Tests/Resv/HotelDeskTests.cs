@@ -170,7 +170,7 @@ namespace ValtaTro.Tests.Resv
 		}
 
 		[Fact]
-		public void CheckOutBillsTheStayAsASalePaidInTheTypeChosenAndLeavesTheRoomDirty ()
+		public void CheckOutBillsTheStayOnceAsASalePaidInTheTypeChosenAndLeavesTheRoomDirty ()
 		{
 			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room }.CommitChanges ();
 			Partner guest = new Partner { Name = "Ann Guest" }.CommitChanges ();
@@ -194,6 +194,9 @@ namespace ValtaTro.Tests.Resv
 			Assert.Equal (160, payment.Quantity);
 			Assert.Equal (type.Id, payment.TypeId);
 			Assert.Equal ((int) RoomCleanState.Dirty, HotelService.GetRooms ().Single ().CleanState);
+			// Billed, the stay's card offers no second bill.
+			Assert.DoesNotContain (Gui.Get (() => Gui.Descendants (HotelRackPanel.BuildDetail (HotelService.Load (booking.Id), _ => { }, true))
+				.Select (w => w.Name).ToArray ()), name => name == "btnBill" || name == "btnSettle");
 		}
 
 		[Fact]
