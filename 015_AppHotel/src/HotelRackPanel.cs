@@ -142,14 +142,16 @@ namespace App.Hotel
                 rack = new HotelRack { From = from, Days = Days };
             }
 
-            int occupied = HotelService.CountOccupied (rack, DateTime.Today);
+            // Today's counts come from today's rack, also when the days shown start elsewhere.
+            HotelRack today = from == DateTime.Today || rack.Rooms.Count == 0 ? rack : HotelService.LoadRack (DateTime.Today, 1);
+            int occupied = HotelService.CountOccupied (today, DateTime.Today);
             // The count label stays empty when there are no rooms. Otherwise it shows the room
             // count, the rooms occupied today, and today's arrivals. Arrivals count only stays
             // that are confirmed or tentative, so guests already checked in are not counted again.
             lblCount.Text = rack.Rooms.Count == 0 ?
                 string.Empty :
                 string.Format (Translator.GetString (StringPool.GetString96 ()), rack.Rooms.Count, occupied,
-                    rack.Stays.Count (s => !s.IsBlock && s.ArrivalDay == DateTime.Today && (s.Status == BookingStatus.Confirmed || s.Status == BookingStatus.Tentative)));
+                    today.Stays.Count (s => !s.IsBlock && s.ArrivalDay == DateTime.Today && (s.Status == BookingStatus.Confirmed || s.Status == BookingStatus.Tentative)));
 
             // The scroll position is read before the old rack is cleared, because rebuilding the
             // grid resets the adjustment and the value would be lost.

@@ -128,6 +128,20 @@ namespace ValtaTro.Tests.Resv
 		}
 
 		[Fact]
+		public void RackShownFromNextWeekStillCountsTodaysGuests ()
+		{
+			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room }.CommitChanges ();
+			Partner guest = new Partner { Name = "Ann Guest" }.CommitChanges ();
+			ResvBookingService.SetStatus (HotelService.BookStay (BookingKind.Stay, guest.Id, new [] { room }, DateTime.Today, DateTime.Today.AddDays (2), 1, night.Id, 80, null, 1), BookingStatus.CheckedIn);
+			string count = Gui.Get (() => {
+				HotelRackPanel rack = new HotelRackPanel ();
+				Find<Button> (rack, "btnNextWeek").Click ();
+				return Gui.Descendants (rack).OfType<Label> ().First (l => l.Text.Contains ("occupied today")).Text;
+			});
+			Assert.StartsWith ("1 rooms · 1 occupied today", count);
+		}
+
+		[Fact]
 		public void ARoomClickedInTheRackTurnsCleanStateAndHousekeepingMarksAllClean ()
 		{
 			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room }.CommitChanges ();
