@@ -2,8 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 using App.Hotel;
 using Gtk;
+using HotelChannelFeeds;
+using Microsoft.AspNetCore.Builder;
 using SmtpServer;
 using ValtaTro.Tests.Presentation;
 using Warehouse.AxisWidgets;
@@ -244,6 +247,37 @@ namespace ValtaTro.Tests.Resv
 			Assert.Equal (91, result.Result.Count ());
 			string [] held = result.Result.Where (r => Convert.ToInt32 (r [value]) == 1).Select (r => Convert.ToString (r [day])).ToArray ();
 			Assert.Equal (new [] { DateTime.Today.AddDays (1), DateTime.Today.AddDays (2) }.Select (d => d.ToString ("yyyy-MM-dd")), held);
+		}
+
+		[Fact]
+		public async Task AnImportLinkTypedInTheChannelEditorIsSyncedIntoABlockOfTheNights ()
+		{
+			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room }.CommitChanges ();
+			DateTime start = DateTime.Today.AddDays (4);
+			string feeds = Path.Combine (folder, "feeds");
+			Directory.CreateDirectory (feeds);
+			File.WriteAllText (Path.Combine (feeds, "room101.ics"), "BEGIN:VCALENDAR\r\nBEGIN:VEVENT\r\nUID:a-1@channel\r\n" +
+				$"DTSTART;VALUE=DATE:{start:yyyyMMdd}\r\nDTEND;VALUE=DATE:{start.AddDays (2):yyyyMMdd}\r\nSUMMARY:Reserved\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n");
+			await using WebApplication server = HotelChannelFeedsHost.Create (["--Port", "0", "--Folder", feeds, "--Logging:LogLevel:Default", "Warning"]);
+			await server.StartAsync ();
+
+			Gui.Run (() => {
+				OnDialog (dialog => {
+					Find<Entry> (dialog, "sm").Text = "Booking site";
+					Find<Entry> (dialog, "sm" + room.Id).Text = server.Urls.First () + "/room101.ics";
+					dialog.OptionsButton.Click ();
+				});
+				ChannelDialogs.EditChannels ();
+			});
+			ChannelSyncResult result = null;
+			Gui.Run (() => ChannelSyncLauncher.RunSync (null, r => result = r));
+			Gui.WaitFor (() => result != null);
+
+			Assert.Empty (result.Errors);
+			Assert.Equal (1, result.Created);
+			StayInfo block = HotelService.LoadRack (start, 3).StayAt (room.Id, start.AddDays (1));
+			Assert.True (block.IsBlock);
+			Assert.Null (HotelService.LoadRack (start, 3).StayAt (room.Id, start.AddDays (2)));
 		}
 
 		[Fact]
