@@ -7,6 +7,7 @@ using ValtaTro.Addins;
 using Warehouse.Presentation.Dialogs;
 using Warehouse.Business;
 using Warehouse.Business.Entities;
+using Warehouse.Business.Operations;
 using Warehouse.Data.DataBinding;
 
 namespace App.PaymentGateway
@@ -40,12 +41,9 @@ namespace App.PaymentGateway
                     }
 
                     // A lot of length 0 or 1 means no link was generated for this operation; a
-                    // null lot would throw.
-                    if (payWindow.Operation.DetailsBase.First().Lot.Length <= 1)
-                    {
-                        MessageError.ShowDialog(Translator.GetString(Api.ResourceKeys.Get_ePaymentCubaMissingLink()), ErrorSeverity.Warning);
+                    // null lot would throw. A sale paid on the touch page makes its link here.
+                    if (payWindow.Operation.DetailsBase.First().Lot.Length <= 1 && !PrintPaymentLink(ePayment, payWindow.Operation as Sale))
                         return false;
-                    }
 
                     // Blocks the UI thread until verification completes; exceptions surface as an
                     // AggregateException.
@@ -58,6 +56,32 @@ namespace App.PaymentGateway
             }
 
             // Reached when no manager is bound to the received payment type.
+            return true;
+        }
+
+        /// <summary>
+        /// Makes the sale's link (a token, the link, its reference as the lines' lot) and prints it with the
+        /// customer receipt, as the restaurant's print menu does for an order; false, with a message, when no
+        /// link was made (a refused client secret, the gateway out of reach).
+        /// </summary>
+        private static bool PrintPaymentLink(Warehouse.Presentation.EPaymentManager ePayment, Sale sale)
+        {
+            try
+            {
+                if (sale == null || !Task.Run(() => ePayment.GeneratePaymentLink(new Dictionary<string, object> { { Api.ResourceKeys.Get_Sale(), sale }, { Api.ResourceKeys.GetRestaurantOrder(), null } })).Result)
+                {
+                    MessageError.ShowDialog(Translator.GetString(Api.ResourceKeys.Get_ePaymentCubaMissingLink()), ErrorSeverity.Warning);
+                    return false;
+                }
+            }
+            catch (Exception e)
+            {
+                ErrorHandling.LogException(e, ErrorSeverity.Error);
+                MessageError.ShowDialog(string.Format(Translator.GetString("An error has occurred generating the payment link: \"{0}\"."), e.GetBaseException().Message), ErrorSeverity.Error);
+                return false;
+            }
+
+            BusinessDomain.DeviceManager.FinalizeOperation(new FinalizeOperationOptions { Sale = sale, CustomerOrderTitle = Translator.GetString("CUSTOMER RECEIPT"), Action = FinalizeAction.CreateCustomerOrder });
             return true;
         }
     }

@@ -46,7 +46,7 @@ namespace ValtaTro.ePayment.Bitcoin
             var sale = (Sale)dic["sale"];
             var cur = Currency.GetById(config.Currency);
             DeviceManager.QrUrlNote = config.ClientId;
-            DeviceManager.QrUrl = $"bitcoin:{config.ClientSecret}?amount={(sale.TotalPlusVAT / cur.ExchangeRate).ToString(CultureInfo.InvariantCulture)}";
+            DeviceManager.QrUrl = $"bitcoin:{config.ClientSecret}?amount={(sale.TotalPlusVAT / cur.ExchangeRate).ToString("0.########", CultureInfo.InvariantCulture)}";
             if (dic["order"] is RestaurantOrder order)
             {
                 foreach (var det in order.Details)

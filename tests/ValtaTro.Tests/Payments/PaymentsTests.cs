@@ -48,6 +48,7 @@ namespace ValtaTro.Tests.Payments
 		private readonly WebApplication market;
 		private readonly string marketUrl;
 		private readonly HttpClient http = new HttpClient ();
+		private readonly List<IDisposable> disposables = new List<IDisposable> ();
 
 		/// <summary>The program makes its managers once; each test here gets them new (their settings read again).</summary>
 		private static void ForgetManagers ()
@@ -60,7 +61,7 @@ namespace ValtaTro.Tests.Payments
 		{
 			ForgetManagers ();
 			((PaymentGatewaySettings) BusinessDomain.AppConfiguration.Addins [typeof (PaymentGatewaySettings)]).CloudEPaymentUrl = gateway.Value;
-			market = SelveTorMarket.SelveTorHost.Create (new [] { "--Port", "0", "--ApiKey", "key-1", "--Users", "ana@shop.example:pw:Ana's shop" });
+			market = SelveTorMarket.SelveTorHost.Create (new [] { "--Port", "0", "--ApiKey", "key-1", "--Users", "ana@shop.example:pw:Ana's shop,bo@cafe.example:pw:Bo's cafe" });
 			market.StartAsync ().GetAwaiter ().GetResult ();
 			marketUrl = market.Urls.First ();
 		}
@@ -69,6 +70,7 @@ namespace ValtaTro.Tests.Payments
 		{
 			market.StopAsync ().GetAwaiter ().GetResult ();
 			http.Dispose ();
+			disposables.ForEach (d => d.Dispose ());
 			ForgetManagers ();
 			base.Dispose ();
 		}
@@ -106,33 +108,59 @@ namespace ValtaTro.Tests.Payments
 				PresentationDomain.PaymentValidators.Select (v => v.GetType ()).OrderBy (t => t.Name));
 		}
 
-		[Fact]
-		public void ASelveTorPaymentPrintsItsLinkAndPassesOnceTheMarketplaceConfirmsIt ()
+		/// <summary>A receipt printer at the device emulator, set up as the program's device; what it received.</summary>
+		private Func<string> ReceiptPrinter ()
 		{
-			new Currency { Name = "USD", ExchangeRate = 36.5 }.CommitChanges ();
-			using DeviceEmulatorHost printer = new DeviceEmulatorHost (EmulatorMode.Raw, 0);
+			DeviceEmulatorHost printer = new DeviceEmulatorHost (EmulatorMode.Raw, 0);
 			printer.Start ();
+			disposables.Add (printer);
 			DeviceManager devices = (DeviceManager) BusinessDomain.DeviceManager;
 			devices.Devices.Add (new DeviceSettings { Name = "Receipts", Driver = "DeviceDrivers.EthernetDriver, 022_DeviceDrivers",
 				Parameters = { ["NetworkAddress"] = "127.0.0.1", ["NetworkPort"] = printer.Port.ToString () } });
 			devices.SaveDevices ();
+			return () => Encoding.UTF8.GetString (printer.Received);
+		}
+
+		/// <summary>
+		/// A sale of 146 paid with the SelveTor manager's payment type through its validator, the customer receipt
+		/// going to a printer at the emulator: what the validator answers (null while it waits) and the receipt.
+		/// </summary>
+		private (Func<bool?> paid, Func<string> receipt) PayWithSelveTor (Sale sale)
+		{
+			new Currency { Name = "USD", ExchangeRate = 36.5 }.CommitChanges ();
+			Func<string> receipt = ReceiptPrinter ();
 			SelveTorManager manager = PresentationDomain.ePaymentsManagers.OfType<SelveTorManager> ().Single ();
 			EditInSettingsDialog (manager, 2, ("txtUrl", marketUrl), ("txtApiKey", "key-1"), ("txtCatalog", "cat-1"));
-			Sale sale = NewSale ();
 
 			IPaymentValidator validator = PresentationDomain.PaymentValidators.OfType<SelveTorPaymentValidator> ().Single ();
 			bool? paid = null;
 			Gui.Start (() => paid = validator.Validate (new PaymentWindow { Operation = sale }, new BindList<Payment> { new Payment () }, 0, 146,
 				PaymentType.GetAll () [2].Id));
-			string receipt () => Encoding.UTF8.GetString (printer.Received);
 			Assert.True (SpinWait.SpinUntil (() => receipt ().Contains ("/o/"), 10000));
+			return (() => paid, receipt);
+		}
+
+		[Fact]
+		public void ASelveTorPaymentPrintsItsLinkAndPassesOnceTheMarketplaceConfirmsIt ()
+		{
+			Sale sale = NewSale ();
+			(Func<bool?> paid, Func<string> receipt) = PayWithSelveTor (sale);
 			Assert.Contains ("CUSTOMER RECEIPT\nPizza\n2 x 73.00 = 146.00\nTotal: 146.00\n4\n" + marketUrl + "/o/", receipt ());
-			Assert.Null (paid);
+			Assert.Null (paid ());
 
 			Post ($"{marketUrl}/admin/external-orders/{receipt ().Trim ().Split ('/').Last ()}/status", "{\"Status\":\"Confirmed\"}");
-			Gui.WaitFor (() => paid != null);
-			Assert.True (paid);
+			Gui.WaitFor (() => paid () != null);
+			Assert.True (paid ());
 			Assert.Equal (36, sale.Details [0].Lot.Length);
+		}
+
+		[Fact]
+		public void ASelveTorPaymentWhoseProgressIsClosedUnpaidDoesNotPass ()
+		{
+			(Func<bool?> paid, Func<string> receipt) = PayWithSelveTor (NewSale ());
+			Gui.Run (() => DialogBase.TopWindow.Close ());
+			Gui.WaitFor (() => paid () != null);
+			Assert.False (paid ());
 		}
 
 		[Fact]
@@ -186,31 +214,177 @@ namespace ValtaTro.Tests.Payments
 		}
 
 		[Fact]
-		public async Task TheCloudGatewaysLinkIsRefusedByItsValidatorUntilPaid ()
+		public void TheSyncDialogRefusesTwoStoresOfOneNameAndSavesNothing ()
 		{
+			SelveTorSyncDialog dialog = Gui.Get (() => new SelveTorSyncDialog ());
+			ResponseType? response = null;
+			Gui.Start (() => response = dialog.Run ());
+			Gui.WaitFor (() => DialogBase.TopWindow == dialog.DialogControl);
+			Gui.Run (() => Find<Entry> ("txtMarketUrl").Text = marketUrl);
+			foreach (string name in new [] { "Shop", " shop " }) {
+				Gui.Run (() => {
+					Find<Button> ("btnMarketAddStore").Click ();
+					Find<Entry> ("txtMarketStoreName").Text = name;
+					Find<Entry> ("txtMarketUser").Text = "ana@shop.example";
+					Find<Entry> ("txtMarketPassword").Text = "pw";
+				});
+				foreach (string chooser in new [] { "btnMarketLocation", "btnMarketPaymentType" })
+					Choose (chooser, 0);
+			}
+
+			Gui.Start (() => Find<Button> ("btnOK").Click ());
+			Gui.WaitFor (() => DialogBase.TopWindow != dialog.DialogControl);
+			Assert.Contains (Gui.Get (() => Gui.Descendants (DialogBase.TopWindow).OfType<Label> ().Select (l => l.Text).ToList ()),
+				t => t.Contains ("two stores named"));
+			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Ok));
+			Gui.WaitFor (() => DialogBase.TopWindow == dialog.DialogControl);
+			Gui.Run (() => Find<Button> ("btnCancel").Click ());
+			Gui.WaitFor (() => response != null);
+			Assert.Empty (SelveTorStore.GetAll ());
+			Gui.Run (dialog.Dispose);
+		}
+
+		[Fact]
+		public void SynchronizeNowSendsEachStoresProductsAndStockAndShowsTheLog ()
+		{
+			Location cafe = new Location { Code = "2", Name = "Cafe" }.CommitChanges ();
+			SelveTorSyncConfig config = SelveTorSyncConfig.GetConfig ();
+			config.BaseUrl = marketUrl;
+			config.CommitChanges ();
+			SelveTorStore.SaveAll (new [] {
+				new SelveTorStore { Name = "Ana's shop", User = "ana@shop.example", Password = "pw", LocationId = 1, PaymentTypeId = 1 },
+				new SelveTorStore { Name = "Bo's cafe", User = "bo@cafe.example", Password = "pw", LocationId = cafe.Id, PaymentTypeId = 1 } });
+			new Item { Code = "P1", Name = "Pizza", PriceOut = 10 }.CommitChanges ();
+			SelveTorSyncDialog dialog = Gui.Get (() => new SelveTorSyncDialog ());
+			Gui.Start (() => dialog.Run ());
+			Gui.WaitFor (() => DialogBase.TopWindow == dialog.DialogControl);
+
+			Gui.Run (() => Find<Button> ("btnMarketSyncNow").Click ());
+			string log () => Gui.Get (() => Find<TextView> ("txtMarketLog").Buffer.Text);
+			Gui.WaitFor (() => log ().EndsWith ("Done."));
+			Assert.Contains ("Ana's shop: 1 products sent", log ());
+			Assert.Contains ("Bo's cafe: 1 products sent", log ());
+			JObject catalog = JObject.Parse (http.GetStringAsync ($"{marketUrl}/admin/catalogs/cat-2").Result);
+			Assert.Equal (("P1", "2"), ((string) catalog ["Items"] [0] ["Code"], (string) catalog ["Stock"] [0] ["objectCode"]));
+			Gui.Run (() => Find<Button> ("btnCancel").Click ());
+			Gui.Run (dialog.Dispose);
+		}
+
+		[Fact]
+		public void TheBackgroundSyncRunsAFullSyncOnItsTickWhenAutoSyncIsOn ()
+		{
+			SelveTorSyncConfig config = SelveTorSyncConfig.GetConfig ();
+			config.BaseUrl = marketUrl;
+			config.AutoSync = true;
+			config.CommitChanges ();
+			SelveTorStore.SaveAll (new [] { new SelveTorStore { Name = "Ana's shop", User = "ana@shop.example", Password = "pw", LocationId = 1, PaymentTypeId = 1 } });
+			new Item { Code = "P1", Name = "Pizza", PriceOut = 10 }.CommitChanges ();
+			BusinessDomain.LoggedUser = User.GetById (1);
+			SelveTorSyncLauncher.Reschedule ();
+
+			// The tick the launcher's timer runs a minute and a half after start, then every minute.
+			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+			typeof (SelveTorSyncLauncher).GetField ("lastRun", flags).SetValue (null, DateTime.MinValue);
+			typeof (SelveTorSyncLauncher).GetMethod ("Tick", flags).Invoke (null, null);
+			Assert.True (SpinWait.SpinUntil (() => http.GetStringAsync ($"{marketUrl}/admin/catalogs/cat-1").Result.Contains ("\"Code\":\"P1\""), 10000));
+		}
+
+		[Fact]
+		public void BitcoinsQrCarriesTheAddressAndTheTotalInItsCurrency ()
+		{
+			BitcoinXmlConfig config = BitcoinXmlConfig.GetConfig ();
+			config.Enable = true;
+			config.ClientSecret = "bc1qshop";
+			config.Currency = new Currency { Name = "BTC", ExchangeRate = 4000000 }.CommitChanges ().Id;
+			config.CommitChanges ();
+			EPaymentManager bitcoin = new BitcoinManager ();
+
+			Assert.True (bitcoin.GeneratePaymentLink (new Dictionary<string, object> { { "sale", NewSale () }, { "order", null } }).Result);
+			Assert.Equal (("SyneVik", "bitcoin:bc1qshop?amount=0.0000365"), (BusinessDomain.DeviceManager.QrUrlNote, BusinessDomain.DeviceManager.QrUrl));
+		}
+
+		[Fact]
+		public void PrintByExchangeRateGivesTheCustomerReceiptTheTotalAtTheRate ()
+		{
+			Func<string> receipt = ReceiptPrinter ();
+			ExchangeRateXmlConfig config = ExchangeRateXmlConfig.GetConfig ();
+			config.Enable = true;
+			config.Currency = new Currency { Name = "USD", ExchangeRate = 36.5 }.CommitChanges ().Id;
+			config.CommitChanges ();
+			EPaymentManager rate = new ExchangeRateManager ();
+			Sale sale = NewSale ();
+
+			Assert.True (rate.GeneratePaymentLink (new Dictionary<string, object> { { "sale", sale }, { "order", null } }).Result);
+			BusinessDomain.DeviceManager.FinalizeOperation (new FinalizeOperationOptions { Sale = sale, CustomerOrderTitle = "BILL", Action = FinalizeAction.CreateCustomerOrder });
+			Assert.True (SpinWait.SpinUntil (() => receipt ().Contains ("Total: 146.00\nExchange rate: 36.5 = 4\n"), 10000), receipt ());
+		}
+
+		[Fact]
+		public void TheCloudGatewaysValidatorPrintsTheSalesLinkAndRefusesItUntilPaid ()
+		{
+			Func<string> receipt = ReceiptPrinter ();
 			CloudEPaymentManager cloud = PresentationDomain.ePaymentsManagers.OfType<CloudEPaymentManager> ().Single ();
 			long cash = PaymentType.GetAll ().First ().Id;
 			EditInSettingsDialog (cloud, 0, ("txtClientId", "shop"), ("txtClientSecret", "s3cret"));
 			Sale sale = NewSale ();
-
-			Assert.True (await cloud.GeneratePaymentLink (new Dictionary<string, object> { { "sale", sale }, { "order", null } }));
-			string lot = sale.Details [0].Lot;
-			Assert.StartsWith ("EP-", lot);
-			Assert.StartsWith (gateway.Value, BusinessDomain.DeviceManager.QrUrl);
-
 			IPaymentValidator validator = PresentationDomain.PaymentValidators.OfType<PaymentValidator3> ().Single ();
 			PaymentWindow window = new PaymentWindow { Operation = sale };
-			BindList<Payment> payments = new BindList<Payment> { new Payment () };
-			bool? unpaid = null;
-			Window before = Gui.Get (() => DialogBase.TopWindow);
-			Gui.Start (() => unpaid = validator.Validate (window, payments, 0, 146, cash));
-			Gui.WaitFor (() => DialogBase.TopWindow != before);
-			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Ok));
-			Gui.WaitFor (() => unpaid != null);
-			Assert.False (unpaid);
+
+			(bool paid, string message) = ValidateAnsweringItsMessage (validator, window, cash);
+			Assert.False (paid);
+			Assert.Contains ("has not been paid yet", message);
+			string lot = sale.Details [0].Lot;
+			Assert.StartsWith ("EP-", lot);
+			Assert.True (SpinWait.SpinUntil (() => receipt ().Contains ("CUSTOMER RECEIPT\nPizza\n2 x 73.00 = 146.00\nTotal: 146.00\n" + gateway.Value.TrimEnd ('/') + "/l/"), 10000), receipt ());
 
 			Post ($"{gateway.Value}admin/payment-links/{lot}/paid", "{}");
-			Assert.True (Gui.Get (() => validator.Validate (window, payments, 0, 146, cash)));
+			Assert.True (Gui.Get (() => validator.Validate (window, new BindList<Payment> { new Payment () }, 0, 146, cash)));
+			Assert.Equal (lot, sale.Details [0].Lot);
+		}
+
+		[Fact]
+		public void AWrongClientSecretGetsNoTokenSoNoLinkAndTheValidatorSaysWhy ()
+		{
+			long cash = PaymentType.GetAll ().First ().Id;
+			new EPaymentConfig { Enable = true, ClientId = "shop", ClientSecret = "guess", PaymentTypeId = cash }.CommitChanges ();
+			// The manager as the program makes it at its next start, from the settings saved (one made before keeps its token).
+			List<EPaymentManager> managers = PresentationDomain.ePaymentsManagers;
+			managers [managers.FindIndex (m => m is CloudEPaymentManager)] = new CloudEPaymentManager ();
+			Sale sale = NewSale ();
+
+			(bool paid, string message) = ValidateAnsweringItsMessage (PresentationDomain.PaymentValidators.OfType<PaymentValidator3> ().Single (),
+				new PaymentWindow { Operation = sale }, cash);
+			Assert.False (paid);
+			Assert.Contains ("401", message);
+			Assert.Equal ("", sale.Details [0].Lot);
+		}
+
+		/// <summary>Runs the validator on a payment of 146 and answers OK to the message it shows: its answer and the message.</summary>
+		private static (bool answer, string message) ValidateAnsweringItsMessage (IPaymentValidator validator, PaymentWindow window, long typeId)
+		{
+			bool? answer = null;
+			Window before = Gui.Get (() => DialogBase.TopWindow);
+			Gui.Start (() => answer = validator.Validate (window, new BindList<Payment> { new Payment () }, 0, 146, typeId));
+			Gui.WaitFor (() => DialogBase.TopWindow != before);
+			string message = Gui.Get (() => string.Join ("\n", Gui.Descendants (DialogBase.TopWindow).OfType<Label> ().Select (l => l.Text)));
+			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Ok));
+			Gui.WaitFor (() => answer != null);
+			return (answer.Value, message);
+		}
+
+		private static T Find<T> (string name) where T : Widget => Gui.Descendants (DialogBase.TopWindow).OfType<T> ().First (w => w.Name == name);
+
+		/// <summary>Clicks the button of the dialog on top, picks the row in the chooser it opens, OK.</summary>
+		private static void Choose (string button, int row)
+		{
+			Window owner = Gui.Get (() => DialogBase.TopWindow);
+			Gui.Start (() => Find<Button> (button).Click ());
+			Gui.WaitFor (() => DialogBase.TopWindow != owner);
+			Gui.Run (() => {
+				Find<Warehouse.Component.ListView.ListView> ("grid").Selection.Select (row);
+				((Dialog) DialogBase.TopWindow).Respond (ResponseType.Ok);
+			});
+			Gui.WaitFor (() => DialogBase.TopWindow == owner);
 		}
 
 		/// <summary>Settings > ePayments' Edit of the manager: enabled, the texts typed, the payment type of the row; OK.</summary>
@@ -219,20 +393,12 @@ namespace ValtaTro.Tests.Payments
 			ResponseType? response = null;
 			Gui.Start (() => response = manager.ShowSettingsDialog ());
 			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
-			Window settings = Gui.Get (() => DialogBase.TopWindow);
-			T Find<T> (string name) where T : Widget => Gui.Descendants (DialogBase.TopWindow).OfType<T> ().First (w => w.Name == name);
 			Gui.Run (() => {
 				Find<CheckButton> ("chkEnable").Active = true;
 				foreach ((string entry, string text) in texts)
 					Find<Entry> (entry).Text = text;
 			});
-			Gui.Start (() => Find<Button> ("btnPaymentTypeUsed").Click ());
-			Gui.WaitFor (() => DialogBase.TopWindow != settings);
-			Gui.Run (() => {
-				Find<Warehouse.Component.ListView.ListView> ("grid").Selection.Select (paymentTypeRow);
-				((Dialog) DialogBase.TopWindow).Respond (ResponseType.Ok);
-			});
-			Gui.WaitFor (() => DialogBase.TopWindow == settings);
+			Choose ("btnPaymentTypeUsed", paymentTypeRow);
 			Gui.Run (() => Find<Button> ("btnOK").Click ());
 			Gui.WaitFor (() => response != null);
 			Assert.Equal (ResponseType.Ok, response);

@@ -46,7 +46,10 @@ namespace Warehouse.Presentation
 		{
 		}
 
-		/// <summary>Whether the restaurant screen offers printing the payment link of an order.</summary>
-		public virtual bool ShowButtonPrint () => false;
+		/// <summary>
+		/// Whether the restaurant screen offers printing the payment link of an order (its lot on the order's
+		/// lines, which the validators read when the order is paid): every enabled manager unless it says not.
+		/// </summary>
+		public virtual bool ShowButtonPrint () => true;
 	}
 }
