@@ -14,7 +14,21 @@ namespace Gtk {
 
 		public ComboBox (IntPtr raw) : base (raw) {}
 
-		protected ComboBox () {}
+		/// <summary>
+		/// A combo box of texts (a GtkComboBoxText); a subclass makes its own.
+		/// </summary>
+		public ComboBox ()
+		{
+			if (GetType () == typeof (ComboBox))
+				Raw = gtk_combo_box_text_new ();
+		}
+
+		/// <summary>A combo box offering the texts (GTK 3's ComboBox (string[])).</summary>
+		public ComboBox (string [] entries) : this (gtk_combo_box_text_new ())
+		{
+			foreach (string entry in entries)
+				AppendText (entry);
+		}
 
 		public static new GLib.GType GType {
 			get {
@@ -121,6 +135,7 @@ namespace Gtk {
 		}
 
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_text_new_with_entry ();
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_text_new ();
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_get_child (IntPtr combo);
 		[DllImport (Libs.Gtk)] static extern void gtk_combo_box_text_append_text (IntPtr combo, string text);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_get_type ();
@@ -139,7 +154,30 @@ namespace Gtk {
 
 		public EntryCompletion (IntPtr raw) : base (raw) {}
 
-		public ITreeModel Model { get; set; }
+		public EntryCompletion () : base (gtk_entry_completion_new ()) {}
+
+		/// <summary>
+		/// The model proposed from; a GtkListStore is handed to GTK, whose column <see cref="TextColumn"/> is matched.
+		/// </summary>
+		public ITreeModel Model {
+			get { return model; }
+			set {
+				model = value;
+				gtk_entry_completion_set_model (Handle, (value as GLib.Object)?.Handle ?? IntPtr.Zero);
+			}
+		}
+
+		ITreeModel model;
+
+		public int TextColumn {
+			get { return gtk_entry_completion_get_text_column (Handle); }
+			set { gtk_entry_completion_set_text_column (Handle, value); }
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_entry_completion_new ();
+		[DllImport (Libs.Gtk)] static extern void gtk_entry_completion_set_model (IntPtr completion, IntPtr model);
+		[DllImport (Libs.Gtk)] static extern int gtk_entry_completion_get_text_column (IntPtr completion);
+		[DllImport (Libs.Gtk)] static extern void gtk_entry_completion_set_text_column (IntPtr completion, int column);
 	}
 
 	/// <summary>The settings of a print job (a GtkPrintSettings).</summary>
