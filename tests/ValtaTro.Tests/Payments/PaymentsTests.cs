@@ -34,13 +34,11 @@ namespace ValtaTro.Tests.Payments
 	public class PaymentsTests : DatabaseTest
 	{
 		/// <summary>
-		/// The gateway the registered CloudEPaymentManager reaches: its address is read once, as the manager
-		/// is made, so one gateway serves the process.
+		/// The gateway the cloud manager reaches (on a free port; the tests of the cloud manager make it anew, as it
+		/// reads the gateway's address once, when made), one for the process.
 		/// </summary>
-		// The program makes each manager once and it reads the gateway's address then, so the stand-in listens
-		// where the setting's default points.
 		private static readonly Lazy<string> gateway = new Lazy<string> (() => {
-			WebApplication app = PaymentGatewayService.PaymentGatewayHost.Create (new [] { "--Port", new Uri (PaymentGatewaySettings.DefaultUrl).Port.ToString (), "--ClientId", "shop", "--ClientSecret", "s3cret" });
+			WebApplication app = PaymentGatewayService.PaymentGatewayHost.Create (new [] { "--Port", "0", "--ClientId", "shop", "--ClientSecret", "s3cret" });
 			app.StartAsync ().GetAwaiter ().GetResult ();
 			return app.Urls.First () + "/";
 		});
@@ -323,7 +321,7 @@ namespace ValtaTro.Tests.Payments
 		public void TheCloudGatewaysValidatorPrintsTheSalesLinkAndRefusesItUntilPaid ()
 		{
 			Func<string> receipt = ReceiptPrinter ();
-			CloudEPaymentManager cloud = PresentationDomain.ePaymentsManagers.OfType<CloudEPaymentManager> ().Single ();
+			CloudEPaymentManager cloud = NewCloudManager ();
 			long cash = PaymentType.GetAll ().First ().Id;
 			EditInSettingsDialog (cloud, 0, ("txtClientId", "shop"), ("txtClientSecret", "s3cret"));
 			Sale sale = NewSale ();
@@ -347,9 +345,7 @@ namespace ValtaTro.Tests.Payments
 		{
 			long cash = PaymentType.GetAll ().First ().Id;
 			new EPaymentConfig { Enable = true, ClientId = "shop", ClientSecret = "guess", PaymentTypeId = cash }.CommitChanges ();
-			// The manager as the program makes it at its next start, from the settings saved (one made before keeps its token).
-			List<EPaymentManager> managers = PresentationDomain.ePaymentsManagers;
-			managers [managers.FindIndex (m => m is CloudEPaymentManager)] = new CloudEPaymentManager ();
+			NewCloudManager ();
 			Sale sale = NewSale ();
 
 			(bool paid, string message) = ValidateAnsweringItsMessage (PresentationDomain.PaymentValidators.OfType<PaymentValidator3> ().Single (),
@@ -357,6 +353,18 @@ namespace ValtaTro.Tests.Payments
 			Assert.False (paid);
 			Assert.Contains ("401", message);
 			Assert.Equal ("", sale.Details [0].Lot);
+		}
+
+		/// <summary>
+		/// The cloud manager as the program makes it at its start, from the settings saved (the gateway's address,
+		/// the client), in the place of the one made before (which keeps its address and token).
+		/// </summary>
+		private static CloudEPaymentManager NewCloudManager ()
+		{
+			List<EPaymentManager> managers = PresentationDomain.ePaymentsManagers;
+			CloudEPaymentManager cloud = new CloudEPaymentManager ();
+			managers [managers.FindIndex (m => m is CloudEPaymentManager)] = cloud;
+			return cloud;
 		}
 
 		/// <summary>Runs the validator on a payment of 146 and answers OK to the message it shows: its answer and the message.</summary>
