@@ -88,8 +88,9 @@ namespace Gtk {
 			foreach (object item in items) {
 				// A pair's members are its Key and Value whatever names the caller gives them.
 				Type type = item.GetType ();
-				keys.Add ((type.GetProperty (keyMember) ?? type.GetProperty ("Key")).GetValue (item));
-				gtk_combo_box_text_append (Handle, null, Convert.ToString ((type.GetProperty (valueMember) ?? type.GetProperty ("Value")).GetValue (item)));
+				bool pair = type.IsGenericType && type.GetGenericTypeDefinition () == typeof (KeyValuePair<,>);
+				keys.Add (((pair ? null : type.GetProperty (keyMember)) ?? type.GetProperty ("Key")).GetValue (item));
+				gtk_combo_box_text_append (Handle, null, Convert.ToString (((pair ? null : type.GetProperty (valueMember)) ?? type.GetProperty ("Value")).GetValue (item)));
 			}
 			if (activateFirst && keys.Count > 0)
 				Active = 0;

@@ -11,7 +11,7 @@ namespace Warehouse.Presentation.Dialogs
 	/// The editor of one entity: a labelled field a row, and OK and Cancel. OK answers only when each
 	/// required field holds text.
 	/// </summary>
-	public class EditNewEntity : DialogBase
+	public partial class EditNewEntity : DialogBase
 	{
 		private readonly string title;
 		private readonly List<(Entry entry, string label)> required = new List<(Entry, string)> ();

@@ -11,7 +11,7 @@ namespace Warehouse.Presentation.Dialogs
 	/// The editor of an item (a new one when none is given): code, name, bar code, measure, group, the
 	/// purchase price and the retail and wholesale prices. OK saves it.
 	/// </summary>
-	public class EditNewItem : EditNewEntity
+	public partial class EditNewItem : EditNewEntity
 	{
 		private readonly Item item;
 		private readonly Entry txtCode;
@@ -43,11 +43,14 @@ namespace Warehouse.Presentation.Dialogs
 			txtPriceIn = AddNumber ("txtPriceIn", Translator.GetString ("Purchase price:"), this.item.PriceIn);
 			txtPriceOut = AddNumber ("txtPriceOut", Translator.GetString ("Retail price:"), this.item.PriceOut);
 			txtWholesalePrice = AddNumber ("txtWholesalePrice", Translator.GetString ("Wholesale price:"), this.item.WholesalePrice);
+			AddPages ();
 		}
 
 		public override ResponseType Run ()
 		{
-			ResponseType response = base.Run ();
+			ResponseType response;
+			while ((response = base.Run ()) == ResponseType.Ok && !ApplyPages ()) {
+			}
 			if (response != ResponseType.Ok)
 				return response;
 			item.Code = txtCode.Text.Trim ();
@@ -59,6 +62,7 @@ namespace Warehouse.Presentation.Dialogs
 			item.PriceOut = GetNumber (txtPriceOut);
 			item.WholesalePrice = GetNumber (txtWholesalePrice);
 			item.CommitChanges ();
+			SavePages ();
 			return response;
 		}
 	}

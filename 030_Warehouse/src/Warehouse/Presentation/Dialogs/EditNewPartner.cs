@@ -10,7 +10,7 @@ namespace Warehouse.Presentation.Dialogs
 	/// The editor of a partner: code, name, group, tax number, address, city, phone, e-mail, card
 	/// number, price group and note. OK saves it unless the caller saves it itself.
 	/// </summary>
-	public class EditNewPartner : EditNewEntity
+	public partial class EditNewPartner : EditNewEntity
 	{
 		private readonly Partner partner;
 		private readonly bool commit;
@@ -46,6 +46,7 @@ namespace Warehouse.Presentation.Dialogs
 			txtCardNumber = AddEntry ("txtCardNumber", Translator.GetString ("Card number:"), this.partner.CardNumber);
 			cboPriceGroup = AddChoice ("cboPriceGroup", Translator.GetString ("Price group:"), PriceGroups (), (long) this.partner.PriceGroup);
 			txtNote = AddEntry ("txtNote", Translator.GetString ("Note:"), this.partner.Note);
+			AddPages ();
 		}
 
 		/// <summary>The sale prices a partner or location can use, by price group.</summary>
@@ -79,6 +80,7 @@ namespace Warehouse.Presentation.Dialogs
 			partner.Note = txtNote.Text.Trim ();
 			if (commit)
 				partner.CommitChanges ();
+			SavePages ();
 			return response;
 		}
 	}
