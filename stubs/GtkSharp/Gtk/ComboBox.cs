@@ -28,6 +28,8 @@ namespace Gtk {
 				AppendText (entry);
 		}
 
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_text_new ();
+
 		public static new GLib.GType GType {
 			get {
 				return new GLib.GType (gtk_combo_box_get_type ());
@@ -134,7 +136,6 @@ namespace Gtk {
 		}
 
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_text_new_with_entry ();
-		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_text_new ();
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_get_child (IntPtr combo);
 		[DllImport (Libs.Gtk)] static extern void gtk_combo_box_text_append_text (IntPtr combo, string text);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_get_type ();
@@ -153,7 +154,30 @@ namespace Gtk {
 
 		public EntryCompletion (IntPtr raw) : base (raw) {}
 
-		public ITreeModel Model { get; set; }
+		public EntryCompletion () : base (gtk_entry_completion_new ()) {}
+
+		/// <summary>
+		/// The model proposed from; a GtkListStore is handed to GTK, whose column <see cref="TextColumn"/> is matched.
+		/// </summary>
+		public ITreeModel Model {
+			get { return model; }
+			set {
+				model = value;
+				gtk_entry_completion_set_model (Handle, (value as GLib.Object)?.Handle ?? IntPtr.Zero);
+			}
+		}
+
+		ITreeModel model;
+
+		public int TextColumn {
+			get { return gtk_entry_completion_get_text_column (Handle); }
+			set { gtk_entry_completion_set_text_column (Handle, value); }
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_entry_completion_new ();
+		[DllImport (Libs.Gtk)] static extern void gtk_entry_completion_set_model (IntPtr completion, IntPtr model);
+		[DllImport (Libs.Gtk)] static extern int gtk_entry_completion_get_text_column (IntPtr completion);
+		[DllImport (Libs.Gtk)] static extern void gtk_entry_completion_set_text_column (IntPtr completion, int column);
 	}
 
 	/// <summary>The settings of a print job (a GtkPrintSettings).</summary>

@@ -49,6 +49,7 @@ namespace Warehouse.Presentation
 			WorkBook = new WorkBook { Vexpand = true };
 			hboStatus.Append (lblUser);
 			hboStatus.Append (lblStatus);
+			BusinessDomain.PriceRuleMessage += (o, e) => PresentationDomain.Invoke (() => ShowNotification (e.Message));
 
 			Box vbox = new Box (Orientation.Vertical, 0);
 			vbox.Append (MainMenu.Box);
@@ -170,7 +171,11 @@ namespace Warehouse.Presentation
 
 		public void AddNewPage (WbpBase page)
 		{
-			WorkBook.AddPage (page, true);
+			try {
+				WorkBook.AddPage (page, true);
+			} catch (WorkPageAddException ex) {
+				MessageError.ShowDialog (ex.Message, ErrorSeverity.Warning);
+			}
 		}
 
 		/// <summary>

@@ -1,22 +1,5 @@
 using System;
-using System.Text;
 using Warehouse.Business.Operations;
-using Warehouse.Data;
-
-namespace Warehouse.Business
-{
-	/// <summary>The orders printed when an operation is finished: the kitchen's and the customer's (026's print server).</summary>
-	public partial class FinalizeOperationOptions
-	{
-		/// <summary>The sale whose lines the kitchen printers print, under <see cref="KitchenTitle"/>.</summary>
-		public Operations.Sale KitchenSale { get; set; }
-
-		public string KitchenTitle { get; set; }
-
-		/// <summary>The sale whose order the customer-order printer prints, under <see cref="CustomerOrderTitle"/>.</summary>
-		public Operations.Sale CustomerOrderSale { get; set; }
-	}
-}
 
 namespace Warehouse.Business.Devices
 {
@@ -43,42 +26,21 @@ namespace Warehouse.Business.Devices
 	public partial class DeviceManager
 	{
 		/// <summary>
-		/// The kitchen's order of <see cref="FinalizeOperationOptions.KitchenSale"/> on each kitchen printer (a full print or
-		/// a kitchen print, or the kitchen's), the customer's order of <see cref="FinalizeOperationOptions.CustomerOrderSale"/> on the
-		/// customer-order printer (a full print, or the customer's), and a non-fiscal receipt of the sale there.
+		/// The order copies of a sale order 026's print server prints: a full print (<see cref="FinalizeAction.Print"/>) is
+		/// the kitchen's and the customer's copy, a kitchen print the kitchen's; a non-fiscal print puts the sale's
+		/// receipt on the customer-order printer.
 		/// </summary>
 		private void PrintOrders (FinalizeOperationOptions options)
 		{
-			if (options.KitchenSale != null && (options.Action & (FinalizeAction.Print | FinalizeAction.PrintKitchen | FinalizeAction.Kitchen)) != 0)
-				foreach (DeviceSettings device in KitchenPrinters)
-					((IKitchenPrinterController) GetDriver (device)).PrintFreeText (Titled (options.KitchenTitle, OrderText (options.KitchenSale)));
-
-			Sale customerSale = null;
-			string title = options.Title;
-			if (options.CustomerOrderSale != null && (options.Action & (FinalizeAction.Print | FinalizeAction.Customer)) != 0) {
-				customerSale = options.CustomerOrderSale;
-				title = options.CustomerOrderTitle ?? title;
-			} else if (options.Action.HasFlag (FinalizeAction.PrintNonFiscal))
-				customerSale = options.CashReceiptSale ?? options.Sale;
-			if (customerSale != null && CustomerOrderPrinter is IKitchenPrinterController printer)
-				printer.PrintFreeText (Titled (title, CustomerReceipt (customerSale)));
-		}
-
-		private static string Titled (string title, string text)
-		{
-			return string.IsNullOrEmpty (title) ? text : title + "\n" + text;
-		}
-
-		/// <summary>The lines of an order: the quantity and item, then its note.</summary>
-		private static string OrderText (Sale sale)
-		{
-			StringBuilder text = new StringBuilder ();
-			foreach (SaleDetail line in sale.Details) {
-				text.Append (Number.ToString (line.Quantity)).Append (" x ").Append (line.ItemName).Append ('\n');
-				if (!string.IsNullOrEmpty (line.Note))
-					text.Append ("  ").Append (line.Note).Append ('\n');
-			}
-			return text.ToString ();
+			FinalizeAction copies = (options.Action.HasFlag (FinalizeAction.Print) ? FinalizeAction.Kitchen | FinalizeAction.Customer : 0) |
+				(options.Action.HasFlag (FinalizeAction.PrintKitchen) ? FinalizeAction.Kitchen : 0);
+			if (copies != 0)
+				foreach (FinalizeOperationOptions copy in OrderCopies (new FinalizeOperationOptions { KitchenSale = options.KitchenSale, KitchenTitle = options.KitchenTitle,
+					CustomerOrderSale = options.CustomerOrderSale, CustomerOrderTitle = options.CustomerOrderTitle, Action = copies }))
+					FinalizeOperation (copy);
+			Sale sale = options.CashReceiptSale ?? options.Sale;
+			if (options.Action.HasFlag (FinalizeAction.PrintNonFiscal) && sale != null && CustomerOrderPrinter is IKitchenPrinterController printer)
+				printer.PrintFreeText (string.IsNullOrEmpty (options.Title) ? CustomerReceipt (sale) : options.Title + "\n" + CustomerReceipt (sale));
 		}
 	}
 }
