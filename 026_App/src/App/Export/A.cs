@@ -432,6 +432,7 @@ public class PartnerImagePage : Warehouse.Presentation.Widgets.EditNewPartnerPag
 
     public override bool SaveSettings(Warehouse.Business.Entities.Partner partner)
     {
+        partnerId = partner.Id;
         var license = new BackOfficeLicenseConsumer();
         // If the licence is expired, saving the partner fails, even when nothing on this page was
         // changed.

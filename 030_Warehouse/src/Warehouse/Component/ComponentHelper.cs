@@ -10,7 +10,8 @@ namespace Warehouse.Component
 		/// <summary>An image of the picture scaled to the size.</summary>
 		public static Image CreateSizedImage (Gdk.Pixbuf pixbuf, int width, int height)
 		{
-			return new Image (pixbuf.ScaleSimple (width, height, Gdk.InterpType.Bilinear));
+			// GTK 4 shows an image at the icon size unless told its pixel size.
+			return new Image (pixbuf.ScaleSimple (width, height, Gdk.InterpType.Bilinear)) { PixelSize = System.Math.Max (width, height) };
 		}
 
 		/// <summary>The window a new dialog opens over.</summary>

@@ -4,17 +4,29 @@ using System.Linq;
 using Warehouse.Data;
 using Warehouse.Data.Model;
 
-// What the front office (013) calls on the entities, beside their own members.
-namespace Warehouse.Business.Entities
+namespace Warehouse.Data
 {
-	/// <summary>What an item is, as flags.</summary>
+	/// <summary>What an item is, as flags (in this namespace as 026's item page names it).</summary>
 	[Flags]
 	public enum ItemType
 	{
 		Standard = 0,
 		/// <summary>Sold without looking at its stock (a service, a dish).</summary>
-		IgnoreAvailability = 1
+		IgnoreAvailability = 1,
+		/// <summary>Left out of global production (026).</summary>
+		NoAutoproduction = 2,
+		/// <summary>Not kept in stock: no stock-taking or transfer takes it (026).</summary>
+		NonInventory = 4,
+		/// <summary>A raw material of production (026).</summary>
+		RawMaterial = 8,
+		/// <summary>Its price is asked for when it is sold (026).</summary>
+		VariablePrice = 16
 	}
+}
+
+// What the front office (013) calls on the entities, beside their own members.
+namespace Warehouse.Business.Entities
+{
 
 	/// <summary>What a payment is (its Mode): due, paid, or money out.</summary>
 	public static class PaymentMode
@@ -38,7 +50,7 @@ namespace Warehouse.Business.Entities
 	}
 
 	/// <summary>A partner's picture (partnerimages).</summary>
-	public class PartnerImage : DbEntity<PartnerImage>
+	public partial class PartnerImage : DbEntity<PartnerImage>
 	{
 		protected override string TableName => "partnerimages";
 

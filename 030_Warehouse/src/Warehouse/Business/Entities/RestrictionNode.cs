@@ -15,6 +15,7 @@ namespace Warehouse.Business.Entities
 		Unrestricted = Allowed,
 		ReadWriteModify = Allowed,
 		Visible = Allowed,
+		AllowedAll = Allowed,
 		Restricted,
 		UserLevelRestricted = Restricted,
 		// A restriction that is on: the feature is refused (026's export settings tab is left out then)

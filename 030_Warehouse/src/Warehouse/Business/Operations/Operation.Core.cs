@@ -151,6 +151,7 @@ namespace Warehouse.Business.Operations
 			case OperationType.GoodsInClient:
 			case OperationType.SaleTransferBack:
 			case OperationType.ConsignmentReturn:
+			case OperationType.ComplexProducing:
 				return 1;
 			case OperationType.Sale:
 			case OperationType.Waste:

@@ -121,7 +121,7 @@ namespace Warehouse.Business.Operations
 		/// <summary>Sets the item of the line at its price in the price group; false when there is no item.</summary>
 		public bool ItemEvaluate (Item item, PriceGroup priceGroup, bool updatePrice)
 		{
-			if (item == null)
+			if (item == null || !OnBeforeItemEvaluate (item))
 				return false;
 			pickedItem = item;
 			SetItem (item);
