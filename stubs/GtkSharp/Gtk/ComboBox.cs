@@ -14,7 +14,9 @@ namespace Gtk {
 
 		public ComboBox (IntPtr raw) : base (raw) {}
 
-		/// <summary>A combo box of texts (GTK 3's new ComboBox ()); a subclass makes its own widget.</summary>
+		/// <summary>
+		/// A combo box of texts (a GtkComboBoxText); a subclass makes its own.
+		/// </summary>
 		public ComboBox ()
 		{
 			if (GetType () == typeof (ComboBox))
@@ -27,8 +29,6 @@ namespace Gtk {
 			foreach (string entry in entries)
 				AppendText (entry);
 		}
-
-		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_text_new ();
 
 		public static new GLib.GType GType {
 			get {
@@ -136,6 +136,7 @@ namespace Gtk {
 		}
 
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_text_new_with_entry ();
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_text_new ();
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_get_child (IntPtr combo);
 		[DllImport (Libs.Gtk)] static extern void gtk_combo_box_text_append_text (IntPtr combo, string text);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_combo_box_get_type ();

@@ -56,23 +56,5 @@ namespace Warehouse.Business.Devices
 				options.OnSaleCommitted?.Invoke ();
 			}
 		}
-
-		/// <summary>The printouts of an order's copies the options ask for: the kitchen's (its new lines) and the customer's.</summary>
-		protected static IEnumerable<FinalizeOperationOptions> OrderCopies (FinalizeOperationOptions options)
-		{
-			Sale kitchen = options.KitchenDeltaSale ?? options.KitchenSale;
-			if (options.Action.HasFlag (FinalizeAction.Kitchen) && kitchen != null && kitchen.Details.Count > 0) {
-				StringBuilder text = new StringBuilder ();
-				if (options.RestaurantOrder != null)
-					text.Append (options.RestaurantOrder.Location).Append (" #").Append (options.RestaurantOrder.Id).Append ('\n');
-				foreach (SaleDetail line in kitchen.Details)
-					text.Append (Quantity.ToString (line.Quantity)).Append (" x ").Append (line.ItemName)
-						.Append (string.IsNullOrEmpty (line.Note) ? string.Empty : " (" + line.Note + ")").Append ('\n');
-				yield return new FinalizeOperationOptions { Title = options.KitchenTitle, Text = text.ToString () };
-			}
-			Sale customer = options.CustomerOrderSale ?? options.CustomerOrderDeltaSale;
-			if (options.Action.HasFlag (FinalizeAction.Customer) && customer != null && customer.Details.Count > 0)
-				yield return new FinalizeOperationOptions { Sale = customer, CustomerOrderTitle = options.CustomerOrderTitle, Action = FinalizeAction.CreateCustomerOrder };
-		}
 	}
 }
