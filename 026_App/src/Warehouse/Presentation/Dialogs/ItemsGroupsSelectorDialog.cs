@@ -65,3 +65,24 @@ namespace Warehouse.Presentation.Dialogs
 		}
 	}
 }
+
+namespace Warehouse.Presentation.Dialogs
+{
+	/// <summary>The item group picker under the name production setup gives it: <see cref="Load"/> the groups checked, <see cref="Save"/> those checked on OK.</summary>
+	public class StringListSelectionBox : ItemsGroupsSelectorDialog
+	{
+		public StringListSelectionBox (Window parent) : base (parent)
+		{
+		}
+
+		public void Load (IEnumerable<long> groups)
+		{
+			Refill (groups);
+		}
+
+		public List<long> Save ()
+		{
+			return Selections;
+		}
+	}
+}
