@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using DeviceEmulator;
@@ -6,7 +9,10 @@ using Warehouse.Business.Devices;
 using App.ItemImages;
 using Gtk;
 using ValtaTro.Tests.Presentation;
+using Warehouse.AxisWidgets;
 using Warehouse.Business;
+using Warehouse.Business.Operations;
+using Warehouse.Business.Restaurant.Combo;
 using Warehouse.Business.Entities;
 using Warehouse.Data;
 using Warehouse.Presentation.Dialogs;
@@ -26,6 +32,8 @@ namespace ValtaTro.Tests.Sales
 			public void Tap (Item item) => OnItemQuickSelect (item, System.EventArgs.Empty);
 
 			public void Pay () => OnPaymentClick (btnFinishOperation, System.EventArgs.Empty);
+
+			public Sale Sale => saleOperation;
 		}
 
 		[Fact]
@@ -59,6 +67,77 @@ namespace ValtaTro.Tests.Sales
 			Assert.Equal (5, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT SUM(Qtty) FROM payments WHERE OperType = 2 AND Mode = 1 AND ShiftID = @shift", new DbParam ("shift", shift.Id)));
 			// The receipt reached the receipt printer: its line of two coffees
 			Assert.True (SpinWait.SpinUntil (() => Encoding.ASCII.GetString (printer.Received).Contains ("2 x Coffee"), 5000));
+		}
+
+		[Fact]
+		public void PriceRuleAgreedToBeforePaymentDiscountsTheSale ()
+		{
+			BusinessDomain.LoggedUser = User.Cache.GetById (1);
+			Warehouse.Presentation.PresentationDomain.PaymentValidators.Clear ();
+			Item tea = new Item { Name = "Tea", PriceOut = 3, MUnit = "pcs", GroupId = 1 }.CommitChanges ();
+			new PriceRule { Name = "Tea a third off", ConditionsData = "[{\"Type\":\"Item\",\"Values\":[" + tea.Id + "]}]", ActionsData = "[{\"Type\":\"Discount\",\"Values\":[33.34]}]" }.CommitChanges ();
+			new Shift { DateTimeOpen = BusinessDomain.Now.AddMinutes (-1), LocationId = 1, DiscountLocationId = 1, UserId = 1 }.CommitChanges ();
+
+			TouchPage page = Gui.Get (() => new TouchPage ());
+			Gui.Run (() => page.Tap (tea));
+			Gui.Start (page.Pay);
+			// The rule is asked about (the confirmation is on by default), ticked, and agreed to
+			Gui.WaitFor (() => DialogBase.TopWindow?.Title == "Price rules");
+			Gui.Run (() => Assert.Contains (Gui.Descendants (DialogBase.TopWindow).OfType<CheckButton> (), c => c.Label == "Tea a third off" && c.Active));
+			Gui.Run (() => Gui.Descendants (DialogBase.TopWindow).OfType<Button> ().First (b => b.Label == "OK").Click ());
+			Gui.WaitFor (() => DialogBase.TopWindow?.Name == "dlgEditNewPayment");
+			Gui.Run (() => ((Button) Gui.Descendants (DialogBase.TopWindow).First (w => w.Name == "btnOK")).Click ());
+			Gui.WaitFor (() => BusinessDomain.DataAccessProvider.ExecuteScalar<long> ("SELECT COUNT(*) FROM payments WHERE OperType = 2") > 0);
+
+			Assert.Equal (2, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT PriceOut FROM operations WHERE OperType = 2 AND GoodID = @tea", new DbParam ("tea", tea.Id)));
+			Assert.Equal (2, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT SUM(Qtty) FROM payments WHERE OperType = 2"));
+		}
+
+		[DllImport ("libgtk-4.so.1")]
+		private static extern IntPtr gtk_window_list_toplevels ();
+
+		[DllImport ("libglib-2.0.so.0")]
+		private static extern void g_list_free (IntPtr list);
+
+		/// <summary>The windows shown now (a combo dialog is a window of its own).</summary>
+		private static List<Window> Toplevels ()
+		{
+			List<Window> windows = new List<Window> ();
+			IntPtr list = gtk_window_list_toplevels ();
+			for (IntPtr l = list; l != IntPtr.Zero; l = Marshal.ReadIntPtr (l, IntPtr.Size))
+				if (GLib.Object.TryGetObject (Marshal.ReadIntPtr (l)) is Window window && window.Visible)
+					windows.Add (window);
+			g_list_free (list);
+			return windows;
+		}
+
+		[Fact]
+		public void ComboItemTappedIsSoldWithTheOptionPickedInTheComboDialog ()
+		{
+			BusinessDomain.LoggedUser = User.Cache.GetById (1);
+			Item menu = new Item { Name = "Burger menu", PriceOut = 8, GroupId = 1 }.CommitChanges ();
+			ComboGroup sides = new ComboGroup { Name = "Sides", MinSelect = 1, MaxSelect = 1 };
+			foreach (string name in new [] { "Fries", "Onion rings" })
+				sides.Options.Add (new ComboOption { Id = sides.Options.Count + 1, ItemId = new Item { Name = name, PriceOut = 2 }.CommitChanges ().Id, Extra = name == "Onion rings" ? 1.5 : 0 });
+			ComboDefinition combo = new ComboDefinition { ItemId = menu.Id };
+			combo.Groups.Add (sides);
+			ComboDefinition.Cache.Set (combo);
+
+			TouchPage page = Gui.Get (() => new TouchPage ());
+			Gui.Start (() => page.Tap (menu));
+			AxisWindow dialog = null;
+			Gui.WaitFor (() => (dialog = Toplevels ().OfType<AxisWindow> ().FirstOrDefault (w => w.Heading == "Burger menu")) != null);
+			Gui.Run (() => {
+				AxisToggleButton [] chips = Gui.Descendants (dialog).OfType<AxisToggleButton> ().ToArray ();
+				Assert.False (dialog.OptionsButton.Sensitive);
+				chips [1].Click ();
+				Assert.True (dialog.OptionsButton.Sensitive);
+				dialog.OptionsButton.Click ();
+			});
+			Gui.WaitFor (() => page.Sale.Details.Count == 1);
+
+			Assert.Equal (9.5, page.Sale.Details [0].PriceOut);
+			Assert.Contains ("Onion rings", page.Sale.Details [0].Note);
 		}
 
 		public override void Dispose ()
