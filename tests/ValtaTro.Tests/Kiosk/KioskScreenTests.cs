@@ -123,16 +123,17 @@ namespace ValtaTro.Tests.KioskScreens
 		{
 			WebApplication market = SelveTorMarket.SelveTorHost.Create (new [] { "--Port", "0", "--ApiKey", "key-1" });
 			market.StartAsync ().GetAwaiter ().GetResult ();
+			SelveTorXmlConfig config = null;
 			try {
 				new Currency { Name = "USD", ExchangeRate = 1 }.CommitChanges ();
-				SelveTorXmlConfig config = SelveTorXmlConfig.GetConfig ();
+				// The registry makes the manager once: its settings are set on it, as its settings dialog does.
+				config = (SelveTorXmlConfig) typeof (SelveTorManager).GetField ("config", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+					.GetValue (PresentationDomain.ePaymentsManagers.OfType<SelveTorManager> ().Single ());
 				config.Enable = true;
 				config.BaseUrl = market.Urls.First ();
 				config.ApiKey = "key-1";
 				config.Catalog = "cat-1";
 				config.PaymentTypeId = 3;
-				config.CommitChanges ();
-				ForgetManagers ();
 				Item coffee = new Item { Name = "Coffee", PriceOut = 2.5, GroupId = 1 }.CommitChanges ();
 
 				screen = Gui.Get (() => new Screen ());
@@ -151,15 +152,10 @@ namespace ValtaTro.Tests.KioskScreens
 				Assert.Equal (2, Scalar ("SELECT SUM(Qtty) FROM operations WHERE OperType = 2"));
 				Assert.Equal (5, Scalar ("SELECT SUM(Qtty) FROM payments WHERE OperType = 2 AND Mode = 1 AND Type = 3"));
 			} finally {
-				ForgetManagers ();
+				if (config != null)
+					config.Enable = false;
 				market.StopAsync ().GetAwaiter ().GetResult ();
 			}
-		}
-
-		private static void ForgetManagers ()
-		{
-			foreach (string field in new [] { "ePayments", "paymentValidators" })
-				typeof (PresentationDomain).GetField (field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue (null, null);
 		}
 
 		public override void Dispose ()
