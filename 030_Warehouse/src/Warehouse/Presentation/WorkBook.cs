@@ -83,6 +83,7 @@ namespace Warehouse.Component.WorkBook
 				if (notebook.NPages != pages.Count)
 					return;
 				notebook.ShowTabs = (CurrentPage as Warehouse.Presentation.WbpBase)?.ViewProfile?.ShowTabs ?? true;
+				Warehouse.Presentation.PresentationDomain.MainForm?.ApplyViewProfile ((CurrentPage as Warehouse.Presentation.WbpBase)?.ViewProfile);
 				CurrentPage?.OnPageShown ();
 			});
 		}
