@@ -28,6 +28,8 @@ namespace ValtaTro.Tests.KioskScreens
 		[Fact]
 		public void TheSettingsTabMakesANamedProfileSavesItsSwitchesSwitchesBackAndDeletesIt ()
 		{
+			// The default profile's name is kept once read: a new database starts at the built-in one.
+			KioskProfile.Default.DBProfileName = "Default";
 			PosSettingsPage page = Gui.Get (() => new PosSettingsPage ());
 			T find<T> (string name) where T : Widget => Gui.Descendants (page).OfType<T> ().First (w => w.Name == name);
 			ComboBoxText profiles = Gui.Get (() => find<ComboBoxText> ("cmbProfiles"));
