@@ -101,8 +101,8 @@ namespace Resources
 		internal static string GetString129 () => "Name of the new profile:";
 		internal static string GetString132 () => "#FFFFFF";
 		internal static string GetString162 () => "0";
-		internal static string GetString163 () => "KioskVAT";
-		internal static string GetString164 () => "KioskSalesTax";
+		internal static string GetString163 () => "VAT";
+		internal static string GetString164 () => "Sales tax";
 		internal static string GetString165 () => "mnuOperSales";
 		internal static string GetString166 () => "Kiosk";
 		internal static string GetString167 () => "ks-page";
