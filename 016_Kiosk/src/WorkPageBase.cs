@@ -4,41 +4,22 @@ using Gtk;
 using App.ItemImages;
 using Warehouse.Business;
 using Warehouse.Business.Entities;
-using Warehouse.Business.Operations;
 using Warehouse.Component;
 
 namespace Warehouse.Presentation
 {
 	/// <summary>
-	/// A touch work page built around a sale and an item grid, with the fields of the touch sales page
-	/// (<see cref="SalesPage"/>): the page's box, the grid of items and its rail of groups (a rail in a scroller
-	/// in a row of tabs), the sale, the partners group. The subclass builds its screen in <see cref="BuildPage"/>,
-	/// which <see cref="CreateModels"/> runs once its sale and grid are set. Keys of quick items and help reach
-	/// it through the main window, the backdrop through <see cref="DrawBackground"/>.
+	/// The kiosk's page base: 013's touch sales page (its fields: the page's box, the item grid and its rail of
+	/// groups in a scroller in a row of tabs, the sale, the partners group; its session settings and keys)
+	/// without the retail sale's layout. The subclass sets its sale and grid, then <see cref="CreateModels"/>
+	/// makes the rail and runs <see cref="BuildPage"/>. Keys of quick items and help reach it through
+	/// <see cref="OnKeyPressed"/>, the backdrop through <see cref="DrawBackground"/>.
 	/// </summary>
-	public abstract class WorkPageBase : WbpBase
+	public abstract class WorkPageBase : SalesPage
 	{
-		protected Box mainWidget;
-		protected Box itemsGroupTabs;
-		protected Box itemsGroupRail;
-		protected ScrolledWindow itemsGroupScroll;
-		protected long partnersGroupId;
-		public ItemsGridView stItems;
-		protected Sale saleOperation;
-		protected static string openFiscalParameter = string.Empty;
-
-		protected WorkPageBase ()
+		protected WorkPageBase () : base (SaleChannel.Kiosk)
 		{
-			ShellState.AppConfig = BusinessDomain.AppConfiguration;
-			OuterKeyPressed += (o, args) => {
-				if (OnKeyPressed (args.Event))
-					args.RetVal = true;
-			};
 		}
-
-		public override bool UsesTouchStyle => true;
-
-		public virtual string HelpFile => string.Empty;
 
 		/// <summary>Makes the page's widgets (once the sale and the items grid are set) and builds the page.</summary>
 		protected void CreateModels ()
@@ -58,12 +39,6 @@ namespace Warehouse.Presentation
 		{
 		}
 
-		/// <summary>Puts a group's button on the rail of groups.</summary>
-		protected void AddToItemsRail (Widget widget)
-		{
-			itemsGroupRail.PackStart (widget, false, false, 0);
-		}
-
 		/// <summary>Reads the items again (their stock and prices changed with a saved document).</summary>
 		protected void RequestDataDownload ()
 		{
@@ -75,7 +50,19 @@ namespace Warehouse.Presentation
 		{
 		}
 
-		/// <summary>A key pressed while the page is current: a quick item's key adds it, the help key shows the help.</summary>
+		/// <summary>The page is in the work book: the grid shows its items (the page keeps no sales list of its own).</summary>
+		protected override void OnPageAddingFinish ()
+		{
+			ShellState.ResetCaches ();
+			stItems?.Refresh ();
+		}
+
+		protected override bool HandleKeyPress (EventKey evnt)
+		{
+			return OnKeyPressed (evnt);
+		}
+
+		/// <summary>A key pressed on the page: a quick item's key adds it, the help key shows the help.</summary>
 		protected virtual bool OnKeyPressed (EventKey evnt)
 		{
 			string key = KeyShortcuts.KeyToString (evnt.Key, evnt.State, false);
@@ -103,7 +90,7 @@ namespace Warehouse.Presentation
 
 		protected virtual void OnHelpRequested (object sender, EventArgs e)
 		{
-			FormHelper.ShowWindowHelp (HelpFile);
+			OnHelpClick (sender, e);
 		}
 
 		protected virtual void OnLogoutRequested (object sender, EventArgs e)
@@ -111,16 +98,15 @@ namespace Warehouse.Presentation
 			RequestClose ();
 		}
 
-		protected override bool OnDrawn (Cairo.Context cr)
+		protected override void PaintBackground (Cairo.Context gr)
 		{
-			DrawBackground (cr);
-			// The children draw over the backdrop.
-			return false;
+			DrawBackground (gr);
 		}
 
 		/// <summary>Paints the page's backdrop.</summary>
 		protected virtual void DrawBackground (Cairo.Context canvas)
 		{
+			base.PaintBackground (canvas);
 		}
 	}
 }
