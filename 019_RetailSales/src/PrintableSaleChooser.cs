@@ -47,8 +47,8 @@ namespace Retail.Sales
 							{
 								var finalizeOptions = new FinalizeOperationOptions
 								{
-									Sale = this.SelectedItem,
-									CustomerOrderSale = this.SelectedItem,
+									Sale = (Sale) this.SelectedItem,
+									CustomerOrderSale = (Sale) this.SelectedItem,
 									SkipPrintingNotes = true,
 									CustomerOrderTitle = Translator.GetString(TextTable.GetString192()),
 									Action = FinalizeAction.PartiallyPrintCustomerInvoice

@@ -430,7 +430,7 @@ namespace Retail.Sales
 			{
 				// A combo scanned onto an empty row is added as a separate item with quantity 1.
 				// Returning false stops the caller from continuing its own navigation on this row.
-				this.AddItemWithQuantity(item);
+				this.AddComboItem(item);
 				return false;
 			}
 
@@ -465,7 +465,7 @@ namespace Retail.Sales
 			if (updateRules == false)
 				return false;
 
-			this.ApplyPriceRules2(det, itsChangingDetailItem && det.AppliedPriceRules != AppliedPriceRules.None);
+			this.ApplyPriceRules2(det, itsChangingDetailItem && det.AppliedPriceRules != PriceRule.AppliedActions.None);
 
 			return true;
 		}

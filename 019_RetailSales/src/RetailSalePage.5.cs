@@ -20,6 +20,7 @@ using static Warehouse.Business.Entities.PriceType;
 using static Warehouse.Component.PangoStyle;
 using static Warehouse.Presentation.FormHelper;
 using static Warehouse.Business.Translator;
+using Currency = Warehouse.Business.Entities.Currency;
 
 namespace Retail.Sales
 {
@@ -172,7 +173,7 @@ namespace Retail.Sales
             refundItem.Activated += OnRefundClick;
 
             item.SetSizeRequest(-1, 64);
-            btnFinishOperation.dropDownMenu.Add(refundItem);
+            btnFinishOperation.DropDownMenu.Add(refundItem);
 
             buttons.Add(btnRefund);
 
@@ -198,7 +199,7 @@ namespace Retail.Sales
             transferItem.Add(btnTransferOrder);
             transferItem.Sensitive = AccessRights.HasAccess(AccessRights.TransferOrder);
             transferItem.Activated += OnTransferOrderClick;
-            btnFinishOperation.dropDownMenu.Add(transferItem);
+            btnFinishOperation.DropDownMenu.Add(transferItem);
 
             buttons.Add(btnTransferOrder);
 

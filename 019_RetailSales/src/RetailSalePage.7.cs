@@ -10,7 +10,7 @@ using Warehouse.Business.Entities;
 using Warehouse.Business.Operations;
 using Warehouse.Component;
 using Warehouse.Component.ListView;
-using Warehouse.Component.PangoStyle;
+using static Warehouse.Component.PangoStyle;
 using Warehouse.Component.WorkBook;
 using Warehouse.Data;
 using Warehouse.Presentation;

@@ -138,6 +138,13 @@ namespace Gtk {
 
 		public Viewport (IntPtr raw) : base (raw) {}
 
+		public Viewport ()
+		{
+			Raw = gtk_viewport_new (IntPtr.Zero, IntPtr.Zero);
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_viewport_new (IntPtr hadjustment, IntPtr vadjustment);
+
 		public static new GLib.GType GType {
 			get {
 				return new GLib.GType (gtk_viewport_get_type ());

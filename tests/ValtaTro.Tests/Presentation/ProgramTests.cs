@@ -54,6 +54,9 @@ namespace ValtaTro.Tests.Presentation
 
 			EnterPassword (login, string.Empty);
 			Gui.WaitFor (() => PresentationDomain.MainForm?.Window.Visible == true);
+			// The first start asks what the program is for (the retail shop's purpose is there): no answer.
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog d && d != login && d != PresentationDomain.MainForm.Window);
+			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Cancel));
 			Assert.Equal (BusinessDomain.DefaultAdminName, BusinessDomain.LoggedUser.Name);
 			// The built part's menu launcher put its item after the core's help item.
 			Assert.Equal (new [] { "mnuHelpDocumentation", "mnuFeedback" },

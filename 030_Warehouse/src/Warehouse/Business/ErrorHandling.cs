@@ -26,7 +26,8 @@ namespace Warehouse.Business
 		Exception = Medium,
 		// the front office's names
 		ApplicationWarning = Warning,
-		Important = High
+		Important = High,
+		ImportantErrorMessage = High
 	}
 
 	/// <summary>

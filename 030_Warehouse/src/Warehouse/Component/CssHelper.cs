@@ -64,7 +64,7 @@ namespace Warehouse.Component
 			SetCss (widget, state, "background-color", ToCss (color));
 		}
 
-		public static void SetForegroundCss (Widget widget, StateType state, Gdk.Color color)
+		public static void SetForegroundCss (this Widget widget, StateType state, Gdk.Color color)
 		{
 			SetCss (widget, state, "color", ToCss (color));
 		}

@@ -25,7 +25,11 @@ namespace Warehouse.Component
 			Large = L,
 			L1 = L,
 			Big = XM,
-			Huge = Small + 1
+			Huge = Small + 1,
+			// The names the retail sale page uses
+			Subtitle = M,
+			SubHeading = L,
+			X4 = Huge
 		}
 
 		public string Text { get; set; }

@@ -81,8 +81,10 @@ namespace Warehouse.Data
 		private T LoadOperation<T> (string where, params DbParam [] parameters) where T : Operation
 		{
 			T operation = ExecuteObject<T> ($"SELECT {HeaderColumns} FROM operations o LEFT JOIN partners p ON p.ID = o.PartnerID WHERE {where} ORDER BY o.ID LIMIT 1", parameters);
+			// A draft stays a draft (its state as saved); any other document read is a saved one.
 			if (operation != null)
-				operation.State = OperationState.Saved;
+				operation.State = ExecuteScalar<long> ("SELECT State FROM operations WHERE OperType = @type AND Acct = @id LIMIT 1",
+					new DbParam ("type", operation.OperationType), new DbParam ("id", operation.Id)) == (long) OperationState.Issued ? OperationState.Issued : OperationState.Saved;
 			return operation;
 		}
 
@@ -128,7 +130,9 @@ namespace Warehouse.Data
 		{
 			using DbTransaction transaction = new DbTransaction (this);
 			RemoveOperationRows (operation.OperationType, operation.Id);
-			int typeSign = Operation.GetStockSign (operation.OperationType);
+			// A draft (019's sale saved to finish later) keeps its state and moves no stock.
+			bool draft = operation.State == OperationState.Issued;
+			int typeSign = draft ? 0 : Operation.GetStockSign (operation.OperationType);
 			DateTime now = BusinessDomain.Now;
 			foreach (OperationDetail line in lines.Where (l => !Number.IsZero (l.Quantity))) {
 				int sign = typeSign * (line.Sign == 0 ? 1 : line.Sign);
@@ -141,7 +145,7 @@ namespace Warehouse.Data
 						new DbParam ("pout", line.PriceOut), new DbParam ("vat", line.VAT), new DbParam ("discount", line.Discount),
 						new DbParam ("date", operation.Date), new DbParam ("lot", line.Lot), new DbParam ("lotid", line.LotId),
 						new DbParam ("note", operation.Note), new DbParam ("src", line.ReferenceDocumentId), new DbParam ("now", now),
-						new DbParam ("state", OperationState.Saved)
+						new DbParam ("state", draft ? OperationState.Issued : OperationState.Saved)
 					}, command => {
 						command.ExecuteNonQuery ();
 						return GetLastInsertId (command);
@@ -152,7 +156,7 @@ namespace Warehouse.Data
 						allowNegative || sign > 0 ? null : line.ItemName);
 				line.IsDirty = false;
 			}
-			operation.State = OperationState.Saved;
+			operation.State = draft ? OperationState.Issued : OperationState.Saved;
 			operation.IsDirty = false;
 			transaction.Complete ();
 		}

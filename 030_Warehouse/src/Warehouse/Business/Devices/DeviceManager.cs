@@ -239,8 +239,11 @@ namespace Warehouse.Business.Devices
 		/// </summary>
 		public override void FinalizeOperation (FinalizeOperationOptions options)
 		{
+			CommitSale (options);
 			PrintSaleReceipt (options);
-			if (options.Action.HasFlag (FinalizeAction.CreateCustomerOrder) && options.Sale != null)
+			if (options.Action.HasFlag (FinalizeAction.PrintTicket) && (options.CustomerOrderSale ?? options.Sale) != null)
+				options = new FinalizeOperationOptions { Title = options.CustomerOrderTitle ?? options.Title, Text = CustomerReceipt (options.CustomerOrderSale ?? options.Sale) };
+			else if (options.Action.HasFlag (FinalizeAction.CreateCustomerOrder) && options.Sale != null)
 				options = new FinalizeOperationOptions { Title = options.CustomerOrderTitle ?? options.Title, Text = CustomerReceipt (options.Sale) };
 			if (string.IsNullOrEmpty (options.Text))
 				return;

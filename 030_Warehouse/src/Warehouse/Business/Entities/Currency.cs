@@ -74,7 +74,7 @@ namespace Warehouse.Business.Entities
 		}
 
 		/// <summary>An amount as text with that many decimals, followed by the symbol when one is given.</summary>
-		public static string ToString (double value, int precision, string symbol)
+		public static string ToString (double value, int precision, string symbol = null)
 		{
 			string text = Number.ToString (value, precision);
 			return string.IsNullOrEmpty (symbol) ? text : text + " " + symbol;

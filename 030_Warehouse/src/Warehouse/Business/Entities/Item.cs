@@ -54,7 +54,7 @@ namespace Warehouse.Business.Entities
 
 		public double RetailPrice { get => PriceOut; set => PriceOut = value; }
 
-		public double Cost => PriceIn;
+		public double Cost { get => PriceIn; set => PriceIn = value; }
 
 		[DbColumn ("PriceOut2")]
 		public double WholesalePrice { get; set; }

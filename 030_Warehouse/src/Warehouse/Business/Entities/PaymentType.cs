@@ -8,6 +8,7 @@ namespace Warehouse.Data
 	{
 		/// <summary>No payment type (a document not paid).</summary>
 		None = 0,
+		_notPayed = None,
 		Cash = 1,
 		BankTransfer = 2,
 		Bank = BankTransfer,

@@ -24,6 +24,8 @@ namespace Warehouse.Business.Entities
 		Costs = Purchase,
 		Total = 3,
 		SaleTotal = Total,
-		Currency = 4
+		Currency = 4,
+		// The price type of a value shown without one of its own
+		Default = Sale
 	}
 }

@@ -17,5 +17,11 @@ namespace Warehouse.Business.Entities
 		{
 			return Data.Number.ToString (Round (value));
 		}
+
+		/// <summary>The quantity typed, as a number or an expression ("2*3").</summary>
+		public static double ParseExpression (string text)
+		{
+			return Round (Data.Number.ParseExpression (text));
+		}
 	}
 }

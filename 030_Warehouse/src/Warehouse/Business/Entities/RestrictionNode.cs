@@ -15,6 +15,7 @@ namespace Warehouse.Business.Entities
 		Unrestricted = Allowed,
 		On = Allowed,
 		ReadWriteModify = Allowed,
+		NotRestricted = Allowed,
 		Restricted,
 		UserLevelRestricted = Restricted
 	}

@@ -28,7 +28,7 @@ namespace Warehouse.Business.Entities
 	}
 
 	/// <summary>A lot (batch) of goods.</summary>
-	public class Lot
+	public partial class Lot
 	{
 		/// <summary>Whether two lot codes name one lot; no code and an empty one are the same.</summary>
 		public static bool CompareLots (string first, string second)

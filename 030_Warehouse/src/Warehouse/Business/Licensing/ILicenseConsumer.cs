@@ -19,6 +19,8 @@ namespace Warehouse.Business.Licensing
 		Rejection,
 		Expired,
 		Demo,
+		// A module run without its licence keeps the trial's limits.
+		Trial = Demo,
 		TrialExpired,
 		FreeTrialExpired = TrialExpired,
 		UnlicensedCommunity,

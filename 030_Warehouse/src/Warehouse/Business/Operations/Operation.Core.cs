@@ -183,7 +183,9 @@ namespace Warehouse.Business.Operations
 		{
 			using DbTransaction transaction = new DbTransaction (BusinessDomain.DataAccessProvider);
 			transaction.SnapshotObject (this);
-			if (state != OperationState.Saved)
+			// A document of a number that was saved before in another state (019's drafts and sales taken
+			// back to edit) keeps its number.
+			if (state != OperationState.Saved && (id <= 0 || state == OperationState.New))
 				id = CreateNewId ();
 			LotsEvaluate (lines);
 			BusinessDomain.DataAccessProvider.SaveOperation (this, lines.ToArray (), BusinessDomain.AppConfiguration.AllowNegativeAvailability);

@@ -9,7 +9,7 @@ namespace Warehouse.Business.Operations
 	/// way the line moves stock against the direction of its document: 0 as the document does, -1
 	/// the other way (see <see cref="Operation.GetStockSign"/>).
 	/// </summary>
-	public abstract class OperationDetail
+	public abstract partial class OperationDetail
 	{
 		protected long detailId = -1;
 		protected long itemId;

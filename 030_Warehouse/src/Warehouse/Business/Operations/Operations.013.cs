@@ -8,7 +8,10 @@ namespace Warehouse.Business.Operations
 	public partial class Operation
 	{
 		/// <summary>The name of the user who made the document.</summary>
-		public string UserName => User.Cache.GetById (UserId)?.Name ?? string.Empty;
+		private string userName;
+
+		/// <summary>The name of the document's user (as read, or as the page that makes it sets it).</summary>
+		public string UserName { get => userName ?? User.Cache.GetById (UserId)?.Name ?? string.Empty; set => userName = value; }
 
 		/// <summary>The payment of what is still due (a debt), when the document keeps one.</summary>
 		public Payment Debt { get; set; }

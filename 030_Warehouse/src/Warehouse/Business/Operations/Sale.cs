@@ -11,7 +11,10 @@ namespace Warehouse.Business.Operations
 		/// <summary>The document as a plain sale.</summary>
 		public virtual Sale GetSale ()
 		{
-			return Clone<Sale, SaleDetail> ();
+			Sale sale = Clone<Sale, SaleDetail> ();
+			// The copy is paid as the sale is (019 finishes a copy of its sale).
+			sale.Payments.AddRange (Payments);
+			return sale;
 		}
 
 		/// <summary>The sale of that number with its lines; null when there is none.</summary>

@@ -3,7 +3,7 @@ using Warehouse.Business.Entities;
 namespace Warehouse.Business.Operations
 {
 	/// <summary>A line of a return of sold goods: the item at the price of a price group.</summary>
-	public class SaleReturnDetail : SaleDetail
+	public partial class SaleReturnDetail : SaleDetail
 	{
 		/// <summary>The discount was given by hand, not by a price rule.</summary>
 		public bool ManualDiscount { get; set; }

@@ -6,15 +6,12 @@ using Warehouse.Business.Entities;
 namespace Warehouse.Component.ListView
 {
 	/// <summary>A text cell (the front office's name for the plain <see cref="Cell"/>).</summary>
-	public class CellText : Cell
+	public partial class CellText : Cell
 	{
 		public CellText (string propertyName) : base (propertyName)
 		{
 		}
 
-		public Pango.Alignment Alignment { get; set; } = Pango.Alignment.Left;
-
-		public bool IsEditable { get; set; }
 	}
 
 	/// <summary>A number with <see cref="FixedFaction"/> digits after the point; zero left empty when asked.</summary>

@@ -30,6 +30,9 @@ namespace Warehouse.Data.Model
 		int Count { get; }
 
 		object this [int index] { get; }
+
+		/// <summary>The rows changed; a model that can't tell never raises it.</summary>
+		event System.ComponentModel.ListChangedEventHandler ListChanged { add { } remove { } }
 	}
 
 	/// <summary>A model whose search looks in these properties of its rows.</summary>
@@ -39,13 +42,14 @@ namespace Warehouse.Data.Model
 	}
 
 	/// <summary>A list of objects kept in memory, shown as a list's model.</summary>
-	public class BindingListModel : IListModel, IEnumerable
+	public partial class BindingListModel : IListModel, IEnumerable
 	{
 		private readonly IList rows;
 
 		public BindingListModel (IEnumerable rows)
 		{
-			this.rows = rows.Cast<object> ().ToList ();
+			// A list is shown as it stands now (its rows added or removed later too), anything else as read now.
+			this.rows = rows as IList ?? rows.Cast<object> ().ToList ();
 		}
 
 		public int Count => rows.Count;
@@ -62,7 +66,7 @@ namespace Warehouse.Data.Model
 namespace Warehouse.Component.ListView
 {
 	/// <summary>How a cell shows the value of its row's property.</summary>
-	public class Cell
+	public partial class Cell
 	{
 		public Cell (string propertyName)
 		{
@@ -121,7 +125,7 @@ namespace Warehouse.Component.ListView
 	}
 
 	/// <summary>A column of a list: caption, the cell of its rows' property, relative width, footer.</summary>
-	public class Column
+	public partial class Column
 	{
 		private string footerText = string.Empty;
 
@@ -141,7 +145,7 @@ namespace Warehouse.Component.ListView
 
 		public Cell Cell { get; }
 
-		public double Width { get; }
+		public double Width { get; set; }
 
 		public string Name { get; }
 
@@ -163,6 +167,7 @@ namespace Warehouse.Component.ListView
 
 		public void Add (Column column)
 		{
+			column.Index = columns.Count;
 			columns.Add (column);
 		}
 
@@ -181,7 +186,7 @@ namespace Warehouse.Component.ListView
 		}
 	}
 
-	public class CellPosition
+	public partial class CellPosition
 	{
 		public int Row { get; set; }
 
@@ -190,7 +195,7 @@ namespace Warehouse.Component.ListView
 
 	public class CellEventArgs : EventArgs
 	{
-		public CellEventArgs (int row, int column)
+		public CellEventArgs (int column, int row)
 		{
 			Cell = new CellPosition { Row = row, Column = column };
 		}
@@ -200,7 +205,7 @@ namespace Warehouse.Component.ListView
 
 	public class CellStyleQueryEventArgs : CellEventArgs
 	{
-		public CellStyleQueryEventArgs (int row, int column) : base (row, column)
+		public CellStyleQueryEventArgs (int column, int row) : base (column, row)
 		{
 		}
 
@@ -285,7 +290,7 @@ namespace Warehouse.Component.ListView
 				Selection.Set (view.Selection.GetSelectedRows ().Select (p => shown [p.Indices [0]]));
 				if (Selection.Count > 0) {
 					FocusedRow = Selection [0];
-					CellFocusIn?.Invoke (this, new CellEventArgs (FocusedRow, 0));
+					CellFocusIn?.Invoke (this, new CellEventArgs (0, FocusedRow));
 				}
 				SelectionChanged?.Invoke (this, EventArgs.Empty);
 			};
@@ -391,6 +396,8 @@ namespace Warehouse.Component.ListView
 
 		private void Refresh ()
 		{
+			if (RefreshCells ())
+				return;
 			int columns = Math.Max (1, columnController.Count);
 			while (view.Columns > 0)
 				view.RemoveColumn (0);

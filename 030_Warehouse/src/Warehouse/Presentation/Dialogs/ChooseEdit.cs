@@ -24,6 +24,14 @@ namespace Warehouse.Presentation.Dialogs
 
 		public static implicit operator int (DialogResponse value) => (int) value.response;
 
+		public static implicit operator DialogResponse (ResponseType value) => new DialogResponse (value);
+
+		public static readonly DialogResponse Ok = new DialogResponse (ResponseType.Ok);
+
+		public static bool operator == (DialogResponse left, DialogResponse right) => left.response == right.response;
+
+		public static bool operator != (DialogResponse left, DialogResponse right) => left.response != right.response;
+
 		public static bool operator == (DialogResponse left, ResponseType right) => left.response == right;
 
 		public static bool operator != (DialogResponse left, ResponseType right) => left.response != right;

@@ -35,7 +35,7 @@ namespace Warehouse.Presentation.Dialogs
 	/// A list of documents of a period (number, partner, location, date) to pick one from, with its
 	/// preview beside; the subclass loads the documents (<see cref="GetEntities"/>).
 	/// </summary>
-	public abstract class ChooseOperation<T> : Choose
+	public abstract partial class ChooseOperation<T> : Choose
 	{
 		protected Dialog dlgChoose;
 		protected readonly DocumentChoiceType choiceType;
@@ -85,6 +85,7 @@ namespace Warehouse.Presentation.Dialogs
 			columns.Add (new Column (Translator.GetString ("Location"), "Location", 0.2, "Location"));
 			columns.Add (new Column (Translator.GetString ("Date"), new CellTextDate ("Date"), 0.1, "Date"));
 			grid.ColumnController = columns;
+			InitializeGrid ();
 			grid.RowActivated += (o, e) => Pick ();
 			grid.SelectionChanged += (o, e) => previewWidget?.LoadOperation (SelectedItem);
 			middle.Append (new ScrolledWindow { Child = grid, Vexpand = true, Hexpand = true });
@@ -98,6 +99,7 @@ namespace Warehouse.Presentation.Dialogs
 			Box buttons = new Box (Orientation.Horizontal, 6);
 			AdditionalButtons = new Box (Orientation.Horizontal, 6) { Hexpand = true };
 			buttons.Append (AdditionalButtons);
+			AddAnnulButton (buttons);
 			Button btnCancel = new Button { Name = "btnCancel", Label = Translator.GetString ("Cancel") };
 			btnCancel.Clicked += (o, e) => dlgChoose.Respond (ResponseType.Cancel);
 			Button btnOK = new Button { Name = "btnOK", Label = Translator.GetString ("OK") };
@@ -119,6 +121,8 @@ namespace Warehouse.Presentation.Dialogs
 		private void Reload ()
 		{
 			GetEntities ();
+			if (grid.Model != entities)
+				grid.Model = entities;
 			DocumentQueryState.SetByClass (GetType ().FullName, new DataQuery (reportFilterDateRange.GetDataFilter ()));
 			if (grid.Selection.Count == 0 && entities?.Count > 0)
 				grid.Selection.Select (0);

@@ -42,7 +42,7 @@ namespace Warehouse.Presentation.Dialogs
 	/// <see cref="Payments"/> hold the payment of what is due (the amount received, less the change returned)
 	/// and <see cref="OriginalPayments"/> the payment as received.
 	/// </summary>
-	public class EditNewPayment : EditNewPaymentBase
+	public partial class EditNewPayment : EditNewPaymentBase
 	{
 		private readonly Operation operation;
 		private readonly bool advance;

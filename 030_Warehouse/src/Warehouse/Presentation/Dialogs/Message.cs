@@ -57,7 +57,8 @@ namespace Warehouse.Presentation.Dialogs
 		{
 			if ((buttons & button) == 0)
 				return;
-			Button btn = new Button { Label = Translator.GetString (text) };
+			Button btn = new Button { Label = ButtonText (button, Translator.GetString (text)) };
+			SetButtonImage (button, btn);
 			btn.Clicked += (o, e) => dlgMessage.Respond (response);
 			hboButtons.Append (btn);
 		}

@@ -95,6 +95,12 @@ namespace Warehouse.Presentation.OS
 			Activated?.Invoke (this, EventArgs.Empty);
 		}
 
+		/// <summary>The state of the item's feature for the user of that id (in the restriction tree, under the item's name).</summary>
+		public Warehouse.Business.Entities.UserRestrictionState GetRestriction (long userId)
+		{
+			return Warehouse.Business.BusinessDomain.RestrictionTree.GetRestriction (Name, userId);
+		}
+
 		/// <summary>Whether the item is in an open menu rather than in the menu bar.</summary>
 		private bool InMenu ()
 		{

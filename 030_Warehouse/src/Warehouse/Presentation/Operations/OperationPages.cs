@@ -29,7 +29,10 @@ namespace Warehouse.Presentation
 		NonPerformed,
 		Performed,
 		PostedAndNotPosted,
-		Storno
+		Storno,
+		// The list of documents to pick one (or several) from
+		List,
+		ListMultiselect
 	}
 
 	/// <summary>
