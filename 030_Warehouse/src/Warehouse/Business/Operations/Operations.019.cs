@@ -338,12 +338,6 @@ namespace Warehouse.Business.Entities
 	{
 		public VATGroup GetVATGroup () => VATGroup.GetDefault ();
 
-		/// <summary>The sale price of the price group.</summary>
-		public double GetPriceGroupPrice (PriceGroup priceGroup)
-		{
-			return priceGroup == PriceGroup.Wholesale && WholesalePrice > 0 ? WholesalePrice : PriceOut;
-		}
-
 		public void SetPriceGroupPrice (PriceGroup priceGroup, double price)
 		{
 			if (priceGroup == PriceGroup.Wholesale)
