@@ -137,6 +137,9 @@ namespace Warehouse.Component.ListView
 		private int focusedColumn = -1;
 		private string shownRows;
 		private bool refreshQueued;
+		private bool editorAttached;
+		private int editorRow;
+		private int editorColumn;
 
 		public CellPosition EditedCell => editedCell;
 
@@ -198,7 +201,7 @@ namespace Warehouse.Component.ListView
 			view.NoShowAll = true;
 			view.Visible = false;
 			Prepend (cellGrid);
-			editor = new Entry { Name = "cellEditor", Hexpand = true };
+			editor = new Entry { Name = "cellEditor" };
 			editor.KeyPressEvent += OnEditorKeyPress;
 		}
 
@@ -216,11 +219,16 @@ namespace Warehouse.Component.ListView
 			if (!CellsFucusable)
 				return false;
 			EnsureCellGrid ();
-			foreach (Widget child in cellGrid.Children)
-				cellGrid.Remove (child);
 			int count = model?.Count ?? 0;
 			if (editedCell.Row >= count)
 				editedCell = new CellPosition { Row = -1, Column = -1 };
+			// The entry stays where it is while it edits the same cell (so what is typed, the cursor and the
+			// focus stay); the rest is made anew.
+			bool editorStays = editorAttached && editedCell.Row == editorRow && editedCell.Column == editorColumn;
+			foreach (Widget child in cellGrid.Children)
+				if (child != editor || !editorStays)
+					cellGrid.Remove (child);
+			editorAttached = editorStays;
 			for (int c = 0; c < columnController.Count; c++) {
 				Column column = columnController [c];
 				Label header = new Label { Xalign = AlignOf (column.HeaderCell), Hexpand = column.Width >= 0.2 };
@@ -230,13 +238,18 @@ namespace Warehouse.Component.ListView
 				cellGrid.Attach (header, c, 0, 1, 1);
 				for (int row = 0; row < count; row++) {
 					if (editedCell.Row == row && editedCell.Column == c) {
-						cellGrid.Attach (editor, c, row + 1, 1, 1);
+						if (!editorAttached) {
+							cellGrid.Attach (editor, c, row + 1, 1, 1);
+							editorAttached = true;
+							editorRow = row;
+							editorColumn = c;
+						}
 						continue;
 					}
 					cellGrid.Attach (CreateCellLabel (row, c), c, row + 1, 1, 1);
 				}
 			}
-			if (editedCell.IsValid)
+			if (editedCell.IsValid && !editor.HasFocus)
 				editor.GrabFocus ();
 			CheckRowsChanged ();
 			return true;
@@ -293,15 +306,7 @@ namespace Warehouse.Component.ListView
 			refreshQueued = true;
 			GLib.Idle.Add (() => {
 				refreshQueued = false;
-				if (editedCell.IsValid) {
-					// The text typed so far stays in the entry.
-					string typed = editor.Text;
-					int position = editor.Position;
-					RefreshCells ();
-					editor.Text = typed;
-					editor.Position = position;
-				} else
-					RefreshCells ();
+				RefreshCells ();
 				return false;
 			});
 		}
