@@ -531,7 +531,10 @@ namespace Retail.Sales
         bool CanAddServiceCharge(bool priceWithVAT =false)
         {
             var resolver = new PriceRuleResolver { priceWithVAT = priceWithVAT };
-            return editMode || PriceRule.TryAddServiceCharge(saleOperation, new PriceRule.ConfirmationToApply<SaleDetail>(resolver.ResolvePriceRules));
+            // TryAddServiceCharge tells whether a charge was added (as 013's price-rule service reads it); the
+            // sale goes on to its payment either way.
+            if (!editMode) PriceRule.TryAddServiceCharge(saleOperation, new PriceRule.ConfirmationToApply<SaleDetail>(resolver.ResolvePriceRules));
+            return true;
         }
 
 

@@ -123,7 +123,10 @@ namespace Gtk {
 						field.SetValue (handler, obj);
 				}
 			foreach (SignalInfo signal in signals) {
-				MethodInfo method = handler.GetType ().GetMethod (signal.Handler, flags);
+				// A private handler of a class the handler derives from is found too.
+				MethodInfo method = null;
+				for (Type t = handler.GetType (); method == null && t != null; t = t.BaseType)
+					method = t.GetMethod (signal.Handler, flags | BindingFlags.DeclaredOnly);
 				if (method == null)
 					throw new MissingMethodException (handler.GetType ().FullName, signal.Handler);
 				Type type = Expression.GetDelegateType (method.GetParameters ().Select (p => p.ParameterType).Concat (new[] { method.ReturnType }).ToArray ());

@@ -27,10 +27,14 @@ namespace Warehouse.Component
 			Assembly assembly = Assembly.GetCallingAssembly ();
 			// A layout whose names the caller keeps in a hidden string table is embedded under its owner's
 			// class name ("ShiftOpenDialog.ui"); its objects are found by the owner's field names.
+			// (A subclass made elsewhere, e.g. 019's DlgShiftCntrl, finds the layout of the class it derives from.)
 			bool byOwner = false;
+			System.Type ownerType = owner.GetType ();
+			while (ownerType.BaseType != null && assembly.GetManifestResourceInfo (ownerType.Name + ".ui") == null)
+				ownerType = ownerType.BaseType;
 			if (assembly.GetManifestResourceInfo (resource) == null && assembly.GetManifestResourceInfo (root) == null &&
-				assembly.GetManifestResourceInfo (owner.GetType ().Name + ".ui") != null) {
-				resource = owner.GetType ().Name + ".ui";
+				assembly.GetManifestResourceInfo (ownerType.Name + ".ui") != null) {
+				resource = ownerType.Name + ".ui";
 				byOwner = true;
 			} else if (assembly.GetManifestResourceInfo (resource) == null && assembly.GetManifestResourceInfo (root) != null)
 				(resource, root) = (root, resource);
