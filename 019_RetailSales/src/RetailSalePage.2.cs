@@ -460,7 +460,9 @@ namespace Retail.Sales
 			// row that already has rules applied.
 			bool itsChangingDetailItem = item != null && det.ItemId != item.Id;
 
-			bool updateRules = this.saleOperation.Details[row].ItemEvaluate(item, this.ResolvePriceGroup(), isMissing);
+			// The line takes the item's price in the sale's price group (ItemEvaluate's third argument updates the
+			// price, as 016 reads it; an item picked for a missing code was given the price typed before).
+			bool updateRules = this.saleOperation.Details[row].ItemEvaluate(item, this.ResolvePriceGroup(), true);
 
 			if (updateRules == false)
 				return false;

@@ -99,7 +99,7 @@ namespace Retail.Sales
 				child.ItemEvaluate (optionItem, ResolvePriceGroup (), false);
 				child.Quantity = option.Quantity * parent.Quantity;
 				child.OriginalPriceOutEvaluate (option.PriceFor (ResolvePriceGroup ()));
-				ComboService.SetParent (child, parent);
+				child.ComboParent = parent;
 			}
 			saleOperation.AddNewDetail ();
 			BeginCellEditAt (saleOperation.Details.Count - 1, colItem.Index);

@@ -29,10 +29,6 @@ namespace Warehouse.Business
 		[ConfigurationMember ("False")]
 		public bool UseDefaultEntryAutocomplete { get; set; }
 
-		/// <summary>Sales tax is charged where VAT would be.</summary>
-		[ConfigurationMember ("False")]
-		public bool UseSalesTaxInsteadOfVAT { get; set; }
-
 		[ConfigurationMember ("False")]
 		public bool AllowItemExpirationDate { get; set; }
 

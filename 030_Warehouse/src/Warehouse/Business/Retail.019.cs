@@ -48,17 +48,8 @@ namespace Warehouse.Business
 	/// <summary>What finishing a sale of the retail page does besides printing.</summary>
 	public partial class FinalizeOperationOptions
 	{
-		/// <summary>The part of the sale printed apart as the customer's order (a ticket of its own).</summary>
-		public Sale CustomerOrderSale { get; set; }
-
 		/// <summary>The notes of the lines are left off the printout.</summary>
 		public bool SkipPrintingNotes { get; set; }
-
-		/// <summary>Called once the sale is saved (<see cref="FinalizeAction.BookStock"/>).</summary>
-		public Action OnSaleCommitted { get; set; }
-
-		/// <summary>What the fiscal printer is opened with.</summary>
-		public string OpenFiscalParameter { get; set; }
 	}
 }
 

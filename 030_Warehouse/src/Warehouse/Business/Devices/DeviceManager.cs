@@ -48,7 +48,7 @@ namespace Warehouse.Business.Devices
 	/// each through one of the drivers the add-ins register at <see cref="DriversPath"/>, connected when
 	/// first used.
 	/// </summary>
-	public class DeviceManager : DeviceManagerBase
+	public partial class DeviceManager : DeviceManagerBase
 	{
 		public const string DriversPath = "/Warehouse/Business/Drivers";
 		public const string DevicesFile = "devices.json";
@@ -239,8 +239,10 @@ namespace Warehouse.Business.Devices
 		/// </summary>
 		public override void FinalizeOperation (FinalizeOperationOptions options)
 		{
+			CommitFinalized (options);
 			CommitSale (options);
 			PrintSaleReceipt (options);
+			PrintOrders (options);
 			if (options.Action.HasFlag (FinalizeAction.PrintTicket) && (options.CustomerOrderSale ?? options.Sale) != null)
 				options = new FinalizeOperationOptions { Title = options.CustomerOrderTitle ?? options.Title, Text = CustomerReceipt (options.CustomerOrderSale ?? options.Sale) };
 			else if (options.Action.HasFlag (FinalizeAction.CreateCustomerOrder) && options.Sale != null)

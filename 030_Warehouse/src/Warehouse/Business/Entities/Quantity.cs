@@ -18,7 +18,7 @@ namespace Warehouse.Business.Entities
 			return Data.Number.ToString (Round (value));
 		}
 
-		/// <summary>The quantity typed, as a number or an expression ("2*3").</summary>
+		/// <summary>A quantity typed as an expression (see <see cref="Data.Number.ParseExpression"/>), to thousandths.</summary>
 		public static double ParseExpression (string text)
 		{
 			return Round (Data.Number.ParseExpression (text));

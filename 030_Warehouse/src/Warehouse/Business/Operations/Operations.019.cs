@@ -9,14 +9,8 @@ namespace Warehouse.Business.Operations
 	/// <summary>What the retail sale page (019) reads and changes on a line.</summary>
 	public abstract partial class OperationDetail
 	{
-		/// <summary>When the line was entered.</summary>
-		public DateTime TimeStamp { get; set; }
-
 		/// <summary>The item of the line, as the program knows it (null for an item not saved).</summary>
 		public Item Item => Item.Cache.GetById (ItemId);
-
-		/// <summary>The item chosen for the line from a list, when it was.</summary>
-		public Item PickedItem { get; set; }
 
 		/// <summary>The unit of measure the line is counted in.</summary>
 		public string MUnitName { get; set; } = string.Empty;
@@ -32,8 +26,6 @@ namespace Warehouse.Business.Operations
 			double oldDiscount = discount;
 			SetItem (item);
 			MUnitName = item.MUnit;
-			if (isMissing)
-				PickedItem = item;
 			if (DiscountsPriceIn)
 				OriginalPriceInEvaluate (item.PriceIn);
 			else
@@ -48,29 +40,16 @@ namespace Warehouse.Business.Operations
 	{
 		public double Total => GetTotal (PriceType.Sale);
 
-		public double TotalPlusVAT => (PriceOut + VAT) * Quantity;
-
 		/// <summary>The line's total before its discount.</summary>
 		public double OriginalTotal => OriginalPriceOut * Quantity;
 
 		public double OriginalTotalPlusVAT => (OriginalPriceOut + VAT) * Quantity;
 
-		/// <summary>The unit the line is sold in: items have no packs of their own here, so the item itself, one to one.</summary>
-		public long UnitItemId => ItemId;
-
-		public string UnitItemName => ItemName;
-
 		public string UnitMUnitName => MUnitName;
-
-		public bool UsesPresentation => false;
 
 		public double UnitRatio => 1;
 
-		public double UnitQuantity => Quantity / UnitRatio;
-
 		public double UnitPriceOut => PriceOut * UnitRatio;
-
-		public double UnitPriceOutPlusVAT => (PriceOut + VAT) * UnitRatio;
 
 		public double UnitOriginalPriceOut => OriginalPriceOut * UnitRatio;
 
@@ -146,12 +125,6 @@ namespace Warehouse.Business.Operations
 		/// <summary>The lines price rules add to the document (none yet).</summary>
 		public virtual OperationDetailsList AdditionalDetailsBase => new OperationDetailsList (new List<OperationDetail> ());
 
-		/// <summary>The price group of the partner, or of the location when the partner's is the retail one.</summary>
-		public static PriceGroup GetPriceGroup (PriceGroup partnerPriceGroup, PriceGroup locationPriceGroup)
-		{
-			return partnerPriceGroup != PriceGroup.Retail ? partnerPriceGroup : locationPriceGroup;
-		}
-
 		public static PriceGroup GetPriceGroup (long partnerId, long locationId)
 		{
 			return GetPriceGroup (Entities.Partner.Cache.GetById (partnerId)?.PriceGroup ?? PriceGroup.Retail, Entities.Location.Cache.GetById (locationId)?.PriceGroup ?? PriceGroup.Retail);
@@ -162,20 +135,6 @@ namespace Warehouse.Business.Operations
 	public abstract partial class Sale<TDetail>
 	{
 		private readonly List<TDetail> removedDetails = new List<TDetail> ();
-
-		public string LocationCode { get; set; } = string.Empty;
-
-		public string PartnerCode { get; set; } = string.Empty;
-
-		/// <summary>The user logged in when the sale was made (who may differ from the sale's user).</summary>
-		public long LoggedUserId { get; set; }
-
-		public string LoggedUserName { get; set; } = string.Empty;
-
-		public string LoggedUserName2 { get; set; } = string.Empty;
-
-		/// <summary>The prices typed are with VAT.</summary>
-		public bool BasePricesOnPricePlusVAT { get; set; }
 
 		/// <summary>A discount of the whole sale is counted on the totals with VAT.</summary>
 		public bool BaseDiscountOnPricePlusVAT { get; set; } = true;
@@ -242,12 +201,12 @@ namespace Warehouse.Business.Operations
 			SetDirty ();
 		}
 
-		/// <summary>No VAT on the lines when exempt; their items' VAT again when not (items carry none of their own here).</summary>
+		/// <summary>No VAT on the lines when exempt; their VAT again when not (items carry none of their own here).</summary>
 		public void SetVATExempt (bool exempt)
 		{
 			IsVATExempt = exempt;
 			foreach (TDetail line in details)
-				line.VAT = exempt ? 0 : (Item.Cache.GetById (line.ItemId)?.GetVATGroup ().GetVAT (line.PriceOut) ?? 0);
+				line.SetVATExempt (exempt);
 			SetDirty ();
 		}
 

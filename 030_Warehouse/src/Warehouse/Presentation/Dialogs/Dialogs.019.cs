@@ -82,14 +82,6 @@ namespace Warehouse.Presentation.Dialogs
 
 namespace Warehouse.Presentation
 {
-	/// <summary>A page refuses to join the work book (the user may not open it).</summary>
-	public class WorkPageAddException : Exception
-	{
-		public WorkPageAddException (string message) : base (message)
-		{
-		}
-	}
-
 	/// <summary>
 	/// What finishing a document does with its external (e-payment) payments: they are taken and checked by the
 	/// payment validators when the payment is accepted (<see cref="Dialogs.EditNewPayment.Accept"/>), so there is

@@ -10,7 +10,7 @@ namespace Warehouse.Presentation.OS
 	/// opens them in a popover beside it, without it raises <see cref="Activated"/> and closes the
 	/// menus it is in.
 	/// </summary>
-	public class MenuItemBase
+	public partial class MenuItemBase
 	{
 		private readonly Box box;
 		private Popover popover;
@@ -93,12 +93,6 @@ namespace Warehouse.Presentation.OS
 				if (w is Popover menu)
 					menu.Popdown ();
 			Activated?.Invoke (this, EventArgs.Empty);
-		}
-
-		/// <summary>The state of the item's feature for the user of that id (in the restriction tree, under the item's name).</summary>
-		public Warehouse.Business.Entities.UserRestrictionState GetRestriction (long userId)
-		{
-			return Warehouse.Business.BusinessDomain.RestrictionTree.GetRestriction (Name, userId);
 		}
 
 		/// <summary>Whether the item is in an open menu rather than in the menu bar.</summary>
