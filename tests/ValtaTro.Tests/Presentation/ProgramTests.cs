@@ -54,15 +54,12 @@ namespace ValtaTro.Tests.Presentation
 
 			EnterPassword (login, string.Empty);
 			Gui.WaitFor (() => PresentationDomain.MainForm?.Window.Visible == true);
-			// The first start asks what the program is for (the retail shop's purpose is there): no answer.
-			Gui.WaitFor (() => DialogBase.TopWindow is Dialog d && d != login && d != PresentationDomain.MainForm.Window);
-			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Cancel));
 			Assert.Equal (BusinessDomain.DefaultAdminName, BusinessDomain.LoggedUser.Name);
 			// The first start asks what the program is for (the parts' set-up purposes); cancelled, no start page is set.
 			Gui.WaitFor (() => DialogBase.TopWindow is Dialog purpose && purpose.Title == "Set-up");
 			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Cancel));
 			// The built part's menu launcher put its item after the core's help item.
-			Assert.Equal (new [] { "mnuHelpDocumentation", "mnuFeedback" },
+			Assert.Equal (new [] { "mnuHelpDocumentation", "mnuFeedback", "License" },
 				Gui.Get (() => PresentationDomain.MainForm.MainMenu.FindMenuItem ("mnuHelp").SubItems.Select (i => i.Name).ToArray ()));
 
 			Gui.Start (() => PresentationDomain.Quit ());
