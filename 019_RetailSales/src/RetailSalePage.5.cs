@@ -62,7 +62,7 @@ namespace Retail.Sales
             btnShowDrafts.GtkLabel.Xalign = 0.05f;
             btnShowDrafts.GtkLabel.Yalign = 0.5f;
             btnShowDrafts.GtkLabel.Markup = FormatMarkup(btnShowDrafts.Label, TextSize.Subtitle);
-            btnShowDrafts.Clicked += OnChooseSaleClicked;
+            btnShowDrafts.Clicked += OnChooseDraftClicked;
             buttons.Add(btnShowDrafts);
 
             Gtk.Menu menu = new Gtk.Menu();
@@ -84,7 +84,7 @@ namespace Retail.Sales
                 btnShowSale.GtkLabel.Xalign = 0.05f;
                 btnShowSale.GtkLabel.Yalign = 0.5f;
                 btnShowSale.GtkLabel.Markup = FormatMarkup(btnShowSale.Label, TextSize.Subtitle);
-                btnShowSale.Clicked += OnChooseDraftClicked;
+                btnShowSale.Clicked += OnChooseSaleClicked;
                 buttons.Add(btnShowSale);
 
                 item = new MenuItem();

@@ -185,8 +185,9 @@ namespace Retail.Sales
 			Menu menu = new Menu ();
 			foreach (PaymentType type in ShiftSettingsProfileDB.CurrentProfile (false).ShiftPaymentsTypesEnableCache.Where (t => t != null)) {
 				AxisButton item = new AxisButton (Translator.GetString (type.Name)) { CustomData = type, Name = "btnPay" + type.Id };
-				item.Clicked += (o, e) => OnFinishOperationClicked (item, e);
+				// The menu's item is what is clicked (the button in it shows the type).
 				MenuItem menuItem = new MenuItem { Child = item };
+				menuItem.Activated += (o, e) => OnFinishOperationClicked (item, e);
 				menuItem.SetSizeRequest (-1, 64);
 				menu.Append (menuItem);
 			}

@@ -12,8 +12,10 @@ namespace Warehouse.Business.Operations
 		/// <summary>The item of the line, as the program knows it (null for an item not saved).</summary>
 		public Item Item => Item.Cache.GetById (ItemId);
 
-		/// <summary>The unit of measure the line is counted in.</summary>
-		public string MUnitName { get; set; } = string.Empty;
+		private string mUnitName;
+
+		/// <summary>The unit of measure the line is counted in (its item's unit unless set).</summary>
+		public string MUnitName { get => mUnitName ?? (ItemId > 0 ? Item?.MUnit : null) ?? string.Empty; set => mUnitName = value; }
 
 		/// <summary>
 		/// Puts the item on the line at its price in the price group, keeping the line's discount; false

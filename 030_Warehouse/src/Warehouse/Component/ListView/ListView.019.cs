@@ -138,6 +138,7 @@ namespace Warehouse.Component.ListView
 		private string shownRows;
 		private bool refreshQueued;
 		private bool editorAttached;
+		private readonly Dictionary<(int, int), Widget> cellWidgets = new Dictionary<(int, int), Widget> ();
 		private int editorRow;
 		private int editorColumn;
 
@@ -172,11 +173,28 @@ namespace Warehouse.Component.ListView
 			editedCell = new CellPosition { Row = row, Column = column };
 			FocusedRow = row;
 			focusedColumn = column;
-			RefreshCells ();
+			PlaceEditor ();
 			editor.Text = CellText (row, column);
 			editor.GrabFocus ();
 			editor.SelectRegion (0, -1);
+			// The other cells are shown again once the caller is done changing the rows.
+			QueueCellsRefresh ();
 			return true;
+		}
+
+		/// <summary>Puts the entry on the edited cell now (the rest of the cells are shown later).</summary>
+		private void PlaceEditor ()
+		{
+			if (editorAttached && editorRow == editedCell.Row && editorColumn == editedCell.Column)
+				return;
+			if (editorAttached)
+				cellGrid.Remove (editor);
+			if (cellWidgets.TryGetValue ((editedCell.Row, editedCell.Column), out Widget shown) && shown.Parent == cellGrid)
+				cellGrid.Remove (shown);
+			cellGrid.Attach (editor, editedCell.Column, editedCell.Row + 1, 1, 1);
+			editorAttached = true;
+			editorRow = editedCell.Row;
+			editorColumn = editedCell.Column;
 		}
 
 		/// <summary>Stops the edit; what was typed is dropped.</summary>
@@ -229,6 +247,7 @@ namespace Warehouse.Component.ListView
 				if (child != editor || !editorStays)
 					cellGrid.Remove (child);
 			editorAttached = editorStays;
+			cellWidgets.Clear ();
 			for (int c = 0; c < columnController.Count; c++) {
 				Column column = columnController [c];
 				Label header = new Label { Xalign = AlignOf (column.HeaderCell), Hexpand = column.Width >= 0.2 };
@@ -246,7 +265,9 @@ namespace Warehouse.Component.ListView
 						}
 						continue;
 					}
-					cellGrid.Attach (CreateCellLabel (row, c), c, row + 1, 1, 1);
+					Label cell = CreateCellLabel (row, c);
+					cellWidgets [(row, c)] = cell;
+					cellGrid.Attach (cell, c, row + 1, 1, 1);
 				}
 			}
 			if (editedCell.IsValid && !editor.HasFocus)

@@ -403,8 +403,11 @@ namespace Warehouse.Component.ListView
 
 		private void Refresh ()
 		{
-			if (RefreshCells ())
+			// A list of cells shows its rows once the code that changed them is done (as a widget draws).
+			if (CellsFucusable) {
+				QueueCellsRefresh ();
 				return;
+			}
 			int columns = Math.Max (1, columnController.Count);
 			while (view.Columns > 0)
 				view.RemoveColumn (0);
