@@ -694,6 +694,7 @@ void OnRefundButtonClicked (object sender, System.EventArgs s)
 {
 	// The return of the lines chosen from a recent sale is saved; a cancelled choice gives none.
 	SaleCopyHelper.CreateReturn (saleOperation, ResolvePriceGroup ())?.Commit ();
+	FocusRetailGrid ();
 }
 
 
