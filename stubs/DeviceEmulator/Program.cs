@@ -1,7 +1,7 @@
 // Stand-in for the program's devices: starts one DeviceEmulatorHost, e.g.
 // `--Mode ecr --Port 5555 --AdminPassword 1234 --OperatorPin 4321 --Log received.txt` or `--Mode raw --Port 9100`;
 // `--Mode fiscal --Port 4999` answers a fiscal printer's framed commands; `--Mode serial` opens a pseudo-terminal instead and prints the port name to set on the device
-// (a display, a scale, or an STX fiscal printer whose commands go to --Log).
+// (a display, a scale with --Weight KG on it, or an STX fiscal printer whose commands go to --Log).
 var options = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 for (var i = 0; i + 1 < args.Length; i += 2)
     options[args[i].TrimStart('-')] = args[i + 1];
@@ -11,6 +11,8 @@ if (Option("Mode", "raw") == "serial")
 {
     using var pty = new DeviceEmulator.SerialPty();
     pty.Stx.Log = options.GetValueOrDefault("Log");
+    // A scale's weight on the port (kg), as 019's retail page reads it for a weighed item.
+    pty.Weight = double.Parse(Option("Weight", "0"), System.Globalization.CultureInfo.InvariantCulture);
     Console.WriteLine($"Device emulator on serial port {pty.SlavePath}; Ctrl+C ends it and shows what was received.");
     var ended = new ManualResetEventSlim();
     Console.CancelKeyPress += (_, e) => { e.Cancel = true; ended.Set(); };
