@@ -240,8 +240,9 @@ namespace Warehouse.Business.Devices
 		public override void FinalizeOperation (FinalizeOperationOptions options)
 		{
 			CommitFinalized (options);
-			CommitSale (options);
+			// 019's sale is saved once its receipt is printed (a printer's error leaves it to pay again).
 			PrintSaleReceipt (options);
+			CommitSale (options);
 			PrintOrders (options);
 			if (options.Action.HasFlag (FinalizeAction.PrintTicket) && (options.CustomerOrderSale ?? options.Sale) != null)
 				options = new FinalizeOperationOptions { Title = options.CustomerOrderTitle ?? options.Title, Text = CustomerReceipt (options.CustomerOrderSale ?? options.Sale) };
