@@ -28,7 +28,7 @@ namespace Warehouse.Business
 
 		public string KitchenTitle { get; set; }
 
-		/// <summary>Called once the sale is saved (with <see cref="FinalizeAction.Sale"/>).</summary>
+		/// <summary>Called once the sale is saved (with <see cref="FinalizeAction.Sale"/>, <see cref="FinalizeAction.CommitEntities"/> or <see cref="FinalizeAction.ReceivableMode"/>).</summary>
 		public Action OnSaleCommitted { get; set; }
 
 		/// <summary>What the fiscal printer is told as it opens the receipt.</summary>
@@ -48,11 +48,17 @@ namespace Warehouse.Business.Devices
 		{
 			if (options.Action.HasFlag (FinalizeAction.Order) && options.RestaurantOrder != null)
 				options.RestaurantOrder.Commit ();
-			if (options.Action.HasFlag (FinalizeAction.Sale) && options.Sale != null) {
+			bool commitOnce = (options.Action & (FinalizeAction.CommitEntities | FinalizeAction.ReceivableMode)) != 0;
+			if ((options.Action.HasFlag (FinalizeAction.Sale) || commitOnce) && options.Sale != null) {
 				Sale sale = options.Sale;
-				sale.Commit ();
-				sale.CommitPayments ();
-				BusinessDomain.DataAccessProvider.UpdateShiftIdSaleOperationsAndPayments (sale.Id, Shift.CURRENT_SHIFTID);
+				// The gym desk's sales (CommitEntities, or ReceivableMode: on the partner's account, without payments)
+				// are saved once: a retry after a device's error does not save them again.
+				if (options.Action.HasFlag (FinalizeAction.Sale) || sale.Id <= 0) {
+					sale.Commit ();
+					if (!options.Action.HasFlag (FinalizeAction.ReceivableMode))
+						sale.CommitPayments ();
+					BusinessDomain.DataAccessProvider.UpdateShiftIdSaleOperationsAndPayments (sale.Id, Shift.CURRENT_SHIFTID);
+				}
 				options.OnSaleCommitted?.Invoke ();
 			}
 		}

@@ -37,6 +37,8 @@ namespace Warehouse.Business.Entities
 		/// <summary>Paid to the document (016's name for a payment received by any means).</summary>
 		public const int Credit = Cash;
 		public const int Expense = 2;
+		/// <summary>Paid: money received, as the gym desk names it.</summary>
+		public const int Receive = Cash;
 	}
 
 	/// <summary>The user levels under the front office's name.</summary>
