@@ -11,6 +11,7 @@ using Warehouse.Business.Operations;
 using Warehouse.Component;
 using Warehouse.Component.ListView;
 using Warehouse.Data;
+using Warehouse.Presentation;
 using Warehouse.Presentation.Dialogs;
 using Warehouse.Presentation.Preview;
 using Warehouse.Presentation.Widgets;
@@ -70,7 +71,7 @@ namespace Restaurant
 			return true;
 		}
 	}	
-	public class ReservationChooser : ChooseOperation<Reservation>
+	public partial class ReservationChooser : ChooseOperation<Reservation>
 	{
 		#region Components
 		PreviewOperation previewWidget;
@@ -184,7 +185,7 @@ namespace Restaurant
 			entities.FilterProperties.Add( FOIntegration.Reservation.ReservationEmail );
 			entities.FilterProperties.Add( FOIntegration.Reservation.Location );
 			entities.SortChanged += new EventHandler<Warehouse.Data.Model.SortChangedEventArgs> (entities_SortChanged);
-			Warehouse.Business.Entities.DocumentQueryState.SetByClass(queryStateKey, GetDateFilter ());
+			Warehouse.Presentation.Reporting.DocumentQueryState.SetByClass(queryStateKey, GetDateFilter ());
 		}
 
 		protected override string GetAnnulTitle()
@@ -199,12 +200,12 @@ namespace Restaurant
 
 		protected override Gtk.Image GetIcon ()
 		{
-			return AppGlobals.GetIcon (GetIconName (), 32, 32);
+			return RestaurantSession.LoadImage (GetIconName (), 32, 32);
 		}
 
 		protected override Gtk.Image GetSmallIcon ()
 		{
-			return AppGlobals.GetIcon (GetIconName (), 16, 16);
+			return RestaurantSession.LoadImage (GetIconName (), 16, 16);
 		}
 
 		protected override string GetIconName ()

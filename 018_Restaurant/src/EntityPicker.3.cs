@@ -180,7 +180,7 @@ namespace Restaurant
             buttons.Add(btnDiscount);
             lblDiscountValue = new Label(Currency.ToString(0.0, PriceType.None));
             lblAmount = new Label (Translator.GetString ("Total:") + " ");
-            lblAmount.Markup = (string)new PangoStyle { Bold = true, Text = lblAmount.Text, Color = RestaurantsProfile.GetDefaultsRestaurant ().ArmadioColor };
+            lblAmount.Markup = (string)new PangoStyle { Bold = true, Text = lblAmount.Text, Color = RestaurantSession.GetLabelColor() };
             lblTotal = new Label (Translator.GetString ("TOTAL") + " ");
             CssHelper.SetFontCss(lblDiscountValue, ExtraFonts.FromString("xx-large, bold"));
             CssHelper.SetFontCss(lblAmount, ExtraFonts.FromString("x-large, underline"));
@@ -189,7 +189,7 @@ namespace Restaurant
             btnTaxVAT = new AxisToggleButton(FormHelper.LoadImage("axis-card-pay", 16, 16));
             buttons.Add(btnTaxVAT);
 
-            var paneLeft = AxisVBox.New(btnPartner, btnDiscount, btnTaxVAT, lblDiscountValue, lblAmount, lblTotal, strTaxVAT);
+            var paneLeft = CreatePartnerGroup(btnPartner, btnDiscount, btnTaxVAT, lblDiscountValue, lblAmount, lblTotal, strTaxVAT);
             // The toggle handler is attached after the pane is built, so the initial state set
             // during construction does not trigger it.
             btnTaxVAT.ToggledChanged += ToggleVatExempt;
@@ -373,11 +373,11 @@ namespace Restaurant
 			}
 
             lblAmount.Text = Translator.GetString("Total:") + " " + net + " ";
-            lblAmount.Markup = (string)new PangoStyle { Bold = true, Text = lblAmount.Text, Color = RestaurantsProfile.GetDefaultsRestaurant().ArmadioColor };
+            lblAmount.Markup = (string)new PangoStyle { Bold = true, Text = lblAmount.Text, Color = RestaurantSession.GetLabelColor() };
             btnTaxVAT.GtkLabel.Text = Translator.GetString(strTaxVAT) + " " + tax + " ";
-            btnTaxVAT.GtkLabel.Markup = (string)new PangoStyle { Bold = true, Text = btnTaxVAT.GtkLabel.Text, Color = RestaurantsProfile.GetDefaultsRestaurant().ArmadioColor };
+            btnTaxVAT.GtkLabel.Markup = (string)new PangoStyle { Bold = true, Text = btnTaxVAT.GtkLabel.Text, Color = RestaurantSession.GetLabelColor() };
             lblTotal.Text = Translator.GetString("TOTAL") + " " + tot + " ";
-            lblTotal.Markup = (string)new PangoStyle { Bold = true, Text = lblTotal.Text, Color = RestaurantsProfile.GetDefaultsRestaurant().ArmadioColor };
+            lblTotal.Markup = (string)new PangoStyle { Bold = true, Text = lblTotal.Text, Color = RestaurantSession.GetLabelColor() };
         }
         
         public void UpdateButtonStates(RestaurantOrder current = null)

@@ -151,7 +151,7 @@ namespace Restaurant {
 				// profile.
 				if(dlg.RememberChoice) {
 					restaurantProfile.AskBeforeSaving = false;
-					restaurantProfile = restaurantProfile.Save();
+					restaurantProfile = restaurantProfile.SaveProfile();
 				}
 			}
 			return true;
@@ -166,7 +166,7 @@ namespace Restaurant {
 				if(dlg.Run() != ResponseType.Yes) confirmed = false;
 				if(dlg.RememberChoice) {
 					restaurantProfile.AskBeforePrinting = false;
-					restaurantProfile = restaurantProfile.Save();
+					restaurantProfile = restaurantProfile.SaveProfile();
 					return confirmed;
 				}
 			}

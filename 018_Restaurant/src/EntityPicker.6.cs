@@ -51,7 +51,7 @@ public partial class EntityPicker : MainWindowBase
 			// payment steps below run here.
 			if (restaurantProfile.PrintBillBeforePayment)
 			{
-				A(paymentType);
+				BtnPrintReceiptClicked(sender, args);
 				return;
 			}
 			if (!AccessRights.A(paymentType.BaseType))
@@ -150,7 +150,7 @@ public partial class EntityPicker : MainWindowBase
 				// to true on every exit.
 				isRunning = false;
 				PaymentSettings settings = new PaymentSettings();
-				EditNewPayment editNewPayment = new EditNewPayment(saleOperation, paymentType, quickFinalize: true)
+				EditNewPayment editNewPayment = new EditNewPayment(saleOperation, paymentType, false)
 				{
 					ChangeIsReturnedSensitive = false,
 					ChangeIsReturned = true
@@ -452,7 +452,7 @@ public partial class EntityPicker : MainWindowBase
 		}
 		UpdateDiscountLabel(order, num);
 		MarkCurrentOrder();
-		Widget[] children = ((ordersWidget.Current() as Frame)?.Child as global::Gtk.Box)?.Children;
+		Widget[] children = (ordersWidget.Current()?.Child as global::Gtk.Box)?.Children;
 		if (children != null)
 		{
 			Widget[] array2 = children;
@@ -463,7 +463,7 @@ public partial class EntityPicker : MainWindowBase
 		}
 		RefreshOrderWidget(false);
 		UpdateTotals();
-		string @string = Translator.GetString("Discount applied { €Amount } on { Location } for { Partner }", (string)null);
+		string @string = Translator.GetString("Discount applied {0} on {1} for {2}", (string)null);
 		object[] args2 = new object[4] { Currency.ToString(array.Sum(), (PriceType)0, null), order.Location, order.PartnerName, order.UserName };
 		ApplicationLogEntry.AddNewDetailedMessage(string.Format(@string, args2));
 	}

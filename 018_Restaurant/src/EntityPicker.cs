@@ -91,14 +91,14 @@ namespace Restaurant
             // A quantity of -1 acts as the "no quantity entered" marker until the user types one.
             Quantity = -1;
             Note = string.Empty;
-            restaurantProfile = RestaurantProfile.Load();
+            restaurantProfile = new RestaurantProfile().LoadCurrentProfile();
             // When the database holds no saved profiles, the freshly loaded profile is committed
             // and then reloaded, so the session works with the stored copy rather than the
             // in-memory default.
             if (CustomConfig.GetAllProfiles(Warehouse.Data.Settings.Database).Length == 0)
             {
                 restaurantProfile.CommitChanges();
-                restaurantProfile = restaurantProfile.Reload();
+                restaurantProfile = restaurantProfile.LoadCurrentProfile();
             }
 
             // The profile is published to the session before the price rules, item grid and panels

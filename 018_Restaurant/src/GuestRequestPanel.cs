@@ -15,7 +15,7 @@ using Warehouse.Presentation.Dialogs;
 
 namespace Restaurant;
 
-public sealed class GuestRequestPanel
+public sealed partial class GuestRequestPanel
 {
     private readonly EntityPicker page;
     private readonly Button banner;

@@ -4,6 +4,7 @@ using System.Linq;
 using App.ItemImages;
 using Warehouse.AxisWidgets;
 using Warehouse.Business;
+using Warehouse.Business.Entities;
 using Warehouse.Business.Operations;
 
 namespace Restaurant

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Warehouse.Business.Licensing;
 using Warehouse.Component;
 
 namespace Restaurant;
@@ -269,7 +270,7 @@ public class RestaurantOrderPanel
 		// Non aggiungi elemento all'ammonto se già presente
 		if (AppGlobals.RestaurantProfile.CombineOperationDetailsWhileOrdering && EntityPicker.Combo == null)
 		{
-			var children = (((Gtk.Frame)group).Child as Gtk.Box)?.Children;
+			var children = (group.Child as Gtk.Box)?.Children;
 
 			if (children != null)
 			{
@@ -317,7 +318,7 @@ public class RestaurantOrderPanel
 
 			row = CreateRow(detail);
 
-			var box = ((Gtk.Frame)group).Child as Gtk.Box;
+			var box = group.Child as Gtk.Box;
 
 			if (box != null)
 			{
@@ -471,7 +472,7 @@ public class RestaurantOrderPanel
 
     private Warehouse.Business.Operations.RestaurantOrderDetail CreateComboDetail(Warehouse.Business.Operations.RestaurantOrder order, Warehouse.Business.Entities.Item item)
     {
-        var comboDefinition = Warehouse.Business.Entities.ComboDefinition.Cache.Get(item.Id);
+        var comboDefinition = Warehouse.Business.Restaurant.Combo.ComboDefinition.Cache.Get(item.Id);
 
         if (comboDefinition == null)
         {
@@ -574,7 +575,7 @@ public class RestaurantOrderPanel
 	// Aggiorna la visiva della riga scelta
 	private void UpdateChosenRows(Warehouse.AxisWidgets.AxisGroup group)
 	{
-		var box = ((Gtk.Frame)group)?.Child as Gtk.Box;
+		var box = group?.Child as Gtk.Box;
 
         if (box != null)
         {

@@ -461,7 +461,7 @@ namespace Restaurant
 
 		public static ProfileEntity[] GetAllEntities()
 		{
-			return staticEntity.GetAllEntities(false);
+			return staticEntity.GetEntities();
 		}
 
 		public void DeleteById(long id)

@@ -10,3 +10,7 @@ global using UserPicker = App.ItemImages.UserListScreen;
 global using ItemsGrid = App.ItemImages.ItemsGridView;
 global using ItemsViewType = App.ItemImages.SaleChannel;
 global using RestaurantProfile = AccessRestrictions.RestaurantProfile;
+// The restaurant's add-in settings (the reservations' preview shown or not) are 013's PosConfigAddin; a question's
+// answer is GTK's response.
+global using AddinHost = App.ItemImages.PosConfigAddin;
+global using MessageResponseType = Gtk.ResponseType;

@@ -134,6 +134,19 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_scrolled_window_new ();
 	}
 
+	/// <summary>
+	/// GTK 3's VBox: a vertical box, its children of one size when homogeneous.
+	/// </summary>
+	public class VBox : Box {
+
+		public VBox (IntPtr raw) : base (raw) {}
+
+		public VBox (bool homogeneous, int spacing) : base (Orientation.Vertical, spacing)
+		{
+			Homogeneous = homogeneous;
+		}
+	}
+
 	public class Viewport : Widget {
 
 		public Viewport (IntPtr raw) : base (raw) {}
@@ -209,9 +222,18 @@ namespace Gtk {
 		/// GTK 3's table attach (see CompatExtensions.AttachLegacy), reachable without importing Gtk.
 		/// </summary>
 		public void AttachLegacy (Widget child, int left, int right, int top, int bottom,
-			AttachOptions xoptions, AttachOptions yoptions, int xpadding = 0, int ypadding = 0)
+			AttachOptions xoptions = AttachOptions.Expand | AttachOptions.Fill, AttachOptions yoptions = AttachOptions.Expand | AttachOptions.Fill, int xpadding = 0, int ypadding = 0)
 		{
 			CompatExtensions.AttachLegacy (this, child, left, right, top, bottom, xoptions, yoptions, xpadding, ypadding);
+		}
+
+		/// <summary>
+		/// GTK 3's table attach with unsigned cells.
+		/// </summary>
+		public void AttachLegacy (Widget child, uint left, uint right, uint top, uint bottom,
+			AttachOptions xoptions = AttachOptions.Expand | AttachOptions.Fill, AttachOptions yoptions = AttachOptions.Expand | AttachOptions.Fill, uint xpadding = 0, uint ypadding = 0)
+		{
+			CompatExtensions.AttachLegacy (this, child, (int) left, (int) right, (int) top, (int) bottom, xoptions, yoptions, (int) xpadding, (int) ypadding);
 		}
 
 		public void Attach (Widget child, int left, int top, int width, int height)

@@ -58,7 +58,7 @@ namespace App.ItemImages
 		}
 	}
 
-	public static class ShellState
+	public static partial class ShellState
 	{
 		private static LazyListModel<RestaurantOrder> orders = null;
 		private static readonly TimeSpan defaultPartnerMaxAge = TimeSpan.FromMinutes (5);

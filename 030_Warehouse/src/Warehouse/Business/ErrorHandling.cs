@@ -15,6 +15,8 @@ namespace Warehouse.Business
 		Minor = Warning,
 		/// <summary>A note to the user about what they are doing.</summary>
 		InUserWorking = Warning,
+		/// <summary>Something the user is told of (018's reservation clash).</summary>
+		Report = Warning,
 		Medium,
 		Error,
 		Danger = Error,

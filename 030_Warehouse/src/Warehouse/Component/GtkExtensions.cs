@@ -51,5 +51,7 @@ namespace Warehouse.Component
 		public static readonly Cairo.Color Red = new Cairo.Color (0.8, 0, 0);
 
 		public static readonly Cairo.Color Black = new Cairo.Color (0, 0, 0);
+
+		public static readonly Cairo.Color Green = new Cairo.Color (0, 0.5, 0);
 	}
 }

@@ -226,13 +226,19 @@ namespace Warehouse.Data
 			}
 		}
 
+		/// <summary>The query as the database takes it (a provider adapts names of another dialect).</summary>
+		protected virtual string AdaptSql (string sql)
+		{
+			return sql;
+		}
+
 		private IDbCommand CreateCommand (string sql, DbParam [] parameters, out bool ownConnection)
 		{
 			TransactionContext context = TransactionContext.Current;
 			ownConnection = context == null || context.Provider != this;
 			IDbConnection connection = ownConnection ? OpenConnection () : context.Connection;
 			IDbCommand command = connection.CreateCommand ();
-			command.CommandText = sql;
+			command.CommandText = AdaptSql (sql);
 			if (!ownConnection) {
 				command.Transaction = context.Transaction;
 				context.AddHistory (sql);

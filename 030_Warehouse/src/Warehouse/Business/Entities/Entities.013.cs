@@ -13,7 +13,9 @@ namespace Warehouse.Business.Entities
 	{
 		Standard = 0,
 		/// <summary>Sold without looking at its stock (a service, a dish).</summary>
-		IgnoreAvailability = 1
+		IgnoreAvailability = 1,
+		/// <summary>A product whose line price the staff may change (018's line dialog).</summary>
+		Product = 2
 	}
 
 	/// <summary>What a payment is (its Mode): due, paid, or money out.</summary>

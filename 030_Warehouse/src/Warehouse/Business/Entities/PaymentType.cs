@@ -33,7 +33,9 @@ namespace Warehouse.Data
 		CardCurrency,
 		BonusCard,
 		/// <summary>A tip left for the staff (the touch sales page's tips entry).</summary>
-		Tips
+		Tips,
+		/// <summary>Charged to a hotel room's account (the restaurant's charge to room).</summary>
+		AccountRoom
 	}
 }
 

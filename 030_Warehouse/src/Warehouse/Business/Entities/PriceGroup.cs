@@ -10,7 +10,9 @@ namespace Warehouse.Business.Entities
 		Retail,
 		Wholesale,
 		/// <summary>The price to the public (016's name for the retail price).</summary>
-		Public = Retail
+		Public = Retail,
+		/// <summary>The first price group (018 locks a table at it).</summary>
+		Alpha = Retail
 	}
 
 	/// <summary>A currency's flags.</summary>

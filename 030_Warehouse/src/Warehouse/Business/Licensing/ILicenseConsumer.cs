@@ -22,7 +22,9 @@ namespace Warehouse.Business.Licensing
 		TrialExpired,
 		FreeTrialExpired = TrialExpired,
 		UnlicensedCommunity,
-		MissingLicense = NotLicensed
+		MissingLicense = NotLicensed,
+		/// <summary>018's name of the demo (a trial without a licence).</summary>
+		Trial = Demo
 	}
 
 	public static class LicenseConsumerExtensions

@@ -9,7 +9,7 @@ namespace Warehouse.Business.Operations
 	/// The lines of an operation as its details, whatever their class (<see cref="Operation.DetailsBase"/>):
 	/// the operation's own list, read and changed through it.
 	/// </summary>
-	public class OperationDetailsList : IList, IReadOnlyList<OperationDetail>
+	public class OperationDetailsList : IList, IReadOnlyList<OperationDetail>, Data.Model.IListModel
 	{
 		private readonly IList list;
 
@@ -21,6 +21,17 @@ namespace Warehouse.Business.Operations
 		public OperationDetail this [int index] { get => (OperationDetail) list [index]; set => list [index] = value; }
 
 		object IList.this [int index] { get => list [index]; set => list [index] = value; }
+
+		object Data.Model.IListModel.this [int index] => list [index];
+
+		/// <summary>The index of the first line that matches, -1 when none does.</summary>
+		public int FindIndex (Predicate<OperationDetail> match)
+		{
+			for (int i = 0; i < list.Count; i++)
+				if (match ((OperationDetail) list [i]))
+					return i;
+			return -1;
+		}
 
 		public int Count => list.Count;
 

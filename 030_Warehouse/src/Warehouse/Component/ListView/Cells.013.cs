@@ -81,7 +81,7 @@ namespace Warehouse.Component.ListView
 		{
 		}
 
-		public Dictionary<T, string> Lookup { get; } = new Dictionary<T, string> ();
+		public Dictionary<T, string> Lookup { get; set; } = new Dictionary<T, string> ();
 
 		public override string Format (object value)
 		{

@@ -47,6 +47,7 @@ namespace Warehouse.Data.Model
 			var key = typeof (T).GetProperty (property);
 			var sorted = direction == SortDirection.Descending ? Rows.OrderByDescending (r => key.GetValue (r)) : Rows.OrderBy (r => key.GetValue (r));
 			rows = sorted.ToList ();
+			SortChanged?.Invoke (this, new SortChangedEventArgs (property, direction));
 		}
 
 		public IEnumerator<T> GetEnumerator ()

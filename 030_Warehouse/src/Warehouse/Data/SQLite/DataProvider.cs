@@ -76,6 +76,15 @@ namespace Warehouse.Data.SQLite
 			return connection;
 		}
 
+		/// <summary>
+		/// The restaurant's query of its tables names them by the sales schema (VENDAS.LOCALIZACOES); here every
+		/// table is in the one database, so the schema's name is dropped (LOCALIZACOES, the view of the locations).
+		/// </summary>
+		protected override string AdaptSql (string sql)
+		{
+			return sql.Contains ("VENDAS.", System.StringComparison.Ordinal) ? sql.Replace ("VENDAS.", string.Empty) : sql;
+		}
+
 		protected override long GetLastInsertId (IDbCommand command)
 		{
 			using IDbCommand last = command.Connection.CreateCommand ();

@@ -17,6 +17,9 @@ CREATE TABLE objects (
   PriceGroup INTEGER NOT NULL DEFAULT 0, GroupID INTEGER NOT NULL DEFAULT 1, IsVeryUsed INTEGER NOT NULL DEFAULT 0,
   Deleted INTEGER NOT NULL DEFAULT 0, Type INTEGER NOT NULL DEFAULT 0, CurrencyID INTEGER NOT NULL DEFAULT 0);
 
+-- The locations as the restaurant's picker of tables reads them (VENDAS.LOCALIZACOES; the provider drops the schema name).
+CREATE VIEW LOCALIZACOES AS SELECT * FROM objects;
+
 CREATE TABLE objectsgroups (
   ID INTEGER PRIMARY KEY AUTOINCREMENT, Code TEXT NOT NULL DEFAULT '', Name TEXT NOT NULL, Deleted INTEGER NOT NULL DEFAULT 0);
 
@@ -254,6 +257,18 @@ CREATE TABLE guestrequests (
   ClientRef TEXT NOT NULL DEFAULT '', Text TEXT NOT NULL DEFAULT '', Payload TEXT NOT NULL DEFAULT '', Name TEXT NOT NULL DEFAULT '',
   CreatedAt TEXT NOT NULL, HandledAt TEXT, HandledBy INTEGER NOT NULL DEFAULT 0, Reason TEXT NOT NULL DEFAULT '');
 CREATE INDEX guestrequests_ref ON guestrequests (Kind, ClientRef);
+-- The restaurant screen's guest settings of a group of tables and the pair code of each table (018).
+CREATE TABLE guestsettings (GroupID INTEGER PRIMARY KEY, Enabled INTEGER NOT NULL DEFAULT 1, RequirePairCode INTEGER NOT NULL DEFAULT 0);
+CREATE TABLE guesttables (LocationID INTEGER PRIMARY KEY, PairCode TEXT NOT NULL, ChangedAt TEXT NOT NULL);
+-- The restaurant's reservations of tables (018): when, how many persons, the note, and the lines pre-ordered.
+CREATE TABLE reservations (
+  ID INTEGER PRIMARY KEY AUTOINCREMENT, LocationID INTEGER NOT NULL, PartnerID INTEGER NOT NULL DEFAULT 0, PartnerName TEXT NOT NULL DEFAULT '',
+  UserID INTEGER NOT NULL DEFAULT 0, DateTime TEXT NOT NULL, Persons REAL NOT NULL DEFAULT 0, Description TEXT NOT NULL DEFAULT '',
+  Note TEXT NOT NULL DEFAULT '', LotID INTEGER NOT NULL DEFAULT 1);
+CREATE INDEX reservations_at ON reservations (DateTime);
+CREATE TABLE reservationlines (
+  ID INTEGER PRIMARY KEY AUTOINCREMENT, ReservationID INTEGER NOT NULL, GoodID INTEGER NOT NULL, Qtty REAL NOT NULL,
+  Price REAL NOT NULL DEFAULT 0, Note TEXT NOT NULL DEFAULT '', LocationID INTEGER NOT NULL DEFAULT 0);
 -- The label designer's saved templates (the definition as JSON) and the symbols kept in the database.
 CREATE TABLE labeltemplates (
   ID INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT NOT NULL DEFAULT '', Source INTEGER NOT NULL DEFAULT 0,

@@ -29,7 +29,9 @@ namespace Warehouse.Presentation
 		NonPerformed,
 		Performed,
 		PostedAndNotPosted,
-		Storno
+		Storno,
+		/// <summary>A document is picked to work on (018's reservations chooser).</summary>
+		Choose
 	}
 
 	/// <summary>

@@ -68,6 +68,15 @@ namespace Warehouse.Business.Restaurant.Combo
 			Picks [optionId] = had + count;
 		}
 
+		/// <summary>The selection of a combo item from the options picked, one pick per id (a guest's phone sends them so).</summary>
+		public static ComboSelection FromOptionIds (long itemId, IEnumerable<long> optionIds)
+		{
+			ComboSelection selection = new ComboSelection { ItemId = itemId };
+			foreach (long optionId in optionIds ?? Enumerable.Empty<long> ())
+				selection.Add (optionId, 1);
+			return selection;
+		}
+
 		public int CountOf (long optionId)
 		{
 			return Picks.TryGetValue (optionId, out int count) ? count : 0;

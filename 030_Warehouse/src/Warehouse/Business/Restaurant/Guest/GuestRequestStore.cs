@@ -27,7 +27,7 @@ namespace Warehouse.Business.Restaurant.Guest
 	}
 
 	/// <summary>A request, as the table guestrequests keeps it.</summary>
-	public class GuestRequestRow
+	public partial class GuestRequestRow
 	{
 		[DbColumn ("ID")]
 		public long Id { get; set; }
@@ -59,7 +59,7 @@ namespace Warehouse.Business.Restaurant.Guest
 	}
 
 	/// <summary>The guests' requests to the tables (table guestrequests).</summary>
-	public class GuestRequestStore
+	public partial class GuestRequestStore
 	{
 		private readonly DataProvider provider;
 

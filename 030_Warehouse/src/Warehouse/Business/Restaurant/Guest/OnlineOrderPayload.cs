@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -30,6 +31,29 @@ namespace Warehouse.Business.Restaurant.Guest
 		/// <summary>The partner the order was taken for, and when (set as the restaurant accepts it).</summary>
 		public long PartnerId { get; set; }
 		public DateTime? AcceptedAt { get; set; }
+
+		/// <summary>How the order reaches the customer: delivery to the address (with zone, phone) or pick-up, with the name.</summary>
+		public string DeliveryText ()
+		{
+			OnlineOrderCustomer c = Customer ?? new OnlineOrderCustomer ();
+			string where = Delivery
+				? string.Join (", ", new [] { c.Address, c.Zone, c.Municipality }.Where (t => !string.IsNullOrWhiteSpace (t)))
+				: Translator.GetString ("Pick-up");
+			string who = string.Join (" ", new [] { c.Name, c.Phone }.Where (t => !string.IsNullOrWhiteSpace (t)));
+			return Delivery ? Translator.GetString ("Delivery") + ": " + where + (who.Length > 0 ? " - " + who : string.Empty)
+				: where + (who.Length > 0 ? ": " + who : string.Empty);
+		}
+
+		/// <summary>What the customer still pays on delivery: the total in the order's currency, or nothing when paid.</summary>
+		public string CustomerPaysText ()
+		{
+			if (Paid || Total <= 0)
+				return string.Empty;
+			string amount = ExchangeRate > 0 && !string.IsNullOrEmpty (Currency)
+				? (Total / ExchangeRate).ToString ("0.00", System.Globalization.CultureInfo.CurrentCulture) + " " + Currency
+				: Entities.Currency.ToString (Total);
+			return string.Format (Translator.GetString ("Customer pays {0}"), amount);
+		}
 
 		public string ToJson ()
 		{
@@ -69,5 +93,15 @@ namespace Warehouse.Business.Restaurant.Guest
 		public string Name { get; set; } = string.Empty;
 		public double Quantity { get; set; }
 		public double Price { get; set; }
+
+		/// <summary>The item of the line (by its code), 0 when there is none; its name and unit price as the order gives them.</summary>
+		[JsonIgnore]
+		public long ItemId => Entities.Item.GetByCode (Code)?.Id ?? 0;
+
+		[JsonIgnore]
+		public string ItemName => Name;
+
+		[JsonIgnore]
+		public double UnitPrice => Price;
 	}
 }
