@@ -338,7 +338,7 @@ namespace Restaurant {
 			// moved items are counted only once.
 			source.Annul(true);
 			source.CommitChanges(false, false);
-			RestaurantSession.PriceRulesOnOrder.ApplyPromotions(target);
+			RestaurantSession.PriceRulesOnOrder.ApplyRulesToOperation(target);
 			target.Commit();
 			ordersWidget.Hide();
 			RemoveOrderGroup(null, false);
@@ -356,7 +356,7 @@ namespace Restaurant {
 			foreach(RestaurantOrderDetail detail in order.Details) {
 				if(detail.TimeStamp.Equals(DateTime.MinValue))detail.TimeStamp = BusinessDomain.Now;
 			}
-			if(!RestaurantSession.PriceRulesOnOrder.Validate(order)) return false;
+			if(!RestaurantSession.PriceRulesOnOrder.ApplyBeforeSaveConfirmed(order)) return false;
 			// A partial-receipt profile always goes through the device finalization path, even
 			// when finalize is false.
 			if(restaurantProfile.PrintPartialCustomerReceipts || finalize) {

@@ -123,7 +123,7 @@ namespace Restaurant
             order.PartnerName2 = partner.Name2;
             order.UpdatePrices(priceGroup, priceGroup2);
             // Order-level rules run after line prices are final.
-            RestaurantSession.PriceRulesOnOrder.ApplyPriceRulesOnMovedOrder(order);
+            RestaurantSession.PriceRulesOnOrder.ApplyRulesToOperation(order);
             ordersWidget.Current().CustomData = order;
             ordersWidget.Current().Label = $"{order.Location}{StringTable.GetString217()}{BusinessDomain.GetFormattedTime(order.TimeStamp)}{StringTable.GetString218()}{order.PartnerName}{StringTable.GetString218()}{order.UserName}";
             // When saving fails, the widget already shows the moved order, but the buttons, totals
@@ -174,7 +174,7 @@ namespace Restaurant
             // now on.
             order.LoggedUserId = user.Id;
             order.Commit();
-            RestaurantSession.PriceRulesOnOrder.ApplyPriceRulesOnMovedOrder(order);
+            RestaurantSession.PriceRulesOnOrder.ApplyRulesToOperation(order);
             ordersWidget.Current().CustomData = order;
             ordersWidget.Current().Label = $"{order.Location}{StringTable.GetString217()}{BusinessDomain.GetFormattedTime(order.TimeStamp)}{StringTable.GetString218()}{order.PartnerName}{StringTable.GetString218()}{order.UserName}";
             if (!SaveOrder(order, false, isDirtyPrevious))
@@ -234,7 +234,7 @@ namespace Restaurant
         {
             // Falls back to location 0 when no order tab is selected.
             this.RefreshLocationOrders(((ordersWidget.Current()?.CustomData as RestaurantOrder)?.LocationId).GetValueOrDefault());
-            RestaurantSession.PriceRulesOnSale.ApplySaleRules(saleOperation);
+            RestaurantSession.PriceRulesOnSale.ApplyOnOperationSaved(saleOperation);
             ApplicationLogEntry.AddNewDetailedMessage(string.Format(Translator.GetString(StringTable.GetString391()), saleOperation.Location, saleOperation.PartnerName, saleOperation.UserName));
             base.OnSaleCompleted();
         }

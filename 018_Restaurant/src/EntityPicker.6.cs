@@ -110,7 +110,7 @@ public partial class EntityPicker : MainWindowBase
 				Sale sale;
 				try
 				{
-					sale = RestaurantSession.PriceRulesOnSale.A(saleOperation, RestaurantSession.AppConfig.VATIncluded, BusinessDomain.AppConfiguration.ConfirmPriceRules);
+					sale = RestaurantSession.PriceRulesOnSale.AddServiceCharge(saleOperation, RestaurantSession.AppConfig.VATIncluded, BusinessDomain.AppConfiguration.ConfirmPriceRules);
 				}
 				catch (OperationCanceledException value2)
 				{
@@ -223,7 +223,7 @@ public partial class EntityPicker : MainWindowBase
 						MessageError.ShowDialog(string.Format(Translator.GetString("There is insufficient quantity available for Item: {0}!", (string)null), ex.ItemName), (ErrorSeverity)1, ex, (MessageButtons)1);
 						// On an item stock error, the price rules put on the sale are handled by
 						// c() before the return, and the order stays open.
-						RestaurantSession.PriceRulesOnSale.c(saleOperation);
+						RestaurantSession.PriceRulesOnSale.RollbackOnSaveFailed(saleOperation);
 						isRunning = true;
 						return;
 					}
@@ -261,7 +261,7 @@ public partial class EntityPicker : MainWindowBase
 		// Every path that gets past the access and state checks arrives here: after payment,
 		// without a button sender, or with no RestaurantOrder in the group. The order group is
 		// removed and the screen reset.
-		RestaurantSession.PriceRulesOnSale.C(saleOperation);
+		RestaurantSession.PriceRulesOnSale.ApplyAfterOperationSaved(saleOperation);
 		RestaurantSession.CurrentItem = null;
 		ResetSaleView();
 		ordersWidget.Hide();

@@ -327,7 +327,7 @@ namespace Restaurant
 
                         PriceGroup source = RestaurantSession.CurrentPartner.PriceGroup;
                         PriceGroup destination = Location.Cache.GetById(restaurantProfile.DiscountFromLocation.Key).PriceGroup;
-                        RestaurantSession.PriceRulesOnOrder.RegenerateDetail(selectedOrder, detail, Math.Abs(originalQty - detail.UnitQuantity) > 1E-6, source, destination);
+                        RestaurantSession.PriceRulesOnOrder.ApplyDetailPriceRules(selectedOrder, detail, Math.Abs(originalQty - detail.UnitQuantity) > 1E-6, source, destination);
 
                         MarkCurrentOrder();
                         UpdateDiscountLabel(selectedOrder, double.MinValue);
@@ -452,7 +452,7 @@ namespace Restaurant
             PriceGroup destination = Location.Cache.GetById(restaurantProfile.DiscountFromLocation.Key).PriceGroup;
             // Price rules are regenerated before removal so that rules tied to this detail are
             // recalculated while it is still in the order.
-            RestaurantSession.PriceRulesOnOrder.RegenerateDetail(order, detail, Math.Abs(oldQuantity - newQuantity) > 1E-6, source, destination);
+            RestaurantSession.PriceRulesOnOrder.ApplyDetailPriceRules(order, detail, Math.Abs(oldQuantity - newQuantity) > 1E-6, source, destination);
 
             // Stergere
             if (remove)

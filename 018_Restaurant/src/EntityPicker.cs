@@ -120,8 +120,8 @@ namespace Restaurant
 
             AppState.WbpRestaurant = this;
 
-            RestaurantSession.PriceRulesOnSale = new PriceRuleSet<Warehouse.Business.Operations.Sale, SaleDetail>();
-            RestaurantSession.PriceRulesOnOrder = new PriceRuleSet<RestaurantOrder, RestaurantOrderDetail>();
+            RestaurantSession.PriceRulesOnSale = new AccessRestrictions.OperationPriceRuleService<Warehouse.Business.Operations.Sale, SaleDetail>();
+            RestaurantSession.PriceRulesOnOrder = new AccessRestrictions.OperationPriceRuleService<RestaurantOrder, RestaurantOrderDetail>();
 
             RestaurantSession.LoadPriceRules();
 

@@ -195,7 +195,7 @@ namespace Restaurant
 
 				// Price rules run per line with the partner's and location's price groups, then
 				// VAT, price, total and discount are recalculated in that order.
-				AppGlobals.PriceRulesOnOrder.ApplyPriceRules(newRestOrder, detail, true, partner.PriceGroup, locationPriceGroup);
+				AppGlobals.PriceRulesOnOrder.ApplyDetailPriceRules(newRestOrder, detail, true, partner.PriceGroup, locationPriceGroup);
 				detail.VATEvaluate();
 				detail.PriceOutEvaluate();
 				detail.TotalEvaluate();

@@ -373,7 +373,7 @@ public class RestaurantOrderPanel
 
 				// The flag tells the price rules whether the quantity really changed, using a
 				// 1e-06 tolerance to absorb floating-point noise.
-				AppGlobals.PriceRulesOnOrder.A(l_order, detail, Math.Abs(quantityOld - detail.Quantity) > 1e-06, discountFromPriceGroup, discountToPriceGroup);
+				AppGlobals.PriceRulesOnOrder.ApplyDetailPriceRules(l_order, detail, Math.Abs(quantityOld - detail.Quantity) > 1e-06, discountFromPriceGroup, discountToPriceGroup);
 			}
 
 			if (detail != null)

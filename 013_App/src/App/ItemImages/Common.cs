@@ -238,9 +238,9 @@ namespace App.ItemImages
 		public static ShiftSettingsProfileDB ShiftSettingProfile { get; set; }
 		public static ShiftSettingsGlobalDB ShiftSettingsGlobal { get; set; }
 		
-		public static PriceRulesManager<Sale, SaleDetail> PriceRulesOnSale { get; set; }
+		public static OperationPriceRuleService<Sale, SaleDetail> PriceRulesOnSale { get; set; }
 		
-		public static PriceRulesManager<RestaurantOrder, RestaurantOrderDetail> PriceRulesOnOrder { get; set; }
+		public static OperationPriceRuleService<RestaurantOrder, RestaurantOrderDetail> PriceRulesOnOrder { get; set; }
 		
 		/// <summary>
 		/// Every read disposes the previous model and queries again. A model returned by an earlier

@@ -100,7 +100,8 @@ namespace Warehouse.Business.Devices
 		protected void PrintSaleReceipt (FinalizeOperationOptions options)
 		{
 			Sale sale = options.CashReceiptSale ?? options.Sale;
-			if (sale == null || (options.Action & CashReceiptActions) == 0)
+			// A restaurant order sent on without being paid gets no receipt.
+			if (sale == null || (options.Action & CashReceiptActions) == 0 || (options.RestaurantOrder != null && !options.Action.HasFlag (FinalizeAction.Sale)))
 				return;
 			ICashReceiptPrinterController printer = CashReceiptPrinterDriver;
 			if (printer == null)

@@ -46,7 +46,8 @@ namespace Warehouse.Business.Devices
 		/// </summary>
 		protected static void CommitFinalized (FinalizeOperationOptions options)
 		{
-			if (options.Action.HasFlag (FinalizeAction.Order) && options.RestaurantOrder != null)
+			// The restaurant's orders are saved as they go to the kitchen too (018's save).
+			if ((options.Action & (FinalizeAction.Order | FinalizeAction.Kitchen)) != 0 && options.RestaurantOrder != null)
 				options.RestaurantOrder.Commit ();
 			if (options.Action.HasFlag (FinalizeAction.Sale) && options.Sale != null) {
 				Sale sale = options.Sale;
@@ -54,6 +55,11 @@ namespace Warehouse.Business.Devices
 				sale.CommitPayments ();
 				BusinessDomain.DataAccessProvider.UpdateShiftIdSaleOperationsAndPayments (sale.Id, Shift.CURRENT_SHIFTID);
 				options.OnSaleCommitted?.Invoke ();
+				// A restaurant order paid (not saved in the same go): its table is free, its lines leave the orders.
+				if (options.RestaurantOrder != null && (options.Action & (FinalizeAction.Order | FinalizeAction.Kitchen)) == 0) {
+					options.RestaurantOrder.ClearDetails (true);
+					options.RestaurantOrder.Commit ();
+				}
 			}
 		}
 	}

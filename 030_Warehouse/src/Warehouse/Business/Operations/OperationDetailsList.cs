@@ -24,6 +24,7 @@ namespace Warehouse.Business.Operations
 
 		object Data.Model.IListModel.this [int index] => list [index];
 
+
 		/// <summary>The index of the first line that matches, -1 when none does.</summary>
 		public int FindIndex (Predicate<OperationDetail> match)
 		{

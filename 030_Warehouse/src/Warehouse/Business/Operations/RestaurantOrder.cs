@@ -14,17 +14,14 @@ namespace Warehouse.Business.Operations
 	{
 		public RestaurantOrder ()
 		{
-			operationType = Data.OperationType.SalesOrder;
+			// A table's order (kept in waiterorders, 018), not a sales order document.
+			operationType = Data.OperationType.Order;
 		}
 
-		/// <summary>The orders in the date range, of the user, location and partner given (null: any).</summary>
+		/// <summary>The open orders in the date range, of the user, location and partner given (null: any), with their lines.</summary>
 		public static LazyListModel<RestaurantOrder> Get (DateTime? from, DateTime? to, long? userId, long? locationId, long? partnerId)
 		{
-			return new LazyListModel<RestaurantOrder> (() => BusinessDomain.DataAccessProvider.GetAllOperations<RestaurantOrder> (null)
-				.Where (o => (from == null || o.Date >= from) && (to == null || o.Date <= to) &&
-					(userId == null || o.UserId == userId) && (locationId == null || o.LocationId == locationId) &&
-					(partnerId == null || o.PartnerId == partnerId))
-				.ToList ());
+			return new LazyListModel<RestaurantOrder> (() => LoadOpen (from, to, userId, locationId, partnerId));
 		}
 	}
 
