@@ -14,6 +14,7 @@ namespace Warehouse.Business.Entities
 		UnRestricted = Allowed,
 		Unrestricted = Allowed,
 		ReadWriteModify = Allowed,
+		NotRestricted = Allowed,
 		Visible = Allowed,
 		Restricted,
 		UserLevelRestricted = Restricted,

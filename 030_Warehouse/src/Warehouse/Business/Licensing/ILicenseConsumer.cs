@@ -19,12 +19,12 @@ namespace Warehouse.Business.Licensing
 		Rejection,
 		Expired,
 		Demo,
+		// A module run without its licence keeps the trial's limits.
+		Trial = Demo,
 		TrialExpired,
 		FreeTrialExpired = TrialExpired,
 		UnlicensedCommunity,
-		MissingLicense = NotLicensed,
-		/// <summary>018's name of the demo (a trial without a licence).</summary>
-		Trial = Demo
+		MissingLicense = NotLicensed
 	}
 
 	public static class LicenseConsumerExtensions

@@ -30,6 +30,9 @@ namespace Warehouse.Presentation
 		Performed,
 		PostedAndNotPosted,
 		Storno,
+		// The list of documents to pick one (or several) from
+		List,
+		ListMultiselect,
 		/// <summary>A document is picked to work on (018's reservations chooser).</summary>
 		Choose
 	}
