@@ -51,7 +51,7 @@ public partial class EntityPicker : MainWindowBase
 			// payment steps below run here.
 			if (restaurantProfile.PrintBillBeforePayment)
 			{
-				A(paymentType);
+				BtnPrintReceiptClicked(sender, args);
 				return;
 			}
 			if (!AccessRights.A(paymentType.BaseType))
@@ -110,7 +110,7 @@ public partial class EntityPicker : MainWindowBase
 				Sale sale;
 				try
 				{
-					sale = RestaurantSession.PriceRulesOnSale.A(saleOperation, RestaurantSession.AppConfig.VATIncluded, BusinessDomain.AppConfiguration.ConfirmPriceRules);
+					sale = RestaurantSession.PriceRulesOnSale.AddServiceCharge(saleOperation, RestaurantSession.AppConfig.VATIncluded, BusinessDomain.AppConfiguration.ConfirmPriceRules);
 				}
 				catch (OperationCanceledException value2)
 				{
@@ -150,7 +150,7 @@ public partial class EntityPicker : MainWindowBase
 				// to true on every exit.
 				isRunning = false;
 				PaymentSettings settings = new PaymentSettings();
-				EditNewPayment editNewPayment = new EditNewPayment(saleOperation, paymentType, quickFinalize: true)
+				EditNewPayment editNewPayment = new EditNewPayment(saleOperation, paymentType, false)
 				{
 					ChangeIsReturnedSensitive = false,
 					ChangeIsReturned = true
@@ -223,7 +223,7 @@ public partial class EntityPicker : MainWindowBase
 						MessageError.ShowDialog(string.Format(Translator.GetString("There is insufficient quantity available for Item: {0}!", (string)null), ex.ItemName), (ErrorSeverity)1, ex, (MessageButtons)1);
 						// On an item stock error, the price rules put on the sale are handled by
 						// c() before the return, and the order stays open.
-						RestaurantSession.PriceRulesOnSale.c(saleOperation);
+						RestaurantSession.PriceRulesOnSale.RollbackOnSaveFailed(saleOperation);
 						isRunning = true;
 						return;
 					}
@@ -261,7 +261,7 @@ public partial class EntityPicker : MainWindowBase
 		// Every path that gets past the access and state checks arrives here: after payment,
 		// without a button sender, or with no RestaurantOrder in the group. The order group is
 		// removed and the screen reset.
-		RestaurantSession.PriceRulesOnSale.C(saleOperation);
+		RestaurantSession.PriceRulesOnSale.ApplyAfterOperationSaved(saleOperation);
 		RestaurantSession.CurrentItem = null;
 		ResetSaleView();
 		ordersWidget.Hide();
@@ -452,7 +452,7 @@ public partial class EntityPicker : MainWindowBase
 		}
 		UpdateDiscountLabel(order, num);
 		MarkCurrentOrder();
-		Widget[] children = ((ordersWidget.Current() as Frame)?.Child as global::Gtk.Box)?.Children;
+		Widget[] children = (ordersWidget.Current()?.Child as global::Gtk.Box)?.Children;
 		if (children != null)
 		{
 			Widget[] array2 = children;
@@ -463,7 +463,7 @@ public partial class EntityPicker : MainWindowBase
 		}
 		RefreshOrderWidget(false);
 		UpdateTotals();
-		string @string = Translator.GetString("Discount applied { €Amount } on { Location } for { Partner }", (string)null);
+		string @string = Translator.GetString("Discount applied {0} on {1} for {2}", (string)null);
 		object[] args2 = new object[4] { Currency.ToString(array.Sum(), (PriceType)0, null), order.Location, order.PartnerName, order.UserName };
 		ApplicationLogEntry.AddNewDetailedMessage(string.Format(@string, args2));
 	}

@@ -32,7 +32,9 @@ namespace Warehouse.Presentation
 		Storno,
 		// The list of documents to pick one (or several) from
 		List,
-		ListMultiselect
+		ListMultiselect,
+		/// <summary>A document is picked to work on (018's reservations chooser).</summary>
+		Choose
 	}
 
 	/// <summary>
