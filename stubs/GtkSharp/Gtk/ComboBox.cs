@@ -91,8 +91,9 @@ namespace Gtk {
 				// A pair's members are its Key and Value whatever names the caller gives them; an item
 				// without them (a text, no members named) is its own key and value.
 				Type type = item.GetType ();
-				System.Reflection.PropertyInfo key = (keyMember == null ? null : type.GetProperty (keyMember)) ?? type.GetProperty ("Key");
-				System.Reflection.PropertyInfo value = (valueMember == null ? null : type.GetProperty (valueMember)) ?? type.GetProperty ("Value");
+				bool pair = type.IsGenericType && type.GetGenericTypeDefinition () == typeof (KeyValuePair<,>);
+				System.Reflection.PropertyInfo key = (pair || keyMember == null ? null : type.GetProperty (keyMember)) ?? type.GetProperty ("Key");
+				System.Reflection.PropertyInfo value = (pair || valueMember == null ? null : type.GetProperty (valueMember)) ?? type.GetProperty ("Value");
 				keys.Add (key != null ? key.GetValue (item) : item);
 				gtk_combo_box_text_append (Handle, null, Convert.ToString (value != null ? value.GetValue (item) : item));
 			}

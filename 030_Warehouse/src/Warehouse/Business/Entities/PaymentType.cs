@@ -8,6 +8,7 @@ namespace Warehouse.Data
 	{
 		/// <summary>No payment type (a document not paid).</summary>
 		None = 0,
+		_notPayed = None,
 		Cash = 1,
 		BankTransfer = 2,
 		Bank = BankTransfer,
@@ -33,7 +34,9 @@ namespace Warehouse.Data
 		CardCurrency,
 		BonusCard,
 		/// <summary>A tip left for the staff (the touch sales page's tips entry).</summary>
-		Tips
+		Tips,
+		/// <summary>Charged to a hotel room's account (the restaurant's charge to room).</summary>
+		AccountRoom
 	}
 }
 

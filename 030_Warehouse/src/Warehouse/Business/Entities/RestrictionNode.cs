@@ -14,7 +14,9 @@ namespace Warehouse.Business.Entities
 		UnRestricted = Allowed,
 		Unrestricted = Allowed,
 		ReadWriteModify = Allowed,
+		NotRestricted = Allowed,
 		Visible = Allowed,
+		AllowedAll = Allowed,
 		Restricted,
 		UserLevelRestricted = Restricted,
 		/// <summary>No restriction, as the gym's checks name it.</summary>

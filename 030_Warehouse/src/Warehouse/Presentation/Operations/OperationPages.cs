@@ -29,7 +29,12 @@ namespace Warehouse.Presentation
 		NonPerformed,
 		Performed,
 		PostedAndNotPosted,
-		Storno
+		Storno,
+		// The list of documents to pick one (or several) from
+		List,
+		ListMultiselect,
+		/// <summary>A document is picked to work on (018's reservations chooser).</summary>
+		Choose
 	}
 
 	/// <summary>
