@@ -158,6 +158,29 @@ namespace ValtaTro.Tests.Gym
 		}
 
 		[Fact]
+		public void SendRemindersNowOnTheSettingsPageMailsTheMembersWhoseMembershipEnds ()
+		{
+			using SmtpServer.SmtpServerHost smtp = SmtpServer.SmtpServerHost.Start (0, System.IO.Path.Combine (folder, "mails"));
+			var mail = (EmailServerSettings) BusinessDomain.AppConfiguration.Addins [typeof (EmailServerSettings)];
+			mail.SmtpServer = "127.0.0.1";
+			mail.SmtpPort = smtp.Port;
+			member.Email = "ann@example.com";
+			member.CommitChanges ();
+			SchedulingConfiguration.Current.ReminderDaysBefore = 3;
+			new Membership {
+				PartnerId = member.Id, ItemId = monthly.Id, Periodicity = MembershipPeriodicity.Monthly,
+				StartDate = DateTime.Today.AddDays (-27), PaidThrough = DateTime.Today.AddDays (3), CreatedAt = DateTime.Now
+			}.CommitChanges ();
+
+			GymSettingsPage page = Gui.Get (() => new GymSettingsPage ());
+			Gui.Start (() => ((Button) Gui.Descendants (page).First (w => w.Name == "btnSendReminders")).Click ());
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
+			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Ok));
+
+			Assert.Contains ("X-Envelope-To: ann@example.com", System.IO.File.ReadAllText (Assert.Single (smtp.Mails)));
+		}
+
+		[Fact]
 		public void InactiveMembersReportOpensAtFifteenDaysWithoutACheckIn ()
 		{
 			Partner away = new Partner { Name = "Bob Away" }.CommitChanges ();
