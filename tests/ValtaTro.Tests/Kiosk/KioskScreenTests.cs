@@ -88,8 +88,8 @@ namespace ValtaTro.Tests.KioskScreens
 			Tap ("btnPayAtCounter");
 
 			// One order of the combo (its line and its side, at the side's extra) and the coffee, for 2 × 9.50 + 2.50
-			Assert.Equal (21.5, Scalar ("SELECT SUM(Qtty * PriceOut) FROM operations WHERE OperType = 18"));
-			Assert.Equal (2, Scalar ("SELECT Qtty FROM operations WHERE OperType = 18 AND GoodID = " + sides.Options [1].ItemId));
+			Assert.Equal (21.5, Scalar ("SELECT SUM(Qtty * Price) FROM waiterorders"));
+			Assert.Equal (2, Scalar ("SELECT Qtty FROM waiterorders WHERE GoodID = " + sides.Options [1].ItemId));
 			Assert.True (Shows ("1"));
 			string printed () => Encoding.UTF8.GetString (kitchen.Received);
 			Assert.True (SpinWait.SpinUntil (() => printed ().Contains ("1 x Coffee"), 5000));

@@ -46,26 +46,6 @@ namespace Warehouse.Business.Entities
 		public bool IsDefault => Id == 1;
 	}
 
-	public partial class Item
-	{
-		/// <summary>The item's VAT group: the core keeps none, so every item is in the one group.</summary>
-		public VATGroup GetVATGroup ()
-		{
-			return VATGroup.Default;
-		}
-	}
-
-	/// <summary>A VAT group (the core has one, "A", with no VAT of its own).</summary>
-	public class VATGroup
-	{
-		public static readonly VATGroup Default = new VATGroup ();
-
-		public string Code { get; set; } = "A";
-
-		/// <summary>The VAT in percent.</summary>
-		public double VatValue { get; set; }
-	}
-
 	public partial class Payment
 	{
 		/// <summary>When a due payment falls due (the date of its sale).</summary>
@@ -161,12 +141,12 @@ namespace Warehouse.Business.Operations
 			set => item = value;
 		}
 
-		public VATGroup VatGroup { get; set; } = VATGroup.Default;
+		public VATGroup VatGroup { get; set; } = VATGroup.GetDefault ();
 
 		/// <summary>The line's VAT from its price and VAT group.</summary>
 		public void VATEvaluate ()
 		{
-			VAT = Math.Round (PriceOut * (VatGroup?.VatValue ?? 0) / 100, 2, MidpointRounding.AwayFromZero);
+			VAT = Math.Round (PriceOut * (VatGroup?.Rate ?? 0) / 100, 2, MidpointRounding.AwayFromZero);
 		}
 
 		/// <summary>The price set becomes the line's original price (no discount).</summary>
