@@ -146,7 +146,7 @@ namespace Warehouse.Business.Operations
 		/// <summary>The line's VAT from its price and VAT group.</summary>
 		public void VATEvaluate ()
 		{
-			VAT = Math.Round (VatGroup?.GetVAT (PriceOut) ?? 0, 2, MidpointRounding.AwayFromZero);
+			VAT = Math.Round (PriceOut * (VatGroup?.Rate ?? 0) / 100, 2, MidpointRounding.AwayFromZero);
 		}
 
 		/// <summary>The price set becomes the line's original price (no discount).</summary>
