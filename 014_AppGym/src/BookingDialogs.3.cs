@@ -120,6 +120,7 @@ namespace App.Gym
 
 			// Photos, labels and export are keyed by the stored id, so these buttons appear only
 			// for saved equipment.
+			var panel = new EquipmentPhotoPanel { item = item, Database = db, window = dialog, showPicture = showPicture };
 			if (item.Id > 0)
 			{
 				var photoRow = new Box(Orientation.Horizontal, 8) { MarginTop = 6 };
@@ -149,9 +150,12 @@ namespace App.Gym
 				var btnPrintAll = CreateIconButton(Translator.GetString(StringTable.GetString675()), StringTable.GetString227(), StringTable.GetString676());
 				btnPrintAll.Clicked += (_, __) => GymDashboard.DoPrintLabels(new List<GymEquipmentItem>{ item });
 				photoRow.Append(btnPrintAll);
-				var btnExport = CreateIconButton(Translator.GetString(StringTable.GetString677()), StringTable.GetString332(), StringTable.GetString678());
+				var btnExport = CreateIconButton(Translator.GetString(StringTable.GetExportQrLabel()), StringTable.GetString332(), StringTable.GetString678());
 				btnExport.Clicked += (_, __) => ExportPhotos(new List<GymEquipmentItem>{ item });
 				photoRow.Append(btnExport);
+				var btnRetire = CreateIconButton(Translator.GetString(StringTable.GetString677()), StringTable.GetString332(), StringTable.GetRetireEquipmentName());
+				btnRetire.Clicked += panel.OnRetireClick;
+				photoRow.Append(btnRetire);
 				box.Append(photoRow);
 			}
 
@@ -161,7 +165,7 @@ namespace App.Gym
 			{
 				dialog.Result = AxisDialogResult.None;
 				if (dialog.Run() != AxisDialogResult.Ok)
-					return changed;
+					return changed || panel.changed;
 
 				string nm = entName.Text.Trim();
 				if (nm.Length == 0)

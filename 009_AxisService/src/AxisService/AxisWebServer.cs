@@ -103,6 +103,7 @@ namespace AxisService
 				web.UseAuthorization ();
 				WaiterWebRoutes.Map (web);
 				HotelIcalRoutes.Map (web);
+				BiometricRoutes.Map (web);
 				await web.StartAsync ();
 				app = web;
 				boundAddress = address.ToString ();

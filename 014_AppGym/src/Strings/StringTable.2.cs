@@ -35,7 +35,7 @@ namespace App.Strings
 		internal static string GetString674 () => "btnDeletePhotos";
 		internal static string GetString675 () => "Print label";
 		internal static string GetString676 () => "btnPrintLabel";
-		// the retire button of the exercise editor and the export button of the equipment editor share it; a button that retires must not read "export"
+		// the retire buttons of the exercise and equipment editors; the equipment editor's QR export reads GetExportQrLabel
 		internal static string GetString677 () => "Retire";
 		internal static string GetString678 () => "btnExportQr";
 		internal static string GetString679 () => "Enter a name.";

@@ -213,5 +213,7 @@ namespace App.Strings
 		internal static string GetChargeAppointmentsTitle () => "Charge appointments";
 		internal static string GetCancelAppointmentsTitle () => "Cancel appointments";
 		internal static string GetSetupTitle () => "Gym setup";
+		internal static string GetExportQrLabel () => "Export QR";
+		internal static string GetRetireEquipmentName () => "btnRetireEquipment";
 	}
 }
