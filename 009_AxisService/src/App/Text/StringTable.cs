@@ -59,6 +59,7 @@ namespace App.Text
 		internal static string CachedText111 () => "Employee punch";
 		internal static string CachedText112 () => "Standalone";
 		internal static string CachedText113 () => "Passive";
+		internal static string GymEntranceText () => "Gym entrance";
 		internal static string CachedText114 () => "Registered";
 		internal static string CachedText115 () => "Failed";
 		internal static string CachedText116 () => "Unauthorized";

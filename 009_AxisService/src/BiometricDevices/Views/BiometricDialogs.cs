@@ -172,7 +172,7 @@ namespace BiometricDevices.Views {
 			box.Append(Labelled(Translator.GetString(StringTable.CachedText83()), txtName));
 
 			ComboBoxText cmbPurpose = new ComboBoxText { Hexpand = true, Name = StringTable.CachedText84() };
-			foreach (BiometricPurpose purpose in new[] { BiometricPurpose.Passive, BiometricPurpose.Punch, BiometricPurpose.Standalone }) {
+			foreach (BiometricPurpose purpose in new[] { BiometricPurpose.Passive, BiometricPurpose.Punch, BiometricPurpose.Standalone, BiometricPurpose.GymEntrance }) {
 				cmbPurpose.Append(((int)purpose).ToString(CultureInfo.InvariantCulture), PurposeDisplay(purpose));
 			}
 			cmbPurpose.ActiveId = device.PurposeValue.ToString(CultureInfo.InvariantCulture);
@@ -312,6 +312,8 @@ namespace BiometricDevices.Views {
 					return Translator.GetString(StringTable.CachedText111());
 				case BiometricPurpose.Standalone:
 					return Translator.GetString(StringTable.CachedText112());
+				case BiometricPurpose.GymEntrance:
+					return Translator.GetString(StringTable.GymEntranceText());
 				default:
 					return Translator.GetString(StringTable.CachedText113());
 			}
