@@ -430,7 +430,7 @@ namespace Retail.Sales
 			{
 				// A combo scanned onto an empty row is added as a separate item with quantity 1.
 				// Returning false stops the caller from continuing its own navigation on this row.
-				this.AddItemWithQuantity(item);
+				this.AddComboItem(item);
 				return false;
 			}
 
@@ -460,12 +460,14 @@ namespace Retail.Sales
 			// row that already has rules applied.
 			bool itsChangingDetailItem = item != null && det.ItemId != item.Id;
 
-			bool updateRules = this.saleOperation.Details[row].ItemEvaluate(item, this.ResolvePriceGroup(), isMissing);
+			// The line takes the item's price in the sale's price group (ItemEvaluate's third argument updates the
+			// price, as 016 reads it; an item picked for a missing code was given the price typed before).
+			bool updateRules = this.saleOperation.Details[row].ItemEvaluate(item, this.ResolvePriceGroup(), true);
 
 			if (updateRules == false)
 				return false;
 
-			this.ApplyPriceRules2(det, itsChangingDetailItem && det.AppliedPriceRules != AppliedPriceRules.None);
+			this.ApplyPriceRules2(det, itsChangingDetailItem && det.AppliedPriceRules != PriceRule.AppliedActions.None);
 
 			return true;
 		}

@@ -10,7 +10,8 @@ namespace Warehouse.Component
 		/// <summary>An image of the picture scaled to the size.</summary>
 		public static Image CreateSizedImage (Gdk.Pixbuf pixbuf, int width, int height)
 		{
-			return new Image (pixbuf.ScaleSimple (width, height, Gdk.InterpType.Bilinear));
+			// GTK 4 shows an image at the icon size unless told its pixel size.
+			return new Image (pixbuf.ScaleSimple (width, height, Gdk.InterpType.Bilinear)) { PixelSize = System.Math.Max (width, height) };
 		}
 
 		/// <summary>The window a new dialog opens over.</summary>
@@ -27,10 +28,14 @@ namespace Warehouse.Component
 			Assembly assembly = Assembly.GetCallingAssembly ();
 			// A layout whose names the caller keeps in a hidden string table is embedded under its owner's
 			// class name ("ShiftOpenDialog.ui"); its objects are found by the owner's field names.
+			// (A subclass made elsewhere, e.g. 019's DlgShiftCntrl, finds the layout of the class it derives from.)
 			bool byOwner = false;
+			System.Type ownerType = owner.GetType ();
+			while (ownerType.BaseType != null && assembly.GetManifestResourceInfo (ownerType.Name + ".ui") == null)
+				ownerType = ownerType.BaseType;
 			if (assembly.GetManifestResourceInfo (resource) == null && assembly.GetManifestResourceInfo (root) == null &&
-				assembly.GetManifestResourceInfo (owner.GetType ().Name + ".ui") != null) {
-				resource = owner.GetType ().Name + ".ui";
+				assembly.GetManifestResourceInfo (ownerType.Name + ".ui") != null) {
+				resource = ownerType.Name + ".ui";
 				byOwner = true;
 			} else if (assembly.GetManifestResourceInfo (resource) == null && assembly.GetManifestResourceInfo (root) != null)
 				(resource, root) = (root, resource);
