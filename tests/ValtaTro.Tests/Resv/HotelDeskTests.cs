@@ -75,6 +75,20 @@ namespace ValtaTro.Tests.Resv
 		}
 
 		[Fact]
+		public void HotelPageOpensOnTheDeskAndItsRackButtonShowsTheRack ()
+		{
+			Gui.Run (() => {
+				HotelPage page = new HotelPage ();
+				Gtk.Stack sections = Gui.Descendants (page).OfType<Gtk.Stack> ().First (s => s.VisibleChildName == "desk");
+				Assert.Equal (4, Gui.Descendants (page).OfType<ToggleButton> ().Count (b => b.Name.StartsWith ("nav") && b.Visible));
+				Find<ToggleButton> (page, "navrack").Active = true;
+				Assert.Equal ("rack", sections.VisibleChildName);
+				Assert.False (Find<ToggleButton> (page, "navdesk").Active);
+				Gui.Descendants (page).OfType<RoomBoard> ().Single ().Stop ();
+			});
+		}
+
+		[Fact]
 		public void RackSetsUpThreeRoomsAndAnEmptyCellBooksTwoNightsOfTheGuest ()
 		{
 			ChannelConfig.Current.BoardItemIds = night.Id.ToString ();
