@@ -23,7 +23,7 @@ namespace Warehouse.Business
 	}
 
 	/// <summary>An exchanger that writes a table (a report's rows) to a file.</summary>
-	public interface IDataExporter : IDataExchanger
+	public partial interface IDataExporter : IDataExchanger
 	{
 		/// <summary>
 		/// Writes the set to the file; openInUI then opens the file, and a non-empty address sends
@@ -48,7 +48,7 @@ namespace Warehouse.Business
 	}
 
 	/// <summary>A table to export: its title, its rows and the kind of value in each column.</summary>
-	public class DataExchangeSet
+	public partial class DataExchangeSet
 	{
 		public DataExchangeSet (string title, DataTable contents, DataType [] columnTypes = null)
 		{

@@ -31,7 +31,7 @@ namespace Warehouse.Business.Devices
 	/// header when it is opened, the title in double size, the lines, and on close the footer, a beep, the
 	/// lines fed and the cut.
 	/// </summary>
-	public abstract class ReceiptPrinterDriverBase<T> : ConnectorDriverBase<T> where T : DeviceConnector, new ()
+	public abstract class ReceiptPrinterDriverBase<T> : ConnectorDriverBase<T>, IKitchenPrinterController where T : DeviceConnector, new ()
 	{
 		protected ReceiptPrinter receiptDocument = new ReceiptPrinter (false);
 		protected int linesBeforePaperCut = 4;
@@ -42,6 +42,9 @@ namespace Warehouse.Business.Devices
 		private bool beep = true;
 
 		public int TextCharsPerLine { get; set; } = 48;
+
+		/// <summary>A line of free text printed alone is its receipt's title, in double width: half the line (026's receipt exporter aligns its lines to it).</summary>
+		int IKitchenPrinterController.TextCharsPerLine => TextCharsPerLine / 2;
 
 		public override SerializableDictionary<string, object> GetAttributes ()
 		{

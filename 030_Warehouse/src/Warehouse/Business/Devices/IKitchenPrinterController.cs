@@ -1,7 +1,7 @@
 namespace Warehouse.Business.Devices
 {
 	/// <summary>A printer that takes free text (orders, kitchen tickets, reports).</summary>
-	public interface IKitchenPrinterController
+	public partial interface IKitchenPrinterController
 	{
 		void PrintFreeText (string text);
 	}

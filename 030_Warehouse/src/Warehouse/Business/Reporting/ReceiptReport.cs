@@ -12,7 +12,7 @@ namespace Warehouse.Business.Reporting
 	/// key/value pairs, registered at <see cref="AddinPath"/>. A report of a shift reads
 	/// <see cref="CurrentShift"/>; <see cref="Filters"/> narrow its query.
 	/// </summary>
-	public abstract class ReceiptReport
+	public abstract partial class ReceiptReport
 	{
 		public const string AddinPath = "/Warehouse/Business/ReceiptReport";
 

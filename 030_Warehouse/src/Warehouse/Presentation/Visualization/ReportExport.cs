@@ -65,12 +65,41 @@ namespace Warehouse.Presentation
 				return;
 
 			IDataExporter selected = exporters [chosen];
-			FileChooserFilter filter = new FileChooserFilter { Name = selected.ExchangeType, FileMasks = selected.FileMasks };
-			if (!PresentationDomain.OSIntegration.ChooseFileForSave (Translator.GetString ("Export"), null, out string file, filter))
+			DataExchangeSet set = CreateSet (page.PageTitle, page.Result);
+			if (selected.GetCustomWidget (set.Contents) is Widget custom && !AskChoices (selected.ExchangeType, custom))
 				return;
-			if (string.IsNullOrEmpty (Path.GetExtension (file)))
-				file += "." + selected.DefaultFileExtension;
-			selected.Export (file, false, false, null, null, CreateSet (page.PageTitle, page.Result));
+			string file = null;
+			if (selected.UsesFile) {
+				FileChooserFilter filter = new FileChooserFilter { Name = selected.ExchangeType, FileMasks = selected.FileMasks };
+				if (!PresentationDomain.OSIntegration.ChooseFileForSave (Translator.GetString ("Export"), null, out file, filter))
+					return;
+				if (string.IsNullOrEmpty (Path.GetExtension (file)))
+					file += "." + selected.DefaultFileExtension;
+			}
+			selected.Export (file, false, false, null, null, set);
+		}
+
+		/// <summary>Shows the exporter's own choices (a printer's columns); false when cancelled.</summary>
+		private static bool AskChoices (string title, Widget choices)
+		{
+			Dialog dialog = new Dialog { Title = title };
+			choices.MarginTop = choices.MarginStart = choices.MarginEnd = 12;
+			Box buttons = new Box (Orientation.Horizontal, 6) { Halign = Align.End, MarginTop = 12, MarginBottom = 12, MarginEnd = 12 };
+			Button btnCancel = new Button { Label = Translator.GetString ("Cancel"), Name = "btnCancel" };
+			btnCancel.Clicked += (o, e) => dialog.Respond (ResponseType.Cancel);
+			Button btnOk = new Button { Label = Translator.GetString ("OK"), Name = "btnOK" };
+			btnOk.Clicked += (o, e) => dialog.Respond (ResponseType.Ok);
+			buttons.Append (btnCancel);
+			buttons.Append (btnOk);
+			dialog.ContentArea.Append (choices);
+			dialog.ContentArea.Append (buttons);
+			DialogBase.PushModalDialog (dialog);
+			ResponseType response = dialog.Run ();
+			DialogBase.PopModalDialog (dialog);
+			// The choices stay readable by the exporter once the dialog is gone.
+			dialog.ContentArea.Remove (choices);
+			dialog.Destroy ();
+			return response == ResponseType.Ok;
 		}
 	}
 }
