@@ -102,3 +102,11 @@ namespace App.Export
 		public new int Run () => (int) base.Run ();
 	}
 }
+
+namespace Warehouse.Presentation.Dialogs
+{
+	/// <summary>The program's About box under the name the document exporter's imports give it.</summary>
+	internal class AboutDialog : About
+	{
+	}
+}

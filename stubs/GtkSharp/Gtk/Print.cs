@@ -47,6 +47,10 @@ namespace Gtk {
 
 		public double GetHeight (Unit unit) => gtk_paper_size_get_height (Handle, unit);
 
+		public bool IsCustom => gtk_paper_size_is_custom (Handle);
+
+		[DllImport (Libs.Gtk)] static extern bool gtk_paper_size_is_custom (IntPtr size);
+
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_paper_size_new ([MarshalAs (UnmanagedType.LPUTF8Str)] string name);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_paper_size_new_custom ([MarshalAs (UnmanagedType.LPUTF8Str)] string name,
 			[MarshalAs (UnmanagedType.LPUTF8Str)] string display_name, double width, double height, Unit unit);
@@ -82,13 +86,44 @@ namespace Gtk {
 	/// <summary>The settings of a print job (GtkPrintSettings).</summary>
 	public partial class PrintSettings {
 
+		/// <summary>The paper set; null when none is.</summary>
 		public PaperSize PaperSize {
+			get {
+				IntPtr size = gtk_print_settings_get_paper_size (Handle);
+				return size == IntPtr.Zero ? null : new PaperSize (size);
+			}
 			set => gtk_print_settings_set_paper_size (Handle, value.Handle);
 		}
 
 		public PageOrientation Orientation {
+			get => gtk_print_settings_get_orientation (Handle);
 			set => gtk_print_settings_set_orientation (Handle, value);
 		}
+
+		/// <summary>The printer's name; null for none.</summary>
+		public string Printer {
+			get => GLib.Marshaller.Utf8PtrToString (gtk_print_settings_get_printer (Handle));
+			set => gtk_print_settings_set_printer (Handle, value);
+		}
+
+		/// <summary>Prints to the PDF file (GTK's print-to-file output).</summary>
+		public void ToFile (string filename)
+		{
+			gtk_print_settings_set (Handle, "output-file-format", "pdf");
+			gtk_print_settings_set (Handle, "output-uri", new Uri (System.IO.Path.GetFullPath (filename)).AbsoluteUri);
+		}
+
+		public PrintSettings Copy ()
+		{
+			return new PrintSettings (gtk_print_settings_copy (Handle));
+		}
+
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_print_settings_get_paper_size (IntPtr settings);
+		[DllImport (Libs.Gtk)] static extern PageOrientation gtk_print_settings_get_orientation (IntPtr settings);
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_print_settings_get_printer (IntPtr settings);
+		[DllImport (Libs.Gtk)] static extern void gtk_print_settings_set_printer (IntPtr settings, [MarshalAs (UnmanagedType.LPUTF8Str)] string printer);
+		[DllImport (Libs.Gtk)] static extern void gtk_print_settings_set (IntPtr settings, [MarshalAs (UnmanagedType.LPUTF8Str)] string key, [MarshalAs (UnmanagedType.LPUTF8Str)] string value);
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_print_settings_copy (IntPtr settings);
 
 		[DllImport (Libs.Gtk)] static extern void gtk_print_settings_set_paper_size (IntPtr settings, IntPtr size);
 		[DllImport (Libs.Gtk)] static extern void gtk_print_settings_set_orientation (IntPtr settings, PageOrientation orientation);
@@ -135,6 +170,7 @@ namespace Gtk {
 		}
 
 		public PageSetup DefaultPageSetup {
+			get => GetObject (gtk_print_operation_get_default_page_setup (Handle)) as PageSetup;
 			set => gtk_print_operation_set_default_page_setup (Handle, value?.Handle ?? IntPtr.Zero);
 		}
 
@@ -176,6 +212,7 @@ namespace Gtk {
 
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_print_operation_new ();
 		[DllImport (Libs.Gtk)] static extern void gtk_print_operation_set_default_page_setup (IntPtr op, IntPtr setup);
+		[DllImport (Libs.Gtk)] static extern IntPtr gtk_print_operation_get_default_page_setup (IntPtr op);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_print_operation_get_print_settings (IntPtr op);
 		[DllImport (Libs.Gtk)] static extern void gtk_print_operation_set_print_settings (IntPtr op, IntPtr settings);
 		[DllImport (Libs.Gtk)] static extern void gtk_print_operation_set_n_pages (IntPtr op, int n_pages);

@@ -5,10 +5,12 @@ using Gtk;
 
 namespace Warehouse.Component.Documenting
 {
-	/// <summary>Page margins in whole units.</summary>
-	public struct MarginsI
+	/// <summary>Page margins in whole units (026's document exporter takes none as null).</summary>
+	public class MarginsI
 	{
 		public int Left, Top, Right, Bottom;
+
+		public Unit UnitType { get; set; } = Unit.Mm;
 	}
 
 	/// <summary>A printed form; its objects carry what they were filled from.</summary>
