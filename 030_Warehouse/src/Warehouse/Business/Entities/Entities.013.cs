@@ -20,7 +20,9 @@ namespace Warehouse.Data
 		/// <summary>A raw material of production (026).</summary>
 		RawMaterial = 8,
 		/// <summary>Its price is asked for when it is sold (026).</summary>
-		VariablePrice = 16
+		VariablePrice = 16,
+		/// <summary>A product whose line price the staff may change (018's line dialog).</summary>
+		Product = 32
 	}
 }
 
@@ -37,6 +39,8 @@ namespace Warehouse.Business.Entities
 		/// <summary>Paid to the document (016's name for a payment received by any means).</summary>
 		public const int Credit = Cash;
 		public const int Expense = 2;
+		/// <summary>Paid: money received, as the gym desk names it.</summary>
+		public const int Receive = Cash;
 	}
 
 	/// <summary>The user levels under the front office's name.</summary>
