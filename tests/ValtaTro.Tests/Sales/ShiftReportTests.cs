@@ -40,5 +40,25 @@ namespace ValtaTro.Tests.Sales
 			Assert.False (Shift.IsShiftReadyForWork (1));
 			Assert.Equal (55, Shift.GetLastShiftByLocationId (1).TotalFinal);
 		}
+
+		[Fact]
+		public void SalesByProductReportListsTheShiftsItems ()
+		{
+			BusinessDomain.LoggedUser = User.Cache.GetById (1);
+			Shift shift = new Shift { DateTimeOpen = BusinessDomain.Now.AddMinutes (-1), LocationId = 1, DiscountLocationId = 1, UserId = 1 };
+			shift.CommitChanges ();
+			Sale sale = new Sale { LocationId = 1, PartnerId = 1, UserId = 1 };
+			SaleDetail line = new SaleDetail { Quantity = 2 };
+			line.SetItem (new Item { Name = "Coffee", Code = "C1", PriceOut = 2.5, MUnit = "pcs" }.CommitChanges ());
+			sale.Details.Add (line);
+			sale.Commit ();
+			BusinessDomain.DataAccessProvider.UpdateShiftIdSaleOperationsAndPayments (sale.Id, shift.Id);
+
+			// Each line reads whether the item has a picture (the report marks it)
+			string [] values = new ItemSalesReceiptDetailReport { CurrentShift = shift }.GetReportLines ().Select (l => l.Value).ToArray ();
+
+			Assert.Contains ("Coffee", values);
+			Assert.Contains (Currency.ToString (2.5), values);
+		}
 	}
 }
