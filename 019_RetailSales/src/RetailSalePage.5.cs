@@ -20,6 +20,7 @@ using static Warehouse.Business.Entities.PriceType;
 using static Warehouse.Component.PangoStyle;
 using static Warehouse.Presentation.FormHelper;
 using static Warehouse.Business.Translator;
+using Currency = Warehouse.Business.Entities.Currency;
 
 namespace Retail.Sales
 {
@@ -61,7 +62,7 @@ namespace Retail.Sales
             btnShowDrafts.GtkLabel.Xalign = 0.05f;
             btnShowDrafts.GtkLabel.Yalign = 0.5f;
             btnShowDrafts.GtkLabel.Markup = FormatMarkup(btnShowDrafts.Label, TextSize.Subtitle);
-            btnShowDrafts.Clicked += OnChooseSaleClicked;
+            btnShowDrafts.Clicked += OnChooseDraftClicked;
             buttons.Add(btnShowDrafts);
 
             Gtk.Menu menu = new Gtk.Menu();
@@ -83,7 +84,7 @@ namespace Retail.Sales
                 btnShowSale.GtkLabel.Xalign = 0.05f;
                 btnShowSale.GtkLabel.Yalign = 0.5f;
                 btnShowSale.GtkLabel.Markup = FormatMarkup(btnShowSale.Label, TextSize.Subtitle);
-                btnShowSale.Clicked += OnChooseDraftClicked;
+                btnShowSale.Clicked += OnChooseSaleClicked;
                 buttons.Add(btnShowSale);
 
                 item = new MenuItem();
@@ -172,7 +173,7 @@ namespace Retail.Sales
             refundItem.Activated += OnRefundClick;
 
             item.SetSizeRequest(-1, 64);
-            btnFinishOperation.dropDownMenu.Add(refundItem);
+            btnFinishOperation.DropDownMenu.Add(refundItem);
 
             buttons.Add(btnRefund);
 
@@ -198,7 +199,7 @@ namespace Retail.Sales
             transferItem.Add(btnTransferOrder);
             transferItem.Sensitive = AccessRights.HasAccess(AccessRights.TransferOrder);
             transferItem.Activated += OnTransferOrderClick;
-            btnFinishOperation.dropDownMenu.Add(transferItem);
+            btnFinishOperation.DropDownMenu.Add(transferItem);
 
             buttons.Add(btnTransferOrder);
 

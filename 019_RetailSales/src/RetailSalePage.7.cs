@@ -10,7 +10,7 @@ using Warehouse.Business.Entities;
 using Warehouse.Business.Operations;
 using Warehouse.Component;
 using Warehouse.Component.ListView;
-using Warehouse.Component.PangoStyle;
+using static Warehouse.Component.PangoStyle;
 using Warehouse.Component.WorkBook;
 using Warehouse.Data;
 using Warehouse.Presentation;
@@ -694,6 +694,7 @@ void OnRefundButtonClicked (object sender, System.EventArgs s)
 {
 	// The return of the lines chosen from a recent sale is saved; a cancelled choice gives none.
 	SaleCopyHelper.CreateReturn (saleOperation, ResolvePriceGroup ())?.Commit ();
+	FocusRetailGrid ();
 }
 
 

@@ -8,6 +8,7 @@ namespace Warehouse.Data
 	{
 		/// <summary>No payment type (a document not paid).</summary>
 		None = 0,
+		_notPayed = None,
 		Cash = 1,
 		BankTransfer = 2,
 		Bank = BankTransfer,
@@ -33,14 +34,16 @@ namespace Warehouse.Data
 		CardCurrency,
 		BonusCard,
 		/// <summary>A tip left for the staff (the touch sales page's tips entry).</summary>
-		Tips
+		Tips,
+		/// <summary>Charged to a hotel room's account (the restaurant's charge to room).</summary>
+		AccountRoom
 	}
 }
 
 namespace Warehouse.Business.Entities
 {
 	/// <summary>A way to pay, e.g. cash or a card terminal.</summary>
-	public class PaymentType : DbEntity<PaymentType>
+	public partial class PaymentType : DbEntity<PaymentType>
 	{
 		protected override string TableName => "paymenttypes";
 

@@ -14,9 +14,14 @@ namespace Warehouse.Business.Entities
 		UnRestricted = Allowed,
 		Unrestricted = Allowed,
 		ReadWriteModify = Allowed,
+		NotRestricted = Allowed,
 		Visible = Allowed,
+		AllowedAll = Allowed,
 		Restricted,
 		UserLevelRestricted = Restricted,
+		/// <summary>No restriction, as the gym's checks name it.</summary>
+		None = Allowed,
+		Granted = Allowed,
 		// A restriction that is on: the feature is refused (026's export settings tab is left out then)
 		On = Restricted
 	}
@@ -25,7 +30,7 @@ namespace Warehouse.Business.Entities
 	/// A stored setting of one node for one user (a positive user id) or for one access level
 	/// (the level minus 10).
 	/// </summary>
-	public class UserRestriction
+	public partial class UserRestriction
 	{
 		private UserRestriction ()
 		{
@@ -95,7 +100,9 @@ namespace Warehouse.Business.Entities
 		public RestrictionNode RestrictByDefaultFor (params UserAccessLevel [] levels)
 		{
 			foreach (UserAccessLevel level in levels)
-				for (UserAccessLevel l = UserAccessLevel.Operator; l <= level; l++)
+				if (level == UserAccessLevel.PortalOnly)
+					restrictedByDefault.Add (level);
+				else for (UserAccessLevel l = UserAccessLevel.Operator; l <= level; l++)
 					restrictedByDefault.Add (l);
 			return this;
 		}

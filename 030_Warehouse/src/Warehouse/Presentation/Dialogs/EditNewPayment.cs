@@ -16,7 +16,7 @@ namespace Warehouse.Presentation.Dialogs
 	/// The base of the windows that take a payment: their <see cref="PaymentWidget"/>, the transaction
 	/// number of a card payment, and what the window does once paid.
 	/// </summary>
-	public abstract class EditNewPaymentBase : DialogBase
+	public abstract partial class EditNewPaymentBase : DialogBase
 	{
 		protected PaymentWidget paymentWidget;
 
@@ -42,7 +42,7 @@ namespace Warehouse.Presentation.Dialogs
 	/// <see cref="Payments"/> hold the payment of what is due (the amount received, less the change returned)
 	/// and <see cref="OriginalPayments"/> the payment as received.
 	/// </summary>
-	public class EditNewPayment : EditNewPaymentBase
+	public partial class EditNewPayment : EditNewPaymentBase
 	{
 		private readonly Operation operation;
 		private readonly bool advance;
