@@ -616,6 +616,9 @@ namespace App.ItemImages
 				}
 			}
 
+			// The items draw the touch theme's background behind their light labels, as the page's menu does.
+			foreach (AxisButton item in popup.Children.OfType<MenuItem> ().Select (i => i.Child).OfType<AxisButton> ())
+				item.DrawBackground = item.OpaqueBackground = true;
 			btnFinishOperation.DropDownMenu = popup;
 			#endregion Additional menus
 
