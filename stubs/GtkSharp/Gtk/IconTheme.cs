@@ -10,7 +10,7 @@ namespace Gtk {
 
 		public static IconTheme GetForDisplay (Gdk.Display display)
 		{
-			return new IconTheme (gtk_icon_theme_get_for_display (display.Handle));
+			return (IconTheme) GLib.Object.GetObject (gtk_icon_theme_get_for_display (display.Handle));
 		}
 
 		/// <summary>Whether the theme has an icon of the name.</summary>
