@@ -211,7 +211,7 @@ public partial class EntityPicker : MainWindowBase
 						settings.ProcessExternalPayments(saleOperation);
 						ApplyWarningState(finalizeOperationOptions.Sale);
 						BusinessDomain.DeviceManager.FinalizeOperation(finalizeOperationOptions);
-						settings.OnAfterOperationSaved(saleOperation, false);
+						settings.OnAfterOperationSaved(saleOperation);
 						ApplicationLogEntry.AddNew($"Για: {restaurantOrder.Location}, {restaurantOrder.PartnerName}, {restaurantOrder.UserName}. sWere successfully paid. Total: {saleOperation.Total}", $"{text} paid with an amount of: {saleOperation.Total}, Partner: {restaurantOrder.PartnerName}, Location: {restaurantOrder.Location} and by {restaurantOrder.UserName}. SaleId: {saleOperation.Id}");
 						if (editNewPayment.ChangeIsTip && RestaurantSession.ShiftSettingsGlobal.IsTipsEnable)
 						{
@@ -282,11 +282,10 @@ public partial class EntityPicker : MainWindowBase
 		// duplicates.
 		operation.ExternalPayments.Clear();
 		operation.ExternalPayments.AddRange(externalPayments);
-		return operation.Payments.Where((Payment c) => c.Amount != 0.0).Select((Payment t) => new Payment
+		return operation.Payments.Where((Payment c) => c.Quantity != 0.0).Select((Payment t) => new Payment
 		{
-			Amount = 0.0 - t.Amount,
-			PaymentType = t.PaymentType,
-			PaymentTypeId = t.PaymentTypeId
+			Quantity = 0.0 - t.Quantity,
+			TypeId = t.TypeId
 		}).Union(externalPayments)
 			.ToList();
 	}

@@ -45,7 +45,7 @@ namespace Restaurant
           menuItemAt = global::Warehouse.Presentation.PresentationDomain.OSIntegration.CreateMenuItem(global::AccessRestrictions.RestrictionChecks.MenuRestaurant, MainMenuLauncher.CallbackCache.RestaurantMenuText ?? (MainMenuLauncher.CallbackCache.RestaurantMenuText = new System.Func<string>(MainMenuLauncher.CallbackCache.Instance.GetRestaurantMenuTitle)), System.Array.Empty<global::Warehouse.Presentation.OS.MenuItemBase>());
           menuItemAt.SetImage(StringTable.GetString75());
           menuItemAt.Activated += new System.EventHandler(this.OnMenuItemActivated);
-          global::Warehouse.Business.Entities.TreeNodeBase<global::Warehouse.Business.Entities.RestrictionNode, string> restrictionTree = global::Warehouse.Business.BusinessDomain.RestrictionTree;
+          global::Warehouse.Business.RestrictionTree restrictionTree = global::Warehouse.Business.BusinessDomain.RestrictionTree;
           string nodeName = StringTable.GetString302();
           global::Warehouse.Business.Entities.RestrictionNode[] nodes1 = new global::Warehouse.Business.Entities.RestrictionNode[1];
           int index1 = 0;
@@ -64,7 +64,7 @@ namespace Restaurant
           // InsertAfter looks its anchor up by name, so the order of these calls must stay as it
           // is.
           restrictionTree.InsertAfter(nodeName, nodes1);
-          global::Warehouse.Business.Entities.TreeNodeBase<global::Warehouse.Business.Entities.RestrictionNode, string> restrictionTree2 = global::Warehouse.Business.BusinessDomain.RestrictionTree;
+          global::Warehouse.Business.RestrictionTree restrictionTree2 = global::Warehouse.Business.BusinessDomain.RestrictionTree;
           string restrictionNode2 = global::AccessRestrictions.RestrictionChecks.MenuSalesTouch;
           global::Warehouse.Business.Entities.RestrictionNode[] nodes2 = new global::Warehouse.Business.Entities.RestrictionNode[1];
           int index2 = 0;
@@ -79,7 +79,7 @@ namespace Restaurant
           // The anchor here is the name of the node inserted just above, so that insert must
           // already have happened.
           restrictionTree2.InsertAfter(restrictionNode2, nodes2);
-          global::Warehouse.Business.Entities.TreeNodeBase<global::Warehouse.Business.Entities.RestrictionNode, string> restrictionTree3 = global::Warehouse.Business.BusinessDomain.RestrictionTree;
+          global::Warehouse.Business.RestrictionTree restrictionTree3 = global::Warehouse.Business.BusinessDomain.RestrictionTree;
           string nodeName1 = StringTable.GetString303();
           global::Warehouse.Business.Entities.RestrictionNode[] nodes3 = new global::Warehouse.Business.Entities.RestrictionNode[1];
           int index3 = 0;

@@ -12,6 +12,15 @@ namespace App.ItemImages
 			return new Cairo.Color (220 / 255.0, 220 / 255.0, 220 / 255.0);
 		}
 
+		/// <summary>The price rules of sales and orders read now (the restaurant's page opens with them).</summary>
+		public static void LoadPriceRules ()
+		{
+			PriceRulesOnSale?.ClearPriceRuleCache ();
+			PriceRulesOnOrder?.ClearPriceRuleCache ();
+			_ = PriceRulesOnSale?.PriceRules;
+			_ = PriceRulesOnOrder?.PriceRules;
+		}
+
 		/// <summary>The printers set up on this computer again (its devices file read anew).</summary>
 		public static void SelectPrintersForThisComputer ()
 		{

@@ -66,7 +66,7 @@ namespace Warehouse.Business.Operations
 		public double Discount { get => discount; set { discount = value; isDirty = true; } }
 
 		/// <summary>The discount of one unit as an amount.</summary>
-		public double DiscountValue => discountValue;
+		public double DiscountValue { get => discountValue; set => discountValue = value; }
 
 		/// <summary>The VAT of one unit.</summary>
 		[DbColumn ("VAT")]

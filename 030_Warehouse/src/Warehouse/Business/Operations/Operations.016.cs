@@ -134,31 +134,14 @@ namespace Warehouse.Business.Operations
 		}
 	}
 
+	// A restaurant order is a sale of its own lines (Sale<RestaurantOrderDetail>): its second names, new lines
+	// and VAT exemption are the sale's.
 	public partial class RestaurantOrder
 	{
-		public string PartnerName2 { get; set; } = string.Empty;
-
-		/// <summary>The order is free of VAT.</summary>
-		public bool VATExempt { get; private set; }
-
 		/// <summary>The orders at the location.</summary>
 		public static Data.Model.LazyListModel<RestaurantOrder> Get (long locationId)
 		{
 			return Get (null, null, null, locationId, null);
-		}
-
-		public RestaurantOrderDetail AddNewDetail ()
-		{
-			RestaurantOrderDetail detail = new RestaurantOrderDetail ();
-			details.Add (detail);
-			return detail;
-		}
-
-		public void SetVATExempt (bool exempt)
-		{
-			VATExempt = exempt;
-			foreach (RestaurantOrderDetail detail in details)
-				detail.SetVATExempt (exempt);
 		}
 
 		/// <summary>The order as a sale of all its lines (for the kitchen too: the same lines with their notes).</summary>

@@ -10,7 +10,7 @@ namespace Warehouse.Business.Operations
 	public abstract partial class OperationDetail
 	{
 		/// <summary>The item of the line, as the program knows it (null for an item not saved).</summary>
-		public Item Item => Item.Cache.GetById (ItemId);
+		public Item Item { get => Item.Cache.GetById (ItemId); set => ItemId = value?.Id ?? ItemId; }
 
 		private string mUnitName;
 

@@ -30,7 +30,7 @@ namespace Warehouse.Business.Operations
 		internal static List<RestaurantOrder> LoadOpen (DateTime? from, DateTime? to, long? userId, long? locationId, long? partnerId)
 		{
 			Dictionary<(long, long, long), RestaurantOrder> orders = new Dictionary<(long, long, long), RestaurantOrder> ();
-			using (IDataReader reader = Db.ExecuteReader ("SELECT ID, TableID, PartnerID, UserID, GoodID, Qtty, Price, Note, Date, Discount FROM waiterorders " +
+			using (IDataReader reader = Db.ExecuteReader ("SELECT ID, TableID, PartnerID, UserID, GoodID, Qtty, Price, Note, Date, Discount, Prepared FROM waiterorders " +
 				"WHERE (@user IS NULL OR UserID = @user) AND (@loc IS NULL OR TableID = @loc) AND (@partner IS NULL OR PartnerID = @partner) ORDER BY TableID, ID",
 				new DbParam ("user", userId), new DbParam ("loc", locationId), new DbParam ("partner", partnerId))) {
 				while (reader.Read ()) {
@@ -66,6 +66,7 @@ namespace Warehouse.Business.Operations
 			detail.LocationId = locationId;
 			detail.TimeStamp = at;
 			detail.DetailId = reader.GetInt64 (0);
+			detail.IsPicked = reader.GetInt64 (10) != 0;
 			detail.IsDirty = false;
 			return detail;
 		}

@@ -5,12 +5,12 @@ using Warehouse.Data.Model;
 namespace Warehouse.Business.Operations
 {
 	/// <summary>A line of a restaurant order.</summary>
-	public class RestaurantOrderDetail : SaleDetail
+	public partial class RestaurantOrderDetail : SaleDetail
 	{
 	}
 
 	/// <summary>An order taken at a table (a sales order) until it is paid as a sale.</summary>
-	public partial class RestaurantOrder : Operation<RestaurantOrderDetail>
+	public partial class RestaurantOrder : Sale<RestaurantOrderDetail>
 	{
 		public RestaurantOrder ()
 		{
