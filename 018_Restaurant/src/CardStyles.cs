@@ -74,6 +74,9 @@ button.rc-drop:hover { background-color: #FF383C; }
 
         public static void SetInkColor (Widget widget, string value)
         {
+            // A value that is no colour (a font's name, a word) leaves the ink as it is.
+            if (value == null || !System.Text.RegularExpressions.Regex.IsMatch (value, "^#?([0-9A-Fa-f]{6}|[0-9A-Fa-f]{8})$"))
+                return;
             AxisSurfaces.SetInk (widget, AxisWebPalette.C (value));
         }
 
