@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Gtk;
 using Warehouse.Business;
 using Warehouse.Business.Entities;
+using Warehouse.Data;
 using Warehouse.Business.Operations;
 using Warehouse.AxisWidgets;
 using Warehouse.Component;

@@ -11,7 +11,6 @@ using Warehouse.Business;
 using Warehouse.Business.Entities;
 using Warehouse.Business.Operations;
 using Warehouse.Component.Controllers;
-using Warehouse.Component.DataProvider;
 using Warehouse.Data.Model;
 using Warehouse.Presentation.Dialogs;
 

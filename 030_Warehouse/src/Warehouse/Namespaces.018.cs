@@ -6,7 +6,6 @@ namespace Warehouse.Business.Sales { internal static class NamespaceMarker { } }
 namespace Warehouse.Business.Monitor { internal static class NamespaceMarker { } }
 namespace Warehouse.OperationsPeldevioData.Monitor { internal static class NamespaceMarker { } }
 namespace Warehouse.FrontOffice.Common.Features { internal static class NamespaceMarker { } }
-namespace Warehouse.Component.DataProvider { internal static class NamespaceMarker { } }
 namespace Warehouse.Component.Controllers { internal static class NamespaceMarker { } }
 
 namespace Warehouse.Business.Devices

@@ -121,7 +121,7 @@ namespace Warehouse.Business.Operations
 		/// <summary>Sets the item of the line at its price in the price group; false when there is no item.</summary>
 		public bool ItemEvaluate (Item item, PriceGroup priceGroup, bool updatePrice)
 		{
-			if (item == null)
+			if (item == null || !OnBeforeItemEvaluate (item))
 				return false;
 			pickedItem = item;
 			SetItem (item);
@@ -131,43 +131,6 @@ namespace Warehouse.Business.Operations
 			}
 			VATEvaluate ();
 			return true;
-		}
-	}
-
-	// A restaurant order is a sale of its own lines (Sale<RestaurantOrderDetail>): its second names, new lines
-	// and VAT exemption are the sale's.
-	public partial class RestaurantOrder
-	{
-		/// <summary>The orders at the location.</summary>
-		public static Data.Model.LazyListModel<RestaurantOrder> Get (long locationId)
-		{
-			return Get (null, null, null, locationId, null);
-		}
-
-		/// <summary>The order as a sale of all its lines (for the kitchen too: the same lines with their notes).</summary>
-		public Sale CreateSale (bool toKitchen = false)
-		{
-			return ToSale (details);
-		}
-
-		/// <summary>The lines added since the order was last saved, as a sale (for the customer's copy too).</summary>
-		public Sale CreateDeltaSale (bool toCustomer = false)
-		{
-			return ToSale (details.Where (d => d.DetailId < 0));
-		}
-
-		private Sale ToSale (IEnumerable<RestaurantOrderDetail> lines)
-		{
-			Sale sale = new Sale ();
-			CopyHeaderTo (sale);
-			sale.PartnerCode = PartnerCode;
-			sale.PartnerName2 = PartnerName2;
-			foreach (RestaurantOrderDetail detail in lines) {
-				SaleDetail line = sale.AddNewDetail ();
-				line.Populate (detail, true);
-				line.Note = detail.Note;
-			}
-			return sale;
 		}
 	}
 }

@@ -270,6 +270,12 @@ namespace Warehouse.Business.Entities
 	/// <summary>A VAT group of items: its code on the fiscal printer and its rate.</summary>
 	public class VATGroup
 	{
+		/// <summary>The one group the core has (014's name of <see cref="GetDefault"/>).</summary>
+		public static VATGroup Default => GetDefault ();
+
+		/// <summary>The VAT in percent (014's name of <see cref="Rate"/>).</summary>
+		public double VatValue { get => Rate; set => Rate = value; }
+
 		/// <summary>The one group items are in here: they carry no VAT of their own, so its rate is nought (and exempt).</summary>
 		private static readonly VATGroup itemsGroup = new VATGroup { Code = GetVATCode (Devices.FiscalPrinterTaxGroup.A), Rate = 0 };
 
