@@ -16,6 +16,10 @@ namespace Warehouse.Business.Entities
 {
 	public partial class Location
 	{
+		/// <summary>How much the table is in use (its open order's lines), so the picker of tables lists the busy ones first.</summary>
+		public long UsedPosition => BusinessDomain.DataAccessProvider.ExecuteScalar<long> ("SELECT COUNT(*) FROM waiterorders WHERE TableID = @id",
+			new Data.DbParam ("id", Id));
+
 		/// <summary>The tables that have an open order (lines in waiterorders).</summary>
 		public static List<long> GetAllLocationsWithRestaurantOrders ()
 		{
