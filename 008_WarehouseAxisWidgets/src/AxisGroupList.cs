@@ -28,14 +28,16 @@ namespace Warehouse.AxisWidgets
 			return current;
 		}
 
-		/// <summary>Adds the group at the end; expanded, it shows its child even when not current.</summary>
-		public void Append (AxisGroup group, bool expanded = false)
+		/// <summary>Adds the group at the end; with select it becomes the current group (without telling <see cref="CurrentChanged"/>).</summary>
+		public void Append (AxisGroup group, bool select = false)
 		{
 			if (group == null || groups.Contains (group))
 				return;
 			groups.Add (group);
 			base.Append (group);
-			group.Expanded = expanded || group == current;
+			group.Expanded = group == current;
+			if (select)
+				SelectGroup (group, false);
 			GestureClick click = new GestureClick ();
 			click.Released += (o, e) => WOGroupClicked (group, EventArgs.Empty);
 			group.AddController (click);
