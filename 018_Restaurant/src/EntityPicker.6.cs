@@ -120,7 +120,7 @@ public partial class EntityPicker : MainWindowBase
 				saleOperation.LocationId = restaurantProfile.DiscountFromLocation.Key;
 				// Use the price-rule result only when the call gave one; otherwise keep the sale
 				// built above.
-				if (!sale.Equals(null))
+				if (sale != null)
 				{
 					saleOperation = sale;
 				}
