@@ -4,17 +4,29 @@ using System.Linq;
 using Warehouse.Data;
 using Warehouse.Data.Model;
 
-// What the front office (013) calls on the entities, beside their own members.
-namespace Warehouse.Business.Entities
+namespace Warehouse.Data
 {
-	/// <summary>What an item is, as flags.</summary>
+	/// <summary>What an item is, as flags (in this namespace as 026's item page names it).</summary>
 	[Flags]
 	public enum ItemType
 	{
 		Standard = 0,
 		/// <summary>Sold without looking at its stock (a service, a dish).</summary>
-		IgnoreAvailability = 1
+		IgnoreAvailability = 1,
+		/// <summary>Left out of global production (026).</summary>
+		NoAutoproduction = 2,
+		/// <summary>Not kept in stock: no stock-taking or transfer takes it (026).</summary>
+		NonInventory = 4,
+		/// <summary>A raw material of production (026).</summary>
+		RawMaterial = 8,
+		/// <summary>Its price is asked for when it is sold (026).</summary>
+		VariablePrice = 16
 	}
+}
+
+// What the front office (013) calls on the entities, beside their own members.
+namespace Warehouse.Business.Entities
+{
 
 	/// <summary>What a payment is (its Mode): due, paid, or money out.</summary>
 	public static class PaymentMode
@@ -25,6 +37,8 @@ namespace Warehouse.Business.Entities
 		/// <summary>Paid to the document (016's name for a payment received by any means).</summary>
 		public const int Credit = Cash;
 		public const int Expense = 2;
+		/// <summary>Paid: money received, as the gym desk names it.</summary>
+		public const int Receive = Cash;
 	}
 
 	/// <summary>The user levels under the front office's name.</summary>
@@ -38,7 +52,7 @@ namespace Warehouse.Business.Entities
 	}
 
 	/// <summary>A partner's picture (partnerimages).</summary>
-	public class PartnerImage : DbEntity<PartnerImage>
+	public partial class PartnerImage : DbEntity<PartnerImage>
 	{
 		protected override string TableName => "partnerimages";
 
@@ -304,13 +318,23 @@ namespace Warehouse.Business.Entities
 		/// <summary>Flags of the type: 1 prints a cash order when an entry of it is saved.</summary>
 		public int TypeOption { get; set; }
 
-		/// <summary>The types a shift's cash-book entry may be of: income and expense, built-in and the user's.</summary>
-		public static KeyValuePair<long, string> [] GetShiftTypes ()
+		/// <summary>The types by id as <see cref="GetById"/> gives them: the built-in ones too.</summary>
+		public static new TypeCache Cache { get; } = new TypeCache ();
+
+		public class TypeCache
 		{
-			return new [] { TurnoverType.IncomeOther, TurnoverType.EntryIncome, TurnoverType.EntryExpense }
-				.Select (t => new KeyValuePair<long, string> ((long) t, Translator.GetString (t.ToString ())))
+			public CashbookType GetById (long id) => CashbookType.GetById (id);
+		}
+
+		/// <summary>The types a shift's cash-book entry may be of: income and expense, built-in and the user's.</summary>
+		public static KeyValuePair<int, string> [] GetShiftTypes ()
+		{
+			// Keyed by int, as the shift entry dialog reads the key picked both as a number and as a TurnoverType;
+			// the built-in types are those of ids up to 10 (see GetById), the user's come after.
+			return new [] { TurnoverType.EntryIncome, TurnoverType.EntryExpense }
+				.Select (t => new KeyValuePair<int, string> ((int) t, Translator.GetString (t.ToString ())))
 				.Concat (BusinessDomain.DataAccessProvider.ExecuteList<CashbookType> ("SELECT * FROM cashbooktypes WHERE Deleted = 0 ORDER BY Name")
-					.Select (t => new KeyValuePair<long, string> (t.Id, t.Name))).ToArray ();
+					.Select (t => new KeyValuePair<int, string> ((int) t.Id, t.Name))).ToArray ();
 		}
 	}
 

@@ -33,5 +33,11 @@ namespace Warehouse.Business.Operations
 		{
 			operationType = Data.OperationType.Sale;
 		}
+
+		/// <summary>A plain sale is itself, with its payments.</summary>
+		public override Sale GetSale ()
+		{
+			return this;
+		}
 	}
 }
