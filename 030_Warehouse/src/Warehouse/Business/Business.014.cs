@@ -56,7 +56,7 @@ namespace Warehouse.Business.Entities
 	}
 
 	/// <summary>A VAT group (the core has one, "A", with no VAT of its own).</summary>
-	public class VATGroup
+	public partial class VATGroup
 	{
 		public static readonly VATGroup Default = new VATGroup ();
 

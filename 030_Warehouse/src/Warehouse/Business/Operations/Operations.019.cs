@@ -267,26 +267,13 @@ namespace Warehouse.Business.Operations
 
 namespace Warehouse.Business.Entities
 {
-	/// <summary>A VAT group of items: its code on the fiscal printer and its rate.</summary>
-	public class VATGroup
+	public partial class VATGroup
 	{
-		/// <summary>The one group items are in here: they carry no VAT of their own, so its rate is nought (and exempt).</summary>
-		private static readonly VATGroup itemsGroup = new VATGroup { Code = GetVATCode (Devices.FiscalPrinterTaxGroup.A), Rate = 0 };
-
-		public string Code { get; set; } = string.Empty;
-
-		/// <summary>The rate in percent.</summary>
-		public double Rate { get; set; }
-
-		public double GetVAT (double price) => price * Rate / 100;
-
-		/// <summary>The group that takes no VAT (an exemption sells in it); null when there is none.</summary>
+		/// <summary>The group that takes no VAT (an exemption sells in it): items are in the default group here, without VAT; null when it has some.</summary>
 		public static VATGroup GetExemptGroup ()
 		{
-			return Number.IsZero (itemsGroup.Rate) ? itemsGroup : null;
+			return Number.IsZero (Default.VatValue) ? Default : null;
 		}
-
-		public static VATGroup GetDefault () => itemsGroup;
 
 		/// <summary>The code of the fiscal printer's tax group.</summary>
 		public static string GetVATCode (Devices.FiscalPrinterTaxGroup group)
@@ -297,8 +284,6 @@ namespace Warehouse.Business.Entities
 
 	public partial class Item
 	{
-		public VATGroup GetVATGroup () => VATGroup.GetDefault ();
-
 		public void SetPriceGroupPrice (PriceGroup priceGroup, double price)
 		{
 			if (priceGroup == PriceGroup.Wholesale)
