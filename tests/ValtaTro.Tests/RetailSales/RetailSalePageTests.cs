@@ -40,6 +40,10 @@ namespace ValtaTro.Tests.RetailSales
 			public void SaveDraft () => btnSaveDraft.Click (true);
 
 			public void ShowDrafts () => btnShowDrafts.Click (true);
+
+			public void Tap (Item item) => OnItemSelected (item, EventArgs.Empty);
+
+			public void SendToTransfer () => btnTransferOrder.Click (true);
 		}
 
 		private Window window;
@@ -138,18 +142,55 @@ namespace ValtaTro.Tests.RetailSales
 			// The sixth is refused with the trial's message (and then looked up as a code no item has).
 			Gui.Start (() => page.Type ("106"));
 			List<string> messages = new List<string> ();
-			for (int shown = 0; shown < 2; shown++) {
-				Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
+			for (int shown = 0; shown < 5; shown++) {
+				System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew ();
+				while (!Gui.Get (() => DialogBase.TopWindow is Dialog) && watch.ElapsedMilliseconds < 2000)
+					System.Threading.Thread.Sleep (50);
+				if (!Gui.Get (() => DialogBase.TopWindow is Dialog))
+					break;
 				Gui.Run (() => {
 					Dialog dialog = (Dialog) DialogBase.TopWindow;
 					messages.AddRange (Gui.Descendants (dialog).OfType<Label> ().Select (l => l.Text));
-					dialog.Respond (ResponseType.Ok);
+					dialog.Respond (ResponseType.Cancel);
 				});
-				if (messages.Any (m => m.Contains ("trial")) && Gui.Get (() => DialogBase.TopWindow == null))
-					break;
+				System.Threading.Thread.Sleep (100);
 			}
 			Assert.Contains (messages, m => m.Contains ("trial"));
 			Gui.Run (() => Assert.Equal (5, page.Sale.Details.Count (d => d.ItemId > 0)));
+		}
+
+		[Fact]
+		public void ACustomersCardTakesTheCustomerAndItsPrices ()
+		{
+			Item coffee = new Item { Code = "101", Name = "Coffee", PriceOut = 2.5, WholesalePrice = 2, MUnit = "pcs" }.CommitChanges ();
+			RetailPage page = OpenPage ();
+			new Partner { Name = "Anna", CardNumber = "CARD123", PriceGroup = PriceGroup.Wholesale }.CommitChanges ();
+			Gui.Run (() => page.Type ("101"));
+			Gui.Run (() => Assert.Equal (2.5, page.Sale.Details [0].PriceOut));
+
+			Gui.Run (() => Scan ("CARD123"));
+			Gui.Run (() => {
+				Assert.Equal ("Anna", page.Sale.PartnerName);
+				Assert.Equal (2, page.Sale.Details [0].PriceOut);
+			});
+		}
+
+		[Fact]
+		public void ATransferOrderKeepsTheLinesWithoutMovingStock ()
+		{
+			Item coffee = new Item { Code = "101", Name = "Coffee", PriceOut = 2.5, MUnit = "pcs" }.CommitChanges ();
+			RetailPage page = OpenPage ();
+			Gui.Run (() => page.Type ("101"));
+			Gui.Run (() => page.Type ("2"));
+
+			Gui.Start (page.SendToTransfer);
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
+			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Ok));
+			Gui.WaitFor (() => page.Sale.Details.All (d => d.ItemId <= 0));
+
+			Assert.Equal (2, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT SUM(Qtty) FROM operations WHERE OperType = @type AND GoodID = @item AND Sign = 0",
+				new DbParam ("type", OperationType.RetailTransfer), new DbParam ("item", coffee.Id)));
+			Assert.Equal (0, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT IFNULL(SUM(Qtty), 0) FROM store WHERE GoodID = @item", new DbParam ("item", coffee.Id)));
 		}
 
 		[Fact]
