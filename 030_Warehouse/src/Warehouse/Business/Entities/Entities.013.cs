@@ -20,7 +20,9 @@ namespace Warehouse.Data
 		/// <summary>A raw material of production (026).</summary>
 		RawMaterial = 8,
 		/// <summary>Its price is asked for when it is sold (026).</summary>
-		VariablePrice = 16
+		VariablePrice = 16,
+		/// <summary>A product whose line price the staff may change (018's line dialog).</summary>
+		Product = 32
 	}
 }
 
