@@ -87,7 +87,8 @@ namespace ValtaTro.Tests.KioskScreens
 			Tap ("btnCartNext");
 			Tap ("btnPayAtCounter");
 
-			// One order of the combo (its line and its side, at the side's extra) and the coffee, for 2 × 9.50 + 2.50
+			// One order of the combo (its line and its side, at the side's extra) and the coffee, for 2 × 9.50 + 2.50, in the
+			// orders the kitchen display reads
 			Assert.Equal (21.5, Scalar ("SELECT SUM(Qtty * Price) FROM waiterorders"));
 			Assert.Equal (2, Scalar ("SELECT Qtty FROM waiterorders WHERE GoodID = " + sides.Options [1].ItemId));
 			Assert.True (Shows ("1"));
