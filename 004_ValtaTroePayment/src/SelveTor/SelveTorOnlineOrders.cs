@@ -390,8 +390,9 @@ namespace ValtaTro.ePayment.SelveTor {
 		}
 
 		/// <summary>
-		/// Delivered when the table has an order document for the partner of the request, posted after the request was
-		/// accepted. If an order of the table for that partner has been deleted, nothing moves.
+		/// Delivered when the table's order for the partner of the request has been paid: no lines left at the table, a
+		/// sale to the partner posted after the request was accepted. If an order of the table for that partner has been
+		/// deleted, nothing moves.
 		/// </summary>
 		static bool IsDelivered(GuestRequestRow request, OnlineOrderPayload payload) {
 			// PartnerId 1 and below never counts, and without AcceptedAt there is no time to
@@ -411,9 +412,11 @@ namespace ValtaTro.ePayment.SelveTor {
 				return false;
 			}
 
-			return Count(database.ExecuteScalar(
-				"SELECT COUNT(*) FROM operations WHERE OperType = @type AND ObjectID = @loc AND PartnerID = @partner AND UserRealTime >= @since",
-				new DbParam("type", (int) OperationType.Order), loc, partner, new DbParam("since", payload.AcceptedAt.Value))) > 0;
+			// The table's order is kept in waiterorders (018) until it is paid as a sale (at the stock location, not the
+			// table): delivered once the partner's lines have left the table and a sale of the partner came after.
+			return Count(database.ExecuteScalar("SELECT COUNT(*) FROM waiterorders WHERE TableID = @loc AND PartnerID = @partner AND Qtty <> 0", loc, partner)) == 0
+				&& Count(database.ExecuteScalar("SELECT COUNT(*) FROM operations WHERE OperType = @type AND PartnerID = @partner AND UserRealTime >= @since",
+				new DbParam("type", (int) OperationType.Sale), partner, new DbParam("since", payload.AcceptedAt.Value))) > 0;
 		}
 
 		static long Count(object value) {

@@ -194,6 +194,45 @@ namespace ValtaTro.Tests.Payments
 		}
 
 		[Fact]
+		public async Task AnOnlineOrderAcceptedAtTheTableGoesDeliveredOncePaidThere ()
+		{
+			Location table = new Location { Code = "T9", Name = "Online orders" }.CommitChanges ();
+			SelveTorSyncConfig config = SelveTorSyncConfig.GetConfig ();
+			config.BaseUrl = marketUrl;
+			config.CommitChanges ();
+			SelveTorStore.SaveAll (new [] { new SelveTorStore { Name = "Ana's shop", User = "ana@shop.example", Password = "pw", LocationId = 1,
+				RestaurantMode = true, OrdersTableId = table.Id } });
+			Item pizza = new Item { Code = "P1", Name = "Pizza", PriceOut = 10 }.CommitChanges ();
+			Post ($"{marketUrl}/admin/catalogs/cat-1/orders", "{\"Products\":[{\"ProductCode\":\"P1\",\"Quantity\":2,\"Price\":10}],\"TotalPrice\":20,\"Customer\":{\"Name\":\"Luis\"}}");
+			await SelveTorSync.SyncAllAsync (null);
+
+			// Accepted as the restaurant's panel does: handled, the customer and time in the payload, the lines at the table (waiterorders)
+			GuestRequestStore requests = new GuestRequestStore ();
+			GuestRequestRow request = requests.ForKind (GuestRequestKind.OnlineOrder, DateTime.MinValue).Single ();
+			OnlineOrderPayload payload = OnlineOrderPayload.FromJson (request.Payload);
+			Partner luis = OnlineCustomers.FindOrCreate (payload.Customer, false);
+			Assert.True (requests.Handle (request.Id, GuestRequestState.Handled, 1, "", BusinessDomain.Now));
+			payload.PartnerId = luis.Id;
+			payload.AcceptedAt = BusinessDomain.Now;
+			requests.UpdatePayload (request.Id, payload.ToJson ());
+			RestaurantOrder order = new RestaurantOrder { LocationId = table.Id, PartnerId = luis.Id, UserId = 1, Date = DateTime.Today, TimeStamp = DateTime.Now };
+			RestaurantOrderDetail line = order.AddNewDetail ();
+			line.SetItem (pizza);
+			line.Quantity = 2;
+			order.Commit ();
+			await SelveTorSync.SyncAllAsync (null);
+
+			// Paid at the table: a sale, the table's lines gone
+			Sale sale = order.CreateSale (false);
+			sale.LocationId = 1;
+			sale.Payments.Add (new Payment { Quantity = 20, TypeId = 1 });
+			BusinessDomain.DeviceManager.FinalizeOperation (new FinalizeOperationOptions { Sale = sale, RestaurantOrder = order, Action = FinalizeAction.Sale | FinalizeAction.SavePayment });
+			Assert.Equal (1, (await SelveTorSync.SyncAllAsync (null)).Single ().StatusesSent);
+			JObject catalog = JObject.Parse (await http.GetStringAsync ($"{marketUrl}/admin/catalogs/cat-1"));
+			Assert.Equal (new [] { "Confirmed", "Processing", "Delivered" }, catalog ["Orders"] [0] ["StatusHistory"].Select (s => (string) s));
+		}
+
+		[Fact]
 		public async Task AShopStoresPaidOrderEntersAsASaleOnce ()
 		{
 			SelveTorSyncConfig config = SelveTorSyncConfig.GetConfig ();
