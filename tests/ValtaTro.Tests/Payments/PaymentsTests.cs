@@ -233,6 +233,21 @@ namespace ValtaTro.Tests.Payments
 		}
 
 		[Fact]
+		public void ClearingTheOnlineOrdersTableLeavesAWaitingOnlineOrderPending ()
+		{
+			Location table = new Location { Code = "T9", Name = "Online orders" }.CommitChanges ();
+			GuestRequestStore requests = new GuestRequestStore ();
+			requests.Create (table.Id, GuestRequestKind.OnlineOrder, "o-1", "", "{}", "Luis", BusinessDomain.Now);
+			requests.Create (table.Id, GuestRequestKind.CallWaiter, "c-1", "", "", "", BusinessDomain.Now);
+
+			// The restaurant page's order of the table cancelled (018 closes the table's requests)
+			requests.CloseForTable (table.Id, 1, "", false, BusinessDomain.Now);
+
+			Assert.Equal (GuestRequestState.Pending, requests.ForKind (GuestRequestKind.OnlineOrder, DateTime.MinValue).Single ().State);
+			Assert.Equal (GuestRequestState.Handled, requests.ForKind (GuestRequestKind.CallWaiter, DateTime.MinValue).Single ().State);
+		}
+
+		[Fact]
 		public async Task AShopStoresPaidOrderEntersAsASaleOnce ()
 		{
 			SelveTorSyncConfig config = SelveTorSyncConfig.GetConfig ();

@@ -50,15 +50,17 @@ namespace Warehouse.Business.Restaurant.Guest
 
 		/// <summary>
 		/// Closes the pending requests of the table as handled by the user (its order was paid or cleared); with
-		/// keepOrders the table still has an order, so only its calls (waiter, bill) are closed.
+		/// keepOrders the table still has an order, so only its calls (waiter, bill) are closed. Online orders stay until accepted or rejected.
 		/// </summary>
 		public int CloseForTable (long tableId, long userId, string reason, bool keepOrders, DateTime now)
 		{
 			return Db.ExecuteNonQuery ("UPDATE guestrequests SET State = @handled, HandledBy = @user, Reason = @reason, HandledAt = @now " +
-				"WHERE LocationID = @table AND State = @pending AND (@keep = 0 OR Kind IN (@call, @bill))",
+				"WHERE LocationID = @table AND State = @pending AND (@keep = 0 OR Kind IN (@call, @bill)) AND Kind <> @online",
 				new DbParam ("handled", (int) GuestRequestState.Handled), new DbParam ("user", userId), new DbParam ("reason", reason ?? string.Empty),
 				new DbParam ("now", now), new DbParam ("table", tableId), new DbParam ("pending", (int) GuestRequestState.Pending),
-				new DbParam ("keep", keepOrders ? 1 : 0), new DbParam ("call", (int) GuestRequestKind.CallWaiter), new DbParam ("bill", (int) GuestRequestKind.HandTheBill));
+				new DbParam ("keep", keepOrders ? 1 : 0), new DbParam ("call", (int) GuestRequestKind.CallWaiter), new DbParam ("bill", (int) GuestRequestKind.HandTheBill),
+				// An online order waiting at the table is not closed with it: handled is accepted to 004, which would tell the shop Processing.
+				new DbParam ("online", (int) GuestRequestKind.OnlineOrder));
 		}
 	}
 
