@@ -690,6 +690,7 @@ namespace Restaurant
         /// </summary>
         void LeftGridModelSelectionChanged(object o, EventArgs args)
         {
+            if (btnAddOneQtty == null) return; // raised while BuildLayout binds the grid, before the buttons exist
             btnAddOneQtty.Enabled = ((leftGrid.Selection.Count == 1) && (RightPartner != null) && (RightLocation != null));
             btnAddAllQtty.Enabled = ((leftGrid.Selection.Count >= 1) && (RightPartner != null) && (RightLocation != null));
         }
