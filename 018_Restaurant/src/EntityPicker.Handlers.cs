@@ -134,6 +134,8 @@ namespace Restaurant
 		/// </summary>
 		private void SelectOrderGroup (object sender, EventArgs e)
 		{
+			if (stSplitWidget.IsActive)
+				return; // the split dialog's target table, not the page's
 			object [] data = sender as object [];
 			Location location = data?.Length > 0 ? data [0] as Location : sender as Location;
 			if (location == null)

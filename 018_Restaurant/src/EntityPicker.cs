@@ -184,6 +184,7 @@ namespace Restaurant
             stSplitWidget = new OrderSplitDialog(validatorSplitOrderAddins);
             stSplitWidget.CloseWindow();
             stSplitWidget.OrderChanged += OnOrdersSelectionChanged;
+            stLocations.LocationChosen += stSplitWidget.LocationChosen;
 
             bottleOpeningExtenders = AddinManager.GetExtensionObjects(Warehouse.Data.Settings.Business);
 

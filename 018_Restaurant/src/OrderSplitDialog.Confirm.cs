@@ -23,6 +23,9 @@ namespace Restaurant
 			BuildLayout ();
 		}
 
+		/// <summary>A table picked in the page's picker while this dialog asked for it: the target's table.</summary>
+		public void LocationChosen (object sender, EventArgs args) => LocationWidgetHiddenHandler (sender, args);
+
 		/// <summary>
 		/// Confirm: the lines moved go to the target (the stored order of the partner, table and waiter chosen, or a new
 		/// one), once every split validator agrees; both orders are saved, the board shows them again and the window closes.
