@@ -130,6 +130,7 @@ namespace Restaurant
 			AdditionalButtons.PackStart (btnPreview, false, true, 0);
 
 			RefreshPreview ();
+			SelectFirstRow ();
 			// The base form may disable the whole button bar; it is re-enabled and the Add button
 			// reset from the user's rights after every grid change, since adding never depends on
 			// a selection.
@@ -263,6 +264,8 @@ namespace Restaurant
 			else {
 				grid.DefocusCell();
 			}
+			if (btnEdit == null)
+				return; // the base form selects before this form's buttons exist; InitializeForm selects again
 			// With an empty list every button that needs a selection is disabled and the preview
 			// is hidden, so no handler runs with a null SelectedItem.
 			btnEdit.Sensitive = c > 0;
