@@ -153,15 +153,44 @@ namespace Warehouse.Business.Entities
 
 namespace Warehouse.Presentation.Suggestion
 {
+	using ValtaTro.Addins;
+
 	/// <summary>
-	/// What to offer for a code that finds no item: the suggestion providers' window is not part of the program
-	/// yet, so nothing is offered and the page goes on to its own look-up (a customer card, the item chooser).
+	/// What to offer for a code that finds no item: the widgets of the providers of <see cref="AddinPath"/> that
+	/// take the value, in a window; the item one suggests is returned. Null when none takes it or the window is
+	/// closed, and the page goes on to its own look-up (a customer card, the item chooser).
 	/// </summary>
 	public static class EntityMissing
 	{
+		public const string AddinPath = "/Warehouse/Presentation/EntityMissing";
+
 		public static Item [] ShowItemMissing (string value, Operation operation, OperationDetail detail)
 		{
-			return null;
+			ISuggestionProvider [] providers = AddinManager.GetExtensionObjects<ISuggestionProvider> (AddinPath)
+				.Where (p => p.SupportedEntities.HasFlag (SuggestionEntityType.Items) && p.CheckAvailableFor (value, detail)).OrderBy (p => p.Order).ToArray ();
+			if (providers.Length == 0)
+				return null;
+
+			Item [] items = null;
+			Dialog dialog = new Dialog { Name = "dlgEntityMissing", Title = Translator.GetString ("Item not found") };
+			EventHandler<EntitySuggestedEventArgs> suggested = (o, e) => {
+				items = e.Entity as Item [] ?? (e.Entity is Item item ? new [] { item } : null);
+				dialog.Respond (ResponseType.Ok);
+			};
+			dialog.ContentArea.Append (new Label (value) { MarginTop = 6 });
+			foreach (ISuggestionProvider provider in providers) {
+				provider.EntitySuggested += suggested;
+				foreach (Widget widget in provider.GetWidget (value, operation, detail))
+					dialog.ContentArea.Append (widget);
+			}
+			dialog.AddButton (Translator.GetString ("Close"), ResponseType.Cancel);
+			DialogBase.PushModalDialog (dialog);
+			dialog.Run ();
+			DialogBase.PopModalDialog (dialog);
+			foreach (ISuggestionProvider provider in providers)
+				provider.EntitySuggested -= suggested;
+			dialog.Destroy ();
+			return items;
 		}
 	}
 }

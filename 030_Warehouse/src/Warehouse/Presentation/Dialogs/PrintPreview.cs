@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.IO;
 using System.Data;
 using System.Linq;
 using System.Reflection;
@@ -7,6 +9,9 @@ using System.Text;
 using Gtk;
 using Warehouse.Business;
 using Warehouse.Business.Documenting;
+using Warehouse.Component.Documenting;
+using Warehouse.Presentation.OS;
+using ValtaTro.Addins;
 
 namespace Warehouse.Presentation.Dialogs
 {
@@ -24,12 +29,48 @@ namespace Warehouse.Presentation.Dialogs
 			TextView text = new TextView { Name = "txvPreview", Editable = false, Vexpand = true };
 			text.Buffer.Text = Render (document);
 			dlgPrintPreview.ContentArea.Append (new ScrolledWindow { Child = text, Vexpand = true, Hexpand = true });
+			// The exporters of the path that take the document: one is chosen, Export runs it.
+			IDocumentExporter [] exporters = GetExporters (document);
+			if (exporters.Length > 0) {
+				ComboBoxText cboExport = new ComboBoxText { Name = "cboExport" };
+				foreach (IDocumentExporter exporter in exporters)
+					cboExport.AppendText (exporter.ExchangeType);
+				cboExport.Active = 0;
+				Button btnExport = new Button { Label = Translator.GetString ("Export"), Name = "btnExport" };
+				btnExport.Clicked += (o, e) => Export (exporters [cboExport.Active], document, null);
+				Box row = new Box (Orientation.Horizontal, 6) { Halign = Align.End, MarginTop = 6 };
+				row.Append (cboExport);
+				row.Append (btnExport);
+				dlgPrintPreview.ContentArea.Append (row);
+			}
 			dlgPrintPreview.AddButton (Translator.GetString ("Close"), ResponseType.Cancel);
 			dlgPrintPreview.AddButton (Translator.GetString ("Print"), ResponseType.Ok);
 			Initialize ();
 		}
 
 		public override Dialog DialogControl => dlgPrintPreview;
+
+		public const string DocumentExchangePath = "/Warehouse/Component/DocumentExchange";
+
+		/// <summary>The available exporters of <see cref="DocumentExchangePath"/> that take the document's type.</summary>
+		public static IDocumentExporter [] GetExporters (object document)
+		{
+			return AddinManager.GetExtensionObjects<IDocumentExporter> (DocumentExchangePath).Where (e => e.IsAvailable && e.SupportsType (document.GetType ())).ToArray ();
+		}
+
+		/// <summary>Exports the document as one form; the file is asked for when the exporter writes one and none is given.</summary>
+		public static void Export (IDocumentExporter exporter, object document, string file)
+		{
+			if (exporter.UsesFile && file == null) {
+				FileChooserFilter filter = new FileChooserFilter { Name = exporter.ExchangeType, FileMasks = exporter.FileMasks };
+				if (!PresentationDomain.OSIntegration.ChooseFileForSave (Translator.GetString ("Export"), null, out file, filter))
+					return;
+				if (string.IsNullOrEmpty (Path.GetExtension (file)))
+					file += "." + exporter.DefaultFileExtension;
+			}
+			exporter.Export (file, exporter.UsesFile, false, null, null, (document as Business.Entities.Document)?.Name, new List<Form> { new Form { SourceObject = document } },
+				true, false, null, null);
+		}
 
 		/// <summary>The text of the document: its name, then "field: value" lines, then its lines and tables.</summary>
 		public static string Render (object document)

@@ -6,7 +6,7 @@ namespace Warehouse.Presentation.Suggestion
 {
 	/// <summary>
 	/// What a provider of "/Warehouse/Presentation/EntityMissing" offers for a value that matched no entity (026's
-	/// providers: a bar code of 12 to 14 digits, a name of letters); nothing in the program asks the path yet.
+	/// providers: a bar code of 12 to 14 digits, a name of letters); 019's EntityMissing.ShowItemMissing asks them.
 	/// </summary>
 	public interface ISuggestionProvider
 	{
