@@ -18,6 +18,7 @@ namespace Warehouse.AxisWidgets
 		/// <summary>The button row; callers may pack more buttons into it.</summary>
 		public readonly Box hButtons;
 		GLib.MainLoop loop;
+		bool killedInRun;
 
 		protected AxisWindow (IntPtr raw) : base (raw)
 		{
@@ -97,22 +98,26 @@ namespace Warehouse.AxisWidgets
 
 		/// <summary>
 		/// Shows the dialog modal and waits until it is left; then hides it, or destroys it when
-		/// <paramref name="kill"/>. Returns <see cref="Result"/>.
+		/// <paramref name="kill"/>, unless <see cref="KillWindow"/> ended the wait (the dialog may have been
+		/// shown again since, as a dialog hidden while the user picks something is). Returns <see cref="Result"/>.
 		/// </summary>
 		public AxisDialogResult Run (bool kill = false)
 		{
 			loop = new GLib.MainLoop ();
+			killedInRun = false;
 			Modal = true;
 			Present ();
 			loop.Run ();
 			loop = null;
-			KillWindow (kill);
+			if (!killedInRun)
+				KillWindow (kill);
 			return Result;
 		}
 
 		/// <summary>Ends <see cref="Run"/> and hides the dialog, or destroys it when <paramref name="destroy"/>.</summary>
 		public void KillWindow (bool destroy)
 		{
+			killedInRun = loop != null;
 			loop?.Quit ();
 			Hide ();
 			if (destroy)
