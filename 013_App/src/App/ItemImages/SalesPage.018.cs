@@ -13,9 +13,9 @@ namespace App.ItemImages
 	public partial class SalesPage
 	{
 		/// <summary>
-		/// The base of another touch page (018's restaurant, through its MainWindowBase): the state every touch
-		/// sales page shares (buttons, receipt reports, validators, the session's settings and restriction
-		/// nodes, the keys), without the retail sale and its layout; the page builds its own.
+		/// The state every touch sales page shares (buttons, receipt reports, validators, the session's settings
+		/// and restriction nodes, the keys), without the retail sale and its layout: the retail page adds those,
+		/// 018's restaurant (MainWindowBase) and 016's kiosk (WorkPageBase) build their own.
 		/// </summary>
 		protected SalesPage (SaleChannel channel)
 		{

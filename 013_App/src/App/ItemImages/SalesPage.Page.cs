@@ -40,32 +40,17 @@ namespace App.ItemImages
 		/// <summary>The price rules of the sales, applied when a sale is paid.</summary>
 		protected readonly OperationPriceRuleService<Sale, SaleDetail> priceRules = new OperationPriceRuleService<Sale, SaleDetail> ();
 
-		public SalesPage ()
+		public SalesPage () : this (SaleChannel.Retail)
 		{
-			buttons = new List<AxisBaseButton> ();
-			receiptReports = ReceiptReport.GetAll ();
-			validatorAddins = ValtaTro.Addins.AddinManager.GetExtensionObjects<IOrderValidator> ("/Warehouse/Order/Validator").ToList ();
-			validatorSplitOrderAddins = ValtaTro.Addins.AddinManager.GetExtensionObjects<ISplitOrderValidator> ("/Warehouse/SplitOrder/Validator").ToList ();
-			sellExtenders = ValtaTro.Addins.AddinManager.GetExtensionObjects<ISellExtenderAddin> (ISellExtenderAddin.AddinPath).ToList ();
-			warnShift = true;
-			strTaxVAT = Translator.GetString ("VAT");
-
-			ShellState.AppConfig = BusinessDomain.AppConfiguration;
-			ShellState.ScreenWidth = ScreenInfo.Width;
-			ShellState.ScreenHeight = ScreenInfo.Height;
-			ShellState.ShiftSettingProfile = ShiftSettingsProfileDB.CurrentProfile (true);
-			ShellState.ShiftSettingsGlobal = ShiftSettingsGlobalDB.CurrentProfile (true);
 			ShellState.RetailProfile = new RetailProfile ().LoadCurrentProfile ();
 			ShellState.WbpRetail = this;
 			ShellState.PriceRulesOnSale = priceRules;
-			RestrictionChecks.EnsureRestrictionNodes (strTaxVAT);
 
 			RetailProfile profile = ShellState.RetailProfile;
 			partnersGroupId = profile.PartnersGroupToShow.Key;
 			saleOperation = NewSale ();
 			BuildPage (profile);
 			InitializeControl ();
-			KeyPressEvent += OnKeyPressed;
 		}
 
 
