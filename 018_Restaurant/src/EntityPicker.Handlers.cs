@@ -288,10 +288,10 @@ namespace Restaurant
 		private void OnMergeMoveOrderClicked2 (object sender, EventArgs e) => ActivateMenuItemButton (sender, e);
 		private void OnOpenBottleClicked (object sender, EventArgs e) => ActivateMenuItemButton (sender, e);
 
-		/// <summary>The partner button's menu: the guests' requests again.</summary>
+		/// <summary>The partner button's menu: the order's waiter changed (as the button changes its partner).</summary>
 		private void OnGuestDeskRefresh (object sender, EventArgs e)
 		{
-			guestDesk.Refresh ();
+			ChangeOrderUser (sender, e);
 		}
 
 		private void btnOpenCashDrawer_Clicked (object sender, EventArgs e)

@@ -71,8 +71,8 @@ namespace Warehouse.Business.Operations
 
 		public double OriginalPrice => OriginalPriceOut;
 
-		/// <summary>The VAT of one unit.</summary>
-		public double PriceVAT => VAT;
+		/// <summary>The price of one unit with its VAT, before any discount.</summary>
+		public double PriceVAT => OriginalPriceOut + VAT;
 
 		public double VATOut => VAT;
 	}

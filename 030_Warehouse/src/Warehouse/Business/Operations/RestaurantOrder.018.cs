@@ -95,11 +95,9 @@ namespace Warehouse.Business.Operations
 			Stored ();
 		}
 
-		/// <summary>Drops the lines (withStored: the stored ones are deleted when the order is saved).</summary>
-		public void ClearDetails (bool withStored = true)
+		/// <summary>Drops the lines; the stored ones are deleted when the order is saved (the flag, the sales' undo, changes nothing here).</summary>
+		public void ClearDetails (bool undo = true)
 		{
-			if (!withStored)
-				storedIds.Clear ();
 			details.Clear ();
 			IsDirty = true;
 		}
