@@ -61,8 +61,8 @@ public partial class EntityPicker : MainWindowBase
 			}
 			ConfirmBeforePrinting();
 			AxisGroup axisGroup = ordersWidget.Current();
-			RestaurantOrder restaurantOrder = axisGroup.CustomData as RestaurantOrder;
-			if (axisGroup.CustomData == null)
+			RestaurantOrder restaurantOrder = axisGroup?.CustomData as RestaurantOrder;
+			if (axisGroup?.CustomData == null)
 			{
 				return;
 			}

@@ -96,6 +96,7 @@ namespace Restaurant
 				};
 				item.Clicked += (sender, e) => HandleFinishOrder (sender, e);
 				MenuItem menuItem = new MenuItem { Child = item };
+				menuItem.Activated += ActivateMenuItemButton;
 				menuItem.SetSizeRequest (-1, 64);
 				popup.Append (menuItem);
 			}
