@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using Gtk;
+using Restaurant;
+using ValtaTro.Tests.Presentation;
+using Warehouse.AxisWidgets;
+using Warehouse.Business;
+using Warehouse.Business.Entities;
+using Warehouse.Business.Operations;
+using Warehouse.Data;
+using Warehouse.Presentation.Dialogs;
+using Xunit;
+
+namespace ValtaTro.Tests.Restaurant
+{
+	/// <summary>018's page on a table's order: the trial's line limit, a percent discount, a new partner, and paying with no order.</summary>
+	public class RestaurantTrialAndActionsTests : DatabaseTest
+	{
+		private readonly Location table;
+		private readonly Item [] items;
+		private EntityPicker page;
+		private Window window;
+
+		public RestaurantTrialAndActionsTests ()
+		{
+			table = new Location { Code = "1~T1", Name = "Table 1" }.CommitChanges ();
+			items = new [] { ("P1", "Pizza", 8.0), ("S1", "Soup", 4.0), ("B1", "Beer", 3.0), ("C1", "Cola", 2.0), ("W1", "Water", 1.0), ("T1", "Tea", 1.5) }
+				.Select (i => new Item { Code = i.Item1, Name = i.Item2, PriceOut = i.Item3 }.CommitChanges ()).ToArray ();
+		}
+
+		[DllImport ("libgtk-4.so.1")]
+		private static extern IntPtr gtk_window_list_toplevels ();
+
+		[DllImport ("libglib-2.0.so.0")]
+		private static extern void g_list_free (IntPtr list);
+
+		private static List<Window> Toplevels ()
+		{
+			List<Window> windows = new List<Window> ();
+			IntPtr list = gtk_window_list_toplevels ();
+			for (IntPtr l = list; l != IntPtr.Zero; l = Marshal.ReadIntPtr (l, IntPtr.Size))
+				if (GLib.Object.TryGetObject (Marshal.ReadIntPtr (l)) is Window shown && shown.Visible)
+					windows.Add (shown);
+			g_list_free (list);
+			return windows;
+		}
+
+		private void Stored (params int [] lines)
+		{
+			RestaurantOrder order = new RestaurantOrder { LocationId = table.Id, PartnerId = 1, UserId = 1, Date = DateTime.Today, TimeStamp = DateTime.Now };
+			foreach (int i in lines) {
+				RestaurantOrderDetail detail = order.AddNewDetail ();
+				detail.SetItem (items [i]);
+				detail.Quantity = 1;
+				detail.LocationId = table.Id;
+			}
+			order.Commit ();
+		}
+
+		private static (long partner, long item, double price, double discount) [] Lines (long locationId) =>
+			RestaurantOrder.Get (locationId).SelectMany (o => o.Details.Select (d => (o.PartnerId, d.ItemId, d.PriceOut, d.Discount))).OrderBy (l => l.ItemId).ToArray ();
+
+		private object Call (string method, params object [] args) =>
+			typeof (EntityPicker).GetMethod (method, BindingFlags.NonPublic | BindingFlags.Instance, args.Select (a => a.GetType ()).ToArray ()).Invoke (page, args);
+
+		/// <summary>The page in a window, as the main menu opens it, with the table's order chosen on the board.</summary>
+		private void OpenPage ()
+		{
+			BusinessDomain.LoggedUser = User.Cache.GetById (1);
+			new Shift { DateTimeOpen = BusinessDomain.Now.AddMinutes (-1), LocationId = 1, DiscountLocationId = 1, UserId = 1 }.CommitChanges ();
+			Gui.Run (() => {
+				page = new EntityPicker ();
+				window = new Window { Child = page, DefaultWidth = 1280, DefaultHeight = 800 };
+				window.Present ();
+				App.ItemImages.ShellState.CurrentItem = null;
+				Call ("SelectOrderGroup", table, EventArgs.Empty);
+			});
+		}
+
+		/// <summary>Answers every message the page shows (as Cancel) and gives their texts.</summary>
+		private static List<string> AnswerMessages ()
+		{
+			List<string> texts = new List<string> ();
+			for (int shown = 0; shown < 3; shown++) {
+				System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew ();
+				while (!Gui.Get (() => DialogBase.TopWindow is Dialog) && watch.ElapsedMilliseconds < 2000)
+					System.Threading.Thread.Sleep (50);
+				if (!Gui.Get (() => DialogBase.TopWindow is Dialog))
+					break;
+				Gui.Run (() => {
+					Dialog dialog = (Dialog) DialogBase.TopWindow;
+					texts.AddRange (Gui.Descendants (dialog).OfType<Label> ().Select (l => l.Text));
+					dialog.Respond (ResponseType.Cancel);
+				});
+				System.Threading.Thread.Sleep (100);
+			}
+			return texts;
+		}
+
+		public override void Dispose ()
+		{
+			Gui.Run (() => {
+				// The page's timers end once it no longer runs.
+				foreach (string flag in new [] { "isRunning", "keepRuning" })
+					typeof (EntityPicker).GetField (flag, BindingFlags.NonPublic | BindingFlags.Instance).SetValue (page, false);
+				typeof (EntityPicker).GetField ("refreshHandler", BindingFlags.NonPublic | BindingFlags.Instance).SetValue (page, null);
+				window?.Destroy ();
+			});
+			base.Dispose ();
+		}
+
+		[Fact]
+		public void TheTrialRefusesASixthLineAndTheOrderKeepsFive ()
+		{
+			Stored (0, 1, 2, 3, 4);
+			OpenPage ();
+
+			Gui.Start (() => Call ("AddScannedItem", items [5], EventArgs.Empty));
+			Assert.Contains (AnswerMessages (), m => m.Contains ("5 lines"));
+
+			Assert.Equal (5, Lines (table.Id).Length);
+			Gui.Run (() => Assert.Equal (5, ((RestaurantOrder) page.OrdersWidget.Current ().CustomData).Details.Count));
+		}
+
+		[Fact]
+		public void APercentDiscountLandsOnTheOrdersLinesAsSaved ()
+		{
+			Stored (0, 1);
+			OpenPage ();
+			bool done = false;
+			Gui.Start (() => {
+				Call ("ApplyOrderDiscount", page, EventArgs.Empty);
+				done = true;
+			});
+			AxisWindow dialog = null;
+			Gui.WaitFor (() => (dialog = Toplevels ().OfType<AxisWindow> ().FirstOrDefault ()) != null);
+			Gui.Run (() => {
+				Gui.Descendants (dialog).OfType<CheckButton> ().First ().Active = true;
+				Gui.Descendants (dialog).OfType<Entry> ().First ().Text = "10";
+				dialog.OptionsButton.Click (true);
+			});
+			Gui.WaitFor (() => done);
+			Gui.Run (() => Call ("OnSaveOrderClicked", page, EventArgs.Empty));
+
+			Assert.Equal (new [] { (1L, items [0].Id, 7.2, 10.0), (1L, items [1].Id, 3.6, 10.0) }, Lines (table.Id));
+		}
+
+		[Fact]
+		public void AnOrderGivenToAnotherPartnerLeavesNoLinesUnderTheFirst ()
+		{
+			Stored (0, 1);
+			Partner maria = new Partner { Name = "Maria" }.CommitChanges ();
+			OpenPage ();
+			Gui.Run (() => Call ("ChangeOrderPartner", page.OrdersWidget.Current ().CustomData, maria));
+
+			Assert.Equal (new [] { (maria.Id, items [0].Id, 8.0, 0.0), (maria.Id, items [1].Id, 4.0, 0.0) }, Lines (table.Id));
+		}
+
+		[Fact]
+		public void PayingWithNoOrderOnTheBoardMakesNoSale ()
+		{
+			OpenPage ();
+			AxisButton cash = Gui.Get (() => new AxisButton ("Cash") { CustomData = PaymentType.GetAll ().First ().Id });
+			Gui.Run (() => typeof (EntityPicker).GetMethod ("HandleFinishOrder", BindingFlags.NonPublic | BindingFlags.Instance).Invoke (page, new object [] { cash, EventArgs.Empty }));
+
+			Assert.Equal (0, BusinessDomain.DataAccessProvider.ExecuteScalar<long> ("SELECT COUNT(*) FROM operations WHERE OperType = @type", new DbParam ("type", (int) OperationType.Sale)));
+		}
+	}
+}
