@@ -16,7 +16,7 @@ using Xunit;
 
 namespace ValtaTro.Tests.Restaurant
 {
-	/// <summary>018's page on a table's order: the trial's line limit, a percent discount, a new partner, and paying with no order.</summary>
+	/// <summary>018's page on a table's order: the trial's line limit, a percent discount, a new partner or waiter, the table locked, the order cancelled, and paying with no order.</summary>
 	public class RestaurantTrialAndActionsTests : DatabaseTest
 	{
 		private readonly Location table;
@@ -157,6 +157,48 @@ namespace ValtaTro.Tests.Restaurant
 			Gui.Run (() => Call ("ChangeOrderPartner", page.OrdersWidget.Current ().CustomData, maria));
 
 			Assert.Equal (new [] { (maria.Id, items [0].Id, 8.0, 0.0), (maria.Id, items [1].Id, 4.0, 0.0) }, Lines (table.Id));
+		}
+
+		[Fact]
+		public void TheWaiterChosenFromThePartnerButtonsMenuTakesTheOrder ()
+		{
+			Stored (0, 1);
+			User ana = new User { Code = "2", Name = "Ana" }.CommitChanges ();
+			OpenPage ();
+			Gui.Start (() => Call ("OnGuestDeskRefresh", page, EventArgs.Empty));
+			AxisWindow picker = null;
+			Gui.WaitFor (() => (picker = Toplevels ().OfType<AxisWindow> ().FirstOrDefault ()) != null);
+			Gui.Run (() => Gui.Descendants (picker).OfType<AxisButton> ().First (b => b.CustomData == (object) ana || (b.CustomData as User)?.Id == ana.Id).Click (true));
+			Gui.WaitFor (() => RestaurantOrder.Get (table.Id).Any (o => o.UserId == ana.Id));
+
+			Assert.All (RestaurantOrder.Get (table.Id), o => Assert.Equal (ana.Id, o.UserId));
+			Assert.Equal (2, Lines (table.Id).Length);
+		}
+
+		[Fact]
+		public void LockingTheTableMovesItsItemsToTheDiscountLocation ()
+		{
+			Stored (0, 1);
+			OpenPage ();
+			Gui.Start (() => Call ("OnDiscountClicked", page, EventArgs.Empty));
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
+			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Ok));
+			Gui.WaitFor (() => BusinessDomain.DataAccessProvider.ExecuteScalar<long> ("SELECT COUNT(*) FROM operations WHERE OperType = @type", new DbParam ("type", (int) OperationType.InvLocMov)) == 2);
+
+			Assert.Equal (12, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT SUM(Qtty * PriceOut) FROM operations WHERE OperType = @type", new DbParam ("type", (int) OperationType.InvLocMov)));
+		}
+
+		[Fact]
+		public void ACancelledOrderLeavesTheTable ()
+		{
+			Stored (0, 1);
+			OpenPage ();
+			Gui.Start (() => Call ("OnCancelOrderClicked", page, EventArgs.Empty));
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
+			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Yes));
+			Gui.WaitFor (() => !RestaurantOrder.Get (table.Id).Any ());
+
+			Assert.Empty (Lines (table.Id));
 		}
 
 		[Fact]
