@@ -16,7 +16,7 @@ using Xunit;
 
 namespace ValtaTro.Tests.Restaurant
 {
-	/// <summary>018's page on a table's order: the trial's line limit, a percent discount, a new partner or waiter, the table locked, the order cancelled, and paying with no order.</summary>
+	/// <summary>018's page on a table's order: the trial's line limit, a percent discount, a new partner or waiter, VAT exemption, the table locked, the order cancelled, and paying with no order.</summary>
 	public class RestaurantTrialAndActionsTests : DatabaseTest
 	{
 		private readonly Location table;
@@ -173,6 +173,18 @@ namespace ValtaTro.Tests.Restaurant
 
 			Assert.All (RestaurantOrder.Get (table.Id), o => Assert.Equal (ana.Id, o.UserId));
 			Assert.Equal (2, Lines (table.Id).Length);
+		}
+
+		[Fact]
+		public void VatExemptionAskedAndAnsweredYesExemptsTheOrder ()
+		{
+			Stored (0, 1);
+			OpenPage ();
+			Gui.Start (() => Call ("ToggleVatExempt", page, EventArgs.Empty));
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
+			Gui.Run (() => Gui.Descendants (DialogBase.TopWindow).OfType<Button> ().First (b => b.Label == "Yes").Click ());
+
+			Gui.WaitFor (() => ((RestaurantOrder) page.OrdersWidget.Current ().CustomData).IsVATExempt);
 		}
 
 		[Fact]

@@ -14,9 +14,10 @@ namespace Warehouse.Business
 		Ok = OK,
 		Okay = OK,
 		Cancel = 2,
-		Yes = 4,
-		No = 8,
-		Close = 16,
+		// Yes and No are the bits 8 and 16, as the decompiled callers' (MessageButtons) 24 asks Yes or No.
+		Close = 4,
+		Yes = 8,
+		No = 16,
 		OkCancel = OK | Cancel,
 		YesNo = Yes | No,
 		YesCancel = Yes | Cancel,
