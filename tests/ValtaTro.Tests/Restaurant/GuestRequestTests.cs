@@ -1,0 +1,138 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using Gtk;
+using Restaurant;
+using ValtaTro.Tests.Presentation;
+using Warehouse.Business;
+using Warehouse.Business.Entities;
+using Warehouse.Business.Operations;
+using Warehouse.Business.Restaurant.Guest;
+using Warehouse.Data;
+using Xunit;
+
+namespace ValtaTro.Tests.Restaurant
+{
+	/// <summary>018's guests' requests: a guest's order in the page's banner, dispatched from its sheet or rejected with a reason.</summary>
+	public class GuestRequestTests : DatabaseTest
+	{
+		private readonly Location table;
+		private readonly Item soup;
+		private Window window;
+		private EntityPicker page;
+
+		public GuestRequestTests ()
+		{
+			table = new Location { Code = "1~T1", Name = "Table 1" }.CommitChanges ();
+			soup = new Item { Code = "S1", Name = "Soup", PriceOut = 4 }.CommitChanges ();
+		}
+
+		[DllImport ("libgtk-4.so.1")]
+		private static extern IntPtr gtk_window_get_toplevels ();
+
+		[DllImport ("libgio-2.0.so.0")]
+		private static extern uint g_list_model_get_n_items (IntPtr list);
+
+		[DllImport ("libgio-2.0.so.0")]
+		private static extern IntPtr g_list_model_get_item (IntPtr list, uint position);
+
+		[DllImport ("libgobject-2.0.so.0")]
+		private static extern void g_object_unref (IntPtr o);
+
+		/// <summary>The touch dialog shown under the name (the sheet, the reason's dialog), or null.</summary>
+		private static Window Shown (string name)
+		{
+			IntPtr list = gtk_window_get_toplevels ();
+			for (uint i = 0; i < g_list_model_get_n_items (list); i++) {
+				IntPtr raw = g_list_model_get_item (list, i);
+				Window shown = GLib.Object.TryGetObject (raw) as Window;
+				g_object_unref (raw);
+				if (shown != null && shown.Visible && shown.Name == name)
+					return shown;
+			}
+			return null;
+		}
+
+		private static T Find<T> (Window dialog, string name) where T : Widget =>
+			Gui.Descendants (dialog).OfType<T> ().First (w => w.Name == name);
+
+		/// <summary>A guest's order of the table, filed as the guests' requests are.</summary>
+		private long FileOrder (double quantity)
+		{
+			GuestOrderPayload payload = new GuestOrderPayload { Lines = { new GuestOrderLine { ItemId = soup.Id, ItemName = soup.Name, Quantity = quantity } } };
+			return new GuestRequestStore ().Create (table.Id, GuestRequestKind.Order, "phone-1", string.Empty, payload.ToJson (), "Ana", BusinessDomain.Now);
+		}
+
+		/// <summary>The restaurant page on the screen with its banner read, and the sheet the banner opens.</summary>
+		private Window OpenSheet ()
+		{
+			BusinessDomain.LoggedUser = User.Cache.GetById (1);
+			page = Gui.Get (() => new EntityPicker ());
+			Gui.Run (() => {
+				window = new Window { Child = page, DefaultWidth = 1280, DefaultHeight = 800 };
+				window.Present ();
+				page.GuestDesk.Refresh ();
+				Assert.True (page.GuestDesk.Banner.Visible);
+			});
+			Gui.Start (() => ((Button) page.GuestDesk.Banner).Click ());
+			Gui.WaitFor (() => Shown ("online-orders") != null);
+			return Gui.Get (() => Shown ("online-orders"));
+		}
+
+		private static GuestRequestState State (long id) =>
+			(GuestRequestState) BusinessDomain.DataAccessProvider.ExecuteScalar<long> ("SELECT State FROM guestrequests WHERE ID = @id", new DbParam ("id", id));
+
+		public override void Dispose ()
+		{
+			Gui.Run (() => {
+				// The page's timers end with it.
+				if (page != null)
+					foreach (string field in new [] { "isRunning", "keepRuning" })
+						typeof (EntityPicker).GetField (field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue (page, false);
+				window?.Destroy ();
+			});
+			base.Dispose ();
+		}
+
+		[Fact]
+		public void AGuestsOrderDispatchedToTheKitchenIsTheTablesOrderAndNoLongerPending ()
+		{
+			long request = FileOrder (2);
+			Window sheet = OpenSheet ();
+
+			Gui.Run (() => Find<Button> (sheet, "request-dispatch").Click ());
+			Gui.WaitFor (() => Shown ("online-orders") == null);
+
+			Assert.Equal (GuestRequestState.Handled, State (request));
+			Assert.Empty (new GuestRequestStore ().Pending (new [] { table.GroupId }));
+			RestaurantOrder order = Assert.Single (RestaurantOrder.Get (table.Id));
+			order.LoadDetails ();
+			RestaurantOrderDetail line = Assert.Single (order.Details);
+			Assert.Equal ((soup.Id, 2.0), (line.ItemId, line.Quantity));
+			Gui.Run (() => Assert.False (page.GuestDesk.Banner.Visible));
+		}
+
+		[Fact]
+		public void AGuestsOrderRejectedKeepsItsReasonAndEntersNothing ()
+		{
+			long request = FileOrder (1);
+			Window sheet = OpenSheet ();
+
+			Gui.Start (() => Find<Button> (sheet, "request-reject").Click ());
+			Gui.WaitFor (() => Shown ("request-reject") != null);
+			Gui.Run (() => {
+				Window reason = Shown ("request-reject");
+				Gui.Descendants (reason).OfType<Entry> ().Single ().Text = "Out of soup";
+				((Warehouse.AxisWidgets.AxisWindow) reason).OptionsButton.Click (true);
+			});
+			Gui.WaitFor (() => State (request) != GuestRequestState.Pending);
+
+			Assert.Equal (GuestRequestState.Rejected, State (request));
+			Assert.Equal ("Out of soup", BusinessDomain.DataAccessProvider.ExecuteScalar<string> ("SELECT Reason FROM guestrequests WHERE ID = @id", new DbParam ("id", request)));
+			Assert.Empty (RestaurantOrder.Get (table.Id));
+			Gui.Run (() => ((Warehouse.AxisWidgets.AxisWindow) Shown ("online-orders")).HideButton.Click (true));
+			Gui.WaitFor (() => Shown ("online-orders") == null);
+		}
+	}
+}
