@@ -64,8 +64,8 @@ namespace ValtaTro.Tests.Restaurant
 			return new GuestRequestStore ().Create (table.Id, GuestRequestKind.Order, "phone-1", string.Empty, payload.ToJson (), "Ana", BusinessDomain.Now);
 		}
 
-		/// <summary>The restaurant page on the screen with its banner read, and the sheet the banner opens.</summary>
-		private Window OpenSheet ()
+		/// <summary>The restaurant page on the screen with its banner read.</summary>
+		private void OpenPage ()
 		{
 			BusinessDomain.LoggedUser = User.Cache.GetById (1);
 			page = Gui.Get (() => new EntityPicker ());
@@ -75,10 +75,20 @@ namespace ValtaTro.Tests.Restaurant
 				page.GuestDesk.Refresh ();
 				Assert.True (page.GuestDesk.Banner.Visible);
 			});
+		}
+
+		/// <summary>The page, and the sheet its banner opens.</summary>
+		private Window OpenSheet ()
+		{
+			OpenPage ();
 			Gui.Start (() => ((Button) page.GuestDesk.Banner).Click ());
 			Gui.WaitFor (() => Shown ("online-orders") != null);
 			return Gui.Get (() => Shown ("online-orders"));
 		}
+
+		/// <summary>The table's pair code and when it was made.</summary>
+		private string PairCode () =>
+			BusinessDomain.DataAccessProvider.ExecuteScalar<string> ("SELECT PairCode || ' ' || ChangedAt FROM guesttables WHERE LocationID = @table", new DbParam ("table", table.Id));
 
 		private static GuestRequestState State (long id) =>
 			(GuestRequestState) BusinessDomain.DataAccessProvider.ExecuteScalar<long> ("SELECT State FROM guestrequests WHERE ID = @id", new DbParam ("id", id));
@@ -133,6 +143,30 @@ namespace ValtaTro.Tests.Restaurant
 			Assert.Empty (RestaurantOrder.Get (table.Id));
 			Gui.Run (() => ((Warehouse.AxisWidgets.AxisWindow) Shown ("online-orders")).HideButton.Click (true));
 			Gui.WaitFor (() => Shown ("online-orders") == null);
+		}
+
+		[Fact]
+		public void AGuestsOrderStillPendingClosesWhenTheTablesOrderIsPaidAndTheTableGetsANewPairCode ()
+		{
+			RestaurantOrder order = new RestaurantOrder { LocationId = table.Id, PartnerId = 1, UserId = 1, Date = DateTime.Today, TimeStamp = DateTime.Now };
+			RestaurantOrderDetail detail = order.AddNewDetail ();
+			detail.SetItem (soup);
+			detail.Quantity = 1;
+			order.Commit ();
+			long request = FileOrder (1);
+			GuestTables.EnsurePairCode (table.Id, BusinessDomain.Now);
+			string code = PairCode ();
+			OpenPage ();
+
+			// Paid as the page pays it: once the sale is saved, the table's requests are closed (OnSaleCompleted).
+			RestaurantOrder stored = Assert.Single (RestaurantOrder.Get (table.Id));
+			Gui.Run (() => BusinessDomain.DeviceManager.FinalizeOperation (new FinalizeOperationOptions {
+				Sale = stored.CreateSale (false), RestaurantOrder = stored, Action = FinalizeAction.Sale | FinalizeAction.SavePayment,
+				OnSaleCommitted = () => page.GuestDesk.CloseTable (table.Id)
+			}));
+
+			Assert.Equal (GuestRequestState.Handled, State (request));
+			Assert.NotEqual (code, PairCode ());
 		}
 	}
 }

@@ -60,12 +60,12 @@ namespace Warehouse.Business.Devices
 						sale.CommitPayments ();
 					BusinessDomain.DataAccessProvider.UpdateShiftIdSaleOperationsAndPayments (sale.Id, Shift.CURRENT_SHIFTID);
 				}
-				options.OnSaleCommitted?.Invoke ();
 				// A restaurant order paid (not saved in the same go): its table is free, its lines leave the orders.
 				if (options.RestaurantOrder != null && (options.Action & (FinalizeAction.Order | FinalizeAction.Kitchen)) == 0) {
 					options.RestaurantOrder.ClearDetails (true);
 					options.RestaurantOrder.Commit ();
 				}
+				options.OnSaleCommitted?.Invoke ();
 			}
 		}
 	}
