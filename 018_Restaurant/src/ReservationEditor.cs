@@ -464,6 +464,7 @@ namespace Restaurant
             reservation.DateTime = reservationDate;
             reservation.Persons = persons;
             reservation.PartnerId = (long) chosenPartner.Id;
+            reservation.PartnerName = chosenPartner.Name;
             reservation.LocationId = chosenLocation.Id;
             reservation.LoggedUserId = reservation.UserId = BusinessDomain.LoggedUser.Id;
 

@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using Gtk;
+using Restaurant;
+using ValtaTro.Tests.Presentation;
+using Warehouse.AxisWidgets;
+using Warehouse.Business;
+using Warehouse.Business.Entities;
+using Warehouse.Business.Operations;
+using Warehouse.Business.Resv;
+using Warehouse.Presentation;
+using Xunit;
+
+namespace ValtaTro.Tests.Restaurant
+{
+	/// <summary>018's restaurant page as its buttons run it: a reservation added through the chooser and editor, an order charged to a hotel room.</summary>
+	public class RestaurantPageTests : DatabaseTest
+	{
+		private readonly Location table2;
+		private Window window;
+		private EntityPicker page;
+
+		public RestaurantPageTests ()
+		{
+			Assert.True (BusinessDomain.LoginUser (BusinessDomain.DefaultAdminName, string.Empty));
+			new Location { Code = "1~T1", Name = "Table 1" }.CommitChanges ();
+			table2 = new Location { Code = "1~T2", Name = "Table 2" }.CommitChanges ();
+		}
+
+		[DllImport ("libgtk-4.so.1")]
+		private static extern IntPtr gtk_window_list_toplevels ();
+
+		[DllImport ("libglib-2.0.so.0")]
+		private static extern void g_list_free (IntPtr list);
+
+		private static List<Window> Toplevels ()
+		{
+			List<Window> windows = new List<Window> ();
+			IntPtr list = gtk_window_list_toplevels ();
+			for (IntPtr l = list; l != IntPtr.Zero; l = Marshal.ReadIntPtr (l, IntPtr.Size))
+				if (GLib.Object.TryGetObject (Marshal.ReadIntPtr (l)) is Window shown && shown.Visible)
+					windows.Add (shown);
+			g_list_free (list);
+			return windows;
+		}
+
+		private static T Field<T> (object target, string name) =>
+			(T) target.GetType ().GetField (name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue (target);
+
+		private static void Call (object target, string method) =>
+			target.GetType ().GetMethod (method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke (target, new object [] { null, EventArgs.Empty });
+
+		private void OpenPage ()
+		{
+			page = Gui.Get (() => new EntityPicker ());
+			Gui.Run (() => {
+				window = new Window { Child = page, DefaultWidth = 1280, DefaultHeight = 800 };
+				window.Present ();
+			});
+		}
+
+		[Fact]
+		public void AReservationAddedKeepsItsEditorShownOnceItsTableIsPickedAndSavedHoldsTheTablePersonsAndGuest ()
+		{
+			OpenPage ();
+			// The new-order button's menu: Reservations, then the chooser's Add
+			Gui.Start (() => Call (page, "OpenEditReservations"));
+			Gui.WaitFor (() => page.ChooseEditReservationsWindow?.DialogControl.Visible == true);
+			Gui.Start (() => Call (page.ChooseEditReservationsWindow, "btnNew_Clicked"));
+			ReservationEditor editor = AppState.ReservationsWidget;
+			Gui.WaitFor (() => editor.Window.Visible);
+			Gui.Run (() => editor.Persons = 3);
+
+			// The location button hides the editor while the page's picker asks for the table
+			Gui.Start (() => Field<AxisButton> (editor, "btnLocation").Click (true));
+			Gui.WaitFor (() => page.StLocations.LocationsWidget.Visible);
+			AxisButton table = Gui.Get (() => Gui.Descendants (page.StLocations.LocationsWidget).OfType<AxisButton> ()
+				.First (b => (b.CustomData as object [])? [0] is Location l && l.Id == table2.Id));
+			Gui.Start (() => table.Click (true));
+			Gui.WaitFor (() => editor.ChosenLocation?.Id == table2.Id);
+			Gui.Run (() => { });
+			Assert.True (Gui.Get (() => editor.Window.Visible), "The editor stays shown once the table is picked.");
+
+			Gui.Start (() => editor.OkButton.Click (true));
+			Gui.WaitFor (() => Reservation.Load<Reservation> (null, null, null).Count == 1);
+			Gui.Run (() => page.ChooseEditReservationsWindow.DialogControl.Respond (ResponseType.Cancel));
+
+			Reservation saved = Assert.Single (Reservation.Load<Reservation> (null, null, null));
+			Assert.Equal ((table2.Id, 3.0, Partner.Cache.GetById (1).Name), (saved.LocationId, saved.Persons, saved.PartnerName));
+		}
+
+		[Fact]
+		public void AnOrderChargedToAGuestsRoomIsOnTheStaysFolioAndItsTableIsFree ()
+		{
+			Item pizza = new Item { Code = "P1", Name = "Pizza", PriceOut = 8 }.CommitChanges ();
+			Partner guest = new Partner { Name = "Ann Guest" }.CommitChanges ();
+			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room, Capacity = 2 }.CommitChanges ();
+			Booking booking = HotelService.BookStay (BookingKind.Stay, guest.Id, new [] { room }, DateTime.Today, DateTime.Today.AddDays (1), 1, 0, 0, null, 1);
+			ResvBookingService.SetStatus (booking, BookingStatus.CheckedIn);
+			RestaurantOrder order = new RestaurantOrder { LocationId = table2.Id, PartnerId = 1, UserId = 1, Date = DateTime.Today, TimeStamp = DateTime.Now };
+			RestaurantOrderDetail line = order.AddNewDetail ();
+			line.SetItem (pizza);
+			line.Quantity = 2;
+			line.LocationId = table2.Id;
+			order.Commit ();
+
+			OpenPage ();
+			Gui.Run (() => page.OrdersWidget.SelectGroup (page.OrdersWidget.Children.First (g => (g.CustomData as RestaurantOrder)?.LocationId == table2.Id), false));
+			// The finish button's menu: Charge to room, the stay chosen, OK
+			Gui.Start (() => Field<AxisButton> (page, "btnChargeToRoom").Click (true));
+			AxisWindow dialog = null;
+			Gui.WaitFor (() => (dialog = Toplevels ().OfType<AxisWindow> ().FirstOrDefault (w => w.Name == "hotelChargeDialog")) != null);
+			Gui.Run (() => dialog.OptionsButton.Click (true));
+			Gui.WaitFor (() => RestaurantOrder.Get (table2.Id).Count == 0);
+
+			BookingLine charge = Assert.Single (HotelService.Load (booking.Id).Lines, l => l.ItemId == pizza.Id);
+			Assert.Equal ((2.0, 8.0), (charge.Qty, charge.Price));
+		}
+
+		public override void Dispose ()
+		{
+			// The page's timers and its scanner handler stop with it, before the next test's database
+			if (page != null) {
+				foreach (string flag in new [] { "isRunning", "keepRuning" })
+					typeof (EntityPicker).GetField (flag, BindingFlags.NonPublic | BindingFlags.Instance).SetValue (page, false);
+				EventInfo scan = typeof (PresentationDomain).GetEvent ("BarcodeRecognized");
+				Delegate handler = Delegate.CreateDelegate (scan.EventHandlerType, page, "OnBarcodeScanned");
+				Gui.Run (() => { for (int i = 0; i < 3; i++) scan.RemoveEventHandler (null, handler); });
+			}
+			Gui.Run (() => window?.Destroy ());
+			base.Dispose ();
+		}
+	}
+}
