@@ -11,6 +11,20 @@ namespace Restaurant
 			RefreshEntities ();
 		}
 
+		/// <summary>
+		/// The chooser's own columns (guest, telephone, e-mail, persons, when, table, active) and its list's handlers: the
+		/// preview and Edit and Start follow the row chosen, rows let go or past are highlighted, the filter's text follows the list's.
+		/// </summary>
+		void JoinGrid ()
+		{
+			InitializeColumns ();
+			grid.CellFocusIn += grid_CellFocusIn;
+			grid.SelectionChanged += grid_SelectionChanged;
+			grid.CellStyleProvider = grid_CellStyleProvider;
+			grid.AutoFilterChanged += grid_AutoFilterChanged;
+			grid.AutoFilterApplied += grid_AutoFilterApplied;
+		}
+
 		/// <summary>The open order of the chosen reservation's table is deleted (the user agreed), so the reservation can start.</summary>
 		public void ConfirmDeleteOrder ()
 		{

@@ -128,6 +128,7 @@ namespace Restaurant
 			btnAnnul.Sensitive = AccessRights.IsGranted (AccessRights.DeleteReservation);
 			AdditionalButtons.PackStart (btnAnnul, false, true, 0);
 			AdditionalButtons.PackStart (btnPreview, false, true, 0);
+			JoinGrid ();
 
 			RefreshPreview ();
 			SelectFirstRow ();

@@ -93,6 +93,24 @@ namespace ValtaTro.Tests.Restaurant
 		}
 
 		[Fact]
+		public void AReservationAlreadyStartedCannotBeStartedAgainFromTheChooser ()
+		{
+			new Reservation { LocationId = table2.Id, PartnerId = 1, UserId = 1, DateTime = DateTime.Now.AddHours (1), Persons = 2 }.CommitChanges ();
+			new Reservation { LocationId = table2.Id, PartnerId = 1, UserId = 1, DateTime = DateTime.Now.AddHours (2), LotId = -1 }.CommitChanges ();
+			OpenPage ();
+			Gui.Start (() => Call (page, "OpenEditReservations"));
+			Gui.WaitFor (() => page.ChooseEditReservationsWindow?.DialogControl.Visible == true);
+			ReservationChooser chooser = page.ChooseEditReservationsWindow;
+			Button start = Field<Button> (chooser, "btnStart");
+
+			Gui.Run (() => Field<Warehouse.Component.ListView.ListView> (chooser, "grid").Selection.Select (1));
+			Assert.False (Gui.Get (() => start.Sensitive));
+			Gui.Run (() => Field<Warehouse.Component.ListView.ListView> (chooser, "grid").Selection.Select (0));
+			Assert.True (Gui.Get (() => start.Sensitive));
+			Gui.Run (() => chooser.DialogControl.Respond (ResponseType.Cancel));
+		}
+
+		[Fact]
 		public void AnOrderChargedToAGuestsRoomIsOnTheStaysFolioAndItsTableIsFree ()
 		{
 			Item pizza = new Item { Code = "P1", Name = "Pizza", PriceOut = 8 }.CommitChanges ();
