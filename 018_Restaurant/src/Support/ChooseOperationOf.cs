@@ -61,6 +61,8 @@ namespace Restaurant
 			btnPreview = new ToggleButton { Label = Translator.GetString ("Preview"), Name = "btnPreview" };
 			txtFilter = new Entry { Name = "txtFilter", PlaceholderText = Translator.GetString ("Search") };
 			base.InitializeForm ();
+			// This chooser's Annul (below) stands for the core's own
+			base.btnAnnul.Visible = false;
 			btnOK = FindButton (dlgChoose.ContentArea, "btnOK");
 			AdditionalButtons.Append (btnAnnul);
 			AdditionalButtons.Append (btnPreview);
