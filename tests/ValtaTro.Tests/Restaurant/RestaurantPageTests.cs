@@ -16,9 +16,10 @@ using Xunit;
 
 namespace ValtaTro.Tests.Restaurant
 {
-	/// <summary>018's restaurant page as its buttons run it: a reservation added through the chooser and editor, an order charged to a hotel room.</summary>
+	/// <summary>018's restaurant page as its buttons run it: a reservation added through the chooser and editor, an order moved to a free table, an order charged to a hotel room.</summary>
 	public class RestaurantPageTests : DatabaseTest
 	{
+		private readonly Location table1;
 		private readonly Location table2;
 		private Window window;
 		private EntityPicker page;
@@ -26,7 +27,7 @@ namespace ValtaTro.Tests.Restaurant
 		public RestaurantPageTests ()
 		{
 			Assert.True (BusinessDomain.LoginUser (BusinessDomain.DefaultAdminName, string.Empty));
-			new Location { Code = "1~T1", Name = "Table 1" }.CommitChanges ();
+			table1 = new Location { Code = "1~T1", Name = "Table 1" }.CommitChanges ();
 			table2 = new Location { Code = "1~T2", Name = "Table 2" }.CommitChanges ();
 		}
 
@@ -110,6 +111,47 @@ namespace ValtaTro.Tests.Restaurant
 			Gui.Run (() => chooser.DialogControl.Respond (ResponseType.Cancel));
 		}
 
+		private RestaurantOrder Stored (Location table, Item item, double quantity)
+		{
+			RestaurantOrder order = new RestaurantOrder { LocationId = table.Id, PartnerId = 1, UserId = 1, Date = DateTime.Today, TimeStamp = DateTime.Now };
+			RestaurantOrderDetail line = order.AddNewDetail ();
+			line.SetItem (item);
+			line.Quantity = quantity;
+			line.LocationId = table.Id;
+			order.Commit ();
+			return order;
+		}
+
+		private void SelectOrderOf (Location table) =>
+			Gui.Run (() => page.OrdersWidget.SelectGroup (page.OrdersWidget.Children.First (g => (g.CustomData as RestaurantOrder)?.LocationId == table.Id), false));
+
+		[Fact]
+		public void AnOrderMovedToAFreeTableIsThatTablesOrderAndItsOwnTableIsFree ()
+		{
+			Item pizza = new Item { Code = "P1", Name = "Pizza", PriceOut = 8 }.CommitChanges ();
+			Stored (table1, pizza, 2);
+			OpenPage ();
+			SelectOrderOf (table1);
+
+			// The save button's menu: Merge/Move; the target table picked in the page's picker, everything moved, confirmed
+			Gui.Start (() => Field<AxisButton> (page, "btnMergeMoveOrder").Click (true));
+			OrderSplitDialog dialog = Field<OrderSplitDialog> (page, "stSplitWidget");
+			AxisWindow split = Field<AxisWindow> (dialog, "window");
+			Gui.WaitFor (() => split.Visible);
+			Gui.Start (() => Field<AxisButton> (dialog, "btnLocation").Click (true));
+			Gui.WaitFor (() => page.StLocations.LocationsWidget.Visible);
+			AxisButton table = Gui.Get (() => Gui.Descendants (page.StLocations.LocationsWidget).OfType<AxisButton> ()
+				.First (b => (b.CustomData as object [])? [0] is Location l && l.Id == table2.Id));
+			Gui.Start (() => table.Click (true));
+			Gui.WaitFor (() => dialog.RightLocation?.Id == table2.Id);
+			Gui.Run (() => Field<AxisButton> (dialog, "btnMerge").Click (true));
+			Gui.Start (() => split.OptionsButton.Click (true));
+			Gui.WaitFor (() => RestaurantOrder.Get (table1.Id).Count == 0);
+
+			RestaurantOrderDetail moved = Assert.Single (Assert.Single (RestaurantOrder.Get (table2.Id)).Details);
+			Assert.Equal ((pizza.Id, 2.0), (moved.ItemId, moved.Quantity));
+		}
+
 		[Fact]
 		public void AnOrderChargedToAGuestsRoomIsOnTheStaysFolioAndItsTableIsFree ()
 		{
@@ -118,15 +160,10 @@ namespace ValtaTro.Tests.Restaurant
 			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room, Capacity = 2 }.CommitChanges ();
 			Booking booking = HotelService.BookStay (BookingKind.Stay, guest.Id, new [] { room }, DateTime.Today, DateTime.Today.AddDays (1), 1, 0, 0, null, 1);
 			ResvBookingService.SetStatus (booking, BookingStatus.CheckedIn);
-			RestaurantOrder order = new RestaurantOrder { LocationId = table2.Id, PartnerId = 1, UserId = 1, Date = DateTime.Today, TimeStamp = DateTime.Now };
-			RestaurantOrderDetail line = order.AddNewDetail ();
-			line.SetItem (pizza);
-			line.Quantity = 2;
-			line.LocationId = table2.Id;
-			order.Commit ();
+			Stored (table2, pizza, 2);
 
 			OpenPage ();
-			Gui.Run (() => page.OrdersWidget.SelectGroup (page.OrdersWidget.Children.First (g => (g.CustomData as RestaurantOrder)?.LocationId == table2.Id), false));
+			SelectOrderOf (table2);
 			// The finish button's menu: Charge to room, the stay chosen, OK
 			Gui.Start (() => Field<AxisButton> (page, "btnChargeToRoom").Click (true));
 			AxisWindow dialog = null;
