@@ -96,8 +96,8 @@ namespace ValtaTro.Tests.Restaurant
 		[Fact]
 		public void AReservationAlreadyStartedCannotBeStartedAgainFromTheChooser ()
 		{
-			new Reservation { LocationId = table2.Id, PartnerId = 1, UserId = 1, DateTime = DateTime.Now.AddHours (1), Persons = 2 }.CommitChanges ();
-			new Reservation { LocationId = table2.Id, PartnerId = 1, UserId = 1, DateTime = DateTime.Now.AddHours (2), LotId = -1 }.CommitChanges ();
+			new Reservation { LocationId = table2.Id, PartnerId = 1, UserId = 1, DateTime = DateTime.Today.AddHours (12), Persons = 2 }.CommitChanges ();
+			new Reservation { LocationId = table2.Id, PartnerId = 1, UserId = 1, DateTime = DateTime.Today.AddHours (13), LotId = -1 }.CommitChanges ();
 			OpenPage ();
 			Gui.Start (() => Call (page, "OpenEditReservations"));
 			Gui.WaitFor (() => page.ChooseEditReservationsWindow?.DialogControl.Visible == true);
