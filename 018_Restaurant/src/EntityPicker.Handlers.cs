@@ -158,9 +158,10 @@ namespace Restaurant
 			OnOrdersSelectionChanged (selected, EventArgs.Empty);
 		}
 
-		private static bool HasUnsavedOrder (AxisGroup group)
+		/// <summary>Another card's order left unsaved (saved once the user turns to another card); the current card's waits for Save.</summary>
+		private bool HasUnsavedOrder (AxisGroup group)
 		{
-			return group?.CustomData is RestaurantOrder order && order.IsDirty;
+			return group != ordersWidget.Current () && group?.CustomData is RestaurantOrder order && order.IsDirty;
 		}
 
 		/// <summary>Whether the current order can be saved now (no split under way, an order chosen).</summary>
