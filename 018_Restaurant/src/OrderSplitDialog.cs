@@ -327,6 +327,8 @@ namespace Restaurant
                 VscrollbarPolicy = PolicyType.Automatic
             };
             sw1.Add(leftGrid);
+            // The grid is taller than its view: a row tapped would scroll the whole list (header and rows) out of sight.
+            ((Viewport)leftGrid.Parent).ScrollToFocus = false;
             vp1.Add(sw1);
             hboxLines.PackStart(vp1, true, true, 0);
 
@@ -390,6 +392,7 @@ namespace Restaurant
                 VscrollbarPolicy = PolicyType.Automatic
             };
             sw2.Add(rightGrid);
+            ((Viewport)rightGrid.Parent).ScrollToFocus = false;
             vp2.Add(sw2);
             hboxLines.PackStart(vp2, true, true, 0);
 

@@ -167,6 +167,14 @@ namespace Gtk {
 		}
 
 		/// <summary>
+		/// Whether the viewport scrolls a child that takes the focus into view (GTK 4's default; a GTK 3 viewport did not).
+		/// </summary>
+		public bool ScrollToFocus {
+			get { return GetProperty<bool> ("scroll-to-focus"); }
+			set { SetProperty ("scroll-to-focus", value); }
+		}
+
+		/// <summary>
 		/// GTK 3's frame style; a GTK 4 viewport draws no frame, so only None is kept.
 		/// </summary>
 		public ShadowType ShadowType {
