@@ -46,7 +46,10 @@ namespace Restaurant
 		/// With no price box, the current item's retail price is used.
 		/// </summary>
 		public double Price { get { return priceOut != null ? priceOut.Value : RestaurantSession.CurrentItem.RetailPrice; } }
-		public string SelectedModifiers { get { return modifiersWidget.GetSelectedNamesText(); } }
+		/// <summary>
+		/// The default group's items get no modifier editor (ModifierEditor builds none for group 1), so no modifiers.
+		/// </summary>
+		public string SelectedModifiers { get { return modifiersWidget.Container == null ? string.Empty : modifiersWidget.GetSelectedNamesText(); } }
 		public string Note { get { return this.entryNote.Text;} }
 		public string NoteLog { get { return this.entryNoteLog.Text;} }
 
@@ -109,7 +112,8 @@ namespace Restaurant
 
 			Gtk.Box frmItem = new Gtk.Box(Gtk.Orientation.Vertical, 0);
 
-			frmItem.PackStart(modifiersWidget.Container,true,true,0);
+			if (modifiersWidget.Container != null)
+				frmItem.PackStart(modifiersWidget.Container,true,true,0);
 
 			this.entryNote = new Gtk.Entry()
 			{
@@ -407,7 +411,7 @@ namespace Restaurant
 		/// </summary>
 		void OptionsButton_Clicked(object sender, EventArgs e)
 		{
-			modifiersWidget.BtnAddModifiers.Click(true);
+			modifiersWidget.BtnAddModifiers?.Click(true);
 		}
 	}
 }
