@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using DeviceEmulator;
+using Gtk;
+using Restaurant;
+using ValtaTro.Tests.Presentation;
+using Warehouse.AxisWidgets;
+using Warehouse.Business;
+using Warehouse.Business.Devices;
+using Warehouse.Business.Entities;
+using Warehouse.Business.Operations;
+using Warehouse.Business.Restaurant;
+using Warehouse.Component;
+using Warehouse.Data;
+using Xunit;
+
+namespace ValtaTro.Tests.Restaurant
+{
+	/// <summary>018's page: items tapped for a table, a line's dialog (modifier and note), then Save to the kitchen.</summary>
+	public class OrderLineDialogTests : DatabaseTest
+	{
+		private readonly DeviceEmulatorHost kitchen = new DeviceEmulatorHost (EmulatorMode.Raw, 0, "1234", "4321");
+		private readonly Location table;
+		private readonly ItemsGroup mains;
+
+		private static DeviceManager Manager => (DeviceManager) BusinessDomain.DeviceManager;
+
+		public OrderLineDialogTests ()
+		{
+			BusinessDomain.LoggedUser = User.Cache.GetById (1);
+			// As the new order button leaves the page: no item picked before the table
+			App.ItemImages.ShellState.CurrentItem = null;
+			table = new Location { Code = "1~T1", Name = "Table 1" }.CommitChanges ();
+			mains = new ItemsGroup { Code = "001", Name = "Mains" }.CommitChanges ();
+			kitchen.Start ();
+			DeviceSettings printer = new DeviceSettings { Name = "Kitchen", Driver = "DeviceDrivers.EthernetDriver" };
+			printer.Parameters [ConnectParameters.NetworkAddress.ToString ()] = "127.0.0.1";
+			printer.Parameters [ConnectParameters.NetworkPort.ToString ()] = kitchen.Port.ToString ();
+			Manager.Devices.Add (printer);
+			Manager.SaveDevices ();
+		}
+
+		private static void Call (EntityPicker page, string handler, object sender) =>
+			typeof (EntityPicker).GetMethod (handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke (page, new [] { sender, EventArgs.Empty });
+
+		private static OrderDetailRow Row (EntityPicker page, string itemName) =>
+			((Box) page.OrdersWidget.Current ().Child).ChildWidgets ().OfType<OrderDetailRow> ().Single (r => r.Detail.ItemName == itemName);
+
+		private static long Stored () => BusinessDomain.DataAccessProvider.ExecuteScalar<long> ("SELECT COUNT(*) FROM waiterorders");
+
+		[Fact]
+		public void LinesTappedWaitForSaveWhichSendsThemWithTheModifierAndNoteOfTheLinesDialog ()
+		{
+			Item pizza = new Item { Code = "P1", Name = "Pizza", PriceOut = 8, GroupId = mains.Id }.CommitChanges ();
+			Item soup = new Item { Code = "S1", Name = "Soup", PriceOut = 4, GroupId = mains.Id }.CommitChanges ();
+			EntityPicker page = Gui.Get (() => new EntityPicker ());
+			Gui.Run (() => {
+				Call (page, "SelectOrderGroup", table);
+				Call (page, "AddScannedItem", pizza);
+				Call (page, "AddScannedItem", soup);
+			});
+			// Tapped lines stay on the card, unsent, until Save
+			Assert.Equal (0, Stored ());
+
+			Gui.Start (() => Call (page, "OnOrdersSelectionGuarded", Row (page, "Pizza")));
+			AxisWindow dialog = null;
+			Gui.WaitFor (() => (dialog = Toplevels ().OfType<AxisWindow> ().FirstOrDefault (w => w.Heading == "Pizza")) != null);
+			Gui.Run (() => {
+				Entry [] entries = Gui.Descendants (dialog).OfType<Entry> ().ToArray ();
+				// The modifier editor's entry, then the line's note
+				entries [0].Text = "No onion";
+				entries [1].Text = "cut in 4";
+				dialog.OptionsButton.Click ();
+			});
+			Gui.WaitFor (() => !dialog.Visible);
+			Assert.Equal (0, Stored ());
+
+			Gui.Run (() => Call (page, "OnSaveOrderClicked", null));
+
+			RestaurantOrderDetail line = Assert.Single (RestaurantOrder.Get (table.Id)).Details.Single (d => d.ItemId == pizza.Id);
+			Assert.Contains ("No onion", line.Note);
+			Assert.Contains ("cut in 4", line.Note);
+			Assert.Equal (2, Stored ());
+			KdsLine ticket = Assert.Single (KdsService.Load (new KdsSettings ())).Courses.SelectMany (c => c.Lines).Single (l => l.ItemName == "Pizza");
+			Assert.Contains ("cut in 4", ticket.Note);
+			Assert.True (SpinWait.SpinUntil (() => Encoding.UTF8.GetString (kitchen.Received).Contains ("cut in 4"), 5000));
+			Assert.Contains ("1 x Soup", Encoding.UTF8.GetString (kitchen.Received));
+		}
+
+		[Fact]
+		public void ALineOfAnItemOfTheDefaultGroupTakesItsNoteInTheLinesDialog ()
+		{
+			// The default group's items have no modifiers; their line's dialog still opens with the note
+			Item beer = new Item { Code = "B1", Name = "Beer", PriceOut = 3, GroupId = 1 }.CommitChanges ();
+			EntityPicker page = Gui.Get (() => new EntityPicker ());
+			Gui.Run (() => {
+				Call (page, "SelectOrderGroup", table);
+				Call (page, "AddScannedItem", beer);
+			});
+
+			Gui.Start (() => Call (page, "OnOrdersSelectionGuarded", Row (page, "Beer")));
+			AxisWindow dialog = null;
+			Gui.WaitFor (() => (dialog = Toplevels ().OfType<AxisWindow> ().FirstOrDefault (w => w.Heading == "Beer")) != null);
+			Gui.Run (() => {
+				Gui.Descendants (dialog).OfType<Entry> ().First ().Text = "cold glass";
+				dialog.OptionsButton.Click ();
+			});
+			Gui.WaitFor (() => !dialog.Visible);
+			Gui.Run (() => Call (page, "OnSaveOrderClicked", null));
+
+			Assert.Contains ("cold glass", Assert.Single (Assert.Single (RestaurantOrder.Get (table.Id)).Details).Note);
+		}
+
+		[DllImport ("libgtk-4.so.1")]
+		private static extern IntPtr gtk_window_list_toplevels ();
+
+		[DllImport ("libglib-2.0.so.0")]
+		private static extern void g_list_free (IntPtr list);
+
+		private static List<Window> Toplevels ()
+		{
+			List<Window> windows = new List<Window> ();
+			IntPtr list = gtk_window_list_toplevels ();
+			for (IntPtr l = list; l != IntPtr.Zero; l = Marshal.ReadIntPtr (l, IntPtr.Size))
+				if (GLib.Object.TryGetObject (Marshal.ReadIntPtr (l)) is Window window && window.Visible)
+					windows.Add (window);
+			g_list_free (list);
+			return windows;
+		}
+
+		public override void Dispose ()
+		{
+			Manager.DisconnectAll ();
+			kitchen.Dispose ();
+			base.Dispose ();
+		}
+	}
+}
