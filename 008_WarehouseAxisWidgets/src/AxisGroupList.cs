@@ -34,6 +34,8 @@ namespace Warehouse.AxisWidgets
 			if (group == null || groups.Contains (group))
 				return;
 			groups.Add (group);
+			// A card keeps its own height: its lines packed to expand (GTK 3's packing) do not stretch it over the list.
+			group.Vexpand = false;
 			base.Append (group);
 			group.Expanded = group == current;
 			if (select)
