@@ -19,10 +19,10 @@ namespace Restaurant
         public const string Warn = "#FF8D28";
         public const string Danger = "#FF383C";
         const string Css = @"
-frame.axis-group.order-card { border-radius: 10px; border: 2px solid #3E5A8C; padding: 0; background-image: none; background-color: #0F2A55; }
-frame.axis-group.order-card.is-others { background-color: #2E333B; border-color: #3D434D; }
-frame.axis-group.order-card.has-ready { border-color: #3C74D8; }
-frame.axis-group.order-card.is-current { border-color: #73C200; }
+.order-card { border-radius: 10px; border: 2px solid #3E5A8C; padding: 0; background-image: none; background-color: #0F2A55; }
+.order-card.is-others { background-color: #2E333B; border-color: #3D434D; }
+.order-card.has-ready { border-color: #3C74D8; }
+.order-card.is-current { border-color: #73C200; }
 box.rc-head { padding: 10px 12px; }
 label.rc-title { font-size: 17px; font-weight: 600; }
 label.rc-small { font-size: 13px; }
