@@ -21,7 +21,7 @@ using Xunit;
 
 namespace ValtaTro.Tests.Restaurant
 {
-	/// <summary>018's page: items tapped for a table, a line's dialog (modifier and note), then Save to the kitchen.</summary>
+	/// <summary>018's page: items tapped for a table, a line's dialog (modifier and note), then Save to the kitchen; a row tapped in the split dialog.</summary>
 	public class OrderLineDialogTests : DatabaseTest
 	{
 		private readonly DeviceEmulatorHost kitchen = new DeviceEmulatorHost (EmulatorMode.Raw, 0, "1234", "4321");
@@ -114,6 +114,46 @@ namespace ValtaTro.Tests.Restaurant
 			Gui.Run (() => Call (page, "OnSaveOrderClicked", null));
 
 			Assert.Contains ("cold glass", Assert.Single (Assert.Single (RestaurantOrder.Get (table.Id)).Details).Note);
+		}
+
+		/// <summary>018's split dialog, shown with a table's order on its left.</summary>
+		private class SplitDialog : OrderSplitDialog
+		{
+			public SplitDialog () : base (null) { }
+
+			public ScrolledWindow LeftScroll => (ScrolledWindow) leftGrid.Parent.Parent;
+
+			public void Show (RestaurantOrder left)
+			{
+				LeftOrder = left;
+				RightOrder = new RestaurantOrder ();
+				typeof (OrderSplitDialog).GetMethod ("LoadRows", BindingFlags.NonPublic | BindingFlags.Instance).Invoke (this, null);
+				ShowWindow ();
+			}
+
+			/// <summary>A row tapped: the list takes the focus.</summary>
+			public void Tap () => Gui.Descendants (leftGrid).OfType<TreeView> ().First ().GrabFocus ();
+		}
+
+		[Fact]
+		public void ARowTappedInTheSplitDialogStaysInSight ()
+		{
+			Item pizza = new Item { Code = "P1", Name = "Pizza", PriceOut = 8, GroupId = mains.Id }.CommitChanges ();
+			RestaurantOrder order = new RestaurantOrder { LocationId = table.Id, PartnerId = 1, UserId = 1, Date = DateTime.Today, TimeStamp = DateTime.Now };
+			RestaurantOrderDetail line = order.AddNewDetail ();
+			line.SetItem (pizza);
+			line.Quantity = 2;
+			order.Commit ();
+			App.ItemImages.ShellState.AppConfig = BusinessDomain.AppConfiguration;
+			SplitDialog dialog = Gui.Get (() => new SplitDialog ());
+			Gui.Run (() => dialog.Show (Assert.Single (RestaurantOrder.Get (table.Id))));
+			Gui.WaitFor (() => dialog.LeftScroll.Vadjustment.PageSize > 1);
+			Gui.Run (dialog.Tap);
+			Thread.Sleep (1000);
+
+			// The list (its header first) is not scrolled away from its rows
+			Assert.Equal (0, Gui.Get (() => dialog.LeftScroll.Vadjustment.Value));
+			Gui.Run (dialog.CloseWindow);
 		}
 
 		[DllImport ("libgtk-4.so.1")]
