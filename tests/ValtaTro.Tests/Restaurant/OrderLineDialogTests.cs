@@ -45,6 +45,15 @@ namespace ValtaTro.Tests.Restaurant
 			Manager.SaveDevices ();
 		}
 
+		private readonly List<EntityPicker> pages = new List<EntityPicker> ();
+
+		private EntityPicker Page ()
+		{
+			EntityPicker page = Gui.Get (() => new EntityPicker ());
+			pages.Add (page);
+			return page;
+		}
+
 		private static void Call (EntityPicker page, string handler, object sender) =>
 			typeof (EntityPicker).GetMethod (handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke (page, new [] { sender, EventArgs.Empty });
 
@@ -58,7 +67,7 @@ namespace ValtaTro.Tests.Restaurant
 		{
 			Item pizza = new Item { Code = "P1", Name = "Pizza", PriceOut = 8, GroupId = mains.Id }.CommitChanges ();
 			Item soup = new Item { Code = "S1", Name = "Soup", PriceOut = 4, GroupId = mains.Id }.CommitChanges ();
-			EntityPicker page = Gui.Get (() => new EntityPicker ());
+			EntityPicker page = Page ();
 			Gui.Run (() => {
 				Call (page, "SelectOrderGroup", table);
 				Call (page, "AddScannedItem", pizza);
@@ -97,7 +106,7 @@ namespace ValtaTro.Tests.Restaurant
 		{
 			// The default group's items have no modifiers; their line's dialog still opens with the note
 			Item beer = new Item { Code = "B1", Name = "Beer", PriceOut = 3, GroupId = 1 }.CommitChanges ();
-			EntityPicker page = Gui.Get (() => new EntityPicker ());
+			EntityPicker page = Page ();
 			Gui.Run (() => {
 				Call (page, "SelectOrderGroup", table);
 				Call (page, "AddScannedItem", beer);
@@ -175,6 +184,12 @@ namespace ValtaTro.Tests.Restaurant
 
 		public override void Dispose ()
 		{
+			// The pages no longer take scanned codes nor reload orders (their timers end), as once closed
+			foreach (EntityPicker page in pages)
+				foreach (string field in new [] { "isRunning", "keepRuning" })
+					typeof (EntityPicker).GetField (field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue (page, false);
+			AppState.WbpRestaurant = null;
+			App.ItemImages.ShellState.WbpRestaurant = null;
 			Manager.DisconnectAll ();
 			kitchen.Dispose ();
 			base.Dispose ();
