@@ -278,10 +278,10 @@ namespace Warehouse.AxisWidgets
 			double val = 1;
 			try {
 				// The digit is appended only if the resulting number stays within MaxQuantity;
-				// with the default MaxQuantity of 0, only results of 0 are accepted.
+				// a MaxQuantity of 0 (the callers' "no limit set") caps nothing.
 				double.TryParse(entryValue + ((AxisButton)sender).CustomData?.ToString(), NumberStyles.Float, numberFormat, out val);
 
-				if (val <= MaxQuantity) {
+				if (MaxQuantity <= 0 || val <= MaxQuantity) {
 					entryValue += ((AxisButton)sender).CustomData.ToString();
 				}
 			} catch {

@@ -60,7 +60,8 @@ namespace Restaurant
 			if (item == null)
 				return;
 			RestaurantSession.CurrentItem = item;
-			OrderItemDialog dialog = new OrderItemDialog (1, new List<string> (), StringTable.GetString159 (), ItemsGroup.Cache.GetById (item.GroupId), null, false, item.Name);
+			// The dialog of a new line (its quantity keypad open), not the one of a line to edit
+			OrderItemDialog dialog = new OrderItemDialog (ItemsGroup.Cache.GetById (item.GroupId), item.Name);
 			if (dialog.ShowDialog () != AxisDialogResult.Ok) {
 				RestaurantSession.CurrentItem = null;
 				return;
