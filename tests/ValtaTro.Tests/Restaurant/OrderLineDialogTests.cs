@@ -21,7 +21,7 @@ using Xunit;
 
 namespace ValtaTro.Tests.Restaurant
 {
-	/// <summary>018's page: items tapped for a table, a line's dialog (modifier and note), then Save to the kitchen; a row tapped in the split dialog.</summary>
+	/// <summary>018's page: items tapped for a table, a line's dialog (modifier and note), then Save to the kitchen; an item long-pressed; a row tapped in the split dialog.</summary>
 	public class OrderLineDialogTests : DatabaseTest
 	{
 		private readonly DeviceEmulatorHost kitchen = new DeviceEmulatorHost (EmulatorMode.Raw, 0, "1234", "4321");
@@ -99,6 +99,27 @@ namespace ValtaTro.Tests.Restaurant
 			Assert.Contains ("cut in 4", ticket.Note);
 			Assert.True (SpinWait.SpinUntil (() => Encoding.UTF8.GetString (kitchen.Received).Contains ("cut in 4"), 5000));
 			Assert.Contains ("1 x Soup", Encoding.UTF8.GetString (kitchen.Received));
+		}
+
+		[Fact]
+		public void AnItemLongPressedGoesToTheTableInTheQuantityTypedInItsDialog ()
+		{
+			Item soup = new Item { Code = "S1", Name = "Soup", PriceOut = 4, GroupId = mains.Id }.CommitChanges ();
+			EntityPicker page = Page ();
+			Gui.Run (() => Call (page, "SelectOrderGroup", table));
+
+			Gui.Start (() => Call (page, "AddItemWithDialog", soup));
+			AxisWindow dialog = null;
+			Gui.WaitFor (() => (dialog = Toplevels ().OfType<AxisWindow> ().FirstOrDefault (w => w.Heading == "Soup")) != null);
+			Gui.Run (() => {
+				AxisNumPad pad = Gui.Descendants (dialog).OfType<AxisNumPad> ().Single ();
+				Gui.Descendants (pad).OfType<AxisButton> ().First (b => "2".Equals (b.CustomData?.ToString ())).Click ();
+				dialog.OptionsButton.Click ();
+			});
+			Gui.WaitFor (() => !dialog.Visible);
+			Gui.Run (() => Call (page, "OnSaveOrderClicked", null));
+
+			Assert.Equal (2, Assert.Single (Assert.Single (RestaurantOrder.Get (table.Id)).Details).Quantity);
 		}
 
 		[Fact]
