@@ -60,7 +60,8 @@ namespace Restaurant
 			if (item == null)
 				return;
 			RestaurantSession.CurrentItem = item;
-			OrderItemDialog dialog = new OrderItemDialog (1, new List<string> (), StringTable.GetString159 (), ItemsGroup.Cache.GetById (item.GroupId), null, false, item.Name);
+			// The dialog of a new line (its quantity keypad open), not the one of a line to edit
+			OrderItemDialog dialog = new OrderItemDialog (ItemsGroup.Cache.GetById (item.GroupId), item.Name);
 			if (dialog.ShowDialog () != AxisDialogResult.Ok) {
 				RestaurantSession.CurrentItem = null;
 				return;
@@ -158,9 +159,10 @@ namespace Restaurant
 			OnOrdersSelectionChanged (selected, EventArgs.Empty);
 		}
 
-		private static bool HasUnsavedOrder (AxisGroup group)
+		/// <summary>Another card's order left unsaved (saved once the user turns to another card); the current card's waits for Save.</summary>
+		private bool HasUnsavedOrder (AxisGroup group)
 		{
-			return group?.CustomData is RestaurantOrder order && order.IsDirty;
+			return group != ordersWidget.Current () && group?.CustomData is RestaurantOrder order && order.IsDirty;
 		}
 
 		/// <summary>Whether the current order can be saved now (no split under way, an order chosen).</summary>
