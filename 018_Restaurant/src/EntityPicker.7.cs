@@ -549,6 +549,10 @@ namespace Restaurant
                 stOrders.SelectOrderGroup(guestPartner.Id, false);
             }
 
+            // The guests' order is dispatched: the table's order is saved and its new lines go to the kitchen.
+            if (ordersWidget.Current()?.CustomData is RestaurantOrder guestOrder && guestOrder.IsDirty)
+                SaveOrder(guestOrder, true, true);
+
             ResetEntryState();
 
             RestaurantSession.CurrentItem = null;
