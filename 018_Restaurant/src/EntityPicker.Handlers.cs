@@ -213,12 +213,14 @@ namespace Restaurant
 			MarkCurrentOrder ();
 		}
 
-		/// <summary>The table's orders again after one of them was paid, cancelled or moved; its guests' requests are closed.</summary>
+		/// <summary>
+		/// After the table's order was paid or cancelled: its guests' requests are closed and the cards' pills follow. Its card
+		/// stays the current one, which the caller then takes off the board (rebuilt here, the board made another card current).
+		/// </summary>
 		private void RefreshLocationOrders (long locationId)
 		{
-			stOrders.RefreshOrders ();
 			guestDesk?.CloseTable (locationId);
-			OnOrdersSelectionChanged (ordersWidget.Current (), EventArgs.Empty);
+			stOrders.RefreshAllRows ();
 		}
 
 		/// <summary>Deletes the open order of the table (its lines leave the board and the kitchen).</summary>
