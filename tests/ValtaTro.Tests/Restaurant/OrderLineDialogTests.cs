@@ -21,7 +21,7 @@ using Xunit;
 
 namespace ValtaTro.Tests.Restaurant
 {
-	/// <summary>018's page: items tapped for a table, a line's dialog (modifier and note), then Save to the kitchen; an item long-pressed; a row tapped in the split dialog.</summary>
+	/// <summary>018's page: items tapped for a table, a line's dialog (modifier and note), then Save to the kitchen; an item long-pressed; a table paid; a row tapped in the split dialog.</summary>
 	public class OrderLineDialogTests : DatabaseTest
 	{
 		private readonly DeviceEmulatorHost kitchen = new DeviceEmulatorHost (EmulatorMode.Raw, 0, "1234", "4321");
@@ -144,6 +144,33 @@ namespace ValtaTro.Tests.Restaurant
 			Gui.Run (() => Call (page, "OnSaveOrderClicked", null));
 
 			Assert.Contains ("cold glass", Assert.Single (Assert.Single (RestaurantOrder.Get (table.Id)).Details).Note);
+		}
+
+		[Fact]
+		public void ATablePaidInCashLeavesTheBoardAndAnotherTablesOrderStaysOnIt ()
+		{
+			Item soup = new Item { Code = "S1", Name = "Soup", PriceOut = 4, GroupId = mains.Id }.CommitChanges ();
+			Location table2 = new Location { Code = "1~T2", Name = "Table 2" }.CommitChanges ();
+			foreach (Location at in new [] { table, table2 }) {
+				RestaurantOrder order = new RestaurantOrder { LocationId = at.Id, PartnerId = 1, UserId = 1, Date = DateTime.Today, TimeStamp = DateTime.Now };
+				RestaurantOrderDetail line = order.AddNewDetail ();
+				line.SetItem (soup);
+				line.Quantity = 1;
+				line.LocationId = at.Id;
+				order.Commit ();
+			}
+			new Shift { DateTimeOpen = BusinessDomain.Now.AddMinutes (-1), LocationId = 1, DiscountLocationId = 1, UserId = 1 }.CommitChanges ();
+			EntityPicker page = Page ();
+			Gui.Run (() => Call (page, "SelectOrderGroup", table));
+
+			AxisButton cash = Gui.Get (() => new AxisButton ("Cash") { CustomData = PaymentType.GetAll ().First ().Id });
+			Gui.Start (() => Call (page, "HandleFinishOrder", cash));
+			Gui.WaitFor (() => Warehouse.Presentation.Dialogs.DialogBase.TopWindow?.Name == "dlgEditNewPayment");
+			Gui.Run (() => ((Button) Gui.Descendants (Warehouse.Presentation.Dialogs.DialogBase.TopWindow).First (w => w.Name == "btnOK")).Click ());
+			Gui.WaitFor (() => RestaurantOrder.Get (table.Id).Count == 0);
+
+			Assert.Single (RestaurantOrder.Get (table2.Id));
+			Assert.Equal (new [] { table2.Id }, Gui.Get (() => page.OrdersWidget.Children.Select (g => ((RestaurantOrder) g.CustomData).LocationId).ToArray ()));
 		}
 
 		/// <summary>018's split dialog, shown with a table's order on its left.</summary>
