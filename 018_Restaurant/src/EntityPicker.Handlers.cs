@@ -153,16 +153,6 @@ namespace Restaurant
 				UpdateButtonStates (group?.CustomData as RestaurantOrder);
 		}
 
-		/// <summary>The table's order on the board saved and sent to the kitchen (a guest's order dispatched from the banner).</summary>
-		public void SendTableOrder (long locationId)
-		{
-			AxisGroup group = ordersWidget.Children.FirstOrDefault (g => g.CustomData is RestaurantOrder order && order.LocationId == locationId && order.IsDirty);
-			if (group == null || !SaveOrder ((RestaurantOrder) group.CustomData))
-				return;
-			if (group == ordersWidget.Current ())
-				RefreshOrderWidget (true);
-		}
-
 		/// <summary>The order list's current group changed (a card tapped).</summary>
 		private void ReloadOrdersForGroup (object selected)
 		{

@@ -634,7 +634,6 @@ public sealed partial class GuestRequestPanel
         // The sheet is closed before entering the order; ShowSheet then disposes it and refreshes.
         sheet?.KillWindow(true);
         List<string> list = page.ApplyGuestOrder(request.LocationId, payload);
-        page.SendTableOrder(request.LocationId);
         ApplicationLogEntry.AddNew(string.Format(Translator.GetString("Pedido aceptado del celular de {0}"), LocationName(request.LocationId)));
         // Lines that could not be entered are reported after the fact; the request stays handled.
         if (list.Count > 0)
