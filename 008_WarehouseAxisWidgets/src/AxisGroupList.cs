@@ -51,8 +51,14 @@ namespace Warehouse.AxisWidgets
 			if (group != null && !groups.Contains (group))
 				return;
 			current = group;
-			foreach (AxisGroup g in groups)
+			foreach (AxisGroup g in groups) {
 				g.Expanded = g == group;
+				// The current group carries the style class its page's stylesheet marks it by (018's order card).
+				if (g == group)
+					g.AddCssClass ("is-current");
+				else
+					g.RemoveCssClass ("is-current");
+			}
 			if (raiseEvent)
 				CurrentChanged?.Invoke (group);
 		}
