@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using app026::TextExchange;
 using Gtk;
 using ValtaTro.Tests.Presentation;
@@ -46,7 +45,7 @@ namespace ValtaTro.Tests.Export
 			bool done = false;
 			Gui.Start (() => { items = EntityMissing.ShowItemMissing ("5901234123457", null, null); done = true; });
 			Dialog dialog = null;
-			Gui.WaitFor (() => (dialog = Toplevels ().OfType<Dialog> ().FirstOrDefault (w => w.Name == "dlgEntityMissing")) != null);
+			Gui.WaitFor (() => (dialog = Gui.Toplevels ().OfType<Dialog> ().FirstOrDefault (w => w.Name == "dlgEntityMissing")) != null);
 			int buttons = Gui.Get (() => Gui.Descendants (dialog.ContentArea).OfType<Button> ().Count ());
 			Gui.Run (() => dialog.Respond (ResponseType.Cancel));
 			Gui.WaitFor (() => done);
@@ -55,21 +54,5 @@ namespace ValtaTro.Tests.Export
 			Assert.Null (items);
 		}
 
-		[DllImport ("libgtk-4.so.1")]
-		private static extern IntPtr gtk_window_list_toplevels ();
-
-		[DllImport ("libglib-2.0.so.0")]
-		private static extern void g_list_free (IntPtr list);
-
-		private static List<Window> Toplevels ()
-		{
-			List<Window> windows = new List<Window> ();
-			IntPtr list = gtk_window_list_toplevels ();
-			for (IntPtr l = list; l != IntPtr.Zero; l = Marshal.ReadIntPtr (l, IntPtr.Size))
-				if (GLib.Object.TryGetObject (Marshal.ReadIntPtr (l)) is Window window && window.Visible)
-					windows.Add (window);
-			g_list_free (list);
-			return windows;
-		}
 	}
 }

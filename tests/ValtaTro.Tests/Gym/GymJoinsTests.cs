@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.InteropServices;
 using App.Gym;
 using Gtk;
 using ValtaTro.Tests.Presentation;
@@ -23,23 +22,6 @@ namespace ValtaTro.Tests.Gym
 			Assert.True (BusinessDomain.LoginUser (BusinessDomain.DefaultAdminName, string.Empty));
 		}
 
-		[DllImport ("libgtk-4.so.1")]
-		private static extern IntPtr gtk_window_list_toplevels ();
-
-		[DllImport ("libglib-2.0.so.0")]
-		private static extern void g_list_free (IntPtr list);
-
-		private static List<Window> Toplevels ()
-		{
-			List<Window> windows = new List<Window> ();
-			IntPtr list = gtk_window_list_toplevels ();
-			for (IntPtr l = list; l != IntPtr.Zero; l = Marshal.ReadIntPtr (l, IntPtr.Size))
-				if (GLib.Object.TryGetObject (Marshal.ReadIntPtr (l)) is Window window && window.Visible)
-					windows.Add (window);
-			g_list_free (list);
-			return windows;
-		}
-
 		[Fact]
 		public void RetireInTheEquipmentEditorTakesTheMachineOffTheActiveList ()
 		{
@@ -52,7 +34,7 @@ namespace ValtaTro.Tests.Gym
 				done = true;
 			});
 			AxisWindow editor = null;
-			Gui.WaitFor (() => (editor = Toplevels ().OfType<AxisWindow> ().FirstOrDefault ()) != null);
+			Gui.WaitFor (() => (editor = Gui.Toplevels ().OfType<AxisWindow> ().FirstOrDefault ()) != null);
 			Gui.Start (() => ((Button) Gui.Descendants (editor).First (w => w.Name == "btnRetireEquipment")).Click ());
 			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
 			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Ok));

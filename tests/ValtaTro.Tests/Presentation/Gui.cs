@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using Gtk;
@@ -68,6 +69,24 @@ namespace ValtaTro.Tests.Presentation
 				Assert.True (watch.Elapsed < TimeSpan.FromSeconds (30), "Timed out waiting for the user interface.");
 				Thread.Sleep (100);
 			}
+		}
+
+		[DllImport ("libgtk-4.so.1")]
+		private static extern IntPtr gtk_window_list_toplevels ();
+
+		[DllImport ("libglib-2.0.so.0")]
+		private static extern void g_list_free (IntPtr list);
+
+		/// <summary>The windows shown (a dialog opened by the code under test among them).</summary>
+		public static List<Window> Toplevels ()
+		{
+			List<Window> windows = new List<Window> ();
+			IntPtr list = gtk_window_list_toplevels ();
+			for (IntPtr l = list; l != IntPtr.Zero; l = Marshal.ReadIntPtr (l, IntPtr.Size))
+				if (GLib.Object.TryGetObject (Marshal.ReadIntPtr (l)) is Window window && window.Visible)
+					windows.Add (window);
+			g_list_free (list);
+			return windows;
 		}
 
 		public static IEnumerable<Widget> Descendants (Widget widget)

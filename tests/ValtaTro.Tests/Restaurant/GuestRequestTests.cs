@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using Gtk;
 using Restaurant;
 using ValtaTro.Tests.Presentation;
@@ -28,31 +27,8 @@ namespace ValtaTro.Tests.Restaurant
 			soup = new Item { Code = "S1", Name = "Soup", PriceOut = 4 }.CommitChanges ();
 		}
 
-		[DllImport ("libgtk-4.so.1")]
-		private static extern IntPtr gtk_window_get_toplevels ();
-
-		[DllImport ("libgio-2.0.so.0")]
-		private static extern uint g_list_model_get_n_items (IntPtr list);
-
-		[DllImport ("libgio-2.0.so.0")]
-		private static extern IntPtr g_list_model_get_item (IntPtr list, uint position);
-
-		[DllImport ("libgobject-2.0.so.0")]
-		private static extern void g_object_unref (IntPtr o);
-
 		/// <summary>The touch dialog shown under the name (the sheet, the reason's dialog), or null.</summary>
-		private static Window Shown (string name)
-		{
-			IntPtr list = gtk_window_get_toplevels ();
-			for (uint i = 0; i < g_list_model_get_n_items (list); i++) {
-				IntPtr raw = g_list_model_get_item (list, i);
-				Window shown = GLib.Object.TryGetObject (raw) as Window;
-				g_object_unref (raw);
-				if (shown != null && shown.Visible && shown.Name == name)
-					return shown;
-			}
-			return null;
-		}
+		private static Window Shown (string name) => Gui.Toplevels ().FirstOrDefault (w => w.Name == name);
 
 		private static T Find<T> (Window dialog, string name) where T : Widget =>
 			Gui.Descendants (dialog).OfType<T> ().First (w => w.Name == name);
@@ -95,13 +71,8 @@ namespace ValtaTro.Tests.Restaurant
 
 		public override void Dispose ()
 		{
-			Gui.Run (() => {
-				// The page's timers end with it.
-				if (page != null)
-					foreach (string field in new [] { "isRunning", "keepRuning" })
-						typeof (EntityPicker).GetField (field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue (page, false);
-				window?.Destroy ();
-			});
+			RestaurantPages.Close (page);
+			Gui.Run (() => window?.Destroy ());
 			base.Dispose ();
 		}
 

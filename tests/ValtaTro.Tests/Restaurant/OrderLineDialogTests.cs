@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using DeviceEmulator;
@@ -78,7 +77,7 @@ namespace ValtaTro.Tests.Restaurant
 
 			Gui.Start (() => Call (page, "OnOrdersSelectionGuarded", Row (page, "Pizza")));
 			AxisWindow dialog = null;
-			Gui.WaitFor (() => (dialog = Toplevels ().OfType<AxisWindow> ().FirstOrDefault (w => w.Heading == "Pizza")) != null);
+			Gui.WaitFor (() => (dialog = Gui.Toplevels ().OfType<AxisWindow> ().FirstOrDefault (w => w.Heading == "Pizza")) != null);
 			Gui.Run (() => {
 				Entry [] entries = Gui.Descendants (dialog).OfType<Entry> ().ToArray ();
 				// The modifier editor's entry, then the line's note
@@ -110,7 +109,7 @@ namespace ValtaTro.Tests.Restaurant
 
 			Gui.Start (() => Call (page, "AddItemWithDialog", soup));
 			AxisWindow dialog = null;
-			Gui.WaitFor (() => (dialog = Toplevels ().OfType<AxisWindow> ().FirstOrDefault (w => w.Heading == "Soup")) != null);
+			Gui.WaitFor (() => (dialog = Gui.Toplevels ().OfType<AxisWindow> ().FirstOrDefault (w => w.Heading == "Soup")) != null);
 			Gui.Run (() => {
 				AxisNumPad pad = Gui.Descendants (dialog).OfType<AxisNumPad> ().Single ();
 				Gui.Descendants (pad).OfType<AxisButton> ().First (b => "2".Equals (b.CustomData?.ToString ())).Click ();
@@ -135,7 +134,7 @@ namespace ValtaTro.Tests.Restaurant
 
 			Gui.Start (() => Call (page, "OnOrdersSelectionGuarded", Row (page, "Beer")));
 			AxisWindow dialog = null;
-			Gui.WaitFor (() => (dialog = Toplevels ().OfType<AxisWindow> ().FirstOrDefault (w => w.Heading == "Beer")) != null);
+			Gui.WaitFor (() => (dialog = Gui.Toplevels ().OfType<AxisWindow> ().FirstOrDefault (w => w.Heading == "Beer")) != null);
 			Gui.Run (() => {
 				Gui.Descendants (dialog).OfType<Entry> ().First ().Text = "cold glass";
 				dialog.OptionsButton.Click ();
@@ -213,29 +212,10 @@ namespace ValtaTro.Tests.Restaurant
 			Gui.Run (dialog.CloseWindow);
 		}
 
-		[DllImport ("libgtk-4.so.1")]
-		private static extern IntPtr gtk_window_list_toplevels ();
-
-		[DllImport ("libglib-2.0.so.0")]
-		private static extern void g_list_free (IntPtr list);
-
-		private static List<Window> Toplevels ()
-		{
-			List<Window> windows = new List<Window> ();
-			IntPtr list = gtk_window_list_toplevels ();
-			for (IntPtr l = list; l != IntPtr.Zero; l = Marshal.ReadIntPtr (l, IntPtr.Size))
-				if (GLib.Object.TryGetObject (Marshal.ReadIntPtr (l)) is Window window && window.Visible)
-					windows.Add (window);
-			g_list_free (list);
-			return windows;
-		}
-
 		public override void Dispose ()
 		{
 			// The pages no longer take scanned codes nor reload orders (their timers end), as once closed
-			foreach (EntityPicker page in pages)
-				foreach (string field in new [] { "isRunning", "keepRuning" })
-					typeof (EntityPicker).GetField (field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue (page, false);
+			pages.ForEach (RestaurantPages.Close);
 			AppState.WbpRestaurant = null;
 			App.ItemImages.ShellState.WbpRestaurant = null;
 			Manager.DisconnectAll ();

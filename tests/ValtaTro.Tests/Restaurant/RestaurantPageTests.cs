@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using Gtk;
 using Restaurant;
 using ValtaTro.Tests.Presentation;
@@ -29,23 +28,6 @@ namespace ValtaTro.Tests.Restaurant
 			Assert.True (BusinessDomain.LoginUser (BusinessDomain.DefaultAdminName, string.Empty));
 			table1 = new Location { Code = "1~T1", Name = "Table 1" }.CommitChanges ();
 			table2 = new Location { Code = "1~T2", Name = "Table 2" }.CommitChanges ();
-		}
-
-		[DllImport ("libgtk-4.so.1")]
-		private static extern IntPtr gtk_window_list_toplevels ();
-
-		[DllImport ("libglib-2.0.so.0")]
-		private static extern void g_list_free (IntPtr list);
-
-		private static List<Window> Toplevels ()
-		{
-			List<Window> windows = new List<Window> ();
-			IntPtr list = gtk_window_list_toplevels ();
-			for (IntPtr l = list; l != IntPtr.Zero; l = Marshal.ReadIntPtr (l, IntPtr.Size))
-				if (GLib.Object.TryGetObject (Marshal.ReadIntPtr (l)) is Window shown && shown.Visible)
-					windows.Add (shown);
-			g_list_free (list);
-			return windows;
 		}
 
 		private static T Field<T> (object target, string name) =>
@@ -167,7 +149,7 @@ namespace ValtaTro.Tests.Restaurant
 			// The finish button's menu: Charge to room, the stay chosen, OK
 			Gui.Start (() => Field<AxisButton> (page, "btnChargeToRoom").Click (true));
 			AxisWindow dialog = null;
-			Gui.WaitFor (() => (dialog = Toplevels ().OfType<AxisWindow> ().FirstOrDefault (w => w.Name == "hotelChargeDialog")) != null);
+			Gui.WaitFor (() => (dialog = Gui.Toplevels ().OfType<AxisWindow> ().FirstOrDefault (w => w.Name == "hotelChargeDialog")) != null);
 			Gui.Run (() => dialog.OptionsButton.Click (true));
 			Gui.WaitFor (() => RestaurantOrder.Get (table2.Id).Count == 0);
 
@@ -178,13 +160,7 @@ namespace ValtaTro.Tests.Restaurant
 		public override void Dispose ()
 		{
 			// The page's timers and its scanner handler stop with it, before the next test's database
-			if (page != null) {
-				foreach (string flag in new [] { "isRunning", "keepRuning" })
-					typeof (EntityPicker).GetField (flag, BindingFlags.NonPublic | BindingFlags.Instance).SetValue (page, false);
-				EventInfo scan = typeof (PresentationDomain).GetEvent ("BarcodeRecognized");
-				Delegate handler = Delegate.CreateDelegate (scan.EventHandlerType, page, "OnBarcodeScanned");
-				Gui.Run (() => { for (int i = 0; i < 3; i++) scan.RemoveEventHandler (null, handler); });
-			}
+			RestaurantPages.Close (page);
 			Gui.Run (() => window?.Destroy ());
 			base.Dispose ();
 		}

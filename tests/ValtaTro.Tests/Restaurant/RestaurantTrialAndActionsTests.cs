@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using Gtk;
 using Restaurant;
 using ValtaTro.Tests.Presentation;
@@ -29,23 +28,6 @@ namespace ValtaTro.Tests.Restaurant
 			table = new Location { Code = "1~T1", Name = "Table 1" }.CommitChanges ();
 			items = new [] { ("P1", "Pizza", 8.0), ("S1", "Soup", 4.0), ("B1", "Beer", 3.0), ("C1", "Cola", 2.0), ("W1", "Water", 1.0), ("T1", "Tea", 1.5) }
 				.Select (i => new Item { Code = i.Item1, Name = i.Item2, PriceOut = i.Item3 }.CommitChanges ()).ToArray ();
-		}
-
-		[DllImport ("libgtk-4.so.1")]
-		private static extern IntPtr gtk_window_list_toplevels ();
-
-		[DllImport ("libglib-2.0.so.0")]
-		private static extern void g_list_free (IntPtr list);
-
-		private static List<Window> Toplevels ()
-		{
-			List<Window> windows = new List<Window> ();
-			IntPtr list = gtk_window_list_toplevels ();
-			for (IntPtr l = list; l != IntPtr.Zero; l = Marshal.ReadIntPtr (l, IntPtr.Size))
-				if (GLib.Object.TryGetObject (Marshal.ReadIntPtr (l)) is Window shown && shown.Visible)
-					windows.Add (shown);
-			g_list_free (list);
-			return windows;
 		}
 
 		private void Stored (params int [] lines)
@@ -102,13 +84,8 @@ namespace ValtaTro.Tests.Restaurant
 
 		public override void Dispose ()
 		{
-			Gui.Run (() => {
-				// The page's timers end once it no longer runs.
-				foreach (string flag in new [] { "isRunning", "keepRuning" })
-					typeof (EntityPicker).GetField (flag, BindingFlags.NonPublic | BindingFlags.Instance).SetValue (page, false);
-				typeof (EntityPicker).GetField ("refreshHandler", BindingFlags.NonPublic | BindingFlags.Instance).SetValue (page, null);
-				window?.Destroy ();
-			});
+			RestaurantPages.Close (page);
+			Gui.Run (() => window?.Destroy ());
 			base.Dispose ();
 		}
 
@@ -136,7 +113,7 @@ namespace ValtaTro.Tests.Restaurant
 				done = true;
 			});
 			AxisWindow dialog = null;
-			Gui.WaitFor (() => (dialog = Toplevels ().OfType<AxisWindow> ().FirstOrDefault ()) != null);
+			Gui.WaitFor (() => (dialog = Gui.Toplevels ().OfType<AxisWindow> ().FirstOrDefault ()) != null);
 			Gui.Run (() => {
 				Gui.Descendants (dialog).OfType<CheckButton> ().First ().Active = true;
 				Gui.Descendants (dialog).OfType<Entry> ().First ().Text = "10";
@@ -167,7 +144,7 @@ namespace ValtaTro.Tests.Restaurant
 			OpenPage ();
 			Gui.Start (() => Call ("OnGuestDeskRefresh", page, EventArgs.Empty));
 			AxisWindow picker = null;
-			Gui.WaitFor (() => (picker = Toplevels ().OfType<AxisWindow> ().FirstOrDefault ()) != null);
+			Gui.WaitFor (() => (picker = Gui.Toplevels ().OfType<AxisWindow> ().FirstOrDefault ()) != null);
 			Gui.Run (() => Gui.Descendants (picker).OfType<AxisButton> ().First (b => b.CustomData == (object) ana || (b.CustomData as User)?.Id == ana.Id).Click (true));
 			Gui.WaitFor (() => RestaurantOrder.Get (table.Id).Any (o => o.UserId == ana.Id));
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using DeviceEmulator;
@@ -149,24 +148,6 @@ namespace ValtaTro.Tests.Sales
 			}
 		}
 
-		[DllImport ("libgtk-4.so.1")]
-		private static extern IntPtr gtk_window_list_toplevels ();
-
-		[DllImport ("libglib-2.0.so.0")]
-		private static extern void g_list_free (IntPtr list);
-
-		/// <summary>The windows shown now (a combo dialog is a window of its own).</summary>
-		private static List<Window> Toplevels ()
-		{
-			List<Window> windows = new List<Window> ();
-			IntPtr list = gtk_window_list_toplevels ();
-			for (IntPtr l = list; l != IntPtr.Zero; l = Marshal.ReadIntPtr (l, IntPtr.Size))
-				if (GLib.Object.TryGetObject (Marshal.ReadIntPtr (l)) is Window window && window.Visible)
-					windows.Add (window);
-			g_list_free (list);
-			return windows;
-		}
-
 		[Fact]
 		public void ComboItemTappedIsSoldWithTheOptionPickedInTheComboDialog ()
 		{
@@ -182,7 +163,7 @@ namespace ValtaTro.Tests.Sales
 			TouchPage page = Gui.Get (() => new TouchPage ());
 			Gui.Start (() => page.Tap (menu));
 			AxisWindow dialog = null;
-			Gui.WaitFor (() => (dialog = Toplevels ().OfType<AxisWindow> ().FirstOrDefault (w => w.Heading == "Burger menu")) != null);
+			Gui.WaitFor (() => (dialog = Gui.Toplevels ().OfType<AxisWindow> ().FirstOrDefault (w => w.Heading == "Burger menu")) != null);
 			Gui.Run (() => {
 				AxisToggleButton [] chips = Gui.Descendants (dialog).OfType<AxisToggleButton> ().ToArray ();
 				Assert.False (dialog.OptionsButton.Sensitive);
