@@ -7,6 +7,7 @@ using System.Runtime.ExceptionServices;
 using System.Threading;
 using Gtk;
 using Warehouse.Presentation;
+using Warehouse.Presentation.Dialogs;
 using Xunit;
 
 // The presentation tests and the core tests share the core's static state (data folder,
@@ -87,6 +88,26 @@ namespace ValtaTro.Tests.Presentation
 					windows.Add (window);
 			g_list_free (list);
 			return windows;
+		}
+
+		/// <summary>Answers the messages shown one after another (as Cancel), at most so many, and gives their texts.</summary>
+		public static List<string> AnswerMessages (int most)
+		{
+			List<string> texts = new List<string> ();
+			for (int shown = 0; shown < most; shown++) {
+				Stopwatch watch = Stopwatch.StartNew ();
+				while (!Get (() => DialogBase.TopWindow is Dialog) && watch.ElapsedMilliseconds < 2000)
+					Thread.Sleep (50);
+				if (!Get (() => DialogBase.TopWindow is Dialog))
+					break;
+				Run (() => {
+					Dialog dialog = (Dialog) DialogBase.TopWindow;
+					texts.AddRange (Descendants (dialog).OfType<Label> ().Select (l => l.Text));
+					dialog.Respond (ResponseType.Cancel);
+				});
+				Thread.Sleep (100);
+			}
+			return texts;
 		}
 
 		public static IEnumerable<Widget> Descendants (Widget widget)

@@ -62,26 +62,6 @@ namespace ValtaTro.Tests.Restaurant
 			});
 		}
 
-		/// <summary>Answers every message the page shows (as Cancel) and gives their texts.</summary>
-		private static List<string> AnswerMessages ()
-		{
-			List<string> texts = new List<string> ();
-			for (int shown = 0; shown < 3; shown++) {
-				System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew ();
-				while (!Gui.Get (() => DialogBase.TopWindow is Dialog) && watch.ElapsedMilliseconds < 2000)
-					System.Threading.Thread.Sleep (50);
-				if (!Gui.Get (() => DialogBase.TopWindow is Dialog))
-					break;
-				Gui.Run (() => {
-					Dialog dialog = (Dialog) DialogBase.TopWindow;
-					texts.AddRange (Gui.Descendants (dialog).OfType<Label> ().Select (l => l.Text));
-					dialog.Respond (ResponseType.Cancel);
-				});
-				System.Threading.Thread.Sleep (100);
-			}
-			return texts;
-		}
-
 		public override void Dispose ()
 		{
 			RestaurantPages.Close (page);
@@ -96,7 +76,7 @@ namespace ValtaTro.Tests.Restaurant
 			OpenPage ();
 
 			Gui.Start (() => Call ("AddScannedItem", items [5], EventArgs.Empty));
-			Assert.Contains (AnswerMessages (), m => m.Contains ("5 lines"));
+			Assert.Contains (Gui.AnswerMessages (3), m => m.Contains ("5 lines"));
 
 			Assert.Equal (5, Lines (table.Id).Length);
 			Gui.Run (() => Assert.Equal (5, ((RestaurantOrder) page.OrdersWidget.Current ().CustomData).Details.Count));

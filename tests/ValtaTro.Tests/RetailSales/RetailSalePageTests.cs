@@ -141,20 +141,7 @@ namespace ValtaTro.Tests.RetailSales
 
 			// The sixth is refused with the trial's message (and then looked up as a code no item has).
 			Gui.Start (() => page.Type ("106"));
-			List<string> messages = new List<string> ();
-			for (int shown = 0; shown < 5; shown++) {
-				System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew ();
-				while (!Gui.Get (() => DialogBase.TopWindow is Dialog) && watch.ElapsedMilliseconds < 2000)
-					System.Threading.Thread.Sleep (50);
-				if (!Gui.Get (() => DialogBase.TopWindow is Dialog))
-					break;
-				Gui.Run (() => {
-					Dialog dialog = (Dialog) DialogBase.TopWindow;
-					messages.AddRange (Gui.Descendants (dialog).OfType<Label> ().Select (l => l.Text));
-					dialog.Respond (ResponseType.Cancel);
-				});
-				System.Threading.Thread.Sleep (100);
-			}
+			List<string> messages = Gui.AnswerMessages (5);
 			Assert.Contains (messages, m => m.Contains ("trial"));
 			Gui.Run (() => Assert.Equal (5, page.Sale.Details.Count (d => d.ItemId > 0)));
 		}
