@@ -22,14 +22,8 @@ namespace Warehouse.Presentation.Dialogs
 				list.Append (new Label (lot.Name + "  " + Quantity.ToString (lot.AvailableQuantity)) { Xalign = 0 });
 			Box box = new Box (Orientation.Vertical, 6) { MarginTop = 8, MarginBottom = 8, MarginStart = 8, MarginEnd = 8 };
 			box.Append (new ScrolledWindow { Child = list, Vexpand = true });
-			Box buttons = new Box (Orientation.Horizontal, 6) { Halign = Align.End };
-			Button btnCancel = new Button { Label = Translator.GetString ("Cancel"), Name = "btnCancel" };
-			btnCancel.Clicked += (o, e) => dialog.Respond (ResponseType.Cancel);
-			Button btnOK = new Button { Label = Translator.GetString ("OK"), Name = "btnOK" };
-			btnOK.Clicked += (o, e) => dialog.Respond (ResponseType.Ok);
-			buttons.Append (btnCancel);
-			buttons.Append (btnOK);
-			box.Append (buttons);
+			dialog.AddButton (Translator.GetString ("Cancel"), ResponseType.Cancel);
+			dialog.AddButton (Translator.GetString ("OK"), ResponseType.Ok);
 			dialog.ContentArea.Append (box);
 		}
 

@@ -99,14 +99,8 @@ namespace Retail.Sales
 			txtRecipient = new Entry { Text = sale.PartnerName, Name = "txtRecipient" };
 			box.Append (txtRecipient);
 			box.Append (new Label (Currency.ToString (sale.TotalPlusVAT)) { Xalign = 1 });
-			Box buttons = new Box (Orientation.Horizontal, 6) { Halign = Align.End };
-			Button btnCancel = new Button { Label = Translator.GetString ("Cancel"), Name = "btnCancel" };
-			btnCancel.Clicked += (o, e) => dialog.Respond (ResponseType.Cancel);
-			Button btnOK = new Button { Label = Translator.GetString ("OK"), Name = "btnOK" };
-			btnOK.Clicked += (o, e) => dialog.Respond (ResponseType.Ok);
-			buttons.Append (btnCancel);
-			buttons.Append (btnOK);
-			box.Append (buttons);
+			dialog.AddButton (Translator.GetString ("Cancel"), ResponseType.Cancel);
+			dialog.AddButton (Translator.GetString ("OK"), ResponseType.Ok);
 			dialog.ContentArea.Append (box);
 		}
 

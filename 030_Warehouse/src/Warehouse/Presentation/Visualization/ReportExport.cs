@@ -47,15 +47,9 @@ namespace Warehouse.Presentation
 			foreach (IDataExporter exporter in exporters)
 				cboType.AppendText (exporter.ExchangeType);
 			cboType.Active = 0;
-			Box buttons = new Box (Orientation.Horizontal, 6) { Halign = Align.End, MarginTop = 12, MarginBottom = 12, MarginEnd = 12 };
-			Button btnCancel = new Button { Label = Translator.GetString ("Cancel"), Name = "btnCancel" };
-			btnCancel.Clicked += (o, e) => dialog.Respond (ResponseType.Cancel);
-			Button btnOk = new Button { Label = Translator.GetString ("OK"), Name = "btnOK" };
-			btnOk.Clicked += (o, e) => dialog.Respond (ResponseType.Ok);
-			buttons.Append (btnCancel);
-			buttons.Append (btnOk);
+			dialog.AddButton (Translator.GetString ("Cancel"), ResponseType.Cancel);
+			dialog.AddButton (Translator.GetString ("OK"), ResponseType.Ok);
 			dialog.ContentArea.Append (cboType);
-			dialog.ContentArea.Append (buttons);
 			DialogBase.PushModalDialog (dialog);
 			ResponseType response = dialog.Run ();
 			DialogBase.PopModalDialog (dialog);
@@ -84,15 +78,9 @@ namespace Warehouse.Presentation
 		{
 			Dialog dialog = new Dialog { Title = title };
 			choices.MarginTop = choices.MarginStart = choices.MarginEnd = 12;
-			Box buttons = new Box (Orientation.Horizontal, 6) { Halign = Align.End, MarginTop = 12, MarginBottom = 12, MarginEnd = 12 };
-			Button btnCancel = new Button { Label = Translator.GetString ("Cancel"), Name = "btnCancel" };
-			btnCancel.Clicked += (o, e) => dialog.Respond (ResponseType.Cancel);
-			Button btnOk = new Button { Label = Translator.GetString ("OK"), Name = "btnOK" };
-			btnOk.Clicked += (o, e) => dialog.Respond (ResponseType.Ok);
-			buttons.Append (btnCancel);
-			buttons.Append (btnOk);
+			dialog.AddButton (Translator.GetString ("Cancel"), ResponseType.Cancel);
+			dialog.AddButton (Translator.GetString ("OK"), ResponseType.Ok);
 			dialog.ContentArea.Append (choices);
-			dialog.ContentArea.Append (buttons);
 			DialogBase.PushModalDialog (dialog);
 			ResponseType response = dialog.Run ();
 			DialogBase.PopModalDialog (dialog);
