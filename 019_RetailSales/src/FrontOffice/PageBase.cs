@@ -45,13 +45,8 @@ namespace Retail.Sales
 			sellExtenders = ValtaTro.Addins.AddinManager.GetExtensionObjects<ISellExtenderAddin> (ISellExtenderAddin.AddinPath).ToList ();
 			strTaxVAT = Translator.GetString ("VAT");
 
-			ShellState.AppConfig = BusinessDomain.AppConfiguration;
-			ShellState.ScreenWidth = ScreenInfo.Width;
-			ShellState.ScreenHeight = ScreenInfo.Height;
-			ShellState.ShiftSettingProfile = ShiftSettingsProfileDB.CurrentProfile (true);
-			ShellState.ShiftSettingsGlobal = ShiftSettingsGlobalDB.CurrentProfile (true);
+			ShellState.LoadForPage (strTaxVAT);
 			ShellState.RetailProfile = new RetailProfile ().LoadCurrentProfile ();
-			RestrictionChecks.EnsureRestrictionNodes (strTaxVAT);
 		}
 
 		public override bool UsesTouchStyle => true;

@@ -1,11 +1,25 @@
+using AccessRestrictions;
 using Warehouse.Business;
 using Warehouse.Business.Devices;
+using Warehouse.Business.Entities;
+using Warehouse.Component;
 
 namespace App.ItemImages
 {
-	/// <summary>What 018's restaurant reads of the session besides 013's: a colour of its keys and this computer's printers.</summary>
+	/// <summary>What the touch pages (018's restaurant, 019's retail page) read of the session besides 013's: the page's settings, a colour of its keys and this computer's printers.</summary>
 	public static partial class ShellState
 	{
+		/// <summary>The session's settings a touch sales page opens with (configuration, screen, shift settings) and its restriction nodes.</summary>
+		public static void LoadForPage (string strTaxVAT)
+		{
+			AppConfig = BusinessDomain.AppConfiguration;
+			ScreenWidth = ScreenInfo.Width;
+			ScreenHeight = ScreenInfo.Height;
+			ShiftSettingProfile = ShiftSettingsProfileDB.CurrentProfile (true);
+			ShiftSettingsGlobal = ShiftSettingsGlobalDB.CurrentProfile (true);
+			RestrictionChecks.EnsureRestrictionNodes (strTaxVAT);
+		}
+
 		/// <summary>The light grey of the search panel's number keys.</summary>
 		public static Cairo.Color GainsboroColor ()
 		{

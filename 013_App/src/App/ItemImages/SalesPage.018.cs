@@ -27,12 +27,7 @@ namespace App.ItemImages
 			warnShift = true;
 			strTaxVAT = Translator.GetString ("VAT");
 
-			ShellState.AppConfig = BusinessDomain.AppConfiguration;
-			ShellState.ScreenWidth = ScreenInfo.Width;
-			ShellState.ScreenHeight = ScreenInfo.Height;
-			ShellState.ShiftSettingProfile = ShiftSettingsProfileDB.CurrentProfile (true);
-			ShellState.ShiftSettingsGlobal = ShiftSettingsGlobalDB.CurrentProfile (true);
-			RestrictionChecks.EnsureRestrictionNodes (strTaxVAT);
+			ShellState.LoadForPage (strTaxVAT);
 			KeyPressEvent += OnKeyPressed;
 		}
 	}
