@@ -35,12 +35,12 @@ namespace Warehouse.Presentation
 			int row = args.Cell.Row;
 			if (IsConfirm (key)) {
 				args.MarkAsHandled ();
-				if (text.Trim ().Length == 0)
+				if (choose != null && text.Trim ().Length == 0)
 					return true;
 				if (set (row, text))
 					forward (row, key);
 				// A text that sets nothing and leaves the cell where it was is looked up otherwise.
-				else if (grid.EditedCell.Row == row && grid.EditedCell.Column == column)
+				else if (choose != null && grid.EditedCell.Row == row && grid.EditedCell.Column == column)
 					choose (text.Trim ());
 				return true;
 			}
@@ -48,21 +48,8 @@ namespace Warehouse.Presentation
 		}
 
 		/// <summary>A key in a cell whose text is set through <paramref name="set"/>.</summary>
-		public bool ColumnKeyPress (CellKeyPressEventArgs args, int column, Func<int, string, bool> set, Action<int, Key> back, Action<int, Key> forward)
-		{
-			if (args.Cell.Column != column)
-				return false;
-			Key key = args.EventKey.Key;
-			string text = Convert.ToString (grid.EditedCellValue) ?? string.Empty;
-			int row = args.Cell.Row;
-			if (IsConfirm (key)) {
-				args.MarkAsHandled ();
-				if (set (row, text))
-					forward (row, key);
-				return true;
-			}
-			return Move (args, column, row, text, key, back, forward);
-		}
+		public bool ColumnKeyPress (CellKeyPressEventArgs args, int column, Func<int, string, bool> set, Action<int, Key> back, Action<int, Key> forward) =>
+			ColumnKeyPress (args, column, null, set, back, forward);
 
 		private bool Move (CellKeyPressEventArgs args, int column, int row, string text, Key key, Action<int, Key> back, Action<int, Key> forward)
 		{
