@@ -82,6 +82,16 @@ namespace Warehouse.Business.Entities
 		}
 	}
 
+	/// <summary>A group of entities (items, partners, locations): its code and name, and all the groups.</summary>
+	public interface IEntityGroup<T>
+	{
+		string Code { get; set; }
+
+		string Name { get; set; }
+
+		static abstract List<T> GetAllFlat ();
+	}
+
 	/// <summary>
 	/// The entities read so far, by id; a miss reads the entity from the database.
 	/// </summary>

@@ -4,7 +4,7 @@ using Warehouse.Data;
 namespace Warehouse.Business.Entities
 {
 	/// <summary>A group of partners (table partnersgroups).</summary>
-	public partial class PartnersGroup : DbEntity<PartnersGroup>
+	public partial class PartnersGroup : DbEntity<PartnersGroup>, IEntityGroup<PartnersGroup>
 	{
 		protected override string TableName => "partnersgroups";
 

@@ -23,7 +23,7 @@ namespace Warehouse.Business.Entities
 	}
 
 	/// <summary>A group of locations (table objectsgroups).</summary>
-	public partial class LocationsGroup : DbEntity<LocationsGroup>
+	public partial class LocationsGroup : DbEntity<LocationsGroup>, IEntityGroup<LocationsGroup>
 	{
 		protected override string TableName => "objectsgroups";
 
@@ -41,7 +41,7 @@ namespace Warehouse.Business.Entities
 	}
 
 	/// <summary>A group of items (table goodsgroups).</summary>
-	public partial class ItemsGroup : DbEntity<ItemsGroup>
+	public partial class ItemsGroup : DbEntity<ItemsGroup>, IEntityGroup<ItemsGroup>
 	{
 		protected override string TableName => "goodsgroups";
 

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
+using Gtk;
 using Warehouse.Business;
 using Warehouse.Business.Entities;
 using Warehouse.Data;
@@ -8,13 +10,14 @@ namespace Warehouse.Presentation.Dialogs
 {
 	/// <summary>
 	/// The items: code, name, bar code, measure and the price of the price group; with a location, the
-	/// quantity available there too.
+	/// quantity available there too. Those of the group chosen are shown; Groups... edits the groups.
 	/// </summary>
 	public class ChooseEditItem : ChooseEdit<Item, ItemsGroup>
 	{
 		private readonly long? locationId;
 		private readonly PriceGroup priceGroup;
 		private Dictionary<long, double> available;
+		private ComboBoxText cboItemsGroup;
 
 		public ChooseEditItem (bool pickMode = false)
 		{
@@ -30,6 +33,36 @@ namespace Warehouse.Presentation.Dialogs
 			this.filter = filter;
 			this.pickMode = pickMode;
 			Initialize ();
+		}
+
+		protected override void InitializeForm ()
+		{
+			base.InitializeForm ();
+			cboItemsGroup = new ComboBoxText { Name = "cboItemsGroup" };
+			cboItemsGroup.Changed += (o, e) => ReinitializeGrid ();
+			tblFilter.Attach (new Label (Translator.GetString ("Group:")), 2, 0, 1, 1);
+			tblFilter.Attach (cboItemsGroup, 3, 0, 1, 1);
+			LoadGroups (null);
+			AppendExtraButton (Translator.GetString ("Groups..."), null, (o, e) => {
+				using ChooseEditItemsGroup groups = new ChooseEditItemsGroup (GroupId);
+				bool picked = groups.Run () == ResponseType.Ok;
+				LoadGroups (picked ? groups.GetSelectedGroup ()?.Id : GroupId);
+			}).Name = "btnItemsGroups";
+		}
+
+		/// <summary>The group the list shows; null for all.</summary>
+		private long? GroupId => long.TryParse (cboItemsGroup?.ActiveId, NumberStyles.Integer, CultureInfo.InvariantCulture, out long id) ? id : null;
+
+		/// <summary>Fills the group choice (All, then the groups), the group of that id chosen.</summary>
+		private void LoadGroups (long? selected)
+		{
+			cboItemsGroup.RemoveAll ();
+			cboItemsGroup.Append (string.Empty, Translator.GetString ("All"));
+			foreach (ItemsGroup group in ItemsGroup.GetAllFlat ())
+				cboItemsGroup.Append (group.Id.ToString (CultureInfo.InvariantCulture), group.Name);
+			cboItemsGroup.ActiveId = selected?.ToString (CultureInfo.InvariantCulture) ?? string.Empty;
+			if (cboItemsGroup.Active < 0)
+				cboItemsGroup.Active = 0;
 		}
 
 		protected override void InitializeFormStrings ()
@@ -51,7 +84,7 @@ namespace Warehouse.Presentation.Dialogs
 
 		protected override void GetAllEntities ()
 		{
-			entities = Item.GetAll ();
+			entities = Item.GetAll (GroupId);
 			if (locationId == null)
 				return;
 			available = new Dictionary<long, double> ();
