@@ -8,7 +8,7 @@ using Warehouse.Business.Entities;
 namespace Warehouse.Presentation.Dialogs
 {
 	/// <summary>
-	/// The editor of an item (a new one when none is given): code, name, bar code, measure, group, the
+	/// The editor of an item (a new one when none is given): code, name, three bar codes, measure, group, the
 	/// purchase price and the retail and wholesale prices. OK saves it.
 	/// </summary>
 	public partial class EditNewItem : EditNewEntity
@@ -17,6 +17,8 @@ namespace Warehouse.Presentation.Dialogs
 		private readonly Entry txtCode;
 		private readonly Entry txtName;
 		private readonly Entry txtBarCode;
+		private readonly Entry txtBarCode2;
+		private readonly Entry txtBarCode3;
 		private readonly Entry txtMeasure;
 		private readonly ComboBoxText cboGroup;
 		private readonly Entry txtPriceIn;
@@ -37,6 +39,8 @@ namespace Warehouse.Presentation.Dialogs
 			txtCode = AddEntry ("txtCode", Translator.GetString ("Code:"), this.item.Code);
 			txtName = AddEntry ("txtName", Translator.GetString ("Name:"), this.item.Name, true);
 			txtBarCode = AddEntry ("txtBarCode", Translator.GetString ("Bar code:"), this.item.BarCode);
+			txtBarCode2 = AddEntry ("txtBarCode2", Translator.GetString ("Bar code 2:"), this.item.BarCode2);
+			txtBarCode3 = AddEntry ("txtBarCode3", Translator.GetString ("Bar code 3:"), this.item.BarCode3);
 			txtMeasure = AddEntry ("txtMeasure", Translator.GetString ("Measure:"), this.item.MUnit);
 			cboGroup = AddChoice ("cboGroup", Translator.GetString ("Group:"),
 				all.Select (g => new KeyValuePair<long, string> (g.Id, g.Name)), this.item.GroupId);
@@ -56,6 +60,8 @@ namespace Warehouse.Presentation.Dialogs
 			item.Code = txtCode.Text.Trim ();
 			item.Name = txtName.Text.Trim ();
 			item.BarCode = txtBarCode.Text.Trim ();
+			item.BarCode2 = txtBarCode2.Text.Trim ();
+			item.BarCode3 = txtBarCode3.Text.Trim ();
 			item.MUnit = txtMeasure.Text.Trim ();
 			item.GroupId = GetChoice (cboGroup, item.GroupId);
 			item.PriceIn = GetNumber (txtPriceIn);
