@@ -6,7 +6,7 @@ using Warehouse.Business.Entities;
 
 namespace Warehouse.Presentation.Dialogs
 {
-	/// <summary>The locations: code, name and group; the editor sets those and the price group.</summary>
+	/// <summary>The locations: code, name and group; the editor sets those and the price group (a new one takes the default currency).</summary>
 	public class ChooseEditLocation : ChooseEdit<Location, LocationsGroup>
 	{
 		private Dictionary<long, string> groups;
@@ -53,7 +53,7 @@ namespace Warehouse.Presentation.Dialogs
 
 		protected override Location EditEntity (Location entity)
 		{
-			entity ??= new Location ();
+			entity ??= new Location { CurrencyId = Currency.Default?.Id ?? 0 };
 			using EditNewEntity editor = new EditNewEntity (Translator.GetString (entity.Id > 0 ? "Edit location" : "New location"));
 			Entry code = editor.AddEntry ("txtCode", Translator.GetString ("Code:"), entity.Code);
 			Entry name = editor.AddEntry ("txtName", Translator.GetString ("Name:"), entity.Name, true);
