@@ -36,10 +36,12 @@ namespace Warehouse.Presentation.Dialogs
 				foreach (IDocumentExporter exporter in exporters)
 					cboExport.AppendText (exporter.ExchangeType);
 				cboExport.Active = 0;
+				Entry txtEmail = new Entry { Name = "txtEmail", PlaceholderText = Translator.GetString ("E-mail to (optional)") };
 				Button btnExport = new Button { Label = Translator.GetString ("Export"), Name = "btnExport" };
-				btnExport.Clicked += (o, e) => Export (exporters [cboExport.Active], document, null);
+				btnExport.Clicked += (o, e) => Export (exporters [cboExport.Active], document, null, txtEmail.Text.Trim ());
 				Box row = new Box (Orientation.Horizontal, 6) { Halign = Align.End, MarginTop = 6 };
 				row.Append (cboExport);
+				row.Append (txtEmail);
 				row.Append (btnExport);
 				dlgPrintPreview.ContentArea.Append (row);
 			}
@@ -58,8 +60,11 @@ namespace Warehouse.Presentation.Dialogs
 			return AddinManager.GetExtensionObjects<IDocumentExporter> (DocumentExchangePath).Where (e => e.IsAvailable && e.SupportsType (document.GetType ())).ToArray ();
 		}
 
-		/// <summary>Exports the document as one form; the file is asked for when the exporter writes one and none is given.</summary>
-		public static void Export (IDocumentExporter exporter, object document, string file)
+		/// <summary>
+		/// Exports the document as one form; the file is asked for when the exporter writes one and none is given.
+		/// The exporter e-mails it to the address, when one is given.
+		/// </summary>
+		public static void Export (IDocumentExporter exporter, object document, string file, string to = null)
 		{
 			if (exporter.UsesFile && file == null) {
 				FileChooserFilter filter = new FileChooserFilter { Name = exporter.ExchangeType, FileMasks = exporter.FileMasks };
@@ -68,7 +73,8 @@ namespace Warehouse.Presentation.Dialogs
 				if (string.IsNullOrEmpty (Path.GetExtension (file)))
 					file += "." + exporter.DefaultFileExtension;
 			}
-			exporter.Export (file, exporter.UsesFile, false, null, null, (document as Business.Entities.Document)?.Name, new List<Form> { new Form { SourceObject = document } },
+			string name = (document as Business.Entities.Document)?.Name;
+			exporter.Export (file, exporter.UsesFile, false, string.IsNullOrEmpty (to) ? null : to, name, name, new List<Form> { new Form { SourceObject = document } },
 				true, false, null, null);
 		}
 

@@ -13,7 +13,8 @@ namespace Warehouse.Presentation
 {
 	/// <summary>
 	/// Export... of a report's page: the rows go to a file through one of the exporters of
-	/// /Warehouse/Business/Exchange (CSV, other separators, a spreadsheet), chosen by the user.
+	/// /Warehouse/Business/Exchange (CSV, other separators, a spreadsheet), chosen by the user; the
+	/// exporter e-mails the file to the address typed, when one is.
 	/// </summary>
 	public static class ReportExport
 	{
@@ -47,13 +48,16 @@ namespace Warehouse.Presentation
 			foreach (IDataExporter exporter in exporters)
 				cboType.AppendText (exporter.ExchangeType);
 			cboType.Active = 0;
+			Entry txtEmail = new Entry { Name = "txtEmail", PlaceholderText = Translator.GetString ("E-mail to (optional)"), MarginTop = 6, MarginStart = 12, MarginEnd = 12 };
 			dialog.AddButton (Translator.GetString ("Cancel"), ResponseType.Cancel);
 			dialog.AddButton (Translator.GetString ("OK"), ResponseType.Ok);
 			dialog.ContentArea.Append (cboType);
+			dialog.ContentArea.Append (txtEmail);
 			DialogBase.PushModalDialog (dialog);
 			ResponseType response = dialog.Run ();
 			DialogBase.PopModalDialog (dialog);
 			int chosen = cboType.Active;
+			string to = txtEmail.Text.Trim ();
 			dialog.Destroy ();
 			if (response != ResponseType.Ok || chosen < 0)
 				return;
@@ -70,7 +74,7 @@ namespace Warehouse.Presentation
 				if (string.IsNullOrEmpty (Path.GetExtension (file)))
 					file += "." + selected.DefaultFileExtension;
 			}
-			selected.Export (file, false, false, null, null, set);
+			selected.Export (file, false, false, to.Length > 0 ? to : null, page.PageTitle, set);
 		}
 
 		/// <summary>Shows the exporter's own choices (a printer's columns); false when cancelled.</summary>
