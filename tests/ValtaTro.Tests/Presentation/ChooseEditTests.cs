@@ -1,12 +1,14 @@
+using System.Globalization;
 using System.Linq;
 using Gtk;
+using Warehouse.Business;
 using Warehouse.Business.Entities;
 using Warehouse.Presentation.Dialogs;
 using Xunit;
 
 namespace ValtaTro.Tests.Presentation
 {
-	/// <summary>The lists and editors of items, partners and locations, driven as a user does.</summary>
+	/// <summary>The lists and editors of items, their groups, partners, locations and users, driven as a user does.</summary>
 	public class ChooseEditTests : DatabaseTest
 	{
 		private static T Find<T> (string name) where T : Widget
@@ -25,6 +27,33 @@ namespace ValtaTro.Tests.Presentation
 		private static void Answer (ResponseType response)
 		{
 			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (response));
+		}
+
+		/// <summary>Runs the list, does what is given on it and closes it with OK.</summary>
+		private static void Use<T, TGroup> (ChooseEdit<T, TGroup> dialog, System.Action steps) where T : class
+		{
+			DialogResponse? response = null;
+			Gui.Start (() => response = dialog.Run ());
+			Gui.WaitFor (() => DialogBase.TopWindow == dialog.DialogControl);
+			steps ();
+			Answer (ResponseType.Ok);
+			Gui.WaitFor (() => response != null);
+		}
+
+		/// <summary>Clicks New on the list on top, fills the editor's fields and clicks its OK.</summary>
+		private static void MakeNew (params (string field, string text) [] fields)
+		{
+			Window list = Gui.Get (() => DialogBase.TopWindow);
+			Open ("btnNew");
+			Gui.Run (() => {
+				foreach (var (field, text) in fields)
+					if (field.StartsWith ("cbo"))
+						Find<ComboBoxText> (field).ActiveId = text;
+					else
+						Find<Entry> (field).Text = text;
+				Find<Button> ("btnOK").Click ();
+			});
+			Gui.WaitFor (() => DialogBase.TopWindow == list);
 		}
 
 		[Fact]
@@ -104,6 +133,55 @@ namespace ValtaTro.Tests.Presentation
 			ChooseEditLocation dialog = Gui.Get (() => new ChooseEditLocation (true, bar.Id));
 
 			Assert.Equal (bar.Id, Gui.Get (() => dialog.SelectedItems.Single ().Id));
+			Gui.Run (dialog.Dispose);
+		}
+
+		[Fact]
+		public void AGroupMadeFromTheItemListTakesItemsAndTheListShowsItsOwn ()
+		{
+			new Item { Name = "Bread" }.CommitChanges ();
+			ChooseEditItem dialog = Gui.Get (() => new ChooseEditItem (false));
+			string [] shown = null;
+			Use (dialog, () => {
+				Window list = Gui.Get (() => DialogBase.TopWindow);
+				Open ("btnItemsGroups");
+				MakeNew (("txtCode", "2"), ("txtName", "Drinks"));
+				// The group made is the one selected: OK picks it, and the list shows its items.
+				Answer (ResponseType.Ok);
+				Gui.WaitFor (() => DialogBase.TopWindow == list);
+				string drinks = ItemsGroup.GetByCode ("2").Id.ToString (CultureInfo.InvariantCulture);
+				MakeNew (("txtName", "Tea"), ("cboGroup", drinks));
+				shown = Gui.Get (() => {
+					var rows = Find<Warehouse.Component.ListView.ListView> ("grid").Model;
+					return Enumerable.Range (0, rows.Count).Select (i => ((Item) rows [i]).Name).ToArray ();
+				});
+			});
+
+			Assert.Equal (new [] { "Tea" }, shown);
+			Assert.Equal ("Drinks", Item.GetByName ("Tea").GroupName);
+			Gui.Run (dialog.Dispose);
+		}
+
+		[Fact]
+		public void AUserMadeInTheUsersListLogsInWithItsPasswordAndLevel ()
+		{
+			ChooseEditUser dialog = Gui.Get (() => new ChooseEditUser ());
+			Use (dialog, () => MakeNew (("txtName", "Maria"), ("txtPassword", "1234"),
+				("cboUserLevel", ((long) UserAccessLevel.Supervisor).ToString (CultureInfo.InvariantCulture))));
+
+			Assert.False (BusinessDomain.LoginUser ("Maria", string.Empty));
+			Assert.True (BusinessDomain.LoginUser ("Maria", "1234"));
+			Assert.Equal (UserAccessLevel.Supervisor, BusinessDomain.LoggedUser.UserLevel);
+			Gui.Run (dialog.Dispose);
+		}
+
+		[Fact]
+		public void ALocationMadeWithNewTakesTheDefaultCurrency ()
+		{
+			ChooseEditLocation dialog = Gui.Get (() => new ChooseEditLocation ());
+			Use (dialog, () => MakeNew (("txtName", "Bar")));
+
+			Assert.Equal (Currency.Default.Id, Location.GetByName ("Bar").CurrencyId);
 			Gui.Run (dialog.Dispose);
 		}
 	}
