@@ -316,7 +316,7 @@ namespace App.Gym
 				new Warehouse.Business.Resv.Resource {
 					Code = code,
 					Name = name,
-					Kind = ResourceKind.Room,
+					Kind = ResourceKind.Locker,
 					Capacity = 1,
 					Ordinal = n,
 					IsActive = true

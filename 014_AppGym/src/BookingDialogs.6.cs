@@ -388,11 +388,11 @@ public static partial class BookingDialogs
 
 		internal string GetPairKey(KeyValuePair<string, string> pair) => pair.Key;
 
-		internal bool IsRoomResource(Resource resource) => resource.Kind == ResourceKind.Room;
+		internal bool IsRoomResource(Resource resource) => resource.Kind == ResourceKind.Locker;
 
 		internal int GetResourceRankKey(Resource resource) => resource.Ordinal;
 
-		internal bool IsRoomResourceMatch(Resource resource) => resource.Kind == ResourceKind.Room;
+		internal bool IsRoomResourceMatch(Resource resource) => resource.Kind == ResourceKind.Locker;
 
 		internal string GetResourceNameText(Resource resource) => resource.Name ?? string.Empty;
 

@@ -142,10 +142,10 @@ namespace App.Gym
 
         public static List<Resource> GetResources(bool onlyStaff = false)
         {
-            // Rooms are dropped only when onlyStaff is set. Ties in the cached sort flag fall back
-            // to Ordinal, then Name.
+            // Rooms are dropped only when onlyStaff is set; lockers and hotel rooms never come. Ties
+            // in the cached sort flag fall back to Ordinal, then Name.
             var resources = Resource.GetAll()
-                .Where(r => !onlyStaff || r.Kind == ResourceKind.Staff)
+                .Where(r => r.Kind == ResourceKind.Staff || (!onlyStaff && r.Kind == ResourceKind.Room))
                 .OrderBy(SelectorCache.Instance.GetResourceSortFlag)
                 .ThenBy(r => r.Ordinal)
                 .ThenBy(r => r.Name)

@@ -13,8 +13,8 @@ namespace App.Gym
 		/// <summary>An item with a name (the list already leaves the deleted ones out).</summary>
 		public static readonly Expression<Func<Item, bool>> GymPlanItem = x => !string.IsNullOrWhiteSpace (x.Name);
 
-		/// <summary>A resource still in use.</summary>
-		public static readonly Expression<Func<Resource, bool>> IsActiveResource = x => x.IsActive;
+		/// <summary>A room still in use (the classes are held in rooms).</summary>
+		public static readonly Expression<Func<Resource, bool>> IsActiveResource = x => x.IsActive && x.Kind == ResourceKind.GymClass;
 	}
 }
 

@@ -261,7 +261,7 @@ namespace App.Hotel
             for (int i = 0; i < spnCount.ValueAsInt; i++) {
                 string number = (spnFirst.ValueAsInt + i).ToString ();
                 new Resource {
-                    Code = number, Name = string.Format (Translator.GetString ("Room {0}"), number), Kind = ResourceKind.Room,
+                    Code = number, Name = string.Format (Translator.GetString ("Room {0}"), number), Kind = ResourceKind.HotelRoom,
                     Capacity = spnBeds.ValueAsInt, Ordinal = ordinal + i
                 }.CommitChanges ();
             }

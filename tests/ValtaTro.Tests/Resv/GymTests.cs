@@ -82,7 +82,7 @@ namespace ValtaTro.Tests.Resv
 		[Fact]
 		public void LockerIsAssignedThenReleased ()
 		{
-			Resource locker = new Resource { Code = "L1", Name = "Locker 1", Kind = ResourceKind.Room }.CommitChanges ();
+			Resource locker = new Resource { Code = "L1", Name = "Locker 1", Kind = ResourceKind.Locker }.CommitChanges ();
 			Partner other = new Partner { Name = "Bob" }.CommitChanges ();
 
 			Booking held = GymService.AssignLocker (locker, member.Id, null, 1, 0);

@@ -116,9 +116,25 @@ namespace ValtaTro.Tests.Resv
 		}
 
 		[Fact]
+		public void TheGymsLockersAreNeitherTheRacksRoomsNorClassRoomsAndTheRoomsAreNoLockers ()
+		{
+			Gui.Run (() => {
+				OnDialog (dialog => dialog.OptionsButton.Click ());
+				Assert.Equal (10, App.Gym.BookingDialogs.CreateResources ());
+				HotelRackPanel rack = new HotelRackPanel ();
+				OnDialog (dialog => dialog.OptionsButton.Click ());
+				Find<Button> (rack, "btnSetupRooms").Click ();
+				Assert.Equal (3, Gui.Descendants (rack).OfType<Button> ().Count (b => b.Name == "btnRoom"));
+			});
+
+			Assert.Equal (10, GymService.GetLockers (false).Count);
+			Assert.Empty (App.Gym.BookingDialogs.LoadSchedulableResources ());
+		}
+
+		[Fact]
 		public void ABookingPricedWithoutALodgingItemIsRefusedAndAskedAgainNotLeftOffTheBill ()
 		{
-			new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room }.CommitChanges ();
+			new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.HotelRoom }.CommitChanges ();
 			Booking booking = null;
 			Gui.Start (() => {
 				OnDialog (dialog => {
@@ -147,7 +163,7 @@ namespace ValtaTro.Tests.Resv
 		[Fact]
 		public void RackShownFromNextWeekStillCountsTodaysGuests ()
 		{
-			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room }.CommitChanges ();
+			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.HotelRoom }.CommitChanges ();
 			Partner guest = new Partner { Name = "Ann Guest" }.CommitChanges ();
 			ResvBookingService.SetStatus (HotelService.BookStay (BookingKind.Stay, guest.Id, new [] { room }, DateTime.Today, DateTime.Today.AddDays (2), 1, night.Id, 80, null, 1), BookingStatus.CheckedIn);
 			string count = Gui.Get (() => {
@@ -161,7 +177,7 @@ namespace ValtaTro.Tests.Resv
 		[Fact]
 		public void ARoomClickedInTheRackTurnsCleanStateAndHousekeepingMarksAllClean ()
 		{
-			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room }.CommitChanges ();
+			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.HotelRoom }.CommitChanges ();
 			HotelService.SetCleanState (room, RoomCleanState.Dirty);
 			Gui.Run (() => {
 				Find<Button> (new HotelRackPanel (), "btnRoom").Click ();
@@ -178,7 +194,7 @@ namespace ValtaTro.Tests.Resv
 		[Fact]
 		public void RoomsBoardChargesAnItemToTheGuestInHouseAndTakesItBack ()
 		{
-			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room }.CommitChanges ();
+			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.HotelRoom }.CommitChanges ();
 			Partner guest = new Partner { Name = "Ann Guest" }.CommitChanges ();
 			Booking booking = HotelService.BookStay (BookingKind.Stay, guest.Id, new [] { room }, DateTime.Today, DateTime.Today.AddDays (2), 1, night.Id, 80, null, 1);
 			ResvBookingService.SetStatus (booking, BookingStatus.CheckedIn);
@@ -203,7 +219,7 @@ namespace ValtaTro.Tests.Resv
 		[Fact]
 		public void CheckOutBillsTheStayOnceAsASalePaidInTheTypeChosenAndLeavesTheRoomDirty ()
 		{
-			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room }.CommitChanges ();
+			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.HotelRoom }.CommitChanges ();
 			Partner guest = new Partner { Name = "Ann Guest" }.CommitChanges ();
 			Booking booking = HotelService.BookStay (BookingKind.Stay, guest.Id, new [] { room }, DateTime.Today, DateTime.Today.AddDays (2), 1, night.Id, 80, null, 1);
 			ResvBookingService.SetStatus (booking, BookingStatus.CheckedIn);
@@ -233,7 +249,7 @@ namespace ValtaTro.Tests.Resv
 		[Fact]
 		public void ARoomBlockedFromTodayAndReleasedIsFreeAgain ()
 		{
-			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room }.CommitChanges ();
+			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.HotelRoom }.CommitChanges ();
 			Booking block = Gui.Get (() => {
 				OnDialog (dialog => {
 					Find<SpinButton> (dialog, "spnNights").Value = 2;
@@ -252,7 +268,7 @@ namespace ValtaTro.Tests.Resv
 		[Fact]
 		public void OccupancyByDayReportMarksTheNightsAStayHolds ()
 		{
-			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room }.CommitChanges ();
+			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.HotelRoom }.CommitChanges ();
 			Partner guest = new Partner { Name = "Ann Guest" }.CommitChanges ();
 			HotelService.BookStay (BookingKind.Stay, guest.Id, new [] { room }, DateTime.Today.AddDays (1), DateTime.Today.AddDays (3), 1, night.Id, 80, null, 1);
 
@@ -266,7 +282,7 @@ namespace ValtaTro.Tests.Resv
 		[Fact]
 		public async Task AnImportLinkTypedInTheChannelEditorIsSyncedIntoABlockOfTheNights ()
 		{
-			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room }.CommitChanges ();
+			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.HotelRoom }.CommitChanges ();
 			DateTime start = DateTime.Today.AddDays (4);
 			string feeds = Path.Combine (folder, "feeds");
 			Directory.CreateDirectory (feeds);
@@ -301,7 +317,7 @@ namespace ValtaTro.Tests.Resv
 			var settings = (EmailServerSettings) BusinessDomain.AppConfiguration.Addins [typeof (EmailServerSettings)];
 			settings.SmtpServer = "127.0.0.1";
 			settings.SmtpPort = smtp.Port;
-			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room }.CommitChanges ();
+			Resource room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.HotelRoom }.CommitChanges ();
 			Partner guest = new Partner { Name = "Ann Guest", Email = "ann@example.com" }.CommitChanges ();
 			Booking booking = HotelService.BookStay (BookingKind.Stay, guest.Id, new [] { room }, DateTime.Today, DateTime.Today.AddDays (2), 1, night.Id, 80, null, 1);
 

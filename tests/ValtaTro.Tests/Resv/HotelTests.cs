@@ -30,7 +30,7 @@ namespace ValtaTro.Tests.Resv
 			Assert.True (BusinessDomain.LoginUser (BusinessDomain.DefaultAdminName, string.Empty));
 			night = new Item { Code = "RN", Name = "Room night", PriceOut = 80 }.CommitChanges ();
 			guest = new Partner { Name = "Ann Guest", Email = "ann@example.com" }.CommitChanges ();
-			room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.Room, Capacity = 2 }.CommitChanges ();
+			room = new Resource { Code = "101", Name = "Room 101", Kind = ResourceKind.HotelRoom, Capacity = 2 }.CommitChanges ();
 		}
 
 		private Booking Book (Resource where, DateTime arrival, int nights)
@@ -176,8 +176,8 @@ namespace ValtaTro.Tests.Resv
 		[Fact]
 		public void OccupancyOfADayCountsGuestsRoomsNotBlocks ()
 		{
-			Resource second = new Resource { Code = "102", Name = "Room 102", Kind = ResourceKind.Room }.CommitChanges ();
-			Resource third = new Resource { Code = "103", Name = "Room 103", Kind = ResourceKind.Room }.CommitChanges ();
+			Resource second = new Resource { Code = "102", Name = "Room 102", Kind = ResourceKind.HotelRoom }.CommitChanges ();
+			Resource third = new Resource { Code = "103", Name = "Room 103", Kind = ResourceKind.HotelRoom }.CommitChanges ();
 			DateTime day = DateTime.Today.AddDays (1);
 			Book (room, day.AddDays (-1), 2);
 			Book (second, day.AddDays (1), 1);

@@ -91,7 +91,7 @@ namespace Warehouse.Data
 				"IFNULL((SELECT p.Company FROM resvbookinglines l JOIN resvbookings b ON b.ID = l.BookingID JOIN partners p ON p.ID = b.PartnerID " +
 				"WHERE l.ResourceID = r.ID AND l.Deleted = 0 AND b.Deleted = 0 AND b.Kind = @stay AND b.Status = @inhouse LIMIT 1), '') AS PartyCode " +
 				"FROM resvresources r LEFT JOIN objects o ON o.ID = r.LocationID WHERE r.Deleted = 0 AND r.IsActive = 1 AND r.Kind = @room", null,
-				HotelParams (new DbParam ("room", ResourceKind.Room)));
+				HotelParams (new DbParam ("room", ResourceKind.HotelRoom)));
 		}
 
 		/// <summary>Each room (Code) on each of the days from the first (ResvDay): 1 in Value when a stay holds it that night, and its guest (PartyCode).</summary>
@@ -103,7 +103,7 @@ namespace Warehouse.Data
 				"FROM days d CROSS JOIN resvresources r LEFT JOIN nights n ON n.ResourceID = r.ID AND n.Night = d.Day " +
 				"LEFT JOIN resvbookings b ON b.ID = n.BookingID LEFT JOIN partners p ON p.ID = b.PartnerID " +
 				"WHERE r.Deleted = 0 AND r.IsActive = 1 AND r.Kind = @room", null,
-				HotelParams (new DbParam ("room", ResourceKind.Room), new DbParam ("from", from), new DbParam ("span", "+" + (days - 1) + " days")));
+				HotelParams (new DbParam ("room", ResourceKind.HotelRoom), new DbParam ("from", from), new DbParam ("span", "+" + (days - 1) + " days")));
 		}
 	}
 }

@@ -140,10 +140,10 @@ namespace Warehouse.Business.Resv
 
 		#region Lockers
 
-		/// <summary>The lockers: the rooms the lockers panel creates, active ones only unless asked.</summary>
+		/// <summary>The lockers the lockers panel creates, active ones only unless asked.</summary>
 		public static List<Resource> GetLockers (bool includeInactive)
 		{
-			return Resource.GetAll ().Where (r => r.Kind == ResourceKind.Room && (includeInactive || r.IsActive)).ToList ();
+			return Resource.GetAll ().Where (r => r.Kind == ResourceKind.Locker && (includeInactive || r.IsActive)).ToList ();
 		}
 
 		private static List<Booking> HeldLockers ()

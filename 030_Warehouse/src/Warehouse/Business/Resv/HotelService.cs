@@ -7,7 +7,7 @@ using Warehouse.Data;
 namespace Warehouse.Business.Resv
 {
 	/// <summary>
-	/// The hotel front desk's data: rooms (resources of kind Room), stays and blocks (bookings whose
+	/// The hotel front desk's data: rooms (resources of kind HotelRoom), stays and blocks (bookings whose
 	/// lodging lines hold a room from the arrival day to the departure day, nights counted between),
 	/// the charges on a stay's account (lines without a room, sold with the lodging when the stay
 	/// is settled), the rack and the rooms' clean state. A refusal is an <see cref="InvalidOperationException"/>.
@@ -23,7 +23,7 @@ namespace Warehouse.Business.Resv
 		/// <summary>The rooms, by ordinal; the inactive ones too when asked.</summary>
 		public static List<Resource> GetRooms (bool includeInactive = false)
 		{
-			return Resource.GetAll ().Where (r => r.Kind == ResourceKind.Room && (includeInactive || r.IsActive)).ToList ();
+			return Resource.GetAll ().Where (r => r.Kind == ResourceKind.HotelRoom && (includeInactive || r.IsActive)).ToList ();
 		}
 
 		/// <summary>The stays due to arrive on the day and not checked in yet.</summary>

@@ -79,8 +79,8 @@ namespace Warehouse.Business.Resv
 	}
 
 	/// <summary>
-	/// The kind of a bookable resource. Rooms are where classes are held and what the lockers panel
-	/// creates its lockers as, so the class schedule's GymClass is Room.
+	/// The kind of a bookable resource. Rooms are where classes are held, so the class schedule's GymClass
+	/// is Room; the lockers panel's lockers and the hotel's rooms are kinds of their own.
 	/// </summary>
 	public enum ResourceKind
 	{
@@ -91,7 +91,9 @@ namespace Warehouse.Business.Resv
 		Room = 2,
 		GymClass = Room,
 		Class = 3,
-		Equipment = 4
+		Equipment = 4,
+		Locker = 5,
+		HotelRoom = 6
 	}
 
 	public enum RoomCleanState
