@@ -203,7 +203,8 @@ public static class CheckInFlows
 		{
 			Sale = sale.GetSale(),
 			Action = finalizeAction,
-			FinalPayments = editNewPayment.OriginalPayments,
+			// The payments made before (a booking's deposit) are on the receipt with the one received.
+			FinalPayments = new Warehouse.Data.DataBinding.BindList<Payment>(sale.Payments.Where((Payment p) => p.Id > 0).Concat(editNewPayment.OriginalPayments)),
 			OnSaleCommitted = delegate
 			{
 				// The flag makes sure rules and the caller's callback run only once, even if

@@ -118,6 +118,24 @@ namespace ValtaTro.Tests.Gym
 		}
 
 		[Fact]
+		public void AppointmentCheckoutAfterADepositAsksTheRestAndTheReceiptCarriesBoth ()
+		{
+			UseReceiptPrinter ();
+			Resource trainer = new Resource { Code = "S1", Name = "Eve", Kind = ResourceKind.Staff }.CommitChanges ();
+			BookableService session = new BookableService { ItemId = monthly.Id, DurationMinutes = 60 }.CommitChanges ();
+			Booking booking = ResvBookingService.SaveAppointment (null, member.Id, session, new List<Resource> { trainer }, DateTime.Today.AddHours (30), null, 1);
+			ResvBookingService.RegisterAdvance (booking, 10, 1, 1, 1);
+
+			Assert.True (PayInCash (() => AppointmentService.CheckoutBooking (new BookingView { Booking = booking, Resource = trainer })));
+
+			// 30 received on top of the deposit: the member owes nothing and has nothing left over
+			Assert.Equal (40, Paid (OperationType.Sale));
+			Assert.Equal (0, GymBilling.GetDebt (member.Id));
+			Assert.Contains (printer.Commands, c => c.StartsWith ("35: ") && c.Contains ("30.00"));
+			Assert.Contains (printer.Commands, c => c.StartsWith ("35: ") && c.Contains ("10.00"));
+		}
+
+		[Fact]
 		public void ChargeToAccountIsSettledFromTheMembersAdvance ()
 		{
 			Assert.True (GymBilling.RecordSale (member, new List<SaleLine> { new SaleLine { Item = monthly, Quantity = 1, Price = 40 } }, null, false));

@@ -230,7 +230,10 @@ namespace Warehouse.Business.Resv
 			return payment;
 		}
 
-		/// <summary>The sale of the booking's lines to its member; a booking sold already or closed is refused.</summary>
+		/// <summary>
+		/// The sale of the booking's lines to its member, with the deposits taken on the booking as its payments made
+		/// before (the payment window asks the rest); a booking sold already or closed is refused.
+		/// </summary>
 		public static Sale BuildCheckoutSale (Booking booking, IList<BookingLine> lines, long locationId, long userId)
 		{
 			if (booking == null || booking.SaleId != null)
@@ -245,6 +248,9 @@ namespace Warehouse.Business.Resv
 			}
 			if (sale.Details.Count == 0)
 				throw new InvalidOperationException (Translator.GetString ("The booking has nothing to charge."));
+			sale.Payments.AddRange (BusinessDomain.DataAccessProvider.ExecuteList<Payment> (
+				"SELECT * FROM payments WHERE OperType = @advance AND Acct = @booking AND PartnerID = @partner AND Qtty > 0",
+				new DbParam ("advance", (int) OperationType.AdvancePayment), new DbParam ("booking", booking.Id), new DbParam ("partner", booking.PartnerId)));
 			return sale;
 		}
 
