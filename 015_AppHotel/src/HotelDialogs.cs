@@ -197,8 +197,9 @@ namespace App.Hotel
                 if (!Ask (box, string.Format (Translator.GetString ("Settle {0}"), stay.Booking.Code)))
                     return false;
                 sale.Payments.Add (new Payment { Quantity = Math.Max (0, sale.Total - stay.Booking.AdvanceAmount), TypeId = Chosen (cmbType), PartnerId = sale.PartnerId, UserId = UserId });
-                sale.Commit ();
-                sale.CommitPayments ();
+                // Saved with its payment and its receipt printed on the cash receipt printer, as the desk's sales are.
+                BusinessDomain.DeviceManager.TryReceiptPrinterCommand (_ => BusinessDomain.DeviceManager.FinalizeOperation (new FinalizeOperationOptions {
+                    Sale = sale, Action = FinalizeAction.CommitEntities | FinalizeAction.PrintFiscalReceipt }), false);
                 ResvBookingService.ApplyCheckout (stay.Booking, stay.Lines, sale.Id);
                 foreach (Resource room in stay.Rooms)
                     HotelService.SetCleanState (room, RoomCleanState.Dirty);

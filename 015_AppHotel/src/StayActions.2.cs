@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using Gtk;
 using Warehouse.AxisWidgets;
 using Warehouse.Business;
 using Warehouse.Business.Display;
+using Warehouse.Business.Documenting;
 using Warehouse.Business.Entities;
 using Warehouse.Business.Resv;
+using Warehouse.Presentation;
 using Warehouse.Presentation.Dialogs;
 
 namespace App.Hotel
@@ -85,11 +88,8 @@ namespace App.Hotel
         public static bool ShowFolio (StayInfo stay)
         {
             Box box = new Box (Orientation.Vertical, 4);
-            foreach (BookingLine line in stay.Lines) {
-                string what = line.ResourceId > 0 ? string.Join (", ", stay.Rooms.Where (r => r.Id == line.ResourceId).Select (r => r.Name)) + " · " + StayLabels.NightsText ((int) line.Qty)
-                    : BusinessDomain.GetFormattedDate (line.StartDate) + " " + (Item.GetById (line.ItemId)?.Name ?? string.Empty) + " × " + line.Qty;
-                box.Append (new Label (what + ": " + Currency.ToString (line.Price * line.Qty, PriceType.Unknown)) { Xalign = 0 });
-            }
+            foreach (BookingLine line in stay.Lines)
+                box.Append (new Label (FolioText (stay, line) + ": " + Currency.ToString (line.Price * line.Qty, PriceType.Unknown)) { Xalign = 0 });
             box.Append (new Label (string.Format (Translator.GetString ("Total: {0}"), Currency.ToString (stay.Lines.Sum (l => l.Price * l.Qty), PriceType.Unknown))) { Xalign = 0 });
             Ask (box, string.Format (Translator.GetString ("Folio {0}"), stay.Booking.Code));
             return false;
@@ -146,10 +146,27 @@ namespace App.Hotel
             return true;
         }
 
-        /// <summary>There is no printed form of the stay here: the folio shows what it would print.</summary>
+        /// <summary>What a line of the stay's folio is: its room and nights, or the day, item and quantity of a charge.</summary>
+        private static string FolioText (StayInfo stay, BookingLine line)
+        {
+            return line.ResourceId > 0 ? string.Join (", ", stay.Rooms.Where (r => r.Id == line.ResourceId).Select (r => r.Name)) + " · " + StayLabels.NightsText ((int) line.Qty)
+                : BusinessDomain.GetFormattedDate (line.StartDate) + " " + (Item.GetById (line.ItemId)?.Name ?? string.Empty) + " × " + line.Qty;
+        }
+
+        /// <summary>The stay's folio (its lines and total) in the print preview, to print it from there.</summary>
         public static bool PrintStay (StayInfo stay)
         {
-            return ShowFolio (stay);
+            DataTable lines = new DataTable ();
+            lines.Columns.Add (Translator.GetString ("Item"));
+            lines.Columns.Add (Translator.GetString ("Amount"));
+            foreach (BookingLine line in stay.Lines)
+                lines.Rows.Add (FolioText (stay, line), Currency.ToString (line.Price * line.Qty, PriceType.Unknown));
+            lines.Rows.Add (Translator.GetString ("Total"), Currency.ToString (stay.Lines.Sum (l => l.Price * l.Qty), PriceType.Unknown));
+            FormHelper.PrintPreviewObject (new Report {
+                ReportName = string.Format (Translator.GetString ("Folio {0}"), stay.Booking.Code),
+                ReportDate = BusinessDomain.GetFormattedDate (BusinessDomain.Now), ReportDetails = lines
+            });
+            return false;
         }
 
         /// <summary>A tentative booking confirmed; the confirmation mail is offered when the settings ask.</summary>
