@@ -56,10 +56,11 @@ namespace Warehouse.Business.Devices
 			return string.IsNullOrEmpty (title) ? text : title + "\n" + text;
 		}
 
-		/// <summary>The lines of an order: the quantity and item, then its note.</summary>
+		/// <summary>The lines of an order under its table, waiter and the time sent: the quantity and item, then its note.</summary>
 		private static string OrderText (Sale sale)
 		{
 			StringBuilder text = new StringBuilder ();
+			text.Append (sale.Location).Append (" - ").Append (sale.UserName).Append (" - ").Append (BusinessDomain.GetFormattedTime (BusinessDomain.Now)).Append ('\n');
 			foreach (SaleDetail line in sale.Details) {
 				text.Append (Number.ToString (line.Quantity)).Append (" x ").Append (line.ItemName).Append ('\n');
 				if (!string.IsNullOrEmpty (line.Note))
