@@ -247,6 +247,8 @@ namespace Restaurant {
 							detl.ItemGroupId = detail.ItemGroupId;
 							detl.Quantity = detail.Quantity;
 							detl.Note = detail.Note;
+							detl.TimeStamp = detail.TimeStamp;
+							((RestaurantOrderDetail)detl).IsPicked = detail.IsPicked;
 							detl.Lot = detail.Lot;
 							detl.LotId = 1;
 							detl.Discount = detail.Discount;
@@ -317,6 +319,8 @@ namespace Restaurant {
 				detl.ItemGroupId = detail.ItemGroupId;
 				detl.Quantity = detail.Quantity;
 				detl.Note = detail.Note;
+				detl.TimeStamp = detail.TimeStamp;
+				((RestaurantOrderDetail)detl).IsPicked = detail.IsPicked;
 				detl.Lot = detail.Lot;
 				detl.LotId = 1;
 				detl.Discount = detail.Discount;

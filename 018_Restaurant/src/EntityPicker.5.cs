@@ -77,6 +77,8 @@ namespace Restaurant
                     operationDetail.ItemName = details.ItemName;
                     operationDetail.ItemGroupId = details.ItemGroupId;
                     operationDetail.Note = details.Note;
+                    operationDetail.TimeStamp = details.TimeStamp;
+                    ((RestaurantOrderDetail)operationDetail).IsPicked = details.IsPicked;
                     operationDetail.Quantity = details.Quantity;
                     operationDetail.Lot = details.Lot;
                     operationDetail.LotId = details.LotId;

@@ -875,6 +875,7 @@ namespace Restaurant
                 newDetail.PriceOutEvaluate();
                 newDetail.TotalEvaluate();
                 newDetail.TimeStamp = LeftOrder.DetailsBase[index].TimeStamp;
+                newDetail.IsPicked = ((RestaurantOrderDetail)LeftOrder.DetailsBase[index]).IsPicked;
             }
             else
             {

@@ -5,6 +5,7 @@ using Restaurant;
 using ValtaTro.Tests.Presentation;
 using Warehouse.Business.Entities;
 using Warehouse.Business.Operations;
+using Warehouse.Business.Restaurant;
 using Xunit;
 
 namespace ValtaTro.Tests.Restaurant
@@ -107,6 +108,28 @@ namespace ValtaTro.Tests.Restaurant
 
 			Assert.Empty (RestaurantOrder.Get (table1.Id));
 			Assert.Equal (new [] { ((long) pizza.Id, 2.0), ((long) soup.Id, 1.0) }, Lines (table2));
+		}
+
+		[Fact]
+		public void AnOrderMovedToAFreeTableKeepsWhatTheKitchenPreparedAndWhenItWasSent ()
+		{
+			Stored (table1, (pizza, 2), (soup, 1));
+			Warehouse.Business.BusinessDomain.DataAccessProvider.ExecuteNonQuery ("UPDATE waiterorders SET Date = '2026-01-01 10:00:00'");
+			KdsLine sent = KdsService.Load (new KdsSettings ()).Single ().Courses.Single ().Lines.Single (l => l.ItemName == "Pizza");
+			KdsService.Mark (KdsService.TableOrder, new System.Collections.Generic.List<long> { sent.DetailId }, true);
+			RestaurantOrder order = Assert.Single (RestaurantOrder.Get (table1.Id));
+			Gui.Run (() => {
+				Dialog dialog = new Dialog ();
+				dialog.Open (order, table2, null);
+				dialog.MoveAll ();
+				dialog.Confirm ();
+			});
+
+			KdsTicket ticket = Assert.Single (KdsService.Load (new KdsSettings { ShowPrepared = true }));
+			Assert.Equal ("Table 2", ticket.LocationName);
+			KdsCourse course = Assert.Single (ticket.Courses);
+			Assert.Equal (new DateTime (2026, 1, 1, 10, 0, 0), course.StartedAt);
+			Assert.Equal (new [] { ("Pizza", true), ("Soup", false) }, course.Lines.Select (l => (l.ItemName, l.Prepared)).OrderBy (l => l.ItemName));
 		}
 	}
 }

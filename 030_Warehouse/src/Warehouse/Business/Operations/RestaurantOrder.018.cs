@@ -109,7 +109,8 @@ namespace Warehouse.Business.Operations
 		}
 
 		/// <summary>
-		/// Saves the order in waiterorders: new lines are added (stamped now, so the kitchen sees them as a course), changed
+		/// Saves the order in waiterorders: new lines are added (stamped with their time, the page's save stamps them now, so
+		/// the kitchen sees them as a course; a line moved from another order keeps its time and its prepared mark), changed
 		/// ones updated, lines at zero or dropped deleted; every line takes the order's table, partner and waiter.
 		/// </summary>
 		public override void Commit ()
@@ -124,15 +125,17 @@ namespace Warehouse.Business.Operations
 						new DbParam ("table", LocationId), new DbParam ("partner", PartnerId), new DbParam ("user", UserId),
 						new DbParam ("item", detail.ItemId), new DbParam ("qtty", detail.Quantity), new DbParam ("price", detail.PriceOut),
 						new DbParam ("note", detail.Note ?? string.Empty), new DbParam ("discount", detail.Discount), new DbParam ("id", detail.DetailId),
-						new DbParam ("date", now)
+						new DbParam ("date", detail.TimeStamp > DateTime.MinValue ? detail.TimeStamp.ToString (DateFormat, CultureInfo.InvariantCulture) : now),
+						new DbParam ("prepared", detail.IsPicked ? 1 : 0)
 					};
 					if (detail.DetailId > 0 && storedIds.Contains (detail.DetailId))
 						Db.ExecuteNonQuery ("UPDATE waiterorders SET TableID = @table, PartnerID = @partner, UserID = @user, GoodID = @item, Qtty = @qtty, " +
 							"Price = @price, Note = @note, Discount = @discount WHERE ID = @id", values);
 					else {
-						detail.DetailId = Db.ExecuteScalar<long> ("INSERT INTO waiterorders (TableID, PartnerID, UserID, GoodID, Qtty, Price, Note, Date, Discount) " +
-							"VALUES (@table, @partner, @user, @item, @qtty, @price, @note, @date, @discount); SELECT last_insert_rowid()", values);
-						detail.TimeStamp = BusinessDomain.Now;
+						detail.DetailId = Db.ExecuteScalar<long> ("INSERT INTO waiterorders (TableID, PartnerID, UserID, GoodID, Qtty, Price, Note, Date, Discount, Prepared) " +
+							"VALUES (@table, @partner, @user, @item, @qtty, @price, @note, @date, @discount, @prepared); SELECT last_insert_rowid()", values);
+						if (detail.TimeStamp == DateTime.MinValue)
+							detail.TimeStamp = BusinessDomain.Now;
 					}
 					kept.Add (detail.DetailId);
 				}
