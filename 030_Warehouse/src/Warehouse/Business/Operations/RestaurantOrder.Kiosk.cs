@@ -19,10 +19,10 @@ namespace Warehouse.Business.Operations
 			return ToSale (details);
 		}
 
-		/// <summary>The lines added since the order was last saved, as a sale (for the customer's copy too).</summary>
+		/// <summary>The lines added since the order was last saved, as a sale (for the customer's copy too); a new line at zero (cancelled) is none.</summary>
 		public Sale CreateDeltaSale (bool toCustomer = false)
 		{
-			return ToSale (details.Where (d => d.DetailId < 0));
+			return ToSale (details.Where (d => d.DetailId < 0 && !Data.Number.IsZero (d.Quantity)));
 		}
 
 		private Sale ToSale (IEnumerable<RestaurantOrderDetail> lines)
