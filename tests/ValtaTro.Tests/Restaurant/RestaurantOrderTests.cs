@@ -83,6 +83,23 @@ namespace ValtaTro.Tests.Restaurant
 		}
 
 		[Fact]
+		public void AnOrderPaidIsASaleWhoseLinesKeepTheirNotesBesideTheSalesNote ()
+		{
+			RestaurantOrder order = NewOrder ((pizza, 1), (soup, 1));
+			order.Details [0].Note = RestaurantNote.Compose (new [] { "No olives" }, "well done");
+			order.Commit ();
+			RestaurantOrder stored = Assert.Single (RestaurantOrder.Get (table.Id));
+			Sale sale = stored.CreateSale (false);
+			sale.Note = "Table 1";
+			sale.Payments.Add (new Payment { Quantity = 12, TypeId = 1 });
+			BusinessDomain.DeviceManager.FinalizeOperation (new FinalizeOperationOptions { Sale = sale, RestaurantOrder = stored, Action = FinalizeAction.Sale | FinalizeAction.SavePayment });
+
+			Sale paid = Sale.GetById (sale.Id);
+			Assert.Equal ("Table 1", paid.Note);
+			Assert.Equal (new [] { ("Pizza", "[No olives] well done"), ("Soup", string.Empty) }, paid.Details.Select (d => (d.ItemName, d.Note)).OrderBy (l => l.ItemName));
+		}
+
+		[Fact]
 		public void AReservationStartedIsTheTablesOrderWithItsPreOrderedLines ()
 		{
 			Reservation reservation = new Reservation { LocationId = table.Id, PartnerId = 1, UserId = 1, DateTime = DateTime.Now.AddHours (2), Persons = 4, Description = "Birthday" };

@@ -106,7 +106,7 @@ namespace Warehouse.Data
 		public List<T> GetOperationDetails<T> (OperationType type, long id, bool usePriceIn) where T : OperationDetail
 		{
 			List<T> lines = ExecuteList<T> ("SELECT o.ID, o.GoodID, IFNULL(g.Name, '') AS GoodName, IFNULL(g.Code, '') AS GoodCode, IFNULL(g.GroupID, 0) AS GoodGroupID, " +
-				"o.Qtty, o.PriceIn, o.PriceOut, o.Discount, o.VATOut AS VAT, o.LotID, o.Lot, o.SrcDocID " +
+				"o.Qtty, o.PriceIn, o.PriceOut, o.Discount, o.VATOut AS VAT, o.LotID, o.Lot, o.SrcDocID, o.LineNote AS Note " +
 				"FROM operations o LEFT JOIN goods g ON g.ID = o.GoodID WHERE o.OperType = @type AND o.Acct = @id ORDER BY o.ID",
 				new DbParam ("type", type), new DbParam ("id", id));
 			foreach (T line in lines) {
@@ -137,14 +137,14 @@ namespace Warehouse.Data
 			foreach (OperationDetail line in lines.Where (l => !Number.IsZero (l.Quantity))) {
 				int sign = typeSign * (line.Sign == 0 ? 1 : line.Sign);
 				long rowId = Run ("INSERT INTO operations (OperType, Acct, ObjectID, GoodID, PartnerID, OperatorID, Qtty, Sign, PriceIn, PriceOut, " +
-					"VATOut, Discount, Date, Lot, LotID, Note, SrcDocID, UserID, UserRealTime, State) VALUES (@type, @acct, @loc, @item, @partner, @user, " +
-					"@qtty, @sign, @pin, @pout, @vat, @discount, @date, @lot, @lotid, @note, @src, @user, @now, @state)", new [] {
+					"VATOut, Discount, Date, Lot, LotID, Note, LineNote, SrcDocID, UserID, UserRealTime, State) VALUES (@type, @acct, @loc, @item, @partner, @user, " +
+					"@qtty, @sign, @pin, @pout, @vat, @discount, @date, @lot, @lotid, @note, @linenote, @src, @user, @now, @state)", new [] {
 						new DbParam ("type", operation.OperationType), new DbParam ("acct", operation.Id), new DbParam ("loc", operation.LocationId),
 						new DbParam ("item", line.ItemId), new DbParam ("partner", operation.PartnerId), new DbParam ("user", operation.UserId),
 						new DbParam ("qtty", line.Quantity), new DbParam ("sign", sign), new DbParam ("pin", line.PriceIn),
 						new DbParam ("pout", line.PriceOut), new DbParam ("vat", line.VAT), new DbParam ("discount", line.Discount),
 						new DbParam ("date", operation.Date), new DbParam ("lot", line.Lot), new DbParam ("lotid", line.LotId),
-						new DbParam ("note", operation.Note), new DbParam ("src", line.ReferenceDocumentId), new DbParam ("now", now),
+						new DbParam ("note", operation.Note), new DbParam ("linenote", line.Note), new DbParam ("src", line.ReferenceDocumentId), new DbParam ("now", now),
 						new DbParam ("state", draft ? OperationState.Issued : OperationState.Saved)
 					}, command => {
 						command.ExecuteNonQuery ();

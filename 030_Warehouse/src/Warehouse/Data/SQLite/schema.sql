@@ -344,3 +344,5 @@ CREATE TABLE pricerules (
   Priority INTEGER NOT NULL DEFAULT 0, Conditions TEXT NOT NULL DEFAULT '[]', Actions TEXT NOT NULL DEFAULT '[]',
   Deleted INTEGER NOT NULL DEFAULT 0);
 ALTER TABLE usersgroups ADD COLUMN Deleted INTEGER NOT NULL DEFAULT 0;
+-- A line's own note (Note is the document's, repeated in each of its rows).
+ALTER TABLE operations ADD COLUMN LineNote TEXT NOT NULL DEFAULT '';
