@@ -34,6 +34,10 @@ namespace ValtaTro.Tests.Sales
 			public void Pay () => OnPaymentClick (btnFinishOperation, System.EventArgs.Empty);
 
 			public Sale Sale => saleOperation;
+
+			public Warehouse.Component.ListView.ListView Lines => grdLines;
+
+			public void Plus () => Gui.Descendants (this).OfType<AxisButton> ().First (b => b.Name == "btnQttyPlus").Click (true);
 		}
 
 		[Fact]
@@ -67,6 +71,24 @@ namespace ValtaTro.Tests.Sales
 			Assert.Equal (5, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT SUM(Qtty) FROM payments WHERE OperType = 2 AND Mode = 1 AND ShiftID = @shift", new DbParam ("shift", shift.Id)));
 			// The receipt reached the receipt printer: its line of two coffees
 			Assert.True (SpinWait.SpinUntil (() => Encoding.ASCII.GetString (printer.Received).Contains ("2 x Coffee"), 5000));
+		}
+
+		[Fact]
+		public void TheSelectedLineStaysSelectedForTheNextPlus ()
+		{
+			BusinessDomain.LoggedUser = User.Cache.GetById (1);
+			Item [] items = new [] { "Coffee", "Tea", "Water" }.Select (n => new Item { Name = n, PriceOut = 2, MUnit = "pcs", GroupId = 1 }.CommitChanges ()).ToArray ();
+
+			TouchPage page = Gui.Get (() => new TouchPage ());
+			Gui.Run (() => {
+				foreach (Item item in items)
+					page.Tap (item);
+				page.Lines.Selection.Select (0);
+				page.Plus ();
+				page.Plus ();
+			});
+
+			Assert.Equal (new double [] { 3, 1, 1 }, page.Sale.Details.Select (d => d.Quantity));
 		}
 
 		[Fact]

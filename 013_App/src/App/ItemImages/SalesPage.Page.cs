@@ -270,7 +270,11 @@ namespace App.ItemImages
 		/// <summary>Shows the sale's lines and totals, here and on the customer screen.</summary>
 		protected void RefreshSale ()
 		{
+			// A new model drops the list's selection: the line selected stays selected, for −, + and Quantity.
+			int selected = grdLines.Selection.Count > 0 ? grdLines.Selection [0] : -1;
 			grdLines.Model = new BindingListModel (saleOperation.Details);
+			if (selected >= 0 && selected < saleOperation.Details.Count)
+				grdLines.Selection.Select (selected);
 			double full = saleOperation.Details.Sum (d => d.OriginalPriceOut * d.Quantity);
 			double total = saleOperation.TotalPlusVAT;
 			lblSubtotalValue.Markup = (string) ShellState.CreatePangoStyle (Currency.ToString (full, PriceType.Sale), PangoStyle.TextSize.Small);
