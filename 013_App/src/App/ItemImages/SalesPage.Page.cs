@@ -285,7 +285,8 @@ namespace App.ItemImages
 			btnFinishOperation.Enabled = hasLines;
 			if (hasLines)
 				CustomerScreen.ShowOperation (saleOperation);
-			else
+			// The thank-you of the sale just paid stays for its seconds (the new, empty sale leaves it)
+			else if (CustomerScreen.Current.Mode != CustomerScreenMode.Message)
 				CustomerScreen.Clear ();
 		}
 
@@ -336,7 +337,7 @@ namespace App.ItemImages
 				if (paymentType?.BaseType == BasePaymentType.Cash || paymentType?.OpenDrawer == true)
 					BusinessDomain.DeviceManager.OpenCashDrawer (null);
 				stItems.ShowChange (dialog.ChangeValue);
-				CustomerScreen.ShowMessage (Translator.GetString ("Thank you"), Currency.ToString (Math.Max (0, dialog.ChangeValue), PriceType.Sale));
+				CustomerScreen.ShowMessage (Translator.GetString ("Thank you"), Currency.ToString (Math.Max (0, dialog.ChangeValue), PriceType.Sale), CustomerScreenTone.Success, CustomerScreen.PaidSeconds);
 
 				if (ShellState.ShiftSettingsGlobal.IsTipsEnable && !dialog.ChangeIsReturned && dialog.TotalReceived > dialog.Total)
 					OnFinishOperationClick (dialog, EventArgs.Empty);
