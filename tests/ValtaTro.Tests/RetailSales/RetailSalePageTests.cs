@@ -103,6 +103,26 @@ namespace ValtaTro.Tests.RetailSales
 		}
 
 		[Fact]
+		public void ASalePaidWithMoreKeepsWhatWasDueAndTheChangeGoesBack ()
+		{
+			new Item { Code = "101", Name = "Coffee", PriceOut = 2.5, MUnit = "pcs" }.CommitChanges ();
+			RetailPage page = OpenPage ();
+			Gui.Run (() => page.Type ("101"));
+			Gui.Run (() => page.Type ("2"));
+
+			// 5.00 paid with 20: the payment kept is 5.00 (the 20 tendered goes only to the receipt).
+			Gui.Start (page.Pay);
+			Gui.WaitFor (() => DialogBase.TopWindow?.Name == "dlgEditNewPayment");
+			Gui.Run (() => {
+				((Entry) Gui.Descendants (DialogBase.TopWindow).First (w => w.Name == "txtReceived")).Text = "20";
+				((Button) Gui.Descendants (DialogBase.TopWindow).First (w => w.Name == "btnOK")).Click ();
+			});
+			Gui.WaitFor (() => page.Sale.Details.All (d => d.ItemId <= 0));
+
+			Assert.Equal (5, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT SUM(Qtty) FROM payments WHERE OperType = 2"), 2);
+		}
+
+		[Fact]
 		public void ADraftIsSavedWithoutStockAndReopenedToPay ()
 		{
 			Item coffee = new Item { Code = "101", Name = "Coffee", PriceOut = 2.5, MUnit = "pcs" }.CommitChanges ();

@@ -328,7 +328,7 @@ namespace App.ItemImages
 					BusinessDomain.DeviceManager.FinalizeOperation (new FinalizeOperationOptions {
 						Sale = saleOperation,
 						CashReceiptSale = saleOperation,
-						FinalPayments = dialog.Payments,
+						FinalPayments = dialog.OriginalPayments,
 						Action = FinalizeAction.PrintCashReceipt,
 						Title = Translator.GetString ("Receipt") + " " + saleOperation.FormattedOperationNumber,
 						Text = ReceiptText (saleOperation, dialog)

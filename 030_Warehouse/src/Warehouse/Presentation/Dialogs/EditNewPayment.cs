@@ -130,7 +130,7 @@ namespace Warehouse.Presentation.Dialogs
 
 			Payments.Clear ();
 			OriginalPayments.Clear ();
-			Payment kept = CreatePayment (typeId, ChangeIsReturned && !advance ? Math.Min (received, Total) : received);
+			Payment kept = CreatePayment (typeId, ChangeIsReturned ? Math.Min (received, Total) : received);
 			Payments.Add (kept);
 			OriginalPayments.Add (CreatePayment (typeId, received));
 			if (operation != null) {
