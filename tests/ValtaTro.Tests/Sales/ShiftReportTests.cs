@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using AccessRestrictions;
 using Warehouse.Business;
@@ -58,7 +59,31 @@ namespace ValtaTro.Tests.Sales
 			string [] values = new ItemSalesReceiptDetailReport { CurrentShift = shift }.GetReportLines ().Select (l => l.Value).ToArray ();
 
 			Assert.Contains ("Coffee", values);
-			Assert.Contains (Currency.ToString (2.5), values);
+			// What the line's sales came to, 2 x 2.50: the line, the item's total and the report's
+			Assert.Equal (3, values.Count (v => v == Currency.ToString (5)));
+		}
+
+		[Fact]
+		public void ShiftCashbookReportGivesTheCashOfTheShiftsSalesAndTheBalanceInTheDrawer ()
+		{
+			BusinessDomain.LoggedUser = User.Cache.GetById (1);
+			Shift shift = new Shift { DateTimeOpen = BusinessDomain.Now.AddMinutes (-1), LocationId = 1, DiscountLocationId = 1, UserId = 1, TotalOpen = 50 };
+			shift.CommitChanges ();
+			Assert.True (Shift.IsShiftReadyForWork (1));
+			Sale sale = new Sale { LocationId = 1, PartnerId = 1, UserId = 1 };
+			SaleDetail line = new SaleDetail { Quantity = 2 };
+			line.SetItem (new Item { Name = "Tea", PriceOut = 6.44, MUnit = "pcs" }.CommitChanges ());
+			sale.Details.Add (line);
+			sale.Commit ();
+			sale.Payments.Add (new Payment { Quantity = 12.88, TypeId = 1, Mode = PaymentMode.Cash, Sign = 1, OperationId = sale.Id, OperationType = sale.OperationType });
+			sale.CommitPayments ();
+			BusinessDomain.DataAccessProvider.UpdateShiftIdSaleOperationsAndPayments (sale.Id, Shift.CURRENT_SHIFTID);
+
+			KeyValuePair<string, string> [] lines = new ShiftCashbookReport { CurrentShift = Shift.GetLastShiftByLocationId (1) }.GetReportLines ();
+
+			// The balance is what is in the drawer, as the shift dialog has it: the opening count and the cash of the sales
+			Assert.Equal (62.88, Shift.GetLastShiftByLocationId (1).Pending (), 2);
+			Assert.Contains (lines, l => l.Value == Currency.ToString (62.88));
 		}
 	}
 }

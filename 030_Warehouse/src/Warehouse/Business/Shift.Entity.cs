@@ -16,6 +16,9 @@ namespace Warehouse.Business.Entities
 	/// <summary>A line of a shift's cash book: an entry of the cash-book location written while the shift was open.</summary>
 	public class ShiftDetail
 	{
+		/// <summary>The type of the line of a shift's cash sales (<see cref="DataProvider.LoadDetailsShift{T}"/>), which its reports read as its cash.</summary>
+		public const long SalesCashType = 8;
+
 		[DbColumn ("ID")]
 		public long CashbookID { get; set; }
 
@@ -168,9 +171,14 @@ namespace Warehouse.Business
 		/// </summary>
 		public double Pending ()
 		{
-			double cash = BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT IFNULL(SUM(p.Qtty), 0) FROM payments p JOIN paymenttypes t ON t.ID = p.Type " +
+			return TotalOpen + CashPayments () + LoadDetails<ShiftDetail> (this, null).Sum (d => d.Profit - d.Expense) - TotalFinal;
+		}
+
+		/// <summary>The cash paid in the shift.</summary>
+		public double CashPayments ()
+		{
+			return BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT IFNULL(SUM(p.Qtty), 0) FROM payments p JOIN paymenttypes t ON t.ID = p.Type " +
 				"WHERE p.ShiftID = @shift AND p.Mode = 1 AND t.PaymentMethod = 1", new DbParam ("shift", Id));
-			return TotalOpen + cash + LoadDetails<ShiftDetail> (this, null).Sum (d => d.Profit - d.Expense) - TotalFinal;
 		}
 	}
 }

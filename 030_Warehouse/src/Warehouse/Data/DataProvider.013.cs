@@ -11,13 +11,14 @@ namespace Warehouse.Data
 	/// <summary>
 	/// The front office's queries: the shift a sale and its payments belong to, a shift's totals, stock
 	/// and sales for the receipt reports (their columns named after the <see cref="DataField"/> they carry;
-	/// ProductImage is 1 for an item with a picture, which the reports mark).
+	/// ProductPrice is what a row's sales came to, which the reports add up; ProductImage is 1 for an item with a
+	/// picture, which the reports mark).
 	/// </summary>
 	public partial class DataProvider
 	{
 		private const string ItemSalesColumns =
 			"g.Code AS ProductCode, g.Name AS ProductName, g.Name AS ItemName, g.BarCode1 AS ProductBarcode1, g.Measure1 AS UnitMeasure, " +
-			"SUM(o.Qtty) AS ProductQuantity, SUM(o.Qtty) AS SalesQuantity, o.PriceOut + o.VATOut AS ProductPrice, o.PriceOut AS OrderLinePrice, " +
+			"SUM(o.Qtty) AS ProductQuantity, SUM(o.Qtty) AS SalesQuantity, SUM(o.Qtty * (o.PriceOut + o.VATOut)) AS ProductPrice, o.PriceOut AS OrderLinePrice, " +
 			"SUM(o.Qtty * o.VATOut) AS OrderLineVATSum, SUM(o.Qtty * (o.PriceOut + o.VATOut)) AS SalesLineTotal, o.Note AS SalesNotes, " +
 			"o.CurrencyRate AS SalesExchangeRate, EXISTS (SELECT 1 FROM itemimages i WHERE i.GoodID = g.ID AND i.Deleted = 0) AS ProductImage, o.ShiftID AS Shift, o.ShiftID AS SalesShifId";
 

@@ -17,14 +17,21 @@ namespace Warehouse.Data
 				new DbParam ("from", from?.Date), new DbParam ("to", to?.Date.AddDays (1)));
 		}
 
-		/// <summary>The cash-book lines of the shift, but those of the cash-book types ignored.</summary>
+		/// <summary>
+		/// The cash-book lines of the shift, but those of the cash-book types ignored; with showPending first the line
+		/// of its cash sales (<see cref="ShiftDetail.SalesCashType"/>), what they put in the drawer.
+		/// </summary>
 		public LazyListModel<T> LoadDetailsShift<T> (long shiftId, long locationId, List<long> ignoredTypes, bool showPending)
 		{
 			Shift shift = ExecuteObject<Shift> ("SELECT * FROM shift WHERE ID = @id", new DbParam ("id", shiftId));
 			if (shift == null)
 				return new LazyListModel<T> (() => new List<T> ());
 			shift.LocationId = locationId;
-			return Shift.LoadDetails<T> (shift, ignoredTypes);
+			LazyListModel<T> details = Shift.LoadDetails<T> (shift, ignoredTypes);
+			if (!showPending)
+				return details;
+			ShiftDetail sales = new ShiftDetail { TypeId = ShiftDetail.SalesCashType, Direction = TurnoverDirection.Income, Amount = shift.CashPayments () };
+			return new LazyListModel<T> (() => new object [] { sales }.Cast<T> ().Concat (details).ToList ());
 		}
 	}
 }

@@ -61,7 +61,8 @@ namespace Warehouse.Business.Reporting
 
 		/// <summary>
 		/// The lines as text for a preview or a plain printer: the key on the left, the value on the
-		/// right of a line <see cref="LineWidth"/> wide; a key alone is a heading, equal key and value a rule.
+		/// right of a line <see cref="LineWidth"/> wide; a key alone is a heading, equal key and value a rule (of the
+		/// one character they are, else of dashes).
 		/// </summary>
 		public string Display (KeyValuePair<string, string> [] lines)
 		{
@@ -75,7 +76,7 @@ namespace Warehouse.Business.Reporting
 			foreach (KeyValuePair<string, string> line in lines ?? new KeyValuePair<string, string> [0]) {
 				string key = line.Key ?? string.Empty;
 				string value = line.Value ?? string.Empty;
-				if (key.Length > 0 && key == value && key.Trim ().Length <= 1)
+				if (key.Length > 0 && key == value)
 					text.Append (new string (key.Trim ().Length == 1 ? key.Trim () [0] : '-', LineWidth));
 				else if (value.Length == 0 || key.Length == 0)
 					text.Append (key.Length == 0 ? value.PadLeft (Math.Max (value.Length, (LineWidth + value.Length) / 2)) : key);
