@@ -20,6 +20,9 @@ namespace Warehouse.Data
 			"IFNULL(p.Company, '') AS PartnerName, o.Date AS Date, o.Note AS Note, o.OperatorID AS UserID, o.UserRealTime AS UserRealTime, " +
 			"o.OperType AS OperationType, o.Date AS OperationDate, o.Date AS DocumentDate, o.Acct AS OperationNumber, o.ObjectID AS OperationLocationId";
 
+		/// <summary>The totals of a listed document's lines (<see cref="Operation.Total"/> and <see cref="Operation.VAT"/> while they aren't read).</summary>
+		private const string ListedTotalsColumns = "SUM(o.Qtty * o.PriceOut) AS ListedTotal, SUM(o.Qtty * o.VATOut) AS ListedVAT";
+
 		private QueryProviderBase queryProvider;
 
 		/// <summary>
@@ -88,17 +91,17 @@ namespace Warehouse.Data
 			return operation;
 		}
 
-		/// <summary>The documents of T's type that pass the query, one row each, by number.</summary>
+		/// <summary>The documents of T's type that pass the query, one row each, by number, with the totals of their lines.</summary>
 		public LazyListModel<T> GetAllOperations<T> (DataQuery dataQuery) where T : Operation
 		{
 			// Documents of any type (the query names the type) are read as plain documents.
 			if (typeof (T).IsAbstract) {
-				LazyListModel<DocumentOperation> all = ExecuteDataQuery<DocumentOperation> (dataQuery ?? new DataQuery (), $"SELECT {HeaderColumns} FROM operations o " +
+				LazyListModel<DocumentOperation> all = ExecuteDataQuery<DocumentOperation> (dataQuery ?? new DataQuery (), $"SELECT {HeaderColumns}, {ListedTotalsColumns} FROM operations o " +
 					"LEFT JOIN partners p ON p.ID = o.PartnerID GROUP BY o.OperType, o.Acct ORDER BY o.Acct");
 				return new LazyListModel<T> (() => all.Cast<T> ().ToList ());
 			}
 			OperationType type = ((Operation) Activator.CreateInstance (typeof (T), true)).OperationType;
-			return ExecuteDataQuery<T> (dataQuery ?? new DataQuery (), $"SELECT {HeaderColumns} FROM operations o LEFT JOIN partners p ON p.ID = o.PartnerID " +
+			return ExecuteDataQuery<T> (dataQuery ?? new DataQuery (), $"SELECT {HeaderColumns}, {ListedTotalsColumns} FROM operations o LEFT JOIN partners p ON p.ID = o.PartnerID " +
 				$"WHERE o.OperType = {(int) type} GROUP BY o.Acct ORDER BY o.Acct");
 		}
 

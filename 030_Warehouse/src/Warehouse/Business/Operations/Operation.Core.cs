@@ -124,9 +124,16 @@ namespace Warehouse.Business.Operations
 		/// <summary>Whether paying more than the total gives change.</summary>
 		public virtual bool UseChange => true;
 
-		public double Total => DetailsBase.Cast<OperationDetail> ().Sum (d => d.GetTotal (TotalsPriceType));
+		public double Total => listedTotal != null && DetailsBase.Count == 0 ? listedTotal.Value : DetailsBase.Cast<OperationDetail> ().Sum (d => d.GetTotal (TotalsPriceType));
 
-		public double VAT => DetailsBase.Cast<OperationDetail> ().Sum (d => d.VAT * d.Quantity);
+		public double VAT => listedVAT != null && DetailsBase.Count == 0 ? listedVAT.Value : DetailsBase.Cast<OperationDetail> ().Sum (d => d.VAT * d.Quantity);
+
+		/// <summary>The total and VAT of the lines of a document read in a list without them (<see cref="Data.DataProvider.GetAllOperations{T}"/>).</summary>
+		[DbColumn ("ListedTotal")]
+		protected double? listedTotal;
+
+		[DbColumn ("ListedVAT")]
+		protected double? listedVAT;
 
 		public double TotalPlusVAT => Total + VAT;
 
