@@ -1,4 +1,5 @@
 using App.ItemImages;
+using App.Resources;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +15,7 @@ namespace AccessRestrictions
 {
 	/// <summary>
 	/// Settings page for front-office store profiles; each profile is saved under its own name in
-	/// the "frontOfficeConfigurations" section.
+	/// the section the retail profiles are read from.
 	/// </summary>
 	[ValtaTro.Addins.Extension("/Warehouse/Presentation/Settings")]
 	public class StoreSettingsPage : Warehouse.Presentation.SettingsPage
@@ -118,7 +119,7 @@ namespace AccessRestrictions
 			retailProfile.DisableAutoComplete            =               btnDisableAutoComplete.Active                ;
 			retailProfile.OpenPartnerDialog              =               chbOpenSelectPartnerDialog.Active            ;
 
-			CustomConfig.CommitChanges(new [] { retailProfile, null, null }, "frontOfficeConfigurations", retailProfile.Name);
+			CustomConfig.CommitChanges(new [] { retailProfile, null, null }, StringTable.GetString468(), retailProfile.Name);
 
 			ActiveProfile conf = ActiveProfile.Default;
 			// The active profile is recorded by the combo's text, so it must match a stored
@@ -285,20 +286,23 @@ namespace AccessRestrictions
 			btnRemove.Sensitive = cmbProfiles.ActiveText != Translator.GetString("Default");
 		}
 		/// <summary>
-		/// Deletes the selected profile. If it was the active one, Default becomes active, so the
-		/// active setting always names a stored profile. The combo is then reloaded with Default
-		/// selected.
+		/// Deletes the selected profile. If it was the active one, the first profile left becomes
+		/// active, so the active setting always names a stored profile. The combo is then reloaded
+		/// with the active one selected.
 		/// </summary>
 		private void btnRemove_Clicked(object sender, EventArgs e)
 		{
-			CustomConfig.Delete("frontOfficeConfigurations", cmbProfiles.GetSelectedText());
-			if ( retailProfile.GetActiveProfileName() == cmbProfiles.GetSelectedText() ) 
+			CustomConfig.Delete(StringTable.GetString468(), cmbProfiles.GetSelectedText());
+			profilesList = retailProfile.GetProfileNames();
+			// A profile left (none: the defaults written as one, as on opening) becomes the active one.
+			if ( profilesList.Length == 0 ) { retailProfile.ResetToDefaults(); profilesList = retailProfile.GetProfileNames(); }
+			if ( Array.IndexOf(profilesList, retailProfile.GetActiveProfileName()) < 0 )
 			{
 				ActiveProfile conf = ActiveProfile.Default;
-				conf.DBProfileName         = Translator.GetString("Default");
+				conf.DBProfileName         = profilesList[0];
 				conf.CommitChanges();
 			}
-			cmbProfiles.Load(retailProfile.GetProfileNames(), selection: Translator.GetString("Default"));
+			cmbProfiles.Load(profilesList, selection: retailProfile.GetActiveProfileName());
 			cmbProfiles.InsertText(profilesList.Length, Translator.GetString("<New>") );
 		}
 

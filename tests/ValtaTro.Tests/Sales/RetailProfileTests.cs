@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using AccessRestrictions;
+using Gtk;
+using ValtaTro.Tests.Presentation;
 using Xunit;
 
 namespace ValtaTro.Tests.Sales
@@ -7,6 +9,36 @@ namespace ValtaTro.Tests.Sales
 	/// <summary>013's retail profiles: one created is listed and loads, flags saved in the active one load again.</summary>
 	public class RetailProfileTests : DatabaseTest
 	{
+		/// <summary>Tools > Settings' Retail page as its grid size and Remove reach it.</summary>
+		private class RetailSettings : StoreSettingsPage
+		{
+			public SpinButton GridWidth => spbItemsGridWidth;
+
+			public void Remove () => btnRemove.Click ();
+		}
+
+		[Fact]
+		public void ProfileSavedInTheSettingsIsReadBackAndOneRemovedLeavesAnExistingOneActive ()
+		{
+			RetailProfile profiles = new RetailProfile ();
+			profiles.CreateProfile ("Bar counter");
+			profiles.CreateProfile ("Shop");
+			ActiveProfile active = ActiveProfile.Default;
+			active.DBProfileName = "Bar counter";
+			active.CommitChanges ();
+
+			RetailSettings page = Gui.Get (() => new RetailSettings ());
+			Gui.Run (() => {
+				page.GridWidth.Value = 5;
+				page.SaveSettings ();
+			});
+			Assert.Equal (5, new RetailProfile ().LoadProfile ("Bar counter").ItemsGridWidth);
+
+			Gui.Run (page.Remove);
+			Assert.Equal (new [] { "Shop" }, profiles.GetProfileNames ());
+			Assert.Equal ("Shop", ActiveProfile.Default.DBProfileName);
+		}
+
 		[Fact]
 		public void ProfileCreatedIsListedAndItsSavedFlagsLoadAgain ()
 		{
