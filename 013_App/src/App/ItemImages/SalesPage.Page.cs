@@ -270,7 +270,11 @@ namespace App.ItemImages
 		/// <summary>Shows the sale's lines and totals, here and on the customer screen.</summary>
 		protected void RefreshSale ()
 		{
+			// A new model drops the list's selection: the line selected stays selected, for −, + and Quantity.
+			int selected = grdLines.Selection.Count > 0 ? grdLines.Selection [0] : -1;
 			grdLines.Model = new BindingListModel (saleOperation.Details);
+			if (selected >= 0 && selected < saleOperation.Details.Count)
+				grdLines.Selection.Select (selected);
 			double full = saleOperation.Details.Sum (d => d.OriginalPriceOut * d.Quantity);
 			double total = saleOperation.TotalPlusVAT;
 			lblSubtotalValue.Markup = (string) ShellState.CreatePangoStyle (Currency.ToString (full, PriceType.Sale), PangoStyle.TextSize.Small);
@@ -281,7 +285,8 @@ namespace App.ItemImages
 			btnFinishOperation.Enabled = hasLines;
 			if (hasLines)
 				CustomerScreen.ShowOperation (saleOperation);
-			else
+			// The thank-you of the sale just paid stays for its seconds (the new, empty sale leaves it)
+			else if (CustomerScreen.Current.Mode != CustomerScreenMode.Message)
 				CustomerScreen.Clear ();
 		}
 
@@ -323,7 +328,7 @@ namespace App.ItemImages
 					BusinessDomain.DeviceManager.FinalizeOperation (new FinalizeOperationOptions {
 						Sale = saleOperation,
 						CashReceiptSale = saleOperation,
-						FinalPayments = dialog.Payments,
+						FinalPayments = dialog.OriginalPayments,
 						Action = FinalizeAction.PrintCashReceipt,
 						Title = Translator.GetString ("Receipt") + " " + saleOperation.FormattedOperationNumber,
 						Text = ReceiptText (saleOperation, dialog)
@@ -332,7 +337,7 @@ namespace App.ItemImages
 				if (paymentType?.BaseType == BasePaymentType.Cash || paymentType?.OpenDrawer == true)
 					BusinessDomain.DeviceManager.OpenCashDrawer (null);
 				stItems.ShowChange (dialog.ChangeValue);
-				CustomerScreen.ShowMessage (Translator.GetString ("Thank you"), Currency.ToString (Math.Max (0, dialog.ChangeValue), PriceType.Sale));
+				CustomerScreen.ShowMessage (Translator.GetString ("Thank you"), Currency.ToString (Math.Max (0, dialog.ChangeValue), PriceType.Sale), CustomerScreenTone.Success, CustomerScreen.PaidSeconds);
 
 				if (ShellState.ShiftSettingsGlobal.IsTipsEnable && !dialog.ChangeIsReturned && dialog.TotalReceived > dialog.Total)
 					OnFinishOperationClick (dialog, EventArgs.Empty);
