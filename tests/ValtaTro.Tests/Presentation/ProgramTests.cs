@@ -7,6 +7,7 @@ using Warehouse.Business;
 using Warehouse.Data;
 using Warehouse.Presentation;
 using Warehouse.Presentation.Dialogs;
+using Warehouse.Presentation.OS;
 using Xunit;
 
 namespace ValtaTro.Tests.Presentation
@@ -59,8 +60,12 @@ namespace ValtaTro.Tests.Presentation
 			Gui.WaitFor (() => DialogBase.TopWindow is Dialog purpose && purpose.Title == "Set-up");
 			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Cancel));
 			// The built part's menu launcher put its item after the core's help item.
-			Assert.Equal (new [] { "mnuHelpDocumentation", "mnuFeedback", "License" },
+			Assert.Equal (new [] { "mnuHelpDocumentation", "mnuFeedback" },
 				Gui.Get (() => PresentationDomain.MainForm.MainMenu.FindMenuItem ("mnuHelp").SubItems.Select (i => i.Name).ToArray ()));
+			// The parts' items named as no place of the core's menus are made: 006's Information on the bar, 027's Stock-taking in Operations.
+			MenuItemCollection menu = Gui.Get (() => PresentationDomain.MainForm.MainMenu);
+			Assert.Same (menu, Gui.Get (() => menu.FindMenuItem ("License").Parent));
+			Assert.Same (Gui.Get (() => menu.FindMenuItem ("mnuOperations").SubItems), Gui.Get (() => menu.FindMenuItem (BusinessDomain.MnuEditAdminRevision).Parent));
 
 			Gui.Start (() => PresentationDomain.Quit ());
 			Gui.WaitFor (() => ended);

@@ -126,12 +126,12 @@ namespace Warehouse.Presentation
 				os.CreateSeparator ("mnuOperRestaurant")));
 			MainMenu.Add (os.CreateMenuItem ("mnuEdit", () => Translator.GetString ("Edit"),
 				os.CreateSeparator ("mnuEditDocsDeliveries"), os.CreateSeparator ("mnuEditDocsTransfer"), os.CreateSeparator ("mnuEditReprintDeliveries"),
-				os.CreateSeparator ("mnuEditReprintWaste"), os.CreateSeparator (BusinessDomain.MnuEditAdminRevision), os.CreateSeparator ("mnuEditAdminFReports")));
+				os.CreateSeparator ("mnuEditReprintWaste"), os.CreateSeparator ("mnuEditAdminFReports")));
 			MainMenu.Add (os.CreateMenuItem ("mnuReports", () => Translator.GetString ("Reports"),
 				os.CreateSeparator ("mnuRepPayments"), os.CreateSeparator ("mnuRepDeliveries"), os.CreateSeparator ("mnuRepWaste"),
 				os.CreateSeparator ("MenuReports"), os.CreateSeparator ("mnuRepLast")));
 			MainMenu.Add (os.CreateMenuItem ("mnuTools", () => Translator.GetString ("Tools"), settings, devices));
-			MainMenu.Add (os.CreateMenuItem ("mnuHelp", () => Translator.GetString ("Help"), documentation, os.CreateSeparator ("License")));
+			MainMenu.Add (os.CreateMenuItem ("mnuHelp", () => Translator.GetString ("Help"), documentation));
 		}
 
 		/// <summary>Hides the menu items the logged user is restricted from.</summary>
