@@ -240,7 +240,9 @@ namespace Warehouse.Presentation.Dialogs
 			dialog.ContentArea.Append (box);
 			dialog.AddButton (Translator.GetString ("Cancel"), ResponseType.Cancel);
 			dialog.AddButton (Translator.GetString ("OK"), ResponseType.Ok);
-			if (dialog.Run () != ResponseType.Ok || name.Text.Trim ().Length == 0)
+			ResponseType response = dialog.Run ();
+			dialog.Hide ();
+			if (response != ResponseType.Ok || name.Text.Trim ().Length == 0)
 				return null;
 			entity ??= new CashbookType ();
 			entity.Name = name.Text.Trim ();
