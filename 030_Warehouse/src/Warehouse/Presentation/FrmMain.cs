@@ -95,6 +95,8 @@ namespace Warehouse.Presentation
 			Window.Present ();
 			foreach (IStartupLauncher launcher in AddinManager.GetExtensionObjects<IStartupLauncher> (StartupPath))
 				Try (() => launcher.Launch (message => PresentationDomain.Invoke (() => lblStatus.SetText (message))));
+			if (string.IsNullOrEmpty (BusinessDomain.AppConfiguration.StartupPageClass))
+				ChoosePurpose ();
 			InitializeStartupPage ();
 		}
 
@@ -180,14 +182,9 @@ namespace Warehouse.Presentation
 			}
 		}
 
-		/// <summary>
-		/// Opens the start page of the configuration, first letting the user choose what the program
-		/// is for when none is set and set-up purposes are offered.
-		/// </summary>
+		/// <summary>Opens the start page of the configuration (what the program is for is asked at start only).</summary>
 		public void InitializeStartupPage ()
 		{
-			if (string.IsNullOrEmpty (BusinessDomain.AppConfiguration.StartupPageClass))
-				ChoosePurpose ();
 			StartupPage start = AddinManager.GetExtensionObjects<StartupPage> (StartupPagePath)
 				.FirstOrDefault (p => p.PageType.FullName == BusinessDomain.AppConfiguration.StartupPageClass);
 			if (start != null && !Enumerable.Range (0, WorkBook.PagesCount).Any (i => WorkBook.GetPageAt (i).GetType () == start.PageType))
