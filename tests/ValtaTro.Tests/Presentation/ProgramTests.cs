@@ -73,6 +73,41 @@ namespace ValtaTro.Tests.Presentation
 		}
 
 		[Fact]
+		public void APageThatHidesTheMenuGivesItBackAsItClosesAndTheStartPageOpensAtTheNextLogin ()
+		{
+			StoragePaths.UserAppDataFolder = folder;
+			bool ended = false;
+			Gui.Start (() => {
+				ValtaTro.Program.Main (new string [0]);
+				ended = true;
+			});
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
+			EnterPassword (Gui.Get (() => (Dialog) DialogBase.TopWindow), string.Empty);
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog purpose && purpose.Title == "Set-up");
+			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Cancel));
+
+			// The kiosk as the start page: it hides the menu, the tabs and the status bar.
+			FrmMain main = Gui.Get (() => PresentationDomain.MainForm);
+			Gui.Run (() => {
+				BusinessDomain.AppConfiguration.StartupPageClass = typeof (Kiosk.KioskScreen).FullName;
+				main.InitializeStartupPage ();
+			});
+			Assert.False (Gui.Get (() => main.MainMenu.Box.Visible));
+			Gui.Run (() => ((WbpBase) main.WorkBook.CurrentPage).Close ());
+			Assert.Equal (0, Gui.Get (() => main.WorkBook.PagesCount));
+			Assert.True (Gui.Get (() => main.MainMenu.Box.Visible));
+
+			// The user leaves and logs in again: the start page opens, as at the start.
+			Gui.Start (PresentationDomain.ChangeUser);
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
+			EnterPassword (Gui.Get (() => (Dialog) DialogBase.TopWindow), string.Empty);
+			Gui.WaitFor (() => main.WorkBook.CurrentPage is Kiosk.KioskScreen);
+
+			Gui.Start (() => PresentationDomain.Quit (true));
+			Gui.WaitFor (() => ended);
+		}
+
+		[Fact]
 		public void StoragePathsListTheProgramsOwnFiles ()
 		{
 			StoragePaths.UserAppDataFolder = folder;

@@ -123,6 +123,9 @@ namespace Warehouse.Component.WorkBook
 				return false;
 			pages.Remove (page);
 			notebook.Remove (page);
+			// The notebook tells no change of page when its last goes: the window shows all of itself again.
+			if (pages.Count == 0)
+				Warehouse.Presentation.PresentationDomain.MainForm?.ApplyViewProfile (null);
 			return true;
 		}
 

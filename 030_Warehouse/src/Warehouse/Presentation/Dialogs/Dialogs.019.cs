@@ -114,11 +114,12 @@ namespace Warehouse.Presentation
 
 	public partial class FrmMain
 	{
-		/// <summary>Shows the user logged in now, with the menus the user may use.</summary>
+		/// <summary>Shows the user logged in now, with the menus the user may use, and the start page, as at the start.</summary>
 		public void RefreshUser ()
 		{
 			lblUser.SetText (BusinessDomain.LoggedUser.Name);
 			RefreshRestrictions ();
+			InitializeStartupPage ();
 		}
 	}
 }
