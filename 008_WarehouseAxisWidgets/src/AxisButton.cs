@@ -1,5 +1,6 @@
 using System;
 using Gtk;
+using Warehouse.Component;
 
 namespace Warehouse.AxisWidgets
 {
@@ -11,6 +12,7 @@ namespace Warehouse.AxisWidgets
 	{
 		EventHandler longClicked, rightClicked, middleClicked;
 		Menu dropDownMenu;
+		static CssProvider menuCss;
 		GestureClick pressWatch;
 		double pressX = -1;
 
@@ -50,6 +52,13 @@ namespace Warehouse.AxisWidgets
 			get { return dropDownMenu; }
 			set {
 				dropDownMenu = value;
+				// GTK's popup is white: the menu takes the card colour and ink of the theme, on which its buttons read.
+				if (menuCss == null && AxisTheme.DefaultTheme is AxisThemeAxisWeb web) {
+					menuCss = new CssProvider ();
+					menuCss.LoadFromData ($"popover.axis-menu > contents {{ background-color: {CssHelper.ToCss (AxisWebPalette.ToGdk (web.Palette.Card))}; color: {CssHelper.ToCss (AxisWebPalette.ToGdk (web.Palette.Ink))}; }}");
+					StyleContext.AddProviderForDisplay (Gdk.Display.Default, menuCss, 600);
+				}
+				value?.AddCssClass ("axis-menu");
 				if (pressWatch == null) {
 					pressWatch = new GestureClick { Button = 1, PropagationPhase = PropagationPhase.Capture };
 					pressWatch.Pressed += OnPressed;

@@ -61,9 +61,11 @@ namespace Warehouse.AxisWidgets {
 
 		public override void DrawButton (Context cr, Rectangle bodyAllocation, ButtonState state, double roundSize, double lineWidth, double arrowSize, double arrowPadding, bool drawSeparator, AxisBaseButton widget)
 		{
-			// The sheet buttons are filled pills.
-			if (DrawSheetButton (cr, bodyAllocation, state, widget))
+			// The sheet buttons are filled pills, with the arrow of their drop-down menu.
+			if (DrawSheetButton (cr, bodyAllocation, state, widget)) {
+				DrawArrow (cr, bodyAllocation, arrowSize, arrowPadding, drawSeparator, LabelInkCairo (widget));
 				return;
+			}
 
 			Cairo.Color fill;
 			var stroke = new Cairo.Color (0, 0, 0, 0);
