@@ -39,11 +39,17 @@ namespace Gtk {
 		Gdk.Pixbuf pixbuf;
 
 		/// <summary>
-		/// The pixbuf shown; GTK 4 keeps none, so it is the one last set.
+		/// The pixbuf shown at its own size, as GTK 3 showed it (GTK 4 shows it at the icon size); GTK 4 keeps none,
+		/// so it is the one last set.
 		/// </summary>
 		public Gdk.Pixbuf Pixbuf {
 			get { return pixbuf; }
-			set { pixbuf = value; gtk_image_set_from_pixbuf (Handle, value == null ? IntPtr.Zero : value.Handle); }
+			set {
+				pixbuf = value;
+				gtk_image_set_from_pixbuf (Handle, value == null ? IntPtr.Zero : value.Handle);
+				if (value != null)
+					PixelSize = Math.Max (value.Width, value.Height);
+			}
 		}
 
 		public Gdk.IPaintable Paintable {
