@@ -7,6 +7,7 @@ using Warehouse.Business;
 using Warehouse.Data;
 using Warehouse.Presentation;
 using Warehouse.Presentation.Dialogs;
+using Warehouse.Presentation.OS;
 using Xunit;
 
 namespace ValtaTro.Tests.Presentation
@@ -59,12 +60,51 @@ namespace ValtaTro.Tests.Presentation
 			Gui.WaitFor (() => DialogBase.TopWindow is Dialog purpose && purpose.Title == "Set-up");
 			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Cancel));
 			// The built part's menu launcher put its item after the core's help item.
-			Assert.Equal (new [] { "mnuHelpDocumentation", "mnuFeedback", "License" },
+			Assert.Equal (new [] { "mnuHelpDocumentation", "mnuFeedback" },
 				Gui.Get (() => PresentationDomain.MainForm.MainMenu.FindMenuItem ("mnuHelp").SubItems.Select (i => i.Name).ToArray ()));
+			// The parts' items named as no place of the core's menus are made: 006's Information on the bar, 027's Stock-taking in Operations.
+			MenuItemCollection menu = Gui.Get (() => PresentationDomain.MainForm.MainMenu);
+			Assert.Same (menu, Gui.Get (() => menu.FindMenuItem ("License").Parent));
+			Assert.Same (Gui.Get (() => menu.FindMenuItem ("mnuOperations").SubItems), Gui.Get (() => menu.FindMenuItem (BusinessDomain.MnuEditAdminRevision).Parent));
 
 			Gui.Start (() => PresentationDomain.Quit ());
 			Gui.WaitFor (() => ended);
 			Assert.Null (PresentationDomain.MainForm);
+		}
+
+		[Fact]
+		public void APageThatHidesTheMenuGivesItBackAsItClosesAndTheStartPageOpensAtTheNextLogin ()
+		{
+			StoragePaths.UserAppDataFolder = folder;
+			bool ended = false;
+			Gui.Start (() => {
+				ValtaTro.Program.Main (new string [0]);
+				ended = true;
+			});
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
+			EnterPassword (Gui.Get (() => (Dialog) DialogBase.TopWindow), string.Empty);
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog purpose && purpose.Title == "Set-up");
+			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Cancel));
+
+			// The kiosk as the start page: it hides the menu, the tabs and the status bar.
+			FrmMain main = Gui.Get (() => PresentationDomain.MainForm);
+			Gui.Run (() => {
+				BusinessDomain.AppConfiguration.StartupPageClass = typeof (Kiosk.KioskScreen).FullName;
+				main.InitializeStartupPage ();
+			});
+			Assert.False (Gui.Get (() => main.MainMenu.Box.Visible));
+			Gui.Run (() => ((WbpBase) main.WorkBook.CurrentPage).Close ());
+			Assert.Equal (0, Gui.Get (() => main.WorkBook.PagesCount));
+			Assert.True (Gui.Get (() => main.MainMenu.Box.Visible));
+
+			// The user leaves and logs in again: the start page opens, as at the start.
+			Gui.Start (PresentationDomain.ChangeUser);
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
+			EnterPassword (Gui.Get (() => (Dialog) DialogBase.TopWindow), string.Empty);
+			Gui.WaitFor (() => main.WorkBook.CurrentPage is Kiosk.KioskScreen);
+
+			Gui.Start (() => PresentationDomain.Quit (true));
+			Gui.WaitFor (() => ended);
 		}
 
 		[Fact]

@@ -95,6 +95,8 @@ namespace Warehouse.Presentation
 			Window.Present ();
 			foreach (IStartupLauncher launcher in AddinManager.GetExtensionObjects<IStartupLauncher> (StartupPath))
 				Try (() => launcher.Launch (message => PresentationDomain.Invoke (() => lblStatus.SetText (message))));
+			if (string.IsNullOrEmpty (BusinessDomain.AppConfiguration.StartupPageClass))
+				ChoosePurpose ();
 			InitializeStartupPage ();
 		}
 
@@ -126,12 +128,12 @@ namespace Warehouse.Presentation
 				os.CreateSeparator ("mnuOperRestaurant")));
 			MainMenu.Add (os.CreateMenuItem ("mnuEdit", () => Translator.GetString ("Edit"),
 				os.CreateSeparator ("mnuEditDocsDeliveries"), os.CreateSeparator ("mnuEditDocsTransfer"), os.CreateSeparator ("mnuEditReprintDeliveries"),
-				os.CreateSeparator ("mnuEditReprintWaste"), os.CreateSeparator (BusinessDomain.MnuEditAdminRevision), os.CreateSeparator ("mnuEditAdminFReports")));
+				os.CreateSeparator ("mnuEditReprintWaste"), os.CreateSeparator ("mnuEditAdminFReports")));
 			MainMenu.Add (os.CreateMenuItem ("mnuReports", () => Translator.GetString ("Reports"),
 				os.CreateSeparator ("mnuRepPayments"), os.CreateSeparator ("mnuRepDeliveries"), os.CreateSeparator ("mnuRepWaste"),
 				os.CreateSeparator ("MenuReports"), os.CreateSeparator ("mnuRepLast")));
 			MainMenu.Add (os.CreateMenuItem ("mnuTools", () => Translator.GetString ("Tools"), settings, devices));
-			MainMenu.Add (os.CreateMenuItem ("mnuHelp", () => Translator.GetString ("Help"), documentation, os.CreateSeparator ("License")));
+			MainMenu.Add (os.CreateMenuItem ("mnuHelp", () => Translator.GetString ("Help"), documentation));
 		}
 
 		/// <summary>Hides the menu items the logged user is restricted from.</summary>
@@ -180,14 +182,9 @@ namespace Warehouse.Presentation
 			}
 		}
 
-		/// <summary>
-		/// Opens the start page of the configuration, first letting the user choose what the program
-		/// is for when none is set and set-up purposes are offered.
-		/// </summary>
+		/// <summary>Opens the start page of the configuration (what the program is for is asked at start only).</summary>
 		public void InitializeStartupPage ()
 		{
-			if (string.IsNullOrEmpty (BusinessDomain.AppConfiguration.StartupPageClass))
-				ChoosePurpose ();
 			StartupPage start = AddinManager.GetExtensionObjects<StartupPage> (StartupPagePath)
 				.FirstOrDefault (p => p.PageType.FullName == BusinessDomain.AppConfiguration.StartupPageClass);
 			if (start != null && !Enumerable.Range (0, WorkBook.PagesCount).Any (i => WorkBook.GetPageAt (i).GetType () == start.PageType))
