@@ -5,6 +5,7 @@ using DeviceDrivers;
 using Warehouse.Business.Devices;
 using ValtaTro.Addins;
 using Warehouse.Hardware;
+using Warehouse.Server.Business;
 
 namespace DeviceDrivers2
 {
@@ -13,7 +14,7 @@ namespace DeviceDrivers2
     /// handling.
     /// </summary>
     [Extension("/Warehouse/Business/Drivers")]
-    public class SerialDriverBasic : SerialReceiptPrinter
+    public class SerialDriverBasic : DeviceDrivers.SerialReceiptPrinter
     {
         #region Driver basic methods
         public override DeviceInfo[] GetSupportedDevices()

@@ -496,6 +496,7 @@ namespace App.Text
 		internal static string StringEntry884 () => "Fiscal printer model 884";
 		internal static string StringEntry890 () => "Fiscal printer model 890";
 		internal static string StringEntry891 () => "Fiscal printer model 891";
+		internal static string StringEntry892 () => "Fiscal printer model 892";
 		internal static string StringEntry893 () => "Fiscal printer model 893";
 		internal static string StringEntry894 () => "Fiscal printer model 894";
 		internal static string StringEntry895 () => "Fiscal printer model 895";
