@@ -84,7 +84,7 @@ namespace Warehouse.Business.Entities
 		}
 	}
 
-	/// <summary>A line of a receipt, numbered, in the purchase price when asked.</summary>
+	/// <summary>A line of a receipt, numbered, in the purchase price when asked; its fields as the print forms name them.</summary>
 	public class ReceiptDetail
 	{
 		public ReceiptDetail (int number, OperationDetail detail, bool usePriceIn)
@@ -98,18 +98,25 @@ namespace Warehouse.Business.Entities
 			Total = Price * Quantity;
 		}
 
+		[FormMemberMapping ("number")]
 		public int Number { get; }
 
+		[FormMemberMapping ("itemCode")]
 		public string ItemCode { get; }
 
+		[FormMemberMapping ("itemName")]
 		public string ItemName { get; }
 
+		[FormMemberMapping ("quantity")]
 		public double Quantity { get; }
 
+		[FormMemberMapping ("price")]
 		public double Price { get; }
 
+		[FormMemberMapping ("discount")]
 		public double Discount { get; }
 
+		[FormMemberMapping ("total")]
 		public double Total { get; }
 	}
 }

@@ -1,10 +1,13 @@
-using System.Collections.Generic;
 using System.Linq;
 using Warehouse.Business.Operations;
 
 namespace Warehouse.Business.Entities
 {
-	/// <summary>The printout of a sale (or any document sold from): its number, date, partner, location and lines.</summary>
+	/// <summary>
+	/// The printout of a sale (or any document sold from): its number, date, partner as the recipient,
+	/// the company as the supplier, location, lines and totals (in purchase prices where the document
+	/// shows them, see <see cref="Operation.ShowsPriceIn"/>).
+	/// </summary>
 	public class SaleReceipt : Receipt
 	{
 		public SaleReceipt (Operation operation)
@@ -13,13 +16,20 @@ namespace Warehouse.Business.Entities
 			ReceiptTitle = Translator.GetOperationTypeGlobalName (operation.OperationType);
 			ReceiptNumber = operation.FormattedOperationNumber;
 			ReceiptDate = BusinessDomain.GetFormattedDate (operation.Date);
-			RecipientName = operation.PartnerName;
+			FillRecipient (operation.PartnerId);
+			if (RecipientName.Length == 0)
+				RecipientName = operation.PartnerName;
+			FillSupplier ();
 			Location = operation.Location;
 			Note = operation.Note;
-			Lines = operation.DetailsBase.Cast<OperationDetail> ().Select (d => $"{d.ItemName}  {d.Quantity:0.###} x {d.PriceOut:0.00}").ToList ();
+			int number = 1;
+			foreach (OperationDetail detail in operation.DetailsBase.Cast<OperationDetail> ())
+				ReceiptDetails.Add (new ReceiptDetail (number++, detail, operation.ShowsPriceIn (detail)));
+			Total = ReceiptDetails.Sum (d => d.Total);
+			Vat = operation.VAT;
+			TotalPlusVat = Total + Vat;
+			TotalQuantity = Quantity.ToString (ReceiptDetails.Sum (d => d.Quantity));
 		}
-
-		public List<string> Lines { get; }
 
 		public override string Name => ReceiptTitle;
 
