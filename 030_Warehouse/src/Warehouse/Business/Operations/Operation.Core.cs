@@ -166,6 +166,24 @@ namespace Warehouse.Business.Operations
 			}
 		}
 
+		/// <summary>
+		/// Whether a line of the document is shown and printed in its purchase price: a line of a
+		/// purchase-price kind, or any line of a purchase-side document (purchase, purchase order and
+		/// return, consignment in).
+		/// </summary>
+		public bool ShowsPriceIn (OperationDetail line)
+		{
+			switch (operationType) {
+			case OperationType.Purchase:
+			case OperationType.PurchaseOrder:
+			case OperationType.PurchaseReturn:
+			case OperationType.ConsignmentIn:
+				return true;
+			default:
+				return line is PriceInOperationDetail;
+			}
+		}
+
 		public virtual void LoadDetails ()
 		{
 			LoadDetails (false);

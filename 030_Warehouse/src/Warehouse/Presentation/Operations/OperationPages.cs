@@ -164,15 +164,16 @@ namespace Warehouse.Presentation
 		private void RefreshLines ()
 		{
 			store.Clear ();
+			// A line of sign -1 (a production's material) shows its quantity as going the other way.
 			foreach (OperationDetail line in operation.DetailsBase.Cast<OperationDetail> ())
-				store.AppendValues (line.ItemCode, line.ItemName, line.Quantity.ToString ("0.###", CultureInfo.CurrentCulture),
+				store.AppendValues (line.ItemCode, line.ItemName, (line.Sign < 0 ? -line.Quantity : line.Quantity).ToString ("0.###", CultureInfo.CurrentCulture),
 					Price (line).ToString ("0.00", CultureInfo.CurrentCulture), (Price (line) * line.Quantity).ToString ("0.00", CultureInfo.CurrentCulture));
 			lblTotal.SetText (Translator.GetString ("Total") + ": " + operation.DetailsBase.Cast<OperationDetail> ().Sum (l => Price (l) * l.Quantity).ToString ("0.00", CultureInfo.CurrentCulture));
 		}
 
-		private static double Price (OperationDetail line)
+		private double Price (OperationDetail line)
 		{
-			return line is PriceInOperationDetail ? line.PriceIn : line.PriceOut;
+			return operation.ShowsPriceIn (line) ? line.PriceIn : line.PriceOut;
 		}
 
 		/// <summary>Adds a line of the item picked, of the quantity typed, at the item's price.</summary>
@@ -188,9 +189,21 @@ namespace Warehouse.Presentation
 		{
 			OperationDetail line = (OperationDetail) Activator.CreateInstance (operation.DetailsBase.GetType ().GetGenericArguments () [0], true);
 			line.SetItem (item);
-			line.Quantity = quantity <= 0 ? 1 : quantity;
+			SetLineQuantity (line, quantity);
 			operation.DetailsBase.Add (line);
 			RefreshLines ();
+		}
+
+		/// <summary>Gives a new line the quantity typed (1 when none); a page whose lines mean another quantity sets its own.</summary>
+		protected virtual void SetLineQuantity (OperationDetail line, double quantity)
+		{
+			line.Quantity = quantity <= 0 ? 1 : quantity;
+		}
+
+		/// <summary>What a page of a type does to its document just before it is saved; false stops the save.</summary>
+		protected virtual bool OnSaving ()
+		{
+			return true;
 		}
 
 		private void RemoveLine ()
@@ -249,6 +262,8 @@ namespace Warehouse.Presentation
 			if (date != DateTime.MinValue)
 				operation.Date = date;
 			operation.Note = txtNote.Text;
+			if (!OnSaving ())
+				return false;
 			try {
 				operation.Commit ();
 			} catch (Exception ex) {

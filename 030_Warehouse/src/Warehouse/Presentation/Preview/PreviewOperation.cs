@@ -43,7 +43,7 @@ namespace Warehouse.Presentation.Preview
 			lblHeader.SetText ($"{Translator.GetOperationTypeGlobalName (operation.OperationType)} {operation.FormattedOperationNumber}  {BusinessDomain.GetFormattedDate (operation.Date)}  {operation.PartnerName}");
 			foreach (OperationDetail line in operation.DetailsBase.Cast<OperationDetail> ())
 				store.AppendValues (line.ItemName, line.Quantity.ToString ("0.###", CultureInfo.CurrentCulture),
-					(line is PriceInOperationDetail ? line.PriceIn : line.PriceOut).ToString ("0.00", CultureInfo.CurrentCulture));
+					(operation.ShowsPriceIn (line) ? line.PriceIn : line.PriceOut).ToString ("0.00", CultureInfo.CurrentCulture));
 		}
 	}
 
