@@ -60,6 +60,11 @@ namespace CashBookExtensions
 		public ConsignmentReturnPage (long? id = null) : base (OperationType.ConsignmentReturn, Translator.GetString (StringTable.GetString188 ()), id)
 		{
 		}
+
+		protected override bool OnSaving ()
+		{
+			return PendingConsignment.Link (operation);
+		}
 	}
 
 	public partial class ConsignmentMenuLauncher
