@@ -80,6 +80,10 @@ namespace Buffers
 		public static ConsignmentOperation LoadPendingConsignment(long partnerId, long locationId)
 		{
 			ConsignmentOperation operation = BusinessDomain.DataAccessProvider.GetPendingOperationWithPartner<ConsignmentOperation>(ConsignmentType, partnerId, locationId);
+			// A saved consignment is pending while something of it remains (it is saved as any document, never
+			// in the pending state): the first such of the partner at the location.
+			operation ??= GetRemainingQuantities().Keys.Select(LoadConsignment)
+				.FirstOrDefault(c => c != null && (partnerId <= 0 || c.PartnerId == partnerId) && c.LocationId == locationId);
 			if (operation != null)
 			{
 				operation.SetRetrievalMode(ProcessingMode.Default);

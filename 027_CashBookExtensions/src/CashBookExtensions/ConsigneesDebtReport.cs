@@ -24,5 +24,10 @@ namespace CashBookExtensions
 			// Rows are grouped by producer and document number before consignee and partner.
 			AppendOrder (new Warehouse.Business.Reporting.Order (new DbField [] { DataField.ProducerId, DataField.DocumentNumber, DataField.ConsigneeId, DataField.PartnerId }));
 		}
+
+		/// <summary>What remains of each consignment line: its quantity less the consignment sales and returns that point at it (as 028 counts them).</summary>
+		protected override string QuantityColumn =>
+			"(operations.Qtty - IFNULL((SELECT SUM(s.Qtty) FROM operations s WHERE s.OperType IN (" + (int) OperationType.ConsignmentSale + ", " + (int) OperationType.ConsignmentReturn +
+			") AND s.SrcDocID = operations.Acct AND s.GoodID = operations.GoodID AND s.LotID = operations.LotID), 0))";
 	}
 }

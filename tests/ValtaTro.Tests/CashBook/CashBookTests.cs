@@ -157,6 +157,87 @@ namespace ValtaTro.Tests.CashBook
 			Assert.NotNull (Document (OperationType.Offer, offer));
 		}
 
+		private double Stock (Item item)
+		{
+			return BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT IFNULL(SUM(Qtty), 0) FROM store WHERE GoodID = @item", new DbParam ("item", item.Id));
+		}
+
+		[Fact]
+		public void TradeScreenStockTakingAndComplexProductionOpenTheirPagesWhichMoveTheStock ()
+		{
+			Item flour = new Item { Code = "F", Name = "Flour", PriceIn = 1, PriceOut = 2 }.CommitChanges ();
+			Purchase purchase = new Purchase { LocationId = 1, PartnerId = 1 };
+			purchase.DetailsBase.Add (Line (purchase, bread, 10));
+			purchase.DetailsBase.Add (Line (purchase, flour, 20));
+			purchase.Commit ();
+			Gui.Run (() => {
+				// As Operations > Trade screen, Stock-taking and Complex production open them.
+				Warehouse.Presentation.WbpOperationBase counting = Warehouse.Presentation.WbpOperationFactory.Create (OperationType.AdminRevision);
+				counting.AddLine (bread, 7);
+				counting.AddLine (flour, 21);
+				Assert.True (counting.Save ());
+				Warehouse.Presentation.WbpOperationBase sale = Warehouse.Presentation.WbpOperationFactory.Create (OperationType.Sale);
+				sale.AddLine (bread, 2);
+				sale.AddLine (flour, 1);
+				Assert.True (sale.Save ());
+				Warehouse.Presentation.WbpOperationBase production = Warehouse.Presentation.WbpOperationFactory.Create (OperationType.ComplexProducing);
+				production.AddLine (flour, 4);
+				Gui.Descendants (production).OfType<CheckButton> ().Single (c => c.Name == "chkProducts").Active = true;
+				production.AddLine (bread, 3);
+				Assert.True (production.Save ());
+			});
+
+			Assert.Equal (new [] { -3.0, 1.0 }, Document (OperationType.AdminRevision, 1).Details.Select (d => d.Quantity));
+			Assert.Equal ((7 - 2 + 3, 21 - 1 - 4), (Stock (bread), Stock (flour)));
+		}
+
+		[Fact]
+		public void AConsignmentSaleAndReturnSavedOnTheirPagesReduceTheConsigneesDebt ()
+		{
+			BusinessDomain.AppConfiguration.AllowNegativeAvailability = true;
+			Buffers.ConsignmentOperation consignment = new Buffers.ConsignmentOperation { LocationId = 1, PartnerId = 1 };
+			consignment.DetailsBase.Add (Line (consignment, bread, 10));
+			consignment.Commit ();
+			Gui.Run (() => {
+				MenuIds sale = new MenuIds ();
+				sale.SetPartner (Partner.GetById (1));
+				sale.AddLine (bread, 3);
+				Assert.True (sale.Save ());
+				ConsignmentReturnPage back = new ConsignmentReturnPage ();
+				back.SetPartner (Partner.GetById (1));
+				back.AddLine (bread, 1);
+				Assert.True (back.Save ());
+			});
+
+			DataQueryResult debt = new ConsigneesDebtReport ().ExecuteReport (false);
+			Assert.Equal (10.0 - 3 - 1, System.Convert.ToDouble (Assert.Single (debt.Result) [System.Array.IndexOf (debt.Columns, "StoreQuantity")]));
+		}
+
+		[Fact]
+		public void ThePrintoutOfADocumentHasItsLinesAndTotalsInThePricesItsTypeShows ()
+		{
+			Item milk = new Item { Code = "M", Name = "Milk", PriceIn = 3, PriceOut = 5 }.CommitChanges ();
+			DocumentOperation order = new DocumentOperation (OperationType.PurchaseOrder) { LocationId = 1, PartnerId = 1 };
+			Sale sale = new Sale { LocationId = 1, PartnerId = 1 };
+			foreach (Operation document in new Operation [] { order, sale }) {
+				document.DetailsBase.Add (Line (document, bread, 2));
+				document.DetailsBase.Add (Line (document, milk, 3));
+			}
+
+			SaleReceipt orderPrint = new SaleReceipt (order);
+			Assert.Equal ((2 * 1 + 3 * 3.0, 2), (orderPrint.Total, orderPrint.ReceiptDetails.Count));
+			Assert.Equal (2 * 2 + 3 * 5.0, new SaleReceipt (sale).Total);
+			Assert.Contains ("Milk", PrintPreview.Render (orderPrint));
+		}
+
+		private static OperationDetail Line (Operation document, Item item, double quantity)
+		{
+			OperationDetail line = (OperationDetail) System.Activator.CreateInstance (document.DetailsBase.GetType ().GetGenericArguments () [0], true);
+			line.SetItem (item);
+			line.Quantity = quantity;
+			return line;
+		}
+
 		[Fact]
 		public void AnnulTransformationAnnulsTheSourceAndRecordsNothing ()
 		{

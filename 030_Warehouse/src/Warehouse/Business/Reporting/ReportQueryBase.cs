@@ -69,11 +69,14 @@ namespace Warehouse.Business.Reporting
 			int type = DocumentReportTypes.TryGetValue (GetType (), out OperationType documentType) ? (int) documentType : -1;
 			return provider.ExecuteDataQuery (usable, "SELECT operations.Acct AS OperationNumber, operations.Date AS OperationDate, " +
 				"IFNULL(partners.Company, '') AS PartnerName, IFNULL(objects.Name, '') AS LocationName, IFNULL(goods.Name, '') AS GoodName, " +
-				"operations.Qtty AS StoreQuantity, operations.PriceOut AS ProductPrice, operations.Qtty * operations.PriceOut AS OperationTotal " +
+				$"{QuantityColumn} AS StoreQuantity, operations.PriceOut AS ProductPrice, {QuantityColumn} * operations.PriceOut AS OperationTotal " +
 				"FROM operations LEFT JOIN partners ON partners.ID = operations.PartnerID LEFT JOIN objects ON objects.ID = operations.ObjectID " +
 				"LEFT JOIN goods ON goods.ID = operations.GoodID LEFT JOIN users ON users.ID = operations.OperatorID " +
 				"WHERE operations.OperType = " + type + " ORDER BY operations.Acct, operations.ID");
 		}
+
+		/// <summary>The quantity a line of a document report shows: the line's own, or what a report counts of it.</summary>
+		protected virtual string QuantityColumn => "operations.Qtty";
 
 		/// <summary>Runs the report with its filters as set, or with none.</summary>
 		public DataQueryResult ExecuteReport (bool filtered)
