@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using App.Localization;
 using Buffers;
 using Gtk;
@@ -77,18 +78,22 @@ namespace CashBookExtensions
 	internal static class PendingConsignment
 	{
 		/// <summary>
-		/// Points the document and each of its lines at the partner's pending consignment at its location
+		/// Points the document and each of its lines not pointing at a consignment yet (a line read back or
+		/// copied from a consignment keeps its own) at the partner's pending consignment at its location
 		/// (028's loader), so that what remains of it goes down; false, with a warning, when there is none.
 		/// </summary>
 		public static bool Link (Operation operation)
 		{
+			OperationDetail [] unlinked = operation.DetailsBase.Cast<OperationDetail> ().Where (l => l.ReferenceDocumentId <= 0).ToArray ();
+			if (unlinked.Length == 0)
+				return true;
 			ConsignmentOperation consignment = ConsignmentOperation.LoadPendingConsignment (operation.PartnerId, operation.LocationId);
 			if (consignment == null) {
 				MessageError.ShowDialog (Translator.GetString ("The partner has no pending consignment at the location."), ErrorSeverity.Warning);
 				return false;
 			}
 			operation.ReferenceDocumentId = consignment.Id;
-			foreach (OperationDetail line in operation.DetailsBase)
+			foreach (OperationDetail line in unlinked)
 				line.ReferenceDocumentId = consignment.Id;
 			return true;
 		}
