@@ -169,5 +169,19 @@ namespace ValtaTro.Tests.RsGe
 			Assert.False (again.PartnerCreated);
 			Assert.Empty (again.ItemsCreated);
 		}
+
+		[Fact]
+		public async Task AnImportedSupplierAndItsGoodsGetTheNextFreeCodes ()
+		{
+			new Item { Code = "7", Name = "Bread" }.CommitChanges ();
+			await AddSupplierWaybill ("404404404", "Water Supplier", "Mineral water");
+			RsGeClient client = RsGeConfig.Current.CreateClient ();
+			var found = await client.GetBuyerWaybillsAsync (DateTime.Today.AddDays (-6), DateTime.Today.AddDays (1));
+			RsGeImport.Result result = RsGeImport.BuildPurchase (await client.GetWaybillAsync (found.Single ().Id), 1);
+
+			// The first start's partner keeps the lowest code, which the touch page takes as its default.
+			Assert.Equal ("2", Partner.GetById (result.Purchase.PartnerId).Code);
+			Assert.Equal ("8", result.Purchase.Details.Single ().ItemCode);
+		}
 	}
 }
