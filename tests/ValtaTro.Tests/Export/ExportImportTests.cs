@@ -79,6 +79,17 @@ namespace ValtaTro.Tests.Export
 			}
 		}
 
+		[Fact]
+		public void AnXmlExportImportedBackKeepsTheUsersPasswords ()
+		{
+			string file = Path.Combine (folder, "export.xml.gz");
+			new DatabaseExporter (p => { }, m => { }, m => message = m).ExportToFile (file, DateTime.Today.AddDays (-1), DateTime.Now.AddMinutes (1), true);
+			new DatabaseExporter (p => { }, m => { }, m => message = m).ImportFile (file);
+
+			Assert.Null (message);
+			Assert.True (BusinessDomain.LoginUser (BusinessDomain.DefaultAdminName, string.Empty));
+		}
+
 		private void ImportStockTaking (string text)
 		{
 			string file = Path.Combine (folder, "count.csv");

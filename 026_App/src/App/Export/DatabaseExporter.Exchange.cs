@@ -115,7 +115,7 @@ public partial class DatabaseExporter
 
 	/// <summary>
 	/// Reads an export or backup: its schema, then each record into the table of its name, a row of
-	/// the same id taking its place; all in one transaction.
+	/// the same id taking the record's fields; all in one transaction.
 	/// </summary>
 	public void ImportFile (string filePath)
 	{
@@ -160,7 +160,7 @@ public partial class DatabaseExporter
 		Store (table, record);
 	}
 
-	/// <summary>Writes the record's fields that are columns of the table in place of the row of its id.</summary>
+	/// <summary>Writes the record's fields that are columns of the table: a new row, or into the row of its id (its other columns kept).</summary>
 	private void Store (DataTable table, XElement record)
 	{
 		if (table == null)
@@ -172,7 +172,8 @@ public partial class DatabaseExporter
 		if (fields.Length == 0)
 			return;
 		BusinessDomain.DataAccessProvider.ExecuteNonQuery (
-			$"INSERT OR REPLACE INTO {table.TableName} ({string.Join (", ", fields.Select (f => "[" + f.Name.LocalName + "]"))}) VALUES ({string.Join (", ", fields.Select ((f, i) => "@p" + i))})",
+			$"INSERT INTO {table.TableName} ({string.Join (", ", fields.Select (f => "[" + f.Name.LocalName + "]"))}) VALUES ({string.Join (", ", fields.Select ((f, i) => "@p" + i))}) " +
+			$"ON CONFLICT DO UPDATE SET {string.Join (", ", fields.Select (f => "[" + f.Name.LocalName + "] = excluded.[" + f.Name.LocalName + "]"))}",
 			fields.Select ((f, i) => new DbParam ("p" + i, f.Value)).ToArray ());
 	}
 }
