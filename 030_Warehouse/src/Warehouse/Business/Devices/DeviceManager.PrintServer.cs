@@ -47,8 +47,10 @@ namespace Warehouse.Business.Devices
 				title = options.CustomerOrderTitle ?? title;
 			} else if (options.Action.HasFlag (FinalizeAction.PrintNonFiscal))
 				customerSale = options.CashReceiptSale ?? options.Sale;
-			if (customerSale != null && CustomerOrderPrinter is IKitchenPrinterController printer)
+			if (customerSale != null && CustomerOrderPrinter is IKitchenPrinterController printer) {
 				printer.PrintFreeText (Titled (title, CustomerReceipt (customerSale)));
+				ClearPaymentRequest ();
+			}
 		}
 
 		private static string Titled (string title, string text)

@@ -244,15 +244,20 @@ namespace Warehouse.Business.Devices
 			PrintSaleReceipt (options);
 			CommitSale (options);
 			PrintOrders (options);
+			bool customerReceipt = true;
 			if (options.Action.HasFlag (FinalizeAction.PrintTicket) && (options.CustomerOrderSale ?? options.Sale) != null)
 				options = new FinalizeOperationOptions { Title = options.CustomerOrderTitle ?? options.Title, Text = CustomerReceipt (options.CustomerOrderSale ?? options.Sale) };
 			else if (options.Action.HasFlag (FinalizeAction.CreateCustomerOrder) && options.Sale != null)
 				options = new FinalizeOperationOptions { Title = options.CustomerOrderTitle ?? options.Title, Text = CustomerReceipt (options.Sale) };
+			else
+				customerReceipt = false;
 			if (string.IsNullOrEmpty (options.Text))
 				return;
 			string text = string.IsNullOrEmpty (options.Title) ? options.Text : options.Title + "\n" + options.Text;
 			foreach (DeviceSettings device in KitchenPrinters)
 				((IKitchenPrinterController) GetDriver (device)).PrintFreeText (text);
+			if (customerReceipt)
+				ClearPaymentRequest ();
 		}
 	
 		private string CustomerReceipt (Operations.Sale sale)

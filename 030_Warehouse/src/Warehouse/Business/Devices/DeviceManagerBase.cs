@@ -41,5 +41,12 @@ namespace Warehouse.Business.Devices
 
 		/// <summary>The rate of the currency the customer receipt also gives the total in (0: none).</summary>
 		public double ExchangeRate { get; set; }
+
+		/// <summary>Once the customer receipt that carries them has printed: the next one carries no link, note or rate.</summary>
+		protected void ClearPaymentRequest ()
+		{
+			QrUrl = QrUrlNote = null;
+			ExchangeRate = 0;
+		}
 	}
 }
