@@ -53,7 +53,7 @@ namespace Warehouse.Business.Devices
 		/// <summary>
 		/// Runs a command of the receipt printer until it passes or the user gives up: a device's error asks the
 		/// user (with the buttons given) and runs it again when told to. With needsCashReceiptPrinter and none set
-		/// up the user is told so and nothing runs.
+		/// up the user is told so (on the GTK thread) and nothing runs.
 		/// </summary>
 		public void TryReceiptPrinterCommand (Action<HardwareErrorResponse> command, bool needsCashReceiptPrinter = true, MessageButtons buttons = MessageButtons.YesNoCancel)
 		{
@@ -62,7 +62,8 @@ namespace Warehouse.Business.Devices
 				response.Retry = false;
 				try {
 					if (needsCashReceiptPrinter && CashReceiptPrinterDriver == null) {
-						MessageError.ShowDialog (Translator.GetString ("No cash receipt printer is set up."), ErrorSeverity.Warning);
+						// Shown on the GTK thread: a command run from another (the print server's poller) goes on meanwhile.
+						Presentation.PresentationDomain.Invoke (() => MessageError.ShowDialog (Translator.GetString ("No cash receipt printer is set up."), ErrorSeverity.Warning));
 						return;
 					}
 					command (response);
