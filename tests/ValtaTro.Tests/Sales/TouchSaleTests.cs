@@ -86,9 +86,12 @@ namespace ValtaTro.Tests.Sales
 				page.Lines.Selection.Select (0);
 				page.Plus ();
 				page.Plus ();
+				// An item tapped takes the selection to its line.
+				page.Tap (items [1]);
+				page.Plus ();
 			});
 
-			Assert.Equal (new double [] { 3, 1, 1 }, page.Sale.Details.Select (d => d.Quantity));
+			Assert.Equal (new double [] { 3, 3, 1 }, page.Sale.Details.Select (d => d.Quantity));
 		}
 
 		[Fact]

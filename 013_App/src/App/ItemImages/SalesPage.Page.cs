@@ -178,6 +178,9 @@ namespace App.ItemImages
 				saleOperation.Details.Remove (detail);
 			ApplyDiscount ();
 			RefreshSale ();
+			// −, + and Quantity act next on the line of the item tapped.
+			if (saleOperation.Details.Contains (detail))
+				grdLines.Selection.Select (saleOperation.Details.IndexOf (detail));
 		}
 
 		/// <summary>A combo item: its options are picked in the combo dialog, the line is priced with the extras picked and notes them.</summary>
