@@ -108,6 +108,33 @@ namespace ValtaTro.Tests.Presentation
 		}
 
 		[Fact]
+		public void TheRetailPageAsTheStartPageKeepsTheMenuBar ()
+		{
+			StoragePaths.UserAppDataFolder = folder;
+			bool ended = false;
+			Gui.Start (() => {
+				ValtaTro.Program.Main (new string [0]);
+				ended = true;
+			});
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
+			EnterPassword (Gui.Get (() => (Dialog) DialogBase.TopWindow), string.Empty);
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog purpose && purpose.Title == "Set-up");
+			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Cancel));
+
+			// Its profile hides the tabs and the status bar; it is not full screen, so the menu (Tools > Settings...) stays.
+			FrmMain main = Gui.Get (() => PresentationDomain.MainForm);
+			Gui.Run (() => {
+				BusinessDomain.AppConfiguration.StartupPageClass = typeof (Retail.Sales.RetailSalePage).FullName;
+				main.InitializeStartupPage ();
+			});
+			Assert.IsType<Retail.Sales.RetailSalePage> (Gui.Get (() => main.WorkBook.CurrentPage));
+			Assert.True (Gui.Get (() => main.MainMenu.Box.Visible));
+
+			Gui.Start (() => PresentationDomain.Quit (true));
+			Gui.WaitFor (() => ended);
+		}
+
+		[Fact]
 		public void StoragePathsListTheProgramsOwnFiles ()
 		{
 			StoragePaths.UserAppDataFolder = folder;
