@@ -99,7 +99,8 @@ namespace Warehouse.Presentation
 		public static void PrintPreviewObject (object document)
 		{
 			using Dialogs.PrintPreview preview = new Dialogs.PrintPreview (document);
-			preview.Run ();
+			if (preview.Run () == ResponseType.Ok)
+				Dialogs.PrintPreview.Print (document);
 		}
 	}
 }

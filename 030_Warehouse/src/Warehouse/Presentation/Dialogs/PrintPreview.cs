@@ -78,6 +78,44 @@ namespace Warehouse.Presentation.Dialogs
 				true, false, null, null);
 		}
 
+		/// <summary>Prints the text of the document (<see cref="Render"/>) through GTK's print dialog, on as many pages as it takes.</summary>
+		public static PrintOperationResult Print (object document)
+		{
+			using TextPrint print = new TextPrint (Render (document));
+			return print.Run (PrintOperationAction.PrintDialog, TopWindow);
+		}
+
+		private class TextPrint : PrintOperation
+		{
+			private const double Margin = 36;
+			private readonly string [] lines;
+			private int linesPerPage = 1;
+
+			public TextPrint (string text)
+			{
+				lines = text.TrimEnd ().Split ('\n');
+				Unit = Unit.Points;
+			}
+
+			protected override void OnBeginPrint (PrintContext context)
+			{
+				using Pango.Layout layout = context.CreatePangoLayout ();
+				layout.SetText ("X");
+				layout.GetPixelSize (out _, out int height);
+				linesPerPage = Math.Max (1, (int) ((context.Height - 2 * Margin) / Math.Max (1, height)));
+				NPages = (lines.Length + linesPerPage - 1) / linesPerPage;
+			}
+
+			protected override void OnDrawPage (PrintContext context, int pageNr)
+			{
+				using Cairo.Context cr = context.CairoContext;
+				using Pango.Layout layout = context.CreatePangoLayout ();
+				layout.SetText (string.Join ("\n", lines.Skip (pageNr * linesPerPage).Take (linesPerPage)));
+				cr.MoveTo (Margin, Margin);
+				Pango.CairoHelper.ShowLayout (cr, layout);
+			}
+		}
+
 		/// <summary>The text of the document: its name, then "field: value" lines, then its lines and tables.</summary>
 		public static string Render (object document)
 		{
