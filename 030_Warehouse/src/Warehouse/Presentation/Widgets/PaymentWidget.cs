@@ -95,7 +95,7 @@ namespace Warehouse.Presentation.Widgets
 			get => string.IsNullOrWhiteSpace (txtReceived.Text) ? 0 : Currency.ParseExpression (txtReceived.Text, priceType);
 			set {
 				settingReceived = true;
-				txtReceived.Text = value == 0 ? string.Empty : value.ToString (CultureInfo.CurrentCulture);
+				txtReceived.Text = value == 0 ? string.Empty : Currency.ToEditString (value, priceType);
 				settingReceived = false;
 				ReceivedChanged?.Invoke (this, EventArgs.Empty);
 			}
