@@ -60,6 +60,21 @@ public sealed partial class DeviceEmulatorHost : IDisposable
         _ = AcceptAsync();
     }
 
+    SerialPty? pty;
+
+    /// <summary>Serves fiscal mode on a pseudo-terminal instead of TCP, a driver's opening of it after another; returns the port's name.</summary>
+    public string StartSerial()
+    {
+        var port = pty = new SerialPty(false);
+        new Thread(() =>
+        {
+            while (!stop.IsCancellationRequested)
+                using (var stream = port.OpenStream())
+                    ServeFiscal(stream);
+        }) { IsBackground = true }.Start();
+        return port.SlavePath;
+    }
+
     async Task AcceptAsync()
     {
         while (!stop.IsCancellationRequested)
@@ -218,5 +233,6 @@ public sealed partial class DeviceEmulatorHost : IDisposable
     {
         stop.Cancel();
         listener.Stop();
+        pty?.Dispose();
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for a fiscal printer of the framed protocol 024's fiscal drivers speak (ICLPrinterBase and FiscalPrinterBase):
+// Stand-in for a fiscal printer of the framed protocol 024's fiscal drivers speak (ICLPrinterBase and FiscalPrinterBase), on TCP
+// or, through StartSerial, on a pseudo-terminal (024's SerialReceiptPrinter and SerialDriverBasic):
 // a host frame is 01 LEN SEQ CMD data 05 BCC 03 with a one-byte length (0x20 + the bytes from LEN to 05) and a one-byte
 // command, or with the length and the command as four nibbles each (+0x30); BCC is the sum of the bytes from LEN to 05
 // as four nibbles (+0x30). The printer answers a frame of a wrong checksum with NAK (15), sends SYN (16) while it works,

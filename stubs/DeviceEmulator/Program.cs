@@ -23,13 +23,20 @@ if (Option("Mode", "raw") == "serial")
     return;
 }
 
+// `--Mode fiscal --Port pty` serves the fiscal printer on a pseudo-terminal, for a driver on a serial port.
+var onPty = Option("Port", "9100") == "pty";
 using var host = new DeviceEmulator.DeviceEmulatorHost(
     Option("Mode", "raw") == "ecr" ? DeviceEmulator.EmulatorMode.Ecr :
     Option("Mode", "raw") == "fiscal" ? DeviceEmulator.EmulatorMode.Fiscal : DeviceEmulator.EmulatorMode.Raw,
-    int.Parse(Option("Port", "9100")), Option("AdminPassword", "1234"), Option("OperatorPin", "1"));
+    onPty ? 0 : int.Parse(Option("Port", "9100")), Option("AdminPassword", "1234"), Option("OperatorPin", "1"));
 host.Log = options.GetValueOrDefault("Log");
-host.Start();
-Console.WriteLine($"Device emulator ({host.Mode}) on 127.0.0.1:{host.Port}; Ctrl+C ends it.");
+if (onPty)
+    Console.WriteLine($"Device emulator ({host.Mode}) on serial port {host.StartSerial()}; Ctrl+C ends it.");
+else
+{
+    host.Start();
+    Console.WriteLine($"Device emulator ({host.Mode}) on 127.0.0.1:{host.Port}; Ctrl+C ends it.");
+}
 var done = new ManualResetEventSlim();
 Console.CancelKeyPress += (_, e) => { e.Cancel = true; done.Set(); };
 done.Wait();

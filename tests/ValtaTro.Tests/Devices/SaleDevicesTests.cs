@@ -95,6 +95,22 @@ namespace ValtaTro.Tests.Devices
 		}
 
 		[Fact]
+		public void SerialDriverBasicWithoutALineWidthPrintsTheReceiptOnTheEmulatorsSerialPort ()
+		{
+			DeviceEmulatorHost emulator = new DeviceEmulatorHost (EmulatorMode.Fiscal, 0);
+			emulators.Add (emulator);
+			// Its settings ask for no line width, which its base reads at connecting.
+			AddDevice ("DeviceDrivers2.SerialDriverBasic", (ConnectParameters.SerialPort, emulator.StartSerial ()), (ConnectParameters.BaudRate, 115200),
+				(ConnectParameters.Encoding, 866));
+
+			BusinessDomain.DeviceManager.FinalizeOperation (SaleWithReceipt ());
+
+			string [] commands = emulator.Commands.SkipWhile (c => !c.StartsWith ("30: ")).ToArray ();
+			Assert.Equal (new [] { "Bread", "Milk" }, commands.Where (c => c.StartsWith ("31: ")).Select (c => c.Substring (4).Split ('\t') [0]));
+			Assert.StartsWith ("38: ", commands.Last ());
+		}
+
+		[Fact]
 		public void ReceiptThePrinterRefusedIsPrintedOnceTheUserTriesAgain ()
 		{
 			DeviceEmulatorHost emulator = FiscalPrinter ("DeviceDrivers.EthernetFiscalDriver2");
