@@ -196,7 +196,7 @@ namespace App.Hotel
                 box.Append (DialogFactory.LabeledRow (Translator.GetString ("Payment"), cmbType));
                 if (!Ask (box, string.Format (Translator.GetString ("Settle {0}"), stay.Booking.Code)))
                     return false;
-                sale.Payments.Add (new Payment { Quantity = Math.Max (0, sale.Total - stay.Booking.AdvanceAmount), TypeId = Chosen (cmbType), PartnerId = sale.PartnerId, UserId = UserId });
+                sale.Payments.Add (new Payment { Quantity = Math.Max (0, sale.Total - stay.Booking.AdvanceAmount), TypeId = Chosen (cmbType), PartnerId = sale.PartnerId, UserId = UserId, Mode = PaymentMode.Cash, Sign = 1 });
                 // Saved with its payment and its receipt printed on the cash receipt printer, as the desk's sales are.
                 BusinessDomain.DeviceManager.TryReceiptPrinterCommand (_ => BusinessDomain.DeviceManager.FinalizeOperation (new FinalizeOperationOptions {
                     Sale = sale, Action = FinalizeAction.CommitEntities | FinalizeAction.PrintFiscalReceipt }), false);

@@ -240,6 +240,8 @@ namespace ValtaTro.Tests.Resv
 			Payment payment = Assert.Single (Payment.GetForOperation (Warehouse.Data.OperationType.Sale, sale.Id));
 			Assert.Equal (160, payment.Quantity);
 			Assert.Equal (type.Id, payment.TypeId);
+			// Paid, as the shift's cash and the debts count it
+			Assert.Equal ((PaymentMode.Cash, 1), (payment.Mode, payment.Sign));
 			Assert.Equal ((int) RoomCleanState.Dirty, HotelService.GetRooms ().Single ().CleanState);
 			// Billed, the stay's card offers no second bill.
 			Assert.DoesNotContain (Gui.Get (() => Gui.Descendants (HotelRackPanel.BuildDetail (HotelService.Load (booking.Id), _ => { }, true))
