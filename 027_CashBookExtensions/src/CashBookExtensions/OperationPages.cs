@@ -174,6 +174,12 @@ namespace CashBookExtensions
 			AppendAdditionalButton (btnTarget);
 		}
 
+		/// <summary>The core's transfer, whose save moves the stock out of the source and into the target (019's transfer order is of the same type).</summary>
+		protected override Operation CreateOperation (OperationType type)
+		{
+			return new Transfer { LocationId = Location.GetAll ().FirstOrDefault ()?.Id ?? 0 };
+		}
+
 		private void ChooseTarget (Button button)
 		{
 			using ChooseEditLocation dialog = new ChooseEditLocation (true, ((Transfer) operation).TargetLocationId);

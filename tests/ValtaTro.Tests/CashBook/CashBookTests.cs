@@ -113,6 +113,24 @@ namespace ValtaTro.Tests.CashBook
 			Assert.Equal (2, report.Result.Count);
 		}
 
+		[Fact]
+		public void ATransferSavedThroughItsPageTakesItsLinesOutOfTheSourceAndIntoTheTarget ()
+		{
+			BusinessDomain.AppConfiguration.AllowNegativeAvailability = true;
+			long safe = Location.GetAll ().Single (l => l.Name == "Safe").Id;
+			Gui.Run (() => {
+				// As a transformation into a transfer (Transfer out) opens it
+				Warehouse.Presentation.WbpOperationBase page = Warehouse.Presentation.WbpOperationFactory.Create (OperationType.Transfer);
+				page.AddLine (bread, 2);
+				((Transfer) page.Operation).TargetLocationId = safe;
+				Assert.True (page.Save ());
+			});
+
+			System.Func<long, double> stock = location => BusinessDomain.DataAccessProvider.ExecuteScalar<double> (
+				"SELECT IFNULL(SUM(Qtty), 0) FROM store WHERE GoodID = @item AND ObjectID = @loc", new DbParam ("item", bread.Id), new DbParam ("loc", location));
+			Assert.Equal ((-2.0, 2.0), (stock (1), stock (safe)));
+		}
+
 		private long SaveOffer ()
 		{
 			long id = 0;
