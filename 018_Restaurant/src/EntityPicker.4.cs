@@ -259,6 +259,7 @@ namespace Restaurant {
 							detl.VatGroup = item.GetVATGroup();
 							detl.SetVATExempt(order.IsVATExempt);
 							detl.PriceIn = detl.GetItemPriceIn(item);
+							detl.OriginalPriceOut = detail.OriginalPriceOut;
 							detl.PriceOut = detail.PriceOut;
 							detl.VATEvaluate();
 							detl.DiscountEvaluate(detl.Discount);

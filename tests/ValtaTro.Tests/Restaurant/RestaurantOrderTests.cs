@@ -1,11 +1,17 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using Gtk;
+using Restaurant;
+using ValtaTro.Tests.Presentation;
+using Warehouse.AxisWidgets;
 using Warehouse.Business;
 using Warehouse.Business.Devices;
 using Warehouse.Business.Entities;
 using Warehouse.Business.Operations;
 using Warehouse.Business.Restaurant;
 using Warehouse.Business.Restaurant.Guest;
+using Warehouse.Presentation.Dialogs;
 using Xunit;
 
 namespace ValtaTro.Tests.Restaurant
@@ -97,6 +103,42 @@ namespace ValtaTro.Tests.Restaurant
 			Sale paid = Sale.GetById (sale.Id);
 			Assert.Equal ("Table 1", paid.Note);
 			Assert.Equal (new [] { ("Pizza", "[No olives] well done"), ("Soup", string.Empty) }, paid.Details.Select (d => (d.ItemName, d.Note)).OrderBy (l => l.ItemName));
+		}
+
+		[Fact]
+		public void AnotherWaitersSentOrderMergedOnPayingIsSavedIntoTheTablesOrderWithItsPrices ()
+		{
+			RestaurantOrder other = NewOrder ((soup, 1));
+			other.UserId = new User { Code = "2", Name = "Bob" }.CommitChanges ().Id;
+			other.Commit ();
+			NewOrder ((pizza, 2)).Commit ();
+			BusinessDomain.LoggedUser = User.Cache.GetById (1);
+			EntityPicker page = null;
+			Window window = null;
+			Gui.Run (() => {
+				page = new EntityPicker ();
+				window = new Window { Child = page, DefaultWidth = 1280, DefaultHeight = 800 };
+				window.Present ();
+			});
+			try {
+				// The finish button's merge, answered Yes
+				AxisGroup mine = Gui.Get (() => page.OrdersWidget.Children.First (g => (g.CustomData as RestaurantOrder)?.UserId == 1));
+				RestaurantOrder order = (RestaurantOrder) mine.CustomData;
+				bool merged = false;
+				Gui.Start (() => merged = (bool) typeof (EntityPicker).GetMethod ("MergeIntoGroup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke (page, new object [] { mine, order }));
+				Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
+				Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Yes));
+				Gui.WaitFor (() => merged);
+
+				// Its caller saves the order only when it is dirty
+				Assert.True (order.IsDirty);
+				order.Commit ();
+				RestaurantOrder stored = Assert.Single (RestaurantOrder.Get (table.Id));
+				Assert.Equal (new [] { ("Pizza", 2.0, 8.0), ("Soup", 1.0, 4.0) }, stored.Details.Select (d => (d.ItemName, d.Quantity, d.PriceOut)).OrderBy (l => l.ItemName));
+			} finally {
+				RestaurantPages.Close (page);
+				Gui.Run (() => window?.Destroy ());
+			}
 		}
 
 		[Fact]

@@ -92,7 +92,7 @@ namespace Warehouse.Business.Operations
 
 		public long ReferenceDocumentId { get => referenceDocumentId; set => referenceDocumentId = value; }
 
-		public bool IsDirty { get => isDirty || DetailsBase.Cast<OperationDetail> ().Any (d => d.IsDirty); set => isDirty = value; }
+		public virtual bool IsDirty { get => isDirty || DetailsBase.Cast<OperationDetail> ().Any (d => d.IsDirty); set => isDirty = value; }
 
 		protected internal void CopyHeaderTo (Operation copy)
 		{

@@ -20,6 +20,9 @@ namespace Warehouse.Business.Operations
 
 		private static DataProvider Db => BusinessDomain.DataAccessProvider;
 
+		/// <summary>Changed, or holding a line not stored yet (a line merged in from another order is marked clean, yet not stored).</summary>
+		public override bool IsDirty { get => base.IsDirty || details.Any (d => !storedIds.Contains (d.DetailId)); set => base.IsDirty = value; }
+
 		/// <summary>The orders at the table of the partner (and the waiter, when given).</summary>
 		public static LazyListModel<RestaurantOrder> Get (long locationId, long partnerId, long? userId = null)
 		{
