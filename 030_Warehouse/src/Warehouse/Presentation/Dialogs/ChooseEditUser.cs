@@ -79,7 +79,7 @@ namespace Warehouse.Presentation.Dialogs
 		protected override string GetName (User entity) => entity.Name;
 	}
 
-	/// <summary>Puts Users... in the Tools menu, after Devices....</summary>
+	/// <summary>Puts Users... in the Tools menu, after Devices..., closed by default to all but administrators.</summary>
 	[Extension (FrmMain.MenuPath)]
 	public class UsersMenuLauncher : IMenuLauncher
 	{
@@ -95,6 +95,7 @@ namespace Warehouse.Presentation.Dialogs
 				dialog.Run ();
 			};
 			mainForm.MainMenu.InsertAfter ("mnuEditDevices", users);
+			BusinessDomain.RestrictionTree.InsertAfter ("mnuEditDevices", new RestrictionNode (MenuName, () => Translator.GetString ("Users...")).RestrictByDefaultFor (UserAccessLevel.Supervisor));
 		}
 	}
 }
