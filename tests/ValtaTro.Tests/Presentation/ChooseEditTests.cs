@@ -163,6 +163,27 @@ namespace ValtaTro.Tests.Presentation
 		}
 
 		[Fact]
+		public void AGroupThatStillHoldsItemsIsNotDeleted ()
+		{
+			ItemsGroup drinks = new ItemsGroup { Code = "002", Name = "Drinks" }.CommitChanges ();
+			new Item { Name = "Cola", GroupId = drinks.Id }.CommitChanges ();
+			ChooseEditItemsGroup dialog = Gui.Get (() => new ChooseEditItemsGroup (drinks.Id));
+			Use (dialog, () => {
+				Window list = Gui.Get (() => DialogBase.TopWindow);
+				Open ("btnDelete");
+				Window question = Gui.Get (() => DialogBase.TopWindow);
+				Answer (ResponseType.Yes);
+				// The message saying why, then the list again.
+				Gui.WaitFor (() => DialogBase.TopWindow != question && DialogBase.TopWindow != list);
+				Answer (ResponseType.Ok);
+				Gui.WaitFor (() => DialogBase.TopWindow == list);
+			});
+
+			Assert.Equal ("Drinks", ItemsGroup.GetById (drinks.Id)?.Name);
+			Gui.Run (dialog.Dispose);
+		}
+
+		[Fact]
 		public void AUserMadeInTheUsersListLogsInWithItsPasswordAndLevel ()
 		{
 			ChooseEditUser dialog = Gui.Get (() => new ChooseEditUser ());

@@ -42,6 +42,12 @@ namespace Warehouse.Business.Entities
 			return BusinessDomain.DataAccessProvider.ExecuteScalar<string> ($"SELECT Name FROM {groupsTable} WHERE ID = @id", new DbParam ("id", groupId));
 		}
 
+		/// <summary>Whether rows of the table, not deleted, are still in the group of that id.</summary>
+		protected static bool GroupHolds (string table, long groupId)
+		{
+			return BusinessDomain.DataAccessProvider.ExecuteScalar<long> ($"SELECT COUNT(*) FROM {table} WHERE Deleted = 0 AND GroupID = @id", new DbParam ("id", groupId)) > 0;
+		}
+
 		public static T GetById (long id)
 		{
 			return Load ("ID = @id", new DbParam ("id", id)).FirstOrDefault ();
@@ -88,6 +94,9 @@ namespace Warehouse.Business.Entities
 		string Code { get; set; }
 
 		string Name { get; set; }
+
+		/// <summary>Whether entities (not deleted) are still in the group.</summary>
+		bool HasMembers ();
 
 		static abstract List<T> GetAllFlat ();
 	}

@@ -14,6 +14,8 @@ namespace Warehouse.Business.Entities
 		[DbColumn ("Name")]
 		public string Name { get; set; } = string.Empty;
 
+		public bool HasMembers () => GroupHolds ("partners", Id);
+
 		/// <summary>All the groups, as one list.</summary>
 		public static List<PartnersGroup> GetAllFlat ()
 		{

@@ -33,6 +33,8 @@ namespace Warehouse.Business.Entities
 		[DbColumn ("Name")]
 		public string Name { get; set; } = string.Empty;
 
+		public bool HasMembers () => GroupHolds ("objects", Id);
+
 		/// <summary>All the groups, as one list.</summary>
 		public static List<LocationsGroup> GetAllFlat ()
 		{
@@ -50,6 +52,8 @@ namespace Warehouse.Business.Entities
 
 		[DbColumn ("Name")]
 		public string Name { get; set; } = string.Empty;
+
+		public bool HasMembers () => GroupHolds ("goods", Id);
 
 		/// <summary>All the groups, as one list.</summary>
 		public static List<ItemsGroup> GetAllFlat ()

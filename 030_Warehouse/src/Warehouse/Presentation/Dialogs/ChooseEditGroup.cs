@@ -57,6 +57,11 @@ namespace Warehouse.Presentation.Dialogs
 
 		protected override bool DeleteEntity (TGroup entity)
 		{
+			// Its items (partners, locations) would keep the id of a group no list shows.
+			if (entity.HasMembers ()) {
+				MessageError.ShowDialog (string.Format (Translator.GetString ("The group \"{0}\" still holds entries: move them to another group first."), entity.Name), ErrorSeverity.Warning);
+				return false;
+			}
 			entity.Delete ();
 			return true;
 		}
