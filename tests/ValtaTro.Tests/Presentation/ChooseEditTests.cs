@@ -145,11 +145,11 @@ namespace ValtaTro.Tests.Presentation
 			Use (dialog, () => {
 				Window list = Gui.Get (() => DialogBase.TopWindow);
 				Open ("btnItemsGroups");
-				MakeNew (("txtCode", "2"), ("txtName", "Drinks"));
+				MakeNew (("txtCode", "002"), ("txtName", "Drinks"));
 				// The group made is the one selected: OK picks it, and the list shows its items.
 				Answer (ResponseType.Ok);
 				Gui.WaitFor (() => DialogBase.TopWindow == list);
-				string drinks = ItemsGroup.GetByCode ("2").Id.ToString (CultureInfo.InvariantCulture);
+				string drinks = ItemsGroup.GetByCode ("002").Id.ToString (CultureInfo.InvariantCulture);
 				MakeNew (("txtName", "Tea"), ("cboGroup", drinks));
 				shown = Gui.Get (() => {
 					var rows = Find<Warehouse.Component.ListView.ListView> ("grid").Model;
@@ -180,6 +180,32 @@ namespace ValtaTro.Tests.Presentation
 			});
 
 			Assert.Equal ("Drinks", ItemsGroup.GetById (drinks.Id)?.Name);
+			Gui.Run (dialog.Dispose);
+		}
+
+		[Fact]
+		public void NewGroupProposesTheNextThreeDigitCodeAndRefusesAShorterOne ()
+		{
+			ChooseEditItemsGroup dialog = Gui.Get (() => new ChooseEditItemsGroup (null));
+			string proposed = null;
+			Use (dialog, () => {
+				Window list = Gui.Get (() => DialogBase.TopWindow);
+				Open ("btnNew");
+				Window editor = Gui.Get (() => DialogBase.TopWindow);
+				proposed = Gui.Get (() => Find<Entry> ("txtCode").Text);
+				Gui.Run (() => {
+					Find<Entry> ("txtCode").Text = "2";
+					Find<Entry> ("txtName").Text = "Drinks";
+				});
+				Open ("btnOK");
+				Answer (ResponseType.Ok);
+				Gui.WaitFor (() => DialogBase.TopWindow == editor);
+				Answer (ResponseType.Cancel);
+				Gui.WaitFor (() => DialogBase.TopWindow == list);
+			});
+
+			Assert.Equal ("002", proposed);
+			Assert.Null (ItemsGroup.GetByName ("Drinks"));
 			Gui.Run (dialog.Dispose);
 		}
 

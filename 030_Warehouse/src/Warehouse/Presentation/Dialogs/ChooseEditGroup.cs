@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Gtk;
 using Warehouse.Business;
@@ -42,17 +43,34 @@ namespace Warehouse.Presentation.Dialogs
 			entities = TGroup.GetAllFlat ();
 		}
 
+		/// <summary>
+		/// A group's code has three characters a level (018 takes a group's first three as its parent,
+		/// 017 its depth from the length): New proposes the next free one, and a shorter code is refused
+		/// (the first start's groups keep their code 1).
+		/// </summary>
 		protected override TGroup EditEntity (TGroup entity)
 		{
-			entity ??= new TGroup ();
+			entity ??= new TGroup { Code = NextCode () };
 			using EditNewEntity editor = new EditNewEntity (Translator.GetString (entity.Id > 0 ? "Edit group" : "New group"));
 			Entry code = editor.AddEntry ("txtCode", Translator.GetString ("Code:"), entity.Code);
 			Entry name = editor.AddEntry ("txtName", Translator.GetString ("Name:"), entity.Name, true);
-			if (editor.Run () != ResponseType.Ok)
-				return null;
-			entity.Code = code.Text.Trim ();
-			entity.Name = name.Text.Trim ();
-			return entity.CommitChanges ();
+			while (editor.Run () == ResponseType.Ok) {
+				if (code.Text.Trim ().Length < 3 && code.Text.Trim () != entity.Code) {
+					MessageError.ShowDialog (Translator.GetString ("A group's code has three characters a level, e.g. 002, and 002001 in it."), ErrorSeverity.Warning);
+					continue;
+				}
+				entity.Code = code.Text.Trim ();
+				entity.Name = name.Text.Trim ();
+				return entity.CommitChanges ();
+			}
+			return null;
+		}
+
+		/// <summary>The number after the highest code of up to three digits, as three digits (002 after the first start's 1).</summary>
+		private static string NextCode ()
+		{
+			return (TGroup.GetAllFlat ().Select (g => g.Code.Length <= 3 && int.TryParse (g.Code, NumberStyles.None, CultureInfo.InvariantCulture, out int number) ? number : 0)
+				.DefaultIfEmpty ().Max () + 1).ToString ("000", CultureInfo.InvariantCulture);
 		}
 
 		protected override bool DeleteEntity (TGroup entity)
