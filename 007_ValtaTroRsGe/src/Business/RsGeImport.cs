@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
-using System.Linq;
 using Warehouse.Business.Entities;
 using Warehouse.Business.Operations;
 using Warehouse.Data;
@@ -30,7 +28,6 @@ namespace Warehouse.Business.RsGe
 					new DbParam ("tin", waybill.SellerTin));
 			if (partner == null) {
 				partner = new Partner {
-					Code = NextCode (Partner.GetAll ().Select (p => p.Code)),
 					Name = string.IsNullOrWhiteSpace (waybill.SellerName) ? waybill.SellerTin : waybill.SellerName.Trim (),
 					TaxNumber = waybill.SellerTin ?? string.Empty
 				}.CommitChanges ();
@@ -50,7 +47,6 @@ namespace Warehouse.Business.RsGe
 				Item item = FindItem (good);
 				if (item == null) {
 					item = new Item {
-						Code = NextCode (Item.GetAll ().Select (i => i.Code)),
 						Name = good.Name.Trim (),
 						BarCode = good.BarCode ?? string.Empty,
 						MUnit = good.UnitName ?? string.Empty,
@@ -66,16 +62,6 @@ namespace Warehouse.Business.RsGe
 			}
 			result.Purchase = purchase;
 			return result;
-		}
-
-		/// <summary>The number after the highest code that is a plain number (the first start's partner has 1).</summary>
-		private static string NextCode (IEnumerable<string> codes)
-		{
-			long last = 0;
-			foreach (string code in codes)
-				if (long.TryParse (code, NumberStyles.None, CultureInfo.InvariantCulture, out long number) && number > last)
-					last = number;
-			return (last + 1).ToString (CultureInfo.InvariantCulture);
 		}
 
 		private static Item FindItem (RsGeWaybillGood good)

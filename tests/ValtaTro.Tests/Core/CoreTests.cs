@@ -52,6 +52,16 @@ namespace ValtaTro.Tests.Core
 		}
 
 		[Fact]
+		public void APartnerOrItemSavedWithoutACodeGetsTheNextFreeOne ()
+		{
+			new Item { Code = "7", Name = "Bread" }.CommitChanges ();
+
+			// The first start's partner keeps the lowest code, which the touch page takes as its default.
+			Assert.Equal ("2", new Partner { Name = "Ann" }.CommitChanges ().Code);
+			Assert.Equal ("8", new Item { Name = "Cola" }.CommitChanges ().Code);
+		}
+
+		[Fact]
 		public void EntitySavedThroughTheProviderReadsBack ()
 		{
 			Partner partner = new Partner { Code = "P7", Name = "Ana", CardNumber = "555" }.CommitChanges ();

@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Warehouse.Data;
 
@@ -40,6 +41,19 @@ namespace Warehouse.Business.Entities
 		protected static string GroupNameOf (string groupsTable, long groupId)
 		{
 			return BusinessDomain.DataAccessProvider.ExecuteScalar<string> ($"SELECT Name FROM {groupsTable} WHERE ID = @id", new DbParam ("id", groupId));
+		}
+
+		/// <summary>
+		/// The number after the highest code of the table that is a plain number, deleted rows too (the
+		/// first start's partner has 1, which the touch page takes as its default as the lowest code).
+		/// </summary>
+		public static string NextCode ()
+		{
+			long last = 0;
+			foreach (string code in BusinessDomain.DataAccessProvider.ExecuteList<string> ($"SELECT Code FROM {Table}"))
+				if (long.TryParse (code, NumberStyles.None, CultureInfo.InvariantCulture, out long number) && number > last)
+					last = number;
+			return (last + 1).ToString (CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>Whether rows of the table, not deleted, are still in the group of that id.</summary>

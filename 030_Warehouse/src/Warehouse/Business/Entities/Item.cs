@@ -85,6 +85,14 @@ namespace Warehouse.Business.Entities
 
 		public string GroupName => GroupNameOf ("goodsgroups", GroupId);
 
+		/// <summary>Saves the item; one without a code gets the next free one (SelveTor's sync sends items by code).</summary>
+		public override Item CommitChanges ()
+		{
+			if (string.IsNullOrWhiteSpace (Code))
+				Code = NextCode ();
+			return base.CommitChanges ();
+		}
+
 		/// <summary>
 		/// The items of the group (all without one): only those in stock or only the favourites when asked,
 		/// without zero-priced ones unless included, and with the deleted ones when included.

@@ -58,6 +58,14 @@ namespace Warehouse.Business.Entities
 			return userDefault > 0 ? userDefault : GetByCode ("1")?.Id ?? 0;
 		}
 
+		/// <summary>Saves the partner; one without a code gets the next free one.</summary>
+		public override Partner CommitChanges ()
+		{
+			if (string.IsNullOrWhiteSpace (Code))
+				Code = NextCode ();
+			return base.CommitChanges ();
+		}
+
 		public static List<Partner> GetAll (long? groupId = null)
 		{
 			return groupId == null ? Load ("1 = 1") : Load ("GroupID = @group", new DbParam ("group", groupId));
