@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Warehouse.Data;
 
@@ -40,6 +41,25 @@ namespace Warehouse.Business.Entities
 		protected static string GroupNameOf (string groupsTable, long groupId)
 		{
 			return BusinessDomain.DataAccessProvider.ExecuteScalar<string> ($"SELECT Name FROM {groupsTable} WHERE ID = @id", new DbParam ("id", groupId));
+		}
+
+		/// <summary>
+		/// The number after the highest code of the table that is a plain number, deleted rows too (the
+		/// first start's partner has 1, which the touch page takes as its default as the lowest code).
+		/// </summary>
+		public static string NextCode ()
+		{
+			long last = 0;
+			foreach (string code in BusinessDomain.DataAccessProvider.ExecuteList<string> ($"SELECT Code FROM {Table}"))
+				if (long.TryParse (code, NumberStyles.None, CultureInfo.InvariantCulture, out long number) && number > last)
+					last = number;
+			return (last + 1).ToString (CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>Whether rows of the table, not deleted, are still in the group of that id.</summary>
+		protected static bool GroupHolds (string table, long groupId)
+		{
+			return BusinessDomain.DataAccessProvider.ExecuteScalar<long> ($"SELECT COUNT(*) FROM {table} WHERE Deleted = 0 AND GroupID = @id", new DbParam ("id", groupId)) > 0;
 		}
 
 		public static T GetById (long id)
@@ -88,6 +108,9 @@ namespace Warehouse.Business.Entities
 		string Code { get; set; }
 
 		string Name { get; set; }
+
+		/// <summary>Whether entities (not deleted) are still in the group.</summary>
+		bool HasMembers ();
 
 		static abstract List<T> GetAllFlat ();
 	}
