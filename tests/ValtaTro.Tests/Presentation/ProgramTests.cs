@@ -129,6 +129,7 @@ namespace ValtaTro.Tests.Presentation
 			});
 			Assert.IsType<Retail.Sales.RetailSalePage> (Gui.Get (() => main.WorkBook.CurrentPage));
 			Assert.True (Gui.Get (() => main.MainMenu.Box.Visible));
+			Gui.Run (() => ((WbpBase) main.WorkBook.CurrentPage).Close ());
 
 			Gui.Start (() => PresentationDomain.Quit (true));
 			Gui.WaitFor (() => ended);
