@@ -126,9 +126,7 @@ namespace ValtaTro.Tests.CashBook
 				Assert.True (page.Save ());
 			});
 
-			System.Func<long, double> stock = location => BusinessDomain.DataAccessProvider.ExecuteScalar<double> (
-				"SELECT IFNULL(SUM(Qtty), 0) FROM store WHERE GoodID = @item AND ObjectID = @loc", new DbParam ("item", bread.Id), new DbParam ("loc", location));
-			Assert.Equal ((-2.0, 2.0), (stock (1), stock (safe)));
+			Assert.Equal ((-2.0, 2.0), (Stock (bread, 1), Stock (bread, safe)));
 		}
 
 		private long SaveOffer ()
@@ -175,9 +173,10 @@ namespace ValtaTro.Tests.CashBook
 			Assert.NotNull (Document (OperationType.Offer, offer));
 		}
 
-		private double Stock (Item item)
+		private double Stock (Item item, long? location = null)
 		{
-			return BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT IFNULL(SUM(Qtty), 0) FROM store WHERE GoodID = @item", new DbParam ("item", item.Id));
+			return BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT IFNULL(SUM(Qtty), 0) FROM store WHERE GoodID = @item AND (@loc IS NULL OR ObjectID = @loc)",
+				new DbParam ("item", item.Id), new DbParam ("loc", location));
 		}
 
 		[Fact]

@@ -35,13 +35,10 @@ namespace Warehouse.Business.Devices
 			if (!parameters.ContainsKey (nameof (ConnectParameters.languageDpi)))
 				parameters [ConnectParameters.languageDpi] = Model;
 			// A driver that asks for no line width may still read one (024's FiscalPrinterBase unboxes it): the receipt printers' 48.
-			if (!parameters.ContainsKey (nameof (ConnectParameters.TextCharsPerLine)))
-				parameters [ConnectParameters.TextCharsPerLine] = 48;
+			object width = parameters [ConnectParameters.TextCharsPerLine] ??= 48;
 			// The STX printers read the line width under these names; the settings give it as TextCharsPerLine.
-			if (parameters.TryGetValue (ConnectParameters.TextCharsPerLine, out object width)) {
-				parameters [ConnectParameters.NonFiscalTextCharsPerLine] ??= width;
-				parameters [ConnectParameters.Printer_LineWidth] ??= width;
-			}
+			parameters [ConnectParameters.NonFiscalTextCharsPerLine] ??= width;
+			parameters [ConnectParameters.Printer_LineWidth] ??= width;
 			return parameters;
 		}
 	}

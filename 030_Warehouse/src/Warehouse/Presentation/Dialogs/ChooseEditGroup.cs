@@ -55,11 +55,12 @@ namespace Warehouse.Presentation.Dialogs
 			Entry code = editor.AddEntry ("txtCode", Translator.GetString ("Code:"), entity.Code);
 			Entry name = editor.AddEntry ("txtName", Translator.GetString ("Name:"), entity.Name, true);
 			while (editor.Run () == ResponseType.Ok) {
-				if (code.Text.Trim ().Length < 3 && code.Text.Trim () != entity.Code) {
+				string typed = code.Text.Trim ();
+				if (typed.Length < 3 && typed != entity.Code) {
 					MessageError.ShowDialog (Translator.GetString ("A group's code has three characters a level, e.g. 002, and 002001 in it."), ErrorSeverity.Warning);
 					continue;
 				}
-				entity.Code = code.Text.Trim ();
+				entity.Code = typed;
 				entity.Name = name.Text.Trim ();
 				return entity.CommitChanges ();
 			}
