@@ -143,7 +143,7 @@ namespace ValtaTro.ePayment.SelveTor
 
         /// <summary>
         /// A store that is not a restaurant's: the orders the site delivered since the last one here enter as sales
-        /// of the store's location, paid with its payment type; one already here (by its note) is skipped.
+        /// of the store's location, paid with its payment type in the current shift; one already here (by its note) is skipped.
         /// </summary>
         private static async Task ImportOrdersAsync(HttpClient http, SelveTorStore store, SelveTorStoreResult result)
         {
@@ -177,8 +177,9 @@ namespace ValtaTro.ePayment.SelveTor
                 if (sale.Details.Count == 0)
                     continue;
                 sale.Commit();
-                sale.Payments.Add(new Payment { TypeId = store.PaymentTypeId, Quantity = sale.Total });
+                sale.Payments.Add(new Payment { TypeId = store.PaymentTypeId, Quantity = sale.Total, Mode = PaymentMode.Cash, Sign = 1 });
                 sale.CommitPayments();
+                BusinessDomain.DataAccessProvider.UpdateShiftIdSaleOperationsAndPayments(sale.Id, Shift.CURRENT_SHIFTID);
                 result.OrdersImported++;
                 SelveTorStore.SaveLastDelivered(store.Name, operation.DateIssued);
             }

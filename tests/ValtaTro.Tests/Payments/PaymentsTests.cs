@@ -256,13 +256,18 @@ namespace ValtaTro.Tests.Payments
 			SelveTorStore.SaveAll (new [] { new SelveTorStore { Name = "Ana's shop", User = "ana@shop.example", Password = "pw", LocationId = 1, PaymentTypeId = 3 } });
 			Item pizza = new Item { Code = "P1", Name = "Pizza", PriceOut = 10 }.CommitChanges ();
 			Post ($"{marketUrl}/admin/catalogs/cat-1/orders", "{\"Status\":\"Confirmed\",\"Products\":[{\"ProductCode\":\"P1\",\"Quantity\":3,\"Price\":9}],\"TotalPrice\":27}");
+			Shift shift = new Shift { DateTimeOpen = BusinessDomain.Now.AddMinutes (-1), LocationId = 1, DiscountLocationId = 1, UserId = 1 };
+			shift.CommitChanges ();
+			Assert.True (Shift.IsShiftReadyForWork (1));
 
 			Assert.Equal ((1, 0), (await SelveTorSync.SyncAllAsync (null)).Select (r => (r.OrdersImported, r.OrdersSkipped)).Single ());
 			Assert.Equal ((0, 1), (await SelveTorSync.SyncAllAsync (null)).Select (r => (r.OrdersImported, r.OrdersSkipped)).Single ());
 
 			Sale sale = Sale.GetById (1);
 			Assert.Equal ((pizza.Id, 3.0, 27.0), (sale.Details.Single ().ItemId, sale.Details [0].Quantity, sale.Total));
-			Assert.Equal ((3L, 27.0), Payment.GetForOperation (Warehouse.Data.OperationType.Sale, 1).Select (p => (p.TypeId, p.Quantity)).Single ());
+			// Paid on the site: a paid payment, in the open shift
+			Assert.Equal ((3L, 27.0, PaymentMode.Cash, 1), Payment.GetForOperation (Warehouse.Data.OperationType.Sale, 1).Select (p => (p.TypeId, p.Quantity, p.Mode, p.Sign)).Single ());
+			Assert.Equal (shift.Id, BusinessDomain.DataAccessProvider.ExecuteScalar<long> ("SELECT ShiftID FROM payments WHERE OperType = 2"));
 		}
 
 		[Fact]
