@@ -4,6 +4,7 @@ using System.Linq;
 using ValtaTro.Addins;
 using Warehouse.Business;
 using Warehouse.Business.Entities;
+using Warehouse.Business.Operations;
 using Warehouse.Data;
 using Xunit;
 
@@ -59,6 +60,31 @@ namespace ValtaTro.Tests.Core
 			// The first start's partner keeps the lowest code, which the touch page takes as its default.
 			Assert.Equal ("2", new Partner { Name = "Ann" }.CommitChanges ().Code);
 			Assert.Equal ("8", new Item { Name = "Cola" }.CommitChanges ().Code);
+		}
+
+		[Fact]
+		public void ANewDocumentsPaymentsAreSavedAsNewAndAnEditedDocumentBroughtToZeroIsVoided ()
+		{
+			BusinessDomain.LoggedUser = User.Cache.GetById (1);
+			Sale sale = new Sale { LocationId = 1, PartnerId = 1 };
+			SaleDetail line = new SaleDetail { Quantity = 1 };
+			line.SetItem (new Item { Name = "Free", PriceOut = 0 }.CommitChanges ());
+			sale.Details.Add (line);
+			long log = BusinessDomain.DataAccessProvider.ExecuteScalar<long> ("SELECT COUNT(*) FROM applicationlog");
+
+			// The touch page's save: a new sale of an item priced 0.00 stays, and logs no edit
+			sale.Commit ();
+			sale.Payments.Add (new Payment { TypeId = 1, Mode = PaymentMode.Cash, Sign = 1 });
+			sale.CommitPayments ();
+			Assert.NotNull (Sale.GetById (sale.Id));
+			Assert.Equal (log, BusinessDomain.DataAccessProvider.ExecuteScalar<long> ("SELECT COUNT(*) FROM applicationlog"));
+
+			Sale edited = Sale.GetById (sale.Id);
+			edited.Details [0].Quantity = 2;
+			edited.Commit ();
+			edited.CommitPayments ();
+			Assert.Null (Sale.GetById (sale.Id));
+			Assert.Empty (Payment.GetForOperation (OperationType.Sale, sale.Id));
 		}
 
 		[Fact]

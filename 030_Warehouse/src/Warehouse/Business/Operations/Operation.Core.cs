@@ -49,6 +49,8 @@ namespace Warehouse.Business.Operations
 		protected DateTime timeStamp = BusinessDomain.Now;
 		protected long referenceDocumentId;
 		private bool isDirty;
+		/// <summary>Whether the last save was of a document saved before (an edit), not of a new one.</summary>
+		private bool savedBefore;
 		private readonly List<Payment> payments = new List<Payment> ();
 
 		protected Operation ()
@@ -209,6 +211,7 @@ namespace Warehouse.Business.Operations
 		{
 			using DbTransaction transaction = new DbTransaction (BusinessDomain.DataAccessProvider);
 			transaction.SnapshotObject (this);
+			savedBefore = state == OperationState.Saved;
 			// A document of a number that was saved before in another state (019's drafts and sales taken
 			// back to edit) keeps its number.
 			if (state != OperationState.Saved && (id <= 0 || state == OperationState.New))
@@ -285,12 +288,15 @@ namespace Warehouse.Business.Operations
 			}
 		}
 
-		/// <summary>Saves the document's payments alone, in a transaction of their own.</summary>
+		/// <summary>
+		/// Saves the document's payments alone, in a transaction of their own: as an edit's when the document's
+		/// last save was of one saved before.
+		/// </summary>
 		protected void CommitPayments (bool logChanges)
 		{
 			CreatePayments (out Payment [] moneyPayments, out Payment [] restPayments);
 			using DbTransaction transaction = new DbTransaction (BusinessDomain.DataAccessProvider);
-			CommitPayments (moneyPayments, restPayments, true, logChanges);
+			CommitPayments (moneyPayments, restPayments, savedBefore, logChanges);
 			transaction.Complete ();
 		}
 
