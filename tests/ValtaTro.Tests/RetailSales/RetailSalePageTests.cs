@@ -83,6 +83,22 @@ namespace ValtaTro.Tests.RetailSales
 		}
 
 		[Fact]
+		public void TheSalesCopyPrintsItsAmountsToCents ()
+		{
+			Sale sale = new Sale { LocationId = 1, PartnerId = 1 };
+			foreach ((string name, double price) in new [] { ("Coffee", 2.38), ("Water", 1.20) }) {
+				SaleDetail line = new SaleDetail { Quantity = 3 };
+				line.SetItem (new Item { Name = name, PriceOut = price }.CommitChanges ());
+				sale.Details.Add (line);
+			}
+
+			string copy = PrintPreview.Render (new SaleReceipt (sale));
+
+			Assert.Contains ("Total: " + Currency.ToString (10.74) + Environment.NewLine, copy);
+			Assert.Contains ("Water  3  " + Currency.ToString (1.2) + "  0  " + Currency.ToString (3.6) + Environment.NewLine, copy);
+		}
+
+		[Fact]
 		public void ASaleEnteredByCodeAndBarcodeIsPaid ()
 		{
 			Item coffee = new Item { Code = "101", Name = "Coffee", PriceOut = 2.5, MUnit = "pcs" }.CommitChanges ();

@@ -5,7 +5,9 @@ namespace Warehouse.Business.Documenting
 	public enum FormMemberType
 	{
 		Default,
-		Detail
+		Detail,
+		/// <summary>An amount of money, printed in the currency, to cents.</summary>
+		Amount
 	}
 
 	/// <summary>Binds a member of a printable document to the field of that name on its form.</summary>

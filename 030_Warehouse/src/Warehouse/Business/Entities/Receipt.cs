@@ -50,13 +50,13 @@ namespace Warehouse.Business.Entities
 		[FormMemberMapping ("supplierAddress")]
 		public string SupplierAddress { get; set; } = string.Empty;
 
-		[FormMemberMapping ("vat")]
+		[FormMemberMapping ("vat", FormMemberType.Amount)]
 		public double Vat { get; set; }
 
-		[FormMemberMapping ("total")]
+		[FormMemberMapping ("total", FormMemberType.Amount)]
 		public double Total { get; set; }
 
-		[FormMemberMapping ("totalPlusVat")]
+		[FormMemberMapping ("totalPlusVat", FormMemberType.Amount)]
 		public double TotalPlusVat { get; set; }
 
 		[FormMemberMapping ("totalQuantity")]
@@ -110,13 +110,13 @@ namespace Warehouse.Business.Entities
 		[FormMemberMapping ("quantity")]
 		public double Quantity { get; }
 
-		[FormMemberMapping ("price")]
+		[FormMemberMapping ("price", FormMemberType.Amount)]
 		public double Price { get; }
 
 		[FormMemberMapping ("discount")]
 		public double Discount { get; }
 
-		[FormMemberMapping ("total")]
+		[FormMemberMapping ("total", FormMemberType.Amount)]
 		public double Total { get; }
 	}
 }

@@ -131,11 +131,18 @@ namespace Warehouse.Presentation.Dialogs
 				else if (value is IEnumerable lines && !(value is string))
 					foreach (object line in lines)
 						text.AppendLine ("  " + string.Join ("  ", line.GetType ().GetProperties ().Where (p => p.GetCustomAttribute<FormMemberMappingAttribute> () != null)
-							.Select (p => Convert.ToString (p.GetValue (line)))));
+							.Select (p => Format (p, p.GetValue (line)))));
 				else if (property.GetCustomAttribute<FormMemberMappingAttribute> () != null || document is not Business.Entities.Document)
-					text.AppendLine (property.Name + ": " + value);
+					text.AppendLine (property.Name + ": " + Format (property, value));
 			}
 			return text.ToString ();
+		}
+
+		/// <summary>A value as its form prints it: an amount (<see cref="FormMemberType.Amount"/>) in the currency, to cents.</summary>
+		private static string Format (PropertyInfo property, object value)
+		{
+			return property.GetCustomAttribute<FormMemberMappingAttribute> ()?.Type == FormMemberType.Amount ?
+				Business.Entities.Currency.ToString (Convert.ToDouble (value)) : Convert.ToString (value);
 		}
 
 		private static void AppendTable (StringBuilder text, DataTable table)
