@@ -78,6 +78,18 @@ namespace ValtaTro.Tests.Reports
 		}
 
 		[Fact]
+		public void SalesTemplateLeavesOutAPurchaseOrder ()
+		{
+			BusinessDomain.DataAccessProvider.ExecuteNonQuery ("INSERT INTO operations (OperType, Acct, ObjectID, GoodID, Qtty, PriceIn, PriceOut, Date, UserRealTime) " +
+				"VALUES (@type, 1, 1, 1, 12, 1, 2.5, @date, @date)", new DbParam ("type", (int) OperationType.PurchaseOrder),
+				new DbParam ("date", BusinessDomain.Now.ToString ("yyyy-MM-dd HH:mm:ss")));
+			CustomReportDefinition definition = CustomReportTemplates.All.First (t => t.Name () == "Best-selling items").Create ("Items");
+
+			Dictionary<string, double []> rows = Rows (new CustomReportQuery (definition).ExecuteReport (true));
+			Assert.Equal (new [] { 4.0, 10.0 }, rows ["Coffee"]);
+		}
+
+		[Fact]
 		public void MarginPercentIsThePercentOfTheTotalsNotASumOfLinePercents ()
 		{
 			CustomReportDefinition definition = CustomReportTemplates.All.First (t => t.Name () == "Margin by item").Create ("Margin");

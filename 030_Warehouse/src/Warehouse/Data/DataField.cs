@@ -37,7 +37,7 @@ namespace Warehouse.Data
 		ReportValueOperationDayOfWeek, ReportValueOperationHour, ReportValueOperationItemQuantity,
 		ReportValueOperationMargin, ReportValueOperationMarginRate, ReportValueOperationMonth,
 		ReportValueOperationPartnerName, ReportValueOperationPartnerTypeName, ReportValueOperationSubtotal,
-		ReportValueOperationType, ReportValueOperationWaiterName, ReportValuePaymentAmount,
+		ReportValueOperationWaiterName, ReportValuePaymentAmount,
 		ReportValuePaymentHour, ReportValuePaymentId, ReportValuePaymentPayMethod, ReportValuePaymentShortDate,
 		ReportValuePaymentTypeId, ReportValuePaymentUserName, ReportValueStoreQuantity, ReserveStartDate,
 		ResourceName, ResvCheckDateTime, ResvDate, ResvDay, ResvResourceName, ResvRevenueMonth,
@@ -47,6 +47,7 @@ namespace Warehouse.Data
 		ShiftDateTimeOpen, ShiftIncome, ShiftOpeningDate, ShiftUserId, ShopShiftDateTimeOpen, Size, StaffName,
 		StoreQuantity, SubcategoryName, TicketOpenDate, Time, TimeStamp, TotalLiability, TotalPlusVAT,
 		TotalProfit, TransactionId, UnitMeasure, UnknownMax, UserAccess, UserId, UserLevel, UserName, Value,
-		WorkSessionBeginning, WriteOffDateTimeBeginAndEnd, itemsQuantity
+		WorkSessionBeginning, WriteOffDateTimeBeginAndEnd, itemsQuantity,
+		ReportValueOperationType = OperationType
 	}
 }
