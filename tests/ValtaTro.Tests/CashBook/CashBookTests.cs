@@ -231,6 +231,19 @@ namespace ValtaTro.Tests.CashBook
 		}
 
 		[Fact]
+		public void APurchaseOrderReportShowsItsLinesAtThePurchasePrice ()
+		{
+			DocumentOperation order = new DocumentOperation (OperationType.PurchaseOrder) { LocationId = 1, PartnerId = 1 };
+			order.DetailsBase.Add (Line (order, bread, 12));
+			order.Commit ();
+
+			DataQueryResult report = new PurchaseOrderReport ().ExecuteReport (false);
+			Warehouse.Data.Model.LazyTableDataRow row = Assert.Single (report.Result);
+			Assert.Equal (12.0, System.Convert.ToDouble (row [System.Array.IndexOf (report.Columns, "OperationTotal")]));
+			Assert.Equal (1.0, System.Convert.ToDouble (row [System.Array.IndexOf (report.Columns, "PriceIn")]));
+		}
+
+		[Fact]
 		public void ThePrintoutOfADocumentHasItsLinesAndTotalsInThePricesItsTypeShows ()
 		{
 			Item milk = new Item { Code = "M", Name = "Milk", PriceIn = 3, PriceOut = 5 }.CommitChanges ();

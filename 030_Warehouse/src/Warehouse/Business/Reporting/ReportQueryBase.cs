@@ -67,9 +67,11 @@ namespace Warehouse.Business.Reporting
 			DataQuery usable = new DataQuery (dataQuery.Filters.Where (f => f.FilteredFields.All (field => field.StrongField != null &&
 				provider.FieldsTable.Keys.Contains (field.StrongField.Value) && documentTables.Contains (provider.FieldsTable.GetFieldTable (field)))).ToArray ());
 			int type = DocumentReportTypes.TryGetValue (GetType (), out OperationType documentType) ? (int) documentType : -1;
+			DbField price = new Operations.DocumentOperation (documentType).ShowsPriceIn (new Operations.DocumentDetail ()) ? DataField.PriceIn : DataField.ProductPrice;
+			string priceColumn = provider.FieldsTable.GetFieldFullName (price);
 			return provider.ExecuteDataQuery (usable, "SELECT operations.Acct AS OperationNumber, operations.Date AS OperationDate, " +
 				"IFNULL(partners.Company, '') AS PartnerName, IFNULL(objects.Name, '') AS LocationName, IFNULL(goods.Name, '') AS GoodName, " +
-				$"{QuantityColumn} AS StoreQuantity, operations.PriceOut AS ProductPrice, {QuantityColumn} * operations.PriceOut AS OperationTotal " +
+				$"{QuantityColumn} AS StoreQuantity, {priceColumn} AS {price}, {QuantityColumn} * {priceColumn} AS OperationTotal " +
 				"FROM operations LEFT JOIN partners ON partners.ID = operations.PartnerID LEFT JOIN objects ON objects.ID = operations.ObjectID " +
 				"LEFT JOIN goods ON goods.ID = operations.GoodID LEFT JOIN users ON users.ID = operations.OperatorID " +
 				"WHERE operations.OperType = " + type + " ORDER BY operations.Acct, operations.ID");
