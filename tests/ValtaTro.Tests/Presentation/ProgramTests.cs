@@ -72,26 +72,36 @@ namespace ValtaTro.Tests.Presentation
 			Assert.Null (PresentationDomain.MainForm);
 		}
 
-		[Fact]
-		public void APageThatHidesTheMenuGivesItBackAsItClosesAndTheStartPageOpensAtTheNextLogin ()
+		/// <summary>
+		/// The program started on the empty data folder, the administrator logged in and the set-up question cancelled,
+		/// then the page of the class opened as the start page; ended tells when the program's run is over.
+		/// </summary>
+		private FrmMain StartWithStartPage (Type page, out Func<bool> ended)
 		{
 			StoragePaths.UserAppDataFolder = folder;
-			bool ended = false;
+			bool over = false;
 			Gui.Start (() => {
 				ValtaTro.Program.Main (new string [0]);
-				ended = true;
+				over = true;
 			});
 			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
 			EnterPassword (Gui.Get (() => (Dialog) DialogBase.TopWindow), string.Empty);
 			Gui.WaitFor (() => DialogBase.TopWindow is Dialog purpose && purpose.Title == "Set-up");
 			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Cancel));
-
-			// The kiosk as the start page: it hides the menu, the tabs and the status bar.
+			ended = () => over;
 			FrmMain main = Gui.Get (() => PresentationDomain.MainForm);
 			Gui.Run (() => {
-				BusinessDomain.AppConfiguration.StartupPageClass = typeof (Kiosk.KioskScreen).FullName;
+				BusinessDomain.AppConfiguration.StartupPageClass = page.FullName;
 				main.InitializeStartupPage ();
 			});
+			return main;
+		}
+
+		[Fact]
+		public void APageThatHidesTheMenuGivesItBackAsItClosesAndTheStartPageOpensAtTheNextLogin ()
+		{
+			// The kiosk as the start page: it hides the menu, the tabs and the status bar.
+			FrmMain main = StartWithStartPage (typeof (Kiosk.KioskScreen), out Func<bool> ended);
 			Assert.False (Gui.Get (() => main.MainMenu.Box.Visible));
 			Gui.Run (() => ((WbpBase) main.WorkBook.CurrentPage).Close ());
 			Assert.Equal (0, Gui.Get (() => main.WorkBook.PagesCount));
@@ -104,35 +114,20 @@ namespace ValtaTro.Tests.Presentation
 			Gui.WaitFor (() => main.WorkBook.CurrentPage is Kiosk.KioskScreen);
 
 			Gui.Start (() => PresentationDomain.Quit (true));
-			Gui.WaitFor (() => ended);
+			Gui.WaitFor (ended);
 		}
 
 		[Fact]
 		public void TheRetailPageAsTheStartPageKeepsTheMenuBar ()
 		{
-			StoragePaths.UserAppDataFolder = folder;
-			bool ended = false;
-			Gui.Start (() => {
-				ValtaTro.Program.Main (new string [0]);
-				ended = true;
-			});
-			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
-			EnterPassword (Gui.Get (() => (Dialog) DialogBase.TopWindow), string.Empty);
-			Gui.WaitFor (() => DialogBase.TopWindow is Dialog purpose && purpose.Title == "Set-up");
-			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Cancel));
-
 			// Its profile hides the tabs and the status bar; it is not full screen, so the menu (Tools > Settings...) stays.
-			FrmMain main = Gui.Get (() => PresentationDomain.MainForm);
-			Gui.Run (() => {
-				BusinessDomain.AppConfiguration.StartupPageClass = typeof (Retail.Sales.RetailSalePage).FullName;
-				main.InitializeStartupPage ();
-			});
+			FrmMain main = StartWithStartPage (typeof (Retail.Sales.RetailSalePage), out Func<bool> ended);
 			Assert.IsType<Retail.Sales.RetailSalePage> (Gui.Get (() => main.WorkBook.CurrentPage));
 			Assert.True (Gui.Get (() => main.MainMenu.Box.Visible));
 			Gui.Run (() => ((WbpBase) main.WorkBook.CurrentPage).Close ());
 
 			Gui.Start (() => PresentationDomain.Quit (true));
-			Gui.WaitFor (() => ended);
+			Gui.WaitFor (ended);
 		}
 
 		[Fact]
