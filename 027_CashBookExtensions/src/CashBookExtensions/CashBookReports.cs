@@ -80,6 +80,7 @@ namespace CashBookExtensions
 			ReportQueryBase.DocumentReportTypes [typeof (OfferReport)] = OperationType.Offer;
 			ReportQueryBase.DocumentReportTypes [typeof (PurchaseOrderReport)] = OperationType.PurchaseOrder;
 			ReportQueryBase.DocumentReportTypes [typeof (PurchaseReturnsReport)] = OperationType.PurchaseReturn;
+			ReportQueryBase.DocumentReportTypes [typeof (ConsignmentsReport)] = OperationType.ConsignmentIn;
 			ReportQueryBase.DocumentReportTypes [typeof (ConsignmentsFlowReport)] = OperationType.ConsignmentSale;
 			ReportQueryBase.DocumentReportTypes [typeof (ConsigneesDebtReport)] = OperationType.ConsignmentIn;
 			ReportQueryBase.DocumentReportTypes [typeof (App.SalesReportQuery)] = OperationType.SaleReturn;

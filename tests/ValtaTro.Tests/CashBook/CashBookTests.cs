@@ -100,7 +100,7 @@ namespace ValtaTro.Tests.CashBook
 		{
 			BusinessDomain.AppConfiguration.AllowNegativeAvailability = true;
 			Gui.Run (() => {
-				ConsignmentsReport page = new ConsignmentsReport ();
+				App.ConsignmentsReport page = new App.ConsignmentsReport ();
 				page.AddLine (bread, 2);
 				page.AddLine (bread, 3);
 				Assert.True (page.Save ());
@@ -241,6 +241,33 @@ namespace ValtaTro.Tests.CashBook
 			Warehouse.Data.Model.LazyTableDataRow row = Assert.Single (report.Result);
 			Assert.Equal (12.0, System.Convert.ToDouble (row [System.Array.IndexOf (report.Columns, "OperationTotal")]));
 			Assert.Equal (1.0, System.Convert.ToDouble (row [System.Array.IndexOf (report.Columns, "PriceIn")]));
+		}
+
+		[Fact]
+		public void ADocumentReportListsTheDocumentsOfItsPeriodOnly ()
+		{
+			DocumentOperation order = new DocumentOperation (OperationType.PurchaseOrder) { LocationId = 1, PartnerId = 1 };
+			order.DetailsBase.Add (Line (order, bread, 12));
+			order.Commit ();
+			PurchaseOrderReport report = new PurchaseOrderReport ();
+			Warehouse.Business.Reporting.FilterDateRange period = report.Filters.OfType<Warehouse.Business.Reporting.FilterDateRange> ().Single ();
+
+			period.SetRange (new System.DateTime (2025, 1, 1), new System.DateTime (2025, 1, 31));
+			Assert.Empty (report.ExecuteReport (true).Result);
+			period.SetDateRange (Warehouse.Business.Reporting.FilterDateRange.DateRanges.Today);
+			Assert.Single (report.ExecuteReport (true).Result);
+		}
+
+		[Fact]
+		public void TheConsignmentsReportOfTheReportsMenuListsAConsignmentsLines ()
+		{
+			Buffers.ConsignmentOperation consignment = new Buffers.ConsignmentOperation { LocationId = 1, PartnerId = 1 };
+			consignment.DetailsBase.Add (Line (consignment, bread, 10));
+			consignment.Commit ();
+			Gui.Run (() => new ConsignmentMenuLauncher ().Initialize (new Warehouse.Presentation.FrmMain ("#000000")));
+
+			DataQueryResult report = Warehouse.Presentation.PresentationDomain.ReportsTree.FindNode (MenuItems.MnuRepConsignments).CreateReport ().ExecuteReport (false);
+			Assert.Equal (10.0, System.Convert.ToDouble (Assert.Single (report.Result) [System.Array.IndexOf (report.Columns, "StoreQuantity")]));
 		}
 
 		[Fact]

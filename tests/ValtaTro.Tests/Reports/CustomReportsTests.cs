@@ -5,6 +5,7 @@ using System.Linq;
 using Warehouse.Business;
 using Warehouse.Business.Reporting;
 using Warehouse.Data;
+using Warehouse.Data.Model;
 using Warehouse.Reports;
 using Xunit;
 
@@ -87,6 +88,19 @@ namespace ValtaTro.Tests.Reports
 
 			Dictionary<string, double []> rows = Rows (new CustomReportQuery (definition).ExecuteReport (true));
 			Assert.Equal (new [] { 4.0, 10.0 }, rows ["Coffee"]);
+		}
+
+		[Fact]
+		public void PaymentTemplateLeavesOutAPurchasesPayment ()
+		{
+			foreach ((OperationType type, double amount) in new [] { (OperationType.Sales, 10.0), (OperationType.Purchase, 7.0) })
+				BusinessDomain.DataAccessProvider.ExecuteNonQuery ("INSERT INTO payments (Acct, OperType, Qtty, Mode, Sign, Date, Type, UserRealTime) " +
+					"VALUES (1, @type, @amount, 1, 1, @date, 1, @date)", new DbParam ("type", (int) type), new DbParam ("amount", amount),
+					new DbParam ("date", BusinessDomain.Now.ToString ("yyyy-MM-dd HH:mm:ss")));
+			CustomReportDefinition definition = CustomReportTemplates.All.First (t => t.Name () == "Collections by payment type and day").Create ("Collections");
+
+			LazyTableDataRow row = Assert.Single (new CustomReportQuery (definition).ExecuteReport (true).Result);
+			Assert.Equal (10.0, Convert.ToDouble (row [2]));
 		}
 
 		[Fact]

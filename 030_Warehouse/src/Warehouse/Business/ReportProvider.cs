@@ -45,6 +45,7 @@ namespace Warehouse.Business
 			{ DataField.CustomQueryOperationMargin, () => Translator.GetString ("Margin") },
 			{ DataField.CustomQueryOperationMarginPercent, () => Translator.GetString ("Margin %") },
 			{ DataField.ReportValuePaymentShortDate, () => Translator.GetString ("Date") },
+			{ DataField.ReportValuePaymentTypeId, () => Translator.GetString ("Type") },
 			{ DataField.ReportValuePaymentHour, () => Translator.GetString ("Hour") },
 			{ DataField.ReportValuePaymentId, () => Translator.GetString ("Payments") },
 			{ DataField.ReportValuePaymentAmount, () => Translator.GetString ("Amount") },
@@ -69,7 +70,7 @@ namespace Warehouse.Business
 		public static DataType GetDataFieldType (DbField field)
 		{
 			string name = field.ToString ();
-			if (name == nameof (DataField.OperationType) || name == nameof (DataField.ReportValueOperationType))
+			if (name == nameof (DataField.OperationType) || name == nameof (DataField.ReportValueOperationType) || name == nameof (DataField.ReportValuePaymentTypeId))
 				return DataType.NIntID;
 			if (name.EndsWith ("DateTime") || name.EndsWith ("Time") || name.EndsWith ("Beginning") || name.Contains ("DateTime"))
 				return DataType.DateTime;

@@ -12,7 +12,7 @@ namespace Warehouse.Data
 	{
 		/// <summary>
 		/// Runs a report's query with the filters of the data query applied to its rows before they are
-		/// grouped; the rows keep the query's columns.
+		/// grouped or sorted; the rows keep the query's columns.
 		/// </summary>
 		public static DataQueryResult ExecuteDataQuery (this DataProvider provider, DataQuery dataQuery, string sql)
 		{
@@ -39,6 +39,8 @@ namespace Warehouse.Data
 			}
 			if (conditions.Count > 0) {
 				int group = sql.LastIndexOf (" GROUP BY ", System.StringComparison.Ordinal);
+				if (group < 0)
+					group = sql.LastIndexOf (" ORDER BY ", System.StringComparison.Ordinal);
 				string head = group < 0 ? sql : sql.Substring (0, group);
 				head += (head.Contains (" WHERE ") ? " AND " : " WHERE ") + string.Join (" AND ", conditions);
 				sql = group < 0 ? head : head + sql.Substring (group);

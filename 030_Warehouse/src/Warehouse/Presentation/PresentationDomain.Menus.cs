@@ -22,7 +22,6 @@ namespace Warehouse.Presentation
 		{
 			string name = (sender as MenuItemBase)?.Name ?? sender as string;
 			ReportEntryNode node = name == null ? null : ReportsTree.FindNode (name);
-			// A node whose type is no report (027's Consignments names its write-off page) opens nothing.
 			if (node?.Value == null || !typeof (ReportQueryBase).IsAssignableFrom (node.Value))
 				return;
 			CreateReport (MainForm?.Window, node.Value, node.Args as object [], (sender as MenuItemBase)?.Text ?? name);
