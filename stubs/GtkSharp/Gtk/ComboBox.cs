@@ -119,10 +119,12 @@ namespace Gtk {
 		}
 
 		/// <summary>
-		/// Makes the entry of the key active; an item of the list given to Load stands for its own key.
+		/// Makes the entry of the key active; an item of the list given to Load stands for its own key. A combo not
+		/// filled by Load (its texts appended) takes an index, as the core's ComboBoxText extension does.
 		/// </summary>
 		public void SetSelection (object key)
 		{
+			if (keys.Count == 0 && key is int position) { Active = position; return; }
 			int index = keys.FindIndex (k => Equals (k, key) || (key != null && k != null && key.GetType ().GetProperty ("Key")?.GetValue (key)?.Equals (k) == true));
 			if (index < 0 && key != null)
 				index = keys.FindIndex (k => k != null && Convert.ToString (k) == Convert.ToString (key));

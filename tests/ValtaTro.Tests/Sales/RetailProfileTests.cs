@@ -15,6 +15,8 @@ namespace ValtaTro.Tests.Sales
 			public SpinButton GridWidth => spbItemsGridWidth;
 
 			public void Remove () => btnRemove.Click ();
+
+			public ComboBoxText InfoOnItemButton => cmbInfoToShowOnItemButton;
 		}
 
 		[Fact]
@@ -57,6 +59,19 @@ namespace ValtaTro.Tests.Sales
 			Assert.True (loaded.CheckAvailability);
 			Assert.Equal (4, loaded.ItemsGridWidth);
 			Assert.Equal (new List<long> { 3 }, loaded.ItemsGroupsToHide);
+		}
+
+		[Fact]
+		public void InfoChosenForTheItemButtonIsShownAgainWhenTheSettingsReopen ()
+		{
+			RetailSettings page = Gui.Get (() => new RetailSettings ());
+			// The second entry, Prices
+			Gui.Run (() => {
+				page.InfoOnItemButton.Active = 1;
+				page.SaveSettings ();
+			});
+			Assert.Equal (1, new RetailProfile ().LoadCurrentProfile ().InfoToShowOnItemButton);
+			Assert.Equal (1, Gui.Get (() => new RetailSettings ().InfoOnItemButton.Active));
 		}
 	}
 }
