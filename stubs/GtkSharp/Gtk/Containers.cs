@@ -315,6 +315,12 @@ namespace Gtk {
 			set { SetProperty ("show-tabs", value); }
 		}
 
+		/// <summary>Whether the tabs that don't fit scroll, with arrows, instead of widening the notebook.</summary>
+		public bool Scrollable {
+			get { return GetProperty<bool> ("scrollable"); }
+			set { SetProperty ("scrollable", value); }
+		}
+
 		public override void Remove (Widget widget)
 		{
 			gtk_notebook_remove_page (Handle, gtk_notebook_page_num (Handle, widget.Handle));

@@ -72,7 +72,7 @@ namespace Warehouse.Component.WorkBook
 	/// </summary>
 	public class WorkBook : Frame
 	{
-		private readonly Notebook notebook = new Notebook ();
+		private readonly Notebook notebook = new Notebook { Scrollable = true };
 		private readonly List<WorkBookPage> pages = new List<WorkBookPage> ();
 
 		public WorkBook ()
