@@ -85,5 +85,29 @@ namespace ValtaTro.Tests.Sales
 			Assert.Equal (62.88, Shift.GetLastShiftByLocationId (1).Pending (), 2);
 			Assert.Contains (lines, l => l.Value == Currency.ToString (62.88));
 		}
+
+		[Fact]
+		public void ShiftCashbookReportCountsACashBookIncomeBesideTheCashOfTheSales ()
+		{
+			BusinessDomain.LoggedUser = User.Cache.GetById (1);
+			Shift shift = new Shift { DateTimeOpen = BusinessDomain.Now.AddMinutes (-1), LocationId = 1, DiscountLocationId = 1, UserId = 1, TotalOpen = 20 };
+			shift.CommitChanges ();
+			Assert.True (Shift.IsShiftReadyForWork (1));
+			Sale sale = new Sale { LocationId = 1, PartnerId = 1, UserId = 1 };
+			SaleDetail line = new SaleDetail { Quantity = 1 };
+			line.SetItem (new Item { Name = "Dinner", PriceOut = 62, MUnit = "pcs" }.CommitChanges ());
+			sale.Details.Add (line);
+			sale.Commit ();
+			sale.Payments.Add (new Payment { Quantity = 62, TypeId = 1, Mode = PaymentMode.Cash, Sign = 1, OperationId = sale.Id, OperationType = sale.OperationType });
+			sale.CommitPayments ();
+			BusinessDomain.DataAccessProvider.UpdateShiftIdSaleOperationsAndPayments (sale.Id, Shift.CURRENT_SHIFTID);
+			new CashBookEntry { Description = "Till float", Amount = 50, LocationId = 1, UserId = 1, TurnoverType = TurnoverType.EntryIncome }.CommitChanges ();
+
+			KeyValuePair<string, string> [] lines = new ShiftCashbookReport { CurrentShift = Shift.GetLastShiftByLocationId (1) }.GetReportLines ();
+
+			// The balance holds the opening count, the sales' cash and the entry, as the shift dialog has it
+			Assert.Equal (132, Shift.GetLastShiftByLocationId (1).Pending (), 2);
+			Assert.Contains (lines, l => l.Value == Currency.ToString (132));
+		}
 	}
 }

@@ -28,8 +28,8 @@ namespace Warehouse.Business.Entities
 		[DbColumn ("UserRealTime")]
 		public DateTime TimeStamp { get; set; }
 
-		/// <summary>The cash-book type of the entry (its turnover type).</summary>
-		[DbColumn ("TurnoverType")]
+		/// <summary>The cash-book type of the entry (cashbooktypes, 0 for a built-in one), never <see cref="SalesCashType"/>.</summary>
+		[DbColumn ("SubType")]
 		public long TypeId { get; set; }
 
 		/// <summary>Money in: the amount of an income entry.</summary>
@@ -43,9 +43,6 @@ namespace Warehouse.Business.Entities
 
 		[DbColumn ("Direction")]
 		public TurnoverDirection Direction { get; set; }
-
-		[DbColumn ("SubType")]
-		public long SubType { get; set; }
 	}
 }
 
@@ -148,7 +145,7 @@ namespace Warehouse.Business
 			return new LazyListModel<T> (() => BusinessDomain.DataAccessProvider.ExecuteList<ShiftDetail> (
 				"SELECT * FROM cashbook WHERE ObjectID = @loc AND UserRealTime >= @open AND UserRealTime <= @close ORDER BY ID",
 				new DbParam ("loc", shift.LocationId), new DbParam ("open", shift.DateTimeOpen), new DbParam ("close", shift.DateTimeClose))
-				.Where (d => !ignored.Contains (d.SubType)).Cast<T> ().ToList ());
+				.Where (d => !ignored.Contains (d.TypeId)).Cast<T> ().ToList ());
 		}
 
 		/// <summary>Reads the shift's cash-book lines into <see cref="ShiftDetails"/>.</summary>
