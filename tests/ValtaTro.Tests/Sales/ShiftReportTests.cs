@@ -78,12 +78,14 @@ namespace ValtaTro.Tests.Sales
 			sale.Payments.Add (new Payment { Quantity = 12.88, TypeId = 1, Mode = PaymentMode.Cash, Sign = 1, OperationId = sale.Id, OperationType = sale.OperationType });
 			sale.CommitPayments ();
 			BusinessDomain.DataAccessProvider.UpdateShiftIdSaleOperationsAndPayments (sale.Id, Shift.CURRENT_SHIFTID);
+			new CashBookEntry { Description = "Till float", Amount = 50, LocationId = 1, UserId = 1, TurnoverType = TurnoverType.EntryIncome }.CommitChanges ();
 
 			KeyValuePair<string, string> [] lines = new ShiftCashbookReport { CurrentShift = Shift.GetLastShiftByLocationId (1) }.GetReportLines ();
 
-			// The balance is what is in the drawer, as the shift dialog has it: the opening count and the cash of the sales
-			Assert.Equal (62.88, Shift.GetLastShiftByLocationId (1).Pending (), 2);
-			Assert.Contains (lines, l => l.Value == Currency.ToString (62.88));
+			// The balance is what is in the drawer, as the shift dialog has it: the opening count, the cash of the sales and a cash-book income
+			Assert.Equal (112.88, Shift.GetLastShiftByLocationId (1).Pending (), 2);
+			Assert.Contains (lines, l => l.Value == Currency.ToString (12.88));
+			Assert.Contains (lines, l => l.Value == Currency.ToString (112.88));
 		}
 	}
 }
