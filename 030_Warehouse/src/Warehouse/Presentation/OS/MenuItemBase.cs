@@ -7,7 +7,7 @@ namespace Warehouse.Presentation.OS
 {
 	/// <summary>
 	/// An item of the main menu: a flat button with an image and a title. With sub-items a click
-	/// opens them in a popover beside it, without it raises <see cref="Activated"/> and closes the
+	/// opens them in a popover beside it (scrolled when taller than the screen), without it raises <see cref="Activated"/> and closes the
 	/// menus it is in.
 	/// </summary>
 	public partial class MenuItemBase
@@ -81,7 +81,9 @@ namespace Warehouse.Presentation.OS
 		{
 			if (SubItems.Count > 0) {
 				if (popover == null) {
-					popover = new Popover { HasArrow = false, Child = SubItems.Box, Parent = Widget };
+					ScrolledWindow scroll = new ScrolledWindow { Child = SubItems.Box, PropagateNaturalWidth = true, PropagateNaturalHeight = true };
+					scroll.SetPolicy (PolicyType.Never, PolicyType.Automatic);
+					popover = new Popover { HasArrow = false, Child = scroll, Parent = Widget };
 					popover.AddCssClass ("menu");
 					if (InMenu ())
 						popover.Position = PositionType.Right;
