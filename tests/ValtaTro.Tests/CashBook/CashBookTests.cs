@@ -259,6 +259,29 @@ namespace ValtaTro.Tests.CashBook
 		}
 
 		[Fact]
+		public void ADocumentReportsPartnerAndManagerFiltersListTheirDocumentsOnly ()
+		{
+			Partner client = new Partner { Name = "Shop client", TaxNumber = "123456789" }.CommitChanges ();
+			User maria = new User { Code = "2", Name = "Maria" }.CommitChanges ();
+			foreach ((long partner, long user) in new [] { (1L, 1L), (client.Id, maria.Id) }) {
+				DocumentOperation order = new DocumentOperation (OperationType.PurchaseOrder) { LocationId = 1, PartnerId = partner, UserId = user };
+				order.DetailsBase.Add (Line (order, bread, 12));
+				order.Commit ();
+			}
+			PurchaseOrderReport report = new PurchaseOrderReport ();
+
+			foreach (DataFilterLabel label in new [] { DataFilterLabel.Partner, DataFilterLabel.Manager }) {
+				foreach (Warehouse.Business.Reporting.FilterBase filter in report.Filters)
+					filter.Logic = DataFilterLogic.None;
+				Warehouse.Business.Reporting.FilterBase find = report.Filters.Single (f => f.Label == label);
+				find.Logic = DataFilterLogic.Contains;
+				find.Values = new object [] { label == DataFilterLabel.Partner ? client.Name : maria.Name };
+				DataQueryResult result = report.ExecuteReport (true);
+				Assert.Equal ("Shop client", Assert.Single (result.Result) [System.Array.IndexOf (result.Columns, "PartnerName")]);
+			}
+		}
+
+		[Fact]
 		public void TheConsignmentsReportOfTheReportsMenuListsAConsignmentsLines ()
 		{
 			Buffers.ConsignmentOperation consignment = new Buffers.ConsignmentOperation { LocationId = 1, PartnerId = 1 };

@@ -28,6 +28,8 @@ namespace Warehouse.Data.SQL
 			{ DataField.ReportValueOperationDate, "operations.Date" }, { DataField.ReportValueOperationType, "operations.OperType" },
 			{ DataField.CreationDate, "operations.Date" }, { DataField.CreationTime, "operations.Date" }, { DataField.OperationDateTime, "operations.Date" },
 			{ DataField.OperationDatetime, "operations.Date" }, { DataField.CreatedAt, "operations.Date" }, { DataField.WriteOffDateTimeBeginAndEnd, "operations.Date" },
+			{ DataField.PartnerFiscalCode, "partners.TaxNo" }, { DataField.CreationUserId, "operations.OperatorID" },
+			{ DataField.CreationUserName, "users.Name" }, { DataField.CreationUserCode, "users.Code" },
 			{ DataField.ReportValueOperationItemQuantity, "operations.Qtty" },
 			{ DataField.ReportValueOperationSubtotal, "operations.PriceOut * operations.Qtty" },
 			{ DataField.ReportValueOperationCost, "operations.PriceIn * operations.Qtty" },
