@@ -49,7 +49,8 @@ namespace ValtaTro.Tests.TimeClock
 
 			Assert.True (exit != null, reason);
 			Assert.Equal (PunchDirection.Exit, exit.Direction);
-			Assert.Equal (0.5, exit.HoursToday.Value, 2);
+			// Today's hours are the day's own pairs: an entry moved back before midnight is yesterday's.
+			Assert.Equal (exit.Moment.AddMinutes (-30).Date == exit.Moment.Date ? 0.5 : 0, exit.HoursToday.Value, 2);
 			Assert.Equal (new [] { PunchDirection.Entry, PunchDirection.Exit },
 				Warehouse.Business.Hr.Punch.GetForEmployee (employee.Id, DateTime.Today.AddDays (-1), DateTime.Now).Select (p => p.Direction));
 			Assert.Empty (PunchService.GetCurrentlyInside ());
