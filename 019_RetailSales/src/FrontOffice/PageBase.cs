@@ -173,7 +173,8 @@ namespace Retail.Sales
 		/// </summary>
 		protected AxisButton FinishButtonCreate (PaymentType payment, bool tiny)
 		{
-			AxisButton button = new AxisButton (FormHelper.LoadImage ("Ok.png", tiny ? 32 : 48, tiny ? 32 : 48), Translator.GetString ("Pay")) {
+			AxisButton button = new AxisButton (FormHelper.LoadImage ("Ok.png", tiny ? 32 : 48, tiny ? 32 : 48)) {
+				TooltipText = Translator.GetString ("Pay"),
 				CustomData = payment,
 				DrawBackground = true
 			};
