@@ -94,6 +94,11 @@ namespace Gtk {
 			set { SetProperty ("has-frame", value != ShadowType.None); }
 		}
 
+		public int MinContentWidth {
+			get { return GetProperty<int> ("min-content-width"); }
+			set { SetProperty ("min-content-width", value); }
+		}
+
 		public int MinContentHeight {
 			get { return GetProperty<int> ("min-content-height"); }
 			set { SetProperty ("min-content-height", value); }

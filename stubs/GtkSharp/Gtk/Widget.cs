@@ -332,6 +332,12 @@ namespace Gtk {
 			gtk_widget_set_size_request (Handle, width, height);
 		}
 
+		/// <summary>The least and the natural size the widget asks for along orientation (for_size across it, -1 for any).</summary>
+		public void Measure (Orientation orientation, int for_size, out int minimum, out int natural)
+		{
+			gtk_widget_measure (Handle, orientation, for_size, out minimum, out natural, IntPtr.Zero, IntPtr.Zero);
+		}
+
 		/// <summary>The point (x, y) of this widget in the other's coordinates; false when they share no ancestor.</summary>
 		public bool TranslateCoordinates (Widget dest_widget, double src_x, double src_y, out double dest_x, out double dest_y)
 		{
@@ -597,6 +603,7 @@ namespace Gtk {
 		[DllImport (Libs.Gtk)] static extern bool gtk_widget_has_focus (IntPtr widget);
 		[DllImport (Libs.Gtk)] static extern StateFlags gtk_widget_get_state_flags (IntPtr widget);
 		[DllImport (Libs.Gtk)] static extern int gtk_widget_get_width (IntPtr widget);
+		[DllImport (Libs.Gtk)] static extern void gtk_widget_measure (IntPtr widget, Orientation orientation, int for_size, out int minimum, out int natural, IntPtr minimum_baseline, IntPtr natural_baseline);
 		[DllImport (Libs.Gtk)] static extern int gtk_widget_get_height (IntPtr widget);
 		[DllImport (Libs.Gtk)] static extern void gtk_widget_get_allocation (IntPtr widget, int[] allocation);
 		[DllImport (Libs.Gtk)] static extern IntPtr gtk_widget_get_parent (IntPtr widget);

@@ -1,4 +1,5 @@
 using System.Linq;
+using Warehouse.Component;
 using Warehouse.Component.WorkBook;
 using Warehouse.Presentation;
 using Warehouse.Presentation.OS;
@@ -63,6 +64,33 @@ namespace ValtaTro.Tests.Presentation
 				Assert.True (page.Visible);
 				Assert.False (panel.Visible);
 			});
+		}
+
+		[Fact]
+		public void APageLargerThanTheScreenScrollsInAWindowThatStaysOnTheScreen ()
+		{
+			Gtk.Window window = null;
+			Gui.Run (() => {
+				SavedPage page = new SavedPage ();
+				Gtk.Label panel = new Gtk.Label ();
+				panel.SetSizeRequest (ScreenInfo.Width + 300, ScreenInfo.Height + 300);
+				page.Add (panel);
+				WorkBook book = new WorkBook ();
+				window = new Gtk.Window { Child = book, DefaultWidth = 400, DefaultHeight = 300 };
+				window.Present ();
+				book.AddPage (page, true);
+			});
+			try {
+				// The page area grows as far as the screen and no further.
+				Gui.WaitFor (() => window.Width >= ScreenInfo.Width - 10);
+				System.Threading.Thread.Sleep (600);
+				Gui.Run (() => {
+					Assert.Equal (ScreenInfo.Width, window.Width);
+					Assert.Equal (ScreenInfo.Height, window.Height);
+				});
+			} finally {
+				Gui.Run (window.Destroy);
+			}
 		}
 
 		[Fact]

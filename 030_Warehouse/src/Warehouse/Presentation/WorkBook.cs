@@ -74,6 +74,7 @@ namespace Warehouse.Component.WorkBook
 	{
 		private readonly Notebook notebook = new Notebook { Scrollable = true };
 		private readonly List<WorkBookPage> pages = new List<WorkBookPage> ();
+		private readonly Dictionary<WorkBookPage, ScrolledWindow> areas = new Dictionary<WorkBookPage, ScrolledWindow> ();
 
 		public WorkBook ()
 		{
@@ -111,9 +112,37 @@ namespace Warehouse.Component.WorkBook
 			tab.Append (close);
 			pages.Add (page);
 			page.Show ();
-			notebook.AppendPage (page, tab);
+			areas [page] = PageArea (page);
+			notebook.AppendPage (areas [page], tab);
 			if (select)
 				CurrentPage = page;
+		}
+
+		/// <summary>
+		/// The page's place in the notebook: the page scrolls in it, and it asks for the page's least size only
+		/// up to the screen's, less what the window shows around it (menus, tabs, status bar), so a page larger
+		/// than the screen scrolls instead of making the window larger than the screen.
+		/// </summary>
+		private ScrolledWindow PageArea (WorkBookPage page)
+		{
+			ScrolledWindow area = new ScrolledWindow { Child = page, Hexpand = true, Vexpand = true };
+			// Looked at again while the page is open, as the page's parts and the window's change.
+			GLib.Timeout.Add (250, () => {
+				if (area.Root is Widget window && area.Width > 0) {
+					page.Measure (Orientation.Horizontal, -1, out int width, out _);
+					page.Measure (Orientation.Vertical, -1, out int height, out _);
+					if (ScreenInfo.Width > 0) {
+						width = Math.Min (width, ScreenInfo.Width - (window.Width - area.Width));
+						height = Math.Min (height, ScreenInfo.Height - (window.Height - area.Height));
+					}
+					if (area.MinContentWidth != width)
+						area.MinContentWidth = width;
+					if (area.MinContentHeight != height)
+						area.MinContentHeight = height;
+				}
+				return pages.Contains (page);
+			});
+			return area;
 		}
 
 		/// <summary>Closes the page unless, asked first, it refuses.</summary>
@@ -122,7 +151,8 @@ namespace Warehouse.Component.WorkBook
 			if (!page.Close (ask))
 				return false;
 			pages.Remove (page);
-			notebook.Remove (page);
+			notebook.Remove (areas [page]);
+			areas.Remove (page);
 			// The notebook tells no change of page when its last goes: the window shows all of itself again.
 			if (pages.Count == 0)
 				Warehouse.Presentation.PresentationDomain.MainForm?.ApplyViewProfile (null);
