@@ -10,6 +10,7 @@ namespace ValtaTro.ePayment;
 public class SelveTorSettingsDialog : DialogBase
 {
     readonly SelveTorXmlConfig config;
+    PaymentType selectedPaymentType;
 
     /// <summary>
     /// Edits the given config object directly; changes persist only when CommitChanges is called
@@ -65,13 +66,12 @@ public class SelveTorSettingsDialog : DialogBase
 
     void BtnPaymentTypeUsedOnClicked(object sender, EventArgs e)
     {
-        ChooseEditPaymentType dlg = new ChooseEditPaymentType(true);
-        // Only OK with a selection changes the config; the type is written at once, even if the
-        // dialog is later cancelled.
+        using ChooseEditPaymentType dlg = new ChooseEditPaymentType(true);
+        // Only OK with a selection changes the choice; it is written to the config on OK.
         if (dlg.Run() == Gtk.ResponseType.Ok && dlg.SelectedItems.Length > 0)
         {
             var payType = dlg.SelectedItems[0];
-            config.PaymentTypeId = payType.Id;
+            selectedPaymentType = payType;
             btnPaymentTypeUsed.Label = payType.Name;
         }
     }
@@ -98,6 +98,8 @@ public class SelveTorSettingsDialog : DialogBase
         config.BaseUrl = txtUrl.Text;
         config.ApiKey = txtApiKey.Text;
         config.Catalog = txtCatalog.Text;
+        if (selectedPaymentType != null)
+            config.PaymentTypeId = selectedPaymentType.Id;
         dlgSelveTorSettings.Respond(Gtk.ResponseType.Ok);
     }
 

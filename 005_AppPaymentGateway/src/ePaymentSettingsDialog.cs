@@ -13,6 +13,7 @@ namespace App.PaymentGateway
     public class EPaymentSettingsDialog : DialogBase
     {
         private readonly EPaymentConfig config;
+        private PaymentType selectedPaymentType;
 
         [Gtk.Builder.Object]
         protected Gtk.Dialog dlgeBioroSettings;
@@ -77,17 +78,16 @@ namespace App.PaymentGateway
             }
         }
         /// <summary>
-        /// The payment type is written to config right away, so it sticks even if the dialog is
-        /// later cancelled.
+        /// The payment type chosen is written to config on OK, so Cancel leaves it as it was.
         /// </summary>
         private void BtnBankPaymentTypeEdit_Clicked(object sender, EventArgs e)
         {
-            ChooseEditPaymentType select = new ChooseEditPaymentType();
+            using ChooseEditPaymentType select = new ChooseEditPaymentType();
             // Only the first selected item is used when several are picked.
             if (select.Run() == Gtk.ResponseType.Ok && select.SelectedItems.Length > 0)
             {
                 PaymentType p = select.SelectedItems[0];
-                config.PaymentTypeId = p.Id;
+                selectedPaymentType = p;
                 btnPaymentTypeUsed.Label = p.Name;
             }
 
@@ -114,6 +114,8 @@ namespace App.PaymentGateway
             config.Enable = chkEnable.Active;
             config.ClientId = txtClientId.Text;
             config.ClientSecret = txtClientSecret.Text;
+            if (selectedPaymentType != null)
+                config.PaymentTypeId = selectedPaymentType.Id;
             dlgeBioroSettings.Respond((Gtk.ResponseType)Gtk.ResponseType.Ok);
         }
 

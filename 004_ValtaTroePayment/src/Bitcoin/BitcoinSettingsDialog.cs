@@ -11,6 +11,7 @@ namespace ValtaTro.ePayment.Bitcoin;
 public class BitcoinSettingsDialog : DialogBase
 {
     private readonly BitcoinXmlConfig config;
+    private PaymentType selectedPaymentType;
     [Builder.Object] protected Dialog dlgBitcoinSettings;
     [Builder.Object] protected CheckButton chkEnable;
     [Builder.Object] protected Label lblPaymentTypeUsed;
@@ -57,17 +58,16 @@ public class BitcoinSettingsDialog : DialogBase
         using var cex = new ChooseEditCurrency(true);
         if (cex.Run() != ResponseType.Ok)
             return;
-        config.Currency = cex.SelectedItems[0].Id;
         btnCurrency.Label = cex.SelectedItems[0].Name;
     }
 
     void BtnPaymentTypeUsedOnClicked(object sender, EventArgs e)
     {
-        var cex = new ChooseEditPaymentType(true, "");
+        using var cex = new ChooseEditPaymentType(true, "");
         if (cex.Run() == ResponseType.Ok && cex.SelectedItems.Length > 0)
         {
             var pt = cex.SelectedItems[0];
-            config.PaymentTypeId = pt.Id;
+            selectedPaymentType = pt;
             btnPaymentTypeUsed.Label = pt.Name;
         }
     }
@@ -92,6 +92,8 @@ public class BitcoinSettingsDialog : DialogBase
         config.ClientId = txtClientId.Text;
         config.ClientSecret = txtClientSecret.Text;
         config.Currency = Currency.GetByName(btnCurrency.Label).Id;
+        if (selectedPaymentType != null)
+            config.PaymentTypeId = selectedPaymentType.Id;
         dlgBitcoinSettings.Respond(ResponseType.Ok);
     }
 

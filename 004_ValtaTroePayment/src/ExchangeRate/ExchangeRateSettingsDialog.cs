@@ -11,6 +11,7 @@ namespace ValtaTro.ePayment.ExchangeRate;
 public class ExchangeRateSettingsDialog : DialogBase
 {
     private readonly ExchangeRateXmlConfig config;
+    private PaymentType? selectedPaymentType;
     [Builder.Object] protected Dialog? dlgExchangeRateSettings;
     [Builder.Object] protected CheckButton? chkEnable;
     [Builder.Object] protected Label? lblPaymentTypeUsed;
@@ -52,17 +53,16 @@ public class ExchangeRateSettingsDialog : DialogBase
         using var cex = new ChooseEditCurrency(true);
         if (cex.Run() != ResponseType.Ok)
             return;
-        config.Currency = cex.SelectedItems[0].Id;
         btnCurrency!.Label = cex.SelectedItems[0].Name;
     }
 
     void BtnPaymentTypeUsedOnClicked(object? sender, EventArgs e)
     {
-        var cex = new ChooseEditPaymentType(true, "");
+        using var cex = new ChooseEditPaymentType(true, "");
         if (cex.Run() == ResponseType.Ok && cex.SelectedItems.Length > 0)
         {
             var pt = cex.SelectedItems[0];
-            config.PaymentTypeId = pt.Id;
+            selectedPaymentType = pt;
             btnPaymentTypeUsed!.Label = pt.Name;
         }
     }
@@ -84,6 +84,8 @@ public class ExchangeRateSettingsDialog : DialogBase
     {
         config.Enable = chkEnable!.Active;
         config.Currency = Currency.GetByName(btnCurrency!.Label).Id;
+        if (selectedPaymentType != null)
+            config.PaymentTypeId = selectedPaymentType.Id;
         dlgExchangeRateSettings!.Respond(ResponseType.Ok);
     }
 
