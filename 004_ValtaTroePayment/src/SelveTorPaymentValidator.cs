@@ -23,7 +23,7 @@ public class SelveTorPaymentValidator : IPaymentValidator
         long paymentTypeIdReceived)
     {
         foreach (var ew in PresentationDomain.ePaymentsManagers.Where(ew => ew.GetPaymentTypeUsed() == paymentTypeIdReceived))
-            if (payments.Count <= 1)
+            if (payments.Count <= 1 || !ew.IsEnable() || ew.GetType() != typeof(SelveTorManager))
             {
                 if (ew.IsEnable() && ew.GetType() == typeof(SelveTorManager))
                 {
