@@ -66,8 +66,8 @@ namespace App.PaymentGateway
         public override async Task<bool> GeneratePaymentLink(Dictionary<string, object> dic)
         {
 
-            // A token is fetched once and reused; an expired token is not refreshed here, so the
-            // call fails with an error status.
+            // A token is fetched once and reused; a token the server rejects is cleared, so this
+            // call fails with an error status and the next call fetches a new one.
             if (tokenResponse == null || string.IsNullOrEmpty(tokenResponse.access_token))
                 await GetTokenAsync();
 
@@ -106,6 +106,8 @@ namespace App.PaymentGateway
                 var json = Newtonsoft.Json.JsonConvert.SerializeObject(data);
                 var content = new StringContent(json, Encoding.UTF8, Api.ResourceKeys.GetMediaType());
                 HttpResponseMessage response = await _httpClient.PostAsync(Api.ResourceKeys.Getep_ecuba_link_endpoint(), content);
+                if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
+                    tokenResponse = null;
                 // Body is read before the status check so the text is available even when
                 // EnsureSuccessStatusCode throws.
                 string result = Task.Run(async () => await response.Content.ReadAsStringAsync()).Result;
@@ -157,8 +159,10 @@ namespace App.PaymentGateway
 
                 _httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue(Api.ResourceKeys.GetePaymentCubaAuthorizationType(), tokenResponse.access_token);
                 HttpResponseMessage response = await _httpClient.GetAsync(Api.ResourceKeys.Getep_ecuba_payments_endpoint() + lot);
+                if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
+                    tokenResponse = null;
                 string result = Task.Run(async () => await response.Content.ReadAsStringAsync()).Result;
-                // No status check here: an error body that does not parse into rows throws inside
+                // No success check here: an error body that does not parse into rows throws inside
                 // the try.
                 var paymentList = Newtonsoft.Json.JsonConvert.DeserializeObject<TransactionPage>(result);
                 foreach (var item in paymentList.rows)
