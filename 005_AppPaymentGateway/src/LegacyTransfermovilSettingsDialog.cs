@@ -147,7 +147,8 @@ namespace App.PaymentGateway
         private void btnPaymentTypeUsed_Clicked(object sender, EventArgs args)
         {
             // Unlike the other settings dialog, the picker is built without arguments.
-            var choosePaymentType = new ChooseEditPaymentType();
+            using (var choosePaymentType = new ChooseEditPaymentType())
+            {
             
             if ((int)choosePaymentType.Run() != (int)Gtk.ResponseType.Ok)
                 return;
@@ -161,6 +162,7 @@ namespace App.PaymentGateway
             
             config.PaymentTypeId = paymentType.Id;
             btnPaymentTypeUsed.Label = paymentType.Name;
+            }
         }
         
         /// <summary>
