@@ -65,8 +65,8 @@ namespace App.PaymentGateway
 
 		public override async Task<bool> GeneratePaymentLink(Dictionary<string, object> dic)
 		{
-			// Sign in only when no token is cached. A second check follows because sign-in can
-			// return an empty token.
+			// Sign in when no token is cached; a token the gateway rejects is renewed below. A
+			// second check follows because sign-in can return an empty token.
 			if (tokenResponse == null || string.IsNullOrEmpty(tokenResponse.access_token))
 				await Authenticate();
 
@@ -104,6 +104,12 @@ namespace App.PaymentGateway
 
 			// Hacer la solicitud POST
 			var response = await _httpClient.PostAsync(Api.ResourceKeys.an(), jsonContent);
+			if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
+			{
+				await Authenticate();
+				this._httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(Api.ResourceKeys.aN(), tokenResponse.access_token);
+				response = await _httpClient.PostAsync(Api.ResourceKeys.an(), new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, Api.ResourceKeys.b()));
+			}
 			// The body is read before the status check, and the status check throws on any
 			// non-success code, so nothing past it runs on failure.
 			string content = Task.Run(async () => { return await response.Content.ReadAsStringAsync(); }).Result;
@@ -145,6 +151,13 @@ namespace App.PaymentGateway
 
 				// Hacer la solicitud GET
 				var response = await _httpClient.GetAsync(Api.ResourceKeys.aP() + lot);
+				if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
+				{
+					await Authenticate();
+					this._httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(Api.ResourceKeys.aN(), tokenResponse.access_token);
+					response = await _httpClient.GetAsync(Api.ResourceKeys.aP() + lot);
+				}
+				response.EnsureSuccessStatusCode();
 				string content = Task.Run(async () => { return await response.Content.ReadAsStringAsync(); }).Result;
 				// An empty or unparsable body leaves the result null here, and the loop then
 				// throws.
