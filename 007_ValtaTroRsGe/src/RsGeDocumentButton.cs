@@ -70,13 +70,14 @@ namespace ValtaTro.RsGe
             if (!string.IsNullOrEmpty(row?.LastError))
                 text += "\n\n" + row.LastError;
 
-            // Sending is offered when there is no row, after a failure, or when a Send row is
+            // Sending is offered when there is no row, after a failed send, or when a Send row is
             // saved, cancelled or of unknown state.
             bool canSend = row == null ||
-                row.Failed ||
+                (row.Failed && row.Action != RsGeAction.Cancel) ||
                 row.Action == RsGeAction.Send && (row.State == RsGeState.Unknown || row.State == RsGeState.Cancelled || row.State == RsGeState.Saved);
-            // Cancel needs a waybill that exists on the service and no cancel already pending.
-            bool canCancel = row != null && row.Action != RsGeAction.Cancel && (row.State == RsGeState.Saved || row.State == RsGeState.Active || row.State == RsGeState.Closed);
+            // Cancel needs a waybill that exists on the service and no cancel already pending,
+            // unless that cancel failed: then it is offered again.
+            bool canCancel = row != null && (row.Action != RsGeAction.Cancel || row.Failed) && (row.State == RsGeState.Saved || row.State == RsGeState.Active || row.State == RsGeState.Closed);
             // A cancelled waybill has no PDF to open.
             bool canShowPdf = row != null && row.WaybillId > 0 && row.State != RsGeState.Cancelled;
 

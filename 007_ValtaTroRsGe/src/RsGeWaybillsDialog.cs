@@ -215,14 +215,14 @@ namespace ValtaTro.RsGe
         {
             RsGeWaybill row = Selected;
             bool purchase = row != null && row.OperationType == OperationType.Purchase;
-            // Failed rows can always be retried. Otherwise only non-purchase send entries in
-            // Added, Temporary or Sent state can be sent again.
-            this.btnRetry.Sensitive = row != null && (row.Failed ||
+            // Failed rows other than a failed cancel can be retried. Otherwise only non-purchase
+            // send entries in Added, Temporary or Sent state can be sent again.
+            this.btnRetry.Sensitive = row != null && ((row.Failed && row.Action != RsGeAction.Cancel) ||
                 (!purchase && row.Action == RsGeAction.Send && (row.State == RsGeState.Added ||
                 row.State == RsGeState.Temporary || row.State == RsGeState.Sent)));
             // Cancelling needs a non-purchase entry already on the server (Sent, Confirmed or
-            // Returned) that is not itself a cancel request.
-            this.btnCancel.Sensitive = row != null && !purchase && row.Action != RsGeAction.Cancel &&
+            // Returned) that is not itself a cancel request, unless that cancel failed.
+            this.btnCancel.Sensitive = row != null && !purchase && (row.Action != RsGeAction.Cancel || row.Failed) &&
                 (row.State == RsGeState.Sent || row.State == RsGeState.Confirmed || row.State == RsGeState.Returned);
             // A PDF needs a server-side waybill id, and Temporary waybills are excluded.
             this.btnPdf.Sensitive = row != null && row.WaybillId > 0 && row.State != RsGeState.Temporary;
