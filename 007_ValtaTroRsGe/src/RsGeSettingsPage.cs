@@ -243,7 +243,10 @@ namespace ValtaTro.RsGe
 					// The config is written and committed only after all four calls succeed, so a
 					// failure part way through leaves the stored user id and lists unchanged.
 					PresentationDomain.Invoke(() => {
-						config.SellerUnId = account.Item1;
+						// The id is stored only when it belongs to the saved user and password, so
+						// the config never pairs it with another login.
+						if (user == config.ServiceUser && password == config.GetPassword())
+							config.SellerUnId = account.Item1;
 						config.SetServiceUnits(serviceUnits);
 						config.SetWaybillTypes(types);
 						config.SetTransportTypes(transports);
