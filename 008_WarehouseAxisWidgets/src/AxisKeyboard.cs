@@ -385,6 +385,8 @@ namespace Warehouse.AxisWidgets
             {
                 // The popover must be unparented before the target goes, and clearing it makes a
                 // later Show build a new one.
+                if (popover != null)
+                    popover.Child = null;
                 popover?.Unparent();
                 popover = null;
             };
