@@ -108,7 +108,8 @@ public sealed class TcpTunnelClient : ITunnelClient
                         // Awaited inline, so the local dial happens before the next frame is read;
                         // the data frames for this connection can therefore never arrive before
                         // its bridge is registered.
-                        await HandleOpenAsync(connection, open, ct);
+                        // Bridges run on the connection-scoped token so they end with this connection.
+                        await HandleOpenAsync(connection, open, pingCts.Token);
                         break;
                     // Data or close frames for an unknown id, such as one whose local dial failed,
                     // are dropped silently.
@@ -124,6 +125,9 @@ public sealed class TcpTunnelClient : ITunnelClient
         finally
         {
             pingCts.Cancel();
+            // Bridges of this connection are cancelled above; drop their registrations so ids
+            // can be reused after reconnecting.
+            _bridges.Clear();
             // Waiting for the ping loop keeps it from sending on the connection after it is
             // disposed; its cancellation is expected and swallowed.
             try { await pingLoop; } catch (OperationCanceledException) { }
@@ -166,7 +170,7 @@ public sealed class TcpTunnelClient : ITunnelClient
         {
             // Removed before disposing, so later frames for this id are ignored instead of
             // reaching a disposed socket.
-            _bridges.TryRemove(cid, out _);
+            _bridges.TryRemove(new KeyValuePair<string, TcpBridge>(cid, bridge));
             client.Dispose();
         }
     }

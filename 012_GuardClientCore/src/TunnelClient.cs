@@ -118,8 +118,8 @@ public sealed class TunnelClient : ITunnelClient
                 switch (frame)
                 {
                     case RequestFrame request:
-                        // Fire-and-forget; any exception in it is unobserved, and the server
-                        // receives no frames for that request id.
+                        // Fire-and-forget; a failing local call is answered with an error reply
+                        // from inside the handler.
                         _ = HandleRequestAsync(connection, request, ct);
                         break;
                     case RequestHeadFrame head:
@@ -140,7 +140,8 @@ public sealed class TunnelClient : ITunnelClient
                         body.Writer.TryComplete();
                         break;
                     case WsOpenFrame open:
-                        _ = HandleWsOpenAsync(connection, open, ct);
+                        // Bridges run on the connection-scoped token so they end with this connection.
+                        _ = HandleWsOpenAsync(connection, open, pingCts.Token);
                         break;
                     case WsDataFrame data when _wsBridges.TryGetValue(data.Cid, out var bridge):
                         bridge.Deliver(data);
@@ -154,6 +155,9 @@ public sealed class TunnelClient : ITunnelClient
         finally
         {
             pingCts.Cancel();
+            // Bridges of this connection are cancelled above; drop their registrations so ids
+            // can be reused after reconnecting.
+            _wsBridges.Clear();
             // Requests still waiting for body chunks will never get them; fail their reads.
             foreach (var (cid, body) in _requestBodies)
             {
@@ -224,39 +228,54 @@ public sealed class TunnelClient : ITunnelClient
                 requestMessage.Content?.Headers.TryAddWithoutValidation(name, values);
         }
 
-        // ResponseHeadersRead returns as soon as the headers arrive, so large or streaming bodies
-        // are relayed chunk by chunk instead of buffered in full.
-        using var response = await _http.SendAsync(requestMessage, HttpCompletionOption.ResponseHeadersRead, ct);
-
-        var headers = CollectHeaders(response);
-        // Left in, it would claim chunked framing for a body the server frames itself.
-        headers.Remove("Transfer-Encoding"); // stream is chunked for us; let the server frame it.
-
-        await connection.SendAsync(new ResponseHeadFrame
+        var headSent = false;
+        try
         {
-            Id = id,
-            StatusCode = (int)response.StatusCode,
-            Headers = headers,
-        }, ct);
+            // ResponseHeadersRead returns as soon as the headers arrive, so large or streaming bodies
+            // are relayed chunk by chunk instead of buffered in full.
+            using var response = await _http.SendAsync(requestMessage, HttpCompletionOption.ResponseHeadersRead, ct);
 
-        await using var stream = await response.Content.ReadAsStreamAsync(ct);
-        // At most 16 KiB per frame; a 40 KiB body goes out as chunks of 16 KiB, 16 KiB and 8 KiB.
-        var buffer = new byte[ResponseChunkBytes];
-        while (true)
-        {
-            var read = await stream.ReadAsync(buffer, ct);
-            if (read == 0)
-                break;
+            var headers = CollectHeaders(response);
+            // Left in, it would claim chunked framing for a body the server frames itself.
+            headers.Remove("Transfer-Encoding"); // stream is chunked for us; let the server frame it.
 
-            await connection.SendAsync(new ResponseChunkFrame
+            await connection.SendAsync(new ResponseHeadFrame
             {
                 Id = id,
-                Data = Convert.ToBase64String(buffer, 0, read),
+                StatusCode = (int)response.StatusCode,
+                Headers = headers,
             }, ct);
+            headSent = true;
+
+            await using var stream = await response.Content.ReadAsStreamAsync(ct);
+            // At most 16 KiB per frame; a 40 KiB body goes out as chunks of 16 KiB, 16 KiB and 8 KiB.
+            var buffer = new byte[ResponseChunkBytes];
+            while (true)
+            {
+                var read = await stream.ReadAsync(buffer, ct);
+                if (read == 0)
+                    break;
+
+                await connection.SendAsync(new ResponseChunkFrame
+                {
+                    Id = id,
+                    Data = Convert.ToBase64String(buffer, 0, read),
+                }, ct);
+            }
+        }
+        catch (Exception) when (!ct.IsCancellationRequested)
+        {
+            // The local application failed; answer with a gateway error unless a head already went out.
+            if (!headSent)
+                await connection.SendAsync(new ResponseHeadFrame
+                {
+                    Id = id,
+                    StatusCode = 502,
+                    Headers = new Dictionary<string, string[]>(),
+                }, ct);
         }
 
-        // The end frame is sent only after a successful read to EOF; an exception above leaves the
-        // request without one.
+        // The end frame closes the request after EOF or after a local failure.
         await connection.SendAsync(new ResponseEndFrame { Id = id }, ct);
     }
 
@@ -311,7 +330,7 @@ public sealed class TunnelClient : ITunnelClient
         {
             // Reached only by the bridge that owns the entry, so a duplicate can never remove
             // another bridge's registration.
-            _wsBridges.TryRemove(open.Cid, out _);
+            _wsBridges.TryRemove(new KeyValuePair<string, WsBridge>(open.Cid, bridge));
             clientSocket.Dispose();
         }
     }
