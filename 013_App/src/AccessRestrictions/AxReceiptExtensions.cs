@@ -126,7 +126,7 @@ namespace AccessRestrictions
                 // A new catalog heading is printed only when Catalog2 changes from the previous
                 // row, so the result set must be ordered by it. An empty value prints the
                 // GetString321 label.
-                if (!lastCatalog.Equals(i.Catalog2))
+                if (!string.Equals(lastCatalog, i.Catalog2))
                 {
                     lines.Add(new KeyValuePair<string, string>(StringTable.GetString96(), StringTable.GetString96()));
                     lines.Add(new KeyValuePair<string, string>(StringTable.GetString80(), string.IsNullOrEmpty(i.Catalog2) ? Translator.GetString(StringTable.GetString321()) : i.Catalog2));
@@ -251,7 +251,7 @@ namespace AccessRestrictions
                 // A new catalog heading is printed only when Catalog3 changes from the previous
                 // row, so the result set must be ordered by it. An empty value prints the
                 // GetString321 label.
-                if (!lastCatalog.Equals(i.Catalog3))
+                if (!string.Equals(lastCatalog, i.Catalog3))
                 {
                     lines.Add(new KeyValuePair<string, string>(StringTable.GetString96(), StringTable.GetString96()));
                     lines.Add(new KeyValuePair<string, string>(StringTable.GetString80(), string.IsNullOrEmpty(i.Catalog3) ? Translator.GetString(StringTable.GetString321()) : i.Catalog3));
@@ -376,7 +376,7 @@ namespace AccessRestrictions
                 // A group heading is printed when Name2 changes between consecutive rows; the key
                 // starts as the GetString80 value, so a first row whose Name2 equals it gets no
                 // heading.
-                if (!lastCatalog.Equals(i.Name2))
+                if (!string.Equals(lastCatalog, i.Name2))
                 {
                     lines.Add(new KeyValuePair<string, string>(StringTable.GetString96(), StringTable.GetString96()));
                     lines.Add(new KeyValuePair<string, string>(StringTable.GetString80(), i.Name2));
