@@ -322,7 +322,7 @@ namespace App.ItemImages
             // up-to-N, exact-N, range and at-least-N, in that order of precedence.
             if (group.MinSelect >= 1 && group.MaxSelect == 1) rule = Translator.GetString(StringTable.GetString23());
             else if (group.MinSelect == 0 && group.MaxSelect > 0) rule = String.Format(Translator.GetString(StringTable.GetString24()), group.MaxSelect);
-            else if (group.MinSelect == group.MaxSelect) rule = String.Format(Translator.GetString(StringTable.GetString25()), group.MinSelect);
+            else if (group.MinSelect == group.MaxSelect && group.MaxSelect > 0) rule = String.Format(Translator.GetString(StringTable.GetString25()), group.MinSelect);
             else if (group.MaxSelect > 0) rule = String.Format(Translator.GetString(StringTable.GetString26()), group.MinSelect, group.MaxSelect);
             else rule = String.Format(Translator.GetString(StringTable.GetString27()), group.MinSelect);
             return group.Name + StringTable.GetString28() + rule;
