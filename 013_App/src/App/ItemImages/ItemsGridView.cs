@@ -581,10 +581,10 @@ namespace App.ItemImages {
 
 		public void SearchItems(string term) {
 			var groupsToHide = WbpType == SaleChannel.Restaurant
-				? ShellState.RestaurantProfile.ItemsGroupsToHide
+				? ( ShellState.RestaurantProfile ?? RestaurantProfile.GetDefaultProfile() ).ItemsGroupsToHide
 				: WbpType == SaleChannel.Kiosk
 					? itemsGroupsToHide ?? new List<long>()
-					: ShellState.RetailProfile.ItemsGroupsToHide;
+					: ( ShellState.RetailProfile ?? RetailProfile.LoadDefaultProfile() ).ItemsGroupsToHide;
 			IEnumerable<Item> items;
 			if (AllLoadedItems != null) {
 				// Every space-separated word must match one of code, name, barcodes or catalogs;
