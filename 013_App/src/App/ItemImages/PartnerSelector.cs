@@ -362,8 +362,7 @@ namespace App.ItemImages
                 return;
             eName.Sensitive = RestrictionChecks.IsRestrictionDenied(StringTable.GetString193());
             eCard.Sensitive = RestrictionChecks.IsRestrictionDenied(StringTable.GetString193());
-            // A raw Partner, as passed when a search narrows to one result, is not handled here;
-            // only buttons carry a partner in CustomData.
+            // A raw Partner is not handled here; only buttons carry a partner in CustomData.
             if (widget.GetType() == new Partner().GetType())
                 return;
             var holder = (Partner)(widget as AxisButton).CustomData;
@@ -388,7 +387,10 @@ namespace App.ItemImages
 
             // Partner images live in an extra table that a standard database does not have.
             if (DataHelper.StandardDBNoExtraTables)
+            {
+                validate_KeyReleaseEvent(widget, null);
                 return;
+            }
             var img = PartnerImage.Get(selectedElement.Id);
 
             if (img != null)
@@ -411,7 +413,11 @@ namespace App.ItemImages
         /// </summary>
         public override Partner ShowDialog()
         {
-            if (parentWindow.Run(true) != AxisDialogResult.Accept || string.IsNullOrWhiteSpace(eName.Text))
+            PresentationDomain.BarcodeRecognized -= Controller_BarcodeRecognized;
+            PresentationDomain.BarcodeRecognized += Controller_BarcodeRecognized;
+            var dialogResult = parentWindow.Run(true);
+            PresentationDomain.BarcodeRecognized -= Controller_BarcodeRecognized;
+            if (dialogResult != AxisDialogResult.Accept || string.IsNullOrWhiteSpace(eName.Text))
                 return null;
             // An empty Name means a new partner, which gets a log entry.
             if (string.IsNullOrWhiteSpace(selectedElement.Name))
@@ -452,7 +458,8 @@ namespace App.ItemImages
             var theOne = MatchesSearch(searchElement.Text);
             if (elementsArray.Length == 1)
             {
-                OnElementClicked(elementsArray[0], EventArgs.Empty);
+                if (elementsArray[0] != selectedElement)
+                    OnElementClicked(new AxisButton { CustomData = elementsArray[0] }, EventArgs.Empty);
                 selectedElement = elementsArray[0];
                 parentWindow.Result = AxisDialogResult.Accept;
                 parentWindow.OptionsButton.Click(true);
