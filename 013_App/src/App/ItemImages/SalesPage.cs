@@ -711,7 +711,7 @@ namespace App.ItemImages
 
 				tipAmount = advanceDialog.Payments[0].Quantity;
 			} else {
-				tipAmount = saleRow.Tips;
+				tipAmount = paymentDialog.TotalReceived - paymentDialog.Total;
 			}
 
 			using (DbTransaction transaction = new DbTransaction(BusinessDomain.DataAccessProvider)) {
@@ -720,6 +720,8 @@ namespace App.ItemImages
 				BindList<Payment> payments = advanceDialog.Payments ?? new BindList<Payment>();
 				if (payments.Count == 0)
 					payments.Add(new Payment());
+				if (paymentDialog != null)
+					payments[0].Quantity = tipAmount;
 
 				// The payment is first committed as an expense under a new cash-book operation id.
 				// It is then switched to cash with Id 0 and committed a second time. Keep both
