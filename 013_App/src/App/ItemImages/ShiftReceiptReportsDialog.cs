@@ -521,6 +521,7 @@ public partial class ShiftReceiptReportsDialog : DialogBase
                     }
                     Fill();
                     ShowShiftPeriod();
+                    ControlValuesInModule();
                 }
             }
         }
@@ -679,7 +680,7 @@ public partial class ShiftReceiptReportsDialog : DialogBase
         var responseID = Message.ShowQuestionDialog(Translator.GetString(StringTable.GetString149()), Translator.GetString(StringTable.GetString150()), 
             StringTable.GetString80(),
             StringTable.GetString53(), MessageButtons.OkCancel);
-        if (responseID != ResponseType.Yes)
+        if (responseID != ResponseType.Ok)
         {
             return;
         }

@@ -264,10 +264,16 @@ namespace Warehouse.Data
 
 			T item = (T) Activator.CreateInstance (type, true);
 			Dictionary<string, MemberInfo> map = GetColumnMap (type);
+			// A member filled by its own column keeps that value: an alias of another table's column
+			// of the same name (PartnerId is partners.ID) does not overwrite it.
+			var named = new HashSet<MemberInfo> ();
+			for (int i = 0; i < record.FieldCount; i++)
+				if (map.TryGetValue (record.GetName (i), out MemberInfo member))
+					named.Add (member);
 			for (int i = 0; i < record.FieldCount; i++) {
 				string name = record.GetName (i);
 				if (map.TryGetValue (name, out MemberInfo member) ||
-					FieldsTable.GetAliasColumn (name) is string column && map.TryGetValue (column, out member))
+					FieldsTable.GetAliasColumn (name) is string column && map.TryGetValue (column, out member) && !named.Contains (member))
 					SetMemberValue (member, item, record.GetValue (i));
 			}
 			return item;
