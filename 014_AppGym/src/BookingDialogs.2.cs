@@ -140,10 +140,14 @@ namespace App.Gym
 
             Action fillResources = delegate()
             {
-                // A failed parse leaves currentId at 0, which falls through to the service default
-                // below, so an empty or cleared combo behaves like "no choice yet".
+                // A failed parse falls back to the draft's resource; when that is 0 too, the
+                // service default below applies, so an empty combo with no stored resource behaves
+                // like "no choice yet".
                 long currentId;
-                long.TryParse(cmbResource.ActiveId, out currentId);
+                if (!long.TryParse(cmbResource.ActiveId, out currentId))
+                {
+                    currentId = draft.ResourceId;
+                }
                 // The combo is cleared and refilled every time the service changes, so the
                 // previous selection has to be read before RemoveAll wipes it.
                 cmbResource.RemoveAll();
@@ -197,6 +201,7 @@ namespace App.Gym
                     long.TryParse(extraCombo.ActiveId, out currentExtraId);
                     extraCombo.RemoveAll();
                     int activeExtra = -1;
+                    int appended = 0;
                     for (int i = 0; i < agenda.Count; i++)
                     {
                         if (primaryIds.Contains(agenda[i].Id))
@@ -206,8 +211,9 @@ namespace App.Gym
                         extraCombo.Append(agenda[i].Id.ToString(), agenda[i].Name);
                         if (agenda[i].Id == currentExtraId)
                         {
-                            activeExtra = extraCombo.Active;
+                            activeExtra = appended;
                         }
+                        appended++;
                     }
                     if (activeExtra >= 0)
                     {
@@ -219,7 +225,7 @@ namespace App.Gym
                         {
                             if (agenda[i].Id != currentExtraId && !primaryIds.Contains(agenda[i].Id))
                             {
-                                extraCombo.Active = i;
+                                extraCombo.ActiveId = agenda[i].Id.ToString();
                                 break;
                             }
                         }
