@@ -48,19 +48,19 @@ namespace App.Gym
             switch (kind)
             {
                 case MemberStatusKind.MembershipPaid:
-                    return StringTable.GetString907();
+                    return Translator.GetString(StringTable.GetString907());
 
                 case MemberStatusKind.PassValid:
-                    return StringTable.GetString908();
+                    return Translator.GetString(StringTable.GetString908());
 
                 case MemberStatusKind.FeeOverdue:
-                    return StringTable.GetString909();
+                    return Translator.GetString(StringTable.GetString909());
 
                 case MemberStatusKind.MembershipFrozen:
-                    return StringTable.GetString910();
+                    return Translator.GetString(StringTable.GetString910());
 
                 default:
-                    return StringTable.GetString114();
+                    return Translator.GetString(StringTable.GetString114());
             }
         }
 
