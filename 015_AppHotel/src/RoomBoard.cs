@@ -200,11 +200,16 @@ public sealed class RoomBoard : Box {
 	// Marks every room that is not clean as clean.
 	void OnCleanAll (object o, System.EventArgs n)
 	{
-		// Each save is not wrapped in a try, so an error stops the loop partway and
-		// ReloadAndNotify is not reached.
+		// Each save is wrapped in a try, so an error is logged, the loop goes on and
+		// ReloadAndNotify is still reached.
 		foreach (var room in rooms.Where (r => r.CleanState != 1))
 		{
-			Warehouse.Business.Resv.HotelService.SetCleanState (room, RoomCleanState.Clean);
+			try {
+				Warehouse.Business.Resv.HotelService.SetCleanState (room, RoomCleanState.Clean);
+			} catch (Exception ex)
+			{
+				ErrorHandling.LogException (ex, ErrorSeverity.Minor);
+			}
 		}
 		ReloadAndNotify ();
 	}
