@@ -286,7 +286,7 @@ namespace Kiosk
             if (g.MinSelect == 0 && g.MaxSelect > 0)
                 return string.Format(Translator.GetString(StringResources.GetString62()), g.MaxSelect);
             // a single enforceable count
-            if (g.MinSelect == g.MaxSelect)
+            if (g.MinSelect == g.MaxSelect && g.MaxSelect > 0)
                 return string.Format(Translator.GetString(StringResources.GetString63()), g.MinSelect);
             // a min-to-max range
             if (g.MaxSelect > 0)
