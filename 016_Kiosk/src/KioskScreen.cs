@@ -649,7 +649,8 @@ namespace Kiosk
             // A plain line is merged only when both the item and the composed note match. The
             // presentation unit item is compared when the line uses one.
             SaleDetail existing = saleOperation.Details.FirstOrDefault(d =>
-                (d.UsesPresentation ? d.UnitItemId : d.ItemId) == item.Id && (d.Note ?? string.Empty) == note);
+                (d.UsesPresentation ? d.UnitItemId : d.ItemId) == item.Id && (d.Note ?? string.Empty) == note &&
+                !d.IsComboChild && !ComboService.HasChildren(saleOperation.Details, d));
             if (existing != null)
             {
                 existing.UnitQuantity += quantity;
@@ -898,10 +899,11 @@ namespace Kiosk
             }
             partner = identified;
             AssignPartner();
-            // Every priced line is re-evaluated for the new partner's price group while its
-            // quantity is kept. ItemEvaluate may reset the quantity, which is why it is saved
+            // Every priced line but a combo's components, which keep their option price, is
+            // re-evaluated for the new partner's price group while its quantity is kept.
+            // ItemEvaluate may reset the quantity, which is why it is saved
             // first and restored afterwards.
-            foreach (SaleDetail detail in saleOperation.Details.Where(d => d.ItemId > 0).ToList())
+            foreach (SaleDetail detail in saleOperation.Details.Where(d => d.ItemId > 0 && !d.IsComboChild).ToList())
             {
                 Item item = detail.PickedItem;
                 if (item != null)
@@ -1503,7 +1505,7 @@ namespace Kiosk
         {
             // Scans are taken only while this page is the current page; a code that is not an item
             // is tried as a customer card without a warning.
-            if (closing || PresentationDomain.MainForm?.WorkBook.CurrentPage != this || string.IsNullOrWhiteSpace(u?.Barcode))
+            if (closing || current == qrScreen || PresentationDomain.MainForm?.WorkBook.CurrentPage != this || string.IsNullOrWhiteSpace(u?.Barcode))
             {
                 return;
             }
