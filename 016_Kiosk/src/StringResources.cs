@@ -512,7 +512,7 @@ namespace Kiosk
 			// Repopulating the combo must not trigger OnProfileChanged, which would load a profile
 			// while the list is being rebuilt.
 			loading = true;
-			GtkExtensions.Load(cmbProfiles, profilesList, null, null, Translator.GetString(Resources.StringResources.GetString25()));
+			GtkExtensions.Load(cmbProfiles, profilesList, null, null, profile.GetDefaultProfileName());
 			cmbProfiles.InsertText(profilesList.Length, Translator.GetString(Resources.StringResources.GetString80()));
 			loading = false;
 			
