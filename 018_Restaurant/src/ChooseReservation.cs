@@ -269,10 +269,10 @@ namespace Restaurant
 				return; // the base form selects before this form's buttons exist; InitializeForm selects again
 			// With an empty list every button that needs a selection is disabled and the preview
 			// is hidden, so no handler runs with a null SelectedItem.
-			btnEdit.Sensitive = c > 0;
+			btnEdit.Sensitive = c > 0 && AccessRights.IsGranted (AccessRights.EditReservation);
 			btnPreview.Sensitive = c > 0;
-			btnStart.Sensitive = c > 0;
-			btnAnnul.Sensitive = c > 0;
+			btnStart.Sensitive = c > 0 && AccessRights.IsGranted (AccessRights.StartReservation);
+			btnAnnul.Sensitive = c > 0 && AccessRights.IsGranted (AccessRights.DeleteReservation);
 			
 			algPreview.Visible = (c > 0) && btnPreview.Active;
 			if ((c > 0) && btnPreview.Active)
