@@ -319,10 +319,12 @@ namespace Restaurant
         
 		private void UpdateDiscountLabel(RestaurantOrder current, double discount = double.MinValue)
 		{
+            // The document total and the item sum below both follow BaseDiscountOnPricePlusVAT:
+            // with VAT when it is set, without otherwise.
             double docDiscount = current.BaseDiscountOnPricePlusVAT ? current.TotalPlusVAT : current.Total;
             // double.MinValue marks "no discount passed in". In that case the undiscounted amount
             // is summed from the details. The tolerance compare avoids exact floating equality.
-            double items = (Math.Abs(discount - Double.MinValue) > 0.000001) ? discount : current.Details.Sum(x => x.PriceVAT * x.Quantity + x.ExtraItemsPriceVAT);
+            double items = (Math.Abs(discount - Double.MinValue) > 0.000001) ? discount : current.Details.Sum(x => current.BaseDiscountOnPricePlusVAT ? x.PriceVAT * x.Quantity + x.ExtraItemsPriceVAT : x.NetTotalFullDiscount);
             // The shown discount is the undiscounted amount minus the document total, floored at
             // zero. Example: items worth 120 and a total of 100 show 20; a total of 130 shows 0.
             lblDiscountValue.Text = Currency.ToString(Math.Max(0.0d,items - docDiscount), PriceType.None);
