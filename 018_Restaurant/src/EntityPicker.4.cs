@@ -18,6 +18,8 @@ namespace Restaurant {
 
 	public partial class EntityPicker:MainWindowBase  {
 
+		private bool lastOrderFinalized;
+
 		/// <summary>
 		/// Removes rows from the current group whose quantity is zero or whose detail is no longer
 		/// in the order. Nothing is removed while the order has unsaved edits.
@@ -187,6 +189,7 @@ namespace Restaurant {
 			do {
 				FinalizeAction options;
 				response.Retry = false;
+				lastOrderFinalized = false;
 				options = FinalizeAction.Kitchen;
 				if(printFiscal)options |= FinalizeAction.FiscalPrint;
 				if(restaurantProfile.PrintPartialCustomerReceipts)	options |= FinalizeAction.ShoppingReceipt;
@@ -207,6 +210,7 @@ namespace Restaurant {
 						Action =options
 					};
 					BusinessDomain.DeviceManager.FinalizeOperation(opts);
+					lastOrderFinalized = true;
 				} catch(HardwareErrorException exception) {
 					response = BusinessDomain.DeviceManager.HandleHardwareError(exception, MessageButtons.All);
 				} catch(InsufficientItemAvailabilityException ex) {
@@ -366,6 +370,7 @@ namespace Restaurant {
 			// when finalize is false.
 			if(restaurantProfile.PrintPartialCustomerReceipts || finalize) {
 				FinalizeOrder(order, printFiscal);
+				if(!lastOrderFinalized) return false;
 			} else {
 				order.CommitChanges(RestaurantSession.AppConfig.LogAllChangesInOperations, RestaurantSession.AppConfig.LogAllChangesInOperations);
 			}
