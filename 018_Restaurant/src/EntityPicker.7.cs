@@ -143,6 +143,10 @@ namespace Restaurant
                     if (!detail.IsDirty)
                     {
                         okLogin = AccessRights.Authorize(AccessRights.EditSavedOrder, true, true);
+                        if (!okLogin)
+                        {
+                            return;
+                        }
                     }
 
                     // A detail that already has a database id is not edited here; the order's item
