@@ -111,7 +111,7 @@ namespace Restaurant
                     txtFilter.Text = GetTextBeforeSeparator() + StringTable.GetString38() + GetTextAfterSeparator() + btnNumber.Label;
                     txtFilter.Position = txtFilter.Text.Length;
                     // Clear, add and shift keys are enabled only while the entry holds text.
-                    btnAddItem.Enabled = btnClear.Enabled = btnShift.Enabled = !txtFilter.Text.Equals(string.Empty);
+                    btnShift.Enabled = (btnAddItem.Enabled = btnClear.Enabled = !txtFilter.Text.Equals(string.Empty)) && AccessRights.IsGranted(AccessRights.Shift);
                 };
                 buttonTable.PackStart(btnNumber, !compactMode, true, 0);
             }
@@ -147,8 +147,7 @@ namespace Restaurant
             btnShift.SetSizeRequest(buttonWidth, 40);
             btnShift.DrawBackground = true;
             btnShift.OpaqueBackground = !BusinessDomain.AppConfiguration.UseClasicIntefaceTheme;
-			// Shift is enabled only when the access right is granted, but later typing can
-			// re-enable it.
+			// Shift is enabled only when the access right is granted.
 			btnShift.Enabled = AccessRights.IsGranted(AccessRights.Shift);
 			btnShift.Clicked += HandleBtnShiftClick;
 			
@@ -251,7 +250,7 @@ namespace Restaurant
             // The cursor moves to the end of the part before the separator, not to the end of the
             // whole text.
             txtFilter.Position = subQuantity.Length;
-            btnAddItem.Enabled = btnClear.Enabled = btnShift.Enabled = !subQuantity.Equals(string.Empty);
+            btnShift.Enabled = (btnAddItem.Enabled = btnClear.Enabled = !subQuantity.Equals(string.Empty)) && AccessRights.IsGranted(AccessRights.Shift);
             // Fuzzy matching runs only when the first character is not in this set.
             if (subQuantity.Length > 0 && !StringTable.GetString271().Contains(subQuantity.Substring(0, 1)))
                 AppState.WbpRestaurant.StItems.SearchItems(subQuantity);
