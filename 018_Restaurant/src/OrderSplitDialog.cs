@@ -107,14 +107,8 @@ namespace Restaurant
                 }
                 else
                 {
-                    // The line being hidden is looked up by item, note and detail id. If its index
-                    // is still in the selection it is dropped quietly, so the selection-changed
-                    // handler does not fire while the grid is being rebuilt.
-                    var index = LeftOrder.DetailsBase.FindIndex(x => x.ItemId == item.ItemId && x.Note == item.Note && x.DetailId == item.DetailId);
-                    if(leftGrid.Selection.Contains(index))
-                    {
-                        leftGrid.Selection.QuietUnselect(index);
-                    }
+                    // Hiding a line shifts the visible row indices, so the selection is cleared.
+                    leftGrid.Selection.Clear();
                 }
             }
             // A new model is built on every reload. Row indices in leftEntities count only the
@@ -147,7 +141,7 @@ namespace Restaurant
                     }
                 }
 
-                // Zero-quantity lines are hidden here as well, and they are unselected quietly for
+                // Zero-quantity lines are hidden here as well, and the selection is cleared for
                 // the same reason as on the left.
                 foreach (RestaurantOrderDetail item in OriginalRightOrder.DetailsBase)
                 {
@@ -157,11 +151,7 @@ namespace Restaurant
                     }
                     else
                     {
-                        var index = OriginalRightOrder.DetailsBase.FindIndex(x => x.ItemId == item.ItemId && x.Note == item.Note && x.DetailId == item.DetailId);
-                        if(rightGrid.Selection.Contains(index))
-                        {
-                            rightGrid.Selection.QuietUnselect(index);
-                        }
+                        rightGrid.Selection.Clear();
                     }
                 }
             }
@@ -556,7 +546,7 @@ namespace Restaurant
             foreach (AxisGroup child in AppState.WbpRestaurant.OrdersWidget.Children)
             {
                 var order = child.CustomData as RestaurantOrder;
-                if (((RightLocation == null) || (order == null)) || ((order.LocationId == RightLocation.Id) && (RightPartner != null) && (order.PartnerId == RightPartner.Id) && (RightUser != null) && (order.UserId == RightUser.Id)))
+                if ((RightLocation != null) && (order != null) && ((order.LocationId == RightLocation.Id) && (RightPartner != null) && (order.PartnerId == RightPartner.Id) && (RightUser != null) && (order.UserId == RightUser.Id)))
                 {
                     OriginalRightOrder = order;
                     break;
