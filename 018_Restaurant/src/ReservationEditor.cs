@@ -750,7 +750,7 @@ namespace Restaurant
 
         void OnNoteChanged(object obj, EventArgs args)
         {
-            if (txtNote.Buffer.Text.Length > 240) txtNote.Buffer.Text = txtNote.Buffer.Text.Substring(0, 49);
+            if (txtNote.Buffer.Text.Length > 240) txtNote.Buffer.Text = txtNote.Buffer.Text.Substring(0, 240);
             note = txtNote.Buffer.Text;
         }
 
