@@ -464,6 +464,7 @@ public class RestaurantOrderPanel
         // adds no row and keeps the previous chosen line.
         if (!AppState.ReservationsWidget.IsActive && !Warehouse.Business.Entities.PriceRule.ApplyBeforeOperationSaved(order, null, false, AppGlobals.PriceRulesOnOrder.PriceRules))
         {
+            order.Details.Remove(detail);
             return null;
         }
 
@@ -485,6 +486,7 @@ public class RestaurantOrderPanel
 
         if (!AppState.ReservationsWidget.IsActive && !Warehouse.Business.Entities.PriceRule.ApplyBeforeOperationSaved(order, null, false, AppGlobals.PriceRulesOnOrder.PriceRules))
         {
+            Warehouse.Business.Restaurant.Combo.ComboService.Remove(order, detail);
             return null;
         }
 
