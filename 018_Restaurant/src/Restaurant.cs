@@ -306,9 +306,13 @@ namespace Restaurant
 			// Restart reloads the lazy model from the database before comparing.
 			allLocations.Restart();
 			// The check detects a different count, or any shown table missing from the reloaded
-			// set.
-			var isModified = (locations.Count != allLocations.Count) ||
-				locations.Any(l => allLocations.All(al => !al.Id.Equals(l.Id)));
+			// set. A default table added by auto-select from outside the group is not counted.
+			long defaultId = RestaurantSession.RestaurantProfile.DiscountFromLocation.Key;
+			bool autoDefault = RestaurantSession.RestaurantProfile.AutoSelectDefaulTable;
+			var groupLocations = locations.Where(l => !(autoDefault && l.Id == defaultId &&
+				allLocations.All(al => al.Id != l.Id))).ToList();
+			var isModified = (groupLocations.Count != allLocations.Count) ||
+				groupLocations.Any(l => allLocations.All(al => !al.Id.Equals(l.Id)));
 
 			// A changed table set also clears the remembered sale state.
 			if (isModified)
