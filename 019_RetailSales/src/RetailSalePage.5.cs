@@ -57,7 +57,7 @@ namespace Retail.Sales
             {
                 TooltipText = GetString(GetString124(), null),
                 Name = AccessRights.ShowDraft,
-                Enabled = AccessRights.HasAccess(btnSaveDraft.Name)
+                Enabled = AccessRights.HasAccess(AccessRights.ShowDraft)
             };
             btnShowDrafts.GtkLabel.Xalign = 0.05f;
             btnShowDrafts.GtkLabel.Yalign = 0.5f;
