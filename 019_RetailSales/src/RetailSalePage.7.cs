@@ -434,7 +434,7 @@ namespace Retail.Sales
 				    }
 				}
 			} finally {
-				if (nocancel)
+				if (nocancel) {
 					PresentationDomain.BarcodeRecognized -= OnBarcodeScanned;
 
 				Destroy ();
@@ -442,6 +442,7 @@ namespace Retail.Sales
 				OnPageClose ();
 				
 				PresentationDomain.ChangeUser ();
+				}
 			}
 		}
 
