@@ -221,9 +221,9 @@ namespace Retail.Sales
 			if (AccessRights.RequestAccessKey(AccessRights.DeleteRow, true, true))
 				return;
 			
-			// Only rows with a real item (ItemId above 1) and a non-blank name count. A sale made
+			// Only rows with a real item (ItemId above 0) and a non-blank name count. A sale made
 			// only of placeholder rows is cleared without asking.
-			if (saleOperation.Details.Count (x => x.ItemId > 1 && !String.IsNullOrWhiteSpace (x.ItemName)) > 0) {
+			if (saleOperation.Details.Count (x => x.ItemId > 0 && !String.IsNullOrWhiteSpace (x.ItemName)) > 0) {
 				string msg = editMode ? Translator.GetString (TextTable.GetString167 ()) : Translator.GetString(TextTable.GetString168 ());
 				if (retailProfile.AskBeforeSaving && Message.ShowQuestionDialog (Translator.GetString(TextTable.GetString169 ()), msg, TextTable.GetString40 (), TextTable.GetString56 (), MessageButtons.Yes | MessageButtons.No) != ResponseType.Yes)
 					return;
@@ -392,7 +392,7 @@ namespace Retail.Sales
 				// Pending changes on this operation?
 				if (saleOperation.IsDirty) {
 					// Check for valid lines
-					if (saleOperation.Details.Count (x => (x.ItemId > 1 && !String.IsNullOrWhiteSpace (x.ItemName))) > 0) {
+					if (saleOperation.Details.Count (x => (x.ItemId > 0 && !String.IsNullOrWhiteSpace (x.ItemName))) > 0) {
 						Message m = new MessageOkCancel (Translator.GetString (TextTable.GetString117 ()), null, Translator.GetString(TextTable.GetString183 ()), TextTable.GetString56 ());
 						m.SetButtonText (MessageButtons.Yes, Translator.GetString(TextTable.GetString122 ()));
 						m.SetButtonImage (MessageButtons.Yes, FormHelper.LoadImage (TextTable.GetString121 (), 24, 24));

@@ -54,8 +54,8 @@ namespace Retail.Sales
 
 			internal bool IsItemIdPositive (SaleDetail d)
 			{
-				// Ids of 1 or less fail this check; IsItemIdValid applies the same test.
-				return d.ItemId > 1;
+				// Ids of 0 or less fail this check; IsItemIdValid applies the same test.
+				return d.ItemId > 0;
 			}
 
 			internal bool HasItemName2 (SaleDetail d)
@@ -65,7 +65,7 @@ namespace Retail.Sales
 
 			internal bool IsItemIdValid (SaleDetail d)
 			{
-				return d.ItemId > 1;
+				return d.ItemId > 0;
 			}
 		}
 
