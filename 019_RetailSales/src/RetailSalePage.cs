@@ -503,6 +503,11 @@ public partial class RetailSalePage : PageBase
 
         foreach (ISellExtenderAddin extender in sellExtenders)
         {
+            if (!accepted)
+            {
+                break;
+            }
+
             // The quantity is written to the detail just before each extender sees it. When no
             // extenders exist, this method never writes it. The first extender that refuses stops
             // the loop.
