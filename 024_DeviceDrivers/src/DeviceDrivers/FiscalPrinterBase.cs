@@ -627,9 +627,9 @@ namespace DeviceDrivers
 			SendMessage(0x3E);
 			DateTime theSystem;
 			DateTime.TryParseExact(defaultEnc.GetString(receivedArguments).Split(new char[] { '\t' }, StringSplitOptions.RemoveEmptyEntries)[1].Substring(0, StringTable.StringEntry289().Length), StringTable.StringEntry289(), null, System.Globalization.DateTimeStyles.None, out theSystem);
-			// Only the hours part of the difference is compared, so differences under an hour
+			// Only whole hours of the difference are compared, so differences under an hour
 			// count as zero and pass.
-			return theSystem.Subtract(theDevice).Hours >= 0;
+			return (int)theSystem.Subtract(theDevice).TotalHours >= 0;
 		}
 
 		public override void PrintBarcode(GeneratedBarcodeType type, string code, bool printText)

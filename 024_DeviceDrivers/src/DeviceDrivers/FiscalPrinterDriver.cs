@@ -869,9 +869,9 @@ public abstract class FiscalPrinterDriver<T>: CashReceiptPrinterBase<T> where T:
         SendCommand(PrinterCommand.GetDateTime);
         DateTime.TryParseExact(defaultEnc.GetString(receivedArguments).Split(new[] { '\t' },
             StringSplitOptions.RemoveEmptyEntries)[1].Substring(0, StringTable.StringEntry289().Length), StringTable.StringEntry289(), null, DateTimeStyles.None, out var newDateTime);
-        // Only the Hours component of the difference is compared, so a gap under one hour counts
-        // as 0 and is accepted.
-        return newDateTime.Subtract(oldDateTime).Hours >= 0;
+        // Only whole hours of the difference are compared, so a gap under one hour counts as 0
+        // and is accepted.
+        return (int)newDateTime.Subtract(oldDateTime).TotalHours >= 0;
     }
 
     /// <summary>
