@@ -550,7 +550,14 @@ namespace Retail.Sales
 			// The scale is read only for items whose BarCode2 carries the marker text, and the
 			// weight is used as the quantity.
 			if (item != null && BusinessDomain.DeviceManager.ElectronicScaleConnected && item.BarCode2.ToLowerInvariant ().Contains (TextTable.GetString185 ())) {
-				double weight = BusinessDomain.DeviceManager.GetWeightFromElectronicScale (item.RetailPrice);
+				double weight;
+				try {
+					weight = BusinessDomain.DeviceManager.GetWeightFromElectronicScale (item.RetailPrice);
+				} catch {
+					// The scale gave no reading (the driver logged why), so the quantity is asked for.
+					OnManualQuantityRequested (item, EventArgs.Empty);
+					return;
+				}
 				AddItemWithQuantity (item, weight);
 			} else {
 				AddItemWithQuantity (item, 1);

@@ -213,8 +213,8 @@ namespace DeviceDrivers
             catch (Exception exception)
             {
                 ErrorHandling.LogException(exception);
-                // Any failure returns 1 instead of throwing.
-                weight = 1;
+                // Any failure is logged and passed on to the caller.
+                throw;
             }
         }
 
