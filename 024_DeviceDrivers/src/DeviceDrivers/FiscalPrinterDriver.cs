@@ -543,7 +543,7 @@ public abstract class FiscalPrinterDriver<T>: CashReceiptPrinterBase<T> where T:
         receiptDocument.TotalDiscount += discountAmount;
         receiptDocument.TotalNet += item.ItemTotalNet;
         receiptDocument.TotalFull += item.ItemTotalFull;
-        receiptDocument.Total = Currency.Round(receiptDocument.Total + price * quantity + discountAmount);
+        receiptDocument.Total = Currency.Round(receiptDocument.Total + price * quantity - discountAmount);
     }
 
     /// <summary>

@@ -235,9 +235,9 @@ public abstract class NonFiscalReceiptPrinter<T0> : ICLPrinterBase<T0>
         this.receiptDocument.TotalDiscount += discountTotal;
         this.receiptDocument.TotalNet += item.ItemTotalNet;
         this.receiptDocument.TotalFull += item.ItemTotalFull;
-        // The total uses the undiscounted price plus the discount total, and is rounded on every
+        // The total uses the undiscounted price minus the discount total, and is rounded on every
         // item so that it stays at currency precision.
-        this.receiptDocument.Total = Currency.Round(this.receiptDocument.Total + unitPrice * quantity + discountTotal);
+        this.receiptDocument.Total = Currency.Round(this.receiptDocument.Total + unitPrice * quantity - discountTotal);
     }
 
     public override void AddModifiedItemNonFiscal(String code, String name, Double oldQuantity, Double quantity, String measureUnit, Double unitPrice, Double vatPercent, Double discountPercent, FiscalPrinterTaxGroup taxGroup, String[] modifiers, String[] options)
