@@ -24,8 +24,8 @@ namespace DeviceDrivers
 			StringBuilder sb = new StringBuilder();
 
 			sb.Append('\t');
-			// Cash is sent whatever the paytype, and no tab follows the type code.
-			sb.Append(PaymentTypeToString(BasePaymentType.Cash));
+			// The paytype code is sent, and no tab follows the type code.
+			sb.Append(PaymentTypeToString(paytype));
 
 			var numberFormatInfo = new System.Globalization.NumberFormatInfo() {
 				NumberDecimalSeparator = priceDecimalSeparator,
