@@ -1084,7 +1084,9 @@ namespace DeviceDrivers
 
 			stringBuilder.Append(StringTable.StringEntry85());
 
-			stringBuilder.Append(unitPrice);
+			numberFormat.NumberDecimalSeparator = priceDecimalSeparator;
+
+			stringBuilder.Append(unitPrice.ToString(numberFormat));
 
 			QueueCommand(58, GetTextBytes(stringBuilder.ToString()));
 
