@@ -409,6 +409,7 @@ namespace DeviceDrivers
                 StringTable.StringEntry134());
 
             InternalLogEntry.AddNew(sb.ToString());
+            Balance = 0.0;
         }
 
         protected virtual string GetTaxGroupCode(FiscalPrinterTaxGroup group)
