@@ -226,8 +226,8 @@ namespace DeviceDrivers
             catch (Exception exception)
             {
                 ErrorHandling.LogException(exception);
-                // When no scale exists, to keep the other driver devices still working, return a fixed value...
-                weight = 1;
+                // The failure goes to the caller, so no reading is reported when the scale gives none.
+                throw;
             }
         }
 
