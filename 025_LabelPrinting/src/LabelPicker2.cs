@@ -270,10 +270,10 @@ namespace LabelPrinting
                 case LabelSource.Items:
                 case LabelSource.Operation:
                     parts.Add(First(row, StringTable.CachedString112(), StringTable.CachedString111()));
-                    // Reads the column directly, so a row holding the key with a null value would
-                    // throw here; for document lines a non-empty value replaces the fallback
+                    // Reads the column directly, so a row holding the key with a null value falls
+                    // back; for document lines a non-empty value replaces the fallback
                     // column.
-                    if (source == LabelSource.Operation && row.TryGetValue(StringTable.CachedString137(), out string c) && c.Length > 0)
+                    if (source == LabelSource.Operation && row.TryGetValue(StringTable.CachedString137(), out string c) && !string.IsNullOrEmpty(c))
                         parts.Add(StringTable.CachedString310() + c);
                     else
                         parts.Add(First(row, StringTable.CachedString311()));
