@@ -177,13 +177,16 @@ public sealed class LabelPrintOperation : Gtk.PrintOperation
             var mmToPt = context.DpiX / 25.4;
             var renderer = new LabelRenderer(provider, symbols, mmToPt);
 
-            // Single-label pages draw at the page origin, matching custom paper sized to the
-            // label.
+            // Single-label pages draw at the page origin on custom paper sized to the label, and
+            // at the sheet margins otherwise.
             if(perPage == 1)
             {
                 var index = pageNr;
+                var isCustom = sheet.Paper == PaperSize.Custom;
                 if(index >= 0 && index < instances.Count)
-                    warnings.AddRange(renderer.RenderLabel(instances[index], 0, 0));
+                    warnings.AddRange(renderer.RenderLabel(instances[index],
+                                                           isCustom ? 0 : sheet.MarginLeft,
+                                                           isCustom ? 0 : sheet.MarginTop));
                 return;
             }
 
