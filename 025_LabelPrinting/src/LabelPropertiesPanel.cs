@@ -72,6 +72,7 @@ namespace LabelPrinting
                 return;
             }
 
+            BindSource();
             AddHeading(_element.Type);
 
             // A null type becomes empty, which matches no kind, so only position, size, rotation
