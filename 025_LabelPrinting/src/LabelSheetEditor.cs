@@ -73,8 +73,9 @@ public class LabelSheetEditor : Box
     {
         getSource = source;
         getSize = size;
-        // The label size or source may have changed, so the per-page count is refreshed at once.
-        UpdateComputedLabel();
+        // The label size or source may have changed, so the rows, whose copies field lists the
+        // source's fields, and the per-page count are built again at once.
+        Reload();
     }
 
     /// <summary>Columns and rows per sheet from the current label size and the
@@ -235,9 +236,9 @@ public class LabelSheetEditor : Box
             {
                 return;
             }
-            // The field list is built again from the current source, so it is read by the same
+            // The field list that filled the combo is used, so it is read by the same
             // index as when the combo was filled.
-            sheet.CopiesField = copiesField.Active <= 0 ? null : LabelFieldCatalog.BuildFieldList(getSource())[copiesField.Active - 1].Name;
+            sheet.CopiesField = copiesField.Active <= 0 ? null : selectable[copiesField.Active - 1].Name;
             OnChanged();
         };
         AddRow(Translator.GetString(StringTable.CachedString357()), copiesField);
@@ -320,5 +321,5 @@ public class LabelSheetEditor : Box
     /// <summary>
     /// Invariant culture keeps the decimal separator fixed whatever the UI locale is.
     /// </summary>
-    private static string Cm(double p) => p.ToString(StringTable.CachedString358(), CultureInfo.InvariantCulture);
+    private static string Cm(double p) => (p / 10).ToString(StringTable.CachedString358(), CultureInfo.InvariantCulture);
 }
