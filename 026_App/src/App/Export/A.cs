@@ -273,9 +273,7 @@ public class ItemImagePage : EditNewItemPage
 
     public void DeleteImage(object sender, EventArgs e)
     {
-        // The database statement runs right away, unlike the deletion flag below, which only takes
-        // effect on save.
-        Warehouse.Business.BusinessDomain.DataAccessProvider.ExecuteNonQuery(StringTable.GetString14() + ItemId);
+        // The deletion is only recorded by the flag below and takes effect on save.
         deteleItemImage = true;
         img = null;
         source = null;
