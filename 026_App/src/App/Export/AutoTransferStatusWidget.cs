@@ -98,7 +98,8 @@ namespace App.Export
 
         void JobFinished(object sender, WorkFinishedEventArgs e)
         {
-            Refresh();
+            if (!job.Aborting)
+                Refresh();
         }
 
         protected JobWrapper job = null;
@@ -111,7 +112,7 @@ namespace App.Export
                 // Interval minutes times 60000 gives milliseconds; 10 minutes sleeps 600000 ms.
                 Thread.Sleep(AutoTransferSettings.GetInstance().AutoTransferInterval * 60000);
             }
-            while (AutoTransferSettings.GetInstance().AutoTransferEnable);
+            while (AutoTransferSettings.GetInstance().AutoTransferEnable && !job.Aborting);
 
         }
 
