@@ -350,7 +350,7 @@ namespace App.Export
 
         private async Task<string> SyncResvAsync()
         {
-            DateTime tomorrow = DateTime.Now;
+            DateTime tomorrow = DateTime.Today.AddDays(1);
 
             ResvSyncPackage local = ResvSync.Export(tomorrow);
             HttpResponseMessage exportResponse = await PostJsonAsync(StringTable.GetString564(), ResvSync.ExportRequestJson(local));
