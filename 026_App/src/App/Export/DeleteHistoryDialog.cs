@@ -153,6 +153,12 @@ namespace App.Export
                 return;
             }
 
+            if (this.Date == DateTime.MinValue)
+            {
+                MessageError.ShowDialog(Translator.GetString("Date field is empty. Please select a date."), ErrorSeverity.Error, null, MessageButtons.OK);
+                return;
+            }
+
             // The options are read only on a confirmed OK, so on Cancel the public flags keep
             // their defaults.
             RecalculateAveragePrice = chkRecalculateAveragePrice.Active;
@@ -196,7 +202,6 @@ namespace App.Export
 			// store the chosen date
 			//
 			cfgEntry.UserId = 1;
-            // If no date was ever picked, this formats DateTime.MinValue.
             cfgEntry.Value = BusinessDomain.GetFormattedDate(date);
 			cfgEntry.CommitChanges();
         }
