@@ -132,6 +132,8 @@ namespace App.Export
             }
             catch
             {
+                // Without the saved rules, committing the list would replace them with an empty set.
+                btnOK.Sensitive = false;
             }
             btnAddNew.Clicked += new EventHandler(btnAddNew_Click);
             btnAddNew.SetChildImage(FormHelper.LoadImage(GlobalNorvivan.PlusGlade, 16, 16));

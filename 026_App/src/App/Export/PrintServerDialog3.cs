@@ -74,7 +74,10 @@ namespace App.Export
                 }
 
 
-            } catch { }
+            } catch {
+                // Without the saved rows, committing the list would replace them with an empty set.
+                btnOK.Sensitive = false;
+            }
 
             btnAddNew.Clicked += BtnAddNew_Clicked;
             btnAddNew.SetChildImage(FormHelper.LoadImage("Risorse/Actions/list-add.png", 16, 16));
