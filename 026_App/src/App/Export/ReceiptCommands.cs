@@ -132,6 +132,7 @@ namespace App.Export
 					receipt.RemoveAt(0);
 					foreach (string line in receipt)
 						printer.PrintTextNonFiscal(line);
+					printer.CloseNonFiscal();
 					// The paper is cut only when the driver reports that it can.
 					if (printer.SupportedCommands.Contains(DeviceCommands.Cut))
 						printer.PaperCut();
