@@ -152,9 +152,9 @@ namespace App.Export
 			}
 			else
 			{
-				printer.PrintTextFiscal(receiptData.Title.AlignCenter(printer.NonFiscalTextCharsPerLine));
+				printer.PrintTextNonFiscal(receiptData.Title.AlignCenter(printer.NonFiscalTextCharsPerLine));
 			}
-			printer.PrintTextFiscal(StringTable.GetString453());
+			printer.PrintTextNonFiscal(StringTable.GetString453());
 			// Rows is used when it is non-empty, and deleted rows are skipped. Otherwise the
 			// printout falls back to Contents.
 			if (receiptData.Rows.Count > 0)
@@ -193,9 +193,11 @@ namespace App.Export
 				printer.PrintKeyValueNonFiscal(key, val, StringTable.GetString108());
 				if (printer.SupportedCommands.Contains(DeviceCommands.PrintFontText))
 				{
-					printer.PrintTextFiscal(ReceiptReport.GetReportLine(key, val, printer.NonFiscalTextCharsPerLine));
+					printer.PrintTextNonFiscal(ReceiptReport.GetReportLine(key, val, printer.NonFiscalTextCharsPerLine));
 				}
 			}
+
+			printer.CloseNonFiscal();
 		}
 
 		/// <summary>
