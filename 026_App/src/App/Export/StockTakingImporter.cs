@@ -183,26 +183,26 @@ public partial class StockTakingImporter
 				row.Barcode = array3[0].Trim();
 				row.ProductDescription = array3[1].Trim();
 				row.UnitOfMeasure = array3[2].Trim();
-				// Price parsing uses the current culture; an unreadable price becomes 0 and is
-				// still written to the item.
-				if (double.TryParse(array3[3].Trim(), out var result2))
+				// Price parsing tries the invariant culture, then the current culture; an unreadable
+				// price keeps an existing item's price, and a new item gets 0.
+				if (double.TryParse(array3[3].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var result2) || double.TryParse(array3[3].Trim(), out result2))
 				{
 					row.Price = result2;
 				}
 				else
 				{
-					row.Price = 0.0;
+					row.Price = (Item.GetByBarCode(row.Barcode) ?? Item.GetByCode(row.Barcode, false))?.RetailPrice ?? 0.0;
 					Console.WriteLine(StringTable.GetString230() + (i + 1));
 				}
-				// An unreadable count leaves CurrentStock at its default of 0, so the item is
-				// recorded as counted zero.
-				if (double.TryParse(array3[4].Trim(), out var result3))
+				// An unreadable count skips the row, so the item is not recorded as counted.
+				if (double.TryParse(array3[4].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var result3) || double.TryParse(array3[4].Trim(), out result3))
 				{
 					row.CurrentStock = result3;
 				}
 				else
 				{
 					Console.WriteLine(StringTable.GetString231() + (i + 1));
+					continue;
 				}
 				Item item2 = this.GetOrCreateItem(row);
 				StockTakingOperationDetail stockTakingOperationDetail = stockTakingOperation.AddNewDetail();
