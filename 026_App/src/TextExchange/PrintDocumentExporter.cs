@@ -79,22 +79,22 @@ namespace TextExchange
 			{	
 				GtkFormPrintDocument doc = new GtkFormPrintDocument(form);
 				string printer = null;
-				// Once created here, settings stays non-null, so this block runs for the first
-				// form only; later forms keep printer as null.
+				// Default settings are created once when none are given; every form then applies
+				// the same settings.
 				if (settings == null) {					
 					settings = new PrintSettings();
 					settings.ToFile(filename);
+				}
 
-					doc.PrintSettings = settings.Copy();
+				doc.PrintSettings = settings.Copy();
 
-					if (!string.IsNullOrWhiteSpace(settings.Printer)) {
-						printer = settings.Printer;
-					}
-					doc.DefaultPageSetup.Orientation = settings.Orientation;
-					if (settings.PaperSize != null && settings.PaperSize.IsCustom)
-					{
-						doc.DefaultPageSetup.PaperSize = settings.PaperSize;
-					}
+				if (!string.IsNullOrWhiteSpace(settings.Printer)) {
+					printer = settings.Printer;
+				}
+				doc.DefaultPageSetup.Orientation = settings.Orientation;
+				if (settings.PaperSize != null && settings.PaperSize.IsCustom)
+				{
+					doc.DefaultPageSetup.PaperSize = settings.PaperSize;
 				}
 
 				if (margins != null)
@@ -109,7 +109,7 @@ namespace TextExchange
 				}
 
 				doc.ExportFilename = filename;
-				// printer is null unless the new settings carried a non-blank printer name.
+				// printer is null unless the settings carried a non-blank printer name.
 				doc.SetPrinterSettings(printer);
 				doc.Run(PrintOperationAction.Export, ComponentHelper.TopWindow);
 			}
