@@ -629,7 +629,7 @@ namespace App
                 case OperationType.Offer:
                     return new OfferPreview();
                 case OperationType.SalesOrder:
-                    return new CashBookPrintDialog();
+                    return new PreviewSale();
                 case OperationType.PurchaseOrder:
                     return new PurchaseOrderPreview();
                 case OperationType.PurchaseReturn:
