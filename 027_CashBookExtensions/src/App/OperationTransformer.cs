@@ -54,12 +54,13 @@ namespace App
                             if ((BusinessDomain.AppConfiguration.Mode24Hours ? operation.TimeStamp : operation.Date).CompareTo(closeDatetime) < 0)
                             {
                                 MessageError.ShowDialog(string.Format(Translator.GetString(StringTable.GetString432()), BusinessDomain.GetFormattedDateTime(closeDatetime)));
-                                // This stops at the first operation in a closed period; operations
-                                // earlier in the list are already annulled and stay so.
+                                // This stops at the first operation in a closed period, before any
+                                // operation in the list is annulled.
                                 return;
                             }
-                            operation.Annul(true);
                         }
+                        foreach (Operation operation in FunList)
+                            operation.Annul(true);
                     };
                     WbpOperBase.OperationSaved += OperationSavedHandler;
                     Operation operationToShow = WbpOperationFactory.CloneForEquivalent(FromOperation, operationTypeTo);
