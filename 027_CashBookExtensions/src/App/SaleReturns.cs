@@ -39,7 +39,7 @@ namespace App
             if(BusinessDomain.AppConfiguration.Mode24Hours)
                 AppendFilter(new FilterDateTimeRange(true, true, DataFilterLabel.DocumentTimePeriod, Operation.DocDateTimeFld));
             else
-                AppendFilter(new FilterDateRange(true, true, DataFilterLabel.DocumentDatePeriod, Operation.DocTimeFld));
+                AppendFilter(new FilterDateRange(true, true, DataFilterLabel.DocumentDatePeriod, Operation.DocDateFld));
             AppendFilter(new FilterFind(false, true, DataFilterLabel.DocumentSeries, Operation.DocSeriesFld));
             AppendFilter(new FilterFind(true, true, DataFilterLabel.DocumentNumber, Operation.DocNumberFld));
             AppendFilter(new FilterFind(false, true, DataFilterLabel.OperationFlags, Operation.FlagsFld, Operation.ParentIDFld, Operation.DocumentIDFld));

@@ -27,11 +27,11 @@ namespace CashBookExtensions
             Name = Translator.GetString(StringTable.GetString271());
             AppendFilter(new FilterRange(true, true, DataFilterLabel.DocumentPeriod, Operation.DocDateFld));
             // The second filter depends on the 24-hour mode setting: a combined date-time range on
-            // the date-time field in 24-hour mode, otherwise a range on the time field.
+            // the date-time field in 24-hour mode, otherwise a date range on the date field.
             if(BusinessDomain.AppConfiguration.Mode24Hours)
                 AppendFilter(new FilterDateTimeRange(true, true, DataFilterLabel.DocumentTimePeriod, Operation.DocDateTimeFld));
             else
-                AppendFilter(new FilterDateRange(true, true, DataFilterLabel.DocumentDatePeriod, Operation.DocTimeFld));
+                AppendFilter(new FilterDateRange(true, true, DataFilterLabel.DocumentDatePeriod, Operation.DocDateFld));
             AppendFilter(new FilterFind(false, true, DataFilterLabel.DocumentSeries, Operation.DocSeriesFld));
             AppendFilter(new FilterFind(true, true, DataFilterLabel.DocumentNumber, Operation.DocNumberFld));
             // One flags filter matches against three fields: flags, parent ID and document ID.
