@@ -504,7 +504,7 @@ namespace CashBookExtensions
                     summaryItems.Add(row);
                     // Moving the window back by setting MaxDate to the old MinDate keeps the
                     // periods next to each other with no gap or overlap. In monthly mode, an end
-                    // of 31 March steps to 28 or 29 February, because AddMonths clamps the day.
+                    // of 31 March steps to 28 or 29 February, the last day of the previous month.
                     period.MaxDate = period.MinDate;
                 }
             }
@@ -566,11 +566,11 @@ namespace CashBookExtensions
 
             if (tbtnMonthly.Active)
             {
-                // AddMonths throws when the result would fall before year 1. MinValue is returned
+                // Stepping back throws when the result would fall before year 1. MinValue is returned
                 // instead so the summary loop condition ends the walk.
                 try
                 {
-                    resultDate = date.AddMonths(-1);
+                    resultDate = new DateTime(date.Year, date.Month, 1).AddDays(-1);
                 }
                 catch (ArgumentOutOfRangeException)
                 {
