@@ -174,10 +174,18 @@ namespace CashBookExtensions
 		{
 			fb();
 
+			if (!IsOutsideClosedOperations())
+				return;
+
+			dlgEditNewCashBookEntry.Respond(ResponseType.Ok);
+		}
+
+		// An entry already saved is also judged by its stored date, so an entry in closed
+		// operations cannot be changed; every entry is judged by its edited date.
+		private bool IsOutsideClosedOperations()
+		{
 			var closedTime = BusinessDomain.GetCloseOperationsDatetime();
 
-			// An entry already saved is judged by its stored date, so the date cannot be moved
-			// past closed operations; a new one by its edited date.
 			if (cashBookEntry.Number > 0)
 			{
 				var savedEntry = CashBookEntry.GetCashBookEntryById(cashBookEntry.Number);
@@ -193,28 +201,26 @@ namespace CashBookExtensions
 						BusinessDomain.GetFormattedDateTime(
 							closedTime)));
 
-					return;
+					return false;
 				}
 			}
-			else
+
+			var entryDate = BusinessDomain.AppConfiguration.Mode24Hours
+				? cashBookEntry.TimeStamp
+				: cashBookEntry.Date;
+
+			if (entryDate.CompareTo(closedTime) < 0)
 			{
-				var entryDate = BusinessDomain.AppConfiguration.Mode24Hours
-					? cashBookEntry.TimeStamp
-					: cashBookEntry.Date;
+				MessageError.ShowDialog(string.Format(
+					Translator.GetString(
+						StringTable.GetString48()),
+					BusinessDomain.GetFormattedDateTime(
+						closedTime)));
 
-				if (entryDate.CompareTo(closedTime) < 0)
-				{
-					MessageError.ShowDialog(string.Format(
-						Translator.GetString(
-							StringTable.GetString48()),
-						BusinessDomain.GetFormattedDateTime(
-							closedTime)));
-
-					return;
-				}
+				return false;
 			}
 
-			dlgEditNewCashBookEntry.Respond(ResponseType.Ok);
+			return true;
 		}
 
 		[UsedImplicitly]
@@ -225,6 +231,9 @@ namespace CashBookExtensions
 		private void btnSaveAndNew_Clicked(object o, EventArgs args)
 		{
 			fb();
+			if (!IsOutsideClosedOperations())
+				return;
+
 			cashBookEntry.CommitChanges();
 			// After the commit the number is reset to -1 so the next save creates a new record
 			// instead of updating this one.
