@@ -304,14 +304,15 @@ namespace App.Inventory
                     foreach (int goodIdValue in goodIdsValues)
                     {
                         progressIncrement(65);
+                        addsQtyBefore = subtractsQtyBefore = addsQtyAfter = subtractsQtyAfter = 0;
 
                         var items = provider.ExecuteList<ObjectsContainer<int, double>>($"{StringTable.GetString250()}{goodIdValue}{StringTable.GetString251()}");
 
                         foreach (var item in items)
                         {
                             // Only direction codes -1 and 1 are taken, and the last row for each
-                            // code wins. These totals are declared outside the loop, so a good
-                            // with no row for a code keeps the previous good's value.
+                            // code wins. These totals are reset for each good, so a good with
+                            // no row for a code counts it as zero.
                             if (item.Value1 == -1)
                                 subtractsQtyBefore = item.Value2;
                             else if (item.Value1 == 1)
