@@ -191,8 +191,8 @@ namespace Buffers
 			// A cash-book location set on the payment overrides the payment's own location.
 			entry.LocationId = payment.CashBookLocationId > 0 ? payment.CashBookLocationId : payment.LocationId;
 
-			// The currency check looks up locationId, not the entry's LocationId.
-			Location location = Warehouse.Business.Entities.Location.Cache.GetById(locationId);
+			// The currency check looks up the entry's LocationId.
+			Location location = Warehouse.Business.Entities.Location.Cache.GetById(entry.LocationId);
 			// Amounts in a non-default currency are divided by its exchange rate; e.g. 200 at rate
 			// 2 books 100, and the rate is kept on the entry.
 			if (location.CurrencyId != Currency.Default.Id)
