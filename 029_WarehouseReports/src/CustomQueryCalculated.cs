@@ -64,9 +64,8 @@ namespace Warehouse.Reports
 
 			// ---- operations ----
 			var operationTime = Column(Warehouse.Data.DataField.OperationTime);
-			// The hour is taken from the work session beginning, while the weekday, month and year
-			// come from the operation time.
-			fields.Add(Warehouse.Data.DataField.CustomQueryOperationHour, provider.SqlHourOf(Column(Warehouse.Data.DataField.WorkSessionBeginning)));
+			// The hour, weekday, month and year all come from the operation time.
+			fields.Add(Warehouse.Data.DataField.CustomQueryOperationHour, provider.SqlHourOf(operationTime));
 			fields.Add(Warehouse.Data.DataField.CustomQueryOperationWeekday, Weekday(provider.SqlWeekdayOf(operationTime)));
 			fields.Add(Warehouse.Data.DataField.CustomQueryOperationMonth, provider.SqlYearMonthOf(operationTime));
 			fields.Add(Warehouse.Data.DataField.CustomQueryOperationYear, provider.SqlYearOf(operationTime));
