@@ -97,6 +97,8 @@ namespace Warehouse.Reports
 
 		private static List<CustomReportDefinition> cache;
 
+		private static bool fallbackUnreadable;
+
 		private static string FallbackFile
 		{
 			// One file holds the whole list, rewritten on every save and delete.
@@ -119,6 +121,7 @@ namespace Warehouse.Reports
 				return cache;
 
 			List<CustomReportDefinition> result = new List<CustomReportDefinition>();
+			fallbackUnreadable = false;
 			try
 			{
 				if (UseDatabase)
@@ -145,13 +148,16 @@ namespace Warehouse.Reports
 			}
 			catch (Exception ex)
 			{
-				// A failed read still yields a list (possibly partial or empty), which is cached
-				// like a good one.
+				// A failed read still yields a list (possibly partial or empty); when the file
+				// could not be read it is not cached, and it is kept aside before it is rewritten.
 				ErrorHandling.LogException(ex, ErrorSeverity.Error);
+				if (!UseDatabase)
+					fallbackUnreadable = true;
 			}
 
 			result.Sort((a, b) => string.Compare(a.Name, b.Name, StringComparison.CurrentCultureIgnoreCase));
-			cache = result;
+			if (!fallbackUnreadable)
+				cache = result;
 			return result;
 		}
 
@@ -193,7 +199,7 @@ namespace Warehouse.Reports
 
 			// With the database the list is reloaded so it includes the record just committed;
 			// with the file the cache is kept, because the file is rewritten from it.
-			List<CustomReportDefinition> all = GetAll(UseDatabase);
+			List<CustomReportDefinition> all = new List<CustomReportDefinition>(GetAll(UseDatabase));
 			// Removing first means a resave replaces the entry instead of duplicating it.
 			all.RemoveAll(d => d.Id == Id);
 			all.Add(this);
@@ -209,7 +215,7 @@ namespace Warehouse.Reports
 			if (UseDatabase)
 				CustomConfig.Delete(Category, Id.ToString());
 
-			List<CustomReportDefinition> all = GetAll();
+			List<CustomReportDefinition> all = new List<CustomReportDefinition>(GetAll());
 			all.RemoveAll(d => d.Id == Id);
 			if (!UseDatabase)
 				SaveFallback(all);
@@ -220,14 +226,25 @@ namespace Warehouse.Reports
 		{
 			try
 			{
-				// File.CreateText truncates, so a failed serialization can leave the file
-				// incomplete; the error is only logged.
-				using (StreamWriter sw = File.CreateText(FallbackFile))
+				// A file that could not be read is kept beside the new one, so the definitions it
+				// holds are not lost when the list is written without them.
+				if (fallbackUnreadable && File.Exists(FallbackFile))
+					File.Copy(FallbackFile, FallbackFile + ".bak", true);
+				// The list is written to a temporary file first, so a failed serialization leaves
+				// the existing file intact; the error is logged and passed on.
+				string tempFile = FallbackFile + ".tmp";
+				using (StreamWriter sw = File.CreateText(tempFile))
 					new XmlSerializer(typeof(List<CustomReportDefinition>)).Serialize(sw, all);
+				if (File.Exists(FallbackFile))
+					File.Replace(tempFile, FallbackFile, null);
+				else
+					File.Move(tempFile, FallbackFile);
+				fallbackUnreadable = false;
 			}
 			catch (Exception ex)
 			{
 				ErrorHandling.LogException(ex, ErrorSeverity.Error);
+				throw;
 			}
 		}
 
