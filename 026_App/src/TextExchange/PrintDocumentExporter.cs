@@ -50,8 +50,8 @@ namespace TextExchange
 
 		public void Export(
 			string filename,
-			bool open,
-			bool unidirectional,
+			bool toFile,
+			bool openFile,
 			string destination,
 			string subject,
 			string message,
@@ -115,7 +115,7 @@ namespace TextExchange
 			}
 
 			// Runs once, after every form has been exported to the same filename.
-			if (unidirectional)
+			if (openFile)
 			{
 				ComponentHelper.OpenUrlInBrowser(filename);
 			}
