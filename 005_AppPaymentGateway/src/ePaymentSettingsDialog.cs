@@ -116,13 +116,13 @@ namespace App.PaymentGateway
             config.ClientSecret = txtClientSecret.Text;
             if (selectedPaymentType != null)
                 config.PaymentTypeId = selectedPaymentType.Id;
-            dlgeBioroSettings.Respond((Gtk.ResponseType)Gtk.ResponseType.Ok);
+            dlgeBioroSettings.Respond(Gtk.ResponseType.Ok);
         }
 
         [Warehouse.Business.UsedImplicitly]
         protected void btnCancel_Clicked(object o, EventArgs args)
         {
-            dlgeBioroSettings.Respond((Gtk.ResponseType)Gtk.ResponseType.Cancel);
+            dlgeBioroSettings.Respond(Gtk.ResponseType.Cancel);
         }
     }
 

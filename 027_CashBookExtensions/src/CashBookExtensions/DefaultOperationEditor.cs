@@ -12,7 +12,7 @@ namespace CashBookExtensions
 	{
 		public Warehouse.Data.OperationType SupportedType {
 			get
-			{ return (Warehouse.Data.OperationType)Warehouse.Data.OperationType.ConsignmentIn; }
+			{ return Warehouse.Data.OperationType.ConsignmentIn; }
 		}
 
 		/// <summary>

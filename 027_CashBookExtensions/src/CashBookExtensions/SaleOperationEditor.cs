@@ -8,7 +8,7 @@ namespace CashBookExtensions
 	{
 		public Warehouse.Data.OperationType SupportedType {
 			get
-			{ return (Warehouse.Data.OperationType)Warehouse.Data.OperationType.ConsignmentOut; }
+			{ return Warehouse.Data.OperationType.ConsignmentOut; }
 		}
 	}
 }
