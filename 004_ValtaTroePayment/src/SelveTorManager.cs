@@ -143,8 +143,7 @@ public class SelveTorManager : EPaymentManager
     {
         using (var dlg = new SelveTorSettingsDialog(config))
         {
-            var result = dlg.Run();
-            return result;
+            return dlg.Run();
         }
     }
 

@@ -208,8 +208,7 @@ namespace Restaurant
             // Profile values up to 3 give 5-second steps, above 3 give 30-second steps, in
             // milliseconds. Example: 0 gives 5000, 3 gives 20000, 4 gives 30000, 6 gives 90000. A
             // negative profile value wraps when cast to uint.
-            uint time = (uint)((restaurantProfile.LocationsStatusRefresh > 3) ? (30000 * (restaurantProfile.LocationsStatusRefresh - 3)) : (5000 * (restaurantProfile.LocationsStatusRefresh + 1)));
-            return time;
+            return (uint)((restaurantProfile.LocationsStatusRefresh > 3) ? (30000 * (restaurantProfile.LocationsStatusRefresh - 3)) : (5000 * (restaurantProfile.LocationsStatusRefresh + 1)));
         }
 
         /// <summary>

@@ -62,8 +62,7 @@ public class ExchangeRateManager : EPaymentManager
     {
         using (var dlg = new ExchangeRateSettingsDialog(config))
         {
-            var result = dlg.Run();
-            return result;
+            return dlg.Run();
         }
     }
 

@@ -140,8 +140,7 @@ namespace Warehouse.Business.RsGe
 
 		private static Operation LoadOperation (OperationType type, long acct)
 		{
-			Operation operation = type == OperationType.Transfer ? Transfer.GetById (acct) : Sale.GetById (acct);
-			return operation;
+			return type == OperationType.Transfer ? Transfer.GetById (acct) : Sale.GetById (acct);
 		}
 	}
 }
