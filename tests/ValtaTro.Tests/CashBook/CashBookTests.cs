@@ -58,6 +58,57 @@ namespace ValtaTro.Tests.CashBook
 			Assert.Equal ((100.0, 1L, TurnoverDirection.Income), (saved.Amount, saved.LocationId, saved.PaymentDirection));
 		}
 
+		public override void Dispose ()
+		{
+			BusinessDomain.SetCloseOperationsDatetime (System.DateTime.MinValue);
+			base.Dispose ();
+		}
+
+		[Fact]
+		public void SaveAndNewRefusesAnEntryDatedBeforeTheCloseOfOperations ()
+		{
+			BusinessDomain.SetCloseOperationsDatetime (BusinessDomain.Today);
+			CashBookReportPage page = Gui.Get (() => new CashBookReportPage ());
+			Gui.Start (() => Find<Button> (page, "btnNew").Click ());
+			Gui.WaitFor (() => DialogBase.TopWindow?.Name == "dlgEditNewCashBookEntry");
+			Window entry = Gui.Get (() => DialogBase.TopWindow);
+			Gui.Run (() => {
+				InDialog<Entry> ("txtDate").Text = BusinessDomain.GetFormattedDate (BusinessDomain.Today.AddDays (-1));
+				InDialog<Entry> ("txtLocation").Text = "Default location";
+				InDialog<Entry> ("txtAmount").Text = "100";
+			});
+			Gui.Start (() => InDialog<Button> ("btnSaveAndNew").Click ());
+			// The refusal (or, without the check, the note that it was saved) comes up, and after it the entry again.
+			Gui.WaitFor (() => DialogBase.TopWindow != entry && DialogBase.TopWindow != null);
+			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Ok));
+			Gui.WaitFor (() => DialogBase.TopWindow == entry && entry.Visible);
+			long saved = Gui.Get (() => BusinessDomain.DataAccessProvider.ExecuteScalar<long> ("SELECT COUNT(*) FROM cashbook"));
+			Gui.Run (() => InDialog<Button> ("btnCancel").Click ());
+			Gui.WaitFor (() => !entry.Visible);
+			Assert.Equal (0L, saved);
+		}
+
+		[Fact]
+		public void TheMonthlySummaryPutsTheLastDaysOfJanuaryInJanuarysRow ()
+		{
+			new CashBookEntry { Date = new System.DateTime (2025, 1, 30), Amount = 10, LocationId = 1, UserId = 1, TurnoverType = TurnoverType.EntryIncome }.CommitChanges ();
+			static DataQuery Period (System.DateTime from, System.DateTime to) =>
+				new DataQuery (new DataFilter (DataFilterLogic.InRange, DataField.Date) { Values = new object [] { from, to } });
+			// The page opens on the period it was last refreshed with.
+			Warehouse.Presentation.Reporting.DocumentQueryState.SetByClass (typeof (System.DateTime).FullName, Period (new System.DateTime (2025, 1, 1), new System.DateTime (2025, 3, 31)));
+			try {
+				System.Data.DataTable summary = Gui.Get (() => {
+					CashBookReportPage page = new CashBookReportPage ();
+					Find<ToggleButton> (page, "tbtnMonthly").Active = true;
+					return Gui.Descendants (Find<ScrolledWindow> (page, "scwSummary")).OfType<Warehouse.Component.ListView.ListView> ().Single ().ToDataTable (false);
+				});
+				// Rows of March, February and January, newest first (as printed).
+				Assert.Equal (new [] { 0.0, 0, 10 }, summary.Rows.Cast<System.Data.DataRow> ().Select (r => double.Parse ((string) r ["Income"])));
+			} finally {
+				Warehouse.Presentation.Reporting.DocumentQueryState.SetByClass (typeof (System.DateTime).FullName, Period (BusinessDomain.Today, BusinessDomain.Today));
+			}
+		}
+
 		[Fact]
 		public void ATransferWritesTwoLinkedEntriesThatAreDeletedAsAPair ()
 		{
@@ -171,6 +222,31 @@ namespace ValtaTro.Tests.CashBook
 			OperationTransformation row = Assert.Single (BusinessDomain.DataAccessProvider.ExecuteList<OperationTransformation> ("SELECT * FROM transformations"));
 			Assert.Equal ((OperationType.Offer, offer, OperationType.SalesOrder, order.Id), (row.FromOperationType, row.FromOperationId, row.ToOperationType, row.ToOperationId));
 			Assert.NotNull (Document (OperationType.Offer, offer));
+		}
+
+		[Fact]
+		public void AnnullingSeveralOffersOneOfThemClosedAnnulsNone ()
+		{
+			long today = SaveOffer ();
+			DocumentOperation older = new DocumentOperation (OperationType.Offer) { LocationId = 1, PartnerId = 1, Date = BusinessDomain.Today.AddDays (-1) };
+			older.DetailsBase.Add (Line (older, bread, 1));
+			older.Commit ();
+			BusinessDomain.SetCloseOperationsDatetime (BusinessDomain.Today);
+			Warehouse.Presentation.WbpOperationBase shown = null;
+			System.EventHandler remember = (o, e) => shown = (Warehouse.Presentation.WbpOperationBase) o;
+			Warehouse.Presentation.WbpOperationBase.FormShown += remember;
+			try {
+				Gui.Run (() => OperationTransformer.TransformOperations (new Operation [] { Document (OperationType.Offer, today), Document (OperationType.Offer, older.Id) },
+					OperationType.SalesOrder, OperationDetailsType.None, true));
+			} finally {
+				Warehouse.Presentation.WbpOperationBase.FormShown -= remember;
+			}
+			// The save brings up the refusal for the offer in the closed period.
+			Gui.Start (() => shown.Save ());
+			Assert.NotEmpty (Gui.AnswerMessages (1));
+
+			Assert.NotNull (Gui.Get (() => Document (OperationType.Offer, today)));
+			Assert.NotNull (Gui.Get (() => Document (OperationType.Offer, older.Id)));
 		}
 
 		private double Stock (Item item, long? location = null)
