@@ -140,6 +140,18 @@ namespace ValtaTro.Tests.Devices
 		}
 
 		[Fact]
+		public void NeitherScaleMakesUpAWeightWhenItGivesNoReading ()
+		{
+			using SerialPty scale = new SerialPty (answering: false);
+			DeviceSettings device = AddDevice ("DeviceDrivers.SerialScaleDriver", (ConnectParameters.SerialPort, scale.SlavePath), (ConnectParameters.BaudRate, 9600));
+			Assert.Throws<HardwareErrorException> (() => BusinessDomain.DeviceManager.GetWeightFromElectronicScale (3));
+
+			Manager.DisconnectAll ();
+			device.Driver = "DeviceDrivers.HexSerialScaleDriver";
+			Assert.Throws<HardwareErrorException> (() => BusinessDomain.DeviceManager.GetWeightFromElectronicScale (3));
+		}
+
+		[Fact]
 		public void CustomerDisplayShowsTheItemOnTwoLines ()
 		{
 			using SerialPty display = new SerialPty ();

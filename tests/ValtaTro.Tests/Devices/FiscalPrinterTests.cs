@@ -69,6 +69,21 @@ namespace ValtaTro.Tests.Devices
 		}
 
 		[Fact]
+		public void NonFiscalReceiptTakesALinesDiscountOffItsTotal ()
+		{
+			DeviceEmulatorHost emulator = Emulator ();
+			DeviceDrivers.EthernetFiscalDriver printer = (DeviceDrivers.EthernetFiscalDriver) Printer ("DeviceDrivers.EthernetFiscalDriver", emulator.Port);
+			printer.OpenNonFiscal (false);
+			printer.PrintTitleNonFiscal ("Bill");
+			printer.AddItemNonFiscal ("1", "Bread", 2, "pcs", 10, 20, 15, 0, FiscalPrinterTaxGroup.A, new string [0]);
+			printer.CloseNonFiscal ();
+
+			// 2 x 10.00 less 15 % is 17.00 (23.00 when the discount was added).
+			Assert.Contains (emulator.Commands, c => c.StartsWith ("2A: ") && c.Contains ("17.00"));
+			Assert.DoesNotContain (emulator.Commands, c => c.Contains ("23.00"));
+		}
+
+		[Fact]
 		public void FrameTheDeviceRefusesWithNakIsSentAgainAndDoneOnce ()
 		{
 			DeviceEmulatorHost emulator = Emulator ();

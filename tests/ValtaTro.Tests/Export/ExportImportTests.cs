@@ -1,5 +1,6 @@
 extern alias app026;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -121,6 +122,23 @@ namespace ValtaTro.Tests.Export
 			Assert.Equal (3, Stock (cheese));
 			Assert.Equal (1, BusinessDomain.DataAccessProvider.ExecuteScalar<long> ("SELECT COUNT(DISTINCT Acct) FROM operations WHERE OperType = 4"));
 			Assert.Equal (2, BusinessDomain.DataAccessProvider.ExecuteScalar<long> ("SELECT COUNT(*) FROM operations WHERE OperType = 4"));
+		}
+
+		[Fact]
+		public void StockTakingFileOfDotDecimalsIsReadAlikeUnderACommaDecimalCulture ()
+		{
+			Buy (bread, 10);
+			string location = Location.GetById (1).Name;
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo ("de-DE");
+			try {
+				ImportStockTaking ($"{DateTime.Today:yyyy-MM-dd};{location};Registrar\n4860001;Bread;pcs;2.5;7.5\n");
+			} finally {
+				CultureInfo.CurrentCulture = culture;
+			}
+
+			Assert.Equal (2.5, Item.GetById (bread.Id).RetailPrice);
+			Assert.Equal (7.5, Stock (bread));
 		}
 
 		[Fact]
