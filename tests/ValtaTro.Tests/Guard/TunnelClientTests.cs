@@ -80,6 +80,34 @@ public class TunnelClientTests
     }
 
     [Fact]
+    public async Task TunnelClient_AnswersBadGatewayWhenLocalTargetIsDown()
+    {
+        // A port that was free a moment ago, so nothing listens on it.
+        var closed = new TcpListener(IPAddress.Loopback, 0);
+        closed.Start();
+        var port = ((IPEndPoint)closed.LocalEndpoint).Port;
+        closed.Stop();
+        await using var server = await StartServerAsync();
+        using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+        var client = new TunnelClient(new TunnelClientOptions
+        {
+            ServerUri = TunnelServerUri.Build(server.Urls.First()),
+            Hostname = "shop.test",
+            ApiKey = Key,
+            LocalTarget = new Uri($"http://127.0.0.1:{port}/"),
+        });
+
+        await ConnectAsync(client, cts.Token);
+
+        using var http = new HttpClient();
+        using var request = new HttpRequestMessage(HttpMethod.Get, server.Urls.First() + "/orders");
+        request.Headers.Host = "shop.test";
+        using var response = await http.SendAsync(request, cts.Token);
+        Assert.Equal(HttpStatusCode.BadGateway, response.StatusCode);
+        cts.Cancel();
+    }
+
+    [Fact]
     public async Task TcpTunnelClient_BridgesBytesBothWays()
     {
         var local = new TcpListener(IPAddress.Loopback, 0);

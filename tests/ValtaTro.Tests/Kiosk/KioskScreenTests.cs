@@ -99,6 +99,29 @@ namespace ValtaTro.Tests.KioskScreens
 		}
 
 		[Fact]
+		public void AnItemAddedThatIsAlsoAComboSideGetsALineOfItsOwn ()
+		{
+			Item menu = new Item { Name = "Burger menu", PriceOut = 8, GroupId = 1 }.CommitChanges ();
+			Item fries = new Item { Name = "Fries", PriceOut = 3, GroupId = 1 }.CommitChanges ();
+			ComboGroup sides = new ComboGroup { Name = "Sides", MinSelect = 1, MaxSelect = 1 };
+			sides.Options.Add (new ComboOption { Id = 1, ItemId = fries.Id });
+			ComboDefinition combo = new ComboDefinition { ItemId = menu.Id };
+			combo.Groups.Add (sides);
+			ComboDefinition.Cache.Set (combo);
+			ComboSelection withFries = new ComboSelection { ItemId = menu.Id };
+			withFries.Add (1, 1);
+
+			screen = Gui.Get (() => new Screen ());
+			Gui.Run (() => {
+				screen.AddItemToCart (menu, 1, null, withFries);
+				screen.AddItemToCart (fries, 1, null);
+			});
+
+			// The menu with its side at no extra, and the fries at their own price (not merged into the menu's side)
+			Assert.True (Shows ("11.00"));
+		}
+
+		[Fact]
 		public void ACustomerCardRepricesTheCartForThePartnersPriceGroup ()
 		{
 			new KioskConfig { Name = "Club", AskCustomerCard = true }.SaveProfile ();

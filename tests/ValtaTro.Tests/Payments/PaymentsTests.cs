@@ -377,6 +377,28 @@ namespace ValtaTro.Tests.Payments
 		}
 
 		[Fact]
+		public void CancellingPrintByExchangeRatesSettingsKeepsTheCurrencyItUses ()
+		{
+			ExchangeRateXmlConfig config = ExchangeRateXmlConfig.GetConfig ();
+			config.Enable = true;
+			config.Currency = new Currency { Name = "USD", ExchangeRate = 36.5 }.CommitChanges ().Id;
+			config.CommitChanges ();
+			new Currency { Name = "EUR", ExchangeRate = 40 }.CommitChanges ();
+			EPaymentManager rate = new ExchangeRateManager ();
+
+			ResponseType? response = null;
+			Gui.Start (() => response = rate.ShowSettingsDialog ());
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
+			Choose ("btnCurrency", Currency.GetAll ().FindIndex (c => c.Name == "EUR"));
+			Assert.Equal ("EUR", Gui.Get (() => Find<Button> ("btnCurrency").Label));
+			Gui.Run (() => Find<Button> ("btnCancel").Click ());
+			Gui.WaitFor (() => response != null);
+
+			Assert.True (rate.GeneratePaymentLink (new Dictionary<string, object> { { "sale", NewSale () }, { "order", null } }).Result);
+			Assert.Equal (36.5, BusinessDomain.DeviceManager.ExchangeRate);
+		}
+
+		[Fact]
 		public void TheCloudGatewaysValidatorPrintsTheSalesLinkAndRefusesItUntilPaid ()
 		{
 			Func<string> receipt = ReceiptPrinter ();
