@@ -236,6 +236,21 @@ namespace ValtaTro.Tests.Operations
 		}
 
 		[Fact]
+		public void SaleWithPaymentsBooksAPaymentInTheCurrencyOfItsCashBookLocation ()
+		{
+			Currency usd = new Currency { Name = "USD", ExchangeRate = 2 }.CommitChanges ();
+			Location safe = new Location { Code = "2", Name = "Safe", CurrencyId = usd.Id }.CommitChanges ();
+			SaleWithPayments sale = TwoLines<SaleWithPayments, Buffers.SaleDetail> ();
+			sale.Payments.Add (new Payment { Quantity = 200, TypeId = 1, CashBookLocationId = safe.Id });
+			sale.Commit ();
+
+			CashBookEntry entry = Assert.Single (CashBookEntry.GetForOperation (OperationType.SalesPreInvoice, sale.Id));
+			Assert.Equal (safe.Id, entry.LocationId);
+			Assert.Equal (100, entry.Amount);
+			Assert.Equal (2, entry.CurrencyRate);
+		}
+
+		[Fact]
 		public void StockCloseTurnsHistoryIntoOpeningBalances ()
 		{
 			Assert.Equal (1, BusinessDomain.DataAccessProvider.ImportRecords (DateTime.Today, false, false, false, p => { }, s => { }));
@@ -259,6 +274,27 @@ namespace ValtaTro.Tests.Operations
 			Assert.Equal (5, scalar ("SELECT SUM(Sign * Qtty) FROM operations WHERE GoodID = @id"));
 			Assert.Equal (5, Stock (bread));
 			Assert.NotNull (SaleOperation.GetById (recent.Id));
+		}
+
+		[Fact]
+		public void StockCloseCorrectsEachGoodByItsOwnTotals ()
+		{
+			PurchaseOperation purchase = TwoLines<PurchaseOperation, PurchaseDetail> (10, 4);
+			purchase.Date = DateTime.Today.AddDays (-10);
+			purchase.Commit ();
+			ConsignmentOperation consignment = TwoLines<ConsignmentOperation, ConsignmentLine> (3, 2);
+			consignment.Date = DateTime.Today.AddDays (-5);
+			consignment.Commit ();
+			SaleOperation sale = new SaleOperation { LocationId = 1, PartnerId = 1 };
+			sale.Details.Add (Line<SaleDetail2> (bread, 2));
+			sale.Commit ();
+
+			BusinessDomain.DataAccessProvider.ImportRecords (DateTime.Today.AddDays (-2), false, false, false, p => { }, s => { });
+
+			Func<Item, double> writeOff = item => BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT IFNULL(SUM(Sign * Qtty), 0) FROM operations WHERE GoodID = @id AND OperType = @type",
+				new DbParam ("id", item.Id), new DbParam ("type", (int) OperationType.WriteOff));
+			Assert.Equal (-3, writeOff (bread));
+			Assert.Equal (-2, writeOff (milk));
 		}
 
 		[Fact]

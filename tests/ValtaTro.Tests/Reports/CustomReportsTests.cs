@@ -112,5 +112,37 @@ namespace ValtaTro.Tests.Reports
 			Assert.Equal (60, rows ["Coffee"] [3], 6);
 			Assert.Equal (100 / 3.0, rows ["Tea"] [3], 6);
 		}
+
+		[Fact]
+		public void OperationHourGroupsByTheTimeOfTheOperation ()
+		{
+			CustomQueryDefinition query = new CustomQueryDefinition {
+				SourceId = "operations",
+				Columns = { new CustomQueryColumn (DataField.CustomQueryOperationHour), new CustomQueryColumn (DataField.ReportValueOperationItemQuantity, CustomQueryAggregate.Sum) }
+			};
+			int hour = BusinessDomain.DataAccessProvider.ExecuteScalar<int> ("SELECT CAST(strftime('%H', MIN(UserRealTime)) AS INTEGER) FROM operations");
+
+			LazyTableDataRow row = Assert.Single (new CustomQueryReport (query).ExecuteReport (false).Result);
+			Assert.Equal (hour, Convert.ToInt32 (row [0]));
+			Assert.Equal (11.0, Convert.ToDouble (row [1]));
+		}
+
+		[Fact]
+		public void UnreadableDefinitionsFileIsKeptAsideBeforeTheNextSave ()
+		{
+			DataHelper.StandardDBNoExtraTables = true;
+			try {
+				CustomReportTemplates.All.First (t => t.Name () == "Best-selling items").Create ("A").Save ();
+				string file = Path.Combine (folder, CustomReportDefinition.Category + StoragePaths.ConfigFileSufix + ".xml");
+				File.WriteAllText (file, "<broken");
+				Assert.Empty (CustomReportDefinition.GetAll (true));
+
+				CustomReportTemplates.All.First (t => t.Name () == "Best-selling items").Create ("B").Save ();
+				Assert.Equal ("<broken", File.ReadAllText (file + ".bak"));
+				Assert.Equal (new [] { "A", "B" }, CustomReportDefinition.GetAll (true).Select (d => d.Name));
+			} finally {
+				DataHelper.StandardDBNoExtraTables = false;
+			}
+		}
 	}
 }
