@@ -44,6 +44,8 @@ namespace ValtaTro.Tests.RetailSales
 			public void Tap (Item item) => OnItemSelected (item, EventArgs.Empty);
 
 			public void SendToTransfer () => btnTransferOrder.Click (true);
+
+			public void Exit () => BtnClick_ExitPOS (null, EventArgs.Empty);
 		}
 
 		private Window window;
@@ -214,6 +216,30 @@ namespace ValtaTro.Tests.RetailSales
 			Assert.Equal (2, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT SUM(Qtty) FROM operations WHERE OperType = @type AND GoodID = @item AND Sign = 0",
 				new DbParam ("type", OperationType.RetailTransfer), new DbParam ("item", coffee.Id)));
 			Assert.Equal (0, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT IFNULL(SUM(Qtty), 0) FROM store WHERE GoodID = @item", new DbParam ("item", coffee.Id)));
+		}
+
+		[Fact]
+		public void ExitWithTheFirstItemOnTheSaleAsksAndCancelKeepsThePage ()
+		{
+			Item coffee = new Item { Code = "101", Name = "Coffee", PriceOut = 2.5, MUnit = "pcs" }.CommitChanges ();
+			Assert.Equal (1, coffee.Id);
+			RetailPage page = OpenPage ();
+			Gui.Run (() => page.Type ("101"));
+
+			// The line of the item with Id 1 is a real one: the exit asks to save it; Cancel stays on the page.
+			Gui.Start (page.Exit);
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
+			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Cancel));
+			Gui.Run (() => {
+				Assert.NotNull (page.Parent);
+				Assert.Equal (coffee.Id, page.Sale.Details [0].ItemId);
+			});
+
+			// OK leaves without saving: the page goes (and takes no more scans).
+			Gui.Start (page.Exit);
+			Gui.WaitFor (() => DialogBase.TopWindow is Dialog);
+			Gui.Run (() => ((Dialog) DialogBase.TopWindow).Respond (ResponseType.Ok));
+			Gui.WaitFor (() => page.Parent == null);
 		}
 
 		[Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using DeviceEmulator;
@@ -38,6 +39,8 @@ namespace ValtaTro.Tests.Sales
 			public Warehouse.Component.ListView.ListView Lines => grdLines;
 
 			public void Plus () => Gui.Descendants (this).OfType<AxisButton> ().First (b => b.Name == "btnQttyPlus").Click (true);
+
+			public void ChoosePartner () => btnPartner.Click (true);
 		}
 
 		[Fact]
@@ -200,6 +203,33 @@ namespace ValtaTro.Tests.Sales
 
 			Assert.Equal (9.5, page.Sale.Details [0].PriceOut);
 			Assert.Contains ("Onion rings", page.Sale.Details [0].Note);
+		}
+
+		[Fact]
+		public void PartnerLeftAloneByTheSearchIsTakenWithItsOwnDetails ()
+		{
+			BusinessDomain.LoggedUser = User.Cache.GetById (1);
+			new Partner { Name = "Alpha", Telephone = "111" }.CommitChanges ();
+			Partner beta = new Partner { Name = "Beta", Telephone = "222" }.CommitChanges ();
+
+			TouchPage page = Gui.Get (() => new TouchPage ());
+			Gui.Start (page.ChoosePartner);
+			AxisWindow picker = null;
+			Gui.WaitFor (() => (picker = Gui.Toplevels ().OfType<AxisWindow> ().FirstOrDefault (w => Gui.Descendants (w).OfType<AxisButton> ().Any (b => b.Label.StartsWith ("Alpha")))) != null);
+			// Alpha tapped; then "Beta" typed in the search box (under the list, before the fields), which leaves only Beta, and Enter
+			Gui.Run (() => {
+				Gui.Descendants (picker).OfType<AxisButton> ().First (b => b.Label.StartsWith ("Alpha")).Click (true);
+				Entry search = Gui.Descendants (picker).OfType<Entry> ().First ();
+				search.Text = "Beta";
+				KeyReleaseEventHandler released = (KeyReleaseEventHandler) typeof (Widget).GetField ("key_release", BindingFlags.NonPublic | BindingFlags.Instance).GetValue (search);
+				released (search, new KeyReleaseEventArgs { Args = new object [] { new Gdk.EventKey ('a', 0, 0) } });
+				search.Activate ();
+			});
+			Gui.WaitFor (() => page.Sale.PartnerId == beta.Id);
+
+			Assert.Equal ("Beta", page.Sale.PartnerName);
+			Assert.Equal ("Beta", Partner.GetById (beta.Id).Name);
+			Assert.Equal ("222", Partner.GetById (beta.Id).Telephone);
 		}
 
 		public override void Dispose ()
