@@ -65,5 +65,39 @@ namespace ValtaTro.Tests.Sales
 			Assert.Equal (3, BusinessDomain.DataAccessProvider.ExecuteScalar<double> ("SELECT Amount FROM cashbook WHERE Description = 'Milk'"));
 			Gui.Run (() => ((Button) Find ("btnClose")).Click ());
 		}
+
+		[Fact]
+		public void AnExpenseDeletedWithOkLeavesTheShift ()
+		{
+			BusinessDomain.LoggedUser = User.Cache.GetById (1);
+			new Shift { DateTimeOpen = BusinessDomain.Now.AddMinutes (-1), LocationId = 1, DiscountLocationId = 1, UserId = 1, TotalOpen = 50 }.CommitChanges ();
+			Gui.Start (() => {
+				using (ShiftReceiptReportsDialog dialog = new ShiftReceiptReportsDialog (1, 1, ReceiptReport.GetAll ()))
+					dialog.Run ();
+			});
+			WaitForDialog ("dlgShiftReceiptReports");
+			Gui.Start (() => ((Button) Find ("btnAdd")).Click ());
+			WaitForDialog ("dlgEditNewShiftEntry");
+			Gui.Run (() => {
+				((ComboBox) Find ("cboTypes")).SetSelection ((int) TurnoverType.EntryExpense);
+				((Entry) Find ("txtDescription")).Text = "Milk";
+				((Entry) Find ("txtAmount")).Text = "3";
+				((Button) Find ("btnOK")).Click ();
+			});
+			WaitForDialog ("dlgShiftReceiptReports");
+
+			// The Milk line picked, Delete, and OK to its question
+			Gui.Run (() => {
+				var grid = Gui.Descendants (DialogBase.TopWindow).OfType<Warehouse.Component.ListView.ListView> ().Single ();
+				grid.Selection.Select (Enumerable.Range (0, grid.Model.Count).First (i => ((ShiftDetail) grid.Model [i]).Description == "Milk"));
+			});
+			Gui.Start (() => ((Button) Find ("btnDelete")).Click ());
+			Gui.WaitFor (() => Gui.Descendants (DialogBase.TopWindow).OfType<Button> ().Any (b => b.Label == "OK"));
+			Gui.Run (() => Gui.Descendants (DialogBase.TopWindow).OfType<Button> ().First (b => b.Label == "OK").Click ());
+			WaitForDialog ("dlgShiftReceiptReports");
+
+			Assert.Equal (0L, BusinessDomain.DataAccessProvider.ExecuteScalar<long> ("SELECT COUNT(*) FROM cashbook WHERE Description = 'Milk'"));
+			Gui.Run (() => ((Button) Find ("btnClose")).Click ());
+		}
 	}
 }
