@@ -437,11 +437,11 @@ namespace Retail.Sales
 				if (nocancel) {
 					PresentationDomain.BarcodeRecognized -= OnBarcodeScanned;
 
-				Destroy ();
+					Destroy ();
 
-				OnPageClose ();
-				
-				PresentationDomain.ChangeUser ();
+					OnPageClose ();
+					
+					PresentationDomain.ChangeUser ();
 				}
 			}
 		}
