@@ -29,6 +29,15 @@ public class TunnelClientTests
         return server;
     }
 
+    // A tunnel client of shop.test on the server, with the right key, relaying to the local target.
+    private static TunnelClient NewClient(WebApplication server, Uri localTarget) => new(new TunnelClientOptions
+    {
+        ServerUri = TunnelServerUri.Build(server.Urls.First()),
+        Hostname = "shop.test",
+        ApiKey = Key,
+        LocalTarget = localTarget,
+    });
+
     // Runs the client until its first Connected status and returns that status's address.
     private static async Task<string> ConnectAsync(ITunnelClient client, CancellationToken ct)
     {
@@ -57,13 +66,7 @@ public class TunnelClientTests
         await target.StartAsync();
         await using var server = await StartServerAsync();
         using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(10));
-        var client = new TunnelClient(new TunnelClientOptions
-        {
-            ServerUri = TunnelServerUri.Build(server.Urls.First()),
-            Hostname = "shop.test",
-            ApiKey = Key,
-            LocalTarget = new Uri(target.Urls.First()),
-        });
+        var client = NewClient(server, new Uri(target.Urls.First()));
 
         Assert.Equal("shop.test", await ConnectAsync(client, cts.Token));
 
@@ -89,13 +92,7 @@ public class TunnelClientTests
         closed.Stop();
         await using var server = await StartServerAsync();
         using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(10));
-        var client = new TunnelClient(new TunnelClientOptions
-        {
-            ServerUri = TunnelServerUri.Build(server.Urls.First()),
-            Hostname = "shop.test",
-            ApiKey = Key,
-            LocalTarget = new Uri($"http://127.0.0.1:{port}/"),
-        });
+        var client = NewClient(server, new Uri($"http://127.0.0.1:{port}/"));
 
         await ConnectAsync(client, cts.Token);
 

@@ -18,8 +18,8 @@ namespace ValtaTro.Tests.Sales
 
 		private static void WaitForDialog (string name) => Gui.WaitFor (() => DialogBase.TopWindow?.Name == name);
 
-		[Fact]
-		public void ExpenseAddedAndShiftClosedWithItsCountLeaveNothingMissing ()
+		/// <summary>A shift opened with 50, its dialog shown, and an expense of 3 ("Milk") from the drawer added in it.</summary>
+		private static void OpenShiftWithMilkExpense ()
 		{
 			BusinessDomain.LoggedUser = User.Cache.GetById (1);
 			Shift shift = new Shift { DateTimeOpen = BusinessDomain.Now.AddMinutes (-1), LocationId = 1, DiscountLocationId = 1, UserId = 1, TotalOpen = 50 };
@@ -31,7 +31,6 @@ namespace ValtaTro.Tests.Sales
 			});
 			WaitForDialog ("dlgShiftReceiptReports");
 
-			// An expense of 3 from the drawer
 			Gui.Start (() => ((Button) Find ("btnAdd")).Click ());
 			WaitForDialog ("dlgEditNewShiftEntry");
 			Gui.Run (() => {
@@ -41,6 +40,12 @@ namespace ValtaTro.Tests.Sales
 				((Button) Find ("btnOK")).Click ();
 			});
 			WaitForDialog ("dlgShiftReceiptReports");
+		}
+
+		[Fact]
+		public void ExpenseAddedAndShiftClosedWithItsCountLeaveNothingMissing ()
+		{
+			OpenShiftWithMilkExpense ();
 			Assert.Equal (47, Shift.GetLastShiftByLocationId (1).Pending ());
 
 			// Closed with 37 counted and 10 withdrawn, agreed to
@@ -69,22 +74,7 @@ namespace ValtaTro.Tests.Sales
 		[Fact]
 		public void AnExpenseDeletedWithOkLeavesTheShift ()
 		{
-			BusinessDomain.LoggedUser = User.Cache.GetById (1);
-			new Shift { DateTimeOpen = BusinessDomain.Now.AddMinutes (-1), LocationId = 1, DiscountLocationId = 1, UserId = 1, TotalOpen = 50 }.CommitChanges ();
-			Gui.Start (() => {
-				using (ShiftReceiptReportsDialog dialog = new ShiftReceiptReportsDialog (1, 1, ReceiptReport.GetAll ()))
-					dialog.Run ();
-			});
-			WaitForDialog ("dlgShiftReceiptReports");
-			Gui.Start (() => ((Button) Find ("btnAdd")).Click ());
-			WaitForDialog ("dlgEditNewShiftEntry");
-			Gui.Run (() => {
-				((ComboBox) Find ("cboTypes")).SetSelection ((int) TurnoverType.EntryExpense);
-				((Entry) Find ("txtDescription")).Text = "Milk";
-				((Entry) Find ("txtAmount")).Text = "3";
-				((Button) Find ("btnOK")).Click ();
-			});
-			WaitForDialog ("dlgShiftReceiptReports");
+			OpenShiftWithMilkExpense ();
 
 			// The Milk line picked, Delete, and OK to its question
 			Gui.Run (() => {

@@ -264,19 +264,25 @@ namespace Warehouse.Data
 
 			T item = (T) Activator.CreateInstance (type, true);
 			Dictionary<string, MemberInfo> map = GetColumnMap (type);
-			// A member filled by its own column keeps that value: an alias of another table's column
-			// of the same name (PartnerId is partners.ID) does not overwrite it.
-			var named = new HashSet<MemberInfo> ();
-			for (int i = 0; i < record.FieldCount; i++)
-				if (map.TryGetValue (record.GetName (i), out MemberInfo member))
-					named.Add (member);
 			for (int i = 0; i < record.FieldCount; i++) {
 				string name = record.GetName (i);
 				if (map.TryGetValue (name, out MemberInfo member) ||
-					FieldsTable.GetAliasColumn (name) is string column && map.TryGetValue (column, out member) && !named.Contains (member))
+					FieldsTable.GetAliasColumn (name) is string column && map.TryGetValue (column, out member) && !HasOwnColumn (record, map, member))
 					SetMemberValue (member, item, record.GetValue (i));
 			}
 			return item;
+		}
+
+		/// <summary>
+		/// Whether the record holds the member's own column, which an alias of another table's
+		/// column of the same name (PartnerId is partners.ID) must not overwrite.
+		/// </summary>
+		private static bool HasOwnColumn (IDataRecord record, Dictionary<string, MemberInfo> map, MemberInfo member)
+		{
+			for (int i = 0; i < record.FieldCount; i++)
+				if (map.TryGetValue (record.GetName (i), out MemberInfo own) && own == member)
+					return true;
+			return false;
 		}
 
 		private static bool IsSimple (Type type)
