@@ -341,8 +341,8 @@ namespace Warehouse.AxisWidgets {
 			}
 		}
 
-		// A rounded window is cleared to a transparent surface; any other window is
-		// drawn as a card with a rim.
+		// A rounded window is first cleared to a transparent surface, so its corners stay
+		// see-through; every window is then drawn as a card with a rim.
 		public override void DrawOptionsWindow (Context cr, Rectangle r, double lineWidth, AxisSyntheticWindow w)
 		{
 			// Source operator replaces the pixels, alpha included, so the whole target becomes
@@ -356,7 +356,6 @@ namespace Warehouse.AxisWidgets {
 				cr.SetSourceRGBA (0, 0, 0, 0);
 				cr.Paint ();
 				cr.Restore ();
-				return;
 			}
 
 			RoundedRect (cr, r.X + 0.5, r.Y + 0.5, r.Width - 1, r.Height - 1, rounded ? GroupRadius : 0);
