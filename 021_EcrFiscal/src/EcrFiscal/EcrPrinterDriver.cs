@@ -392,6 +392,7 @@ namespace EcrFiscal
                 {
 					_ecr.request = _ecr.BuildDisconnectRequest();
 					Connector.SendMessage(_ecr.request);
+					_ecr.key = null;
 				}
             }
             catch (Exception ex)

@@ -210,6 +210,24 @@ namespace ValtaTro.Tests.Devices
 		}
 
 		[Fact]
+		public void EcrReceiptAfterAReconnectLogsInAgain ()
+		{
+			DeviceEmulatorHost ecr = Emulator (EmulatorMode.Ecr);
+			AddEcr (ecr.Port, "4321");
+			ICashReceiptPrinterController printer = BusinessDomain.DeviceManager.CashReceiptPrinterDriver;
+			printer.GetStatus ();
+			((DriverBase) printer).Disconnect ();
+
+			printer.GetStatus ();
+			printer.OpenFiscal ();
+			printer.AddItem ("101", "Bread", 1, "pcs", 1.5, 1.5, 0, FiscalPrinterTaxGroup.A);
+			printer.Payment (1.5, BasePaymentType.Cash, null);
+			printer.CloseFiscal ();
+
+			Assert.Single (ecr.Receipts);
+		}
+
+		[Fact]
 		public void EcrRefusingTheOperatorsPinIsAHardwareError ()
 		{
 			DeviceEmulatorHost ecr = Emulator (EmulatorMode.Ecr);
