@@ -518,7 +518,7 @@ public abstract class FiscalPrinterDriver<T>: CashReceiptPrinterBase<T> where T:
 
         var item = new ItemData {
             ItemName = itemName,
-            ItemPrice = price - Math.Abs(price * discountOrMarkup / 100),
+            ItemPrice = price - price * discountOrMarkup / 100,
             ItemPriceFull = price,
             ItemCode = itemCode,
             ItemQtty = quantity,
@@ -548,8 +548,8 @@ public abstract class FiscalPrinterDriver<T>: CashReceiptPrinterBase<T> where T:
 
     /// <summary>
     /// When quantityBefore is not zero, the item is printed as a change with its modifier lists.
-    /// Otherwise it is printed as a new line with its quantity in front. The added modifiers are
-    /// appended again after both branches.
+    /// Otherwise it is printed as a new line with its quantity in front, followed by the added
+    /// modifiers.
     /// </summary>
     public override void AddModifiedItemNonFiscal(string itemCode, string itemName, double quantityBefore, double quantityAfter, string quantityName,
         double price, double taxRate, double discountOrMarkup, FiscalPrinterTaxGroup taxGroup, string[] modifiedItemsRemove, string[] modifiedItemsAdd) {
@@ -579,10 +579,10 @@ public abstract class FiscalPrinterDriver<T>: CashReceiptPrinterBase<T> where T:
         } else {
             item = Quantity.ToString(quantityAfter) + StringTable.StringEntry324() + item;
             receiptDocument.DetailsLines.Add(item);
-        }
 
-        foreach (var modifiedItem in modifiedItemsAdd)
-            receiptDocument.DetailsLines.Add(StringTable.StringEntry26() + ReceiptPrinter.UnescapeHexCodes(StringTable.StringEntry124() + modifiedItem.TrimStart(' ', '>').Replace(StringTable.StringEntry124(), StringTable.StringEntry323())));
+            foreach (var modifiedItem in modifiedItemsAdd)
+                receiptDocument.DetailsLines.Add(StringTable.StringEntry26() + ReceiptPrinter.UnescapeHexCodes(StringTable.StringEntry124() + modifiedItem.TrimStart(' ', '>').Replace(StringTable.StringEntry124(), StringTable.StringEntry323())));
+        }
     }
 
     /// <summary>
@@ -773,7 +773,7 @@ public abstract class FiscalPrinterDriver<T>: CashReceiptPrinterBase<T> where T:
     public override void CancelFiscalOperation(out bool ended) {
         SendCommand(PrinterCommand.Annul);
         ended = false;
-        if(lastErrorState.Check(StringTable.StringEntry179()))
+        if(lastErrorState.Check(StringTable.StringEntry177()))
             CloseFiscal();
     }
 
@@ -963,8 +963,9 @@ public abstract class FiscalPrinterDriver<T>: CashReceiptPrinterBase<T> where T:
     }
 
     /// <summary>
-    /// Collects one reply up to the END marker. SYNC and ACK bytes are always kept, even before
-    /// START. Other bytes are dropped until START has been seen.
+    /// Collects one reply up to the END marker. SYNC bytes, sent while the device is busy, are
+    /// skipped. ACK bytes are always kept, even before START. Other bytes are dropped until START
+    /// has been seen.
     /// </summary>
     private byte[] GetReceivedMessage() {
         List<byte> receivedMessage = new();
@@ -976,7 +977,10 @@ public abstract class FiscalPrinterDriver<T>: CashReceiptPrinterBase<T> where T:
                 // consecutive timeouts, not the length of the whole wait.
                 receiveTry = 0;
 
-                if (b == MARKER_SYNC || b == MARKER_ACK) {
+                if (b == MARKER_SYNC)
+                    continue;
+
+                if (b == MARKER_ACK) {
                     receivedMessage.Add(b);
                     continue;
                 }

@@ -209,7 +209,7 @@ public abstract class NonFiscalReceiptPrinter<T0> : ICLPrinterBase<T0>
         var item = new ItemData
         {
             ItemName = name,
-            ItemPrice = unitPrice - Math.Abs((unitPrice * discountPercent) / 100),
+            ItemPrice = unitPrice - (unitPrice * discountPercent) / 100,
             ItemPriceFull = unitPrice,
             ItemCode = code,
             ItemQtty = quantity
@@ -247,8 +247,8 @@ public abstract class NonFiscalReceiptPrinter<T0> : ICLPrinterBase<T0>
         var str4 = $"{StringTable.StringEntry318()}{Translator.GetString(StringTable.StringEntry399()).ToUpperInvariant()}";
         var str5 = $"{StringTable.StringEntry318()}{Translator.GetString(StringTable.StringEntry400()).ToUpperInvariant()}";
         // A non-zero old quantity marks a change to an item that already exists, and the whole
-        // change block is printed. A zero old quantity prints just the quantity followed by the
-        // name.
+        // change block is printed. A zero old quantity prints the quantity followed by the name,
+        // then the options.
         if (Math.Abs(oldQuantity) > 0.000001)
         {
             // The padding width uses the length of the old quantity text, but the new quantity is
@@ -286,11 +286,10 @@ public abstract class NonFiscalReceiptPrinter<T0> : ICLPrinterBase<T0>
         {
             str2 = Quantity.ToString(quantity) + StringTable.StringEntry324() + str2;
             this.receiptDocument.DetailsLines.Add(str2);
-        }
-        // The options are written again after the branch, so for a changed item they appear twice.
-        foreach (var str8 in options)
-        {
-            this.receiptDocument.DetailsLines.Add(StringTable.StringEntry26() + ReceiptPrinter.UnescapeHexCodes(StringTable.StringEntry124() + str8.TrimStart([' ', '>']).Replace(StringTable.StringEntry124(), StringTable.StringEntry323())));
+            foreach (var str8 in options)
+            {
+                this.receiptDocument.DetailsLines.Add(StringTable.StringEntry26() + ReceiptPrinter.UnescapeHexCodes(StringTable.StringEntry124() + str8.TrimStart([' ', '>']).Replace(StringTable.StringEntry124(), StringTable.StringEntry323())));
+            }
         }
     }
 

@@ -83,6 +83,57 @@ namespace ValtaTro.Tests.Devices
 			Assert.DoesNotContain (emulator.Commands, c => c.Contains ("23.00"));
 		}
 
+		private static DeviceDrivers.FiscalPrinterDriver2 StxPrinter (SerialPty port, string detailsText = null)
+		{
+			DeviceManager manager = (DeviceManager) BusinessDomain.DeviceManager;
+			DeviceSettings device = new DeviceSettings { Name = "Stx", Driver = "DeviceDrivers.FiscalPrinterDriver2, 024_DeviceDrivers" };
+			device.Parameters [ConnectParameters.SerialPort.ToString ()] = port.SlavePath;
+			device.Parameters [ConnectParameters.BaudRate.ToString ()] = "9600";
+			device.Parameters [ConnectParameters.TextCharsPerLine.ToString ()] = "34";
+			if (detailsText != null)
+				device.Parameters [ConnectParameters.DetailsText.ToString ()] = detailsText;
+			manager.Devices.Add (device);
+			manager.SaveDevices ();
+			return (DeviceDrivers.FiscalPrinterDriver2) manager.CashReceiptPrinterDriver;
+		}
+
+		[Fact]
+		public void StxKitchenTicketListsAChangedItemsAddedModifiersOnce ()
+		{
+			using SerialPty port = new SerialPty ();
+			DeviceDrivers.FiscalPrinterDriver2 printer = StxPrinter (port);
+			printer.OpenNonFiscal (true);
+			printer.PrintTitleNonFiscal ("Table 5");
+			printer.AddModifiedItemNonFiscal ("1", "Soup", 1, 2, "pcs", 5, 20, 0, FiscalPrinterTaxGroup.A, new string [0], new [] { "Salt" });
+			printer.CloseNonFiscal ();
+
+			Assert.Single (port.Stx.Commands, c => c.Contains ("Salt"));
+		}
+
+		[Fact]
+		public void StxNonFiscalItemWithAMarkupIsPricedAboveItsPrice ()
+		{
+			using SerialPty port = new SerialPty ();
+			DeviceDrivers.FiscalPrinterDriver2 printer = StxPrinter (port, "{ItemName} {ItemPrice}");
+			printer.OpenNonFiscal (false);
+			printer.PrintTitleNonFiscal ("Bill");
+			printer.AddItemNonFiscal ("1", "Bread", 2, "pcs", 10, 20, -15, 0, FiscalPrinterTaxGroup.A, new string [0]);
+			printer.CloseNonFiscal ();
+
+			Assert.Contains (port.Stx.Commands, c => c.Contains ("Bread 11.50"));
+		}
+
+		[Fact]
+		public void StxCancelWithANonFiscalReceiptOpenClosesNoFiscalReceipt ()
+		{
+			using SerialPty port = new SerialPty ();
+			DeviceDrivers.FiscalPrinterDriver2 printer = StxPrinter (port);
+			printer.OpenNonFiscal (false);
+			printer.CancelFiscalOperation (out bool _);
+
+			Assert.DoesNotContain (port.Stx.Commands.SkipWhile (c => !c.StartsWith ("39")), c => c.StartsWith ("36"));
+		}
+
 		[Fact]
 		public void FrameTheDeviceRefusesWithNakIsSentAgainAndDoneOnce ()
 		{
