@@ -292,10 +292,12 @@ namespace Restaurant
 			reservationsWindow.Persons = (int)news.Persons;
 			reservationsWindow.ChosenDate = news.DateTime;
 			reservationsWindow.ChosenTime = news.DateTime;
-			Partner partner = Partner.Cache.GetById (news.PartnerId);
-			// The partner name is taken from the reservation and written onto the cached partner
-			// object, so the editor shows the name stored with the reservation.
-			partner.Name = news.PartnerName;
+			Partner partner = (Partner) Partner.Cache.GetById (news.PartnerId)?.Clone ();
+			// The partner name is taken from the reservation and written onto a copy of the cached
+			// partner, so the editor shows the name stored with the reservation. With no such
+			// partner the editor shows the default one.
+			if (partner != null)
+				partner.Name = news.PartnerName;
 			reservationsWindow.ChosenPartner = partner;
 			Location location = Location.Cache.GetById (news.LocationId);
 			reservationsWindow.ChosenLocation = location;

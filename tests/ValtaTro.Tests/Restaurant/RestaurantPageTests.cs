@@ -93,6 +93,29 @@ namespace ValtaTro.Tests.Restaurant
 			Gui.Run (() => chooser.DialogControl.Respond (ResponseType.Cancel));
 		}
 
+		[Fact]
+		public void EditingAGuestsReservationShowsTheGuestsNameAndLeavesThePartnerAlone ()
+		{
+			string partnerName = Partner.Cache.GetById (1).Name;
+			new Reservation { LocationId = table2.Id, PartnerId = 1, PartnerName = "Ann Guest", UserId = 1, DateTime = DateTime.Today.AddHours (12), Persons = 2 }.CommitChanges ();
+			OpenPage ();
+			Gui.Start (() => Call (page, "OpenEditReservations"));
+			Gui.WaitFor (() => page.ChooseEditReservationsWindow?.DialogControl.Visible == true);
+			ReservationChooser chooser = page.ChooseEditReservationsWindow;
+			Gui.Run (() => Field<Warehouse.Component.ListView.ListView> (chooser, "grid").Selection.Select (0));
+			Gui.Start (() => Call (chooser, "btnEdit_Clicked"));
+			ReservationEditor editor = AppState.ReservationsWidget;
+			Gui.WaitFor (() => editor.Window.Visible);
+
+			Assert.Equal ("Ann Guest", Gui.Get (() => editor.ChosenPartner.Name));
+			Assert.Equal (partnerName, Partner.Cache.GetById (1).Name);
+			Gui.Start (() => editor.HideButton.Click (true));
+			Gui.WaitFor (() => Warehouse.Presentation.Dialogs.DialogBase.TopWindow is Dialog);
+			Gui.Run (() => ((Dialog) Warehouse.Presentation.Dialogs.DialogBase.TopWindow).Respond (ResponseType.Yes));
+			Gui.WaitFor (() => !editor.Window.Visible);
+			Gui.Run (() => chooser.DialogControl.Respond (ResponseType.Cancel));
+		}
+
 		private RestaurantOrder Stored (Location table, Item item, double quantity)
 		{
 			RestaurantOrder order = new RestaurantOrder { LocationId = table.Id, PartnerId = 1, UserId = 1, Date = DateTime.Today, TimeStamp = DateTime.Now };
