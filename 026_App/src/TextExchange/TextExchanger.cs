@@ -127,6 +127,11 @@ namespace TextExchange
             {
                 ComponentHelper.OpenUrlInBrowser(exportFile);
             }
+
+            if (!string.IsNullOrWhiteSpace(to))
+            {
+                SendExportByEmail(to, subject, subject, [ exportFile ]);
+            }
         }
     }
 }

@@ -7,6 +7,7 @@ using app026::App.Export;
 using app026::TextExchange;
 using ClosedXML.Excel;
 using Warehouse.Business;
+using Warehouse.Business.Entities;
 using Warehouse.Data;
 using Xunit;
 
@@ -41,6 +42,20 @@ namespace ValtaTro.Tests.Export
 			Assert.Equal (2, rows.Length);
 			Assert.Equal ("Milk", rows [1] [0].Trim ('"'));
 			Assert.Equal (12.5.ToString (), rows [0] [1].Trim ('"'));
+		}
+
+		[Fact]
+		public void CsvExportWithARecipientIsMailed ()
+		{
+			using SmtpServer.SmtpServerHost smtp = SmtpServer.SmtpServerHost.Start (0, Path.Combine (folder, "mails"));
+			ConfigEntry.SaveValue ("SmtpServer", "127.0.0.1:" + smtp.Port, 1);
+			ConfigEntry.SaveValue ("SmtpUser", "shop@example.com", 1);
+			ConfigEntry.SaveValue ("SmtpPassword", "secret", 1);
+
+			new TextExchanger ().Export (Path.Combine (folder, "stock.csv"), false, false, "ann@example.com", "Stock", Report ());
+
+			Assert.True (System.Threading.SpinWait.SpinUntil (() => smtp.Mails.Length == 1, 5000));
+			Assert.Contains ("stock.csv", File.ReadAllText (smtp.Mails [0]));
 		}
 
 		[Fact]
